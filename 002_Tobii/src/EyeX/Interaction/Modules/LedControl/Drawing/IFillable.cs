@@ -1,0 +1,13 @@
+namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
+{
+    /// <summary>
+    /// Fillable interface.
+    /// </summary>
+    public interface IFillable
+    {
+        /// <summary>
+        /// Fill.
+        /// </summary>
+        IBrush Fill { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
+{
+    public partial class UnknownPersonView : UserControl
+    {
+        /// <summary>
+        /// Builds the element tree declared in the matching XAML, which is an empty grid.
+        /// </summary>
+        public UnknownPersonView()
+        {
+            InitializeComponent();
+        }
+    }
+}

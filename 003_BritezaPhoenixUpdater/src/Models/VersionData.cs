@@ -1,0 +1,7 @@
+namespace Briteza.Phoenix.Updater.Models
+{
+    internal class VersionData
+    {
+        public string Version { get; set; }
+    }
+}

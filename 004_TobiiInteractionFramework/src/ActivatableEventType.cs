@@ -1,0 +1,14 @@
+using System;
+
+namespace Tobii.Interaction.Framework
+{
+	/// <summary>
+	/// Codes start at 1; the value 0 has no member.
+	/// </summary>
+	[CLSCompliant(true)]
+	public enum ActivatableEventType
+	{
+		Activated = 1,
+		ActivationFocusChanged = 2
+	}
+}

@@ -1,0 +1,19 @@
+#pragma warning disable 1591
+#pragma warning restore 1591
+
+namespace Tobii.Internal.BuildInfo
+{
+    internal static class CompanyInfo
+    {
+        public const string Company = "Tobii AB";
+        public const string CopyrightRange = "2010-2013";
+
+        public static string Copyright
+        {
+            get
+            {
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, "Copyright {0} {1}", Company, CopyrightRange);
+            }
+        }
+    }
+}

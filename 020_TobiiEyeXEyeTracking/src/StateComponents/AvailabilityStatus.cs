@@ -1,0 +1,14 @@
+namespace Tobii.EyeX.EyeTracking.StateComponents
+{
+    /// <summary>
+    /// Values are explicit, so reordering members keeps stored or transferred numbers valid.
+    /// </summary>
+    public enum AvailabilityStatus
+    {
+        NotAvailable = 0,
+        FirmwareNotChecked = 1,
+        Available = 2,
+        FirmwareUpgradeNeeded = 3,
+        FirmwareUpgradeInProgress = 4
+    }
+}

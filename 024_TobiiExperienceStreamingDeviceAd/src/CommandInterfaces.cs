@@ -1,0 +1,58 @@
+using Tobii.Experience.Logging.Abstractions;
+using Tobii.Experience.Streaming.DeviceAdapter.Device;
+using Tobii.Experience.Streaming.DeviceAdapter.Devices;
+using Tobii.Experience.Streaming.Domain.CommandInterfaces.CameraSelection;
+using Tobii.Experience.Streaming.Domain.CommandInterfaces.FaceIdEnrollment;
+using Tobii.Experience.Streaming.Domain.CommandInterfaces.PauseResumeDevice;
+using Tobii.Experience.Streaming.Domain.Streams;
+
+namespace Tobii.Experience.Streaming.DeviceAdapter
+{
+    /// <summary>
+    /// Facade over the active device's command handlers. Consumers hold the swap handlers exposed
+    /// here, so they keep working after the device changes without fetching new references.
+    /// </summary>
+    internal class CommandInterfaces : ICommandInterfaces
+    {
+        public IFaceIdEnrollmentHandler FaceIdEnrollmentHandler => _faceIdEnrollmentHandler;
+        public ICameraSelectionHandler CameraSelectionHandler => _cameraSelectionHandler;
+        public IPauseResumeDeviceHandler PauseResumeDeviceHandler => _pauseResumeDeviceHandler;
+
+        private readonly SwapFaceIdEnrollmentHandler _faceIdEnrollmentHandler;
+        private readonly SwapCameraSelectionHandler _cameraSelectionHandler;
+        private readonly SwapPauseResumeDeviceHandler _pauseResumeDeviceHandler;
+
+        private ICommandInterfaces _currentCommandInterfaces;
+
+        public CommandInterfaces(IDevices devices)
+        {
+            // Subscribed before the current device is read, so a change raised during construction
+            // is not missed; a change arriving before the handlers exist would hit null fields.
+            devices.Changed += OnDevicesChanged;
+            _currentCommandInterfaces = devices.Device;
+
+            // Each wrapper starts pointed at the current device's handler and is only retargeted
+            // later, never replaced, so references handed out stay valid.
+            _faceIdEnrollmentHandler = new SwapFaceIdEnrollmentHandler(_currentCommandInterfaces.FaceIdEnrollmentHandler);
+            _cameraSelectionHandler = new SwapCameraSelectionHandler(_currentCommandInterfaces.CameraSelectionHandler);
+            _pauseResumeDeviceHandler = new SwapPauseResumeDeviceHandler(_currentCommandInterfaces.PauseResumeDeviceHandler);
+        }
+
+        private void OnDevicesChanged(object sender, IInternalDevice device)
+        {
+            SwapDevice(device);
+        }
+
+        private void SwapDevice(ICommandInterfaces commandInterfaces)
+        {
+            this.LogDebug("Swapping CommandInterfaces");
+            _currentCommandInterfaces = commandInterfaces;
+
+            // The three handlers are retargeted one after another without a lock, so a caller can
+            // briefly see handlers from two different devices.
+            _faceIdEnrollmentHandler.Swap(_currentCommandInterfaces.FaceIdEnrollmentHandler);
+            _cameraSelectionHandler.Swap(_currentCommandInterfaces.CameraSelectionHandler);
+            _pauseResumeDeviceHandler.Swap(_currentCommandInterfaces.PauseResumeDeviceHandler);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using Tobii.Experience.Logging.Abstractions;
+using Tobii.Experience.Streaming.DeviceAdapter.Device;
+using Tobii.Experience.Streaming.Domain.Device;
+using Tobii.Experience.Streaming.Domain.Streams.Device.CameraSetChanged;
+
+namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
+{
+    /// <summary>
+    /// Ends the remote camera change notifications of the wrapped device and keeps no state of its
+    /// own.
+    /// </summary>
+    internal class CameraSetChangedSubscriber : ISubscriber<CameraSetChangedData>
+    {
+        private readonly IStreamEngineWrapper _streamEngineWrapper;
+
+        public CameraSetChangedSubscriber(IStreamEngineWrapper streamEngineWrapper)
+        {
+            _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Unsubscribe()
+        {
+            this.LogDebug("Ending camera set changed subscription");
+            // The camera set stream is ended through the remote cameras call on the Internal
+            // surface.
+            _streamEngineWrapper.Internal.RemoteCamerasChangedUnsubscribe();
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using Tobii.Experience.Logging.Abstractions;
+using Tobii.Experience.Streaming.DeviceAdapter.Device;
+using Tobii.Experience.Streaming.Domain.Device;
+using Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState;
+
+namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
+{
+    /// <summary>
+    /// Ends the face id state stream and keeps no subscription state, so repeated calls are simply
+    /// forwarded.
+    /// </summary>
+    internal class FaceIdStateSubscriber : ISubscriber<FaceIdStateData>
+    {
+        private readonly IStreamEngineWrapper _streamEngineWrapper;
+
+        public FaceIdStateSubscriber(IStreamEngineWrapper streamEngineWrapper)
+        {
+            _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Unsubscribe()
+        {
+            this.LogDebug("Ending face id state subscription");
+            // Routed through the Internal surface of the wrapper.
+            _streamEngineWrapper.Internal.FaceIdStateUnsubscribe();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Tobii.Interaction;
+
+namespace Tobii.EyeX.Interaction.Foundation.Extensions
+{
+    public static class FixationDataExtensions
+    {
+        public static Vector2 ToVector2(this FixationData fixationData)
+        {
+            return new Vector2(fixationData.X, fixationData.Y);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using Tobii.JalmeTro.Framework;
+
+namespace Tobii.JalmeTro.Interaction.Foundation {
+  public class FailedActionBehaviorEventArgs : EventArgs {
+    public FailedActionType FailedActionType { get; private set; }
+
+    public bool Handled { get; private set; }
+
+    /// <summary>
+    /// Handled can only go from false to true, never back.
+    /// </summary>
+    public void SetHandled() {
+      Handled = true;
+    }
+    
+    public FailedActionBehaviorEventArgs(FailedActionType failedActionType) {
+      FailedActionType = failedActionType;
+    }
+  }
+}

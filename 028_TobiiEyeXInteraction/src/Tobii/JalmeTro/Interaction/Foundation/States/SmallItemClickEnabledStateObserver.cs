@@ -1,0 +1,15 @@
+namespace Tobii.JalmeTro.Interaction.Foundation.States
+{
+    using Tobii.JalmeTro.Model;
+
+    /// <summary>
+    /// Tracks the boolean engine state "smallitemsselect.enabled".
+    /// </summary>
+    public class SmallItemClickEnabledStateObserver : EngineStateObserver<bool>
+    {
+        public SmallItemClickEnabledStateObserver(IContext context)
+                : base(context, "smallitemsselect.enabled")
+        {
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Tobii.EyeX.Interaction.Modules.LedControl.Drawing;
+
+namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
+{
+    /// <summary>
+    ///     Actually holds a float value that could be interpolated
+    /// </summary>
+    public sealed class FloatValue : InterpolatableValue<float>
+    {
+        public FloatValue(float value) : base(value)
+        {
+        }
+
+        public override Lerp<float> Lerp
+        {
+            get
+            {
+                // The same reversed weighting as DoubleValue applies: t = 1 returns from.
+                return (from, to, t) => (float)(from * t + to * (1.0 - t));
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Tobii.Tech.NETCommon.TrackingDevice.API.FaceId
+{
+    /// <summary>
+    /// Face identification state; UserId sits beside Status as a plain unsigned value.
+    /// </summary>
+    public class FaceIdStateData
+    {
+        public FaceIdStatus Status { get; set; }
+        public uint UserId { get; set; }
+    }
+}

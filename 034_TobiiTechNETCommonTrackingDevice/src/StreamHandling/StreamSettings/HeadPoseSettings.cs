@@ -1,0 +1,13 @@
+using Tobii.Experience.Streaming.Domain.Streams.Device.HeadPose;
+using Tobii.Experience.Streaming.Domain.Streams.Device.Settings;
+
+namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.StreamSettings
+{
+    /// <summary>
+    /// Settings for the head pose stream, carrying an update frequency.
+    /// </summary>
+    internal class HeadPoseSettings : StreamSettingsBase
+    {
+        private double UpdateFrequency { get; }
+    }
+}

@@ -1,0 +1,13 @@
+using Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence;
+using Tobii.Experience.Streaming.Domain.Streams.Device.Settings;
+
+namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.StreamSettings
+{
+    /// <summary>
+    /// Settings for the user presence stream, carrying an update frequency.
+    /// </summary>
+    internal class UserPresenceSettings : StreamSettingsBase
+    {
+        private double UpdateFrequency { get; }
+    }
+}

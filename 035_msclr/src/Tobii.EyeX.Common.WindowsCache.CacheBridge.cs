@@ -1,0 +1,372 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Plain rectangle in screen coordinates; no check keeps Left &lt;= Right or Top &lt;= Bottom, so
+/// an inverted or empty rectangle is stored as given.
+/// </summary>
+public sealed class ScreenRect
+{
+    private int _left; public int Left
+    {
+        get { return this._left; }
+        set { this._left = value; }
+    }
+    private int _top; public int Top
+    {
+        get { return this._top; }
+        set { this._top = value; }
+    }
+    private int _right; public int Right
+    {
+        get { return this._right; }
+        set { this._right = value; }
+    }
+    private int _bottom; public int Bottom
+    {
+        get { return this._bottom; }
+        set { this._bottom = value; }
+    }
+    public ScreenRect()
+    {
+        this._left = 0;
+        this._top = 0;
+        this._right = 0;
+        this._bottom = 0;
+    }
+    public ScreenRect(int @left, int @top, int @right, int @bottom)
+    {
+        this._left = @left;
+        this._top = @top;
+        this._right = @right;
+        this._bottom = @bottom;
+    }
+}; // ScreenRect
+
+/// <summary>
+/// Per-window record; a fresh instance has handle 0, an all-zero rectangle, no extended style bits
+/// and RelativeZ of -1.
+/// </summary>
+public class WindowData
+{
+    public WindowData()
+    {
+        this._handle = 0;
+        this._winRect = new ScreenRect();
+        this._exStyle = 0;
+        // -1 marks a window whose stacking position has not been assigned; real positions are
+        // expected to be zero or greater.
+        this._relativeZ = -1;
+    }
+    private ulong _handle; public ulong Handle
+    {
+        get { return this._handle; }
+        set { this._handle = value; }
+    }
+    private ScreenRect _winRect; public ScreenRect WinRect
+    {
+        get { return this._winRect; }
+        set { this._winRect = value; }
+    }
+    private uint _exStyle; public uint ExStyle
+    {
+        get { return this._exStyle; }
+        set { this._exStyle = value; }
+    }
+    private int _relativeZ; public int RelativeZ
+    {
+        get { return this._relativeZ; }
+        set { this._relativeZ = value; }
+    }
+}; // WindowData
+
+/// <summary>
+/// Adds a hit mask laid out as Cols by Rows points over MaskRect.
+/// </summary>
+public class WindowDataWithMask : WindowData
+{
+    public WindowDataWithMask()
+    {
+        this._maskRect = new ScreenRect();
+        this._cols = 0;
+        this._rows = 0;
+        // No mask buffer until one is assigned, so readers must handle null MaskPoints even when
+        // Cols and Rows are set.
+        this.MaskPoints = (byte[])null;
+    }
+    private ScreenRect _maskRect; public ScreenRect MaskRect
+    {
+        get { return this._maskRect; }
+        set { this._maskRect = value; }
+    }
+    private int _cols; public int Cols
+    {
+        get { return this._cols; }
+        set { this._cols = value; }
+    }
+    private int _rows; public int Rows
+    {
+        get { return this._rows; }
+        set { this._rows = value; }
+    }
+
+    public byte[] MaskPoints;
+}; // WindowDataWithMask
+
+/// <summary>
+/// Owns one native cache and the managed delegates handed to it; nothing here frees the cache
+/// except Dispose.
+/// </summary>
+public sealed class CacheBridge: IDisposable
+{
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void ActiveStateChangedCallback([MarshalAs(UnmanagedType.U1)] bool state);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate uint[] EnumerateWindowsCallback();
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    private unsafe delegate EnumeratedWindowsContainer* EnumerateWindowsConverted(EnumeratedWindowsContainer* result);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate string GetWindowClassNameCallback(uint handle);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    private unsafe delegate @std.bj* GetWindowClassNameConverted(@std.bj* result, UInt64 handle);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate IntPtr GetWindowFromPointCallback(int x, int y);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void GetWindowInfoCallback(IntPtr hwnd, out ScreenRect winRect, out int exStyle);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    private unsafe delegate WindowInfo* GetWindowInfoCallbackConverted(WindowInfo* result, IntPtr hwnd);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void GetWindowRectangleCallback(IntPtr hwnd, out ScreenRect winRect);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    private unsafe delegate bk* GetWindowRectangleConverted(bk* result, IntPtr hwnd);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void LoggingCallback(uint logType, string message);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    private unsafe delegate void LoggingCallbackConverted(uint logType, sbyte *message);
+    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+    private unsafe delegate void LoggingCallbackWideConverted(uint logType, char *message);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void OnEventProcessedCallback(uint windowsEvent, IntPtr hwnd);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void PointCacheUpdatedCallback();
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void WindowRemovedCallback(IntPtr hwnd);
+
+    /// <summary>
+    /// Native pointer owned by this instance; zero after release, and the native calls below pass
+    /// it through unchecked.
+    /// </summary>
+    private unsafe Cache *_windowsCache;
+
+    private ActiveStateChangedCallback _activeSamplingStateChangedCallback;
+    private PointCacheUpdatedCallback  _cacheUpdatedCallback;
+    private WindowRemovedCallback      _windowRemovedCallback;
+    private GetWindowFromPointCallback _getWindowFromPoint;
+    private GetWindowInfoCallback _getWindowInfoCallback;
+    /// <summary>
+    /// Converted delegates are kept in fields so the garbage collector does not reclaim them while
+    /// native code may still call through them.
+    /// </summary>
+    private GetWindowInfoCallbackConverted _getWindowManagedDelegate;
+    private GetWindowClassNameCallback _getWindowClassName;
+    private GetWindowClassNameConverted _getWindowClassNameDelegate;
+    private GetWindowRectangleCallback _getWindowRectangleCallback;
+    private GetWindowRectangleConverted _getWindowRectangleRectangleDelegate;
+    
+    private LoggingCallback _loggingCallback;
+    private LoggingCallbackConverted _loggingCallbackDelegate;
+    private LoggingCallbackWideConverted _loggingCallbackWideDelegate;
+    private EnumerateWindowsCallback _enumerateWindowsCallback;
+    private EnumerateWindowsConverted _enumerateWindowsDelegate;
+    private OnEventProcessedCallback _eventProcessedCallback;
+
+    /// <summary>
+    /// The native cache is torn down before any delegate is dropped, so native code cannot call
+    /// back into a delegate that is already gone.
+    /// </summary>
+    private unsafe void ReleaseResources()
+    {
+        Cache *cache;
+        {
+            cache = _windowsCache;
+            // Makes release idempotent: a second call finds the pointer zeroed and skips the
+            // native teardown.
+            if (((cache) != default(Cache*)))
+            {
+                cache = _windowsCache;
+                // Native shutdown runs before the memory is freed; reversing the two would leave
+                // shutdown working on freed memory.
+                Module1.atf(cache);
+                Module1.delete((void*)cache, 8);
+                // Zeroing the pointer here is what stops a repeated Dispose from freeing the same
+                // block twice.
+                _windowsCache = (Cache*)0;
+            }
+        }
+        // Dropping the delegate references lets the collector reclaim them once the native side no
+        // longer holds them.
+        if (((_loggingCallbackWideDelegate) != ((LoggingCallbackWideConverted)null)))
+        {
+            _loggingCallbackWideDelegate = (LoggingCallbackWideConverted)null;
+        }
+        if (((_loggingCallbackDelegate) != ((LoggingCallbackConverted)null)))
+        {
+            _loggingCallbackDelegate = (LoggingCallbackConverted)null;
+        }
+        if (((_loggingCallback) != ((LoggingCallback)null)))
+        {
+            _loggingCallback = (LoggingCallback)null;
+        }
+        if (((_enumerateWindowsDelegate) != ((EnumerateWindowsConverted)null)))
+        {
+            _enumerateWindowsDelegate = (EnumerateWindowsConverted)null;
+        }
+        if (((_enumerateWindowsCallback) != ((EnumerateWindowsCallback)null)))
+        {
+            _enumerateWindowsCallback = (EnumerateWindowsCallback)null;
+        }
+        if (((_eventProcessedCallback) != ((OnEventProcessedCallback)null)))
+        {
+            _eventProcessedCallback = (OnEventProcessedCallback)null;
+        }
+        if (((_getWindowRectangleRectangleDelegate) != ((GetWindowRectangleConverted)null)))
+        {
+            _getWindowRectangleRectangleDelegate = (GetWindowRectangleConverted)null;
+        }
+        if (((_getWindowRectangleCallback) != ((GetWindowRectangleCallback)null)))
+        {
+            _getWindowRectangleCallback = (GetWindowRectangleCallback)null;
+        }
+        if (((_getWindowClassNameDelegate) != ((GetWindowClassNameConverted)null)))
+        {
+            _getWindowClassNameDelegate = (GetWindowClassNameConverted)null;
+        }
+        if (((_getWindowClassName) != ((GetWindowClassNameCallback)null)))
+        {
+            _getWindowClassName = (GetWindowClassNameCallback)null;
+        }
+        if (((_getWindowManagedDelegate) != ((GetWindowInfoCallbackConverted)null)))
+        {
+            _getWindowManagedDelegate = (GetWindowInfoCallbackConverted)null;
+        }
+        if (((_getWindowInfoCallback) != ((GetWindowInfoCallback)null)))
+        {
+            _getWindowInfoCallback = (GetWindowInfoCallback)null;
+        }
+        if (((_getWindowFromPoint) != ((GetWindowFromPointCallback)null)))
+        {
+            _getWindowFromPoint = (GetWindowFromPointCallback)null;
+        }
+        if (((_cacheUpdatedCallback) != ((PointCacheUpdatedCallback)null)))
+        {
+            _cacheUpdatedCallback = (PointCacheUpdatedCallback)null;
+        }
+        if (((_activeSamplingStateChangedCallback) != ((ActiveStateChangedCallback)null)))
+        {
+            _activeSamplingStateChangedCallback = (ActiveStateChangedCallback)null;
+        }
+    }
+
+    /// <summary>
+    /// Forwards one window event and its handle to the native cache.
+    /// </summary>
+    public unsafe void PushWindowsEvent(uint windowsEvent, IntPtr hwnd)
+    {
+        Module1.ate(_windowsCache, windowsEvent, (HWND__*)hwnd.ToPointer());
+        // Keeps this object, and with it the cache and callbacks, alive until the native call has
+        // returned.
+        GC.KeepAlive((object)this);
+    }
+
+    /// <summary>
+    /// U1 marshals the result as a one-byte bool rather than the four-byte default.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe bool IsRunning()
+    {
+        {
+            bool @return = Module1.atb(_windowsCache);
+            GC.KeepAlive((object)this);
+            return @return;
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe bool GetActiveSamplingState()
+    {
+        {
+            bool @return = Module1.asu(_windowsCache);
+            GC.KeepAlive((object)this);
+            return @return;
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe bool Invalidated()
+    {
+        {
+            bool @return = Module1.ast(_windowsCache);
+            GC.KeepAlive((object)this);
+            return @return;
+        }
+    }
+
+    /// <summary>
+    /// Entry point for native narrow-character log messages; the text is copied into a managed
+    /// string before the managed callback sees it.
+    /// </summary>
+    private unsafe void LoggingCallbackConverter(uint logType, sbyte *message)
+    {
+        // With no managed callback set, the message is dropped without being read.
+        if (((_loggingCallback) == ((LoggingCallback)null)))
+        {
+            GC.KeepAlive((object)this);
+        }
+        else
+        {
+            // Reads up to the terminating zero byte; the pointer must be non-null and
+            // null-terminated.
+            string @string = new string(message);
+            _loggingCallback.Invoke(logType, @string);
+            GC.KeepAlive((object)this);
+        }
+    }
+
+    /// <summary>
+    /// Wide-character variant, declared StdCall unlike the Cdecl narrow version; the two must stay
+    /// matched to what native code calls.
+    /// </summary>
+    private unsafe void LoggingCallbackWideConverter(uint logType, char *message)
+    {
+        if (((_loggingCallback) == ((LoggingCallback)null)))
+        {
+            GC.KeepAlive((object)this);
+        }
+        else
+        {
+            // Reads 16-bit characters up to a zero terminator.
+            string @string = new string(message);
+            _loggingCallback.Invoke(logType, @string);
+            GC.KeepAlive((object)this);
+        }
+    }
+
+    /// <summary>
+    /// Resources are released only on an explicit Dispose; a false argument does nothing.
+    /// </summary>
+    protected void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (disposing)
+        {
+            ReleaseResources();
+        }
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        // Nothing is left for a finalizer after an explicit release.
+        System.GC.SuppressFinalize(this);
+        GC.KeepAlive((object)this);
+    }
+}

@@ -1,0 +1,30 @@
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using Tobii.EyeX.Common.Mathematics;
+using Tobii.EyeX.Common.Timing;
+using Tobii.EyeX.EyeTracking.Toolkit;
+using Tobii.EyeX.Foundation;
+
+namespace Tobii.EyeX.Core.Nodes
+{
+    internal abstract class TimeAndWeightFilteredGazeDataNodeBase : FilteredGazeDataNodeBase
+    {
+        private readonly ITimestampedDataFilter<Vector2> _filter;
+
+        /// <summary>
+        /// Wraps the filter result as a new timestamped vector.
+        /// </summary>
+        protected override ITimestampedData<Vector2> ApplyFilter(ITimestampedData<Vector2> gazePoint)
+        {
+            return new TimestampedVector2(_filter.Process(gazePoint));
+        }
+
+        /// <summary>
+        /// The time argument is not used; the filter is reset regardless of it.
+        /// </summary>
+        void ResetFilter(double time)
+        {
+            _filter.Reset();
+        }
+    }
+}

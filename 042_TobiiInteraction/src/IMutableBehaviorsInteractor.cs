@@ -1,0 +1,12 @@
+using Tobii.Interaction.Framework;
+using Tobii.Interaction.Model;
+using InteractionEvent = Tobii.Interaction.Model.InteractionEvent;
+
+namespace Tobii.Interaction
+{
+    public interface IMutableBehaviorsInteractor : IInteractor, IChecksummable
+    {
+        void AddBehavior(IBehavior behavior);
+        void RemoveBehavior(BehaviorType behaviorType);
+    }
+}

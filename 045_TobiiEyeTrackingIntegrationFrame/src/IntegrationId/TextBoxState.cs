@@ -1,0 +1,28 @@
+namespace Tobii.EyeTracking.Integration.Framework.IntegrationId
+{
+    /// <summary>
+    /// The text box state.
+    /// </summary>
+    public static class TextBoxState
+    {
+        /// <summary>
+        /// The unknown state.
+        /// </summary>
+        public static readonly string Unknown = "Unknown";
+
+        /// <summary>
+        /// The not available.
+        /// </summary>
+        public static readonly string NotAvailable = "NotAvailable";
+
+        /// <summary>
+        /// The enabled state.
+        /// </summary>
+        public static readonly string Enabled = "Enabled";
+
+        /// <summary>
+        /// The disabled state.
+        /// </summary>
+        public static readonly string Disabled = "Disabled";
+    }
+}

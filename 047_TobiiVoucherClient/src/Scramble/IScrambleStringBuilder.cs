@@ -1,0 +1,7 @@
+namespace Tobii.Voucher.Client.Scramble
+{
+    public interface IScrambleStringBuilder
+    {
+        string GetScrambledString(VoucherRequest voucherRequest, string sharedSeed);
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace Tobii.Interaction.Client.Interop.Hooks
+{
+    /// <summary>
+    /// Same pattern as the other hook helpers, here for reading activation focus-changed event
+    /// parameters.
+    /// </summary>
+    public class GetActivationFocusChangedEventParamsHookHelper : GetActivationFocusChangedEventParamsHookNative
+    {
+        public HookWrapper SetHook(HookHandler hook)
+        {
+            // The method group resolves to the inherited IntPtr overload, so this call does not
+            // recurse into itself.
+            return new HookWrapper(hook, SetHook);
+        }
+
+        public class HookWrapper : HookWrapperBase<GetActivationFocusChangedEventParamsHookNative.HookHandler>
+        {
+            public HookWrapper(GetActivationFocusChangedEventParamsHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace Tobii.Interaction.Client.Interop.Hooks
+{
+    /// <summary>
+    /// Same pattern as the other hook helpers, here for reading fixation event parameters.
+    /// </summary>
+    public class GetFixationDataEventParamsHookHelper : GetFixationDataEventParamsHookNative
+    {
+        public HookWrapper SetHook(HookHandler hook)
+        {
+            // The method group resolves to the inherited IntPtr overload, so this call does not
+            // recurse into itself.
+            return new HookWrapper(hook, SetHook);
+        }
+
+        public class HookWrapper : HookWrapperBase<GetFixationDataEventParamsHookNative.HookHandler>
+        {
+            public HookWrapper(GetFixationDataEventParamsHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace Tobii.Interaction.Client.Interop.Hooks
+{
+    /// <summary>
+    /// Same pattern as the other hook helpers, here for setting command data.
+    /// </summary>
+    public class SetCommandDataHookHelper : SetCommandDataHookNative
+    {
+        public HookWrapper SetHook(HookHandler hook)
+        {
+            // The method group resolves to the inherited IntPtr overload, so this call does not
+            // recurse into itself.
+            return new HookWrapper(hook, SetHook);
+        }
+
+        public class HookWrapper : HookWrapperBase<SetCommandDataHookNative.HookHandler>
+        {
+            public HookWrapper(SetCommandDataHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
+        }
+    }
+}

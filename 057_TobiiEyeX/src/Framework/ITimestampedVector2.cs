@@ -1,0 +1,17 @@
+using Tobii.EyeX.Common.Mathematics;
+using Tobii.EyeX.Common.Timing;
+
+namespace Tobii.EyeX.Framework
+{
+    /// <summary>
+    /// Interface for 2D data with timestamps.
+    /// </summary>
+    public interface ITimestampedVector2 : ITimestampedData
+    {
+        /// <summary>
+        /// Gets the vector.
+        /// </summary>
+        /// <value>Vector</value>
+        Vector2 Vector2 { get; }
+    }
+}

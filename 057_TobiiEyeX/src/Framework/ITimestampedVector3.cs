@@ -1,0 +1,18 @@
+using Tobii.EyeX.Common.Mathematics;
+using Tobii.EyeX.Common.Timing;
+
+namespace Tobii.EyeX.Framework
+{
+    /// <summary>
+    /// Interface for 3D data with timestamps.
+    /// </summary>
+    public interface ITimestampedVector3 : ITimestampedData
+    {
+        /// <summary>
+        /// Gets the vector.
+        /// </summary>
+        /// <value>Vector</value>
+        Vector3 Vector3 { get; }
+    }
+
+}

@@ -1,0 +1,13 @@
+namespace Tobii.EyeX.Framework
+{
+    /// <summary>
+    /// Object that can be validated.
+    /// </summary>
+    public interface IValidatable
+    {
+        /// <summary>
+        /// Validate this object.
+        /// </summary>
+        void Validate();
+    }
+}

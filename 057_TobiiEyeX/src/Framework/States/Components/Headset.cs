@@ -1,0 +1,13 @@
+namespace Tobii.EyeX.Framework.States.Components
+{
+	using System.Reactive.Linq;
+	
+	using Tobii.EyeX.Client;
+
+	/// <summary>
+	/// Adds nothing to the base; kept as its own type to mark a headset area.
+	/// </summary>
+	internal class Headset : TrackingSpace
+	{
+	}
+}

@@ -1,0 +1,12 @@
+namespace Tobii.EyeX.Framework.States.Components
+{
+	using System.Reactive.Linq;
+	using Tobii.EyeX.Client;
+
+	/// <summary>
+	/// Adds nothing to the base; kept as its own type to mark a light area.
+	/// </summary>
+	internal class Light : TrackingSpace
+	{
+	}
+}

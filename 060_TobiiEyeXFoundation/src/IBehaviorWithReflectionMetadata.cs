@@ -1,0 +1,20 @@
+using Tobii.EyeX.Common.PropertyBag;
+using Tobii.EyeX.Common.Reflection;
+
+namespace Tobii.EyeX.Foundation
+{
+    /// <summary>
+    /// Reflection view of IBehavior; the attributes fix the property names used for mapping.
+    /// </summary>
+    public interface IBehaviorWithReflectionMetadata : Framework.IBehavior
+    {
+
+        [Property]
+        [ReflectingPropertyName("BehaviorType")]
+        new Framework.BehaviorType BehaviorType { get; }
+
+        [Property]
+        [ReflectingPropertyName("Data")]
+        new IPropertyBag Data { get; }
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Tobii.EyeX.Common.PropertyBag;
+using Tobii.EyeX.Framework;
+
+namespace Tobii.EyeX.Foundation
+{
+    public class ZoomableInterationBehavior : Behavior
+    {
+        public static ZoomableInterationBehavior Create()
+        {
+            // Starts from an empty bag, since this behavior carries no data fields.
+            var mutablePropertyBag = new MutablePropertyBag((IEnumerable<IProperty>)null);
+
+            var behavior = InteractionObjectFactory.CreateObject<ZoomableInterationBehavior>(
+                new
+                {
+                    BehaviorType = BehaviorType.ZoomableIntercation,
+                    Data = mutablePropertyBag
+                });
+            return behavior;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers.Interfaces
+{
+    public interface IUsbDevicesAndDriversAnalyser : IComponentAnalyser
+    {
+        bool IsAnyEyeTrackerConnected();
+
+        string SetupApiLogFileLocation { get; }
+    }
+}

@@ -1,0 +1,32 @@
+using Tobii.Statistics.Client.Common.Infrastructure;
+using Tobii.Common.Logging;
+
+namespace Tobii.EyeX.Troubleshoot.Statistics
+{
+    /// <summary>
+    /// Forwards statistics client logging to the application log. Errors are logged at warning
+    /// level.
+    /// </summary>
+    public class StatisticsLogger : ILogger
+    {
+        public void Debug(string message)
+        {
+            this.LogDebug(message);
+        }
+
+        public void Info(string message)
+        {
+            this.LogInfo(message);
+        }
+
+        public void Warning(string message)
+        {
+            this.LogWarning(message);
+        }
+
+        public void Error(string message)
+        {
+            this.LogWarning("Statistics error: " + message);
+        }
+    }
+}

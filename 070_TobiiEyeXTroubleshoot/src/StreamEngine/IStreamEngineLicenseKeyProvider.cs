@@ -1,0 +1,7 @@
+namespace Tobii.EyeX.Troubleshoot.StreamEngine
+{
+    public interface IStreamEngineLicenseKeyProvider
+    {
+        string GetLicenseKey();
+    }
+}

@@ -1,0 +1,4 @@
+namespace Tobii.EyeX.Client
+{
+    public delegate void InteractionEventHandler(InteractionEvent @event);
+}

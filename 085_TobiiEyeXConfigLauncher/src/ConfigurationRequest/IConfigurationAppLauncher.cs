@@ -1,0 +1,16 @@
+namespace Tobii.EyeX.ConfigLauncher.ConfigurationRequest
+{
+    using System;
+    using System.Threading.Tasks;
+
+    using ConfigurationContract;
+
+    public interface IConfigurationAppLauncher : IDisposable
+    {
+        /// <summary>
+        /// The task completes when the flow ends, not when the tool starts; a busy launcher returns
+        /// AlreadyRunning at once.
+        /// </summary>
+        Task<ConfigurationRequestResult> RunConfigurationFlow(FlowType flowType);
+    }
+}

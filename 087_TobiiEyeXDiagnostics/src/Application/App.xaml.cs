@@ -1,0 +1,9 @@
+namespace Tobii.EyeX.Diagnostics.Application
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App
+    {
+    }
+}

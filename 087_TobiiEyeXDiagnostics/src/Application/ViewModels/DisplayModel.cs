@@ -1,0 +1,20 @@
+using System.Windows;
+using Tobii.EyeX.Common.Mathematics;
+using Rect = System.Windows.Rect;
+
+namespace Tobii.EyeX.Diagnostics.Application.ViewModels
+{
+    /// <summary>
+    /// A display's bounds as fractions of the virtual desktop.
+    /// </summary>
+    public class DisplayModel
+    {
+        public DisplayModel(Rectangle bounds)
+        {
+            Bounds = bounds;
+        }
+
+        public Rectangle Bounds { get; private set; }
+
+    }
+}

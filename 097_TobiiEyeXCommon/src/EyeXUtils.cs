@@ -1,0 +1,34 @@
+using System;
+using System.Security.AccessControl;
+using System.Threading;
+using Tobii.EyeX.Common.WindowsRegistry;
+
+namespace Tobii.EyeX.Common
+{
+    public static class EyeXUtils
+    {
+        public const String EngineProcessName = "Tobii.EyeX.Engine";
+        public const String EngineExeName = "Tobii.EyeX.Engine.exe";
+
+        /// <summary>
+        /// Signals the engine's wake event only if the engine already created it, and returns false
+        /// otherwise.
+        /// </summary>
+        public static bool TryWakeEngine()
+        {
+            EventWaitHandle wake;
+            bool wokenUpEyeX = EventWaitHandle.TryOpenExisting(
+                "Global\\WakeupEngine", 
+                EventWaitHandleRights.Modify,
+                out wake);
+                
+            if (wokenUpEyeX)
+            {
+                wake.Set();
+                return true;
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,414 @@
+using System;
+
+namespace Tobii.Interaction.Framework
+{
+    #region Value types
+
+    /// <summary>
+    /// Bit 1 is skipped: PanningMode is 1 &lt;&lt; 2 = 4, so the combined modes equal 5, not 3.
+    /// </summary>
+    [CLSCompliant(true)]
+    [Flags]
+    public enum InteractionModes
+    {
+        None = 0,
+        ActivationMode = 1 << 0,
+        PanningMode = 1 << 2
+    }
+
+    [CLSCompliant(true)]
+    public enum TrackedEyes
+    {
+        Both = 1,
+        OnlyLeftEye,
+        OnlyRightEye
+    }
+
+    #endregion
+
+    #region IoModel enums
+
+    /// <summary>
+    /// Values after Snapshot follow in order (Interactor = 2 … AsyncData = 12); adding a member in
+    /// the middle shifts every later value.
+    /// </summary>
+    [CLSCompliant(true)]
+    public enum InteractionObjectType
+    {
+        Snapshot = 1,
+        Interactor,
+        Query,
+        Event,
+        Behavior,
+        Bounds,
+        PropertyBag,
+        Command,
+        StateBag,
+        Notification,
+        Mask,
+        AsyncData,
+        /// <summary>
+        /// Internal values start at 10000000, leaving room to add public types below it.
+        /// </summary>
+        Internal_Message = 10000000,
+        Internal_MessageHeader
+    }
+
+    [CLSCompliant(true)]
+    public enum MessageType
+    {
+        Query = 1,
+        Event,
+        /// <summary>
+        /// Notification jumps to 10000000, so Request = 10000001 and Response = 10000002, and
+        /// Custom is pinned at 10000003.
+        /// </summary>
+        Notification = 10000000,
+        Request,
+        Response,
+        Custom = 10000003
+    }
+
+    [CLSCompliant(true)]
+    public enum NotificationType
+    {
+        StateChanged = 1,
+        DiagnosticsData
+    }
+
+    [CLSCompliant(true)]
+    public enum RequestType
+    {
+        // InteractionLib related requests
+        Command = 1,
+
+        Custom = 10000000
+    }
+
+    /// <summary>
+    /// Unknown is 1 and Ok is 2, so a zero result code is neither; test for Ok explicitly.
+    /// </summary>
+    [CLSCompliant(true)]
+    public enum ResultCode
+    {
+        Unknown = 1,
+
+        // General
+        Ok,
+        EyeXNotInitialized,
+        EyeXAlreadyInitialized,
+        EyeXStillInUse,
+        InvalidArgument,
+        InvalidHandle,
+        NotFound,
+        InvalidBufferSize,
+
+        // Interaction library
+        DuplicateProperty,
+        DuplicateBounds,
+        DuplicateBehavior,
+        DuplicateInteractor,
+        DuplicateStateObserver,
+        DuplicateMask,
+        InvalidPropertyType,
+        InvalidPropertyName,
+        PropertyNotRemovable,
+        NotConnected,
+        InvalidObjectCast,
+        InvalidThread,
+        InvalidBoundsType,
+        InvalidBehaviorType,
+        ObjectLeakage,
+        ObjectTrackingNotEnabled,
+        InvalidSnapshot,
+        InvalidCommand,
+        Cancelled,
+        InvalidSchedulingMode,
+        MaskTooLarge,
+        InvalidEyeTrackerState,
+        ProfileNameAlreadyExists,
+
+        // Extensions codes
+        FaceIdEnrollmentInvalidFace = 10000000
+    }
+
+    #endregion
+
+    #region Query-related enums
+
+    [CLSCompliant(true)]
+    public enum ActionType
+    {
+        Activate = 1,
+        ActivationModeOn,
+        ActivationModeOff,
+        PanningBegin,
+        PanningEnd,
+        PanningStep,
+        ZoomIn,
+        ZoomOut,
+        PanningToggleHandsFree
+    }
+
+    [CLSCompliant(true)]
+    public enum FailedActionType
+    {
+        ActivationNoHit = 1,
+        PanNoHit,
+        ZoomNoHit,
+        ActivationDuringNoTracking,
+        PanDuringNoTracking,
+        ZoomDuringNoTracking,
+        ActivationSmallItems
+    }
+
+    [CLSCompliant(true)]
+    public enum UserPresence
+    {
+        Present = 1,
+        NotPresent,
+        Unknown
+    }
+
+    [CLSCompliant(true)]
+    public enum Availability
+    {
+        Available = 1,
+        NotAvailable,
+        Unknown
+    }
+
+    [CLSCompliant(true)]
+    public enum GazeTracking
+    {
+        GazeTracked = 1,
+        GazeNotTracked
+    }
+
+    [CLSCompliant(true)]
+    public enum EyeTrackingDeviceStatus
+    {
+        Initializing = 1,
+        NotAvailable,
+        InvalidConfiguration,
+        DeviceNotConnected,
+        Tracking,
+        TrackingPaused,
+        Configuring,
+        UnknownError,
+        ConnectionError,
+        TrackingUnavailable
+    }
+
+    #endregion
+
+    #region Behavior-related enums
+
+    [CLSCompliant(true)]
+    public enum BehaviorType
+    {
+        GazePointData = 1,
+        EyePositionData,
+        GazeAware,
+        Activatable,
+        Pannable,
+        FixationData,
+        VirtualWindow,
+        HeadPoseData,
+
+        /// <summary>
+        /// Internal behaviors are pinned explicitly from 10000000 up.
+        /// </summary>
+        Internal_RawGazeData = 10000000,
+        Internal_Zoomable = 10000001,
+        Internal_GazeDataDiagnostics = 10000002,
+        Internal_LowFreqHeadPositionData = 10000003,
+        Internal_LowFreqHeadRotationData = 10000004,
+        Internal_MultipleFacesData = 10000005
+    }
+
+    #endregion
+
+    #region Event-related enums
+
+    [CLSCompliant(true)]
+    public enum GazePointDataMode
+    {
+        Unfiltered = 1,
+        LightlyFiltered
+    }
+
+    [CLSCompliant(true)]
+    public enum FixationDataMode
+    {
+        Sensitive = 1,
+        Slow
+    }
+
+    [CLSCompliant(true)]
+    public enum FixationDataEventType
+    {
+        Begin = 1,
+        End,
+        Data
+    }
+
+    [CLSCompliant(true)]
+    public enum GazeAwareMode
+    {
+        Normal = 1,
+        Delayed
+    }
+
+    [CLSCompliant(true)]
+    public enum HandsFreePanningMode
+    {
+        /// <summary>
+        /// The only event enum here whose values start at 0, so a zeroed value means Default.
+        /// </summary>
+        Default = 0,
+        AlwaysEnabled = 1,
+        AlwaysDisabled = 2
+    }
+
+    [CLSCompliant(true)]
+    public enum ActivatableEventType
+    {
+        Activated = 1,
+        ActivationFocusChanged
+    }
+
+    [CLSCompliant(true)]
+    public enum PannableEventType
+    {
+        Pan = 1,
+        Step,
+        HandsFree
+    }
+
+    /// <summary>
+    /// Flags: All = 15 = Left | Right | Up | Down (1 + 2 + 4 + 8).
+    /// </summary>
+    [CLSCompliant(true)]
+    [Flags]
+    public enum PanDirection
+    {
+        None = 0,
+        Left = 1 << 0,
+        Right = 1 << 1,
+        Up = 1 << 2,
+        Down = 1 << 3,
+        All = 15
+    }
+
+    [CLSCompliant(true)]
+    public enum PanningProfile
+    {
+        /// <summary>
+        /// None is 1 here, not 0, unlike PanDirection.None.
+        /// </summary>
+        None = 1,
+        Reading,
+        Horizontal,
+        Vertical,
+        VerticalFirstThenHorizontal,
+        Radial,
+        HorizontalFirstThenVertical
+    }
+
+    #endregion
+
+    #region Bounds-related enums
+
+    [CLSCompliant(true)]
+    public enum BoundsType
+    {
+        None = 1,
+        Rectangular
+    }
+
+    #endregion
+
+    #region Mask
+
+    [CLSCompliant(true)]
+    public enum MaskType
+    {
+        /// <summary>
+        /// Single member; a zeroed MaskType matches no named value.
+        /// </summary>
+        Default = 1,
+    }
+
+    #endregion
+
+    #region Command-related enums
+
+    [CLSCompliant(true)]
+    public enum CommandType
+    {
+        ExecuteAction = 1,
+        SetState,
+        GetState,
+        RegisterStateObserver,
+        UnregisterStateObserver,
+        CommitSnapshot,
+        EnableBuiltinKeys,
+        DisableBuiltinKeys,
+        ClientConnection,
+        LaunchEyeTrackingControlPanel,
+        RegisterQueryHandler,
+        UnregisterQueryHandler,
+        DiagnosticsRequest,
+        LaunchConfigurationTool,
+        SetCurrentProfile,
+        DeleteProfile,
+        ClientProcessIdList,
+        CreateProfile,
+        RenameProfile,
+        SetProfileCalibrationData,
+        FaceIdEnrollment,
+        ClearFaceIdEnrollment
+    }
+
+    [CLSCompliant(true)]
+    public enum ConfigurationTool
+    {
+        EyeXSettings = 1,
+        Recalibrate,
+        GuestCalibration,
+        CreateNewProfile,
+        TestEyeTracking,
+        Diagnostics,
+
+        // Extension configuration tools
+        SetupDisplay = 10000000,
+        EyePosition,
+        EyeCapture,
+        FirmwareUpgrade,
+        CheckForUpdates,
+        RetailCalibration,
+        Resolve
+    }
+
+    [CLSCompliant(true)]
+    public enum EyeTrackingConfigurationStatus
+    {
+        Valid = 1,
+        InvalidMonitorConfiguration,
+        InvalidCalibration,
+        UnknownError,
+        TrackedMonitorNotAvailableForBuiltInTracker
+    }
+
+    [CLSCompliant(true)]
+    public enum ClientMode
+    {
+        /// <summary>
+        /// Diagnostics is implicitly 2.
+        /// </summary>
+        Agent = 1, Diagnostics
+    }
+
+    #endregion
+}

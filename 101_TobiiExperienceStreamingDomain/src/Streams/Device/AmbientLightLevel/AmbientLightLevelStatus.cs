@@ -1,0 +1,12 @@
+namespace Tobii.Experience.Streaming.Domain.Streams.Device.AmbientLightLevel
+{
+    /// <summary>
+    /// Ambient light level classes.
+    /// </summary>
+    public enum AmbientLightLevelStatus
+    {
+        Unknown,
+        TooLow,
+        Good
+    }
+}

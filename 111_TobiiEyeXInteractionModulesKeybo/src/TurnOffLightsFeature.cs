@@ -1,0 +1,18 @@
+using Tobii.EyeX.Interaction.Core;
+
+namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
+{
+    /// <summary>
+    /// Both lifecycle hooks are empty, so this feature has no effect when run or halted.
+    /// </summary>
+    public class TurnOffLightsFeature : RunnableBase
+    {
+        protected override void OnRun()
+        {
+        }
+
+        protected override void OnHalt()
+        {
+        }
+    }
+}

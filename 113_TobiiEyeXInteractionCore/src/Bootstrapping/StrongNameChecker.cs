@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security;
+using Tobii.Tech.NETCommon.Logging;
+
+namespace Tobii.EyeX.Interaction.Core.Bootstrapping
+{
+    public static class StrongNameChecker
+    {
+        /// <summary>
+        /// True only if the file at path is an assembly whose public key exactly matches the
+        /// running assembly's key. An unreadable or invalid file, or an unsigned one, is logged and
+        /// gives false instead of throwing.
+        /// </summary>
+        public static bool IsTobiiSignedAssembly(string path, object errorReporter)
+        {
+            var tobiiKey = Assembly.GetExecutingAssembly().GetName().GetPublicKey();
+            AssemblyName assemblyName = null;
+            try
+            {
+                assemblyName = AssemblyName.GetAssemblyName(path);
+            }
+            catch (ArgumentException e)
+            {
+                errorReporter.LogError("Invalid assembly " + path, e);
+            }
+            catch (BadImageFormatException e)
+            {
+                errorReporter.LogError("Invalid assembly " + path, e);
+            }
+            catch (SecurityException e)
+            {
+                errorReporter.LogError("The caller does not have path discovery permission for assembly " + path, e);
+            }
+            catch (FileLoadException e)
+            {
+                errorReporter.LogError("An assembly or module was loaded twice with two different sets of evidence " + path, e);
+            }
+
+            // A null public key means the assembly has no strong name. It is checked before
+            // SequenceEqual, which would throw on null.
+            if (assemblyName != null &&
+                assemblyName.GetPublicKey() != null &&
+                assemblyName.GetPublicKey().SequenceEqual(tobiiKey))
+            {
+                return true;
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Tobii.EyeX.Interaction.Core.Constraints
+{
+    public interface IGetKeyboardLightConstraintStrategy
+    {
+        bool CanUseKeyboardLight();
+    }
+}

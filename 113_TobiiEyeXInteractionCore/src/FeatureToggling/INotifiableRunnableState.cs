@@ -1,0 +1,13 @@
+using System;
+
+namespace Tobii.EyeX.Interaction.Core.FeatureToggling
+{
+    /// <summary>
+    /// INotifiableRunnableState should be used instead of standard property accessors.
+    /// </summary>
+    public interface INotifiableRunnableState
+    {
+        bool Enabled { get; }
+        event EventHandler EnabledChanged;
+    }
+}

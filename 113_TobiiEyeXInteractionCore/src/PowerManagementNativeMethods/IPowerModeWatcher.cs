@@ -1,0 +1,13 @@
+using System;
+using Microsoft.Win32;
+
+namespace Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods
+{
+    /// <summary>
+    /// Raises an event when the system power mode changes.
+    /// </summary>
+    public interface IPowerModeWatcher
+    {
+        event EventHandler<PowerModes> PowerModeChanged;
+    }
+}

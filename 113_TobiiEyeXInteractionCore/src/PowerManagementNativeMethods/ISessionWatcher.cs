@@ -1,0 +1,16 @@
+using System;
+
+namespace Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods
+{
+    /// <summary>
+    /// Reports session lock, active state and ending; dispose to stop watching.
+    /// </summary>
+    public interface ISessionWatcher : IDisposable
+    {
+        event EventHandler<bool> SessionIsLockedChanged;
+        event EventHandler<bool> SessionIsActiveChanged;
+        event EventHandler SessionEnding;
+        bool SessionIsLocked { get;  }
+        bool SessionIsActive { get; }
+    }
+}

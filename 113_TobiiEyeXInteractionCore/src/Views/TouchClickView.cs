@@ -1,0 +1,105 @@
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using Tobii.EyeX.Interaction.Core.ViewModels;
+using Tobii.EyeX.Interaction.TemporaryCommon;
+
+namespace Tobii.EyeX.Interaction.Core.Views
+{
+   public partial class TouchClickView : NotCloseableOverlayWindow
+   {
+      private ITouchClickViewModel _dataContext;
+      private RadialGradientBrush _lowBrightness;
+      private RadialGradientBrush _highBrightness;
+
+      public TouchClickView(IEyeTrackingScreenProvider screenManager)
+         : base(screenManager, false)
+      {
+         InitializeComponent();
+         IsVisibleChanged += OnIsVisibleChanged;
+      }
+
+      /// <summary>
+      /// Subscribes to the view model once, on the first visibility change; DataContext must
+      /// implement ITouchClickViewModel by then.
+      /// </summary>
+      private void OnIsVisibleChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+      {
+         if(_dataContext != null)
+         {
+            return;
+         }
+
+         _dataContext = (ITouchClickViewModel)DataContext;
+         _dataContext.Cancel += OnCancel;
+         _dataContext.Appear += OnAppear;
+         _dataContext.Activate += OnActivate;
+         _dataContext.SecondActivate += OnSecondActivate;
+         _dataContext.Flick += OnFlick;
+         _dataContext.FlickStopped += OnStoppedFlick;
+         _dataContext.BackgroundIsBright += OnChanged;
+
+         _lowBrightness = FindResource("ColorSchemeForLowBrightness") as RadialGradientBrush;
+         _highBrightness = FindResource("ColorSchemeForHighBrigthness") as RadialGradientBrush;
+
+         DetermineBrightnessValueOfVisualization();
+      }
+
+      private void DetermineBrightnessValueOfVisualization()
+      {
+         _dataContext.SetLowBrightnessVisualization(0);
+         _dataContext.SetHighBrightnessVisualization(1);
+      }
+
+      private void OnChanged(object sender, bool useBrightVisualization)
+      {
+         Target.Fill = (useBrightVisualization) ? _highBrightness : _lowBrightness;
+      }
+
+      private void OnStoppedFlick(object sender, System.EventArgs e)
+      {
+         GetStoryboard("RestoreAnimation").Begin(Target);
+      }
+
+      private void OnFlick(object sender, System.EventArgs e)
+      {
+         GetStoryboard("FlickAnimation").Begin(Target);
+      }
+
+      /// <summary>
+      /// A Completed handler is added on every call to the shared storyboard resource, so handlers
+      /// pile up over repeated activations.
+      /// </summary>
+      private void OnSecondActivate(object sender, System.EventArgs e)
+      {
+         var animation = GetStoryboard("SecondaryActivateAnimation");
+         animation.Completed += (o, args) => HideDirectly();
+         animation.Begin(Target);
+      }
+
+      private void OnActivate(object sender, System.EventArgs e)
+      {
+         var animation = GetStoryboard("ActivateAnimation");
+         animation.Completed += (o, args) => HideDirectly();
+         animation.Begin(Target);
+      }
+
+      private void OnCancel(object sender, System.EventArgs e)
+      {
+         var animation = GetStoryboard("CancelAnimation");
+         animation.Completed += (o, args) => HideDirectly();
+         animation.Begin(Target);
+      }
+
+      private void OnAppear(object sender, System.EventArgs e)
+      {
+         ShowDirectly();
+         GetStoryboard("InAnimation").Begin(Target);
+      }
+
+      private Storyboard GetStoryboard(string name)
+      {
+         return (Storyboard)FindResource(name);
+      }
+   }
+}

@@ -1,0 +1,37 @@
+using System.Diagnostics;
+using Tobii.EyeX.Brokering.Communication;
+using Tobii.EyeX.Brokering.Serializers;
+using Tobii.EyeX.Common.PropertyBag;
+using Tobii.EyeX.Common.Timing;
+using Tobii.EyeX.Framework;
+using Tobii.EyeX.Framework.States;
+using Tobii.EyeX.Foundation;
+
+namespace Tobii.EyeX.Brokering.Agents.Web
+{
+    public class ChromeMasterWebClientAgent : MasterWebClientAgent
+    {
+        public ChromeMasterWebClientAgent(IClientConnection connection, IMessageSerializer serializer,
+            ICommandManager commandManager, IStateManager stateManager, ITimestamper timestamper)
+            : base(connection, serializer, commandManager, stateManager, timestamper)
+        {
+        }
+
+        protected override async void OnInitialized()
+        {
+            foreach (var process in Process.GetProcessesByName("chrome"))
+            {
+                var command = InteractionObjectFactory.CreateObject<Command>(new PropertyBagBuilder
+                {
+                    { "CommandType", CommandType.QueryProcessRegistrationStatus },
+                    { "Data", new PropertyBagBuilder { { "AgentId", ClientId }, { "TargetProcessId", process.Id.ToString() } } }
+                }
+                .Build());
+
+                await DispatchCommand(command);
+            }
+            
+            base.OnInitialized();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using Tobii.Common.Logging;
+
+namespace Tobii.Common.Processes
+{
+    /// <summary>
+    /// Plain field bag; UserToken is passed as a raw handle.
+    /// </summary>
+    public struct LaunchProcessArgs
+    {
+        public string CmdLine;
+        public IntPtr UserToken;
+        public ILogger Logger;
+        public bool UiAccess;
+        public bool HighIntegrity;
+    }
+}

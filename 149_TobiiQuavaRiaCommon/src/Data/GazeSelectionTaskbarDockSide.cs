@@ -1,0 +1,11 @@
+namespace Tobii.QuavaRia.Common.Data
+{
+    /// <summary>
+    /// Right is the default member value.
+    /// </summary>
+    public enum GazeSelectionTaskbarDockSide
+    {
+        Right,
+        Left,
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using Tobii.QuavaRia.Common.Data;
+
+namespace Tobii.QuavaRia.Common
+{
+    /// <summary>
+    /// Source of gaze samples, consumed by gaze data filters.
+    /// </summary>
+    public interface IGazeDataProvider
+    {
+        event EventHandler<GazeDataEventArgs> GazeDataReceived;
+    }
+}
