@@ -9,7 +9,7 @@ using System.Threading;
 ///     The dispose pattern is described at
 ///     http://msdn.microsoft.com/en-us/library/system.idisposable.dispose%28v=vs.110%29.aspx
 /// </remarks>
-namespace Tobii.Tech.NETCommon.Timing {
+namespace Tobii.Tech.NETCommon.ClrExtensions {
     public class DisposableBase : IDisposable {
         /// <summary>
         /// 0 means live and 1 means disposed; only the CompareExchange in Dispose(bool) moves it to
