@@ -1,7 +1,7 @@
 using System.Data.Objects;
 using System.Data.EntityClient;
 
-namespace Tobii.Cx.Popup.Server.Data
+namespace Tobii.Cx.Popup.Server.Data.EntityFramework
 {
     /// <summary>
     /// Unit of work over the tobiisoftwareupdateModel entity sets. Every constructor names the

@@ -37,7 +37,7 @@ namespace Tobii.Statistics.Client.Engine
                     break;
 
                 case SubmissionPolicy.ThisSessionOnDispose:
-                    if (timingEvent == SubmissionTiming.Construction)
+                    if (timingEvent == SubmissionTiming.Startup)
                     {
                         _cacheMaintenance.Maintain();
                         _uploadManager.SubmitInThread();
@@ -69,12 +69,12 @@ namespace Tobii.Statistics.Client.Engine
 
                 // Only trims the cache; data is never uploaded under this policy.
                 case SubmissionPolicy.NoSubmission:
-                    if (timingEvent == SubmissionTiming.Construction)
+                    if (timingEvent == SubmissionTiming.Startup)
                         _cacheMaintenance.Maintain();
                     break;
 
                 case SubmissionPolicy.PreviousSessionsOnStartWithinThisProcess:
-                    if (timingEvent == SubmissionTiming.Construction)
+                    if (timingEvent == SubmissionTiming.Startup)
                     {
                         _cacheMaintenance.Maintain();
                         _uploadManager.SubmitInThread();

@@ -40,7 +40,7 @@ namespace Tobii.Statistics.Client.Utils.IO.Filesystem
             }
         }
 
-        public Stream Open(OpenMode mode = OpenMode.ReadWrite)
+        public Stream Open(OpenMode mode = OpenMode.Overwrite)
         {
             try
             {
@@ -48,8 +48,8 @@ namespace Tobii.Statistics.Client.Utils.IO.Filesystem
                 {
                     case OpenMode.Read:
                         return _fileInfo.Open(FileMode.Open, FileAccess.Read);
-                    case OpenMode.ReadWrite:
-                        return _fileInfo.Open(FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                    case OpenMode.Overwrite:
+                        return _fileInfo.Open(FileMode.Create, FileAccess.ReadWrite);
                     case OpenMode.Append:
                         return _fileInfo.Open(FileMode.Append, FileAccess.Write);
                     default:

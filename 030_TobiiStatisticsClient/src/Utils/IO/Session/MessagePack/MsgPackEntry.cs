@@ -31,7 +31,7 @@ namespace Tobii.Statistics.Client.Utils.IO.Session.MessagePack
             {
                 Arguments = Arguments,
                 ID = ID,
-                Level = Level.AUTO,
+                Level = Level.All,
                 Time = new DateTime(Ticks)
             };
         }

@@ -1,0 +1,22 @@
+using System.Data.Metadata.Edm;
+using System.Data.Objects.DataClasses;
+using Tobii.Cx.Popup.Server.Data;
+
+// Relationship metadata of the entity classes: each navigation property names one of these.
+[assembly: EdmSchemaAttribute()]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_Version_software_id", "software", RelationshipMultiplicity.One, typeof(software), "version", RelationshipMultiplicity.Many, typeof(version))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_Version_Before_Uninstall_Command_version_id", "version", RelationshipMultiplicity.One, typeof(version), "version_before_uninstall_command", RelationshipMultiplicity.Many, typeof(version_before_uninstall_command))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_Version_comment_version_id", "version", RelationshipMultiplicity.One, typeof(version), "version_comment", RelationshipMultiplicity.Many, typeof(version_comment))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_version_after_install_command_version_id", "version", RelationshipMultiplicity.One, typeof(version), "version_after_install_command", RelationshipMultiplicity.Many, typeof(version_after_install_command))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_version_after_uninstall_command_version_id", "version", RelationshipMultiplicity.One, typeof(version), "version_after_uninstall_command", RelationshipMultiplicity.Many, typeof(version_after_uninstall_command))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_version_before_install_command_version_id", "version", RelationshipMultiplicity.One, typeof(version), "version_before_install_command", RelationshipMultiplicity.Many, typeof(version_before_install_command))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "version_dependencies", "version1", RelationshipMultiplicity.Many, typeof(version), "version", RelationshipMultiplicity.Many, typeof(version))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "version1", "version", RelationshipMultiplicity.One, typeof(version), "version_depends_on_dotnet", RelationshipMultiplicity.ZeroOrOne, typeof(version_depends_on_dotnet))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_version_licensing_information_version_id", "version", RelationshipMultiplicity.One, typeof(version), "version_licensing_information", RelationshipMultiplicity.ZeroOrOne, typeof(version_licensing_information))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_software_before_uninstall_command_software_id", "software", RelationshipMultiplicity.One, typeof(software), "software_before_uninstall_command", RelationshipMultiplicity.Many, typeof(software_before_uninstall_command))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_Software_Display_Name_software_id", "software", RelationshipMultiplicity.One, typeof(software), "software_display_name", RelationshipMultiplicity.Many, typeof(software_display_name))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "software_availability", "software", RelationshipMultiplicity.Many, typeof(software), "tobii_product_code", RelationshipMultiplicity.Many, typeof(tobii_product_code))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_software_after_install_command_software_id", "software", RelationshipMultiplicity.One, typeof(software), "software_after_install_command", RelationshipMultiplicity.Many, typeof(software_after_install_command))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_software_after_uninstall_command_software_id", "software", RelationshipMultiplicity.One, typeof(software), "software_after_uninstall_command", RelationshipMultiplicity.Many, typeof(software_after_uninstall_command))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_software_before_install_command_software_id", "software", RelationshipMultiplicity.One, typeof(software), "software_before_install_command", RelationshipMultiplicity.Many, typeof(software_before_install_command))]
+[assembly: EdmRelationshipAttribute("tobiisoftwareupdateModel", "fk_software_install_close_application_software_id", "software", RelationshipMultiplicity.One, typeof(software), "software_install_close_application", RelationshipMultiplicity.Many, typeof(software_install_close_application))]
