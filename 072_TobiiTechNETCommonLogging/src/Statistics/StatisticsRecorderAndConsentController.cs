@@ -40,8 +40,8 @@ namespace Tobii.Tech.NETCommon.Logging.Statistics
             // The constant key is passed along with every consent change.
             var result = instance.SetAllowStatistics(value, ApiKey);
 
-            // Any result other than TSTATS_OK counts as failure.
-            return result == tstats_result_t.TSTATS_OK;
+            // Any result other than TSTATS_RESULT_OK counts as failure.
+            return result == tstats_result_t.TSTATS_RESULT_OK;
         }
     }
 }

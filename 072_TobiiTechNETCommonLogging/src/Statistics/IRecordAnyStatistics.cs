@@ -1,0 +1,9 @@
+namespace Tobii.Tech.NETCommon.Logging.Statistics
+{
+    /// <summary>
+    /// Both ways of recording: on every call and once per session.
+    /// </summary>
+    public interface IRecordAnyStatistics : IRecordStatistics, IRecordSessionStatistics
+    {
+    }
+}
