@@ -29,18 +29,6 @@ namespace Tobii.Renderer.Capture.MonoBehaviours
         /// </summary>
         Default = Fast,
     }
-
-    public interface IOffscreenRenderer
-    {
-        IReadOnlyList<IOutput> Outputs { get; }
-        Vector2Int Dimensions { get; }
-        void AddOutput(IOutput output);
-        void RemoveOutput(IOutput output);
-        /// <summary>
-        /// Removes by name instead of by reference, matching IOutput.Name.
-        /// </summary>
-        void RemoveOutput(string outputName);
-    }
 }
 
 namespace Tobii.Renderer.Capture

@@ -6,24 +6,6 @@ using Unity.Collections;
 
 namespace Tobii.Renderer.Capture.MonoBehaviours
 {
-    public enum GammaConversion
-    {
-        None = 0, // Image is blitted/published in gamma space
-        LinearToGamma = 1, // Image is blitted/published to linear space, gamma conversion from linear to gamma is only done for color channels
-    }
-
-    public enum Orientation
-    {
-        TopLeft = 0, // Image is flipped and the NV12 planes are to be blitted/published with 2D positioning of top left of first plane indicating upper left corner of image
-        BottomLeft = 1, // Image is blitted/published with 2D positioning of bottom left of first plane indicating upper left corner of image.
-    }
-
-    public enum ChromaSubsampleQuality
-    {
-        Fast = 0, // Chroma subsampling is done 1:1 resolution
-        HQ = 1, // Chroma subsampling is done on quarter resolution
-    }
-
     /// <summary>
     /// Renders a scene with NV12 output.
     /// </summary>

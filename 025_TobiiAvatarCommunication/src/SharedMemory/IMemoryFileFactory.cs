@@ -1,0 +1,7 @@
+namespace Tobii.AvatarCommunication.SharedMemory
+{
+    internal interface IMemoryFileFactory
+    {
+        IMemoryFile CreateBlocking(string name, int maxBufferSize);
+    }
+}
