@@ -133,7 +133,7 @@ namespace Briteza.Bundle.Models.Installation.Steps.Unpack
                                 throw new IOException("The file " + entry.FullName + " is trying to escape the destination!");
                             }
 
-                            RaiseProgress(new InstallationStepProgressEventArgs(this, path));
+                            RaiseProgress(new InstallationStepProgressEventArgs(this, new[] { path }));
 
                             if (String.IsNullOrWhiteSpace(entry.Name))
                             {

@@ -1,0 +1,10 @@
+namespace Frontend.Services
+{
+    /// <summary>
+    /// Information about the bundle being installed.
+    /// </summary>
+    public interface IBurnContext
+    {
+        string ProductTitle { get; }
+    }
+}
