@@ -6,7 +6,7 @@ namespace Tobii.Licensing
     /// <summary>
     /// Contains functions exposing Qlm functionality. 
     /// </summary>
-    public interface ILicenseObjectWrapper
+    public interface ILicenseObjectWrapper : IDisposable
     {
         /// <summary>
         /// Gets the license activation key.

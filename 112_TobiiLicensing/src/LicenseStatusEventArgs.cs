@@ -188,7 +188,22 @@ namespace Tobii.Licensing
             /// <summary>
             /// De-activation failure
             /// </summary>
-            DeactivationFailed
+            DeactivationFailed,
+
+            /// <summary>
+            /// The license is valid
+            /// </summary>
+            Ok,
+
+            /// <summary>
+            /// The license was valid and is still honoured while it cannot be checked online
+            /// </summary>
+            SustainedOkGraceOnline,
+
+            /// <summary>
+            /// A valid professional license without expiry
+            /// </summary>
+            ValidProfessionalPerpetual
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -26,7 +27,7 @@ namespace Briteza.Access.Metrics.Utils
                         // Sets a curl user agent so the service replies with a plain address as
                         // text.
                         client.DefaultRequestHeaders.Add("User-Agent", "curl");
-                        var task = client.GetStringAsync("http://ifconfig.me/ip");
+                        var task = client.GetStringAsync(ConfigurationManager.AppSettings["PublicIpServiceUrl"] ?? "http://ifconfig.me/ip");
                         // Waits at most 5000 ms. A timeout leaves the request unobserved and
                         // disposes the client around it.
                         if (task.Wait(5 * 1000 /*ms*/) && task.IsCompleted)

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Tobii.Licensing.Utilities.Keyboard;
 
 namespace Tobii.Licensing.UI
 {
@@ -36,11 +37,13 @@ namespace Tobii.Licensing.UI
         private void OnOnlineActivationOpenKeyboardClick(object sender, RoutedEventArgs e)
         {
             OnlineActivationLicenseBox.Focus();
+            WindowsOnScreenKeyboard.Open();
         }
 
         private void OnOfflineActivationOpenKeyboardClick(object sender, RoutedEventArgs e)
         {
             OfflineActivationLicenseBox.Focus();
+            WindowsOnScreenKeyboard.Open();
         }
 
         /// <summary>

@@ -293,7 +293,7 @@ namespace Tobii.Licensing.Wrappers
         {
             using (new LicenseOperationMonitor(MaxOperationTimeMs, this._licenseLogger))
             {
-                return this._license.GetStatus();
+                return (LicenseValidStatus)this._license.GetStatus();
             }
         }
 

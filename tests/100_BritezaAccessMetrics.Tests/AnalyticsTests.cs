@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Briteza.Access.Metrics.Tests
+{
+    public class AnalyticsTests
+    {
+        [Fact]
+        public async Task AReportIsSentToSegmentAfterTheIdentifyWithTheUserAndThePublicIp()
+        {
+            // The test's App.config points Segment and the public-IP lookup at this listener.
+            using (var listener = new LocalListener("http://127.0.0.1:48731/", new Dictionary<string, string> { { "/ip", "203.0.113.7\n" } }))
+            {
+                string userId;
+                using (var analytics = new Analytics(segmentApiKey: "write-key", includeIpAddress: true))
+                {
+                    analytics.Initialize();
+                    userId = analytics.User.Id;
+                    await analytics.Report("Test Event", new Dictionary<string, object> { { "answer", 42 }, { "none", null } }, identify: true);
+                }
+
+                var batch = listener.Requests.Single(r => r.Path == "/v1/batch");
+                Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("write-key:")), batch.Headers["Authorization"]);
+                var messages = JObject.Parse(batch.Body)["batch"].ToList();
+                Assert.Equal(new[] { "identify", "track" }, messages.Select(m => (string)m["type"]));
+                var track = messages[1];
+                Assert.Equal("Test Event", (string)track["event"]);
+                Assert.Equal(userId, (string)track["userId"]);
+                Assert.Equal(42, (int)track["properties"]["answer"]);
+                Assert.Null(track["properties"]["none"]);
+                Assert.Equal("203.0.113.7", (string)track["context"]["ip"]);
+            }
+        }
+    }
+}
