@@ -1,4 +1,3 @@
-using Tobii.EyeX.Common.Mathematics;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.EyeTracking.StateComponents;
 using Tobii.Experience.Logging.Abstractions;

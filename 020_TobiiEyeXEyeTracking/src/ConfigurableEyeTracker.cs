@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.Domain.Streams.Device.DisplayId;

@@ -3,11 +3,11 @@ namespace Tobii.EyeX.EyeTracking
     using System;
     using System.Threading;
     using Common;
-    using Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
     using Config;
     using StreamEngine;
     using Tobii.EyeX.Common.PropertyBag;
-    using Vector3 = Common.Mathematics.Vector3;
+    using Vector3 = Tobii.Tech.NETCommon.Mathematics.Vector3;
     using System.Linq;
 
     using Tobii.Experience.Logging.Abstractions;

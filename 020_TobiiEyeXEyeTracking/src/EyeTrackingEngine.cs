@@ -13,7 +13,6 @@ namespace Tobii.EyeX.EyeTracking
     using Experience.Streaming.Service.Application;
 
     using Tobii.EyeX.Common;
-    using Tobii.EyeX.Common.Mathematics;
     using Tobii.EyeX.Common.Statistics;
     using Tobii.EyeX.Config;
     using Tobii.EyeX.EyeTracking.StateComponents;

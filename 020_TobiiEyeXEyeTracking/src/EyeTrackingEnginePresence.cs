@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using Tobii.EyeX.Common.Bugs;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;

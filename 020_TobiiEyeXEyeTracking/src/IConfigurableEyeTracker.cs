@@ -5,7 +5,7 @@ namespace Tobii.EyeX.EyeTracking
 
     using Config;
 
-    using Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     using Experience.Streaming.Domain.Streams.Device.DisplayId;
 

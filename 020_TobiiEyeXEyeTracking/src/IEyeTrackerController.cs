@@ -4,7 +4,7 @@ namespace Tobii.EyeX.EyeTracking
 
     using Config;
 
-    using Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     using StateComponents;
 

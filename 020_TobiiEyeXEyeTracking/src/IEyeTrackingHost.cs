@@ -6,7 +6,7 @@ namespace Tobii.EyeX.EyeTracking
     using Config;
 
     using Common.Events;
-    using Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     using EyeX.EyeTracking.StateComponents;
 

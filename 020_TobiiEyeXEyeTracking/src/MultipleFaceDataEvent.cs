@@ -1,7 +1,7 @@
 using System;
 using Tobii.StreamEngine;
 using System.Runtime.InteropServices;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Extensions;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Tobii.EyeX.Common.Events;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.EyeTracking.StateComponents;
 

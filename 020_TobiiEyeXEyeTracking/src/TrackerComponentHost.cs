@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Events;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Statistics;
 using Tobii.EyeX.Config;

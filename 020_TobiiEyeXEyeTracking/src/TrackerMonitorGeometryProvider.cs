@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config;
 
 namespace Tobii.EyeX.EyeTracking

@@ -5,7 +5,7 @@ using System.ServiceModel;
 using System.Timers;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Statistics;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.ConfigLauncher;

@@ -1,6 +1,7 @@
 using Tobii.EyeX.Common.Timing;
 using Tobii.EyeX.EyeTracking;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
+using Color = System.Windows.Media.Color;
 using System;
 using System.Linq;
 using System.Reactive;

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Media;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
+using Color = System.Windows.Media.Color;
 
 namespace Tobii.EyeX.Core
 {

@@ -5,7 +5,7 @@ using System.Reactive.Linq;
 using System.Threading;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Ioc;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Timing;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Config;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Diagnostics.DeveloperLogging;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Framework;
 using Tobii.Interaction.Framework;

@@ -2,9 +2,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Experience.Logging.Abstractions;
-using Vector2 = Tobii.EyeX.Common.Mathematics.Vector2;
+using Vector2 = Tobii.Tech.NETCommon.Mathematics.Vector2;
 
 namespace Tobii.EyeX.Foundation
 {

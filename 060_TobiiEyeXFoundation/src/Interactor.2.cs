@@ -1,7 +1,7 @@
 namespace Tobii.EyeX.Foundation {
     using Common;
     using Common.Extensions;
-    using Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
     using Common.PropertyBag;
     using Framework;
     using System;

@@ -1,7 +1,7 @@
 namespace Tobii.EyeX.Foundation
 {
     using System.Collections.Generic;
-    using Tobii.EyeX.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
     using Tobii.EyeX.Framework;
 
     /// <summary>

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Framework;
 
 namespace Tobii.EyeX.Foundation

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Framework;
 
 #pragma warning disable 1591

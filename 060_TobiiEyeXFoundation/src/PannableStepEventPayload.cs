@@ -1,5 +1,5 @@
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Interaction.Framework;
 using System.Collections.Generic;
 using Tobii.EyeX.Common.PropertyBag;

@@ -1,5 +1,5 @@
 using System;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Timing;
 using Tobii.EyeX.Framework;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Tobii.EyeX.Common.Contexts;
 using Tobii.EyeX.Common.Interop;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Windows;
 
 namespace Tobii.EyeX.Mediation

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Timers;
 using Tobii.EyeX.Brokering.Agents;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Windows;
 using Tobii.EyeX.Foundation;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Tobii.EyeX.Common.Interop;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Interop;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Mediation
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Mediation
 {

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using Tobii.EyeX.Common.Utils;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Common.Interop;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Interop;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Timing;
 using Tobii.EyeX.Common.Windows;
 

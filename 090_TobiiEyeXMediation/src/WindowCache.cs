@@ -5,8 +5,9 @@ using System.Linq;
 using System.Text;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Common.Ioc;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Windows;
 
 namespace Tobii.EyeX.Mediation

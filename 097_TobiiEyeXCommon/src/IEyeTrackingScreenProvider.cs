@@ -2,7 +2,7 @@ namespace Tobii.EyeX.Common
 {
     using System;
 
-    using Tobii.EyeX.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     /// <summary>
     ///     Interfaces used to represent eye tracker scrren bounds.

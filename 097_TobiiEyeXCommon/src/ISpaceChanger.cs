@@ -1,6 +1,6 @@
 namespace Tobii.EyeX.Common
 {
-    using Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     /// <summary>
     ///     Change screen spaces

@@ -1,7 +1,7 @@
 namespace Tobii.EyeX.Common
 {
     using System;
-    using Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     /// <summary>
     ///     Configurate screen space changer

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Windows;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 

@@ -4,10 +4,10 @@ using Microsoft.Win32;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config.Internal;
-using Tobii.EyeX.Config.Internal.CallbackTypes;
-using Tobii.EyeX.Config.Internal.DataTypes;
+using static Tobii.EyeX.Config.Internal.CallbackTypes;
+using static Tobii.EyeX.Config.Internal.DataTypes;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 using Tobii.Experience.Logging.Abstractions;

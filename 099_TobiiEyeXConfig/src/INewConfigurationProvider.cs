@@ -1,4 +1,4 @@
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Config
 {

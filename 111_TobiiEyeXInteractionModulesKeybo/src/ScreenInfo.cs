@@ -1,6 +1,6 @@
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Mathematics;
-using Rectangle = Tobii.EyeX.Common.Mathematics.Rectangle;
+using Tobii.Tech.NETCommon.Mathematics;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
 {

@@ -9,7 +9,7 @@ namespace Tobii.EyeX.Interaction.Core
 
     using Common;
     using Common.Extensions;
-    using Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     using Extensions;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Client.Foundation.States;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Common.Windows;

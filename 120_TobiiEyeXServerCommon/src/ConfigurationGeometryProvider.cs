@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.EyeTracking;
 

@@ -4,7 +4,7 @@ using System.Reactive.Disposables;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Common.Events;
 using Tobii.EyeX.Common.FrameInfo;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.EyeTracking.StateComponents;

@@ -1,5 +1,5 @@
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Server.Common
 {

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Statistics;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.EyeTracking.StateComponents;

@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Tobii.EyeX.Common.FirmwareUpdateContract;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.EyeTracking.StateComponents;
 using Tobii.EyeX.Framework.States;

@@ -1,6 +1,6 @@
 using System.Collections.Concurrent;
 using Tobii.Experience.Logging.Abstractions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.StateUtils;
 using Tobii.EyeX.Config;

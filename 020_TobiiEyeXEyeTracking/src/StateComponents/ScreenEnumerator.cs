@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.Framework.States;

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Usb;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.Framework.States;

@@ -1,7 +1,7 @@
 using System.ComponentModel.Composition;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.Framework.States;

@@ -1,4 +1,4 @@
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using System.Collections.Concurrent;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Config;

@@ -1,4 +1,4 @@
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using System.Collections.Concurrent;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;

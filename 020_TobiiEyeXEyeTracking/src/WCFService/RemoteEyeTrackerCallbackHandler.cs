@@ -1,5 +1,5 @@
 using System;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.StreamEngine;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Extensions;
@@ -11,7 +11,7 @@ using Tobii.EyeX.Interaction.Core.Win32;
 using Tobii.Interaction;
 using Tobii.Interaction.Framework;
 using Tobii.Interaction.Model;
-using Tobii.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 
 namespace Tobii.EyeX.Interaction.Foundation
 {

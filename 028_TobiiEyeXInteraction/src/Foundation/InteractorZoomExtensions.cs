@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Interaction;
 using Tobii.Interaction.Framework;
 using Tobii.Interaction.Model;

@@ -8,10 +8,11 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Caliburn.Micro;
 using Tobii.Common.Logging;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Extensions;
 using Tobii.EyeX.Interaction.Core.Views;
@@ -19,7 +20,7 @@ using Tobii.Interaction;
 using Tobii.Interaction.Framework;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
-using Rectangle = Tobii.Common.Mathematics.Rectangle;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 namespace Tobii.EyeX.Interaction.Views
 {

@@ -9,7 +9,7 @@ using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Rx;
 using Tobii.EyeX.Common.Timing;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Core.Nodes.InteractorSelection;
 using Tobii.EyeX.Framework.States;

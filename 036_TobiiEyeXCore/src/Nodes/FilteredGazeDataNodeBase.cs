@@ -2,7 +2,8 @@ namespace Tobii.EyeX.Core.Nodes
 {
     using Tobii.EyeX.Common;
     using Tobii.EyeX.Common.Ioc;
-    using Tobii.EyeX.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
+    using Color = System.Windows.Media.Color;
     using Tobii.EyeX.Common.Rx;
     using Tobii.EyeX.Common.Timing;
     using Base;

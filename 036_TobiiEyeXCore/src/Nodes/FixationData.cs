@@ -1,6 +1,6 @@
 namespace Tobii.EyeX.Core.Nodes
 {
-    using Tobii.EyeX.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
     using Tobii.EyeX.Common.Timing;
     using Tobii.Interaction.Framework;
 

@@ -1,5 +1,5 @@
 using System;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;

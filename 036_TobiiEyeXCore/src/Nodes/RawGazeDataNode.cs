@@ -3,7 +3,8 @@ namespace Tobii.EyeX.Core.Nodes
     using System;
     using System.Reactive.Disposables;
     using EyeX.Common;
-    using EyeX.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
+    using Color = System.Windows.Media.Color;
     using EyeX.Common.Rx;
     using EyeX.Common.Timing;
     using EyeX.Core.Nodes.Base;

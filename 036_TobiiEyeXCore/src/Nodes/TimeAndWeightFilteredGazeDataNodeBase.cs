@@ -1,6 +1,6 @@
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Timing;
 using Tobii.EyeX.EyeTracking.Toolkit;
 using Tobii.EyeX.Foundation;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Media;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Core.Views
 {

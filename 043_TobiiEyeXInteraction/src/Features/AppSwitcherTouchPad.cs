@@ -1,5 +1,5 @@
 using System;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Interaction.Core;

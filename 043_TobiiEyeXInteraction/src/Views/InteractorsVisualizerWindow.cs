@@ -15,14 +15,16 @@ namespace Tobii.EyeX.Interaction.Views
     using Common;
     using Common.Extensions;
     using Common.Interop;
+    using Tobii.Tech.NETCommon.Interop;
     using Common.PropertyBag;
     using Framework;
-    using Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
+    using Color = System.Windows.Media.Color;
     using Acceleration.Bootstrap;
     using Client.Foundation;
     using Acceleration.Configurable;
-    using Rectangle = Tobii.EyeX.Common.Mathematics.Rectangle;
-    using Vector2 = Tobii.Common.Mathematics.Vector2;
+    using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
+    using Vector2 = Tobii.Tech.NETCommon.Mathematics.Vector2;
 
     /// <summary>
     /// A visualizer showing active interactors

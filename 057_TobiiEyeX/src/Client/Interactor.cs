@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Tobii.EyeX.Common;
 using Tobii.Interaction.Client;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Framework;
 using Tobii.Interaction.Framework;
 using Tobii.Interaction.Model;

@@ -1,4 +1,4 @@
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Timing;
 using Tobii.Interaction.Framework;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Tobii.Interaction.Framework;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 
 namespace Tobii.EyeX.Framework

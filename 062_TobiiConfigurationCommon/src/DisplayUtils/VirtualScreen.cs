@@ -11,6 +11,7 @@ using Tobii.Configuration.Common.Interfaces.Displays;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Mathematics;
+using Size = Tobii.Tech.NETCommon.Mathematics.Size;
 
 namespace Tobii.Configuration.Common.DisplayUtils
 {

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Tobii.EyeX.Client;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Diagnostics.Framework;
 using Tobii.EyeX.Framework;
@@ -10,7 +10,7 @@ using Tobii.EyeX.Server.Common;
 using Tobii.Interaction.Client;
 using Tobii.Interaction.Framework;
 using Tobii.Tech.NETCommon.ClrExtensions;
-using Size = Tobii.EyeX.Common.Mathematics.Size;
+using Size = Tobii.Tech.NETCommon.Mathematics.Size;
 
 namespace Tobii.EyeX.Diagnostics.Application
 {

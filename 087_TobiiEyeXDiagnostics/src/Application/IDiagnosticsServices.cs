@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Diagnostics.Framework;
 using Tobii.EyeX.Framework;
 

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Windows;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Mediation.WindowsCache
 {

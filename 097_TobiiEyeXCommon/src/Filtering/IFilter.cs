@@ -1,6 +1,6 @@
 namespace Tobii.EyeX.Common.Filtering
 {
-    using Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     /// <summary>
     ///     A filter interface, to be implemented by classes performing filtering on values

@@ -4,7 +4,8 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using Tobii.EyeX.Common.Interop;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Interop;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Common.Utils
 {

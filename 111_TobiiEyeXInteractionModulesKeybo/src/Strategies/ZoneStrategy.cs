@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using LightFX;
 using Tobii.Common.Logging;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Timing;
 using Tobii.EyeX.Interaction.Core.Extensions;
 using Tobii.EyeX.Interaction.Core.Gaze;

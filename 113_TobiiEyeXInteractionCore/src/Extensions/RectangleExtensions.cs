@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Tobii.Tech.NETCommon.Mathematics;
+using Size = System.Windows.Size;
 
 namespace Tobii.EyeX.Interaction.Core.Extensions
 {

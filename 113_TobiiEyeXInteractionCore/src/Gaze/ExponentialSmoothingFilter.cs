@@ -13,7 +13,7 @@ namespace Tobii.EyeX.Interaction.Core.Gaze
 
     using Framework;
 
-    using Tobii.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     /// <summary>
     /// Smooths gaze with an exponential moving average whose weight alpha shrinks while a slow

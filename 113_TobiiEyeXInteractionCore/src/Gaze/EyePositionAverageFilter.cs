@@ -1,5 +1,5 @@
 using System.Linq;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Interaction.Core.Extensions;

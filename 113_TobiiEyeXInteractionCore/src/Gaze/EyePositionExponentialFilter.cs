@@ -1,4 +1,4 @@
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Interaction.Core.Extensions;

@@ -20,7 +20,7 @@ namespace Tobii.EyeX.Interaction.Core.Gaze
 
     using Framework;
 
-    using Tobii.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     using Settings.Configuration;
 

@@ -1,6 +1,6 @@
 namespace Tobii.EyeX.Interaction.Core.Gaze
 {
-  using Tobii.Common.Mathematics;
+  using Tobii.Tech.NETCommon.Mathematics;
   using EyeX.Foundation;
 
   /// <summary>

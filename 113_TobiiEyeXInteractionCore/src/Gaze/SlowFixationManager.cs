@@ -1,5 +1,5 @@
 using System;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Client;
 using Tobii.EyeX.Client.Foundation;
 using Tobii.EyeX.Client.Foundation.Streaming;

@@ -2,7 +2,7 @@ namespace Tobii.EyeX.Interaction.Core.Interactors
 {
     using System;
 
-    using Tobii.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
     using Tobii.EyeX.Common.PropertyBag;
     using Tobii.EyeX.Framework;
     using Tobii.EyeX.Foundation;

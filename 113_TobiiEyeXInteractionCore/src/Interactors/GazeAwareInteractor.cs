@@ -5,7 +5,7 @@ namespace Tobii.EyeX.Interaction.Core.Interactors
     using Tobii.EyeX.Common.PropertyBag;
     using Tobii.EyeX.Framework;
     using Tobii.EyeX.Foundation;
-    using Tobii.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     public class GazeAwareInteractor : InvisibleInteractor
     {

@@ -6,7 +6,7 @@ namespace Tobii.EyeX.Interaction.Core.Interactors
 
     using System.Collections.Generic;
 
-    using Tobii.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     using Tobii.EyeX.Framework;
     using Tobii.EyeX.Client.Foundation;

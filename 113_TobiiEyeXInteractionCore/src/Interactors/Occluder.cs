@@ -2,7 +2,7 @@ namespace Tobii.EyeX.Interaction.Core.Interactors
 {
     using System;
 
-    using Tobii.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     /// <summary>
     /// It adds no behaviors, so it only takes up space at its Z level.

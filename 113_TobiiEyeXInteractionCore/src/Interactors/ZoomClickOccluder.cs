@@ -3,7 +3,7 @@ namespace Tobii.EyeX.Interaction.Core.Interactors
     using System;
     using System.Diagnostics;
 
-    using Tobii.Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
 
     /// <summary>
     ///     Derive occluders that don't do any kind of "if (otherInteractor is ZoomClickOccluder)"-stuff from the base Occluder class.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Interaction.Core.Utils;
 using Tobii.EyeX.Interaction.Core.ScreenChangesDetection.ScreenGrabbers;
 

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Interaction.Core.ScreenChangesDetection.ScreenGrabbers;
 using Tobii.EyeX.Interaction.Core.Utils;
-using Vector2 = Tobii.Common.Mathematics.Vector2;
+using Vector2 = Tobii.Tech.NETCommon.Mathematics.Vector2;
 
 namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection
 {

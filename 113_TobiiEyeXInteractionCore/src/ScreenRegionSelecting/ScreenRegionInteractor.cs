@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Tobii.Common.Input.Command;
 using Tobii.Common.Input.Engine.Binding;
 using Tobii.Common.Input.InputCommandEngine;
-using Tobii.Common.Mathematics.Serialisation;
 using Tobii.EyeX.Client.Foundation;
 using Tobii.EyeX.Client.Net;
 using Tobii.EyeX.Common;

@@ -1,6 +1,6 @@
 namespace Tobii.EyeX.Interaction.Core.Utils
 {
-  using Tobii.Common.Mathematics;
+  using Tobii.Tech.NETCommon.Mathematics;
   using Statistics.Client.Common;
   using System.Collections.Generic;
 

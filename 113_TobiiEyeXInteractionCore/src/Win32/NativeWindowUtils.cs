@@ -5,7 +5,8 @@ using System.Text;
 using System.Windows;
 
 using Tobii.EyeX.Common.Interop;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Interop;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Utils;
 
 namespace Tobii.EyeX.Interaction.Core.Win32

@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Interaction.Core;
 
 namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors

@@ -4,12 +4,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Acceleration.Utils;
 using Tobii.EyeX.Client.Foundation;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;

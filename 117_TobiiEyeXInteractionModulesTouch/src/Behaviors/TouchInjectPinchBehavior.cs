@@ -1,10 +1,11 @@
 using System;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Gaze;
 using Tobii.EyeX.Interaction.Modules.TouchPad.States;
 using Math = System.Math;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
 {

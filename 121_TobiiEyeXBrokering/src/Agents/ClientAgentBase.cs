@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Tobii.EyeX.Brokering.Communication;
 using Tobii.EyeX.Brokering.Serializers;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Timing;
 using Tobii.EyeX.Diagnostics.EyetrackerModel;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Action = System.Action;
-using Rectangle = Tobii.Common.Mathematics.Rectangle;
-using Vector2 = Tobii.Common.Mathematics.Vector2;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
+using Vector2 = Tobii.Tech.NETCommon.Mathematics.Vector2;
 
 using Tobii.EyeX.Automation;
 using Tobii.EyeX.Interaction.Core.ScreenChangesDetection;

@@ -5,7 +5,7 @@ using Tobii.EyeX.Interaction.Core.Input;
 using Tobii.EyeX.Interaction.Core.Presentation.Interactivity;
 using Tobii.EyeX.Interaction.Core.Win32;
 using Tobii.EyeX.Interaction.Modules.WindowsCore.Highlighting;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Interaction.Modules.WindowsCore.FileExplorer
 {

@@ -9,8 +9,8 @@ using Tobii.EyeX.Interaction.Core.Presentation.Interactivity;
 using Tobii.EyeX.Interaction.Core.Win32;
 using Tobii.EyeX.Interaction.Modules.WindowsCore.Highlighting;
 using Window = System.Windows.Window;
-using Tobii.Common.Mathematics;
-using Rectangle = Tobii.Common.Mathematics.Rectangle;
+using Tobii.Tech.NETCommon.Mathematics;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 
 namespace Tobii.EyeX.Interaction.Modules.WindowsCore.FileExplorer

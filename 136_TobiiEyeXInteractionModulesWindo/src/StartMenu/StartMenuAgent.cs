@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tobii.Common.Interop;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Interop;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Interaction.Core.Localization;
 using Tobii.EyeX.Interaction.Core.Utils;

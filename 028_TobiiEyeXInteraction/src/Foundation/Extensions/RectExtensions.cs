@@ -1,5 +1,6 @@
 using System.Windows;
 using Tobii.Tech.NETCommon.Mathematics;
+using Size = System.Windows.Size;
 
 using TRect = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 using Point = System.Windows.Point;

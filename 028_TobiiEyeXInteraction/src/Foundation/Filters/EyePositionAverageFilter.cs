@@ -1,5 +1,5 @@
 using System.Linq;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Interaction.Core;
 
 namespace Tobii.EyeX.Interaction.Foundation.Filters

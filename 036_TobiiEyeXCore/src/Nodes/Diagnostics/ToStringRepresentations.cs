@@ -1,6 +1,6 @@
 namespace Tobii.EyeX.Core.Nodes.Diagnostics {
     using System.Globalization;
-    using Common.Mathematics;
+    using Tobii.Tech.NETCommon.Mathematics;
     using EyeTracking;
 
     /// <summary>

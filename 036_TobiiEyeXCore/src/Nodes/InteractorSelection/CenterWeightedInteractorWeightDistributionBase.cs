@@ -1,5 +1,5 @@
 using System;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Core.Nodes.InteractorSelection {
     /// <summary>

@@ -8,7 +8,7 @@ using System.Reactive.Subjects;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Linq;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Rx;
 using Tobii.EyeX.Common.Timing;
 using Tobii.EyeX.Core.Nodes.Base;

@@ -9,7 +9,7 @@ using System.Threading;
 using System.Diagnostics;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.Timing;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Rx;
 using Tobii.EyeX.Core.Nodes.Base;

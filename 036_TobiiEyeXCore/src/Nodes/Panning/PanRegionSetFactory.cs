@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.Experience.Logging.Abstractions;

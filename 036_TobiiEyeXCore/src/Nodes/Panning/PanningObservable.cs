@@ -1,4 +1,4 @@
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Rx;
 using Tobii.EyeX.Common.Timing;
@@ -15,7 +15,7 @@ using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
-using Rectangle = Tobii.EyeX.Common.Mathematics.Rectangle;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 namespace Tobii.EyeX.Core.Nodes.Panning;
 

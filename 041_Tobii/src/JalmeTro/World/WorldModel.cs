@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tobii.JalmeTro.Common;
-using Tobii.JalmeTro.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.JalmeTro.Common.PropertyBag;
 using Tobii.JalmeTro.Foundation;
 using Tobii.JalmeTro.Framework;

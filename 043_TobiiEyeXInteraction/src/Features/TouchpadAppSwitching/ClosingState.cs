@@ -1,5 +1,5 @@
 using System;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Interaction.Modules.AppSwitcher;
 using Tobii.EyeX.Interaction.Modules.TouchPad;
 using Tobii.EyeX.Interaction.Modules.TouchPad.States;

@@ -1,6 +1,6 @@
 #region
 
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Common.Timing;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Extensions;

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Tobii.EyeX.Client;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Diagnostics.Framework;
 using Tobii.EyeX.Framework;

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Troubleshoot.Monitor;
 using Tobii.EyeX.Troubleshoot.Scanning.Helpers;
 using Tobii.EyeX.Troubleshoot.Scanning.Helpers.GazeValidation;

@@ -1,5 +1,5 @@
 using System.Windows;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Rect = System.Windows.Rect;
 
 namespace Tobii.EyeX.Diagnostics.Application.ViewModels

@@ -1,5 +1,5 @@
 using System.Windows;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Diagnostics.Framework;
 
 namespace Tobii.EyeX.Diagnostics.Application.ViewModels

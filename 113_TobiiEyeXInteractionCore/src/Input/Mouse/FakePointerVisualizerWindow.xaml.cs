@@ -7,7 +7,7 @@ using Tobii.EyeX.Interaction.Core.Views;
 
 namespace Tobii.EyeX.Interaction.Core.Input.Mouse
 {
-  using Tobii.Common.Mathematics;
+  using Tobii.Tech.NETCommon.Mathematics;
   using System.Windows.Controls;
   using System.Windows.Threading;
   using Tobii.EyeX.Common;

@@ -5,11 +5,11 @@ using System.Drawing.Imaging;
 using SharpDX;
 using SharpDX.DXGI;
 using SharpDX.Direct3D11;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Device = SharpDX.Direct3D11.Device;
 using DeviceType = SharpDX.Direct3D11.DeviceType;
 using Format = SharpDX.DXGI.Format;
-using Rectangle = Tobii.Common.Mathematics.Rectangle;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection.ScreenGrabbers
 {

@@ -2,8 +2,9 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using Tobii.Common.Mathematics;
-using Rectangle = Tobii.Common.Mathematics.Rectangle;
+using Tobii.Tech.NETCommon.Mathematics;
+using Size = System.Drawing.Size;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection.ScreenGrabbers
 {

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using Tobii.EyeX.Interaction.Core.Utils;
-using Rectangle = Tobii.Common.Mathematics.Rectangle;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection.ScreenGrabbers
 {

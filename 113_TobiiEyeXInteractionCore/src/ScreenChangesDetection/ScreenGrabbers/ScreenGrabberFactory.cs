@@ -2,7 +2,7 @@ using SharpDX.DXGI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Configuration;
 using Tobii.EyeX.Discovery.Configurable.Cache.Invalidators.Visual.ScreenGrabbers;
 using Tobii.EyeX.Interaction.Core.Utils;

@@ -1,9 +1,10 @@
 using System;
 using System.Windows;
 using System.Windows.Interop;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Interaction.Core.ForegroundManager;
 using Tobii.EyeX.Interaction.Core.Gaze;

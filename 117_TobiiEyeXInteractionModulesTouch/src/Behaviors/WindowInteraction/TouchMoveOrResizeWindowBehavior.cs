@@ -1,8 +1,10 @@
 using System;
 using System.Windows;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
+using Size = System.Windows.Size;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Gaze;

@@ -8,7 +8,7 @@ using Tobii.EyeX.Brokering.Communication.WebSockets;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Licensing;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Statistics;
 using Tobii.EyeX.Common.Timing;

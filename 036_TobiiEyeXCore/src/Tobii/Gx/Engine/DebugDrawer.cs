@@ -3,9 +3,9 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Ioc;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Color = System.Drawing.Color;
-using Rectangle = Tobii.EyeX.Common.Mathematics.Rectangle;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 namespace Tobii.Gx.Engine
 {

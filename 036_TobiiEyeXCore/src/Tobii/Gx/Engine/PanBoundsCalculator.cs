@@ -3,11 +3,11 @@ using System.Drawing.Drawing2D;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Ioc;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Interaction.Framework;
 using Color = System.Drawing.Color;
 using Pen = System.Drawing.Pen;
-using Rectangle = Tobii.EyeX.Common.Mathematics.Rectangle;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 namespace Tobii.Gx.Engine
 {

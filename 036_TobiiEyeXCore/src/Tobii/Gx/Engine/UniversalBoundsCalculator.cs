@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Interaction.Framework;
-using Rectangle = Tobii.EyeX.Common.Mathematics.Rectangle;
+using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 namespace Tobii.Gx.Engine
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Tobii.JalmeTro.Common;
 using Tobii.JalmeTro.Common.Extensions;
-using Tobii.JalmeTro.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.JalmeTro.Common.PropertyBag;
 using Tobii.JalmeTro.Framework;
 using Tobii.JalmeTro.Foundation;

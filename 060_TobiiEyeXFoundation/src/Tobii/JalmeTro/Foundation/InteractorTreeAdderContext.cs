@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Tobii.JalmeTro.Common;
-using Tobii.JalmeTro.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.JalmeTro.Framework;
 
 namespace Tobii.JalmeTro.Foundation

@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Timer = System.Timers.Timer;
 
 namespace Tobii.EyeX.Troubleshoot.Scanning.Helpers.GazeValidation

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using JetBrains.Annotations;
-using Tobii.JalmeTro.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.JalmeTro.Config;
 using Tobii.JalmeTro.Framework.States;
 using Tobii.JalmeTro.Framework.States.Components;

@@ -9,7 +9,7 @@ using Tobii.JalmeTro.Interaction.Core.Gaze;
 using Tobii.JalmeTro.Interaction.Foundation.States;
 using Tobii.JalmeTro.Mediation;
 using Tobii.JalmeTro.Common;
-using Tobii.JalmeTro.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.JalmeTro.Common.Utils;
 
 namespace Tobii.JalmeTro.Interaction.Foundation

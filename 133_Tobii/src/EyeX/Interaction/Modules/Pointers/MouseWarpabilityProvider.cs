@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
-using Tobii.Common.Interop;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Interop;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Interaction.Core.Input.Mouse;
 using Tobii.EyeX.Interaction.Core.Logging;
 

@@ -11,7 +11,7 @@ using Tobii.Common.Input.Mouse;
 using Tobii.EyeX.Client.Foundation.States;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Presentation;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Interaction.Core;

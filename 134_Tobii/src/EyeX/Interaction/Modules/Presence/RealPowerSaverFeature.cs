@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Win32;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Input.Mouse;
@@ -15,6 +15,7 @@ using Tobii.EyeX.Interaction.Core.Utils;
 using Tobii.EyeX.Interaction.Core.Utils.Threading;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Utils;
 

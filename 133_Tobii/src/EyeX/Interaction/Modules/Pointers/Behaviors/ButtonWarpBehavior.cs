@@ -1,7 +1,7 @@
 using Tobii.Common.Input;
 using Tobii.Common.Input.BackparsingEngine;
 using Tobii.Common.Input.BackparsingEngine.Acquisition;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Gaze;
 using Tobii.EyeX.Interaction.Core.Input;

@@ -1,4 +1,4 @@
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
 {

@@ -2,7 +2,7 @@ using System;
 using Tobii.Common.Input;
 using Tobii.Common.Input.BackparsingEngine;
 using Tobii.Common.Input.BackparsingEngine.Acquisition;
-using Tobii.Common.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Input.Mouse;
