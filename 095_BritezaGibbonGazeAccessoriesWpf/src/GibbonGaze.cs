@@ -324,7 +324,7 @@ namespace Briteza.GibbonGazeAccessories.Wpf
 
             switch (unit)
             {
-                case GibbonGazeTemperatureUnit.Celsius:
+                case GibbonGazeTemperatureUnit.Celcius:
                     return tempInt - 273.15f;
 
                 case GibbonGazeTemperatureUnit.Fahrenheit:
@@ -536,9 +536,9 @@ namespace Briteza.GibbonGazeAccessories.Wpf
         {
             switch (trigger)
             {
-                case GibbonGazeTrigger.Button1:
+                case GibbonGazeTrigger.Switch1PowerOn:
                     return SusiComponent.SwitchInput1;
-                case GibbonGazeTrigger.Button2:
+                case GibbonGazeTrigger.Switch2PowerOn:
                     return SusiComponent.SwitchInput2;
                 case GibbonGazeTrigger.WakeOnGaze:
                     return SusiComponent.WakeOnGaze;
@@ -657,16 +657,16 @@ namespace Briteza.GibbonGazeAccessories.Wpf
                 if (Finished)
                     return;
 
-                // Fraction of the duration that has elapsed. For example, 250 ms into a 1000 ms
-                // fade gives 0.25. A Duration of 0 gives infinity or NaN.
-                var time = (float) (Environment.TickCount - _startTick)/ Duration;
+                // Fraction of the duration that has elapsed, at most 1. For example, 250 ms into a
+                // 1000 ms fade gives 0.25. A Duration of 0 gives 1, or NaN on the very first update.
+                var time = Math.Min(1f, (float) (Environment.TickCount - _startTick)/ Duration);
                 var delta = (ToIntensity - FromIntensity)*time;
                 var intensity = Clamp((uint) ((FromIntensity + delta)*100), 0, 100);
 
                 _setIntensityCallback?.Invoke((uint)GibbonGazeToSusiLed(Led), intensity);
 
-                // The last update writes an intensity past the target, capped to the 0..100 range,
-                // before the animation is marked finished.
+                // The last update writes the target intensity before the animation is marked
+                // finished.
                 if (time >= 1.0f)
                     Finished = true;
             }

@@ -58,12 +58,20 @@ namespace Tobii.Tech.NETCommon.ClrExtensions {
             if (isDisposingManagedResources) {
                 DisposeManagedResources();
             }
+
+            DisposeNativeResources();
         }
 
         /// <summary>
         ///     Free managed resources.
         /// </summary>
         protected virtual void DisposeManagedResources() {
+        }
+
+        /// <summary>
+        ///     Free native resources; runs on every first Dispose, with or without managed resources.
+        /// </summary>
+        protected virtual void DisposeNativeResources() {
         }
 
         /// <summary>

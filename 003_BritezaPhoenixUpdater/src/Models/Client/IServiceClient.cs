@@ -1,5 +1,3 @@
-using Briteza.Phoenix.Services.Contracts.Response;
-
 namespace Briteza.Phoenix.Updater.Models.Client
 {
     /// <summary>

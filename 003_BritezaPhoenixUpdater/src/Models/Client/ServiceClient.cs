@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Net;
 using RestSharp;
 using Briteza.Common.Logging;
-using Briteza.Phoenix.Services.Contracts.Response;
 using Briteza.Phoenix.Updater.Utilities.Extensions;
 
 namespace Briteza.Phoenix.Updater.Models.Client

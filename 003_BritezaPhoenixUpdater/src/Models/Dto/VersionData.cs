@@ -1,4 +1,4 @@
-namespace Briteza.Phoenix.Updater.Models
+namespace Briteza.Phoenix.Updater.Models.Dto
 {
     internal class VersionData
     {

@@ -3,6 +3,10 @@ using System.Drawing;
 using System.Linq;
 using Interop.UIAutomationClient;
 using Briteza.ElementDetection.Models.UIAutomation.Mapping;
+using CoalesceEventsOptions = Briteza.ElementDetection.Models.UIAutomation.Mapping.CoalesceEventsOptions;
+using ConnectionRecoveryBehaviorOptions = Briteza.ElementDetection.Models.UIAutomation.Mapping.ConnectionRecoveryBehaviorOptions;
+using PropertyConditionFlags = Briteza.ElementDetection.Models.UIAutomation.Mapping.PropertyConditionFlags;
+using TreeScope = Briteza.ElementDetection.Models.UIAutomation.Mapping.TreeScope;
 
 namespace Briteza.ElementDetection.Utils.Extensions
 {

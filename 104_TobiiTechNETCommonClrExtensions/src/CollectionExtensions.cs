@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+
+namespace Tobii.Tech.NETCommon.ClrExtensions {
+    /// <summary>
+    ///     Extension methods on collections that the callers use with this namespace.
+    /// </summary>
+    public static class CollectionExtensions {
+        /// <summary>
+        ///     Runs the action on each element in order.
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable<T> self, Action<T> action) {
+            foreach (var item in self) {
+                action(item);
+            }
+        }
+
+        /// <summary>
+        ///     Removes the key; false when it was not there.
+        /// </summary>
+        public static bool Remove<TKey, TValue>(this ConcurrentDictionary<TKey, TValue> self, TKey key) {
+            return self.TryRemove(key, out _);
+        }
+    }
+}
