@@ -17,14 +17,14 @@ namespace Tobii.StreamEngine.Net
         /// object so the garbage collector cannot collect them while native code still holds the
         /// function pointer.
         /// </summary>
-        private readonly Interop.tobii_notifications_callback_t _notificationCallback;
-        private readonly Interop.tobii_gaze_point_callback_t _gazePointCallback;
-        private readonly Interop.tobii_gaze_origin_callback_t _gazeOriginCallback;
-        private readonly Interop.tobii_eye_position_normalized_callback_t _eyePositionNormalizedCallback;
-        private readonly Interop.tobii_gaze_data_callback_t _gazeDataCallback;
-        private readonly Interop.tobii_user_presence_callback_t _userPresenceCallback;
-        private readonly Interop.tobii_head_pose_callback_t _headPoseCallback;
-        private readonly Interop.tobii_user_position_guide_callback_t _userPositionGuideCallback;
+        private readonly tobii_notifications_callback_t _notificationCallback;
+        private readonly tobii_gaze_point_callback_t _gazePointCallback;
+        private readonly tobii_gaze_origin_callback_t _gazeOriginCallback;
+        private readonly tobii_eye_position_normalized_callback_t _eyePositionNormalizedCallback;
+        private readonly tobii_gaze_data_callback_t _gazeDataCallback;
+        private readonly tobii_user_presence_callback_t _userPresenceCallback;
+        private readonly tobii_head_pose_callback_t _headPoseCallback;
+        private readonly tobii_user_position_guide_callback_t _userPositionGuideCallback;
         private Thread _callbackThread;
         /// <summary>
         /// Volatile so the callback thread sees a stop request made from another thread without
@@ -62,11 +62,11 @@ namespace Tobii.StreamEngine.Net
         /// Throws TobiiApiException on any native error rather than returning a partly filled
         /// struct.
         /// </summary>
-        public Interop.tobii_device_info_t GetDeviceInfo()
+        public tobii_device_info_t GetDeviceInfo()
         {
-            Interop.tobii_device_info_t deviceInfo;
+            tobii_device_info_t deviceInfo;
             var result = Interop.tobii_get_device_info(Context, out deviceInfo);
-            if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR)
+            if (result != tobii_error_t.TOBII_ERROR_NO_ERROR)
             {
                 throw new TobiiApiException(result);
             }
@@ -74,8 +74,8 @@ namespace Tobii.StreamEngine.Net
             return deviceInfo;
         }
 
-        private event Interop.tobii_notifications_callback_t NotificationInternal;
-        public event Interop.tobii_notifications_callback_t Notification
+        private event tobii_notifications_callback_t NotificationInternal;
+        public event tobii_notifications_callback_t Notification
         {
             add
             {
@@ -88,7 +88,7 @@ namespace Tobii.StreamEngine.Net
                     // accepted below; the second and later handlers reuse the one native
                     // subscription.
                     var result = Interop.tobii_notifications_subscribe(Context, _notificationCallback, 0);
-                    if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
+                    if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
                     {
                         throw new TobiiApiException(result);
                     }
@@ -117,7 +117,7 @@ namespace Tobii.StreamEngine.Net
         {
             var result = Interop.tobii_notifications_unsubscribe(Context);
 
-            if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
+            if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
             {
                 throw new TobiiApiException(result);
             }
@@ -128,7 +128,7 @@ namespace Tobii.StreamEngine.Net
         /// copied to a local first so a concurrent remove cannot null it between the check and the
         /// call.
         /// </summary>
-        private void OnNotification(ref Interop.tobii_notification_t notification, IntPtr userData)
+        private void OnNotification(ref tobii_notification_t notification, IntPtr userData)
         {
             var handler = NotificationInternal;
             if (handler != null)
@@ -137,8 +137,8 @@ namespace Tobii.StreamEngine.Net
             }
         }
 
-        private event Interop.tobii_gaze_origin_callback_t GazeOriginInternal;
-        public event Interop.tobii_gaze_origin_callback_t GazeOrigin
+        private event tobii_gaze_origin_callback_t GazeOriginInternal;
+        public event tobii_gaze_origin_callback_t GazeOrigin
         {
             add
             {
@@ -146,7 +146,7 @@ namespace Tobii.StreamEngine.Net
                 {
                     GazeOriginInternal += value;
                     var result = Interop.tobii_gaze_origin_subscribe(Context, _gazeOriginCallback, 0);
-                    if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
+                    if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
                     {
                         throw new TobiiApiException(result);
                     }
@@ -170,13 +170,13 @@ namespace Tobii.StreamEngine.Net
         {
             var result = Interop.tobii_gaze_origin_unsubscribe(Context);
 
-            if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
+            if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
             {
                 throw new TobiiApiException(result);
             }
         }
 
-        private void OnGazeOrigin(ref Interop.tobii_gaze_origin_t gazeOrigin, IntPtr userData)
+        private void OnGazeOrigin(ref tobii_gaze_origin_t gazeOrigin, IntPtr userData)
         {
             var handler = GazeOriginInternal;
             if (handler != null)
@@ -185,8 +185,8 @@ namespace Tobii.StreamEngine.Net
             }
         }
 
-        private event Interop.tobii_eye_position_normalized_callback_t EyePositionNormalizedInternal;
-        public event Interop.tobii_eye_position_normalized_callback_t EyePositionNormalized
+        private event tobii_eye_position_normalized_callback_t EyePositionNormalizedInternal;
+        public event tobii_eye_position_normalized_callback_t EyePositionNormalized
         {
             add
             {
@@ -194,7 +194,7 @@ namespace Tobii.StreamEngine.Net
                 {
                     EyePositionNormalizedInternal += value;
                     var result = Interop.tobii_eye_position_normalized_subscribe(Context, _eyePositionNormalizedCallback, 0);
-                    if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
+                    if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
                     {
                         throw new TobiiApiException(result);
                     }
@@ -218,13 +218,13 @@ namespace Tobii.StreamEngine.Net
         {
             var result = Interop.tobii_eye_position_normalized_unsubscribe(Context);
 
-            if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
+            if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
             {
                 throw new TobiiApiException(result);
             }
         }
 
-        private void OnEyePositionNormalized(ref Interop.tobii_eye_position_normalized_t eyePosition, IntPtr userData)
+        private void OnEyePositionNormalized(ref tobii_eye_position_normalized_t eyePosition, IntPtr userData)
         {
             var handler = EyePositionNormalizedInternal;
             if (handler != null)
@@ -233,8 +233,8 @@ namespace Tobii.StreamEngine.Net
             }
         }
 
-        private event Interop.tobii_gaze_point_callback_t GazePointInternal;
-        public event Interop.tobii_gaze_point_callback_t GazePoint
+        private event tobii_gaze_point_callback_t GazePointInternal;
+        public event tobii_gaze_point_callback_t GazePoint
         {
             add
             {
@@ -242,7 +242,7 @@ namespace Tobii.StreamEngine.Net
                 {
                     GazePointInternal += value;
                     var result = Interop.tobii_gaze_point_subscribe(Context, _gazePointCallback, 0);
-                    if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
+                    if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
                     {
                         throw new TobiiApiException(result);
                     }
@@ -266,13 +266,13 @@ namespace Tobii.StreamEngine.Net
         {
             var result = Interop.tobii_gaze_point_unsubscribe(Context);
 
-            if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
+            if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
             {
                 throw new TobiiApiException(result);
             }
         }
 
-        private void OnGazePoint(ref Interop.tobii_gaze_point_t gazePoint, IntPtr userData)
+        private void OnGazePoint(ref tobii_gaze_point_t gazePoint, IntPtr userData)
         {
             var handler = GazePointInternal;
             if (handler != null)
@@ -281,8 +281,8 @@ namespace Tobii.StreamEngine.Net
             }
         }
 
-        private event Interop.tobii_gaze_data_callback_t GazeDataInternal;
-        public event Interop.tobii_gaze_data_callback_t GazeData
+        private event tobii_gaze_data_callback_t GazeDataInternal;
+        public event tobii_gaze_data_callback_t GazeData
         {
             add
             {
@@ -290,7 +290,7 @@ namespace Tobii.StreamEngine.Net
                 {
                     GazeDataInternal += value;
                     var result = Interop.tobii_gaze_data_subscribe(Context, _gazeDataCallback, 0);
-                    if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
+                    if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
                     {
                         throw new TobiiApiException(result);
                     }
@@ -314,13 +314,13 @@ namespace Tobii.StreamEngine.Net
         {
             var result = Interop.tobii_gaze_data_unsubscribe(Context);
 
-            if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
+            if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
             {
                 throw new TobiiApiException(result);
             }
         }
 
-        private void OnGazeData(ref Interop.tobii_gaze_data_t gazeData, IntPtr userData)
+        private void OnGazeData(ref tobii_gaze_data_t gazeData, IntPtr userData)
         {
             var handler = GazeDataInternal;
             if (handler != null)
@@ -329,8 +329,8 @@ namespace Tobii.StreamEngine.Net
             }
         }
 
-        private event Interop.tobii_user_presence_callback_t UserPresenceInternal;
-        public event Interop.tobii_user_presence_callback_t UserPresence
+        private event tobii_user_presence_callback_t UserPresenceInternal;
+        public event tobii_user_presence_callback_t UserPresence
         {
             add
             {
@@ -338,7 +338,7 @@ namespace Tobii.StreamEngine.Net
                 {
                     UserPresenceInternal += value;
                     var result = Interop.tobii_user_presence_subscribe(Context, _userPresenceCallback, 0);
-                    if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
+                    if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
                     {
                         throw new TobiiApiException(result);
                     }
@@ -362,7 +362,7 @@ namespace Tobii.StreamEngine.Net
         {
             var result = Interop.tobii_user_presence_unsubscribe(Context);
 
-            if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
+            if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
             {
                 throw new TobiiApiException(result);
             }
@@ -372,7 +372,7 @@ namespace Tobii.StreamEngine.Net
         /// Unlike the other streams, presence data arrives by value as a status and a microsecond
         /// timestamp, not as a ref struct.
         /// </summary>
-        private void OnUserPresence(Interop.tobii_user_presence_status_t status, Int64 timestamp_us, IntPtr userData)
+        private void OnUserPresence(tobii_user_presence_status_t status, Int64 timestamp_us, IntPtr userData)
         {
             var handler = UserPresenceInternal;
             if (handler != null)
@@ -381,8 +381,8 @@ namespace Tobii.StreamEngine.Net
             }
         }
 
-        private event Interop.tobii_head_pose_callback_t HeadPoseInternal;
-        public event Interop.tobii_head_pose_callback_t HeadPose
+        private event tobii_head_pose_callback_t HeadPoseInternal;
+        public event tobii_head_pose_callback_t HeadPose
         {
             add
             {
@@ -390,7 +390,7 @@ namespace Tobii.StreamEngine.Net
                 {
                     HeadPoseInternal += value;
                     var result = Interop.tobii_head_pose_subscribe(Context, _headPoseCallback, 0);
-                    if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
+                    if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
                     {
                         throw new TobiiApiException(result);
                     }
@@ -414,13 +414,13 @@ namespace Tobii.StreamEngine.Net
         {
             var result = Interop.tobii_head_pose_unsubscribe(Context);
 
-            if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
+            if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
             {
                 throw new TobiiApiException(result);
             }
         }
 
-        private void OnHeadPose(ref Interop.tobii_head_pose_t headPose, IntPtr userData)
+        private void OnHeadPose(ref tobii_head_pose_t headPose, IntPtr userData)
         {
             var handler = HeadPoseInternal;
             if (handler != null)
@@ -429,8 +429,8 @@ namespace Tobii.StreamEngine.Net
             }
         }
 
-        private event Interop.tobii_user_position_guide_callback_t UserPositionGuideInternal;
-        public event Interop.tobii_user_position_guide_callback_t UserPositionGuide
+        private event tobii_user_position_guide_callback_t UserPositionGuideInternal;
+        public event tobii_user_position_guide_callback_t UserPositionGuide
         {
             add
             {
@@ -438,7 +438,7 @@ namespace Tobii.StreamEngine.Net
                 {
                     UserPositionGuideInternal += value;
                     var result = Interop.tobii_user_position_guide_subscribe(Context, _userPositionGuideCallback, 0);
-                    if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
+                    if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_ALREADY_SUBSCRIBED)
                     {
                         throw new TobiiApiException(result);
                     }
@@ -462,13 +462,13 @@ namespace Tobii.StreamEngine.Net
         {
             var result = Interop.tobii_user_position_guide_unsubscribe(Context);
 
-            if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR && result != Interop.tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
+            if (result != tobii_error_t.TOBII_ERROR_NO_ERROR && result != tobii_error_t.TOBII_ERROR_NOT_SUBSCRIBED)
             {
                 throw new TobiiApiException(result);
             }
         }
 
-        private void OnUserPositionGuide(ref Interop.tobii_user_position_guide_t userPositionGuide, IntPtr userData)
+        private void OnUserPositionGuide(ref tobii_user_position_guide_t userPositionGuide, IntPtr userData)
         {
             var handler = UserPositionGuideInternal;
             if (handler != null)
@@ -525,7 +525,7 @@ namespace Tobii.StreamEngine.Net
         /// Dispatches any pending native callbacks on the calling thread and returns the native
         /// result code without throwing.
         /// </summary>
-        public Interop.tobii_error_t ProcessCallbacks()
+        public tobii_error_t ProcessCallbacks()
         {
             return Interop.tobii_device_process_callbacks(Context);
         }
@@ -544,15 +544,15 @@ namespace Tobii.StreamEngine.Net
                 var result = ProcessCallbacks();
                 // A lost connection moves the loop into reconnecting; any other error is ignored
                 // and the loop simply waits again.
-                if (result == Interop.tobii_error_t.TOBII_ERROR_CONNECTION_FAILED ||
-                    result == Interop.tobii_error_t.TOBII_ERROR_CONNECTION_FAILED_DRIVER)
+                if (result == tobii_error_t.TOBII_ERROR_CONNECTION_FAILED ||
+                    result == tobii_error_t.TOBII_ERROR_CONNECTION_FAILED_DRIVER)
                 {
                     result = Interop.tobii_device_reconnect(Context);
                     // Retries every 500 ms for as long as the device reports a connection failure.
                     // The flag is checked both before and after the sleep so a stop request ends
                     // the retry with at most one pending reconnect.
-                    while (result == Interop.tobii_error_t.TOBII_ERROR_CONNECTION_FAILED ||
-                           result == Interop.tobii_error_t.TOBII_ERROR_CONNECTION_FAILED_DRIVER)
+                    while (result == tobii_error_t.TOBII_ERROR_CONNECTION_FAILED ||
+                           result == tobii_error_t.TOBII_ERROR_CONNECTION_FAILED_DRIVER)
                     {
                         if (!_isEnabled) return;
                         Thread.Sleep(500);

@@ -18,15 +18,15 @@ namespace Tobii.StreamEngine.Net
         /// With no license the plain create call is used; otherwise the extended call takes the
         /// license strings, and licenseResults, if not null, is passed along to it as well.
         /// </summary>
-        public static IEyeTracker Create(string url, string[] license = null, List<Interop.tobii_license_validation_result_t> licenseResults = null)
+        public static IEyeTracker Create(string url, string[] license = null, List<tobii_license_validation_result_t> licenseResults = null)
         {
             IntPtr device;
             lock (EyeTrackerFactoryLock)
             {
                 var result = license == null ? 
-                                    Interop.tobii_device_create(ApiContext, url, Interop.tobii_field_of_use_t.TOBII_FIELD_OF_USE_INTERACTIVE, out device) 
-                                    : Interop.tobii_device_create_ex(ApiContext, url, Interop.tobii_field_of_use_t.TOBII_FIELD_OF_USE_INTERACTIVE, license, licenseResults, out device);
-                if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR)
+                                    Interop.tobii_device_create(ApiContext, url, tobii_field_of_use_t.TOBII_FIELD_OF_USE_INTERACTIVE, out device) 
+                                    : Interop.tobii_device_create_ex(ApiContext, url, tobii_field_of_use_t.TOBII_FIELD_OF_USE_INTERACTIVE, license, licenseResults, out device);
+                if (result != tobii_error_t.TOBII_ERROR_NO_ERROR)
                 {
                     // A handle that was partly created on failure is destroyed here, so a failed
                     // create leaves nothing for the caller to free.
@@ -50,7 +50,7 @@ namespace Tobii.StreamEngine.Net
                 // enumeration is turned into one with an internal-error code, so callers only need
                 // to catch that one type.
                 var result = Interop.tobii_enumerate_local_device_urls(ApiContext, out deviceList);
-                if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR)
+                if (result != tobii_error_t.TOBII_ERROR_NO_ERROR)
                 {
                     throw new TobiiApiException(result);
                 }
@@ -62,7 +62,7 @@ namespace Tobii.StreamEngine.Net
             }
             catch (Exception)
             {
-                throw new TobiiApiException(Interop.tobii_error_t.TOBII_ERROR_INTERNAL);
+                throw new TobiiApiException(tobii_error_t.TOBII_ERROR_INTERNAL);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Tobii.StreamEngine.Net
             try
             {
                 var result = Interop.tobii_enumerate_local_device_urls_ex(ApiContext, out deviceList, deviceGenerations);
-                if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR)
+                if (result != tobii_error_t.TOBII_ERROR_NO_ERROR)
                 {
                     throw new TobiiApiException(result);
                 }
@@ -88,7 +88,7 @@ namespace Tobii.StreamEngine.Net
             }
             catch (Exception)
             {
-                throw new TobiiApiException(Interop.tobii_error_t.TOBII_ERROR_INTERNAL);
+                throw new TobiiApiException(tobii_error_t.TOBII_ERROR_INTERNAL);
             }
         }
 
@@ -97,13 +97,13 @@ namespace Tobii.StreamEngine.Net
         /// old one. The log callback is passed straight to native code and must stay reachable
         /// while the context exists.
         /// </summary>
-        public static void Init(Interop.tobii_custom_log_t log = null)
+        public static void Init(tobii_custom_log_t log = null)
         {
             IntPtr apiContext;
             lock (EyeTrackerFactoryLock)
             {
                 var result = Interop.tobii_api_create(out apiContext, log);
-                if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR)
+                if (result != tobii_error_t.TOBII_ERROR_NO_ERROR)
                 {
                     throw new TobiiApiException(result);
                 }
@@ -121,7 +121,7 @@ namespace Tobii.StreamEngine.Net
                 var result = Interop.tobii_api_destroy(ApiContext);
                 ApiContext = IntPtr.Zero;
 
-                if (result != Interop.tobii_error_t.TOBII_ERROR_NO_ERROR)
+                if (result != tobii_error_t.TOBII_ERROR_NO_ERROR)
                 {
                     throw new TobiiApiException(result);
                 }

@@ -9,17 +9,17 @@ namespace Tobii.StreamEngine.Net
     public interface IEyeTracker
     {
         IntPtr Context { get; }
-        event Interop.tobii_notifications_callback_t Notification;
-        event Interop.tobii_gaze_data_callback_t GazeData;
-        event Interop.tobii_gaze_origin_callback_t GazeOrigin;
-        event Interop.tobii_eye_position_normalized_callback_t EyePositionNormalized;
-        event Interop.tobii_gaze_point_callback_t GazePoint;
-        event Interop.tobii_user_presence_callback_t UserPresence;
-        event Interop.tobii_head_pose_callback_t HeadPose;
-        event Interop.tobii_user_position_guide_callback_t UserPositionGuide;
+        event tobii_notifications_callback_t Notification;
+        event tobii_gaze_data_callback_t GazeData;
+        event tobii_gaze_origin_callback_t GazeOrigin;
+        event tobii_eye_position_normalized_callback_t EyePositionNormalized;
+        event tobii_gaze_point_callback_t GazePoint;
+        event tobii_user_presence_callback_t UserPresence;
+        event tobii_head_pose_callback_t HeadPose;
+        event tobii_user_position_guide_callback_t UserPositionGuide;
         void Dispose();
-        Interop.tobii_device_info_t GetDeviceInfo();
-        Interop.tobii_error_t ProcessCallbacks();
+        tobii_device_info_t GetDeviceInfo();
+        tobii_error_t ProcessCallbacks();
         void StartProcessingCallbacks();
         void StopProcessingCallbacks();
     }

@@ -8,9 +8,9 @@ namespace Tobii.StreamEngine.Net
     /// </summary>
     public class TobiiApiException : Exception
     {
-        public Interop.tobii_error_t ResultCode { get; }
+        public tobii_error_t ResultCode { get; }
 
-        public TobiiApiException(Interop.tobii_error_t resultCode) : base(Interop.tobii_error_message(resultCode))
+        public TobiiApiException(tobii_error_t resultCode) : base(Interop.tobii_error_message(resultCode))
         {
             ResultCode = resultCode;
         }
