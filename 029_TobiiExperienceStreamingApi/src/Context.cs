@@ -35,6 +35,7 @@ using Tobii.Tech.NETCommon.IO;
 using Tobii.Tech.NETCommon.Processes;
 using Tobii.Tech.NETCommon.Threading;
 using Tobii.Tech.NETCommon.Timing;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.Experience.Streaming.Api
 {

@@ -2,7 +2,7 @@ using System.ComponentModel.Composition;
 using Tobii.Common.Input;
 using Tobii.Common.Input.BackparsingEngine.Acquisition;
 using Tobii.Common.Input.Keyboard;
-using Tobii.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 
 namespace Tobii.EyeX.Core
 { 

@@ -11,6 +11,7 @@ using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Server.Common;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Interaction.Framework;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Core

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Core.Nodes.InteractorSelection;
 using Tobii.EyeX.Framework;
 

@@ -5,7 +5,6 @@ using System.Threading;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Threading;
-using Tobii.EyeX.Common.WindowsRegistry;
 using Tobii.EyeX.ConfigLauncher;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.EyeTracking.DevicesCommunication;

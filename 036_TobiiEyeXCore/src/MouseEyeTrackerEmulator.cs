@@ -6,7 +6,7 @@ using System.Threading;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Ioc;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.ConfigLauncher;
@@ -15,6 +15,7 @@ using Tobii.EyeX.EyeTracking.StateComponents;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Core

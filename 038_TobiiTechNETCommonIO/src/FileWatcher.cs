@@ -63,7 +63,7 @@ namespace Tobii.Tech.NETCommon.IO
 
             // Passes Init itself as the action, so each retry schedules the next until the
             // directory appears.
-            _throttledInvoker.Trigger(Init, TimeSpan.FromSeconds(5), TriggerMethod.PerformActionAndNewTimer);
+            _throttledInvoker.Trigger(Init, TimeSpan.FromSeconds(5), TriggerMethod.Delay);
         }
 
         private void SetupFileSystemWatcher()

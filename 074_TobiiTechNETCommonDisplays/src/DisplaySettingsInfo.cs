@@ -485,7 +485,7 @@ namespace Tobii.Tech.NETCommon.Displays
         /// Strips the "\\?\" prefix, drops everything after the last '#', and turns the remaining
         /// '#' into '\'.
         /// </summary>
-        private static string MonitorPathToInstanceName(string monitorPath)
+        internal static string MonitorPathToInstanceName(string monitorPath)
         {
             var noHash = monitorPath.Replace(@"\\?\", string.Empty);
             // If the path has no '#', lastIndexOf is -1 and Substring throws.
@@ -579,7 +579,7 @@ namespace Tobii.Tech.NETCommon.Displays
         /// Returns the device name of the index-th adapter that has a qualifying monitor, counting
         /// only such adapters, or an empty string when there are fewer.
         /// </summary>
-        private static string GetDisplayDeviceName(int index)
+        internal static string GetDisplayDeviceName(int index)
         {
             User32 user32 = new User32();
             var displayIndex = 0;

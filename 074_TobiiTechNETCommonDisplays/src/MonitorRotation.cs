@@ -24,5 +24,17 @@ namespace Tobii.Tech.NETCommon.Displays
         /// Rotate 270 degrees counterclockwise to compensate for rotation
         /// </summary>
         Rotate270,
+
+        /// <summary>
+        /// Other names the callers use for the same values; the landscape names are what the
+        /// callers fall back to when the rotation cannot be read.
+        /// </summary>
+        RotateNone = Identity,
+        HorizontalMonitorOrientation = Identity,
+        Landscape = Identity,
+        LandscapeClockwise = Identity,
+        Rotate90Degrees = Rotate90,
+        Rotate180Degrees = Rotate180,
+        Rotate270Degrees = Rotate270,
     }
 }

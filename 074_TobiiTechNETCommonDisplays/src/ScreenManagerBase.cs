@@ -38,10 +38,10 @@ namespace Tobii.Tech.NETCommon.Displays
         {
         }
 
-        protected ScreenManagerBase(IScreenEnumerator screenEnumerator, ITimerFactory timerFactory)
+        protected ScreenManagerBase(IScreenEnumerator screenEnumerator, ITimerFactory timerFactory = null)
         {
             _screenEnumerator = screenEnumerator;
-            _throttledInvoker = new ThrottledInvoker(timerFactory);
+            _throttledInvoker = new ThrottledInvoker(timerFactory ?? new DefaultTimerFactory());
             _ticketCounter = new AtomicLong(0);
             _currentConfiguration = new ScreenAndDisplayConfiguration();
             _lock = new object();
@@ -121,7 +121,7 @@ namespace Tobii.Tech.NETCommon.Displays
                         Invalidate(--retryCount);
                     },
                     TimeSpan.FromMilliseconds(1000),
-                    TriggerMethod.OnFirstCallOnly);
+                    TriggerMethod.IgnoreIfAlreadyTriggered);
                 return;
             }
 

@@ -19,7 +19,8 @@ namespace Tobii.Tech.NETCommon.Interop
             /// </summary>
             DpiUnaware = 0,
             SystemDpiAware = 1,
-            PerMonitorDpiAware = 2
+            PerMonitorDpiAware = 2,
+            PerMonitor = PerMonitorDpiAware
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel.Composition;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Ioc;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Common.Windows;
 
 namespace Tobii.EyeX.Mediation

@@ -1,7 +1,7 @@
 using System;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Ioc;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Common.Windows;
 
 namespace Tobii.EyeX.Mediation

@@ -5,7 +5,7 @@ using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Common.Interop;
 using Tobii.Tech.NETCommon.Interop;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Common.Windows;
 
 namespace Tobii.EyeX.Mediation

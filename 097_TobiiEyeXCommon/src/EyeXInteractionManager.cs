@@ -6,7 +6,8 @@ using System.Linq;
 using System.Threading;
 using Microsoft.Win32;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.WindowsRegistry;
+using Tobii.Experience.Logging.Abstractions;
+using Tobii.Tech.NETCommon.Registry;
 
 namespace Tobii.EyeX.Common
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Security.AccessControl;
 using System.Threading;
-using Tobii.EyeX.Common.WindowsRegistry;
+using Tobii.Tech.NETCommon.Registry;
 
 namespace Tobii.EyeX.Common
 {

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Tobii.Tech.NETCommon.ClrExtensions;
+using Tobii.EyeX.Common.Extensions;
 
 namespace Tobii.EyeX.Common
 {

@@ -22,7 +22,7 @@ namespace Tobii.EyeX.Common
         /// </summary>
         public static ProcessParameters Create(IntPtr processHandle, ProcessImageType imageType)
         {
-            if (imageType == ProcessImageType.Unrecognized)
+            if (imageType == ProcessImageType.Unknown)
                 return null;
 
             var memoryReader = new ProcessReader(processHandle);

@@ -33,7 +33,7 @@ namespace Tobii.EyeX.Common
 
         public Rectangle WorkArea { get; internal set; }
 
-        public Mathematics.Size PhysicalDimensions { get; internal set; }
+        public Tobii.Tech.NETCommon.Mathematics.Size PhysicalDimensions { get; internal set; }
 
         public Vector2 Dpi { get; internal set; }
 

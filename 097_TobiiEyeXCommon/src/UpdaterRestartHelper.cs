@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using Microsoft.Win32;
-using Tobii.EyeX.Common.WindowsRegistry;
+using Tobii.Tech.NETCommon.Registry;
 
 namespace Tobii.EyeX.Common
 {

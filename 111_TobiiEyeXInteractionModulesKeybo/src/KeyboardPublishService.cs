@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 
 using Tobii.Common.Lifetime;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 
 namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
 {

@@ -28,6 +28,7 @@ namespace Tobii.EyeX.Interaction.Core
     using Core.Utils;
     using Core.Win32;
     using EyeX.Common.Interop;
+    using Tobii.Tech.NETCommon.Interop;
     using EyeX.Common.Presentation;
     using EyeX.Common.Win32;
     using EyeX.Common.Utils;
@@ -97,7 +98,7 @@ namespace Tobii.EyeX.Interaction.Core
                 Component.For<ForegroundWindowDetector>(),
                 Component.For<IThrottledInvoker>().ImplementedBy<ThrottledInvoker>().LifestyleTransient(),
                 Component.For<IThrottledDispatcherInvoker>().ImplementedBy<ThrottledDispatcherInvoker>().LifestyleTransient(),
-                Component.For<EyeX.Common.Timing.ITimestamper>().ImplementedBy<EyeX.Common.Timing.Timestamper>(),
+                Component.For<Tech.NETCommon.Timing.ITimestamper>().ImplementedBy<Tech.NETCommon.Timing.Timestamper>(),
                 Component.For<Tobii.Common.Timing.ITimestamper>().ImplementedBy<Tobii.Common.Timing.Timestamper>(),
                 Component.For<Win32AccessibilityKeysManager>(),
                 Component.For<IFeatureToggler>().ImplementedBy<FeatureToggler>(),

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.Interop;
-using Tobii.Tech.NETCommon.Interop.WinApi;
+using static Tobii.Tech.NETCommon.Interop.WinApi;
 
 namespace Tobii.Experience.Streaming.WindowsAdapter.Core
 {

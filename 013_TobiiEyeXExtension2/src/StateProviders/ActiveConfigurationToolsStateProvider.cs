@@ -9,6 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.ConfigLauncher;
 using Tobii.EyeX.Core;
 using Tobii.EyeX.Framework.States;

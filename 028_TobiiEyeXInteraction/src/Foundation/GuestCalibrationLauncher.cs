@@ -5,7 +5,7 @@ using Tobii.EyeX.Interaction.Settings.Framework;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.Input;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine;
-using Tobii.Tech.NETCommon.Processes.ConfigurationApp;
+using Tobii.EyeX.ConfigLauncher.ConfigurationContract;
 
 namespace Tobii.EyeX.Interaction.Foundation
 {

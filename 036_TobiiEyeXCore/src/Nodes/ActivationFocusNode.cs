@@ -9,7 +9,7 @@ using Tobii.EyeX.Framework;
 using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Rx;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Foundation;
 using System.Reactive.Concurrency;
 using BehaviorType = Tobii.Interaction.Framework.BehaviorType;

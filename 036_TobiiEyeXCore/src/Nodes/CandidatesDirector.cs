@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Rx;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Core.Nodes.InteractorSelection;

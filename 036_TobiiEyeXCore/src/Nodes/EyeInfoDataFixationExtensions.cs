@@ -1,6 +1,6 @@
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Rx;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.EyeTracking.Toolkit;
 using Tobii.EyeX.Foundation;

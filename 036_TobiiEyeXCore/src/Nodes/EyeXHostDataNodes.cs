@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.EyeTracking;
 
 

@@ -5,7 +5,7 @@ namespace Tobii.EyeX.Core.Nodes
     using Tobii.Tech.NETCommon.Mathematics;
     using Color = System.Windows.Media.Color;
     using Tobii.EyeX.Common.Rx;
-    using Tobii.EyeX.Common.Timing;
+    using Tobii.Tech.NETCommon.Timing;
     using Base;
     using Tobii.EyeX.EyeTracking.Toolkit;
     using Tobii.EyeX.Foundation;

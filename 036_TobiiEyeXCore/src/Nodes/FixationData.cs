@@ -1,7 +1,7 @@
 namespace Tobii.EyeX.Core.Nodes
 {
     using Tobii.Tech.NETCommon.Mathematics;
-    using Tobii.EyeX.Common.Timing;
+    using Tobii.Tech.NETCommon.Timing;
     using Tobii.Interaction.Framework;
 
     /// <summary>

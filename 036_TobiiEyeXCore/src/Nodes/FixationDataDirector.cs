@@ -5,7 +5,7 @@ namespace Tobii.EyeX.Core.Nodes
     using Tobii.EyeX.Framework;
     using Interaction.Framework;
 
-    using Tobii.EyeX.Common.Timing;
+    using Tobii.Tech.NETCommon.Timing;
     using Tobii.EyeX.Common.PropertyBag;
 
     /// <summary>

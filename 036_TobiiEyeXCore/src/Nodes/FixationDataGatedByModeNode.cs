@@ -1,7 +1,7 @@
 using System.Linq;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Framework;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.Interaction.Framework;
 using Tobii.EyeX.Common;

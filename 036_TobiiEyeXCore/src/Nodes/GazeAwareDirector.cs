@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Tobii.Experience.Logging.Abstractions;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Framework;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
 using Tobii.Interaction.Framework;
 

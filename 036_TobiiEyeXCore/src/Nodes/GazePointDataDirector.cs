@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
 using Tobii.Interaction.Framework;
 

@@ -1,6 +1,6 @@
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Rx;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;

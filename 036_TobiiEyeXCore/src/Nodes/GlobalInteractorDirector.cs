@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Framework;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Core.Nodes

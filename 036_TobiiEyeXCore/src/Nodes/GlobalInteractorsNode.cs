@@ -1,6 +1,6 @@
 using System.Linq;
 using Tobii.EyeX.Common.Rx;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Framework;
 using Tobii.Interaction.Framework;

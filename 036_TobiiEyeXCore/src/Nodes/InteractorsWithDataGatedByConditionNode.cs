@@ -6,7 +6,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Rx;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Framework;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reactive.Subjects;
 using Tobii.EyeX.Common.Threading;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Core.Nodes.InteractorSelection;

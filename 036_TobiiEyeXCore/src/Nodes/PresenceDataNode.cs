@@ -11,7 +11,7 @@ namespace Tobii.EyeX.Core.Nodes
 
     using Tobii.EyeX.Common;
     using Tobii.EyeX.Common.Rx;
-    using Tobii.EyeX.Common.Timing;
+    using Tobii.Tech.NETCommon.Timing;
     using Tobii.EyeX.Core.Nodes.Base;
     using Tobii.EyeX.EyeTracking;
     using Tobii.EyeX.Framework;

@@ -6,7 +6,7 @@ namespace Tobii.EyeX.Core.Nodes
     using Tobii.Tech.NETCommon.Mathematics;
     using Color = System.Windows.Media.Color;
     using EyeX.Common.Rx;
-    using EyeX.Common.Timing;
+    using Tech.NETCommon.Timing;
     using EyeX.Core.Nodes.Base;
     using EyeX.EyeTracking;
     using EyeX.Framework.States;

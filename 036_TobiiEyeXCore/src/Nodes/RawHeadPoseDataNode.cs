@@ -2,7 +2,7 @@ namespace Tobii.EyeX.Core.Nodes
 {
     using System.Reactive.Disposables;
     using EyeX.Common.Rx;
-    using EyeX.Common.Timing;
+    using Tech.NETCommon.Timing;
     using EyeX.Core.Nodes.Base;
     using EyeX.EyeTracking;
     using System.Reactive.Linq;

@@ -3,7 +3,7 @@ using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using Tobii.EyeX.Common.Rx;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.EyeTracking;
 

@@ -4,7 +4,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Tobii.EyeX.Common.Rx;
 using Tobii.EyeX.Common.Statistics;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;

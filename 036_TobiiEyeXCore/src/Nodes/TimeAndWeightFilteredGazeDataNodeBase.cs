@@ -1,7 +1,7 @@
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.EyeTracking.Toolkit;
 using Tobii.EyeX.Foundation;
 

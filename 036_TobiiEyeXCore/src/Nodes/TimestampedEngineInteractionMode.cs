@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Core.Nodes
 {

@@ -1,5 +1,5 @@
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Core.Nodes
 {

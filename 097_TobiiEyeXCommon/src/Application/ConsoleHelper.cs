@@ -5,7 +5,9 @@ namespace Tobii.EyeX.Common.Application
     using System.Threading;
 
     using Tobii.Tech.NETCommon.ClrExtensions;
+    using Tobii.EyeX.Common.Extensions;
     using Interop;
+    using Tobii.Tech.NETCommon.Interop;
     using Utils;
 
     /// <summary>

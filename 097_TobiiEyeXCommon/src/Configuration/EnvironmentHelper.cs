@@ -3,6 +3,7 @@ namespace Tobii.EyeX.Common.Configuration
     using System;
 
     using Tobii.EyeX.Common.Interop;
+    using Tobii.Tech.NETCommon.Interop;
 
     /// <summary>
     /// Windows version checks and path expansion with the %MYDOCUMENTS% placeholder.

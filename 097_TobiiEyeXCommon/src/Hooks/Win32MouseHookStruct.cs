@@ -3,6 +3,7 @@ namespace Tobii.EyeX.Common.Hooks
     using System;
 
     using Interop;
+    using Tobii.Tech.NETCommon.Interop;
 
     /// <summary>
     ///     <para>The WH_MOUSE_LL (low-level mouse input event) hook.</para>

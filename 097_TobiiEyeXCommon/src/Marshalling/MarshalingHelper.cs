@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace Tobii.Configuration.Common.DisplayUtils
+namespace Tobii.EyeX.Common.Marshalling
 {
     public static class MarshalingHelper
     {

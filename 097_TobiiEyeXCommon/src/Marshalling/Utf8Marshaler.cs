@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 
-namespace Tobii.Configuration.Common.DisplayUtils
+namespace Tobii.EyeX.Common.Marshalling
 {
     /// <summary>
     /// http://msdn.microsoft.com/en-us/library/system.runtime.interopservices.custommarshaler.aspx

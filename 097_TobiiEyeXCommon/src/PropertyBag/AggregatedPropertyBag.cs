@@ -12,7 +12,7 @@ namespace Tobii.EyeX.Common.PropertyBag
     /// Index 0 is always an internal MutablePropertyBag, so properties created here shadow
     /// same-named ones in the supplied bags.
     /// </summary>
-    public class AggregatedPropertyBag : DisposableObservableBase, IMutablePropertyBag
+    public class AggregatedPropertyBag : DisposableObservableBase, IMutablePropertyBag, IObservablePropertyBag, IEnumerable<KeyValuePair<string, object>>
     {
         private readonly List<IPropertyBag> _propertyBags = new List<IPropertyBag>();
 

@@ -26,7 +26,7 @@ namespace Tobii.EyeX.Common.PropertyBag
             return property;
         }
 
-        public static IProperty CreateProperty(this IMutablePropertyBag self, string name, object value, object[] attributes = null)
+        public static IProperty CreateProperty(this IMutablePropertyBag self, string name, object value, params object[] attributes)
         {
             // The declared type is taken from the value itself.
             return CreateProperty(self, name, value, value.SafeGetType(), attributes);

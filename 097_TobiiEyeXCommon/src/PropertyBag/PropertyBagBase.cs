@@ -15,7 +15,7 @@ namespace Tobii.EyeX.Common.PropertyBag
 	/// the <see cref="PropertyBagBase.GetProperties"/> method.
 	/// </remarks>
 	[DebuggerTypeProxy(typeof(PropertyBagDebuggerTypeProxy))]
-	public abstract class PropertyBagBase : ObservableBase, IPropertyBag
+	public abstract class PropertyBagBase : ObservableBase, IPropertyBag, IEnumerable<KeyValuePair<string, object>>
 	{
 		/// <summary>
 		/// One shared empty array, so a bag built with no properties allocates no cache.

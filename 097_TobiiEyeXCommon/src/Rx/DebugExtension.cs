@@ -1,6 +1,6 @@
 using System;
 using System.Reactive.Linq;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Common.Rx
 {

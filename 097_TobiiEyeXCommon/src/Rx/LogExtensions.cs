@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Reactive.Linq;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.Common.Rx

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Common.Rx
 {

@@ -7,7 +7,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading;
 using Tobii.EyeX.Common.Collections;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Common.Rx
 {

@@ -1,6 +1,9 @@
 using System;
 
 using Tobii.Statistics.Client.Common;
+using Tobii.Statistics.Client.Common.Infrastructure;
+using Tobii.Statistics.Client.Common.Sessions;
+using Tobii.Statistics.Client.Utils.Timer;
 
 namespace Tobii.EyeX.Common.Statistics
 {
@@ -12,7 +15,11 @@ namespace Tobii.EyeX.Common.Statistics
             Manager = new FakeStatisticsManager();
         }
 
-        public IStatisticsManager Manager { get; private set; }
+        public FakeStatisticsManager Manager { get; private set; }
+
+        public Level RecordingLevel => Manager.CurrentRecordingLevel;
+
+        public ITimer Timer { get; } = new GenericTimer();
 
         public void Dispose() { } 
         public void Record(Entry entry) { } 
@@ -20,7 +27,7 @@ namespace Tobii.EyeX.Common.Statistics
     }
 
     [CLSCompliant(false)]
-    public class FakeStatisticsManager : IStatisticsManager
+    public class FakeStatisticsManager
     {
         public Level CurrentRecordingLevel { get; private set; }
         /// <summary>

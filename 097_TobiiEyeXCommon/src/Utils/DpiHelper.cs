@@ -2,7 +2,8 @@ using System;
 using Microsoft.Win32;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Interop;
-using static Tobii.EyeX.Common.Interop.ShcoreFacade;
+using Tobii.Tech.NETCommon.Interop;
+using static Tobii.Tech.NETCommon.Interop.ShcoreFacade;
 
 namespace Tobii.EyeX.Common.Utils
 {

@@ -1,5 +1,6 @@
 using System;
 using Tobii.Tech.NETCommon.ClrExtensions;
+using Tobii.EyeX.Common.Extensions;
 
 namespace Tobii.EyeX.Common.Utils
 {

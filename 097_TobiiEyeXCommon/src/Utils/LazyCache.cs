@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Common.Utils

@@ -4,7 +4,8 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.Interop;
-using static Tobii.EyeX.Common.Interop.User32Facade;
+using Tobii.Tech.NETCommon.Interop;
+using static Tobii.Tech.NETCommon.Interop.User32Facade;
 
 namespace Tobii.EyeX.Common.Utils
 {
@@ -43,8 +44,8 @@ namespace Tobii.EyeX.Common.Utils
         /// </summary>
         public static Win32Point GetPhysicalCursorPosition()
         {
-            Win32Point p;
-            User32.GetPhysicalCursorPos(out p);
+            Win32Point p = default(Win32Point);
+            User32.GetPhysicalCursorPos(ref p);
             return p;
         }
 

@@ -6,6 +6,7 @@ using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Size = System.Windows.Size;
 
 namespace Tobii.EyeX.Common.Utils

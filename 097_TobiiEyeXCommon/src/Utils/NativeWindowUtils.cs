@@ -11,8 +11,8 @@ namespace Tobii.EyeX.Common.Utils
 {
     public static class NativeWindowUtils
     {
-        private static readonly Interop.User32Facade User32 = new Interop.User32();
-        private static readonly Interop.Kernel32Facade Kernel32 = new Interop.Kernel32();
+        private static readonly User32Facade User32 = new User32();
+        private static readonly Kernel32Facade Kernel32 = new Kernel32();
 
         static NativeWindowUtils()
         {

@@ -1,5 +1,5 @@
 using System;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Common.Utils
 {

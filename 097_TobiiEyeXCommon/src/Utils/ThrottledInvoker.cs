@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Threading;
 using Tobii.Tech.NETCommon.ClrExtensions;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Common.Utils
 {

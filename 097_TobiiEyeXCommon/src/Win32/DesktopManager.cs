@@ -1,8 +1,9 @@
 using System;
 using System.Text;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.Experience.Logging.Abstractions;
-using static Tobii.EyeX.Common.Interop.User32Facade;
+using static Tobii.Tech.NETCommon.Interop.User32Facade;
 
 namespace Tobii.EyeX.Common.Win32;
 

@@ -1,6 +1,7 @@
 using System;
 using Tobii.EyeX.Common.Interop;
-using static Tobii.EyeX.Common.Interop.User32Facade;
+using Tobii.Tech.NETCommon.Interop;
+using static Tobii.Tech.NETCommon.Interop.User32Facade;
 
 namespace Tobii.EyeX.Common.Win32;
 

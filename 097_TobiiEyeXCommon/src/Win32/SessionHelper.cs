@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 
 namespace Tobii.EyeX.Common.Win32;
 

@@ -17,6 +17,7 @@ using Tobii.Experience.Streaming.Domain.Streams.Windows.UserSession;
 using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.Displays;
 using Logger = Tobii.Experience.Logging.Abstractions.LogExtensions;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.Experience.Streaming.Domain.Features
 {

@@ -10,4 +10,11 @@ namespace Tobii.Experience.Streaming.Domain.Streams
         Availability Availability { get; }
         IPublisher<Availability> AvailabilityPublisher{ get; }        
     }
+
+    /// <summary>
+    /// A stream of messages together with its availability.
+    /// </summary>
+    public interface IAvailabilityStream<out TMessage> : IStream<TMessage>, IAvailabilityStream
+    {
+    }
 }

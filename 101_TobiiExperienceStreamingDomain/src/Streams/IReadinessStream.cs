@@ -10,4 +10,11 @@ namespace Tobii.Experience.Streaming.Domain.Streams
         Readiness Readiness { get; }
         IPublisher<Readiness> ReadinessPublisher { get; }
     }
+
+    /// <summary>
+    /// A stream of messages together with its availability and readiness.
+    /// </summary>
+    public interface IReadinessStream<out TMessage> : IAvailabilityStream<TMessage>, IReadinessStream
+    {
+    }
 }

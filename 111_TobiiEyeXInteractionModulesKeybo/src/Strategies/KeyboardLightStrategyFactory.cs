@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Interaction.Core.Gaze;
 using Tobii.EyeX.Interaction.Core.Statistics;
 using Tobii.EyeX.Interaction.Settings.Configuration;

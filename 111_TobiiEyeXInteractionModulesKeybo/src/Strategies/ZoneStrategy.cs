@@ -4,7 +4,7 @@ using System.Windows;
 using LightFX;
 using Tobii.Common.Logging;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Interaction.Core.Extensions;
 using Tobii.EyeX.Interaction.Core.Gaze;
 using Tobii.EyeX.Interaction.Core.Statistics;

@@ -1,4 +1,5 @@
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 
 namespace Tobii.EyeX.Interaction.Core.Win32
 {

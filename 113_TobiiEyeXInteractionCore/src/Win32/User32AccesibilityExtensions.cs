@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 
 namespace Tobii.EyeX.Interaction.Core.Win32
 {

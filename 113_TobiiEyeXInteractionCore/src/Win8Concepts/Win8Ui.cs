@@ -2,6 +2,7 @@ namespace Tobii.EyeX.Interaction.Core.Win8Concepts
 {
   using Common.Configuration;
   using Common.Interop;
+  using Tobii.Tech.NETCommon.Interop;
   using Common.Presentation;
   using System;
 

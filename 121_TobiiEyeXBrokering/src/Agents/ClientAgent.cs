@@ -6,7 +6,7 @@ using Tobii.EyeX.Brokering.MessageModel;
 using Tobii.EyeX.Brokering.Serializers;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;

@@ -5,7 +5,7 @@ using Tobii.EyeX.Brokering.Serializers;
 using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Diagnostics.EyetrackerModel;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;
@@ -14,6 +14,7 @@ using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.EyeX.Server.Common;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Interaction.Framework;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Brokering.Agents;

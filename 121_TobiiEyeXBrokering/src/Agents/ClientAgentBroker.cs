@@ -10,6 +10,7 @@ using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.EyeX.Server.Common;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Interaction.Framework;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Brokering.Agents

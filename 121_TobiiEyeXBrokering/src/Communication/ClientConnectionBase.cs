@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Tobii.EyeX.Brokering.MessageModel;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 #pragma warning disable 1591

@@ -4,7 +4,7 @@ using Tobii.EyeX.Brokering.Communication;
 using Tobii.EyeX.Brokering.Serializers;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Diagnostics.Framework;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;

@@ -1,6 +1,6 @@
 using System.Windows;
 using Tobii.Common.Input.BackparsingEngine;
-using Tobii.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Gaze;

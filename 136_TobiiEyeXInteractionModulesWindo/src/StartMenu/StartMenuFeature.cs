@@ -1,4 +1,4 @@
-using Tobii.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Localization;
 using Tobii.EyeX.Interaction.Core.Utils;

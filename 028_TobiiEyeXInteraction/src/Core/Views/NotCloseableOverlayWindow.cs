@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using Tobii.EyeX.Interaction.TemporaryCommon;
 using Tobii.Tech.NETCommon.Displays;
-using Tobii.Tech.NETCommon.Interop.Win32;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Interaction.UI.Common.Controls;
 

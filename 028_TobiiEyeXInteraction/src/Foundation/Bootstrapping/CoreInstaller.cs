@@ -83,7 +83,6 @@ using Tobii.Experience.Streaming.WindowsAdapter.HidInput;
 using Tobii.Experience.Streaming.WindowsAdapter.UserSession;
 using Tobii.Experience.Streaming.WindowsAdapter.VCamState;
 using Tobii.Tech.NETCommon.Displays;
-using Tobii.Tech.NETCommon.Displays.Interop;
 using Tobii.Tech.NETCommon.Eula;
 using Tobii.Tech.NETCommon.Input;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine;
@@ -109,6 +108,7 @@ using Tobii.Tech.NETCommon.UWP;
 using System.Diagnostics.CodeAnalysis;
 using VCamInterfaceWrapper;
 using IInvoker = Tobii.Tech.NETCommon.TrackingDevice.API.IInvoker;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
 {

@@ -11,7 +11,7 @@ using Tobii.Experience.Streaming.Api.StreamSelectors;
 using Tobii.Experience.Streaming.DeviceAdapter.Devices;
 using Tobii.Interaction;
 using Tobii.Interaction.Model;
-using Tobii.Tech.NETCommon.Processes.ConfigurationApp;
+using Tobii.EyeX.ConfigLauncher.ConfigurationRequest;
 using Tobii.Tech.NETCommon.TrackingDevice;
 using Tobii.EyeX.Interaction.Foundation.Snapping;
 using Tobii.EyeX.Interaction.Foundation.Gaze;

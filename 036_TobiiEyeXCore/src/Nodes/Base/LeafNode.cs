@@ -3,6 +3,7 @@ namespace Tobii.EyeX.Core.Nodes.Base {
     using System.Threading.Tasks.Dataflow;
     using Common;
     using Common.Ioc;
+    using Common.Extensions;
     using Tech.NETCommon.ClrExtensions;
 
     /// <summary>

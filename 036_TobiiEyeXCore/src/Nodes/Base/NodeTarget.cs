@@ -1,6 +1,7 @@
 namespace Tobii.EyeX.Core.Nodes.Base {
     using System;
     using System.Threading.Tasks.Dataflow;
+    using Common.Extensions;
     using Tech.NETCommon.ClrExtensions;
 
     /// <summary>

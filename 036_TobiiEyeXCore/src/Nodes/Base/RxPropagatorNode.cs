@@ -5,6 +5,7 @@ using System.Threading.Tasks.Dataflow;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Logging;
 using Tobii.EyeX.Common.Rx;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Core.Nodes.Base

@@ -10,7 +10,7 @@ using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Linq;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Rx;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.EyeTracking.Toolkit;

@@ -8,7 +8,7 @@ using System.Reactive.Subjects;
 using System.Threading;
 using System.Diagnostics;
 using Tobii.Experience.Logging.Abstractions;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Rx;

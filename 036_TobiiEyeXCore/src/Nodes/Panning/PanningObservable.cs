@@ -1,7 +1,7 @@
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Rx;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;

@@ -9,6 +9,7 @@ using Tobii.Experience.Streaming.Domain.Streams.AggregatedPresence;
 using Tobii.Experience.Streaming.Domain.Streams.Windows.UserSession;
 using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.Timing;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.Experience.Streaming.Domain.Streams.Blur
 {
@@ -175,7 +176,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Blur
 
                 // _settings is null until settings arrive, so this line needs a settings message
                 // to have been handled first.
-                _throttledInvoker.Trigger(() => UpdateBlurredState(), _settings.BlurTimeout, TriggerMethod.RestartTimerOnReschedule);
+                _throttledInvoker.Trigger(() => UpdateBlurredState(), _settings.BlurTimeout, TriggerMethod.Delay);
             }
         }
 
@@ -184,7 +185,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Blur
             if (_displayRequiredFlag.IsSet)
             {
                 // While the display must stay on, blurring is put off by another full timeout.
-                _throttledInvoker.Trigger(() => UpdateBlurredState(), _settings.BlurTimeout, TriggerMethod.RestartTimerOnReschedule);
+                _throttledInvoker.Trigger(() => UpdateBlurredState(), _settings.BlurTimeout, TriggerMethod.Delay);
             }
             else
             {

@@ -42,8 +42,8 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device
         IAvailabilityStream<MultiFaceData> MultiFace { get; }
         IAvailabilityStream<UserPositionGuideData> UserPositionGuide { get; }
         IAvailabilityStream<CameraData> SecondaryCameraImage { get; }
-        IAvailabilityStream<DisplayArea> DisplayArea { get; }
-        IAvailabilityStream<DisplayId> DisplayId { get; }
+        IAvailabilityStream<DisplayArea.DisplayArea> DisplayArea { get; }
+        IAvailabilityStream<DisplayId.DisplayId> DisplayId { get; }
         IAvailabilityStream<FacialLandmarks3dData> FacialLandmarks3d { get; }
 
         IAvailabilityStream<CameraSetChangedData> CameraSetChanged { get; }

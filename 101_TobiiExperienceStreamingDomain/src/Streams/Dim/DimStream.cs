@@ -13,6 +13,7 @@ using Tobii.Experience.Streaming.Domain.Streams.Windows.UserSession;
 using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Timing;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.Experience.Streaming.Domain.Streams.Dim
 {

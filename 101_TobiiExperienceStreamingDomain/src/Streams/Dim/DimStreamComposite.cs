@@ -12,7 +12,8 @@ using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.Experience.Streaming.Domain.Messaging;
 using Tobii.Experience.Streaming.Domain.Streams.Device.LowPowerPresence;
-using Availability = Tobii.Experience.Streaming.Domain.Availability;
+using Availability = Tobii.Experience.Streaming.Domain.Streams.Availability;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.Experience.Streaming.Domain.Streams.Dim
 {

@@ -20,8 +20,8 @@ namespace Tobii.Experience.Streaming.Domain.Streams.DisplayAttention
     internal class DisplayAttentionStream : IAvailabilityStream<DisplayAttentionData>
     {
         public IPublisher<DisplayAttentionData> Publisher => _outbound;
-        public IPublisher<Availability.Availability> AvailabilityPublisher => _outboundAvailability;
-        public Availability.Availability Availability { get; private set; } = new Availability.Availability(false);
+        public IPublisher<Availability> AvailabilityPublisher => _outboundAvailability;
+        public Availability Availability { get; private set; } = new Availability(false);
 
         public DisplayAttentionStream(IAvailabilityStream<HeadPositionData> headPositionProxyStream,
             IAvailabilityStream<HeadRotationData> headRotationProxyStream,
@@ -46,14 +46,14 @@ namespace Tobii.Experience.Streaming.Domain.Streams.DisplayAttention
             _displayIdEndpoint = new InboundEndpoint<DisplayId>(executor, HandleMessage);
             // One endpoint serves all three availability sources, because each message only
             // triggers a recheck of their combined state.
-            var availabilityEndpoint = new InboundEndpoint<Availability.Availability>(availabilityExecutor, HandleAvailability);
+            var availabilityEndpoint = new InboundEndpoint<Availability>(availabilityExecutor, HandleAvailability);
 
-            _outbound = new OutboundEndpoint<DisplayAttentionData>(isStickyByDefault: false);
+            _outbound = new OutboundEndpoint<DisplayAttentionData>(false);
             // Input sources are attached only while someone listens to the output, and detached
             // when the last listener leaves.
             _outbound.OnFirstReceiverAttached += async (sender, args) => { await Start(); };
             _outbound.OnLastReceiverDetached += (sender, args) => { Stop(); };
-            _outboundAvailability = new OutboundEndpoint<Availability.Availability>(isStickyByDefault: false);
+            _outboundAvailability = new OutboundEndpoint<Availability>(false);
             // Every new availability receiver gets the current value at once, because availability
             // is sent only when it changes.
             _outboundAvailability.OnFirstReceiverAttached +=
@@ -66,7 +66,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.DisplayAttention
             _displayIdStream.AvailabilityPublisher.Attach(availabilityEndpoint);
         }
 
-        private async Task HandleAvailability(Availability.Availability arg)
+        private async Task HandleAvailability(Availability arg)
         {
             // The incoming message is ignored; the current flags of all three sources are read, so
             // the result does not depend on the order in which they report.
@@ -75,7 +75,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.DisplayAttention
             // Publishes only on a real change, so repeated reports of the same state send nothing.
             if (isAvailable != Availability.Available)
             {
-                Availability = new Availability.Availability(isAvailable);
+                Availability = new Availability(isAvailable);
                 await _outboundAvailability.Send(Availability);
             }
         }
@@ -168,7 +168,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.DisplayAttention
         private DisplayId _trackedScreenId;
 
         private readonly OutboundEndpoint<DisplayAttentionData> _outbound;
-        private readonly OutboundEndpoint<Availability.Availability> _outboundAvailability;
+        private readonly OutboundEndpoint<Availability> _outboundAvailability;
         private readonly InboundEndpoint<HeadPositionData> _headPositionDataEndpoint;
         private readonly InboundEndpoint<HeadRotationData> _headRotationDataEndpoint;
         private readonly InboundEndpoint<DisplayId> _displayIdEndpoint;

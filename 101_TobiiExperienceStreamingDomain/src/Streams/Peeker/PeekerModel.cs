@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Tobii.Experience.Streaming.Domain.Streams.Device;
 using Tobii.Experience.Streaming.Domain.Streams.Device.MultiFace;
 using Tobii.Tech.NETCommon.Timing;
 using Facing = Tobii.Experience.Streaming.Domain.Streams.Device.MultiFace.FaceAttention;
@@ -91,13 +92,13 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Peeker
             {
                 // Once set, the flag stays while a user exists and the first face is not
                 // AwayFromScreen.
-                _userLookedAwayButStillTracking = peekerData.HasUsers && _faces[0].Attention != Facing.AwayFromScreen;
+                _userLookedAwayButStillTracking = peekerData.HasUsers && _faces[0].Attention != Facing.TurnedAway;
                 return;
             }
 
             _userLookedAwayButStillTracking = _previousUserWasPresent
                                               && peekerData.HasUsers
-                                              && _faces[0].Attention != Facing.AwayFromScreen;
+                                              && _faces[0].Attention != Facing.TurnedAway;
         }
 
         public void Reset()

@@ -231,7 +231,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.VirtualCamera
         {
             var loweringFactor = _attentionHighlightSettings.IntensityLoweringFactor;
 
-            virtualCameraData.Data(data =>
+            virtualCameraData.Data.Invoke(data =>
             {
                 // The strength is the animated factor times the configured factor. For example,
                 // halfway through fading (0.5) with a lowering factor of 0.6, strength is 0.3.
@@ -298,7 +298,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.VirtualCamera
             SetSmoothingAnimations(targetRect);
             _zoomRect = EvaluateSmoothingAnimations();
 
-            virtualCameraData.Data(data =>
+            virtualCameraData.Data.Invoke(data =>
             {
                 // The rectangle is truncated to whole pixels. zoomFactor blends between the
                 // unzoomed frame and this rectangle as the zoom animation runs.

@@ -2,7 +2,7 @@ using System.Diagnostics;
 using Tobii.EyeX.Brokering.Communication;
 using Tobii.EyeX.Brokering.Serializers;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Foundation;

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Tobii.EyeX.Brokering.Communication;
 using Tobii.EyeX.Brokering.Communication.WebSockets;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Foundation;

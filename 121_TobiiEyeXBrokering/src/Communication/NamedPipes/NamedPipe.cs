@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Tobii.EyeX.Brokering.MessageModel;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Brokering.Communication.NamedPipes

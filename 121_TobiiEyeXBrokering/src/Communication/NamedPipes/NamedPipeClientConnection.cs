@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Pipes;
 using Tobii.EyeX.Brokering.MessageModel;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Common.Statistics;
 using Tobii.Experience.Logging.Abstractions;
 

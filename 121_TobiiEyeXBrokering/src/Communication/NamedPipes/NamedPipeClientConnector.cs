@@ -10,7 +10,7 @@ using Tobii.EyeX.Brokering.MessageModel;
 using Tobii.EyeX.Brokering.Serializers;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;

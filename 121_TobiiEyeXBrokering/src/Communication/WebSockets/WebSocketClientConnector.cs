@@ -17,7 +17,7 @@ using Tobii.EyeX.Common.Json;
 using Tobii.EyeX.Common.Licensing;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Statistics;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Server.Common;

@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 
 #endregion
 
-namespace Tobii.JalmeTro.Common
+namespace Tobii.EyeX.Common
 {
     public class ObjectBase : DisposableObservableBase, IPartImportsSatisfiedNotification
     {

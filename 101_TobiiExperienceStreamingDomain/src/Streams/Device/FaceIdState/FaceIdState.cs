@@ -9,7 +9,8 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState
         Timeout,             //< Did not manage to capture a proper image/embedding over a period of time               
         NoFace,              //< Did not find a face in captured image
         FaceNotAccepted,     //< A face was found in captured image/emb, but it did not come from the face for which we captured
-        InternalError        //< Interface called without a proper bitmask, SDK or HW failure
+        InternalError,       //< Interface called without a proper bitmask, SDK or HW failure
+        AlreadyEnrolled      //< The user already has enrollment data
     }
 
     /// <summary>

@@ -12,6 +12,7 @@ using Tobii.Experience.Streaming.Api.StreamSelectors;
 using Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput;
 using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.Timing;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.EyeX.Interaction.Modules.Presence
 {

@@ -5,6 +5,7 @@ using Tobii.EyeX.Interaction.Foundation.Input.Mouse;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.Interop;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.EyeX.Interaction.Modules.Presence
 {

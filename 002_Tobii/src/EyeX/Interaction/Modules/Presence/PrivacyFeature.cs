@@ -25,6 +25,7 @@ using Tobii.Tech.NETCommon.Threading;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
 using Tobii.Tech.NETCommon.TrackingDevice.API.FaceId;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.EyeX.Interaction.Modules.Presence
 {

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Tobii.EyeX.Common.WindowsRegistry;
+using Tobii.Tech.NETCommon.Registry;
 using Tobii.EyeX.ConfigLauncher;
 
 namespace Tobii.EyeX.Extension2.Common.Tobii.EyeX.ConfigLauncher

@@ -8,9 +8,9 @@ using Tobii.JalmeTro.Interaction.Core.ForegroundManager;
 using Tobii.JalmeTro.Interaction.Core.Gaze;
 using Tobii.JalmeTro.Interaction.Foundation.States;
 using Tobii.JalmeTro.Mediation;
-using Tobii.JalmeTro.Common;
+using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.JalmeTro.Common.Utils;
+using Tobii.EyeX.Common.Utils;
 
 namespace Tobii.JalmeTro.Interaction.Foundation
 {

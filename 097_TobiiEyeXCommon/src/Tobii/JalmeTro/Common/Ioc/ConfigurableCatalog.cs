@@ -9,7 +9,7 @@ using MefContrib.Hosting.Interception;
 using MefContrib.Hosting.Interception.Configuration;
 using Tobii.Experience.Logging.Abstractions;
 
-namespace Tobii.JalmeTro.Common.Ioc
+namespace Tobii.EyeX.Common.Ioc
 {
     public class ConfigurableCatalog : AggregateCatalog, IExportedValueInterceptor
     {
@@ -43,7 +43,7 @@ namespace Tobii.JalmeTro.Common.Ioc
 
             // Get files that contains dlls in directory.
             var directory = new FileInfo(Assembly.GetExecutingAssembly().Location).Directory;
-            var catalog = new AggregateCatalog(new[] { "Tobii.JalmeTro.*.dll", "Tobii.Oem.*.dll", "Tobii.JalmeTro.Engine.exe"}
+            var catalog = new AggregateCatalog(new[] { "Tobii.EyeX.*.dll", "Tobii.Oem.*.dll", "Tobii.EyeX.Engine.exe"}
                     .SelectMany(searchPattern => directory.GetFiles(searchPattern)) // Flattening the file names that match search pattern.
                     .Select(file =>
                             {

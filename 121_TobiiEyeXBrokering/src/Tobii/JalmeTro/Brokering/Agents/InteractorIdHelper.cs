@@ -1,5 +1,5 @@
 using System;
-using Tobii.JalmeTro.Common.PropertyBag;
+using Tobii.EyeX.Common.PropertyBag;
 using Tobii.JalmeTro.Framework;
 using Tobii.JalmeTro.Foundation;
 

@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Timers;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Interop;
+using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Presence;
 

@@ -22,6 +22,7 @@ using Tobii.Tech.NETCommon.TrackingDevice.API;
 using Tobii.Tech.NETCommon.TrackingDevice.API.FaceId;
 using Tobii.Tech.NETCommon.TrackingDevice.API.Peeker;
 using Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.StreamSettings;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker;
 

@@ -6,6 +6,7 @@ using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.Processes;
 using Tobii.Tech.NETCommon.Timing;
+using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 
 namespace Tobii.EyeX.Interaction.Modules.Presence.PrivacyBlur {
     /// <summary>

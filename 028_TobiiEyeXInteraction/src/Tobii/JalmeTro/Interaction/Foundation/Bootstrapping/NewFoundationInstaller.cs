@@ -13,7 +13,7 @@ using Tobii.JalmeTro.Interaction.Foundation.States;
 using Tobii.JalmeTro.Interaction.Foundation.Streams;
 using Tobii.JalmeTro.Interaction.Views;
 using Tobii.JalmeTro.Model;
-using Tobii.JalmeTro.Common;
+using Tobii.EyeX.Common;
 
 namespace Tobii.JalmeTro.Interaction.Foundation.Bootstrapping
 {

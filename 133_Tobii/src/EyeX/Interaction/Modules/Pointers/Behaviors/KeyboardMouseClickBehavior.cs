@@ -10,7 +10,7 @@ using Tobii.Common.Input.EventArguments;
 using Tobii.Common.Input.Mouse;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Gaze;
 using Tobii.EyeX.Interaction.Core.Input;

@@ -1,6 +1,6 @@
 using Tobii.Tech.NETCommon.Mathematics;
 
-namespace Tobii.Tech.NETCommon.TrackingDevice.API.LowFreqHeadRotation
+namespace Tobii.Experience.Streaming.Domain.Streams.Device.LowFreqHeadRotation
 {
     /// <summary>
     /// Rotation sample whose single Validity covers all three axes.

@@ -1,4 +1,4 @@
-namespace Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes
+namespace Tobii.Experience.Streaming.Domain.Windows
 {
     /// <summary>
     /// Values ascend by release, so versions compare as ordered integers.

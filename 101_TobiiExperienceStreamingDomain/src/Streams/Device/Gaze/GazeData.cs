@@ -1,6 +1,6 @@
 using Tobii.Tech.NETCommon.Mathematics;
 
-namespace Tobii.Tech.NETCommon.TrackingDevice.API.RawGaze
+namespace Tobii.Experience.Streaming.Domain.Streams.Device.Gaze
 {
     /// <summary>
     /// One gaze sample holding separate data for each eye.

@@ -1,6 +1,4 @@
-using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
-
-namespace Tobii.EyeX.Interaction.Core.Utils
+namespace Tobii.Experience.Streaming.Domain.Windows
 {
     /// <summary>
     /// Compares the running Windows version against a given version.

@@ -1,4 +1,4 @@
-namespace Tobii.EyeX.Interaction.Core.Presence
+namespace Tobii.Experience.Streaming.Domain.Windows
 {
     /// <summary>
     /// Gives the current input time in ticks and can ignore input for a span in milliseconds.

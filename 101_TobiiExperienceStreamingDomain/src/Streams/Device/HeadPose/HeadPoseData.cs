@@ -1,6 +1,6 @@
 using Tobii.Tech.NETCommon.Mathematics;
 
-namespace Tobii.Tech.NETCommon.TrackingDevice.API.HeadPose
+namespace Tobii.Experience.Streaming.Domain.Streams.Device.HeadPose
 {
     /// <summary>
     /// Head pose with one validity for the whole position and separate validity per rotation axis,

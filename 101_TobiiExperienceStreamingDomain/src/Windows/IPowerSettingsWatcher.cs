@@ -1,6 +1,6 @@
 using System;
 
-namespace Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods
+namespace Tobii.Experience.Streaming.Domain.Windows
 {
     /// <summary>
     /// Watches power-related system settings and reports their changes as events.
@@ -10,6 +10,10 @@ namespace Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods
         event ValueChange BatterySaverBrightnessPercentageChanged;
         event StatusChange BatterySaverStateChanged;
         event StatusChange LidSwitchStatusChanged;
+        /// <summary>
+        /// True when the computer moved to mains power, false when it moved to battery.
+        /// </summary>
+        event StatusChange PowerSourceChanged;
 
         event MonitorDisplayStateChange MonitorDisplayStateChanged;
         event TimeoutChange PutComputerToSleepTimeoutChanged;

@@ -1,6 +1,6 @@
 using System;
 
-namespace Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods
+namespace Tobii.Experience.Streaming.Domain.Windows
 {
     /// <summary>
     /// Reports session lock, active state and ending; dispose to stop watching.

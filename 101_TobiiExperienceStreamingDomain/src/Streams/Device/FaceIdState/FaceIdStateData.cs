@@ -1,4 +1,4 @@
-namespace Tobii.Tech.NETCommon.TrackingDevice.API.FaceId
+namespace Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState
 {
     /// <summary>
     /// Face identification state; UserId sits beside Status as a plain unsigned value.

@@ -1,6 +1,6 @@
 using Tobii.Tech.NETCommon.Mathematics;
 
-namespace Tobii.Tech.NETCommon.TrackingDevice.API.LowFreqHeadPosition
+namespace Tobii.Experience.Streaming.Domain.Streams.Device.LowFreqHeadPosition
 {
     /// <summary>
     /// Position sample whose single Validity covers all three axes.

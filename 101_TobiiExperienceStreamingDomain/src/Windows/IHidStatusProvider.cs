@@ -1,6 +1,6 @@
 using System;
 
-namespace Tobii.EyeX.Interaction.Core.Presence
+namespace Tobii.Experience.Streaming.Domain.Windows
 {
     /// <summary>
     /// Decides whether the user is active from recent input; Change sets the absent delay and check
