@@ -6,6 +6,7 @@ using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.Domain.Streams.Device.DisplayId;
 using Tobii.StreamEngine;
 using static Tobii.StreamEngine.PartnerInterop;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Registry.Driver;
 using Tobii.Tech.NETCommon.Timing;

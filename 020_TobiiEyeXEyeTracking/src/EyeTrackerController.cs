@@ -11,6 +11,7 @@ namespace Tobii.EyeX.EyeTracking
     using System.Linq;
 
     using Tobii.Experience.Logging.Abstractions;
+    using Tobii.EyeX.Common.Extensions;
     using Tobii.Tech.NETCommon.ClrExtensions;
 
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Statistics;
-using Tobii.EyeX.Common.WindowsRegistry;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Helpers;

@@ -21,6 +21,7 @@ namespace Tobii.EyeX.EyeTracking
     using Tobii.Interaction;
     using Tobii.Interaction.Framework;
     using Tobii.StreamEngine;
+    using Tobii.EyeX.Common.Extensions;
     using Tobii.Tech.NETCommon.ClrExtensions;
     using Tobii.Tech.NETCommon.Displays;
     using Tobii.Tech.NETCommon.Mathematics;

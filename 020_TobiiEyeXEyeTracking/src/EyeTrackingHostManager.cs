@@ -9,6 +9,7 @@ using Tobii.EyeX.Framework.States.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Timing;
 

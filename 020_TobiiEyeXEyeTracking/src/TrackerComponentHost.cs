@@ -13,6 +13,7 @@ using Tobii.EyeX.EyeTracking.StateComponents;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.EyeTracking

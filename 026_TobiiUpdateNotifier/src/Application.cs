@@ -256,6 +256,10 @@ namespace Tobii.UpdateNotifier
 
         public static EyeTrackingServerHelper EyeTrackingServerHelper { get; private set; }
 
+        public static QuavaRiaHelper QuavaRiaHelper { get; } = new QuavaRiaHelper();
+
+        public static Tobii.Cx.Popup.QuavaRia.Common.IQuavaRia QuavaRia => QuavaRiaHelper.QuavaRia;
+
         private void LoadEyeTrackingSdk()
         {
             // Marshals to the UI thread so the initialized flag and event subscription are touched

@@ -61,8 +61,8 @@ namespace Tobii.UpdateNotifier
         {
             try
             {
-                Log.Configure(_nameProvider.UpdateNotifierProductName);
-                Log.Info("Logging initialized.");
+                Tobii.Cx.Popup.Common.Logging.Log.Configure(_nameProvider.UpdateNotifierProductName);
+                Tobii.Cx.Popup.Common.Logging.Log.Info("Logging initialized.");
             }
             catch (Exception e)
             {

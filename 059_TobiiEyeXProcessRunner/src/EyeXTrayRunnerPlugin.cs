@@ -2,15 +2,18 @@ using System;
 using System.ComponentModel.Composition;
 using System.Text;
 using Microsoft.Win32;
-using Tobii.Common.Processes;
+using Tobii.Tech.NETCommon.Processes;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Application;
-using Tobii.EyeX.Common.WindowsRegistry;
+using Tobii.Tech.NETCommon.Registry;
 using Tobii.Service.Plugin.Interface;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 
 namespace Tobii.EyeX.ProcessRunner
 {
+	// Inside this namespace the bare name ProcessRunner would be the namespace itself.
+	using ProcessRunner = Tobii.Tech.NETCommon.Processes.ProcessRunner;
+
 	[Export(typeof(ITobiiServicePlugin))]
 	public class EyeXTrayRunnerPlugin : TobiiServicePlugin, ILogger
 	{
@@ -104,11 +107,26 @@ namespace Tobii.EyeX.ProcessRunner
 			SendLogErrorMessage(sb.ToString());
 		}
 
+		// The runner's ILogger takes the exception as an optional argument of each level.
+		void ILogger.LogDebug(string message, Exception e, Type logWrapperType) => LogDebug(message, logWrapperType);
+
+		void ILogger.LogInfo(string message, Exception e, Type logWrapperType) => LogInfo(message, logWrapperType);
+
+		void ILogger.LogWarning(string message, Exception e, Type logWrapperType) => LogWarning(message, logWrapperType);
+
+		void ILogger.LogError(string message, Exception e, Type logWrapperType)
+		{
+			if (e == null)
+				LogError(message, logWrapperType);
+			else
+				LogError(message, e, logWrapperType);
+		}
+
 		#endregion
 
 		bool IsEyeXInteractionEnabledFor(uint activeSessionId)
 		{
-			var setting = Registry.GetValue(EyeXInteractionConstants.CommonSettingsRoot, "InteractionEnabled", null) as string;
+			var setting = Registry.GetValue(RegistryKeys.CommonSettingsRoot, "InteractionEnabled", null) as string;
 			// A missing value counts as enabled; any string value other than "true"
 			// (case-insensitive) disables the tray. A non-string value reads as null, so it also
 			// counts as enabled.

@@ -1,6 +1,6 @@
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
 
 namespace Tobii.EyeX.Foundation

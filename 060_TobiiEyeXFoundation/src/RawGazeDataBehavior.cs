@@ -1,5 +1,5 @@
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Common.PropertyBag;

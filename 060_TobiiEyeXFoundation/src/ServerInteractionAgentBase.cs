@@ -1,6 +1,7 @@
 using System;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Framework;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Foundation

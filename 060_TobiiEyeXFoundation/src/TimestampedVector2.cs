@@ -1,6 +1,6 @@
 using System;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
 
 namespace Tobii.EyeX.Foundation

@@ -33,12 +33,12 @@ namespace Tobii.QuavaRia.Client
         /// <summary>
         /// Raw screen-projected data from the right eye, target coordinates are relative to the screen.
         /// </summary>
-        public Utilities.ReadOnlyDictionary<Point, ReadOnlyCollection<Point>> DataRightEye { get { return CalibrationResult.DataRightEye; } }
+        public ReadOnlyDictionary<Point, ReadOnlyCollection<Point>> DataRightEye { get { return CalibrationResult.DataRightEye; } }
 
         /// <summary>
         /// Raw screen-projected data from the left eye, target coordinates are relative to the screen.
         /// </summary>
-        public Utilities.ReadOnlyDictionary<Point, ReadOnlyCollection<Point>> DataLeftEye { get { return CalibrationResult.DataLeftEye; } }
+        public ReadOnlyDictionary<Point, ReadOnlyCollection<Point>> DataLeftEye { get { return CalibrationResult.DataLeftEye; } }
 
         /// <summary>
         /// Detected left/right eyes

@@ -55,14 +55,14 @@ namespace Tobii.QuavaRia.Client
             // no-op
         }
 
-        internal BlinkSettings(Settings.BlinkSettings serverType)
+        internal BlinkSettings(Common.Settings.BlinkSettings serverType)
         {
             SetValuesFromServerType(serverType);
         }
 
         public static BlinkSettings Default
         {
-            get { return new BlinkSettings(Settings.BlinkSettings.Default); }
+            get { return new BlinkSettings(Common.Settings.BlinkSettings.Default); }
         }
 
         /// <summary>
@@ -70,14 +70,14 @@ namespace Tobii.QuavaRia.Client
         /// </summary>
         public void SetDefaultValues()
         {
-            SetValuesFromServerType(Settings.BlinkSettings.Default);
+            SetValuesFromServerType(Common.Settings.BlinkSettings.Default);
         }
 
         /// <summary>
         /// Sets the values from server type.
         /// </summary>
         /// <param name="serverType">The server type.</param>
-        private void SetValuesFromServerType(Settings.BlinkSettings serverType)
+        private void SetValuesFromServerType(Common.Settings.BlinkSettings serverType)
         {
             _minBlinkDurationMs = serverType.MinBlinkDurationMs;
             _maxBlinkDurationMs = serverType.MaxBlinkDurationMs;
@@ -140,9 +140,9 @@ namespace Tobii.QuavaRia.Client
         /// Converts to server type.
         /// </summary>
         /// <returns>Server type</returns>
-        internal Settings.BlinkSettings ToServerType()
+        internal Common.Settings.BlinkSettings ToServerType()
         {
-            return new Settings.BlinkSettings
+            return new Common.Settings.BlinkSettings
             {
                 MaxBlinkDurationMs = MaxBlinkDurationMs,
                 MinBlinkDurationMs = MinBlinkDurationMs

@@ -3,7 +3,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
 using System.ComponentModel.Composition;
 using System.Reflection;
-using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.Service.Plugin.Interface;
 
 namespace Tobii.Service.Plugin

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Tobii.EyeX.Config.Internal;
-using Tobii.EyeX.Config.Internal.DataTypes;
+using static Tobii.EyeX.Config.Internal.DataTypes;
 
 namespace Tobii.EyeX.Config
 {

@@ -22,5 +22,19 @@ namespace Tobii.Tech.NETCommon.ClrExtensions {
         public static bool Remove<TKey, TValue>(this ConcurrentDictionary<TKey, TValue> self, TKey key) {
             return self.TryRemove(key, out _);
         }
+
+        /// <summary>
+        ///     Index of the first element that matches; -1 when none does.
+        /// </summary>
+        public static int IndexOfFirst<T>(this IEnumerable<T> self, Func<T, bool> predicate) {
+            var index = 0;
+            foreach (var item in self) {
+                if (predicate(item)) {
+                    return index;
+                }
+                index++;
+            }
+            return -1;
+        }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel.Composition;
 using System.Runtime.InteropServices;
 using Tobii.Service.Plugin.Interface;
-using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeXController.Wrapper
 {

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using Microsoft.Win32;
+using Tobii.Tech.NETCommon.Registry;
 
 namespace InstallerPackageRemovalTool
 {

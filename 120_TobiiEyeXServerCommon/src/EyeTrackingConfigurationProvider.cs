@@ -12,6 +12,7 @@ using Tobii.EyeX.Config;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Experience.Logging.Abstractions;
 using EyeTrackingConfigurationStatus = Tobii.Interaction.Framework.EyeTrackingConfigurationStatus;

@@ -12,6 +12,7 @@ using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Rx;
 using Tobii.EyeX.Framework.States;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Server.Common

@@ -1,7 +1,7 @@
 using System;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 
-namespace Tobii.Common.Processes
+namespace Tobii.Tech.NETCommon.Processes
 {
     /// <summary>
     /// Plain field bag; UserToken is passed as a raw handle.

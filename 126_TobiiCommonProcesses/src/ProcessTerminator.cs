@@ -2,12 +2,20 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Threading;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 
-namespace Tobii.Common.Processes
+namespace Tobii.Tech.NETCommon.Processes
 {
-    internal sealed  class ProcessTerminator
+    public sealed  class ProcessTerminator
     {
+        /// <summary>
+        /// Stop with the caller's log delegates in place of a logger.
+        /// </summary>
+        public static void StopAndWaitForShutdown(Process process, LogDelegate logInfo, LogDelegate logError, int millisecondsTimeout = 3000)
+        {
+            Stop(process, new LogDelegateLogger(logInfo, logError, logInfo), millisecondsTimeout);
+        }
+
         internal static void Stop(Process process, ILogger logger, int millisecondsTimeout = 3000)
         {
             try

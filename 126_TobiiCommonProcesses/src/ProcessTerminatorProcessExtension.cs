@@ -2,7 +2,7 @@ using System;
 using System.Security.AccessControl;
 using System.Threading;
 
-namespace Tobii.Common.Processes
+namespace Tobii.Tech.NETCommon.Processes
 {
     public sealed class ProcessTerminatorHelpers
     {

@@ -7,6 +7,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
     using EyeX.Framework.States;
 
     using Tobii.Experience.Logging.Abstractions;
+    using Tobii.EyeX.Common.Extensions;
     using Tobii.Tech.NETCommon.ClrExtensions;
 
     /// <summary>

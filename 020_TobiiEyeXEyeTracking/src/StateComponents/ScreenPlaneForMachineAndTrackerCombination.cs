@@ -8,6 +8,7 @@ using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.EyeX.Common.PropertyBag;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Experience.Logging.Abstractions;
 

@@ -11,6 +11,7 @@ using Tobii.EyeX.Config;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Framework.States.Helpers;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.EyeTracking.StateComponents

@@ -6,6 +6,7 @@ using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using System;
 using System.Collections.Generic;

@@ -2,6 +2,7 @@ using Tobii.Tech.NETCommon.Mathematics;
 using System.Collections.Concurrent;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using System.Collections.Generic;
 

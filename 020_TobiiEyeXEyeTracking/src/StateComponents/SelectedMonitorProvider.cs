@@ -7,6 +7,7 @@ using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.EyeTracking.StateComponents

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Marshalling;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.WindowsRegistry;
+using Tobii.Tech.NETCommon.Registry;
 using Tobii.EyeX.EyeTracking.DevicesCommunication;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;

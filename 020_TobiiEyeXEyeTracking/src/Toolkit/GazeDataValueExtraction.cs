@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Rx;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.EyeTracking;
 
 namespace Tobii.EyeX.EyeTracking.Toolkit

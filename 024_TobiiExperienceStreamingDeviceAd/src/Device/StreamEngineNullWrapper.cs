@@ -11,7 +11,6 @@ using Tobii.Experience.Streaming.Domain.Streams.Device.LowFreqHeadRotation;
 using Tobii.Experience.Streaming.Domain.Streams.Device.MultiFace;
 using Tobii.Experience.Streaming.Domain.Streams.Device.Presence;
 using Tobii.Experience.Streaming.Domain.Streams.Device.SecondaryCameraImage;
-using Tobii.Experience.Streaming.Domain.Streams.Device.UserPosition;
 using Tobii.Experience.Streaming.Domain.Streams.Device.UserPositionGuide;
 using Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence;
 using Tobii.Experience.Streaming.DeviceAdapter.Calibration;

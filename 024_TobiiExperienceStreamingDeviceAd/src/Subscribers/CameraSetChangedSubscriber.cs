@@ -1,3 +1,4 @@
+using System;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;
 using Tobii.Experience.Streaming.Domain.Device;
@@ -16,6 +17,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
         public CameraSetChangedSubscriber(IStreamEngineWrapper streamEngineWrapper)
         {
             _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Subscribe(Action<CameraSetChangedData> callback)
+        {
+            this.LogDebug("Starting camera set changed subscription");
+            _streamEngineWrapper.Internal.RemoteCamerasChangedSubscribe(() => callback?.Invoke(new CameraSetChangedData()));
         }
 
         public void Unsubscribe()

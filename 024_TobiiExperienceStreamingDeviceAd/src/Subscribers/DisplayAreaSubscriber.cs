@@ -1,3 +1,4 @@
+using System;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;
 using Tobii.Experience.Streaming.Domain.Device;
@@ -16,6 +17,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
         public DisplayAreaSubscriber(IStreamEngineWrapper streamEngineWrapper)
         {
             _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Subscribe(Action<DisplayArea> callback)
+        {
+            this.LogDebug("Starting display area subscription");
+            _streamEngineWrapper.DisplayAreaNotificationsSubscribe(data => callback?.Invoke(data));
         }
 
         public void Unsubscribe()

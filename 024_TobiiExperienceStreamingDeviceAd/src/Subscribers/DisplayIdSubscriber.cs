@@ -1,3 +1,4 @@
+using System;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;
 using Tobii.Experience.Streaming.Domain.Device;
@@ -15,6 +16,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
         public DisplayIdSubscriber(IStreamEngineWrapper streamEngineWrapper)
         {
             _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Subscribe(Action<DisplayId> callback)
+        {
+            this.LogDebug("Starting tracked display id subscription");
+            _streamEngineWrapper.DisplayIdSubscribe(data => callback?.Invoke(data));
         }
 
         public void Unsubscribe()

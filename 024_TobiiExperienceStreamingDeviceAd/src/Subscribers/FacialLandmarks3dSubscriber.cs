@@ -1,3 +1,4 @@
+using System;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;
 using Tobii.Experience.Streaming.Domain.Device;
@@ -15,6 +16,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
         public FacialLandmarks3dSubscriber(IStreamEngineWrapper streamEngineWrapper)
         {
             _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Subscribe(Action<FacialLandmarks3dData> callback)
+        {
+            this.LogDebug("Starting facial landmarks 3d subscription");
+            _streamEngineWrapper.Partner.FacialLandmark3dSubscribe(data => callback?.Invoke(data));
         }
 
         public void Unsubscribe()

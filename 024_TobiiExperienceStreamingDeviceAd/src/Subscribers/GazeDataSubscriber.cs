@@ -1,3 +1,4 @@
+using System;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;
 using Tobii.Experience.Streaming.Domain.Device;
@@ -15,6 +16,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
         public GazeDataSubscriber(IStreamEngineWrapper streamEngineWrapper)
         {
             _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Subscribe(Action<GazeData> callback)
+        {
+            this.LogDebug("Starting gaze data subscription");
+            _streamEngineWrapper.GazeDataSubscribe(data => callback?.Invoke(data));
         }
 
         public void Unsubscribe()

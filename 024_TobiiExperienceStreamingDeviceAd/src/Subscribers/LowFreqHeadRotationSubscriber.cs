@@ -1,3 +1,4 @@
+using System;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;
 using Tobii.Experience.Streaming.Domain.Device;
@@ -16,6 +17,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
         public LowFreqHeadRotationSubscriber(IStreamEngineWrapper streamEngineWrapper)
         {
             _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Subscribe(Action<LowFreqHeadRotationData> callback)
+        {
+            this.LogDebug("Starting low freq head rotation subscription");
+            _streamEngineWrapper.Experimental.LowFreqHeadRotationSubscribe(data => callback?.Invoke(data));
         }
 
         public void Unsubscribe()

@@ -1,3 +1,4 @@
+using System;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;
 using Tobii.Experience.Streaming.Domain.Device;
@@ -15,6 +16,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
         public MultiFaceSubscriber(IStreamEngineWrapper streamEngineWrapper)
         {
             _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Subscribe(Action<MultiFaceData> callback)
+        {
+            this.LogDebug("Starting low multi face subscription");
+            _streamEngineWrapper.Internal.MultiFaceSubscribe(data => callback?.Invoke(data));
         }
 
         public void Unsubscribe()

@@ -1,3 +1,4 @@
+using System;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;
 using Tobii.Experience.Streaming.Domain.Device;
@@ -16,6 +17,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
         public SecondaryCameraImageSubscriber(IStreamEngineWrapper streamEngineWrapper)
         {
             _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Subscribe(Action<CameraData> callback)
+        {
+            this.LogDebug("Starting second camera image subscription");
+            _streamEngineWrapper.Partner.SecondaryCameraImageSubscribe(data => callback?.Invoke(data));
         }
 
         public void Unsubscribe()

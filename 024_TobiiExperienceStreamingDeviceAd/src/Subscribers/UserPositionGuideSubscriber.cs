@@ -1,3 +1,4 @@
+using System;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;
 using Tobii.Experience.Streaming.Domain.Device;
@@ -16,6 +17,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Subscribers
         public UserPositionGuideSubscriber(IStreamEngineWrapper streamEngineWrapper)
         {
             _streamEngineWrapper = streamEngineWrapper;
+        }
+
+        public void Subscribe(Action<UserPositionGuideData> callback)
+        {
+            this.LogDebug("Starting user position guide subscription");
+            _streamEngineWrapper.UserPositionGuideSubscribe(data => callback?.Invoke(data));
         }
 
         public void Unsubscribe()

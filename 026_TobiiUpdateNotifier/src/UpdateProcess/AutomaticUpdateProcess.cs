@@ -17,8 +17,10 @@ using Tobii.Cx.Popup.Server.Data.DomainModel;
 using Tobii.Cx.Popup.Common;
 using Tobii.Cx.Popup.Common.Logging;
 using Tobii.Cx.Popup.Common.NameProviders;
+using Tobii.UpdateNotifier.Presentation;
 using Tobii.UpdateNotifier.Presentation.Dialogs;
 using Tobii.UpdateNotifier.Wrappers;
+using Version = System.Version;
 
 namespace Tobii.UpdateNotifier.UpdateProcess
 {

@@ -9,6 +9,7 @@ using Tobii.Cx.Popup.Common.ServiceBase;
 using Tobii.Cx.Popup.Common.ServiceBase.Contracts;
 using Tobii.Cx.Popup.Common.Utilities;
 using Tobii.Cx.Popup.Server.Data.DomainModel;
+using Version = System.Version;
 
 namespace Tobii.UpdateNotifier.Wrappers
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Framework
 {

@@ -1,5 +1,5 @@
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Framework
 {

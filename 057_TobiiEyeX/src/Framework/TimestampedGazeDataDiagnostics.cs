@@ -1,6 +1,6 @@
 using System;
 using Tobii.Interaction.Framework;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Framework
 {

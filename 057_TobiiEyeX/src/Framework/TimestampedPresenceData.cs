@@ -1,4 +1,4 @@
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.Interaction.Framework;
 
 namespace Tobii.EyeX.Framework

@@ -4,10 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.ServiceModel;
 using System.Windows;
-using Tobii.QuavaRia.Client.Errors;
 using Tobii.QuavaRia.Client.Interaction;
-using Tobii.QuavaRia.Client.Settings.Client;
-using Tobii.QuavaRia.Client.Settings.Server;
 using Tobii.QuavaRia.Client.Utilities;
 using Tobii.QuavaRia.Common;
 using Tobii.QuavaRia.Common.Data;
@@ -279,7 +276,7 @@ namespace Tobii.QuavaRia.Client.Services
 
 				if (_userProfileChangedEvent == null)
 				{
-					Subscribe(EyeControlServiceEventId.UserProfileChanged);
+					Subscribe(EyeControlServiceEventId.ProfileChanged);
 				}
 				_userProfileChangedEvent += value;
 			}
@@ -291,7 +288,7 @@ namespace Tobii.QuavaRia.Client.Services
 
 				if (_userProfileChangedEvent == null)
 				{
-					Unsubscribe(EyeControlServiceEventId.UserProfileChanged);
+					Unsubscribe(EyeControlServiceEventId.ProfileChanged);
 				}
 			}
 		}
@@ -379,7 +376,7 @@ namespace Tobii.QuavaRia.Client.Services
 
 				if (_calibrationMoveToNextPoint == null)
 				{
-					Subscribe(EyeControlServiceEventId.MoveToNextPoint);
+					Subscribe(EyeControlServiceEventId.CalibrationMoveToNextPoint);
 				}
 				_calibrationMoveToNextPoint += value;
 			}
@@ -391,7 +388,7 @@ namespace Tobii.QuavaRia.Client.Services
 
 				if (_calibrationMoveToNextPoint == null)
 				{
-					Unsubscribe(EyeControlServiceEventId.MoveToNextPoint);
+					Unsubscribe(EyeControlServiceEventId.CalibrationMoveToNextPoint);
 				}
 			}
 		}
@@ -404,7 +401,7 @@ namespace Tobii.QuavaRia.Client.Services
 
 				if (_calibrationCalculationStarted == null)
 				{
-					Subscribe(EyeControlServiceEventId.CalculatingCalibration);
+					Subscribe(EyeControlServiceEventId.CalibrationCalculationStarted);
 				}
 				_calibrationCalculationStarted += value;
 			}
@@ -416,7 +413,7 @@ namespace Tobii.QuavaRia.Client.Services
 
 				if (_calibrationCalculationStarted == null)
 				{
-					Unsubscribe(EyeControlServiceEventId.CalculatingCalibration);
+					Unsubscribe(EyeControlServiceEventId.CalibrationCalculationStarted);
 				}
 			}
 		}
@@ -1053,7 +1050,7 @@ namespace Tobii.QuavaRia.Client.Services
 				{
 					// Server settings are wrapped in the client settings type only when someone is
 					// listening.
-					var clientSettings = new Client.Settings.Client.ClientSettings(settings);
+					var clientSettings = new Client.ClientSettings(settings);
 					handler(this, new ClientSettingsChangedEventArgs(clientName, clientSettings));
 				}
 				_errorReportingService.LogDebug("TAM-1599: Leaving OnClientSettingsChanged");
@@ -1067,7 +1064,7 @@ namespace Tobii.QuavaRia.Client.Services
 				var handler = _serverSettingsChanged;
 				if (handler != null)
 				{
-					var serverSettings = new Client.Settings.Server.ServerSettings(settings);
+					var serverSettings = new Client.ServerSettings(settings);
 					handler(this, new ServerSettingsChangedEventArgs(serverSettings));
 				}
 			}));
@@ -1332,7 +1329,7 @@ namespace Tobii.QuavaRia.Client.Services
 				_errorReportingService.LogDebug("TAM-1599: Leaving OnCalibrationCalculationStarted");
 			}));
 		}
-		void IEyeTrackerServiceCallback.OnCalibrationFinished(CalibrationOperationOutcome outcome)
+		void IEyeTrackerServiceCallback.OnCalibrationFinished(Common.Data.CalibrationOperationOutcome outcome)
 		{
 			MainDispatcher.BeginInvoke((Action)(() =>
 			{
@@ -1346,7 +1343,7 @@ namespace Tobii.QuavaRia.Client.Services
 			}));
 		}
 
-		void IEyeTrackerServiceCallback.OnCalibrationChanged(CalibrationResult result)
+		void IEyeTrackerServiceCallback.OnCalibrationChanged(Common.Data.CalibrationResult result)
 		{
 			MainDispatcher.BeginInvoke((Action)(() =>
 			{

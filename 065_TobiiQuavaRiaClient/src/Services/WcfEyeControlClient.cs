@@ -5,11 +5,12 @@ using System.ServiceModel;
 using System.Windows;
 using Tobii.QuavaRia.Common.ServiceBase;
 using Tobii.QuavaRia.Common.ServiceContracts;
-using Tobii.QuavaRia.Common.Data;
-using Tobii.QuavaRia.Common.Settings;
 
 namespace Tobii.QuavaRia.Client.Services
 {
+    using Tobii.QuavaRia.Common.Data;
+    using Tobii.QuavaRia.Common.Settings;
+
     /// <summary>
     /// Forwards every IEyeControlService member to the WCF channel supplied by SubscriptionClient,
     /// rewrapping each transport failure as a QuavaRiaException so callers see one error type for any

@@ -30,7 +30,7 @@ namespace Tobii.Cx.Popup.Common.Utilities
             }
             catch (Exception ex)
             {
-                Log.Fatal("Failed to create application instance", ex);
+                Logging.Log.Fatal("Failed to create application instance", ex);
             }
 
             if (success)
@@ -50,14 +50,14 @@ namespace Tobii.Cx.Popup.Common.Utilities
             //If we have done the first startup we forward the arguments to the first instance instead
             if (_application != null)
             {
-                Log.Debug("Forwarding program arguments to the running instance");
+                Logging.Log.Debug("Forwarding program arguments to the running instance");
                 try
                 {
                     _application.ParseArguments(true, e.CommandLine.ToArray());
                 }
                 catch (Exception ex)
                 {
-                    Log.Error("Forwarding of program arguments failed", ex);
+                    Logging.Log.Error("Forwarding of program arguments failed", ex);
                 }
             }
         }

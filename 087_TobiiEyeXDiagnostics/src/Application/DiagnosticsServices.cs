@@ -9,6 +9,7 @@ using Tobii.EyeX.Framework;
 using Tobii.EyeX.Server.Common;
 using Tobii.Interaction.Client;
 using Tobii.Interaction.Framework;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Size = Tobii.Tech.NETCommon.Mathematics.Size;
 

@@ -24,7 +24,7 @@ namespace Tobii.EyeX.Config.Internal
 
 		public enum TetConfigLogType
 		{
-			Info,
+			Debug,
 			Warning,
 			Error
 		}

@@ -78,7 +78,7 @@ namespace Tobii.EyeX.Config.Internal
         ///          NULL or empty.
         ///          0 if user profile is valid.</returns>
         [DllImport(TetConfigDll, CallingConvention = CallingConvention.Cdecl, EntryPoint = "tet_config_validate_user_profile_name" , CharSet = CharSet.Unicode, BestFitMapping=false, ThrowOnUnmappableChar=true)]
-        public static extern uint tet_config_validate_user_profile_name(
+        public static extern DataTypes.TetConfigStatus tet_config_validate_user_profile_name(
             [MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "Tobii.EyeX.Common.Marshalling.Utf8Marshaler, Tobii.EyeX.Common")] string userProfile,
             System.IntPtr invalidCharacters);
 

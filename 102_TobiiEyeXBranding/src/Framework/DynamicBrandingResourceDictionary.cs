@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 
 namespace Tobii.EyeX.Branding.Framework
@@ -20,7 +21,7 @@ namespace Tobii.EyeX.Branding.Framework
         private static IReadOnlyList<ResourceDictionary> LoadResourceDictionaries()
         {
             var brandingManager = new BrandingManager(PreferredBrandingLocation);
-            return brandingManager.BrandingUi?.GetSkinResourceDictionaries();
+            return brandingManager.BrandingUi?.GetSkinResourceDictionaries()?.ToList();
         }
 
         /// <summary>

@@ -6,13 +6,14 @@ using System.Threading.Tasks;
 using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.Timing;
+using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Diagnostics.Framework;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.Interaction.Framework;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.World

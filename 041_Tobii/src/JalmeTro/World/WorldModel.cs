@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tobii.JalmeTro.Common;
+using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.JalmeTro.Common.PropertyBag;
+using Tobii.EyeX.Common.PropertyBag;
 using Tobii.JalmeTro.Foundation;
 using Tobii.JalmeTro.Framework;
 using Tobii.Interaction.Framework;

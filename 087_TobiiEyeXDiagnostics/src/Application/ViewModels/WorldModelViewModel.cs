@@ -17,6 +17,7 @@ using Tobii.EyeX.Common.Presentation;
 using Tobii.EyeX.Common.Presentation.Extensions;
 using Tobii.EyeX.Diagnostics.Framework;
 using Tobii.EyeX.Framework;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using BoundsType = Tobii.Interaction.Framework.BoundsType;
 

@@ -3,6 +3,7 @@ using System.Threading;
 using Tobii.Cx.Popup.Common.NameProviders;
 using Tobii.Cx.Popup.Common.SerialNumberProviders;
 using Tobii.UpdateNotifier;
+using Tobii.UpdateNotifier.EyeControl;
 
 namespace Tobii.ISeries.UpdateNotifier
 {
@@ -22,7 +23,8 @@ namespace Tobii.ISeries.UpdateNotifier
         var appContext = 
           new ApplicationSingleInstanceContext(new ISeriesNameProvider(),
                                                new ISeriesSerialNumberProvider(),
-                                               new SettingsProvider());
+                                               new SettingsProvider(),
+                                               new EyeTrackingServerHelper());
 
         appContext.Run(args);
       });

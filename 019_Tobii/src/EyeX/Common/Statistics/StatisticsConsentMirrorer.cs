@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 
-using Tobii.EyeX.Common.WindowsRegistry;
+using Tobii.Tech.NETCommon.Registry;
 using Tobii.Statistics.Client.Common;
 
 namespace Tobii.EyeX.Common.Statistics 

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Win32;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Logging.Abstractions.Statistics;
-using Tobii.EyeX.Common.WindowsRegistry;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.Tech.NETCommon.Registry;

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Win32;
 using Tobii.Experience.Logging.Abstractions;
-using Tobii.EyeX.Common.WindowsRegistry;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.Experience.Logging.Abstractions.Statistics;

@@ -2,10 +2,11 @@ using System;
 using System.Linq;
 using System.Text;
 using Tobii.Experience.Logging.Abstractions;
-using Tobii.JalmeTro.Common.Events;
-using Tobii.JalmeTro.Common.Statistics;
+using Tobii.EyeX.Common.Events;
+using Tobii.EyeX.Common.Statistics;
 using Tobii.JalmeTro.Config;
 using Tobii.JalmeTro.ConfigLauncher;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.JalmeTro.EyeTracking

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Framework.States.Helpers

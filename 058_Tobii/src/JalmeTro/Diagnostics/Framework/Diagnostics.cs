@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tobii.JalmeTro.Common;
-using Tobii.JalmeTro.Common.Extensions;
+using Tobii.EyeX.Common;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.JalmeTro.Common.PropertyBag;
+using Tobii.EyeX.Common.PropertyBag;
 using Tobii.JalmeTro.Framework;
 using Tobii.JalmeTro.Foundation;
 using System.Threading.Tasks;

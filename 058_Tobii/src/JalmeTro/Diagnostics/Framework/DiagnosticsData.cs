@@ -1,6 +1,6 @@
 using System.Linq;
-using Tobii.JalmeTro.Common.Extensions;
-using Tobii.JalmeTro.Common.PropertyBag;
+using Tobii.EyeX.Common.Extensions;
+using Tobii.EyeX.Common.PropertyBag;
 using Tobii.JalmeTro.Foundation;
 
 namespace Tobii.JalmeTro.Diagnostics.Framework

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Tobii.JalmeTro.Common;
+using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.JalmeTro.Framework;
 

@@ -154,6 +154,14 @@ namespace Tobii.Service.Plugin.Interface
         LaunchApplicationRequest = 3,
         ServiceStarting = 4,
         ServiceStopping = 5,
+        /// <summary>
+        /// The SCM-control message under the name the plug-ins use; its body is a ScmControlMessageBody.
+        /// </summary>
+        ScmControl = ScmControlEvent,
+        /// <summary>
+        /// The system is shutting down (SCM shutdown notification).
+        /// </summary>
+        ShutDown = 6,
     }
     public struct ScmControlMessageBody
     {

@@ -10,7 +10,7 @@ namespace Tobii.Cx.Popup.QuavaRia2Proxy
         {
             // Init is called only once per session; a second call just reports the current state.
             if (!IsInitialized)
-                QuavaRia.Client.TecClient.Init(applicationName);
+                global::Tobii.QuavaRia.Client.TecClient.Init(applicationName);
 
             // Reports the SDK's own flag, so false means Init did not take effect.
             return IsInitialized;
@@ -18,12 +18,12 @@ namespace Tobii.Cx.Popup.QuavaRia2Proxy
 
         public void Close()
         {
-            QuavaRia.Client.TecClient.Close();
+            global::Tobii.QuavaRia.Client.TecClient.Close();
         }
 
-        public bool IsConnected { get { return QuavaRia.Client.EyeTracker.IsConnected; } }
+        public bool IsConnected { get { return global::Tobii.QuavaRia.Client.EyeTracker.IsConnected; } }
 
-        public bool IsInitialized { get { return QuavaRia.Client.TecClient.IsInitialized; } }
+        public bool IsInitialized { get { return global::Tobii.QuavaRia.Client.TecClient.IsInitialized; } }
 
         public event EventHandler<EventArgs> ConnectionStateChanged
         {
@@ -31,11 +31,11 @@ namespace Tobii.Cx.Popup.QuavaRia2Proxy
             {
                 // Wraps the caller's delegate in a new one; removal works because delegates built
                 // from the same target and method compare equal.
-                QuavaRia.Client.EyeTracker.ConnectionStateChanged += new EventHandler<QuavaRia.Client.ConnectionStateChangedEventArgs>(value.Invoke);
+                global::Tobii.QuavaRia.Client.EyeTracker.ConnectionStateChanged += new EventHandler<global::Tobii.QuavaRia.Client.ConnectionStateChangedEventArgs>(value.Invoke);
             }
             remove
             {
-                QuavaRia.Client.EyeTracker.ConnectionStateChanged -= new EventHandler<QuavaRia.Client.ConnectionStateChangedEventArgs>(value.Invoke);
+                global::Tobii.QuavaRia.Client.EyeTracker.ConnectionStateChanged -= new EventHandler<global::Tobii.QuavaRia.Client.ConnectionStateChangedEventArgs>(value.Invoke);
             }
         }
 
@@ -59,43 +59,43 @@ namespace Tobii.Cx.Popup.QuavaRia2Proxy
         {
             // A new wrapper is made per call; RemoveActivateHandler relies on delegate equality of
             // the same target and method to detach it.
-            var handler2 = new EventHandler<QuavaRia.Client.Interaction.Wpf.RoutedActivateEventArgs>(handler.Invoke);
-            QuavaRia.Client.Interaction.Wpf.WindowBoundInteraction.AddActivateHandler(o, handler2);
+            var handler2 = new EventHandler<global::Tobii.QuavaRia.Client.Interaction.Wpf.RoutedActivateEventArgs>(handler.Invoke);
+            global::Tobii.QuavaRia.Client.Interaction.Wpf.WindowBoundInteraction.AddActivateHandler(o, handler2);
         }
 
         public void RemoveActivateHandler(DependencyObject o, RoutedEventHandler handler)
         {
-            var handler2 = new EventHandler<QuavaRia.Client.Interaction.Wpf.RoutedActivateEventArgs>(handler.Invoke);
-            QuavaRia.Client.Interaction.Wpf.WindowBoundInteraction.RemoveActivateHandler(o, handler2);
+            var handler2 = new EventHandler<global::Tobii.QuavaRia.Client.Interaction.Wpf.RoutedActivateEventArgs>(handler.Invoke);
+            global::Tobii.QuavaRia.Client.Interaction.Wpf.WindowBoundInteraction.RemoveActivateHandler(o, handler2);
         }
 
         public bool IsEyeControlActivation(RoutedEventArgs e)
         {
             // False for ordinary routed events and for activations whose source is not eye
             // control.
-            return (e is QuavaRia.Client.Interaction.Wpf.RoutedActivateEventArgs && ((QuavaRia.Client.Interaction.Wpf.RoutedActivateEventArgs)e).ActivationSource == QuavaRia.Client.Interaction.ActivationSource.EyeControl);
+            return (e is global::Tobii.QuavaRia.Client.Interaction.Wpf.RoutedActivateEventArgs && ((global::Tobii.QuavaRia.Client.Interaction.Wpf.RoutedActivateEventArgs)e).ActivationSource == global::Tobii.QuavaRia.Client.Interaction.ActivationSource.EyeControl);
         }
 
         public bool IsWindowsControlEnabled
         {
             get
             {
-                return QuavaRia.Client.WindowsControl.IsEnabled;
+                return global::Tobii.QuavaRia.Client.WindowsControl.IsEnabled;
             }
             set
             {
-                QuavaRia.Client.WindowsControl.IsEnabled = value;
+                global::Tobii.QuavaRia.Client.WindowsControl.IsEnabled = value;
             }
         }
 
         public void SetIsInteractionRegion(DependencyObject element)
         {
-            QuavaRia.Client.Interaction.Wpf.WindowBoundInteraction.SetIsInteractionRegion(element, true);
+            global::Tobii.QuavaRia.Client.Interaction.Wpf.WindowBoundInteraction.SetIsInteractionRegion(element, true);
         }
 
         public void SetIgnoreCommandBinding(DependencyObject element)
         {
-            QuavaRia.Client.Interaction.Wpf.WindowBoundInteraction.SetIgnoreCommandBinding(element, true);
+            global::Tobii.QuavaRia.Client.Interaction.Wpf.WindowBoundInteraction.SetIgnoreCommandBinding(element, true);
         }
     }
 }

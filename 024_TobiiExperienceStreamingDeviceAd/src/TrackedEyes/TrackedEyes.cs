@@ -1,4 +1,4 @@
-namespace Tobii.Tech.NETCommon.TrackingDevice.Config
+namespace Tobii.Experience.Streaming.DeviceAdapter.TrackedEyes
 {
 
     /// <summary>

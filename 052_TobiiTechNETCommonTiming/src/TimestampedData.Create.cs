@@ -1,0 +1,21 @@
+using System;
+
+namespace Tobii.Tech.NETCommon.Timing
+{
+	/// <summary>
+	/// Builds <see cref="TimestampedData{T}"/> with the data type inferred. Without a timestamp the
+	/// item is as old as <see cref="TimestampedData{T}.Default"/>.
+	/// </summary>
+	public static class TimestampedData
+	{
+		public static TimestampedData<T> Create<T>(T data, double timestamp = double.NegativeInfinity)
+		{
+			return new TimestampedData<T> { Data = data, Timestamp = timestamp };
+		}
+
+		public static TimestampedData<Tuple<T1, T2>> Create<T1, T2>(T1 data1, T2 data2, double timestamp)
+		{
+			return Create(Tuple.Create(data1, data2), timestamp);
+		}
+	}
+}
