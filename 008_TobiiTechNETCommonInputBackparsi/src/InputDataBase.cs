@@ -1,17 +1,14 @@
-using System;
+using Tobii.Tech.NETCommon.Timing;
 
-namespace Tobii.Tech.NETCommon.Input.BackparsingEngine
+namespace Tobii.Tech.NETCommon.Input
 {
     public abstract class InputDataBase
     {
-        /// <summary>
-        /// A wall-clock UTC time, as InputHistory subtracts it from DateTime.UtcNow to get latency.
-        /// </summary>
-        public DateTime Timestamp { get; protected set; }
+        public MonotonicTimestamp Timestamp { get; protected set; }
         public long TimestampNative { get; protected set; }
         public bool IsInjected { get; protected set; }
 
-        protected InputDataBase(DateTime timeStamp, long timestampNative, bool isInjected)
+        protected InputDataBase(MonotonicTimestamp timeStamp, long timestampNative, bool isInjected)
         {
             Timestamp = timeStamp;
             TimestampNative = timestampNative;

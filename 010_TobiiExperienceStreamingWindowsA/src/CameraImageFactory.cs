@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using Tobii.Experience.Streaming.Domain.Streams.Device;
 using Tobii.Experience.Streaming.Domain.Streams.VirtualCamera;
+using SecondaryCameraImage = Tobii.Experience.Streaming.Domain.Streams.Device.SecondaryCameraImage;
 using Tobii.Tech.NETCommon.IO;
 using static Tobii.Experience.Logging.Abstractions.LogExtensions;
 

@@ -123,6 +123,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
     /// </summary>
     [System.Obsolete("Please use CameraOperationFailed instead.")]
     UnknownError = 999,
+    OK = Success
 
   }
 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Tobii.Common.Input;
-using Tobii.Common.Input.BackparsingEngine;
+using Tobii.Tech.NETCommon.Input;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine;
 using Tobii.EyeX.Common.PropertyBag;
 
 namespace Tobii.EyeX.Core

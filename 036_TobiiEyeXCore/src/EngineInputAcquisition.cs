@@ -1,7 +1,7 @@
 using System.ComponentModel.Composition;
-using Tobii.Common.Input;
-using Tobii.Common.Input.BackparsingEngine.Acquisition;
-using Tobii.Common.Input.Keyboard;
+using Tobii.Tech.NETCommon.Input;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine.Acquisition;
+using Tobii.Tech.NETCommon.Input.Keyboard;
 using Tobii.Tech.NETCommon.Interop;
 
 namespace Tobii.EyeX.Core

@@ -1,4 +1,4 @@
-using Tobii.Common.Input.Keyboard;
+using Tobii.Tech.NETCommon.Input.Keyboard;
 
 namespace Tobii.EyeX.Core
 {

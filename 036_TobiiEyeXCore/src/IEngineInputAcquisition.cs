@@ -1,4 +1,4 @@
-using Tobii.Common.Input;
+using Tobii.Tech.NETCommon.Input;
 
 namespace Tobii.EyeX.Core
 {

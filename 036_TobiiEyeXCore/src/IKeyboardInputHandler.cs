@@ -1,5 +1,5 @@
 using System;
-using Tobii.Common.Input.BackparsingEngine;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine;
 using Tobii.EyeX.Server.Common;
 using Tobii.Interaction.Framework;
 

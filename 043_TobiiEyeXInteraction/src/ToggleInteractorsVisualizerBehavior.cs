@@ -1,5 +1,5 @@
-using Tobii.Common.Input;
-using Tobii.Common.Input.BackparsingEngine;
+using Tobii.Tech.NETCommon.Input;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Views;
 using System.Collections.Generic;

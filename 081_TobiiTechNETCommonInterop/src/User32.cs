@@ -19,6 +19,9 @@ namespace Tobii.Tech.NETCommon.Interop
         [DllImport(Dll, EntryPoint = "BringWindowToTop", SetLastError = true)]
         private static extern bool DoBringWindowToTop(IntPtr hWnd);
 
+        [DllImport(Dll, EntryPoint = "CallNextHookEx")]
+        private static extern IntPtr DoCallNextHookEx(IntPtr hook, int code, IntPtr wParam, IntPtr lParam);
+
         [DllImport(Dll, EntryPoint = "ChildWindowFromPointEx")]
         private static extern IntPtr DoChildWindowFromPointEx(IntPtr hWndParent, Win32Point point, uint flags);
 
@@ -51,6 +54,12 @@ namespace Tobii.Tech.NETCommon.Interop
 
         [DllImport(Dll, EntryPoint = "GetCursorPos", SetLastError = true)]
         private static extern bool DoGetCursorPos(out Win32Point point);
+
+        [DllImport(Dll, EntryPoint = "GetRawInputData")]
+        private static extern uint DoGetRawInputData(IntPtr rawInput, uint command, IntPtr data, ref uint size, uint headerSize);
+
+        [DllImport(Dll, EntryPoint = "GetRawInputDeviceInfoW", CharSet = CharSet.Unicode)]
+        private static extern uint DoGetRawInputDeviceInfo(IntPtr device, uint command, StringBuilder data, ref uint size);
 
         [DllImport(Dll, EntryPoint = "GetDesktopWindow")]
         private static extern IntPtr DoGetDesktopWindow();
@@ -139,6 +148,15 @@ namespace Tobii.Tech.NETCommon.Interop
         [DllImport(Dll, EntryPoint = "SetCursorPos", SetLastError = true)]
         private static extern bool DoSetCursorPos(int x, int y);
 
+        [DllImport(Dll, EntryPoint = "RegisterHotKey", SetLastError = true)]
+        private static extern bool DoRegisterHotKey(IntPtr hWnd, int id, uint modifiers, uint virtualKey);
+
+        [DllImport(Dll, EntryPoint = "RegisterRawInputDevices", SetLastError = true)]
+        private static extern bool DoRegisterRawInputDevices(RawInputDevice[] devices, uint count, uint size);
+
+        [DllImport(Dll, EntryPoint = "SendInput", SetLastError = true)]
+        private static extern uint DoSendInput(uint count, Input[] inputs, int size);
+
         [DllImport(Dll, EntryPoint = "SetFocus", SetLastError = true)]
         private static extern IntPtr DoSetFocus(IntPtr hWnd);
 
@@ -169,6 +187,9 @@ namespace Tobii.Tech.NETCommon.Interop
         [DllImport(Dll, EntryPoint = "SetWindowPos", SetLastError = true)]
         private static extern int DoSetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int width, int height, uint flags);
 
+        [DllImport(Dll, EntryPoint = "SetWindowsHookExW", SetLastError = true)]
+        private static extern IntPtr DoSetWindowsHookEx(int hookType, HookProc hookProc, IntPtr module, uint threadId);
+
         [DllImport(Dll, EntryPoint = "ShowWindow")]
         private static extern bool DoShowWindow(IntPtr hWnd, int cmdShow);
 
@@ -184,6 +205,12 @@ namespace Tobii.Tech.NETCommon.Interop
         [DllImport(Dll, EntryPoint = "UnhookWinEvent")]
         private static extern bool DoUnhookWinEvent(IntPtr hWinEventHook);
 
+        [DllImport(Dll, EntryPoint = "UnhookWindowsHookEx", SetLastError = true)]
+        private static extern bool DoUnhookWindowsHookEx(IntPtr hook);
+
+        [DllImport(Dll, EntryPoint = "UnregisterHotKey", SetLastError = true)]
+        private static extern bool DoUnregisterHotKey(IntPtr hWnd, int id);
+
         [DllImport(Dll, EntryPoint = "WindowFromPoint")]
         private static extern IntPtr DoWindowFromPoint(Win32Point point);
 
@@ -194,6 +221,8 @@ namespace Tobii.Tech.NETCommon.Interop
         public override bool AttachThreadInput(uint idAttach, uint idAttachTo, bool attach) => DoAttachThreadInput(idAttach, idAttachTo, attach);
 
         public override bool BringWindowToTop(IntPtr hWnd) => DoBringWindowToTop(hWnd);
+
+        public override IntPtr CallNextHookEx(IntPtr hook, int code, IntPtr wParam, IntPtr lParam) => DoCallNextHookEx(hook, code, wParam, lParam);
 
         public override IntPtr ChildWindowFromPointEx(IntPtr hWndParent, Win32Point point, uint flags) => DoChildWindowFromPointEx(hWndParent, point, flags);
 
@@ -230,6 +259,11 @@ namespace Tobii.Tech.NETCommon.Interop
         public override IntPtr GetParent(IntPtr hWnd) => DoGetParent(hWnd);
 
         public override bool GetPhysicalCursorPos(ref Win32Point point) => DoGetPhysicalCursorPos(ref point);
+
+        public override uint GetRawInputData(IntPtr rawInput, uint command, IntPtr data, ref uint size, uint headerSize) =>
+            DoGetRawInputData(rawInput, command, data, ref size, headerSize);
+
+        public override uint GetRawInputDeviceInfo(IntPtr device, uint command, StringBuilder data, ref uint size) => DoGetRawInputDeviceInfo(device, command, data, ref size);
 
         public override IntPtr GetShellWindow() => DoGetShellWindow();
 
@@ -278,7 +312,13 @@ namespace Tobii.Tech.NETCommon.Interop
 
         public override bool PostMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam) => DoPostMessage(hWnd, msg, wParam, lParam);
 
+        public override bool RegisterHotKey(IntPtr hWnd, int id, uint modifiers, uint virtualKey) => DoRegisterHotKey(hWnd, id, modifiers, virtualKey);
+
+        public override bool RegisterRawInputDevices(RawInputDevice[] devices, uint count, uint size) => DoRegisterRawInputDevices(devices, count, size);
+
         public override bool ReleaseDC(IntPtr hWnd, IntPtr hDc) => DoReleaseDC(hWnd, hDc);
+
+        public override uint SendInput(uint count, Input[] inputs, int size) => DoSendInput(count, inputs, size);
 
         public override IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam) => DoSendMessage(hWnd, msg, wParam, lParam);
 
@@ -310,6 +350,8 @@ namespace Tobii.Tech.NETCommon.Interop
         public override IntPtr SetWinEventHook(uint eventMin, uint eventMax, IntPtr hmodWinEventProc, WinEventDelegate winEventProc, uint idProcess, uint idThread, uint flags) =>
             DoSetWinEventHook(eventMin, eventMax, hmodWinEventProc, winEventProc, idProcess, idThread, flags);
 
+        public override IntPtr SetWindowsHookEx(int hookType, HookProc hookProc, IntPtr module, uint threadId) => DoSetWindowsHookEx(hookType, hookProc, module, threadId);
+
         public override bool SetWindowDisplayAffinity(IntPtr hWnd, DisplayAffinity affinity) => DoSetWindowDisplayAffinity(hWnd, affinity);
 
         public override int SetWindowLong(IntPtr hWnd, int index, int newLong) => DoSetWindowLong(hWnd, index, newLong);
@@ -332,6 +374,10 @@ namespace Tobii.Tech.NETCommon.Interop
         public override bool SystemParametersInfo(uint action, int param, IntPtr pvParam, uint winIni) => DoSystemParametersInfo(action, param, pvParam, winIni);
 
         public override bool UnhookWinEvent(IntPtr hWinEventHook) => DoUnhookWinEvent(hWinEventHook);
+
+        public override bool UnhookWindowsHookEx(IntPtr hook) => DoUnhookWindowsHookEx(hook);
+
+        public override bool UnregisterHotKey(IntPtr hWnd, int id) => DoUnregisterHotKey(hWnd, id);
 
         public override IntPtr WindowFromPoint(Win32Point point) => DoWindowFromPoint(point);
 

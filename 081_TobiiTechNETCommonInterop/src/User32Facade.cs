@@ -212,6 +212,75 @@ namespace Tobii.Tech.NETCommon.Interop
         public delegate void WinEventDelegate(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject, int idChild, uint dwEventThread, uint dwmsEventTime);
 
         /// <summary>
+        /// A SetWindowsHookEx callback; for the low-level hooks lParam points at the hook struct.
+        /// </summary>
+        public delegate IntPtr HookProc(int code, IntPtr wParam, IntPtr lParam);
+
+        /// <summary>
+        /// The native RAWINPUTDEVICE struct: a usage page and usage to receive WM_INPUT for.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct RawInputDevice
+        {
+            public const uint RIDEV_REMOVE = 0x00000001;
+            public const uint RIDEV_INPUTSINK = 0x00000100;
+
+            public ushort UsagePage;
+            public ushort Usage;
+            public uint Flags;
+            public IntPtr Target;
+        }
+
+        /// <summary>
+        /// The native INPUT struct for SendInput. The union holds the mouse form too, since that
+        /// sets the size SendInput checks.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct Input
+        {
+            public const uint INPUT_KEYBOARD = 1;
+
+            public uint Type;
+            public InputUnion Data;
+        }
+
+        [StructLayout(LayoutKind.Explicit)]
+        public struct InputUnion
+        {
+            [FieldOffset(0)]
+            public MouseInput Mouse;
+            [FieldOffset(0)]
+            public KeyboardInput Keyboard;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct MouseInput
+        {
+            public int X;
+            public int Y;
+            public uint MouseData;
+            public uint Flags;
+            public uint Time;
+            public IntPtr ExtraInfo;
+        }
+
+        /// <summary>
+        /// The native KEYBDINPUT struct.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct KeyboardInput
+        {
+            public const uint KEYEVENTF_EXTENDEDKEY = 0x0001;
+            public const uint KEYEVENTF_KEYUP = 0x0002;
+
+            public ushort VirtualKey;
+            public ushort ScanCode;
+            public uint Flags;
+            public uint Time;
+            public IntPtr ExtraInfo;
+        }
+
+        /// <summary>
         /// The native CURSORINFO struct; cbSize must hold its marshalled size.
         /// </summary>
         [StructLayout(LayoutKind.Sequential)]
@@ -401,6 +470,9 @@ namespace Tobii.Tech.NETCommon.Interop
         /// <returns>The most significant bit is set while the key is down</returns>
         public abstract short GetAsyncKeyState(int virtualKey);
 
+        /// <returns>The value the next hook returns</returns>
+        public abstract IntPtr CallNextHookEx(IntPtr hook, int code, IntPtr wParam, IntPtr lParam);
+
         /// <returns>The number of characters copied, zero on failure</returns>
         public abstract int GetClassName(IntPtr hWnd, StringBuilder className, int maxCount);
 
@@ -416,6 +488,13 @@ namespace Tobii.Tech.NETCommon.Interop
         public abstract IntPtr GetParent(IntPtr hWnd);
 
         public abstract bool GetPhysicalCursorPos(ref Win32Point point);
+
+        /// <param name="command">0x10000003 (RID_INPUT) reads the whole RAWINPUT</param>
+        /// <returns>The bytes copied, or (uint)-1 on failure; with a zero data pointer the size needed is set</returns>
+        public abstract uint GetRawInputData(IntPtr rawInput, uint command, IntPtr data, ref uint size, uint headerSize);
+
+        /// <param name="command">0x20000007 (RIDI_DEVICENAME) reads the device name</param>
+        public abstract uint GetRawInputDeviceInfo(IntPtr device, uint command, StringBuilder data, ref uint size);
 
         public abstract IntPtr GetShellWindow();
 
@@ -462,7 +541,15 @@ namespace Tobii.Tech.NETCommon.Interop
 
         public abstract bool PostMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
 
+        /// <param name="modifiers">MOD_* flags</param>
+        public abstract bool RegisterHotKey(IntPtr hWnd, int id, uint modifiers, uint virtualKey);
+
+        public abstract bool RegisterRawInputDevices(RawInputDevice[] devices, uint count, uint size);
+
         public abstract bool ReleaseDC(IntPtr hWnd, IntPtr hDc);
+
+        /// <returns>The number of inputs inserted into the input stream</returns>
+        public abstract uint SendInput(uint count, Input[] inputs, int size);
 
         public abstract IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
 
@@ -496,6 +583,9 @@ namespace Tobii.Tech.NETCommon.Interop
         /// <returns>The hook handle, zero on failure</returns>
         public abstract IntPtr SetWinEventHook(uint eventMin, uint eventMax, IntPtr hmodWinEventProc, WinEventDelegate winEventProc, uint idProcess, uint idThread, uint flags);
 
+        /// <returns>The hook handle, zero on failure</returns>
+        public abstract IntPtr SetWindowsHookEx(int hookType, HookProc hookProc, IntPtr module, uint threadId);
+
         public abstract bool SetWindowDisplayAffinity(IntPtr hWnd, DisplayAffinity affinity);
 
         /// <returns>The previous value, zero on failure</returns>
@@ -515,6 +605,10 @@ namespace Tobii.Tech.NETCommon.Interop
         public abstract bool SystemParametersInfo(uint action, int param, IntPtr pvParam, uint winIni);
 
         public abstract bool UnhookWinEvent(IntPtr hWinEventHook);
+
+        public abstract bool UnhookWindowsHookEx(IntPtr hook);
+
+        public abstract bool UnregisterHotKey(IntPtr hWnd, int id);
 
         public abstract IntPtr WindowFromPoint(Win32Point point);
 

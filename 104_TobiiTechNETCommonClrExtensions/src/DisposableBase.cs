@@ -44,7 +44,7 @@ namespace Tobii.Tech.NETCommon.ClrExtensions {
         ///     True if disposing of managed and unmanaged resources or false if disposing only
         ///     of unmanaged resources.
         /// </param>
-        public virtual void Dispose(bool isDisposingManagedResources) {
+        protected virtual void Dispose(bool isDisposingManagedResources) {
             // CompareExchange sets the flag from 0 to 1 atomically, so when several threads call
             // this at once exactly one sees 0 returned and goes on; every later or concurrent
             // caller sees 1 and returns, so DisposeManagedResources runs at most once.

@@ -12,7 +12,7 @@ namespace Tobii.Tech.NETCommon.Input.Mouse
 
         public MouseAcquireManager(IDispatcherWorkerThread dispatcherWorkerThread, IKeyboardStateReader keyboardStateReader,IInputAcquisitionProfile acquisitionProfile)
             : 
-                base(dispatcherWorkerThread, Win32HookType.LowLevelMouse, acquisitionProfile, "Mouse acquire Worker Thread", false)
+                base(dispatcherWorkerThread, Win32HookType.MouseLowLevel, acquisitionProfile, "Mouse acquire Worker Thread", false)
         {
             // The hook is installed only while the profile claims some mouse button; this handler
             // adds or removes it as that changes.

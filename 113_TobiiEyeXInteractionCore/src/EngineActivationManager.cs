@@ -1,7 +1,7 @@
 using System;
-using Tobii.Common.Input;
-using Tobii.Common.Input.BackparsingEngine;
-using Tobii.Common.Input.BackparsingEngine.Analysis.InputTokens;
+using Tobii.Tech.NETCommon.Input;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine.Analysis.InputTokens;
 using Tobii.EyeX.Client;
 using Tobii.EyeX.Client.Foundation.States;
 using Tobii.EyeX.Framework;

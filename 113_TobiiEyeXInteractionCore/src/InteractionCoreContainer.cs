@@ -36,14 +36,14 @@ namespace Tobii.EyeX.Interaction.Core
     using Client.Foundation.States;
     using EyeX.Foundation;
     using Interaction.Settings.Configuration;
-    using Tobii.Common.Input;
-    using Tobii.Common.Input.BackparsingEngine;
-    using Tobii.Common.Input.BackparsingEngine.Analysis;
-    using Tobii.Common.Input.Injection;
-    using Tobii.Common.Input.Keyboard;
-    using Tobii.Common.Input.Mouse;
-    using Tobii.Common.Input.RawInput;
-    using Tobii.Common.Input.Threading;
+    using Tobii.Tech.NETCommon.Input;
+    using Tobii.Tech.NETCommon.Input.BackparsingEngine;
+    using Tobii.Tech.NETCommon.Input.BackparsingEngine.Analysis;
+    using Tobii.Tech.NETCommon.Input.Injection;
+    using Tobii.Tech.NETCommon.Input.Keyboard;
+    using Tobii.Tech.NETCommon.Input.Mouse;
+    using Tobii.Tech.NETCommon.Input.RawInput;
+    using Tobii.Tech.NETCommon.Input.Threading;
 
     /// <summary>
     /// Responsible for registering dependencies, initializing things and so on.

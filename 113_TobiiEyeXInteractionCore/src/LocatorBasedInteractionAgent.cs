@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Tobii.Common.Input.InputCommandEngine;
 using Tobii.EyeX.Client.Foundation;
 using Tobii.EyeX.Client.Net;
 using Tobii.EyeX.Common.Extensions;

@@ -99,6 +99,37 @@ static int read_value(const char *name, const char *key, char *buffer, size_t ca
     return read > 0 ? SUCCESS : VALUE_NOT_SET;
 }
 
+/* Counts every change of the store in its ".generation" file, which the settings-changed listener
+   watches: a directory's time stamp is too coarse to tell two quick changes apart. */
+static void bump_generation(const char *dir)
+{
+    char path[4096], value[32] = "0";
+    snprintf(path, sizeof path, "%s/.generation", dir);
+    FILE *file = fopen(path, "r+");
+    if (!file) file = fopen(path, "w+");
+    if (!file) return;
+    flock(fileno(file), LOCK_EX);
+    if (!fgets(value, sizeof value, file)) strcpy(value, "0");
+    rewind(file);
+    fprintf(file, "%ld\n", atol(value) + 1);
+    fflush(file);
+    flock(fileno(file), LOCK_UN);
+    fclose(file);
+}
+
+static long read_generation(const char *dir)
+{
+    char path[4096], value[32];
+    snprintf(path, sizeof path, "%s/.generation", dir);
+    FILE *file = fopen(path, "r");
+    long generation = -1;
+    if (file) {
+        if (fgets(value, sizeof value, file)) generation = atol(value);
+        fclose(file);
+    }
+    return generation;
+}
+
 /* Writes the value file (through a temporary file, so readers never see half a value); no value removes it. */
 static int write_value(const char *name, const char *key, const char *value)
 {
@@ -106,14 +137,18 @@ static int write_value(const char *name, const char *key, const char *value)
     store_dir(dir, sizeof dir);
     mkdir(dir, 0755);
     value_path(name, key, path, sizeof path);
-    if (!value)
-        return unlink(path) == 0 ? SUCCESS : VALUE_NOT_SET;
+    if (!value) {
+        if (unlink(path) != 0) return VALUE_NOT_SET;
+        bump_generation(dir);
+        return SUCCESS;
+    }
     snprintf(temp, sizeof temp, "%s.%d.tmp", path, (int)getpid());
     FILE *file = fopen(temp, "w");
     if (!file || fputs(value, file) < 0 || fclose(file) != 0 || rename(temp, path) != 0) {
         log_message(LOG_ERROR, "cannot write a configuration value");
         return GENERAL_ERROR;
     }
+    bump_generation(dir);
     return SUCCESS;
 }
 
@@ -214,18 +249,21 @@ static int read_numbers(const char *name, const char *key, int count, double *nu
 
 /* ---- settings-changed listener ---- */
 
+/* The store as the listener last saw it; taken when the listener is registered, so a change made
+   right after registering is seen even before the watching thread first runs. */
+static char last_dir[2048];
+static long last;
+
 static void *watch(void *unused)
 {
     char dir[2048];
-    struct stat last, now;
-    store_dir(dir, sizeof dir);
-    if (stat(dir, &last) != 0) memset(&last, 0, sizeof last);
     for (;;) {
         usleep(250000);
         store_dir(dir, sizeof dir);
-        if (stat(dir, &now) != 0) memset(&now, 0, sizeof now);
-        if (now.st_mtim.tv_sec != last.st_mtim.tv_sec || now.st_mtim.tv_nsec != last.st_mtim.tv_nsec || now.st_ino != last.st_ino) {
+        long now = read_generation(dir);
+        if (now != last || strcmp(dir, last_dir) != 0) {
             last = now;
+            strcpy(last_dir, dir);
             settings_changed_callback cb = changed_callback;
             if (cb) cb(SUCCESS, changed_user_data);
         }
@@ -240,6 +278,8 @@ void tet_config_register_settings_changed_listener(settings_changed_callback cal
     changed_user_data = user_data;
     if (callback && !watching) {
         pthread_t thread;
+        store_dir(last_dir, sizeof last_dir);
+        last = read_generation(last_dir);
         watching = pthread_create(&thread, NULL, watch, NULL) == 0;
         if (watching) pthread_detach(thread);
     }

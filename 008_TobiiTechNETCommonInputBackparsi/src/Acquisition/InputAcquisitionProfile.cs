@@ -4,7 +4,6 @@ using System.Linq;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine.Analysis.InputTokens;
 using Tobii.Tech.NETCommon.Input.Keyboard;
 using Tobii.Tech.NETCommon.Interop;
-using Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL.Triggers;
 using MapVirtualKeyMapTypes = Tobii.Tech.NETCommon.Interop.User32Facade.MapVirtualKeyMapTypes;
 
 namespace Tobii.Tech.NETCommon.Input.BackparsingEngine.Acquisition

@@ -1,7 +1,7 @@
 using System;
 using Tobii.Experience.Streaming.DeviceAdapter.Device.Extensions;
 using Tobii.StreamEngine;
-using Tobii.StreamEngine.Interop;
+using static Tobii.StreamEngine.Interop;
 
 namespace Tobii.Experience.Streaming.DeviceAdapter.Device
 { 

@@ -2,7 +2,6 @@ using System.Linq;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.Capability;
 using Tobii.Experience.Streaming.Domain.Streams.Device.Gaze;
-using Tobii.Experience.Streaming.Interop;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.Experience.Streaming.Domain.Streams.Device.AmbientLightLevel;
 using Tobii.Experience.Streaming.Domain.Streams.Device.Presence;

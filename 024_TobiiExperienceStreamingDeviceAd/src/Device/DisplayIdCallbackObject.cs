@@ -1,7 +1,7 @@
 using Tobii.Experience.Streaming.Domain.Streams.Device.DisplayId;
 using Tobii.Experience.Streaming.DeviceAdapter.Caller;
 using Tobii.StreamEngine;
-using Tobii.StreamEngine.Interop;
+using static Tobii.StreamEngine.Interop;
 
 namespace Tobii.Experience.Streaming.DeviceAdapter.Device
 {

@@ -79,7 +79,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Device
         {
             // Built from an empty string only to satisfy the out parameter; the NotAvailable code
             // marks it as unusable.
-            displayId = DisplayId.Parse(string.Empty);
+            displayId = Domain.Streams.Device.DisplayId.DisplayId.Parse(string.Empty);
             return ResultCode.NotAvailable;
         }
 

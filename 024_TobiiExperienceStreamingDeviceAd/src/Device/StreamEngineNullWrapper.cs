@@ -48,6 +48,10 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Device
         {
             return ResultCode.Success;
         }
+        public ResultCode UpdateTimeSync()
+        {
+            return ResultCode.Success;
+        }
         /// <summary>
         /// The callback is dropped and never invoked, so subscribers receive no gaze samples.
         /// </summary>

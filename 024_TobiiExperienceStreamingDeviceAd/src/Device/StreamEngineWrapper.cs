@@ -9,7 +9,6 @@ using Tobii.Experience.Streaming.DeviceAdapter.Calibration;
 using Tobii.Experience.Streaming.DeviceAdapter.Camera;
 using Tobii.Experience.Streaming.DeviceAdapter.Device.Extensions;
 using Tobii.Experience.Streaming.DeviceAdapter.DisplaySetup;
-using Tobii.Experience.Streaming.DeviceAdapter.Mapping;
 using Tobii.Experience.Streaming.DeviceAdapter.TrackedEyes;
 using Tobii.Experience.Streaming.Domain.CommandInterfaces.CameraSelection;
 using Tobii.Experience.Streaming.Domain.Streams.Device.AmbientLightLevel;
@@ -26,9 +25,7 @@ using Tobii.Experience.Streaming.Domain.Streams.Device.Presence;
 using Tobii.Experience.Streaming.Domain.Streams.Device.SecondaryCameraImage;
 using Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence;
 using Tobii.Experience.Streaming.Domain.Streams.Device.UserPositionGuide;
-using Tobii.Experience.Streaming.Engine.DynamicLinking.Utilities;
 using Tobii.StreamEngine;
-using Tobii.Streaming.Experience.Streaming.Definitions;
 using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.Experience.Streaming.DeviceAdapter.Device

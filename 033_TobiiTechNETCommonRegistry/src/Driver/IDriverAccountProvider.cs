@@ -19,7 +19,8 @@ namespace Tobii.Tech.NETCommon.Registry.Driver
         veritonz,
         veritonz2,
         lenovoyx80,
-        awarergbbetaevaluation
+        awarergbbetaevaluation,
+        StreamEngineTemporary
     }
 
     /// <summary>

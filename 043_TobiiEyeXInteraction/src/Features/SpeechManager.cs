@@ -1,6 +1,6 @@
 using System.Windows.Threading;
-using Tobii.Common.Input;
-using Tobii.Common.Input.Injection;
+using Tobii.Tech.NETCommon.Input;
+using Tobii.Tech.NETCommon.Input.Injection;
 using Tobii.Common.Logging;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Interaction;

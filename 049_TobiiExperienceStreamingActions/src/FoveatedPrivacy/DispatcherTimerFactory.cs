@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Threading;
-using Tobii.Experience.Streaming.Domain.Timers;
 
 namespace Tobii.Experience.Streaming.Actions.FoveatedPrivacy
 {

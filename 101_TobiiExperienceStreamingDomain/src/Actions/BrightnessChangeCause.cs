@@ -6,6 +6,9 @@ namespace Tobii.Experience.Streaming.Domain.Actions
     public enum BrightnessChangeCause
     {
         Animation,
-        Reset
+        Reset,
+        User,
+        ScheduledDim = Animation,
+        ResetDim = Reset
     }
 }

@@ -6,6 +6,8 @@ namespace Tobii.Experience.Streaming.Domain.Actions
     public enum BrightnessChangeDimState
     {
         Dim,
-        Undim
+        Undim,
+        Dimmed = Dim,
+        Undimmed = Undim
     }
 }

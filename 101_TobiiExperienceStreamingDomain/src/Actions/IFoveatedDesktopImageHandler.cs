@@ -16,6 +16,6 @@ namespace Tobii.Experience.Streaming.Domain.Actions
         /// <summary>
         /// The lens scale is an x and y pair; the mouse position can replace gaze.
         /// </summary>
-        void UpdateSettings((float, float) lensScale, float lensShiftThreshold, bool useMousePosition);
+        void UpdateSettings((float min, float max) lensScale, float lensShiftThreshold, bool useMousePosition);
     }
 }

@@ -34,7 +34,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams
 
         public IPublisher<Availability> AvailabilityPublisher => _outAvailability;
 
-        public SwapStream(IAvailabilityStream<TMessage> underlyingStream, bool enableHydration)
+        public SwapStream(IAvailabilityStream<TMessage> underlyingStream, bool enableHydration = false)
         {
             _underlyingStream = underlyingStream;
             _in = new InboundEndpoint<TMessage>(new DirectInvocationExecutor(), Consumer.NewConsumer<TMessage>(Consume));

@@ -21,7 +21,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams
         public Availability Availability => _source.Availability;
 
         public TransformAvailabilityStream(IAvailabilityStream<TMessageIn> source,
-            Func<TMessageIn, TMessageOut> transform, bool hydrateSubsequentReceivers)
+            Func<TMessageIn, TMessageOut> transform, bool hydrateSubsequentReceivers = false)
         {
             _transform = transform;
             _source = source;

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Tobii.Common.Input.Command;
-using Tobii.Common.Input.Engine.Binding;
-using Tobii.Common.Input.InputCommandEngine;
 using Tobii.EyeX.Client.Foundation;
 using Tobii.EyeX.Client.Net;
 using Tobii.EyeX.Common;
@@ -20,7 +17,7 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using Tobii.Common.Input;
+using Tobii.Tech.NETCommon.Input;
 using Tobii.EyeX.Interaction.Core.Extensions;
 
 namespace Tobii.EyeX.Interaction.Core.ScreenRegionSelecting

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Tobii.Common.Input;
+using Tobii.Tech.NETCommon.Input;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Automation;
 using Tobii.EyeX.Common;

@@ -1,5 +1,5 @@
 using System.Windows;
-using Tobii.Common.Input.BackparsingEngine;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine;
 using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Interaction.Core;

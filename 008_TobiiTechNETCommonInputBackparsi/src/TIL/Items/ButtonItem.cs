@@ -1,4 +1,5 @@
 using System;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine.Analysis;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine.Analysis.InputTokens;
 
 namespace Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL.Items

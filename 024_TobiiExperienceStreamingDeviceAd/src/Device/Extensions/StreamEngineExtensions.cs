@@ -12,12 +12,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Device.Extensions
         /// Maps the domain field of use to the interop value; any other value throws
         /// ArgumentOutOfRangeException.
         /// </summary>
-        public static StreamEngine.Interop.tobii_field_of_use_t to_tobii_field_of_use_t(this SEC_FieldOfUse fieldOfUse)
+        public static StreamEngine.tobii_field_of_use_t to_tobii_field_of_use_t(this SEC_FieldOfUse fieldOfUse)
         {
             switch (fieldOfUse)
             {
-                case SEC_FieldOfUse.NoStoreOrTransfer: return StreamEngine.Interop.tobii_field_of_use_t.field_of_use_t_stream;
-                case SEC_FieldOfUse.StoreOrTransfer: return StreamEngine.Interop.tobii_field_of_use_t.field_of_use_t_persistence;
+                case SEC_FieldOfUse.NoStoreOrTransfer: return StreamEngine.tobii_field_of_use_t.field_of_use_t_stream;
+                case SEC_FieldOfUse.StoreOrTransfer: return StreamEngine.tobii_field_of_use_t.field_of_use_t_persistence;
                 default: throw new ArgumentOutOfRangeException(nameof(fieldOfUse), fieldOfUse, null);
             }
         }

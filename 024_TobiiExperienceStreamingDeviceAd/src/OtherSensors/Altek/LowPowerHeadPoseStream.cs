@@ -45,7 +45,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.OtherSensors.Altek
             IScreenManager screenManager,
             IAvailabilityStream<DisplayId> displayIdStream,
             ITimeProvider timeProvider) :
-            base(source, Transform, isAvailabilityWithSource: true)
+            base(source, Transform)
         {
             _screenManager = screenManager;
             _timeProvider = timeProvider;

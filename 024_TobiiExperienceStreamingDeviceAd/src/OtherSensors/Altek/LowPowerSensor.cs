@@ -44,7 +44,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.OtherSensors.Altek
             if (FaceInfoSubscriber.IsSensorPresent())
             {
                 _faceInfoSubscriber = new FaceInfoSubscriber(timerFactory);
-                faceInfoStream = new FaceInfoStream(_faceInfoSubscriber);
+                faceInfoStream = new FaceInfoStream(_faceInfoSubscriber, true);
             }
             else
             {

@@ -1,6 +1,7 @@
 using System;
 using Microsoft.VisualStudio.Threading;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.Experience.Streaming.Domain;
 using Tobii.Experience.Streaming.Domain.Device;
 using Tobii.Experience.Streaming.Domain.Messaging;
 using Tobii.Experience.Streaming.Domain.Streams;
@@ -98,7 +99,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.OtherSensors.WinPresenceSenso
     /// <summary>
     /// A subscriber class for Windows Hello Presence Sensor
     /// </summary>
-    internal class WinPresenceSubscriber : Device.ISubscriber<Windows.Devices.Sensors.HumanPresenceSensorReading>
+    internal class WinPresenceSubscriber : Domain.Device.ISubscriber<Windows.Devices.Sensors.HumanPresenceSensorReading>
     {
         private Windows.Devices.Sensors.HumanPresenceSensor _presenceSensor;
         private Action<Windows.Devices.Sensors.HumanPresenceSensorReading> _callback;
@@ -134,6 +135,14 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.OtherSensors.WinPresenceSenso
             }
         }
 
+        public void Unsubscribe()
+        {
+            if (_presenceSensor != null)
+            {
+                _presenceSensor.ReadingChanged -= PresenceenceSensor_ReadingChanged;
+            }
+        }
+
         private void PresenceenceSensor_ReadingChanged(Windows.Devices.Sensors.HumanPresenceSensor sender,
             Windows.Devices.Sensors.HumanPresenceSensorReadingChangedEventArgs args)
         {
@@ -159,7 +168,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.OtherSensors.WinPresenceSenso
         /// Forwards isAvailable to the base, so availability is fixed by the caller at
         /// construction.
         /// </summary>
-        public WinPresenceSubscriberStream(Device.ISubscriber<Windows.Devices.Sensors.HumanPresenceSensorReading> subscriber, bool isAvailable) :
+        public WinPresenceSubscriberStream(Domain.Device.ISubscriber<Windows.Devices.Sensors.HumanPresenceSensorReading> subscriber, bool isAvailable) :
 
             base(subscriber, false, isAvailable)
         {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using Tobii.Common.Input.BackparsingEngine;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.Framework.States;

@@ -7,7 +7,11 @@ namespace Tobii.Experience.Streaming.Domain.Streams.AggregatedPresence
     {
         Present = 1,
         Away = 2,
-        Unknown = 3
+        Unknown = 3,
+        Inside = Present,
+        Engaged = Present,
+        Outside = Away,
+        NoPresence = Unknown
     }
 
     /// <summary>

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
-using Tobii.Common.Input.RawInput;
+using Tobii.Tech.NETCommon.Input.RawInput;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Interop;

@@ -7,6 +7,10 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.AmbientLightLevel
     {
         Unknown,
         TooLow,
-        Good
+        Good,
+        NotSupported,
+        AmbientLightLevelUnknown = Unknown,
+        AmbientLightLevelOk = Good,
+        AmbientLightLevelTooDark = TooLow
     }
 }

@@ -10,7 +10,12 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState
         NoFace,              //< Did not find a face in captured image
         FaceNotAccepted,     //< A face was found in captured image/emb, but it did not come from the face for which we captured
         InternalError,       //< Interface called without a proper bitmask, SDK or HW failure
-        AlreadyEnrolled      //< The user already has enrollment data
+        AlreadyEnrolled,     //< The user already has enrollment data
+        MultipleUsersDetected,
+        UnableToStoreData,
+        NotEnoughEnrollments,
+        Success = Ok,
+        EnrolledFace = Ok
     }
 
     /// <summary>
@@ -22,7 +27,12 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState
         Recognized,             //< face id matching, matched against user id of interest
         NotRecognized,          //< face id not matching, unknown face, or other user id enrolled
         UserNotEnrolled,        //< The given user id does not have enrollment data
-        NewEnrollmentNeeded     //< The user must re-enroll to use FaceID
+        NewEnrollmentNeeded,    //< The user must re-enroll to use FaceID
+        NotCalibrated,
+        NotHomogeneousCalibration,
+        DisabledForUser,
+        Valid = Recognized,
+        NotPresent = Unknown
     }
 
     /// <summary>

@@ -7,7 +7,11 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.MultiFace
     {
         TurnedToScreen,
         TurnedAway,
-        Unknown
+        Unknown,
+        TowardsTracker = TurnedToScreen,
+        AwayFromTracker = TurnedAway,
+        Attentive = TurnedToScreen,
+        Inattentive = TurnedAway
     }
 
     /// <summary>

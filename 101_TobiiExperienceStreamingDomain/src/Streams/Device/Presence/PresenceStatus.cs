@@ -7,6 +7,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.Presence
     {
         Present = 1,
         Away = 2,
-        Unknown = 3
+        Unknown = 3,
+        UnKnown = Unknown
     }
 }

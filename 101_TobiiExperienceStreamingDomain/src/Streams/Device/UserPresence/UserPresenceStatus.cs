@@ -8,5 +8,8 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence
         LookingAtScreen = 1,
         LookingAway = 2,
         Unknown = 3,
+        Present = LookingAtScreen,
+        Away = LookingAway,
+        NotPresent = LookingAway
     }
 }

@@ -1,5 +1,5 @@
 using System.Windows;
-using Tobii.Common.Input.BackparsingEngine;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Bootstrapping;

@@ -1,10 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
-using Tobii.Common.Input;
-using Tobii.Common.Input.EventArguments;
-using Tobii.Common.Input.Gamepad;
-using Tobii.Common.Input.Keyboard;
-using Tobii.Common.Input.Mouse;
+using Tobii.Tech.NETCommon.Input;
+using Tobii.Tech.NETCommon.Input.EventArguments;
+using Tobii.Tech.NETCommon.Input.Gamepad;
+using Tobii.Tech.NETCommon.Input.Keyboard;
+using Tobii.Tech.NETCommon.Input.Mouse;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Interaction.Core;

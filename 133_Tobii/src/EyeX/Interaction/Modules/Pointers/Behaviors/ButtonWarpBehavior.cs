@@ -1,6 +1,6 @@
-using Tobii.Common.Input;
-using Tobii.Common.Input.BackparsingEngine;
-using Tobii.Common.Input.BackparsingEngine.Acquisition;
+using Tobii.Tech.NETCommon.Input;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine.Acquisition;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Gaze;

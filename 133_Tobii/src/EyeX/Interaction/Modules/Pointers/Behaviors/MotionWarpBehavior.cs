@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tobii.Common.Input.Mouse;
+using Tobii.Tech.NETCommon.Input.Mouse;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;

@@ -1,7 +1,7 @@
 using System;
-using Tobii.Common.Input;
-using Tobii.Common.Input.BackparsingEngine;
-using Tobii.Common.Input.BackparsingEngine.Acquisition;
+using Tobii.Tech.NETCommon.Input;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine.Acquisition;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Interaction.Core;

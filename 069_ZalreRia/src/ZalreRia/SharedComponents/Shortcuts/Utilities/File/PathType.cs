@@ -1,0 +1,8 @@
+namespace ZalreRia.SharedComponents.Shortcuts.Utilities.File
+{
+    public enum PathType
+    {
+        File,
+        Directory
+    }
+}

@@ -1,0 +1,11 @@
+namespace Briteza.Overlays.Core.Models.Overlays.Regions.Commands.Inputs.Mouse
+{
+    public enum MouseButton
+    {
+        Left,
+        Right,
+        Middle,
+        ScrollUp,
+        ScrollDown,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Tobii.Tech.NETCommon.Input.Mouse
+{
+    public enum ScrollDirection
+    {
+        Vertical,
+        Horizontal,
+    }
+}

@@ -1,0 +1,6 @@
+namespace Tobii.EyeX.Branding.Test
+{
+    public class Marker
+    {
+    }
+}
