@@ -123,7 +123,18 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
     /// </summary>
     [System.Obsolete("Please use CameraOperationFailed instead.")]
     UnknownError = 999,
-    OK = Success
+    OK = Success,
+    Ok = Success,
+    ESupportedStreams_Ok = Success,
+    ESupportedStreams_GeneralError = Internal,
+    FaceIdEnrollErrUndefined = 34,
+    FaceIdEnrollErrUserPresenceNeedsCalibration = 35,
+    FaceIdEnrollErrUserPresenceTooFarAway = 36,
+    FaceIdEnrollErrUserPresenceTooClose = 37,
+    OperationUnavailable = 40,
+    DeviceNotSubscribed = 41,
+    DeviceNotStarted = 42,
+    CalibrationAlreadyStopped = 43
 
   }
 }

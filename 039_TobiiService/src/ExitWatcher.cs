@@ -139,7 +139,7 @@ namespace Tobii.Service
                     {
                         SystemQuit = Exit,
                         SystemEnabled = Enabled
-                    }, constructServiceDirectory: true);
+                    }, createFolderIfNotExists: true);
                 }
             }
         }

@@ -17,6 +17,7 @@ namespace Tobii.Service
     {
         private readonly IDriverAccountProvider _driverAccountProvider;
         private readonly PluginsModuleHandler _pluginProcessHandler;
+        private readonly IModuleHandler _statisticsModuleHandler;
         private readonly IProcessRunnerFactory _processRunnerFactory;
         private readonly IProcessUtils _processUtils;
         private readonly IDeviceUtils _deviceUtils;
@@ -26,6 +27,7 @@ namespace Tobii.Service
 
         public ModuleHandlerFactory(
             ITobiiPluginManager pluginManager,
+            IModuleHandler statisticsModuleHandler,
             IDriverAccountProvider driverAccountProvider,
             IDeviceUtils deviceUtils,
             IProcessRunnerFactory processRunnerFactory,
@@ -36,6 +38,7 @@ namespace Tobii.Service
         {
             _driverAccountProvider = driverAccountProvider;
             _pluginProcessHandler = new PluginsModuleHandler(pluginManager);
+            _statisticsModuleHandler = statisticsModuleHandler;
             _deviceUtils = deviceUtils;
             _processRunnerFactory = processRunnerFactory;
             _processUtils = processUtils;
@@ -45,13 +48,14 @@ namespace Tobii.Service
         }
 
         /// <summary>
-        /// Builds a new handler list on each call; the plugin handler instance is shared across
-        /// calls.
+        /// Builds a new handler list on each call; the statistics and plugin handler instances are
+        /// shared across calls.
         /// </summary>
         public List<IModuleHandler> Create()
         {
             var handlers = new List<IModuleHandler>
             {
+                _statisticsModuleHandler,
                 new EngineModuleHandler(_processRunnerFactory,
                     new ProcessRunnerArgs("EyeX Engine", "Tobii.EyeX.Engine", GetEnginePath)
                     {
@@ -94,7 +98,7 @@ namespace Tobii.Service
                 this.LogInfo("Monitoring platform runtime service: " + serviceName);
                 // The flag passed is true unless only the consumer device driver is installed.
                 handlers.Add(new ServiceModuleHandler(serviceName,
-                    !_driverAccountProvider.IsInstalledOnly(DeviceType.Consumer), _serviceControlHelper));
+                    !_driverAccountProvider.IsInstalledOnly(DeviceType.EyeTracker), _serviceControlHelper));
             }
 
             // Added last, after the process and service handlers.
@@ -114,7 +118,7 @@ namespace Tobii.Service
 
         private static string GetFullPathFor(string processFileName)
         {
-            var appPath = TemporaryCommon.AppPathHelper.GetAppPath(processFileName);
+            var appPath = AppPathHelper.GetAppPath(processFileName);
             // A null path is passed through to the process runner unchanged when the application
             // folder cannot be found.
             if (appPath == null) return null;

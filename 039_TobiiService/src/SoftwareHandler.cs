@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Tobii.Experience.Logging.Abstractions.Statistics;
+using Tobii.Service.EulaUtil;
 using Tobii.Tech.NETCommon.Logging;
-using Tobii.Tech.NETCommon.Logging.Statistics;
 using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.Service
@@ -19,15 +20,21 @@ namespace Tobii.Service
         private readonly IExitWatcher _exitWatcher;
 
         /// <summary>
+        /// The session user's EULA acceptance, and whether to wait for it.
+        /// </summary>
+        private readonly IEulaHelper _eulaHelper;
+        private readonly IEnvironment _environment;
+
+        /// <summary>
         /// Process handlers (or service handlers) for the 
         /// main software.
         /// </summary>
-        private readonly List<IProcessHandler> _processHandlers;
+        private readonly List<IModuleHandler> _processHandlers;
 
         /// <summary>
         /// Statistics recorder.
         /// </summary>
-        private readonly IStatisticsRecorder _statisticsRecorder;
+        private readonly IRecordStatistics _statisticsRecorder;
 
         /// <summary>
         /// Backoff time for delayed start ( of the entire software)
@@ -53,14 +60,18 @@ namespace Tobii.Service
         /// Constructor
         /// </summary>
         /// <param name="exitWatcher">The exit watcher.</param>
+        /// <param name="eulaHelper">The session user's EULA acceptance.</param>
+        /// <param name="environment">Start-up flags (WaitForEULA, KillOnDisable).</param>
         /// <param name="processHandlers">Process handlers to manage</param>
         /// <param name="statisticsRecorder">Records statistics</param>
         /// <param name="timerFactory">Timer factory.</param>
-        public SoftwareHandler(IExitWatcher exitWatcher, List<IProcessHandler> processHandlers, IStatisticsRecorder statisticsRecorder, ITimerFactory timerFactory)
+        public SoftwareHandler(IExitWatcher exitWatcher, IEulaHelper eulaHelper, IEnvironment environment, List<IModuleHandler> processHandlers, IRecordStatistics statisticsRecorder, ITimerFactory timerFactory)
         {
             _lock = new object();
             _delayedStartInvoker = new ThrottledInvoker(timerFactory);
             _exitWatcher = exitWatcher;
+            _eulaHelper = eulaHelper;
+            _environment = environment;
 		    _processHandlers = processHandlers;
 		    _statisticsRecorder = statisticsRecorder;
 		}
@@ -76,6 +87,7 @@ namespace Tobii.Service
         /// </summary>
         public void Start()
         {
+            _exitWatcher.Start();
             if (ShouldDelayStart())
             {
                 this.LogInfo("Delayed start");
@@ -103,7 +115,9 @@ namespace Tobii.Service
 
                 // Subscribing inside the lock pairs with the unsubscribe in Stop. A second
                 // InternalStart without a Stop would subscribe OnChanged twice.
-                _exitWatcher.Changed += OnChanged;
+                _exitWatcher.ExitChanged += OnChanged;
+                _exitWatcher.EnabledChanged += OnChanged;
+                _eulaHelper.EulaAccepted += OnChanged;
                 // Passing false records no statistics for the initial check; only later guard
                 // changes through OnChanged are counted.
                 CheckSoftware(false);
@@ -113,7 +127,7 @@ namespace Tobii.Service
         /// <summary>
         /// Stop the software and it's processes/services
         /// </summary>
-		public void Stop()
+		public void Stop(StopReason reason)
 		{
 	        // Start/stop lock so that calls are not running concurrently while
 	        // trying to start or stop all.
@@ -123,13 +137,15 @@ namespace Tobii.Service
 
                 _delayedStartInvoker.Reset();
 
-                _exitWatcher.Changed -= OnChanged;
+                _exitWatcher.ExitChanged -= OnChanged;
+                _exitWatcher.EnabledChanged -= OnChanged;
+                _eulaHelper.EulaAccepted -= OnChanged;
+                _exitWatcher.Stop();
 		        // Cleared under the same lock OnChanged takes, so a change event already queued
 		        // before unsubscribing sees false and does nothing.
 		        _running = false;
-                // Passing true stops only handlers with ExitOnStop, leaving the others running
-                // after the service stops.
-                StopSoftware(true);
+                // Each handler decides by the reason what it stops.
+                StopSoftware(reason);
 		    }
 		}
 
@@ -168,7 +184,7 @@ namespace Tobii.Service
 	    private bool ShouldDelayStart()
 	    {
 	        var processNotStarted = _processHandlers
-	            .OfType<IServiceProcessHandler>()
+	            .OfType<IServiceModuleHandler>()
 	            .Any(service => service.Running == false);
 
             // Delay only while the exit guard is set and at least one service handler reports not
@@ -209,8 +225,16 @@ namespace Tobii.Service
         /// </param>
 	    private void CheckSoftware(bool logStatistics)
 	    {
-	        // While the exit guard is set every handler is stopped, including those that do not
-	        // exit on stop. Otherwise every handler is started again.
+	        // Nothing starts before the session's user has accepted the EULA (when the service
+	        // is told to wait for it).
+	        if (_environment.GetWaitForEulaConfiguration() && !_eulaHelper.HasEulaBeenAcceptedBefore())
+	        {
+	            StopSoftware(StopReason.BeforeEulaAccepted);
+	            return;
+	        }
+
+	        // While the exit guard is set every handler is stopped. Otherwise every handler is
+	        // started again.
 	        if (_exitWatcher.Exit)
 	        {
                 // Some logging
@@ -221,7 +245,13 @@ namespace Tobii.Service
 
                 // Blocks inside the lock until every stop task completes, so Start, Stop and
                 // further events wait for the shutdown to finish.
-                StopSoftware(false);
+                StopSoftware(StopReason.ExitFlag);
+	            return;
+	        }
+
+	        if (!_exitWatcher.Enabled && _environment.GetKillOnDisableConfiguration())
+	        {
+	            StopSoftware(StopReason.SystemDisabled);
 	            return;
 	        }
 
@@ -231,28 +261,28 @@ namespace Tobii.Service
 	            _statisticsRecorder.Record("system.software.start");
 	        }
 
-            StartSoftware();
+            StartSoftware(_exitWatcher.Enabled ? StartCondition.Enabled : StartCondition.Disabled);
 	    }
 
         /// <summary>
         /// Start software
         /// </summary>
-	    private void StartSoftware()
+	    private void StartSoftware(StartCondition startCondition)
 	    {
 	        this.LogInfo("Start software");
 
 	        foreach (var handler in _processHandlers)
 	        {
-	            handler.Start();
+	            handler.Start(StartReason.SystemStart, startCondition);
 	        }
 	    }
 
         /// <summary>
         /// Stop software
         /// </summary>
-        /// <param name="checkStopOnExit">if true, just stop the handlers
-        /// that exit on stop. Some handlers do not exit on stop.</param>
-	    private void StopSoftware(bool checkStopOnExit)
+        /// <param name="reason">Why the handlers stop; each handler stops what that
+        /// reason calls for.</param>
+	    private void StopSoftware(StopReason reason)
 	    {
 	        this.LogInfo("Stop software");
 
@@ -260,17 +290,7 @@ namespace Tobii.Service
 
             foreach (var handler in _processHandlers)
 	        {
-	            // With false every handler is stopped regardless of ExitOnStop.
-	            if (!checkStopOnExit)
-	            {
-	                toStop.Add(handler.StopAsync());
-	                continue;
-	            }
-
-	            if (handler.ExitOnStop)
-	            {
-	                toStop.Add(handler.StopAsync());
-	            }
+	            toStop.Add(handler.StopAsync(reason));
             }
 
 	        // Waits for all stops together rather than one after another. With no handlers the

@@ -1,10 +1,13 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using Tobii.Service.Plugin;
+using Tobii.Experience.Logging.Abstractions.Statistics;
+using Tobii.Service.EulaUtil;
+using Tobii.Service.NotificationStarter;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Interop;
+using Tobii.Tech.NETCommon.IO;
 using Tobii.Tech.NETCommon.Logging;
-using Tobii.Tech.NETCommon.Logging.Statistics;
+using Tobii.Tech.NETCommon.Registry;
 using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.Service
@@ -22,11 +25,16 @@ namespace Tobii.Service
         private readonly IUserFolderHelper _userFolderHelper;
         private readonly IFileWatcherFactory _fileWatcherFactory;
         private readonly ISystemConfigurationFactory _systemConfigurationFactory;
-        private readonly IProcessHandlerFactory _processHandlerFactory;
+        private readonly IModuleHandlerFactory _moduleHandlerFactory;
+        private readonly IEulaHelperFactory _eulaHelperFactory;
+        private readonly IPerUserSettingsHelper _perUserSettingsHelper;
+        private readonly IEnvironment _environment;
         private readonly ITimerFactory _timerFactory;
         private readonly ISessionWatcher _sessionWatcher;
-        private readonly IStatisticsRecorder _statisticsRecorder;
+        private readonly IRecordStatistics _statisticsRecorder;
+        private readonly Func<IEulaHelper, AppNotificationStarter> _createNotificationStarter;
         private SoftwareHandler _softwareHandler;
+        private AppNotificationStarter _notificationStarter;
         private readonly ThrottledInvoker _delayedSetupInvoker;
         [SuppressMessage("Microsoft.Usage", "CA2213:DisposableFieldsShouldBeDisposed",
             Justification = "This is a POD and has no managed or unmanaged objects to dispose")]
@@ -35,16 +43,22 @@ namespace Tobii.Service
 
         public SoftwareManager(IUserFolderHelper userFolderHelper, IFileWatcherFactory fileWatcherFactory,
             ISystemConfigurationFactory systemConfigurationFactory,
-            IProcessHandlerFactory processHandlerFactory, ITimerFactory timerFactory,
-            ISessionWatcher sessionWatcher, IStatisticsRecorder statisticsRecorder)
+            IModuleHandlerFactory moduleHandlerFactory, IEulaHelperFactory eulaHelperFactory,
+            IPerUserSettingsHelper perUserSettingsHelper, IEnvironment environment, ITimerFactory timerFactory,
+            ISessionWatcher sessionWatcher, IRecordStatistics statisticsRecorder,
+            Func<IEulaHelper, AppNotificationStarter> createNotificationStarter)
         {
             _userFolderHelper = userFolderHelper;
             _fileWatcherFactory = fileWatcherFactory;
             _systemConfigurationFactory = systemConfigurationFactory;
-            _processHandlerFactory = processHandlerFactory;
+            _moduleHandlerFactory = moduleHandlerFactory;
+            _eulaHelperFactory = eulaHelperFactory;
+            _perUserSettingsHelper = perUserSettingsHelper;
+            _environment = environment;
             _timerFactory = timerFactory;
             _sessionWatcher = sessionWatcher;
             _statisticsRecorder = statisticsRecorder;
+            _createNotificationStarter = createNotificationStarter;
             _delayedSetupInvoker = new ThrottledInvoker(timerFactory);
             // Stays invalid until a Setup succeeds, because _sessionId is assigned only at the end
             // of a successful Setup.
@@ -63,15 +77,23 @@ namespace Tobii.Service
 
             this.LogInfo($"Watching path '{basePath}'");
             var systemConfigurationHelper = _systemConfigurationFactory.Create(basePath);
-            var fileWatcher = _fileWatcherFactory.Create(basePath);
-            var exitHelper = new ExitWatcher(systemConfigurationHelper, fileWatcher, _timerFactory);
-            var processHandlers = _processHandlerFactory.Create();
+            // ExitWatcher.Start initialises the watcher.
+            var fileWatcher = _fileWatcherFactory.CreateEx(basePath);
+            var exitHelper = new ExitWatcher(systemConfigurationHelper, _perUserSettingsHelper, _environment, fileWatcher, _timerFactory);
+            var processHandlers = _moduleHandlerFactory.Create();
+            var eulaHelper = _eulaHelperFactory.Create(sessionId, _fileWatcherFactory);
 
             _softwareHandler = new SoftwareHandler(
                 exitHelper,
+                eulaHelper,
+                _environment,
                 processHandlers,
                 _statisticsRecorder,
                 _timerFactory);
+
+            _notificationStarter?.Dispose();
+            _notificationStarter = _createNotificationStarter(eulaHelper);
+            _notificationStarter.Start();
 
             _sessionId = sessionId;
             return true;
@@ -115,7 +137,7 @@ namespace Tobii.Service
                     // If the Setup that follows fails, _softwareHandler still points at this
                     // stopped handler and _sessionId keeps the old id. The next event for a
                     // different id then takes this branch again.
-                    _softwareHandler.Stop();
+                    _softwareHandler.Stop(StopReason.SessionEnd);
                     if (Setup(sessionId))
                     {
                         InternalStart();
@@ -154,7 +176,8 @@ namespace Tobii.Service
             // Cancels any pending re-subscription so a delayed setup cannot re-attach the handler
             // after Stop.
             _delayedSetupInvoker.Reset();
-            _softwareHandler?.Stop();
+            _softwareHandler?.Stop(StopReason.Termination);
+            _notificationStarter?.Stop();
         }
 
         public void ResumeSuspend()
@@ -170,6 +193,7 @@ namespace Tobii.Service
             _delayedSetupInvoker.Dispose();
 
             _softwareHandler?.Dispose();
+            _notificationStarter?.Dispose();
         }
     }
 }

@@ -4,9 +4,11 @@ using Tobii.Experience.Logging.Statistics;
 
 namespace Tobii.Service
 {
-    internal sealed class StatisticsHandler : IRecordStatistics, IDisposable
+    internal sealed class StatisticsHandler : IStatisticsHandler
     {
         private StatisticsRecorder _statisticsRecorder;
+
+        public bool Initialized { get; private set; }
 
         public StatisticsHandler()
         {
@@ -14,6 +16,10 @@ namespace Tobii.Service
             var usageStatisticsFactory = new UsageStatisticsFactory(assemblyVersionProvider);
 
             _statisticsRecorder = new StatisticsRecorder(usageStatisticsFactory);
+        }
+
+        public void Init()
+        {
             // Statistics go under the machine-wide application data folder, shared by all users
             // instead of one profile.
             var statisticsPath = System.IO.Path.Combine(
@@ -21,6 +27,7 @@ namespace Tobii.Service
                 "Tobii", "Statistics");
 
             _statisticsRecorder.Init("service", null, statisticsPath);
+            Initialized = true;
         }
 
         public void Record(string key, params object[] arguments)

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using Windows.System;
 using Tobii.Experience.Logging;
+using Tobii.Experience.Logging.Abstractions;
 
 
 namespace Tobii.Tech.NETCommon.UWP

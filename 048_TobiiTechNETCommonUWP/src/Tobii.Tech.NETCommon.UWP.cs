@@ -12,6 +12,7 @@ using Windows.System;
 using Windows.UI.Notifications;
 using Newtonsoft.Json;
 using Tobii.Experience.Logging;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.Tech.NETCommon.UWP
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Windows.Devices.Enumeration;
 using Tobii.Experience.Logging;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.Tech.NETCommon.UWP
 {
@@ -108,6 +109,18 @@ namespace Tobii.Tech.NETCommon.UWP
             _deviceWatcher = DeviceInformation.CreateWatcher();
             _deviceWatcher.Updated += DeviceWatcherUpdated;
             _deviceWatcher.Start();
+        }
+
+        public void Stop()
+        {
+            if (_deviceWatcher == null)
+            {
+                return;
+            }
+
+            _deviceWatcher.Updated -= DeviceWatcherUpdated;
+            _deviceWatcher.Stop();
+            _deviceWatcher = null;
         }
 
         private void DeviceWatcherUpdated(DeviceWatcher sender, DeviceInformationUpdate args)

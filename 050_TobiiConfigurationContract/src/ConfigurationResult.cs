@@ -8,6 +8,12 @@ namespace Tobii.Configuration.Contract
         Success = 0,
         ArgumentError,
         Aborted,
-        ConfigurationError
+        ConfigurationError,
+
+        // Other names the configuration program's flows use for the same exit codes.
+        Cancelled = Aborted,
+        Error = ConfigurationError,
+        Failed = ConfigurationError,
+        Fail = ConfigurationError
     };
 }

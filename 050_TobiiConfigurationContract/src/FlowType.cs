@@ -11,6 +11,16 @@ namespace Tobii.Configuration.Contract
         ResolveConfiguration,
         EyePosition,
         GuestCalibration,
-        QuickCalibration
+        QuickCalibration,
+        // Calibrations of the configuration program that no start-up switch selects.
+        ImprovedCalibration,
+        RefineCalibration,
+
+        // Other names the configuration program uses for the flows above.
+        Calibration = Calibrate,
+        DisplaySettings = SetupDisplay,
+        NewProfile = CreateNewProfile,
+        EyePositioning = EyePosition,
+        Resolve = ResolveConfiguration
     }
 }

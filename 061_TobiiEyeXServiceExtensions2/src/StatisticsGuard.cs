@@ -5,6 +5,8 @@ namespace Tobii.EyeX.Service.Extensions2
     using Tobii.Service;
     using System;
     using System.ComponentModel.Composition;
+    using RegistryChangeEventArgs = Tobii.Tech.NETCommon.Registry.RegistryChangeEventArgs;
+    using RegistryChangeMonitor = Tobii.Tech.NETCommon.Registry.RegistryChangeMonitor;
 
     [Export(typeof(IStatisticsGuard))]
     public class StatisticsGuard : IStatisticsGuard, IDisposable
@@ -17,7 +19,8 @@ namespace Tobii.EyeX.Service.Extensions2
 
         public StatisticsGuard()
         {
-            _registryChangeMonitor = new RegistryChangeMonitor("HKEY_LOCAL_MACHINE\\Software\\Tobii\\EyeX\\PerUser");
+            _registryChangeMonitor = new RegistryChangeMonitor("HKEY_LOCAL_MACHINE\\Software\\Tobii\\EyeX\\PerUser",
+                RegistryChangeMonitor.REG_NOTIFY_CHANGE.NAME | RegistryChangeMonitor.REG_NOTIFY_CHANGE.LAST_SET);
             _registryChangeMonitor.Changed += RegistryChangeMonitor_Changed;
             // Started only after subscribing, so no change notification arrives without a handler.
             _registryChangeMonitor.Start();

@@ -2,7 +2,7 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
 {
     using System.ComponentModel;
     using System.Runtime.CompilerServices;
-    using Tobii.Tech.NETCommon.ClrExtensions;
+    using Tobii.EyeX.Common.Extensions;
 
     public abstract class ObservableBase : INotifyPropertyChanged
     {

@@ -18,6 +18,12 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
             ServicePack = servicePack;
         }
 
+        public static WindowsVersion Windows7 => new WindowsVersion(6, 1, 0);
+        public static WindowsVersion Windows7SP1 => new WindowsVersion(6, 1, 1);
+        public static WindowsVersion Windows8 => new WindowsVersion(6, 2, 0);
+        public static WindowsVersion Windows8Point1 => new WindowsVersion(6, 3, 0);
+        public static WindowsVersion Windows10 => new WindowsVersion(6, 4, 0);
+
         /// <summary>
         /// The major version number of the operation system.
         /// </summary>

@@ -27,6 +27,38 @@ namespace Tobii.EyeX.ConfigLauncher
         EyePosition = 6,
         ResolveConfiguration = 7,
         Diagnostics = 8,
-        QuickCalibration = 9
+        QuickCalibration = 9,
+
+        // The ids the resolver, the eye-tracking layer and the interaction engine use besides those above.
+        Recalibrate = 10,
+        EyeCapture = 11,
+        FirmwareUpgrade = 12,
+        TestEyeTracking = 13,
+        CalibrateAndValidate = 14,
+        CalibrateAndValidateRemotely = 15,
+        CheckConfig = 16,
+        IntegrationTest = 17,
+        PlayAnimation = 18,
+        Eye_Tracking_Settings = 19,
+        Profile_Manager_Settings = 20,
+        Home = 21,
+        Dot_Writer = 22,
+        Legacy = 23,
+        GazeSampleApp = 24,
+        PlatformEyeAwareness = 25,
+        GameAwareness = 26,
+        LightingCondition = 27,
+        EyeTrackingDeviceStatus = 28,
+        EyeTracking = 29,
+        EyeTrackingOverlay = 30,
+        Gaze = 31,
+        Snap = 32,
+        UserPresenceConfiguration = 33,
+
+        // Other names used for the ids above.
+        Calibration = Calibrate,
+        DisplaySetup = SetupDisplay,
+        Resolve = ResolveConfiguration,
+        RetailCalibration = QuickCalibration
     }
 }

@@ -2,7 +2,7 @@ namespace Tobii.EyeX.ConfigLauncher
 {
     using System;
     using System.IO;
-    using Common.WindowsRegistry;
+    using Tobii.Tech.NETCommon.Registry;
     using Framework.States;
     using Microsoft.Win32;
 

@@ -75,24 +75,24 @@ namespace Tobii.EyeX.ConfigLauncher
             return true;
         }
 
-        private static Tobii.EyeX.ConfigLauncher.ConfigurationContract.FlowType FlowTypeFromApplicationId(ConfigApplicationId applicationId)
+        private static Tobii.Configuration.Contract.FlowType FlowTypeFromApplicationId(ConfigApplicationId applicationId)
         {
             switch (applicationId)
             {
                 case ConfigApplicationId.Calibrate:
-                    return Tobii.EyeX.ConfigLauncher.ConfigurationContract.FlowType.Calibrate;
+                    return Tobii.Configuration.Contract.FlowType.Calibrate;
                 case ConfigApplicationId.CreateNewProfile:
-                    return Tobii.EyeX.ConfigLauncher.ConfigurationContract.FlowType.CreateNewProfile;
+                    return Tobii.Configuration.Contract.FlowType.CreateNewProfile;
                 case ConfigApplicationId.EyePosition:
-                    return Tobii.EyeX.ConfigLauncher.ConfigurationContract.FlowType.EyePosition;
+                    return Tobii.Configuration.Contract.FlowType.EyePosition;
                 case ConfigApplicationId.GuestCalibration:
-                    return Tobii.EyeX.ConfigLauncher.ConfigurationContract.FlowType.GuestCalibration;
+                    return Tobii.Configuration.Contract.FlowType.GuestCalibration;
                 case ConfigApplicationId.QuickCalibration:
-                    return Tobii.EyeX.ConfigLauncher.ConfigurationContract.FlowType.QuickCalibration;
+                    return Tobii.Configuration.Contract.FlowType.QuickCalibration;
                 case ConfigApplicationId.ResolveConfiguration:
-                    return Tobii.EyeX.ConfigLauncher.ConfigurationContract.FlowType.ResolveConfiguration;
+                    return Tobii.Configuration.Contract.FlowType.ResolveConfiguration;
                 case ConfigApplicationId.SetupDisplay:
-                    return Tobii.EyeX.ConfigLauncher.ConfigurationContract.FlowType.SetupDisplay;
+                    return Tobii.Configuration.Contract.FlowType.SetupDisplay;
                 // Reached only for ids missing from the supported list, which TryLaunch filters
                 // out earlier.
                 default: throw new ArgumentOutOfRangeException($"There is no corresponding FlowType for config application id: {applicationId}.");

@@ -36,5 +36,24 @@ namespace Tobii.Tech.NETCommon.ClrExtensions {
             }
             return -1;
         }
+
+        /// <summary>
+        ///     The first element (that matches), or the fallback when there is none.
+        /// </summary>
+        public static T FirstOrFallback<T>(this IEnumerable<T> self, T fallback) where T : class {
+            foreach (var item in self) {
+                return item;
+            }
+            return fallback;
+        }
+
+        public static T FirstOrFallback<T>(this IEnumerable<T> self, Func<T, bool> predicate, T fallback) where T : class {
+            foreach (var item in self) {
+                if (predicate(item)) {
+                    return item;
+                }
+            }
+            return fallback;
+        }
     }
 }

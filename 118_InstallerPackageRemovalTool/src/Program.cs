@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Tobii.Tech.NETCommon.Processes;
 
 namespace InstallerPackageRemovalTool
 {

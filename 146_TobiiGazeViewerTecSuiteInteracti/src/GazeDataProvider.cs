@@ -7,6 +7,7 @@ namespace Tobii.GazeViewer.TecSuiteInteraction
     using Tobii.GazeViewer.Common;
     using Tobii.GazeViewer.Common.DisplayAreaHandling;
     using Tobii.GazeViewer.Common.Time;
+    using ZalreRia.SharedComponents.Utilities;
 
     /// <summary>
     /// Provides gaze data received from the tec suite client.

@@ -4,6 +4,7 @@ namespace Tobii.GazeViewer.TecSuiteInteraction
 
     using Tobii.GazeViewer.Common;
     using Tobii.GazeViewer.Common.Selection;
+    using ZalreRia.SharedComponents.Utilities;
 
     /// <summary>
     /// Implementation of the <see cref="ICoordinateProvider"/> interface using raw gazedata.

@@ -7,6 +7,7 @@ namespace Tobii.GazeViewer.TecSuiteInteraction
     using Tobii.GazeViewer.Common.EyeTracking.GazePlots.FixationFilters;
     using Tobii.GazeViewer.Common.Selection;
     using Tobii.GazeViewer.Common.Time;
+    using ZalreRia.SharedComponents.Utilities;
 
     using ZalreRia.SharedComponents.Logging;
 

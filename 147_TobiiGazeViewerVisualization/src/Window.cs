@@ -10,5 +10,6 @@ namespace Tobii.GazeViewer.Visualization
         Tip,
         Recorder,
         Visualization,
+        License,
     }
 }

@@ -3,8 +3,8 @@
  * [DllImport("kernel32.dll")] when it runs under Mono on Linux. Mono's own config maps
  * kernel32.dll to the running process ("__Internal"), so this library is loaded with
  * LD_PRELOAD (see build-and-test.sh and the README) and its symbols are found there.
- * Only the called functions: the performance counter on the machine's monotonic clock, and
- * FlushFileBuffers.
+ * Only the called functions: the performance counter on the machine's monotonic clock,
+ * FlushFileBuffers and WTSGetActiveConsoleSessionId.
  */
 #include <stdint.h>
 #include <time.h>
@@ -28,4 +28,10 @@ int QueryPerformanceCounter(int64_t *count)
 int FlushFileBuffers(intptr_t handle)
 {
     return fsync((int)handle) == 0;
+}
+
+/* One console session, numbered as Mono numbers every process's session (Process.SessionId). */
+unsigned int WTSGetActiveConsoleSessionId(void)
+{
+    return 0;
 }

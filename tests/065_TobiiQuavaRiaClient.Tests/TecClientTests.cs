@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Diagnostics;
+using System.ServiceModel;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
@@ -110,9 +111,12 @@ namespace Tobii.QuavaRia.Client.Tests
 
             public WcfEyeControlClient Service { get; private set; }
 
+            /// <summary>
+            /// Mono's duplex channel waits out its whole close timeout on Close, so the test drops the connection.
+            /// </summary>
             public void Dispose()
             {
-                Service.Dispose();
+                ((ICommunicationObject)Service.Channel).Abort();
             }
         }
     }

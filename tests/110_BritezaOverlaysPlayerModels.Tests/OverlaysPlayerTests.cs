@@ -81,8 +81,11 @@ namespace Briteza.Overlays.Player.Models.Tests
             _gaze.GazePoint = new OverlayPoint(100, 900);
             var region = _regions["Select down"];
             // Focus comes from the gaze thread, as in the program: the scroll worker it starts must not belong to
-            // xunit's test context, which waits for the workers started in a test.
-            Task.Run(region.Focus).Wait();
+            // xunit's test context, which waits for the workers started in a test. A thread of its own, since a
+            // waited task may run inline on the test's thread.
+            var gazeThread = new Thread(() => region.Focus());
+            gazeThread.Start();
+            gazeThread.Join();
             // The key is pressed again every 75 ms and the wheel turns every 20 ms while the region holds the focus.
             Assert.True(SpinWait.SpinUntil(() => Input.Count(i => i == "press LeftShift") >= 2 && Input.Count(i => i == "scroll -10,0") >= 2, 5000),
                         string.Join("|", Input));

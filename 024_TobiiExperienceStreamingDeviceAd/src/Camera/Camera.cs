@@ -5,7 +5,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Camera
   /// <summary>
   /// A camera reported by the device, compared by Name and DevicePath only.
   /// </summary>
-  internal class Camera : ICamera
+  public class Camera : ICamera
   {
     internal Camera(long timestamp, string name, string devicePath, bool isSelected)
     {

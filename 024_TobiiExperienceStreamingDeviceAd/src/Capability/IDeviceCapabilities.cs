@@ -293,7 +293,14 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Capability
     /// <summary>
     /// Has the RemoteCamerasChangedStream capability.
     /// </summary>
-    RemoteCamerasChangedStream
+    RemoteCamerasChangedStream,
+
+    /// <summary>
+    /// Can track the head in six degrees of freedom within its track box.
+    /// </summary>
+    SixDofTrackbox,
+    FaceIdEnroll = FaceId,
+    Calibration = Calibration2D
   }
 
   /// <summary>

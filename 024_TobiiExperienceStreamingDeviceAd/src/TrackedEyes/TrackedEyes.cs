@@ -8,6 +8,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.TrackedEyes
     {
         TrackBothEyes,
         TrackOnlyLeftEye,
-        TrackOnlyRightEye
+        TrackOnlyRightEye,
+        Both = TrackBothEyes
     }
 }

@@ -30,7 +30,7 @@ namespace Tobii.Experience.Streaming.Api.StreamSelectors
             // Presence states win over user presence; only one of the two is ever added.
             if (_deviceStreams.Presence.Availability.Available)
             {
-                defaultStreamList.Add(StreamType.PresenceStatePositiveStates);
+                defaultStreamList.Add(StreamType.Presence);
             }
             else if (_deviceStreams.UserPresence.Availability.Available)
             {

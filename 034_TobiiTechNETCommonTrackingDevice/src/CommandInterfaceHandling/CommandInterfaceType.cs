@@ -9,5 +9,6 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.CommandInterfaceHandling
         FaceIdEnrollment,
         CustomCommands,
         Calibration,
+        WebcameraSelection,
     }
 }

@@ -38,15 +38,23 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.CommandInterfaceHandling
         /// <inheritdoc />
         public bool SetWebcamera(string devicePath)
         {
-            // Any result code other than Ok, not just a failure code, is reported as false.
-            return Devices.Device.SelectCamera(devicePath) == ResultCode.Ok;
+            return Devices.Device.SelectCamera(devicePath);
         }
 
         /// <inheritdoc />
         public bool TryEnumerate(out IEnumerable<Camera> webcamerasOut, TimeSpan? timeout = null)
         {
             // On false, callers should not rely on the contents of webcamerasOut.
-            return Devices.Device.EnumerateCameras(out webcamerasOut, timeout) == ResultCode.Ok;
+            // A timeout gives false; no timeout waits for the enumeration.
+            var enumeration = Devices.Device.EnumerateCameras();
+            if (!enumeration.Wait(timeout ?? System.Threading.Timeout.InfiniteTimeSpan) || enumeration.Result == null)
+            {
+                webcamerasOut = null;
+                return false;
+            }
+
+            webcamerasOut = System.Linq.Enumerable.OfType<Camera>(enumeration.Result);
+            return true;
         }
     }
 }

@@ -2,6 +2,9 @@ using System;
 using Tobii.Tech.NETCommon.Displays;
 using Tobii.Tech.NETCommon.Mathematics;
 
+using Tobii.EyeX.Config;
+using MonitorRotation = Tobii.EyeX.Config.MonitorRotation;
+
 namespace Tobii.Tech.NETCommon.TrackingDevice.Config
 {
     /// <summary>

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Tobii.Tech.NETCommon.TrackingDevice.TetConfig;
 
+using Tobii.EyeX.Config;
+
 namespace Tobii.Tech.NETCommon.TrackingDevice.Config
 {
     /// <summary>

@@ -133,7 +133,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.Peeker
             if (_isCollaborating && !_delayedExitCollaboratorInvoker.IsRunning)
             {
                 _delayedExitCollaboratorInvoker.Trigger(StopCollaborating, ExitCollaborationStateTimeout,
-                    TriggerMethod.Oldest);
+                    TriggerMethod.IgnoreIfAlreadyTriggered);
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
+using Tobii.EyeX.Config;
 using Tobii.Tech.NETCommon.TrackingDevice.Config;
 
 namespace Tobii.Tech.NETCommon.TrackingDevice.Utility

@@ -1,5 +1,6 @@
 using System;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.Service.Util;
 using Tobii.Tech.NETCommon.Registry;
 
 namespace Tobii.Service.TobiiHid
@@ -19,13 +20,13 @@ namespace Tobii.Service.TobiiHid
 
             // The current setting is applied before the monitor starts, so the device matches the
             // registry even if no change ever arrives.
-            ToggleTobiiHidDevice(ServiceRegistryUtil.EyeTrackingEnabled);
+            ToggleTobiiHidDevice(RegistryUtil.RegistryKeys.EyeTrackingEnabled);
             _registryMonitor.Start();
         }
 
         private void RegistryMonitor_Changed(object sender, RegistryChangeEventArgs e)
         {
-            var enabled = ServiceRegistryUtil.EyeTrackingEnabled;
+            var enabled = RegistryUtil.RegistryKeys.EyeTrackingEnabled;
             this.LogInfo($"Tobii HID Switch - Eyetracking Enabled changed:{enabled}");
             ToggleTobiiHidDevice(enabled);
         }

@@ -5,6 +5,7 @@ namespace Briteza.EyeTracking.Configuration.Storage
     using System.Threading.Tasks;
     using Common.Logging;
     using Common.Utils;
+    using Briteza.Shared.Common.Utilities;
     using Core.Utils.Extensions;
     using Core.Utils.Tetc;
 

@@ -8,8 +8,8 @@ namespace Briteza.EyeTracking.Configuration.StreamEngine
     using Common.Logging;
     using Common.Models.Displays;
     using Common.Utils;
+    using Briteza.Shared.Common.Utilities;
     using Core.EyeTracker.DeviceInformation;
-    using Core.EyeTracker.Metrics;
     using Core.EyeTracker.StreamEngine;
     using Core.Utils.Exceptions.Storage;
     using Core.Utils.Extensions;
@@ -234,7 +234,7 @@ namespace Briteza.EyeTracking.Configuration.StreamEngine
             // The current mounting is read from the tracker and only its external offset is
             // replaced, so every other mounting field it reports is kept.
             var geometryMounting = default(tobii_geometry_mounting_t);
-            var error = Interop.tobii_get_geometry_mounting(_nativeEyeTracker.Context, ref geometryMounting);
+            var error = Interop.tobii_get_geometry_mounting(_nativeEyeTracker.Context, out geometryMounting);
             if (error != tobii_error_t.TOBII_ERROR_NO_ERROR)
             {
                 _log.ErrorCallerData(ClassId, $"Error getting geometry mounting information from the stream engine - {error}.");
@@ -348,7 +348,7 @@ namespace Briteza.EyeTracking.Configuration.StreamEngine
                             var height = 0.00;
                             var displayArea = default(tobii_display_area_t);
 
-                            error = Interop.tobii_get_display_area(_nativeEyeTracker.Context, ref displayArea);
+                            error = Interop.tobii_get_display_area(_nativeEyeTracker.Context, out displayArea);
                             if (error == tobii_error_t.TOBII_ERROR_NO_ERROR)
                             {
                                 // Width is the x distance between the top corners: a right x of

@@ -4,6 +4,7 @@ namespace Briteza.EyeTracking.Configuration.StreamEngine
     using System.Diagnostics;
     using Common.Logging;
     using Common.Utils;
+    using Briteza.Shared.Common.Utilities;
     using Core.EyeTracker.StreamEngine;
     using Managers;
     using Tobii.StreamEngine.Net;

@@ -9,14 +9,14 @@ namespace Tobii.EyeX.Client
     /// This class is a wrapper for the EyeX Client library. It is used to initialize the runtime, set custom logging model for the library and check the EyeXHost service availability.
     /// <para> Environment object manages the reference count of the native library. Disposing or finalizing all Environment objects will necessarily uninitialize the runtime. To keep the library native, it is advised to keep a reference to Environment throught the lifetime of the client application and dispose of it at the application termination.</para>
     /// </summary>
-    public class Environment : DisposableBase
+    public partial class Environment : DisposableBase
     {
         /// <summary>
         /// Initializes EyeX runtime with default logging and threading settings.
         /// Default settings are: <para/>
-        /// BasicLoggingModel with target LogTarget.NoLog <para/>
+        /// BasicLoggingModel with target LogTarget.None <para/>
         /// ThreadingModel.Default <para/>
-        /// SchedulingMode.Callback <para/>
+        /// SchedulingMode.Direct <para/>
         /// </summary>
         /// <returns>EyeX Runtime <see cref="Environment"/></returns>
         public static Environment Initialize()
@@ -30,7 +30,7 @@ namespace Tobii.EyeX.Client
         /// Initializes EyeX Runtime with default threading and scheduling mode settings.
         /// Default settings are: <para/>
         /// ThreadingModel.Default <para/>
-        /// SchedulingMode.Callback <para/>
+        /// SchedulingMode.Direct <para/>
         /// </summary>
         /// <param name="logWriter">EyeX Client log writer <see cref="LogWriterHandler"/>  </param>
         /// <returns>EyeX Runtime <see cref="Environment"/></returns>
@@ -47,7 +47,7 @@ namespace Tobii.EyeX.Client
         /// Default settings are: <para/>
         /// BasicLoggingModel without any callbacks. It's production mode for clients to speedup <para/>
         /// ThreadingModel.Default <para/>
-        /// SchedulingMode.Callback <para/>
+        /// SchedulingMode.Direct <para/>
         /// </summary>
         /// <param name="logTargets"><see cref="LogTarget"/></param>
         /// <returns>EyeX Runtime <see cref="Environment"/></returns>
@@ -71,9 +71,9 @@ namespace Tobii.EyeX.Client
         /// <summary>
         /// Initializes EyeX Runtime with default threading and scheduling mode settings.
         /// Default settings are: <para/>
-        /// BasicLoggingModel with target LogTarget.NoLog <para/>
+        /// BasicLoggingModel with target LogTarget.None <para/>
         /// ThreadingModel.Default <para/>
-        /// SchedulingMode.Callback <para/>
+        /// SchedulingMode.Direct <para/>
         /// </summary>
         /// <param name="schedulingMode">EyeX event scheduling mode <see cref="SchedulingMode"/></param>
         /// <returns>EyeX Runtime <see cref="Environment"/></returns>
@@ -86,7 +86,7 @@ namespace Tobii.EyeX.Client
         /// <summary>
         /// Initializes EyeX Runtime with default scheduling mode settings.
         /// Default settings are: <para/>
-        /// SchedulingMode.Callback <para/>
+        /// SchedulingMode.Direct <para/>
         /// </summary>
         /// <param name="logTargets"><see cref="LogTarget"/></param>
         /// <param name="threadingModel"><see cref="IThreadingModel"/></param>
@@ -163,7 +163,7 @@ namespace Tobii.EyeX.Client
             /// threading.
             /// </summary>
             public ThreadingModelWrapper(IThreadingModel threadingModel)
-                : base(threadingModel != null ? EyeXComponentOverrideFlags.Threading : 0)
+                : base(threadingModel != null ? EyeXComponentOverrideFlags.TheadingModel : 0)
             {
                 // The delegates are kept in a field of this wrapper, and the wrapper is held by
                 // the Environment, so they stay reachable for the lifetime of that Environment.
@@ -184,13 +184,13 @@ namespace Tobii.EyeX.Client
             public LoggingModel Model;
 
             public LoggingModelWrapper(ILoggingModel loggingModel)
-                : base(loggingModel != null ? EyeXComponentOverrideFlags.Logging : 0)
+                : base(loggingModel != null ? EyeXComponentOverrideFlags.LoggingModel : 0)
             {
                 // With no logging model the targets fall back to NoLog; the Log delegate would
                 // dereference null, so it is only safe while no target asks for a callback.
                 Model = new LoggingModel
                 {
-                    Targets = loggingModel != null ? loggingModel.Targets : LogTarget.NoLog,
+                    Targets = loggingModel != null ? loggingModel.Targets : LogTarget.None,
                     Log = (level, scope, message, userParam) =>
                     {
                         // Exceptions must not escape a callback invoked from native code, so any
@@ -213,13 +213,13 @@ namespace Tobii.EyeX.Client
             public SchedulingModel Model;
 
             public SchedulingModelWrapper(ISchedulingModel schedulingModel)
-                : base(schedulingModel != null ? EyeXComponentOverrideFlags.Scheduling : EyeXComponentOverrideFlags.None)
+                : base(schedulingModel != null ? EyeXComponentOverrideFlags.SchedulingModel : EyeXComponentOverrideFlags.None)
             {
                 // Without a client model the mode defaults to Callback, matching the documented
                 // default for the overloads.
                 Model = new SchedulingModel
                 {
-                    Mode = schedulingModel != null ? schedulingModel.Mode : SchedulingMode.Callback,
+                    Mode = schedulingModel != null ? schedulingModel.Mode : SchedulingMode.Direct,
                 };
             }
         }

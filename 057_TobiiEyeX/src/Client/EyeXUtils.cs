@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using Tobii.EyeX.Common.Utils;
 using Tobii.Interaction.Client;
 using Tobii.Interaction.Framework;
+using Tobii.Interaction.Model;
 
 namespace Tobii.EyeX.Client
 {
@@ -81,7 +82,7 @@ namespace Tobii.EyeX.Client
         /// <summary>
         /// Each native pointer in the buffer goes through transform in buffer order.
         /// </summary>
-        public static TOutput[] GetObjects<TOutput>(HandleWrapper handle, GetBufferDataPInvokeDelegate getBuffer, Func<IntPtr, TOutput> transform)
+        public static TOutput[] GetObjects<TOutput>(this HandleWrapper handle, GetBufferDataPInvokeDelegate getBuffer, Func<IntPtr, TOutput> transform)
         {
             IntPtr[] array = GetBufferData<IntPtr>(handle, getBuffer);
             return array.Select(transform).ToArray();
@@ -132,7 +133,7 @@ namespace Tobii.EyeX.Client
             return result;
         }
 
-        public static string GetString(HandleWrapper handle, GetStringPInvokeDelegate getString, int estimatedSize = 0)
+        public static string GetString(this HandleWrapper handle, GetStringPInvokeDelegate getString, int estimatedSize = 0)
         {
             return GetString((IntPtr strPtr, ref int stringSize) => getString(handle, strPtr, ref stringSize));
         }

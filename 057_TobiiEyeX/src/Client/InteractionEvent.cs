@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Tobii.Interaction.Model;
 using Tobii.Interaction.Client;
 using Tobii.EyeX.Framework;
+using IBehavior = Tobii.EyeX.Framework.IBehavior;
 
 namespace Tobii.EyeX.Client
 {

@@ -7,7 +7,9 @@ using Tobii.EyeX.Framework;
 using Tobii.Interaction.Framework;
 using Tobii.Interaction.Model;
 using BehaviorType = Tobii.Interaction.Framework.BehaviorType;
+using IBehavior = Tobii.EyeX.Framework.IBehavior;
 using BoundsType = Tobii.Interaction.Framework.BoundsType;
+using Utils = Tobii.EyeX.Common.Utils;
 
 namespace Tobii.EyeX.Client
 {

@@ -7,7 +7,7 @@ namespace Tobii.EyeX.Client
     public static class LogHelper
     {
         /// <summary>
-        /// Verbose maps to debug, and every entry is tagged with Context. Any other level throws,
+        /// Each level maps to the logger method of that name, and every entry is tagged with Context. Any other level throws,
         /// so a new LogLevel value needs a case here.
         /// </summary>
         public static void LogFromContext(LogLevel level, string scope, string message)
@@ -15,20 +15,20 @@ namespace Tobii.EyeX.Client
             ILogger log = LoggingService.GetLogger(scope);
             switch (level)
             {
-                case LogLevel.Verbose:
-                    log.LogDebug(message, contextType: typeof(Context));
+                case LogLevel.Debug:
+                    log.LogDebug(message, logWrapperType: typeof(Context));
                     break;
 
                 case LogLevel.Info:
-                    log.LogInfo(message, contextType: typeof(Context));
+                    log.LogInfo(message, logWrapperType: typeof(Context));
                     break;
 
                 case LogLevel.Warning:
-                    log.LogWarning(message, contextType: typeof(Context));
+                    log.LogWarning(message, logWrapperType: typeof(Context));
                     break;
 
                 case LogLevel.Error:
-                    log.LogError(message, contextType: typeof(Context));
+                    log.LogError(message, logWrapperType: typeof(Context));
                     break;
 
                 default:

@@ -4,6 +4,7 @@ using Tobii.EyeX.Common;
 using Tobii.EyeX.Framework;
 using Tobii.Interaction.Client;
 using Tobii.Interaction.Model;
+using Utils = Tobii.EyeX.Common.Utils;
 
 namespace Tobii.EyeX.Client
 {

@@ -77,7 +77,7 @@ namespace Tobii.EyeX.Client
             PropertyValueType valueType;
             EyeX.GetPropertyValueType(this, out valueType).Validate();
 
-            if (valueType != PropertyValueType.PropertyBag)
+            if (valueType != PropertyValueType.Object)
             {
                 throw new InvalidCastException();
             }
@@ -90,7 +90,7 @@ namespace Tobii.EyeX.Client
                 throw new InvalidCastException();
             }
             PropertyBag pb = (PropertyBag)value;
-            if (pb.PropertyBagType == PropertyBagType.Stateless)
+            if (pb.PropertyBagType == PropertyBagType.Object)
             {
                 throw new InvalidCastException();
             }
@@ -133,7 +133,7 @@ namespace Tobii.EyeX.Client
             return Convert.ChangeType(value, valueType, CultureInfo.InvariantCulture);
         }
 
-        internal bool IsManuallyCloned { get { return (Flags & PropertyFlags.IsManuallyCloned) == PropertyFlags.IsManuallyCloned; } }
+        internal bool IsManuallyCloned { get { return (Flags & PropertyFlags.ManualCloning) == PropertyFlags.ManualCloning; } }
 
         /// <summary>
         /// Maps the native value type to a CLR value: Undefined gives null, Integer gives int, Real
@@ -147,7 +147,7 @@ namespace Tobii.EyeX.Client
 
             switch (valueType)
             {
-                case PropertyValueType.Undefined:
+                case PropertyValueType.Empty:
                     return null;
                 case PropertyValueType.Integer:
                     int intValue;
@@ -161,7 +161,7 @@ namespace Tobii.EyeX.Client
                     return EyeXUtils.GetString(this, EyeX.GetPropertyValueAsString);
                 case PropertyValueType.Blob:
                     return EyeXUtils.GetBufferData<byte>(this, EyeX.GetPropertyValueAsBlob);
-                case PropertyValueType.PropertyBag:
+                case PropertyValueType.Object:
                     IntPtr hPropertyBag;
                     EyeX.GetPropertyValueAsObject(this, out hPropertyBag).Validate();
                     InteractionObject obj = Context.CreateInteractionObject(hPropertyBag);
@@ -170,7 +170,7 @@ namespace Tobii.EyeX.Client
                         return obj;
                     }
                     PropertyBag pb = (PropertyBag)obj;
-                    if (pb.PropertyBagType == PropertyBagType.Stateless)
+                    if (pb.PropertyBagType == PropertyBagType.Object)
                     {
                         return pb;
                     }
@@ -288,11 +288,11 @@ namespace Tobii.EyeX.Client
             {
                 switch (ValueType)
                 {
-                    case PropertyValueType.Undefined: return typeof(object);
+                    case PropertyValueType.Empty: return typeof(object);
                     case PropertyValueType.Integer: return typeof(int);
                     case PropertyValueType.Real: return typeof(double);
                     case PropertyValueType.String: return typeof(string);
-                    case PropertyValueType.PropertyBag: return typeof(IPropertyBag);
+                    case PropertyValueType.Object: return typeof(IPropertyBag);
                     case PropertyValueType.Blob: return typeof(byte[]);
                     default: return null;
                 }

@@ -4,6 +4,7 @@ using Tobii.EyeX.Framework;
 using Tobii.Interaction.Client;
 using Tobii.Interaction.Client.Interop;
 using Tobii.Interaction.Framework;
+using Bounds = Tobii.Interaction.Model.Bounds;
 
 namespace Tobii.EyeX.Client
 {
@@ -12,7 +13,7 @@ namespace Tobii.EyeX.Client
     /// <summary>
     /// Wraps a native query handle; Bounds and WindowIds are read from the engine on every access.
     /// </summary>
-    public class Query : InteractionObject<Query>, IQuery
+    public partial class Query : InteractionObject<Query>, IQuery
     {
 
         internal Query(Context context, System.IntPtr hQuery)

@@ -8,7 +8,7 @@ using Tobii.EyeX.Framework;
 using Tobii.Interaction.Client;
 using Tobii.Interaction.Client.Interop;
 using Tobii.Interaction.Framework;
-using Tobii.EyeX.Common.Extensions;
+using Tobii.Interaction.Model;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Client
@@ -213,7 +213,7 @@ namespace Tobii.EyeX.Client
             // native callback arrives.
             return new TaskCompletionSource<InteractionObject>().Work(source =>
             {
-                CommitAsync(asyncData => Context.CompleteAsyncOperation(source, asyncData));
+                CommitAsync(asyncData => source.CompleteAsyncOperation(asyncData));
             });
         }
 

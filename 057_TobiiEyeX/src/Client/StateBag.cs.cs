@@ -4,6 +4,7 @@ using Tobii.Interaction.Client.Interop;
 using System.Collections.Generic;
 using System.Text;
 using Tobii.Interaction.Framework;
+using Tobii.Interaction.Model;
 
 namespace Tobii.EyeX.Client
 {
@@ -12,7 +13,7 @@ namespace Tobii.EyeX.Client
     /// <summary>
     /// Hierarchical state store; values are addressed by path entries joined with dots.
     /// </summary>
-    public class StateBag :
+    public partial class StateBag :
         InteractionObject<StateBag>
     {
         internal StateBag(Context context, System.IntPtr hStateBag)

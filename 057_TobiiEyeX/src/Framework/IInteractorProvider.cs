@@ -17,7 +17,7 @@ namespace Tobii.EyeX.Framework
     /// <summary>
     /// Event arguments for the InteractorsUpdated event.
     /// </summary>
-    public class InteractorsUpdatedEventArgs : EventArgs
+    public partial class InteractorsUpdatedEventArgs : EventArgs
     {
         /// <summary>
         /// Constructor.

@@ -66,7 +66,7 @@ namespace Tobii.EyeX.Framework
                     return false;
                 }
 
-                if (!PropertyBagUtils.ComparePropertyBagsRecursive(behavior1.Data, behavior2.Data, throwOnNullProperty: false))
+                if (!PropertyBagUtils.ComparePropertyBagsRecursive(behavior1.Data, behavior2.Data, false))
                 {
                     return false;
                 }

@@ -8,7 +8,7 @@ namespace Tobii.EyeX.Framework
     /// Event argument carrying the snapshot of updated interactors.
     /// </summary>
     [DebuggerStepThrough]
-    public class InteractorsUpdatedEventArgs : EventArgs
+    public partial class InteractorsUpdatedEventArgs : EventArgs
     {
         public InteractorsUpdatedEventArgs(ISnapshot snapshot)
         {

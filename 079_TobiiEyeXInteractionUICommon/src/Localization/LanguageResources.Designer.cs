@@ -237,5 +237,32 @@ namespace Tobii.EyeX.Interaction.UI.Common.Localization {
                 return ResourceManager.GetString("PrivacyScreen_MessageBody_UnknownPersonMsgPart2", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Keyboard zone.
+        /// </summary>
+        public static string PowerKeyBoard_MultipleChoice_KeyboardZone {
+            get {
+                return ResourceManager.GetString("PowerKeyBoard_MultipleChoice_KeyboardZone", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Light effects on the keyboard follow where you look..
+        /// </summary>
+        public static string PowerKeyboardLight_Body_Description {
+            get {
+                return ResourceManager.GetString("PowerKeyboardLight_Body_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Keyboard light.
+        /// </summary>
+        public static string PowerKeyboardLigth_SecondaryHeading_Title {
+            get {
+                return ResourceManager.GetString("PowerKeyboardLigth_SecondaryHeading_Title", resourceCulture);
+            }
+        }
     }
 }

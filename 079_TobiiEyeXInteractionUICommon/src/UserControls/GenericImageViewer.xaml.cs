@@ -2,7 +2,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using Tobii.EyeX.Common.Extensions;
+using Tobii.Tech.NETCommon.Logging;
 
 namespace Tobii.EyeX.Interaction.UI.Common.UserControls
 {

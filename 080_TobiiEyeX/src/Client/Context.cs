@@ -3,16 +3,19 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
-using Tobii.EyeX.Client.Interop;
-using Tobii.EyeX.Framework;
-using ActionType = Tobii.EyeX.Framework.ActionType;
+using Tobii.Interaction.Client;
+using Tobii.Interaction.Client.Interop;
+using Tobii.Interaction.Framework;
+using Tobii.Interaction.Model;
 
 namespace Tobii.EyeX.Client
 {
+    using EyeX = Tobii.EyeX.Client.Interop.EyeX;
+
     /// <summary>
     /// EyeX context.
     /// </summary>
-    public class Context : HandleWrapper
+    public partial class Context : HandleWrapper
     {
         private const int CleanupTimeoutForceImmediate = -1;
         /// <summary>
@@ -456,7 +459,7 @@ namespace Tobii.EyeX.Client
         /// </summary>
         /// <param name="profileName">Profile name.</param>
         /// <param name="completionHandler">The completion handler.</param>
-        public void SetCurrentProfile(string profileName, AsyncDataHandler completionHandler)
+        public void SetCurrentProfileAsync(string profileName, AsyncDataHandler completionHandler)
         {
             // Same one-shot keep-alive pattern as EnableBuiltinKeys.
             AsyncDataCallback completionCallback = null;
@@ -481,7 +484,7 @@ namespace Tobii.EyeX.Client
         /// </summary>
         /// <param name="profileName">Profile name.</param>
         /// <param name="completionHandler">The completion handler.</param>
-        public void DeleteProfile(string profileName, AsyncDataHandler completionHandler)
+        public void DeleteProfileAsync(string profileName, AsyncDataHandler completionHandler)
         {
             // Same one-shot keep-alive pattern as EnableBuiltinKeys.
             AsyncDataCallback completionCallback = null;
@@ -686,7 +689,7 @@ namespace Tobii.EyeX.Client
 
         #region Internal Processing
         
-        internal InteractionObject CreateInteractionObject(IntPtr hObject)
+        public InteractionObject CreateInteractionObject(IntPtr hObject)
         {
             // A zero handle means no object, so callers get null instead of a wrapper.
             if (hObject == IntPtr.Zero)

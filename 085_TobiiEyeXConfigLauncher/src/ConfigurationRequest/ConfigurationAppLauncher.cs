@@ -8,14 +8,14 @@ namespace Tobii.EyeX.ConfigLauncher.ConfigurationRequest
     using System.Threading;
     using System.Threading.Tasks;
 
-    using ConfigurationContract;
+    using Tobii.Configuration.Contract;
 
     using Experience.Logging.Abstractions;
 
     using Tobii.Tech.NETCommon.ClrExtensions;
     using Tobii.Tech.NETCommon.Registry;
 
-    using FlowType = ConfigurationContract.FlowType;
+    using FlowType = Tobii.Configuration.Contract.FlowType;
 
     /// <summary>
     /// Runs one configuration flow at a time, launching the tool and polling by process name until

@@ -1,6 +1,6 @@
 namespace Tobii.EyeX.ConfigLauncher.ConfigurationRequest
 {
-    using ConfigurationContract;
+    using Tobii.Configuration.Contract;
 
     /// <summary>
     /// Values differ from ConfigurationResult; exit codes are translated through a mapping method.

@@ -3,7 +3,7 @@ namespace Tobii.EyeX.ConfigLauncher.ConfigurationRequest
     using System;
     using System.Threading.Tasks;
 
-    using ConfigurationContract;
+    using Tobii.Configuration.Contract;
 
     public interface IConfigurationAppLauncher : IDisposable
     {

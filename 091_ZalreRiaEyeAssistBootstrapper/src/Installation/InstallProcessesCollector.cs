@@ -119,11 +119,12 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Installation
 		private void FillInstallProcessListAccordingToPrerequisites(ICollection<KeyValuePair<FileElement, Process>> installProcessList)
 		{
 			// Kahn-style ordering: each pass appends the first unplaced entry whose prerequisites
-			// all have an Identifier already in the list. This costs O(n²) passes and keeps the
-			// configured order among ready entries.
+			// all have their processes (uninstall and install) already in the list. This costs
+			// O(n²) passes and keeps the configured order among ready entries.
 			_installProcessList = new List<KeyValuePair<FileElement, Process>>();
 			Predicate<PrerequisiteFileElement> listContainsPrereq =
-				prereq => _installProcessList.Exists(kvp => kvp.Key.Identifier == prereq.Identifier);
+				prereq => _installProcessList.Exists(kvp => kvp.Key.Identifier == prereq.Identifier)
+					&& installProcessList.All(kvp => kvp.Key.Identifier != prereq.Identifier || _installProcessList.Contains(kvp));
 
 			do
 			{

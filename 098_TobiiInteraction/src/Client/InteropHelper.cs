@@ -10,7 +10,7 @@ namespace Tobii.Interaction.Client
         /// Returns true on Ok; any other code throws, so a false return never happens here.
         /// </summary>
         [DebuggerStepThrough]
-        public static bool Validate(ResultCode result)
+        public static bool Validate(this ResultCode result)
         {
             if (result != ResultCode.Ok)
                 ThrowException(result);
@@ -18,7 +18,7 @@ namespace Tobii.Interaction.Client
         }
 
         [DebuggerStepThrough]
-        public static bool Validate(ResultCode result, ResultCode falseResult)
+        public static bool Validate(this ResultCode result, ResultCode falseResult)
         {
             // Only the one expected non-fatal code yields false; every other non-Ok code still
             // throws.
@@ -26,7 +26,7 @@ namespace Tobii.Interaction.Client
         }
 
         [DebuggerStepThrough]
-        public static bool Validate(ResultCode result, params ResultCode[] falseResults)
+        public static bool Validate(this ResultCode result, params ResultCode[] falseResults)
         {
             // An empty list returns false for nothing, so this then behaves like the
             // single-argument Validate.

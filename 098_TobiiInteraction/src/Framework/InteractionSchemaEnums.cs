@@ -51,7 +51,11 @@ namespace Tobii.Interaction.Framework
         /// Internal values start at 10000000, leaving room to add public types below it.
         /// </summary>
         Internal_Message = 10000000,
-        Internal_MessageHeader
+        Internal_MessageHeader,
+
+        // The engine's names (057, 121): a state bag, and an object of no known type.
+        State = StateBag,
+        Unknown = 0
     }
 
     [CLSCompliant(true)]
@@ -127,9 +131,14 @@ namespace Tobii.Interaction.Framework
         MaskTooLarge,
         InvalidEyeTrackerState,
         ProfileNameAlreadyExists,
+        NullInteractionObject,
+        ReadOnlyInteractionObject,
 
         // Extensions codes
-        FaceIdEnrollmentInvalidFace = 10000000
+        FaceIdEnrollmentInvalidFace = 10000000,
+
+        // The name the interaction library and the apps (028, 042, 094) use for Ok.
+        Success = Ok
     }
 
     #endregion
@@ -224,7 +233,16 @@ namespace Tobii.Interaction.Framework
         Internal_GazeDataDiagnostics = 10000002,
         Internal_LowFreqHeadPositionData = 10000003,
         Internal_LowFreqHeadRotationData = 10000004,
-        Internal_MultipleFacesData = 10000005
+        Internal_MultipleFacesData = 10000005,
+
+        // The names the interaction library (042) and the engine (036, 057, 113) use.
+        GazePoint = GazePointData,
+        Pan = Pannable,
+        EyePosition = EyePositionData,
+        HeadPose = HeadPoseData,
+        LowFreqHeadPosition = Internal_LowFreqHeadPositionData,
+        LowFreqHeadRotation = Internal_LowFreqHeadRotationData,
+        MultipleFaces = Internal_MultipleFacesData
     }
 
     #endregion
@@ -324,7 +342,10 @@ namespace Tobii.Interaction.Framework
     public enum BoundsType
     {
         None = 1,
-        Rectangular
+        Rectangular,
+
+        // The name the engine's interaction objects (057, 060, 090) use.
+        Rectangle = Rectangular
     }
 
     #endregion

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Tobii.EyeX.Client;
 using Tobii.Interaction.Client;
 
 namespace Tobii.Interaction.Model

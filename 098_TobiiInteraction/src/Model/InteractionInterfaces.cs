@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 
+using Tobii.EyeX.Client;
 using Tobii.Interaction.Client;
 using Tobii.Interaction.Client.Interop;
 
@@ -204,6 +205,10 @@ namespace Tobii.Interaction.Model
         bool TryGetVirtualWindowBehaviorParams(out VirtualWindowParams parameters);
 
         bool TryGetHeadPositionBehaviorParams(out HeadPoseDataEventParams parameters);
+        bool TryGetLowFreqHeadPoseBehaviorParams(out LowFreqHeadPoseDataEventParams parameters);
+        bool TryGetLowFreqHeadPositionBehaviorParams(out LowFreqHeadPositionDataEventParams parameters);
+        bool TryGetLowFreqHeadRotationBehaviorParams(out LowFreqHeadRotationDataEventParams parameters);
+        bool TryGetMultipleFacesBehaviorParams(out MultipleFacesDataEventParams parameters);
     }
 
     #endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Tobii.EyeX.Client;
 using Tobii.Interaction.Client;
 
 namespace Tobii.Interaction.Model

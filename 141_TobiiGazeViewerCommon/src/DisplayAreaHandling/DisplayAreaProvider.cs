@@ -7,6 +7,7 @@ namespace Tobii.GazeViewer.Common.DisplayAreaHandling
 	using System.Windows.Forms;
 
 	using Microsoft.Win32;
+	using ZalreRia.SharedComponents.Utilities;
 
 	/// <summary>
 	/// Tracks one screen's bounds in pixels and in device-independent units. Changes are reported

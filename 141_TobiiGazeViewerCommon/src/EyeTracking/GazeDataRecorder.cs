@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Tobii.GazeViewer.Common.EyeTracking.GazePlots.FixationFilters;
+using ZalreRia.SharedComponents.Utilities;
 
 namespace Tobii.GazeViewer.Common.EyeTracking
 {

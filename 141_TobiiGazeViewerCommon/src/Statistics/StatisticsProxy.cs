@@ -72,13 +72,13 @@ namespace Tobii.GazeViewer.Common.Statistics
                 {
                     IGuaranteeIWillDispose = false,
                     DeveloperSessionToTempDir = !ApplicationInformation.IsDeployed(),
-                    RecordingLevel = enabled ? Level.Production : Level.None,
-                    SubmissionPolicy = SubmissionPolicy.Manual,
+                    RecordingLevel = enabled ? Level.TobiiUsage : Level.None,
+                    SubmissionPolicy = SubmissionPolicy.ManualSubmission,
                     UploadEveryDay = true
                 };
 
                 this._logger = new StatisticsLoggingAdapter();
-                this._statistics = UsageStatistics.Create("GazeViewer", assemblyVersion, this._logger, this._configuration);
+                this._statistics = UsageStatistics.Create("GazeViewer", assemblyVersion, "", this._logger, this._configuration);
                 this._common = CommonRecorders.Create(_statistics);
 
                 _initialized = true;
@@ -110,9 +110,9 @@ namespace Tobii.GazeViewer.Common.Statistics
 
         private void GatherStatisticsSettingChanged(object sender, SettingsChangedEventArgs<bool> args)
         {
-            // Uses the same mapping as Initialize: opted in records at Production, opted out at
+            // Uses the same mapping as Initialize: opted in records at TobiiUsage, opted out at
             // None.
-            _configuration.RecordingLevel = args.NewValue ? Level.Production : Level.None;
+            _configuration.RecordingLevel = args.NewValue ? Level.TobiiUsage : Level.None;
         }
     }
 }

@@ -32,16 +32,18 @@ namespace Tobii.GazeViewer.Visualization.License
                 }
             }
 
-            // Fallback blob; only the activation URL comes from settings, read on every call.
+            // Fallback blob; only the activation URL (the licence library's web service, its
+            // vendor address) comes from settings, read on every call. Whether a trial is granted
+            // is the licence library's decision.
             return new LicenseBlob(productId: 1,
                                    productName: "Tobii Gaze Viewer",
-                                   hostId: "YOUR_HOST_ID",
+                                   persistenceKey: null,
                                    publicKey: "YOUR_PUBLIC_KEY",
-                                   subscriptionKeyType: "YOUR_SUBSCRIPTION_KEY_TYPE",
+                                   encryptionKey: null,
                                    version: "1.0",
-                                   licenseActivationUrl: SettingsStore.Instance.GetValueOrDefault(GazeViewerSettings.WebService),
-                                   canUseTrialLicense: true,
-                                   licenseConfigurationProvider: "Registry");
+                                   vendor: SettingsStore.Instance.GetValueOrDefault(GazeViewerSettings.WebService),
+                                   live: true,
+                                   storageStrategy: StorageStrategy.QlmRegistry);
         }
     }
 }

@@ -8,6 +8,8 @@ using Tobii.GazeViewer.Common;
 using Tobii.GazeViewer.Common.Statistics;
 using Tobii.GazeViewer.LiveGaze;
 using Tobii.GazeViewer.Recorder;
+using Tobii.Licensing.UI.ViewModel;
+
 
 namespace Tobii.GazeViewer.Visualization.ViewModels
 {
@@ -277,7 +279,7 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
                                                                                                    // The statistics record takes the state after the
                                                                                                    // toggle, not the state before it.
                                                                                                    _liveGaze.IsTraceEnabled = !_liveGaze.IsTraceEnabled;
-                                                                                                   StatisticsProxy.Instance.Record("livegaze.toggle", Tobii.Statistics.Client.Common.Sessions.Level.Event, _liveGaze.IsTraceEnabled);
+                                                                                                   StatisticsProxy.Instance.Record("livegaze.toggle", Tobii.Statistics.Client.Common.Sessions.Level.TobiiUsage, _liveGaze.IsTraceEnabled);
                                                                                                }));
             }
         }
@@ -288,7 +290,7 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
             {
                 return _recordKeyboardShortcutUsed ??
                        (_recordKeyboardShortcutUsed =
-                        new DelegateCommand(key => StatisticsProxy.Instance.Record("key.press", Tobii.Statistics.Client.Common.Sessions.Level.Heartbeat, key)));
+                        new DelegateCommand(key => StatisticsProxy.Instance.Record("key.press", Tobii.Statistics.Client.Common.Sessions.Level.GeneralStats, key)));
             }
         }
 

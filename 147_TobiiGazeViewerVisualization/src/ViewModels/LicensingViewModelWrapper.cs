@@ -1,5 +1,6 @@
 using System;
 using Tobii.GazeViewer.BlendViews;
+using Blend = Tobii.GazeViewer.BlendViews.Blend;
 using Tobii.GazeViewer.Common;
 using Tobii.GazeViewer.Visualization.License;
 using Tobii.Licensing.UI.ViewModel;
@@ -9,6 +10,12 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
     public class LicensingViewModelWrapper : ViewModelBase, IViewModel
     {
         public event EventHandler<ViewTransitionRequestedEventArgs> ViewTransitionRequested;
+
+        public event EventHandler ShowLicensingWindowRequested
+        {
+            add { }
+            remove { }
+        }
 
         /// <summary>
         /// The licensing view's shutdown request is surfaced as a forced shutdown transition to

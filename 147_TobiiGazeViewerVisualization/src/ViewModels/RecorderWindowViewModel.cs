@@ -5,11 +5,14 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using Tobii.GazeViewer.BlendViews;
+using Blend = Tobii.GazeViewer.BlendViews.Blend;
 using Tobii.GazeViewer.Common;
 using Tobii.GazeViewer.Common.Statistics;
 using Tobii.GazeViewer.LiveGaze;
 using Tobii.GazeViewer.Recorder;
 using Tobii.Statistics.Client.Common.Sessions;
+using Tobii.Licensing.UI.ViewModel;
+
 
 namespace Tobii.GazeViewer.Visualization.ViewModels
 {
@@ -28,6 +31,12 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
 		private ICommand _recordKeyboardShortcutUsed;
 
 		public event EventHandler<ViewTransitionRequestedEventArgs> ViewTransitionRequested;
+
+		public event EventHandler ShowLicensingWindowRequested
+		{
+			add { }
+			remove { }
+		}
 
 		#region Constructor
 
@@ -148,7 +157,7 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
 					_liveGaze.IsTraceEnabled = !_liveGaze.IsTraceEnabled;
 
 					// Logs the new trace state, so the value is read after the toggle.
-					StatisticsProxy.Instance.Record("livegaze.toggle", Level.Click, _liveGaze.IsTraceEnabled);
+					StatisticsProxy.Instance.Record("livegaze.toggle", Level.TobiiUsage, _liveGaze.IsTraceEnabled);
 				}));
 			}
 		}
@@ -157,7 +166,7 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
 		{
 			get
 			{
-				return _recordKeyboardShortcutUsed ?? (_recordKeyboardShortcutUsed = new DelegateCommand(key => StatisticsProxy.Instance.Record("key.press", Level.Monitor, key)));
+				return _recordKeyboardShortcutUsed ?? (_recordKeyboardShortcutUsed = new DelegateCommand(key => StatisticsProxy.Instance.Record("key.press", Level.GeneralStats, key)));
 			}
 		}
 

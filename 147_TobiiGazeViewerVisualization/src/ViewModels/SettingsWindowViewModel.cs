@@ -9,6 +9,8 @@ using Tobii.GazeViewer.Common.Settings;
 using Tobii.GazeViewer.Visualization.Settings;
 using Tobii.Licensing.Utilities;
 using System.Globalization;
+using Tobii.Licensing.UI.ViewModel;
+
 
 namespace Tobii.GazeViewer.Visualization.ViewModels
 {
@@ -19,12 +21,12 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
     public class SettingsWindowViewModel : ViewModelBase, IViewModel
     {
         private const string UserHelpWebPage = "https://www.support.example/support-training/gaze-viewer/";
-        private readonly Window _settingsWindow;
+        private readonly System.Windows.Window _settingsWindow;
         private bool _gatherStatistics;
         private SourceContext _sourceContext;
         private bool _isChangeLicenseEnabled;
 
-        public SettingsWindowViewModel(Window settingsWindow, SourceContext selectedSourceContext)
+        public SettingsWindowViewModel(System.Windows.Window settingsWindow, SourceContext selectedSourceContext)
         {
             _settingsWindow = settingsWindow;
             // Set before any property is assigned so the bindings receive the change notifications

@@ -5,6 +5,8 @@ using System.Windows.Input;
 using Tobii.GazeViewer.BlendViews.Blend;
 using Tobii.GazeViewer.Common;
 using Tobii.GazeViewer.Common.Settings;
+using Tobii.Licensing.UI.ViewModel;
+
 
 namespace Tobii.GazeViewer.Visualization.ViewModels
 {
@@ -14,10 +16,10 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
     /// </summary>
     public sealed class TipWindowViewModel : ViewModelBase, IViewModel
     {
-        private readonly Window _tipWindow;
+        private readonly System.Windows.Window _tipWindow;
         private bool _gatherStatistics;
 
-        public TipWindowViewModel(Window tipWindow, SourceContext selectedSourceContext)
+        public TipWindowViewModel(System.Windows.Window tipWindow, SourceContext selectedSourceContext)
         {
 			_tipWindow = tipWindow;
 			_tipWindow.DataContext = this;

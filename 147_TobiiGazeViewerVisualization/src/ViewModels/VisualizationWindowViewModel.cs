@@ -27,6 +27,7 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
     using Tobii.GazeViewer.LiveGaze;
     using Tobii.GazeViewer.Recorder;
     using Tobii.GazeViewer.Visualization.Sound;
+    using Tobii.Licensing.UI.ViewModel;
     using Level = Tobii.Statistics.Client.Common.Sessions.Level;
     using WindowTitles = Tobii.GazeViewer.BlendViews.Blend.WindowTitles;
 
@@ -785,7 +786,7 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
                            // The fraction of the recording length at the position; 0.25 of 120 s
                            // gives 30 s.
                            double startTimeSec = TimeSpan.FromSeconds(MiddleTimelineValue * totalDurationSec).TotalSeconds;
-                           StatisticsProxy.Instance.Record("save.image", Level.Info, saveImageResult, _dataRecorder.CurrentRecordingId, totalDurationSec, startTimeSec, HeatmapVisible, GazePlotVisible);
+                           StatisticsProxy.Instance.Record("save.image", Level.TobiiUsage, saveImageResult, _dataRecorder.CurrentRecordingId, totalDurationSec, startTimeSec, HeatmapVisible, GazePlotVisible);
                        }));
             }
         }
@@ -896,7 +897,7 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
                                    // finishes or is aborted.
                                    IsVideoExportInProgress = true;
                                }
-                               StatisticsProxy.Instance.Record("save.video", Level.Info, saveToVideoResult, _dataRecorder.CurrentRecordingId, HeatmapVisible, GazePlotVisible);
+                               StatisticsProxy.Instance.Record("save.video", Level.TobiiUsage, saveToVideoResult, _dataRecorder.CurrentRecordingId, HeatmapVisible, GazePlotVisible);
                            }
                        }));
             }

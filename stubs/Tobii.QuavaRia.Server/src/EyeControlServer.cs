@@ -3,7 +3,6 @@
 // holds the named semaphore that tells starting clients the server is ready.
 using System;
 using System.Configuration;
-using System.IO;
 using System.ServiceModel;
 using System.Threading;
 using System.Windows;
@@ -21,7 +20,7 @@ namespace Tobii.QuavaRia.Server
 
         public EyeControlServer(string clientConfigurationFile, Size desktopSize)
         {
-            _ready = new Semaphore(0, 1, Path.GetFileNameWithoutExtension(PathsAndConstants.ServerExecutable));
+            _ready = new Semaphore(0, 1, PathsAndConstants.ServerExecutable);
             var configuration = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = clientConfigurationFile }, ConfigurationUserLevel.None);
             var helper = new ServiceModelConfigHelper(configuration);
             var endpoint = helper.GetClientEndpoint(typeof(IEyeControlService));

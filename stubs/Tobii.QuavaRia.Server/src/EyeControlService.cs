@@ -56,6 +56,7 @@ namespace Tobii.QuavaRia.Server
             {
                 _device.GazePoint += OnGazePoint;
                 _device.GazeData += OnGazeData;
+                _device.ConnectionChanged += connected => FireEvent(EyeControlServiceEventId.ConnectionStateChanged, connected);
             }
         }
 
@@ -202,6 +203,7 @@ namespace Tobii.QuavaRia.Server
                 }
 
                 FireEvent(EyeControlServiceEventId.UserProfileSwitched, value);
+                FireEvent(EyeControlServiceEventId.TrackedEyeChanged, TrackedEye);
             }
         }
 
@@ -259,6 +261,10 @@ namespace Tobii.QuavaRia.Server
         {
             lock (_sync) GetProfile(userProfileName).Settings = settings;
             FireEvent(EyeControlServiceEventId.ProfileChanged, userProfileName, UserProfileChangeType.Modified);
+            if (userProfileName == _currentProfileName)
+            {
+                FireEvent(EyeControlServiceEventId.TrackedEyeChanged, TrackedEye);
+            }
         }
 
         public InteractionSettings GetClientInteractionSettings(string userProfileName, string clientName)
@@ -370,7 +376,7 @@ namespace Tobii.QuavaRia.Server
 
         public bool IsEyeTrackerConnected
         {
-            get { return _device != null; }
+            get { return _device != null && _device.IsConnected; }
         }
 
         public Point CurrentCoordinate

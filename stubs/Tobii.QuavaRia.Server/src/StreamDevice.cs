@@ -33,6 +33,7 @@ namespace Tobii.QuavaRia.Server
             };
             Check(Interop.tobii_gaze_point_subscribe(_device, _gazePointCallback, 0), "gaze point subscription");
             Check(Interop.tobii_gaze_data_subscribe(_device, _gazeDataCallback, 0), "gaze data subscription");
+            IsConnected = true;
             _thread = new Thread(ProcessCallbacks) { IsBackground = true, Name = "Eye tracker callbacks" };
             _thread.Start();
         }
@@ -41,6 +42,11 @@ namespace Tobii.QuavaRia.Server
         public event Action<tobii_gaze_point_t> GazePoint;
 
         public event Action<tobii_gaze_data_t> GazeData;
+
+        /// <summary>Raised with false when the tracker is lost and with true when it is back.</summary>
+        public event Action<bool> ConnectionChanged;
+
+        public bool IsConnected { get; private set; }
 
         public tobii_device_info_t Info { get; private set; }
 
@@ -137,13 +143,25 @@ namespace Tobii.QuavaRia.Server
                 var result = Interop.tobii_wait_for_callbacks(new[] { _device });
                 if (result == tobii_error_t.TOBII_ERROR_NO_ERROR)
                 {
+                    SetConnected(true);
                     Interop.tobii_device_process_callbacks(_device);
                 }
                 else if (result == tobii_error_t.TOBII_ERROR_CONNECTION_FAILED)
                 {
+                    SetConnected(false);
                     Thread.Sleep(500);
                     Interop.tobii_device_reconnect(_device);
                 }
+            }
+        }
+
+        private void SetConnected(bool connected)
+        {
+            var handler = ConnectionChanged;
+            if (IsConnected != connected)
+            {
+                IsConnected = connected;
+                if (handler != null) handler(connected);
             }
         }
 

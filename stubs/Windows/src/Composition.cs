@@ -136,7 +136,7 @@ namespace Windows.UI.Composition
         public void RemoveAll() => _visuals.Clear();
 
         public IEnumerator<Visual> GetEnumerator() => _visuals.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+        global::System.Collections.IEnumerator global::System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }
 

@@ -26,8 +26,13 @@ namespace Windows.Devices.Enumeration
         public static Task<IReadOnlyList<DeviceInformation>> FindAllAsync(string aqsFilter) =>
             Task.FromResult<IReadOnlyList<DeviceInformation>>(new List<DeviceInformation>());
 
+        public static Task<IReadOnlyList<DeviceInformation>> FindAllAsync(string aqsFilter, IEnumerable<string> additionalProperties) =>
+            FindAllAsync(aqsFilter);
+
         public static Task<IReadOnlyList<DeviceInformation>> FindAllAsync(DeviceClass deviceClass) =>
             Task.FromResult<IReadOnlyList<DeviceInformation>>(new List<DeviceInformation>());
+
+        public static DeviceWatcher CreateWatcher() => new DeviceWatcher();
 
         public static DeviceWatcher CreateWatcher(string aqsFilter) => new DeviceWatcher();
 

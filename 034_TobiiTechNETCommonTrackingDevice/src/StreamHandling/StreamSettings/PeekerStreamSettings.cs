@@ -1,5 +1,4 @@
 using System;
-using Tobii.Experience.Streaming.Domain.Streams.Device.Peeker;
 using Tobii.Tech.NETCommon.TrackingDevice.API.Peeker;
 
 namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.StreamSettings

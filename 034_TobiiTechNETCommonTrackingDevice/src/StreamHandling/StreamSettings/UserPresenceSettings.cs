@@ -1,5 +1,4 @@
 using Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence;
-using Tobii.Experience.Streaming.Domain.Streams.Device.Settings;
 
 namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.StreamSettings
 {

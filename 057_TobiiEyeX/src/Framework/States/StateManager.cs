@@ -61,7 +61,7 @@ namespace Tobii.EyeX.Framework.States
         {
             using (_pathLocks.AquireReadLock(pathToState))
             {
-                _instrumentation.Increment(CounterEnum.CountStateManagerGets, 1);
+                _instrumentation.Increment(CounterEnum.StateGet, 1);
 
                 bool clientAdjusted = false;
                 PropertyPath clientAdjustedState = pathToState;
@@ -175,7 +175,7 @@ namespace Tobii.EyeX.Framework.States
             {
                 using (ScopedLockingStructureLock<OverlapBlockingPath> writeLock = _pathLocks.AquireWriteLock(stateBag.RepresentsNode))
                 {
-                    _instrumentation.Increment(CounterEnum.CountStateManagerSets, 1);
+                    _instrumentation.Increment(CounterEnum.StateSet, 1);
 
                     bool clientAdjusted = false;
                     PropertyPath clientAdjustedState = stateBag.RepresentsNode;

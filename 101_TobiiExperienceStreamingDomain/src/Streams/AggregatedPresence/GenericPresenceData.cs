@@ -11,7 +11,9 @@ namespace Tobii.Experience.Streaming.Domain.Streams.AggregatedPresence
         Inside = Present,
         Engaged = Present,
         Outside = Away,
-        NoPresence = Unknown
+        NoPresence = Unknown,
+        Potential = 4,
+        Active = Present
     }
 
     /// <summary>

@@ -63,10 +63,12 @@ namespace Tobii.Experience.Streaming.Domain.Streams.DisplayAttention
                 trackedScreenId.MonitorInstanceId, System.StringComparison.OrdinalIgnoreCase)));
 
             // Without a tracked screen the list is emptied, yet the mapper still gets the full
-            // list and returns NoScreen for every direction.
+            // list and returns NoScreen for every direction. The index is set last: head samples
+            // are evaluated on another thread, and a tracked index must not be seen before the
+            // screens and mapper it refers to.
+            _mapper = new DisplayAttentionMapper(screens, idx);
             _screens = idx == NoScreen ? new ScreenInformation[0] : screens;
             _trackedScreenIndex = idx;
-            _mapper = new DisplayAttentionMapper(screens, idx);
         }
 
         public ITimeProvider TimeProvider { get; }

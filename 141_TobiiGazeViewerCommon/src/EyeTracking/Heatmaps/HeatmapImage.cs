@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using ZalreRia.SharedComponents.Logging;
 using Tobii.GazeViewer.Common.Time;
@@ -311,8 +311,9 @@ namespace Tobii.GazeViewer.Common.EyeTracking.Heatmaps
         }
 
         /// <summary>
-        /// Deep copy through DataContractSerializer, so changes to the current map leave the full
-        /// map untouched. A null source returns default.
+        /// Deep copy through BinaryFormatter (the data contract serializer takes no
+        /// multi-dimensional arrays), so changes to the current map leave the full map untouched. A
+        /// null source returns default.
         /// </summary>
         private static T Clone<T>(T source)
         {
@@ -326,12 +327,12 @@ namespace Tobii.GazeViewer.Common.EyeTracking.Heatmaps
                 return default(T);
             }
 
-            var serializer = new DataContractSerializer(typeof(T));
+            var serializer = new BinaryFormatter();
             using (var stream = new MemoryStream())
             {
-                serializer.WriteObject(stream, source);
+                serializer.Serialize(stream, source);
                 stream.Seek(0, SeekOrigin.Begin);
-                return (T)serializer.ReadObject(stream);
+                return (T)serializer.Deserialize(stream);
             }
         }
 

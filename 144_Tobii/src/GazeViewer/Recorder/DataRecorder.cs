@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
+using Tobii.EyeX.Common.Utils;
 using Tobii.GazeViewer.Common;
 using Tobii.GazeViewer.Common.EyeTracking;
 using Tobii.GazeViewer.Common.EyeTracking.GazePlots;
@@ -228,7 +229,7 @@ namespace Tobii.GazeViewer.Recorder
             this.RecordingInterval = new TimeInterval(this._startTime, this._startTime);
             this.RecordingStartTime = DateTime.Now;
 
-            StatisticsProxy.Instance.Record("recording.start", Level.Info, this.CurrentRecordingId, this.AudioEnabled);
+            StatisticsProxy.Instance.Record("recording.start", Level.TobiiUsage, this.CurrentRecordingId, this.AudioEnabled);
 
             Log.Info(string.Format(CultureInfo.InvariantCulture, "New recording started at {0} with ID {1}", this.RecordingStartTime, this.CurrentRecordingId));
         }
@@ -261,7 +262,7 @@ namespace Tobii.GazeViewer.Recorder
                                                  // thread, so listeners run there, after this
                                                  // callback returns.
                                                  this._dispatcher.BeginInvoke(new Action(this.OnRecordingStopped));
-                                                 StatisticsProxy.Instance.Record("recording.stop", Level.Info, this.CurrentRecordingId, this.AudioEnabled, this.RecordingLength.TotalSeconds);
+                                                 StatisticsProxy.Instance.Record("recording.stop", Level.TobiiUsage, this.CurrentRecordingId, this.AudioEnabled, this.RecordingLength.TotalSeconds);
                                                  Log.Info(string.Format(CultureInfo.InvariantCulture, "Recording stopped. Length: {0} seconds", this.RecordingLength.TotalSeconds));
                                              }
                                          };

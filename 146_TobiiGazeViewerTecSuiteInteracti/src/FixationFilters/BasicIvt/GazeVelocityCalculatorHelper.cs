@@ -1,13 +1,14 @@
 using System;
 using Tobii.GazeViewer.Common;
 using Tobii.GazeViewer.Common.DisplayAreaHandling;
+using Tobii.GazeViewer.Common.Time;
 using System.Windows;
 using System.Windows.Media.Media3D;
 
 namespace Tobii.GazeViewer.TecSuiteInteraction.FixationFilters.BasicIvt
 {
     /// <summary>
-    /// Timestamps are in ticks of 1/10 microsecond throughout.
+    /// Timestamps are TimeProvider microseconds throughout (the gaze data provider stamps them).
     /// </summary>
     public static class GazeVelocityCalculatorHelper
     {
@@ -20,9 +21,8 @@ namespace Tobii.GazeViewer.TecSuiteInteraction.FixationFilters.BasicIvt
         /// <param name="intervalsBetween">Number of sample intervals between the first and the last item</param>
         public static int CalculateWindowSizeFromTwoSamples(long windowLengthInMicroseconds, CoordinateData firstItem, CoordinateData lastItem, int intervalsBetween)
         {
-            // Multiplying by 0.1 turns the tick difference into microseconds, matching the unit of
-            // the window length.
-            var timeInMillisecondsBetweenSamplePoints = (lastItem.Timestamp - firstItem.Timestamp) * 0.1;
+            // The difference is in microseconds, the unit of the window length.
+            var timeInMillisecondsBetweenSamplePoints = (double)(lastItem.Timestamp - firstItem.Timestamp);
             // Example: 16667 µs per sample gives 20000 / 16667 ≈ 1.2 samples.
             var numberOfSamplesInWindow = windowLengthInMicroseconds / (timeInMillisecondsBetweenSamplePoints / intervalsBetween);
 
@@ -46,7 +46,6 @@ namespace Tobii.GazeViewer.TecSuiteInteraction.FixationFilters.BasicIvt
                 throw new ArgumentException("Unexpected vector values");
             }
 
-            // PCCR gives us the timestamp in ticks, .. 1/10 of a microsecond... MUST adjust here.
             var timeInTicksBetweenSamplePoints = lastInInterval.Timestamp - firstInInterval.Timestamp;
 
             // Zero or negative spans throw; the caller treats this as an unknown velocity.
@@ -55,8 +54,7 @@ namespace Tobii.GazeViewer.TecSuiteInteraction.FixationFilters.BasicIvt
                 throw new ArgumentException("Invalid time span for gaze data (first timestamp: " + firstInInterval.Timestamp + " (ticks: " + firstInInterval.Timestamp + "), last timestamp: " + lastInInterval.Timestamp + " (ticks: " + lastInInterval.Timestamp + "))");
             }
 
-            // TimeSpan ticks are also 100 ns, so no rescaling is needed.
-            var timeInSecondsBetweenSamplePoints = TimeSpan.FromTicks(timeInTicksBetweenSamplePoints).TotalSeconds;
+            var timeInSecondsBetweenSamplePoints = TimeProviderExtensions.FromMicrosecondTime(timeInTicksBetweenSamplePoints).TotalSeconds;
 
             return (float)(angleInDegrees / timeInSecondsBetweenSamplePoints);
 

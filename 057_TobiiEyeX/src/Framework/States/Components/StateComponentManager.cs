@@ -572,9 +572,9 @@ namespace Tobii.EyeX.Framework.States.Components
 
             // Components that were eligible but were not chosen for any path in this pass are
             // deactivated with the parameter they were evaluated with.
-            foreach (var component in deActivationQueue.Where(comp => !activatedComponents.Contains(comp.Item2)))
+            foreach (var queued in deActivationQueue.Where(comp => !activatedComponents.Contains(comp.Item2)))
             {
-                component.Item2.DeActivate(component.Item1);
+                queued.Item2.DeActivate(queued.Item1);
             }
 
             return true;

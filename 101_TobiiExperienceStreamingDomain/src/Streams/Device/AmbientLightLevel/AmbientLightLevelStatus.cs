@@ -11,6 +11,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.AmbientLightLevel
         NotSupported,
         AmbientLightLevelUnknown = Unknown,
         AmbientLightLevelOk = Good,
-        AmbientLightLevelTooDark = TooLow
+        AmbientLightLevelTooDark = TooLow,
+        Invalid = Unknown
     }
 }

@@ -14,6 +14,10 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState
         MultipleUsersDetected,
         UnableToStoreData,
         NotEnoughEnrollments,
+        ErrUndefined,
+        ErrUserPresenceNeedCalibration,
+        ErrUserPresenceTooFarAway,
+        ErrUserPresenceTooClose,
         Success = Ok,
         EnrolledFace = Ok
     }
@@ -31,7 +35,10 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState
         NotCalibrated,
         NotHomogeneousCalibration,
         DisabledForUser,
+        NotActivated,
         Valid = Recognized,
+        NeedReEnroll = NewEnrollmentNeeded,
+        NotEnrolled = UserNotEnrolled,
         NotPresent = Unknown
     }
 

@@ -11,7 +11,9 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.MultiFace
         TowardsTracker = TurnedToScreen,
         AwayFromTracker = TurnedAway,
         Attentive = TurnedToScreen,
-        Inattentive = TurnedAway
+        Inattentive = TurnedAway,
+        Toward = TurnedToScreen,
+        Away = TurnedAway
     }
 
     /// <summary>

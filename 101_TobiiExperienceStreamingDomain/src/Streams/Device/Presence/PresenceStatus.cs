@@ -8,6 +8,10 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.Presence
         Present = 1,
         Away = 2,
         Unknown = 3,
-        UnKnown = Unknown
+        UnKnown = Unknown,
+        Potential = 4,
+        Active = Present,
+        None = Unknown,
+        NotDetected = Away
     }
 }

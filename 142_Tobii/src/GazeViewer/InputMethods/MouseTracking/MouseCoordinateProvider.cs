@@ -7,6 +7,7 @@ namespace Tobii.GazeViewer.InputMethods.MouseTracking
     using Common.DisplayAreaHandling;
     using Common.Selection;
     using Common.Time;
+    using ZalreRia.SharedComponents.Utilities;
 
     /// <summary>
     /// This class acts as a CoordinateProvider suitable for a gaze system source, by

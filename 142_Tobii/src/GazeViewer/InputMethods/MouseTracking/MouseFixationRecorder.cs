@@ -100,9 +100,9 @@ namespace Tobii.GazeViewer.InputMethods.MouseTracking
 
         private Point NormalizeDiuPoint(DiuPoint fixationPoint)
         {
-            // Divides by width and height without subtracting the area's left and top.
-            var X = fixationPoint.X / _displayAreaProvider.DiuWidth;
-            var Y = fixationPoint.Y / _displayAreaProvider.DiuHeight;
+            // Relative to the display area, as the coordinate provider normalizes the samples.
+            var X = (fixationPoint.X - _displayAreaProvider.DiuLeft) / _displayAreaProvider.DiuWidth;
+            var Y = (fixationPoint.Y - _displayAreaProvider.DiuTop) / _displayAreaProvider.DiuHeight;
             return new Point(X, Y);
         }
     }

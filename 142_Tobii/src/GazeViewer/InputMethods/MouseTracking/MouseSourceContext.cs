@@ -3,9 +3,9 @@ namespace Tobii.GazeViewer.InputMethods.MouseTracking
     using Common;
     using Common.DisplayAreaHandling;
     using Common.EyeTracking.GazePlots.FixationFilters;
-    using Common.EyeTracking.InputSource;
     using Common.Selection;
     using Common.Time;
+    using ZalreRia.SharedComponents.Utilities;
 
     /// <summary>
     /// Builds the mouse-based sources for one context. The recorders share a single coordinate

@@ -7,6 +7,7 @@ namespace Tobii.GazeViewer.LiveGaze.ViewModels
     using Common;
     using Common.Selection;
     using GazeViewer.Common;
+    using Tobii.Licensing.UI.ViewModel;
 
     /// <summary>
     /// Keeps a rolling history of the most recent gaze points; coordinates arrive only while

@@ -4,6 +4,7 @@ using System.Configuration;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using Microsoft.VisualStudio.Threading;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 
 namespace Tobii.EyeX.Interaction.Settings.Framework
@@ -22,7 +23,9 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
 
         private FileSystemWatcher _fileSystemWatcher;
 
-        public event EventHandler<SettingsUpdatedEventArgs> SettingsUpdated;
+        public event AsyncEventHandler<SettingsUpdatedEventArgs> SettingsUpdated;
+
+        public bool HasSecondaryKeySupport => false;
 
         /// <summary>
         /// Only keys already cached are reset, to the value currently in the loaded appSettings
@@ -132,7 +135,7 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
             SettingsUpdated?.Invoke(this, new SettingsUpdatedEventArgs(updatedSettings));
         }
 
-        public string GetBy(string key)
+        public string Get(string key)
         {
             if (!_cachedSettings.ContainsKey(key))
             {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq.Expressions;
 using System.Reflection;
+using Tobii.EyeX.Interaction.Settings.Configuration;
 
 namespace Tobii.EyeX.Interaction.Settings.Framework
 {
@@ -21,6 +23,22 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
                 BuildPropertyKeyList(property, startScope, result);
             }
             return result;
+        }
+
+        /// <summary>
+        ///     Builds the key of the setting a property expression names, e.g. x =&gt; x.Pointers.Enabled
+        ///     gives "GX.Pointers.Enabled", the key SettingsStructure gives that setting.
+        /// </summary>
+        public static string BuildSettingKeyFromExpression<T>(Expression<Func<IUserSettings, T>> property)
+        {
+            var names = new Stack<string>();
+            var member = property.Body as MemberExpression;
+            while (member != null)
+            {
+                names.Push(member.Member.Name);
+                member = member.Expression as MemberExpression;
+            }
+            return "GX." + string.Join(".", names);
         }
 
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using Microsoft.VisualStudio.Threading;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 
 namespace Tobii.EyeX.Interaction.Settings.Framework
@@ -15,7 +16,9 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
     /// </summary>
     public class UserSettingsProvider : ApplicationSettingsBase, ISettingsProvider
     {
-        public event EventHandler<SettingsUpdatedEventArgs> SettingsUpdated;
+        public event AsyncEventHandler<SettingsUpdatedEventArgs> SettingsUpdated;
+
+        public bool HasSecondaryKeySupport => false;
 
         private FileSystemWatcher _fileSystemWatcher;
 
@@ -35,9 +38,9 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
         private SettingsAttributeDictionary _settingsAttributeDictionaryWithUserScopedAttribute;
 
         /// <summary>
-        /// Gets <see cref="ISettingsProvider.GetBy"/>
+        /// Gets <see cref="ISettingsProvider.Get"/>
         /// </summary>
-        public new string GetBy(string key)
+        public new string Get(string key)
         {
             try
             {
@@ -63,7 +66,7 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
                     continue;
                 }
 
-                root[sp.Name] = GetBy(sp.Name);
+                root[sp.Name] = Get(sp.Name);
             }
 
             return root;
@@ -224,7 +227,7 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
                 Reload();
 
                 // Call the update event for all keys.
-                SettingsUpdated?.Invoke(this, new SettingsUpdatedEventArgs(Properties.Cast<SettingsProperty>().ToDictionary(property => property.Name, property => GetBy(property.Name))));
+                SettingsUpdated?.Invoke(this, new SettingsUpdatedEventArgs(Properties.Cast<SettingsProperty>().ToDictionary(property => property.Name, property => Get(property.Name))));
             }
             finally
             {

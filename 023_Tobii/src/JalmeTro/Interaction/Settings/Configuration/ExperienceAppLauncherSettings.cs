@@ -1,9 +1,10 @@
 using System;
 using System.Globalization;
-using Tobii.JalmeTro.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
-using Tobii.JalmeTro.Interaction.Settings.Framework;
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
+using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration
+namespace Tobii.EyeX.Interaction.Settings.Configuration
 {
     /// <summary>
     /// Without the license named by this GUID the feature is reported as not available, not merely

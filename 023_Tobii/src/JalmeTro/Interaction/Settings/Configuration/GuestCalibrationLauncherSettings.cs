@@ -1,9 +1,9 @@
 using System;
 using System.Globalization;
-using Tobii.JalmeTro.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
-using Tobii.JalmeTro.Interaction.Settings.Framework;
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
+using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration
+namespace Tobii.EyeX.Interaction.Settings.Configuration
 {
     /// <summary>
     /// Needs a tracker that has gaze capability and is currently tracking; either condition failing

@@ -1,6 +1,6 @@
-using Tobii.JalmeTro.Interaction.Settings.Framework;
+using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration
+namespace Tobii.EyeX.Interaction.Settings.Configuration
 {
     /// <summary>
     /// Has no Enabled setting and no constraints, so it is always present.

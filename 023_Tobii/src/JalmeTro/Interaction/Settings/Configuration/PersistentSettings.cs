@@ -1,8 +1,8 @@
 using System;
 using System.Globalization;
-using Tobii.JalmeTro.Interaction.Settings.Framework;
+using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration
+namespace Tobii.EyeX.Interaction.Settings.Configuration
 {
     /// <summary>
     /// A class containing persistent settings. These must not be overwritten by code that set default settings.

@@ -1,8 +1,8 @@
 using System;
 using System.Globalization;
-using Tobii.JalmeTro.Interaction.Settings.Framework;
+using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration
+namespace Tobii.EyeX.Interaction.Settings.Configuration
 {
     /// <summary>
     /// A module-level switch, unlike the feature settings; it has no availability constraints.

@@ -10,7 +10,7 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration.FoveatedPrivacy
     /// display only disables it.
     /// </summary>
     [LicenseConstraint(LicenseGuid = "EA107233-6DD5-40CE-BA7A-844B49CA34C9", TrueValue = ConstraintLevel.Enabled, FalseValue = ConstraintLevel.NotAvailable)]
-    [WindowsVersionConstraint(WindowsMinVersion = Experience.Streaming.Domain.Windows.WindowsVersionEnum.Windows10_v1809)]
+    [WindowsVersionConstraint(WindowsMinVersion = WindowsVersionEnum.Windows10_v1809)]
     [DisplayStatusConstraint(DisplayStatus = DisplayStatus.On, TrueValue= ConstraintLevel.Enabled, FalseValue= ConstraintLevel.Disabled)]
     public class FoveatedPrivacySettings : SettingsBase, IFeatureSettings
     {

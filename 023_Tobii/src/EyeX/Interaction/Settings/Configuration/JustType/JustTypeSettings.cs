@@ -14,7 +14,7 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration.JustType
         TextHighlight,
     }
 
-    [WindowsVersionConstraint(WindowsVersion = WindowsVersionEnum.Windows10)]
+    [WindowsVersionConstraint(WindowsMinVersion = WindowsVersionEnum.Windows10)]
     [TrackingDeviceCapabilityEnablabilityConstraint(DeviceCapability = DeviceCapability.Gaze)]
     [TrackingDeviceStatusConstraint(RequiredDeviceStatus = DeviceStatus.Tracking)]
     [LicenseConstraint(LicenseGuid = "b275c86f-1886-424b-a04e-ba0fb5bf1b89", TrueValue = ConstraintLevel.Enabled, FalseValue = ConstraintLevel.NotAvailable)]

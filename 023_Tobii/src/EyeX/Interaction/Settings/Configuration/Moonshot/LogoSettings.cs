@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 using Tobii.EyeX.Interaction.Settings.Framework;
 

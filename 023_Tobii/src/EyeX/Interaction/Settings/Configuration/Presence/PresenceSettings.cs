@@ -1,7 +1,8 @@
 using System;
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 using Tobii.EyeX.Interaction.Settings.Framework;
-using WindowsVersion = Tobii.Experience.Streaming.Domain.Windows.WindowsVersionEnum;
+using WindowsVersion = Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes.WindowsVersionEnum;
 
 namespace Tobii.EyeX.Interaction.Settings.Configuration.Presence
 {

@@ -1,8 +1,9 @@
 using System;
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 using Tobii.EyeX.Interaction.Settings.Configuration.FoveatedPrivacy;
 using Tobii.EyeX.Interaction.Settings.Framework;
-using WindowsVersion = Tobii.Experience.Streaming.Domain.Windows.WindowsVersionEnum;
+using WindowsVersion = Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes.WindowsVersionEnum;
 
 namespace Tobii.EyeX.Interaction.Settings.Configuration.Presence
 {

@@ -1,3 +1,4 @@
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 using Tobii.EyeX.Interaction.Settings.Framework;
 

@@ -1,6 +1,6 @@
-using Tobii.JalmeTro.Interaction.Settings.Framework;
+using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration.WindowsCore
+namespace Tobii.EyeX.Interaction.Settings.Configuration.WindowsCore
 {
     using System;
     using System.Globalization;

@@ -1,10 +1,10 @@
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration.WindowsCore
+namespace Tobii.EyeX.Interaction.Settings.Configuration.WindowsCore
 {
     using System;
     using System.Globalization;
-    using Tobii.JalmeTro.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
-    using Tobii.JalmeTro.Interaction.Settings.Framework;
-    using Tobii.Experience.Streaming.Domain.Windows;
+    using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
+    using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
+    using Tobii.EyeX.Interaction.Settings.Framework;
 
     /// <summary>
     /// Configuration settings for the AppSwitcher module.

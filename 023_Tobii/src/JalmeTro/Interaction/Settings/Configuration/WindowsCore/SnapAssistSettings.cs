@@ -1,9 +1,10 @@
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration.WindowsCore
+namespace Tobii.EyeX.Interaction.Settings.Configuration.WindowsCore
 {
     using System;
     using System.Globalization;
-    using Tobii.JalmeTro.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
-    using Tobii.JalmeTro.Interaction.Settings.Framework;
+    using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
+    using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
+    using Tobii.EyeX.Interaction.Settings.Framework;
 
     /// <summary>
     /// Without this license SnapAssist is not available at all.

@@ -1,9 +1,9 @@
 using System;
 using System.Globalization;
-using Tobii.JalmeTro.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
-using Tobii.JalmeTro.Interaction.Settings.Framework;
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
+using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration.WindowsCore
+namespace Tobii.EyeX.Interaction.Settings.Configuration.WindowsCore
 {
     /// <summary>
     /// Configuration settings for the System Tray feature of the WindowsCore module.

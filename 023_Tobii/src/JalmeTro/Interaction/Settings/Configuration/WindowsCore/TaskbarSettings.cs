@@ -1,8 +1,7 @@
-using Tobii.JalmeTro.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
-using Tobii.JalmeTro.Interaction.Settings.Framework;
-using Tobii.Experience.Streaming.Domain.Windows;
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
+using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration.WindowsCore
+namespace Tobii.EyeX.Interaction.Settings.Configuration.WindowsCore
 {
     using System;
     using System.Globalization;

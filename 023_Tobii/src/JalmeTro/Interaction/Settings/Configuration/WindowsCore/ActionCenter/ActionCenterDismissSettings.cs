@@ -1,10 +1,11 @@
-using Tobii.JalmeTro.Interaction.Settings.Framework;
+using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Settings.Configuration.WindowsCore.ActionCenter
+namespace Tobii.EyeX.Interaction.Settings.Configuration.WindowsCore.ActionCenter
 {
     using System;
     using System.Globalization;
-    using Tobii.JalmeTro.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
+    using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
+    using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 
     /// <summary>
     /// Configuration settings for the dismiss gaze-over behavior of the ActionCenter feature of the

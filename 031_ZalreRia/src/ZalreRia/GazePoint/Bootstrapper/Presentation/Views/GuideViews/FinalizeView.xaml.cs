@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ZalreRia.GazePoint.Bootstrapper.Presentation.Views.GuideViews
+{
+    public partial class FinalizeView : UserControl
+    {
+        public FinalizeView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZalreRia.EyeAssist.Bootstrapper.Configuration
+{
+	public class FilesCollection : ElementCollection<FileElement>
+	{
+	}
+}

@@ -1,0 +1,34 @@
+namespace Tobii.GazeViewer.Common.Settings
+{
+    using System;
+
+    /// <summary>
+    /// A named setting and the value it has until another is stored.
+    /// </summary>
+    public abstract class Setting
+    {
+        protected Setting(string name, Type valueType, object defaultValue)
+        {
+            Name = name;
+            ValueType = valueType;
+            DefaultValue = defaultValue;
+        }
+
+        public string Name { get; private set; }
+
+        public Type ValueType { get; private set; }
+
+        public object DefaultValue { get; private set; }
+    }
+
+    /// <summary>
+    /// A setting whose value is of type <typeparamref name="T"/>.
+    /// </summary>
+    public sealed class Setting<T> : Setting
+    {
+        public Setting(string name, T defaultValue)
+            : base(name, typeof(T), defaultValue)
+        {
+        }
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using Tobii.EyeX.Client;
+using Tobii.EyeX.Client.Interop;
+using Tobii.Interaction.Client;
+using Tobii.Interaction.Framework;
+using Xunit;
+using Environment = Tobii.EyeX.Client.Environment;
+
+namespace Tobii.EyeX.Client.Tests
+{
+    /// <summary>
+    /// The client library on the in-process engine of stubs/Tobii.EyeX.Client.Interop.
+    /// </summary>
+    public class ContextTests
+    {
+        private static async Task<T> Within<T>(Task<T> task)
+        {
+            Assert.Same(task, await Task.WhenAny(task, Task.Delay(5000)));
+            return task.Result;
+        }
+
+        [Fact]
+        public async Task A_state_set_by_one_context_reaches_the_state_changed_handler_of_another()
+        {
+            using (Environment.Initialize())
+            using (var observing = new Context(false))
+            using (var setting = new Context(false))
+            {
+                observing.EnableConnection();
+                setting.EnableConnection();
+                var received = new TaskCompletionSource<EyeTrackingDeviceStatus>();
+                observing.RegisterStateChangedHandler(StatePaths.EyeTrackingState, data =>
+                {
+                    EyeTrackingDeviceStatus status;
+                    if (data.GetDataAs<StateBag>().TryGetStateValue(StatePaths.EyeTrackingState, out status))
+                    {
+                        received.TrySetResult(status);
+                    }
+                });
+
+                await setting.SetStateAsync(StatePaths.EyeTrackingState, EyeTrackingDeviceStatus.Tracking);
+
+                Assert.Equal(EyeTrackingDeviceStatus.Tracking, await Within(received.Task));
+                Assert.Equal(EyeTrackingDeviceStatus.Tracking, observing.GetState(StatePaths.EyeTrackingState).GetStateValueOrDefault<EyeTrackingDeviceStatus>(StatePaths.EyeTrackingState));
+            }
+        }
+
+        [Fact]
+        public async Task A_query_is_answered_with_a_snapshot_whose_interactor_then_gets_the_engine_events()
+        {
+            using (Environment.Initialize())
+            using (var context = new Context(false))
+            {
+                context.EnableConnection();
+                var events = new TaskCompletionSource<InteractionEvent>();
+                context.RegisterEventHandler(e => events.TrySetResult(e));
+                var committed = new TaskCompletionSource<ResultCode>();
+                context.RegisterQueryHandlerForCurrentProcess(query =>
+                {
+                    var snapshot = context.CreateSnapshotForQuery(query);
+                    var interactor = snapshot.CreateInteractor("button", Literals.RootId, query.WindowIds.Single());
+                    interactor.CreateBounds(BoundsType.Rectangular).SetRectangularData(query.GetBoundsRect().Value);
+                    var gazeAware = new GazeAwareParams { GazeAwareMode = GazeAwareMode.Normal };
+                    interactor.CreateGazeAwareBehavior(ref gazeAware);
+                    snapshot.CommitAsync(data =>
+                    {
+                        ResultCode result;
+                        data.TryGetResultCode(out result);
+                        committed.TrySetResult(result);
+                    });
+                });
+
+                var bounds = new Rect { X = 10, Y = 20, Width = 100, Height = 50 };
+                Assert.Equal(0, Engine.RaiseEvent(BehaviorType.GazeAware, "button", new GazeAwareEventParams { HasGaze = 1 }));
+                Assert.Equal(1, Engine.SendQuery(bounds, new[] { "4711" }, Process.GetCurrentProcess().Id.ToString(CultureInfo.InvariantCulture)));
+                Assert.Equal(ResultCode.Ok, await Within(committed.Task));
+                Assert.Equal(1, Engine.RaiseEvent(BehaviorType.GazeAware, "button", new GazeAwareEventParams { HasGaze = 1 }));
+
+                var @event = await Within(events.Task);
+                Assert.Equal("button", @event.InteractorId);
+                GazeAwareEventParams gaze;
+                Assert.True(@event.Behaviors.Single().TryGetGazeAwareEventParams(out gaze));
+                Assert.Equal(1, gaze.HasGaze);
+            }
+        }
+
+        [Fact]
+        public async Task Setting_a_state_before_connecting_fails_with_the_engines_result()
+        {
+            using (Environment.Initialize())
+            using (var context = new Context(false))
+            {
+                var error = await Assert.ThrowsAsync<InteractionApiException>(() => context.SetStateAsync(StatePaths.EyeTrackingState, 1));
+
+                Assert.Equal(ResultCode.NotConnected, error.Result);
+            }
+        }
+    }
+}
