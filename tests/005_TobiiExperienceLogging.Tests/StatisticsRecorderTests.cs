@@ -17,7 +17,8 @@ namespace Tobii.Experience.Logging.Tests
 
         public void Dispose()
         {
-            Directory.Delete(_dir, true);
+            // The client may still be closing its session file on its own thread.
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
 
         private StatisticsRecorderAndConsentController CreateRecorder()

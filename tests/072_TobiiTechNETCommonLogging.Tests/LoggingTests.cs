@@ -76,7 +76,8 @@ namespace Tobii.Tech.NETCommon.Logging.Tests
                              entries.Select(e => e.ID + ":" + string.Join(",", e.Arguments)));
             }
 
-            Directory.Delete(dir, true);
+            // The client may still be closing its session file on its own thread.
+            try { Directory.Delete(dir, true); } catch (IOException) { }
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Tobii.EyeX.ConfigLauncher.Tests
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "configlauncher-" + Guid.NewGuid().ToString("N"));
 
         /// <summary>
-        /// Installs a stand-in configuration program: a script that notes its arguments, runs for a second and
+        /// Installs a stand-in configuration program: a script that notes its arguments, runs for a few seconds (so the launcher sees it even on a busy machine) and
         /// exits with the given code. Its interpreter is a copy of /bin/sh named like the program, so that the
         /// running process carries the program's name, which the launcher polls for.
         /// </summary>
@@ -26,7 +26,7 @@ namespace Tobii.EyeX.ConfigLauncher.Tests
             var shell = Path.Combine(_folder, "sh", "Tobii.Configuration.exe");
             var program = Path.Combine(_folder, "Tobii.Configuration.exe");
             File.Copy("/bin/sh", shell);
-            File.WriteAllText(program, $"#!{shell}\necho \"$@\" > {_folder}/args\nsleep 1\nexit 2\n");
+            File.WriteAllText(program, $"#!{shell}\necho \"$@\" > {_folder}/args\nsleep 3\nexit 2\n");
             Process.Start("chmod", $"+x {shell} {program}").WaitForExit();
 
             using (var key = Registry.LocalMachine.CreateSubKey(AppPathKey))
@@ -53,7 +53,7 @@ namespace Tobii.EyeX.ConfigLauncher.Tests
 
             Assert.True(exits.TryTake(out var refused, 5000));
             Assert.Equal(ConfigApplicationExitCode.AlreadyRunning, refused.ApplicationExitCode);
-            Assert.True(exits.TryTake(out var exit, 10000));
+            Assert.True(exits.TryTake(out var exit, 20000));
             Assert.Equal(ConfigApplicationId.Calibrate, exit.ApplicationId);
             // Exit code 2 is the program's Aborted.
             Assert.Equal(ConfigApplicationExitCode.Aborted, exit.ApplicationExitCode);

@@ -39,7 +39,8 @@ namespace Tobii.Statistics.Client.Tests
         public void Dispose()
         {
             _server.Dispose();
-            Directory.Delete(_dir, true);
+            // The client may still be closing its session file on its own thread.
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
 
         private Configuration Config(SubmissionPolicy policy) => new Configuration
