@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 
 using EyeXFramework;
-using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 
 
 namespace ConfigurationLauncher

@@ -70,10 +70,10 @@ namespace Tobii.EyeX.EyeTracking
             // Only a gap above 0.1 triggers work. For example, an area of 1.78 on a current ratio
             // of 1.6 differs by 0.18. A null conversion also falls through to the false result
             // below.
-            if (displayAreaPara != null && System.Math.Abs(displayAreaPara.AspectRatio - currentRatio) > 0.1)
+            if (displayAreaPara != null && System.Math.Abs(displayAreaPara.AspectRatio() - currentRatio) > 0.1)
             {
                 // Try match video mode with native aspect ratio
-                if (_monitorInfoProvider.FindVideoModeMatchingAspectRatio(screenInformation.InstanceId.InstanceId, displayAreaPara.AspectRatio, 0.1, out Size matchedVideoMode))
+                if (_monitorInfoProvider.FindVideoModeMatchingAspectRatio(screenInformation.InstanceId.InstanceId, displayAreaPara.AspectRatio(), 0.1, out Size matchedVideoMode))
                 {
                     this.LogInfo("Black bars adaption detected display area aspect ratio that matches another video mode.");
 
@@ -144,9 +144,9 @@ namespace Tobii.EyeX.EyeTracking
 
             // Three corners fix a parallelogram, so TopLeft, TopRight and BottomLeft are all that
             // is written back.
-            displayArea.TopLeft = adjustedDisplayArea.TopLeft.ToVector3();
-            displayArea.TopRight = adjustedDisplayArea.TopRight.ToVector3();
-            displayArea.BottomLeft = adjustedDisplayArea.BottomLeft.ToVector3();
+            displayArea.TopLeft = adjustedDisplayArea.TopLeft;
+            displayArea.TopRight = adjustedDisplayArea.TopRight;
+            displayArea.BottomLeft = adjustedDisplayArea.BottomLeft;
 
             return true;
         }

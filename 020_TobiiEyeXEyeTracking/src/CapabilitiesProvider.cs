@@ -24,26 +24,26 @@ namespace Tobii.EyeX.EyeTracking
         {
             _stateManager = stateManager;
 
-            // Every capability starts as NoHardware and disabled until a host reports otherwise.
+            // Every capability starts as NotAvailable and disabled until a host reports otherwise.
             // The three paths give where its node, enabled flag and availability are published.
             var gazeCapability = new CapabilityContainer(new Capability
             {
                 Id = StreamTypeBits.Gaze,
-                Availability = Availability.NoHardware,
+                Availability = Availability.NotAvailable,
                 Enabled = false,
             }, CapabilitiesGazePath, CapabilitiesGazeEnabledPath, CapabilitiesGazeAvailabilityPath);
 
             var presenceCapability = new CapabilityContainer(new Capability
             {
                 Id = StreamTypeBits.Presence,
-                Availability = Availability.NoHardware,
+                Availability = Availability.NotAvailable,
                 Enabled = false,
             }, CapabilitiesPresencePath, CapabilitiesPresenceEnabledPath, CapabilitiesPresenceAvailabilityPath);
 
             var headPoseCapability = new CapabilityContainer(new Capability
             {
                 Id = StreamTypeBits.HeadPose,
-                Availability = Availability.NoHardware,
+                Availability = Availability.NotAvailable,
                 Enabled = false
             }, CapabilitiesHeadPosePath, CapabilitiesHeadPoseEnabledPath, CapabilitiesHeadPoseAvailabilityPath);
 
@@ -148,15 +148,15 @@ namespace Tobii.EyeX.EyeTracking
             _capabilityContainerMap
                 .Where(x => !caps.Any(y => y.Id.Equals(x.Key)))
                 .Select(x => x.Value)
-                .ToListNoCopy()
+                .ToList()
                 .ForEach(c =>
                 {
-                    // A stream the host no longer lists is reset to NoHardware and disabled. It is
+                    // A stream the host no longer lists is reset to NotAvailable and disabled. It is
                     // marked changed even if it already was, so each such report republishes.
                     c.Capability = new Capability
                     {
                         Id = c.Capability.Id,
-                        Availability = Availability.NoHardware,
+                        Availability = Availability.NotAvailable,
                         Enabled = false,
                     };
                     capsHaveChanged = true;

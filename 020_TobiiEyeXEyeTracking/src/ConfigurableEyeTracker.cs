@@ -5,6 +5,7 @@ using Tobii.EyeX.Config;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.Domain.Streams.Device.DisplayId;
 using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
 using static Tobii.StreamEngine.PartnerInterop;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
@@ -44,7 +45,7 @@ namespace Tobii.EyeX.EyeTracking
 
         // This member variable is needed to keep a reference to the displayId callback for the entire lifetime of the eye tracker.
         // Otherwise the garbage collector will collect the callback delegate and crash the process.
-        private readonly Interop.tobii_display_id_callback_t _displayIdCallback;
+        private readonly tobii_display_id_callback_t _displayIdCallback;
 
         public ConfigurableEyeTracker(Uri uri, IDriverAccountProvider driverAccountProvider) : this(uri, DefaultStreamEngineEyeTrackerFactory.Instance, driverAccountProvider, null, null)
         {
@@ -81,6 +82,52 @@ namespace Tobii.EyeX.EyeTracking
         public bool IsPowerSaveCapabilityAvailable => _isPowerSaveCapabilityAvailable;
 
         public bool IsWakeOnGazeCapabilityAvailable => _isWakeOnGazeCapabilityAvailable;
+
+        /// <summary>
+        /// Opens the device (with the licence key, when there is one) and subscribes to its
+        /// notifications and display id, then reads which internal capabilities it grants. A
+        /// device opened before is let go first, so only one event loop ever runs on this tracker.
+        /// </summary>
+        public EyeXInternalErrorCode Connect()
+        {
+            DisposeEyeTracker();
+
+            try
+            {
+                var licenseKey = LicenseKeyHelper.GetLicenseKey(_driverAccountProvider);
+                EyeTracker = _streamEngineEyeTrackerFactory.Create(Uri, string.IsNullOrEmpty(licenseKey) ? null : new[] { licenseKey });
+                EyeTracker.Notification += _notificationCallback;
+
+                var result = Interop.tobii_display_id_subscribe(EyeTracker.Context, _displayIdCallback, IntPtr.Zero);
+                if (result != tobii_error_t.TOBII_ERROR_NO_ERROR)
+                {
+                    this.LogInfo("Display id is not available: " + result);
+                }
+
+                _isEyeballCenterCapabilityAvailable = IsInternalCapabilitySupported(tobii_internal_capability_t.TOBII_INTERNAL_CAPABILITY_EYEBALL_CENTER);
+                _isPowerSaveCapabilityAvailable = IsInternalCapabilitySupported(tobii_internal_capability_t.TOBII_INTERNAL_CAPABILITY_POWER_SAVE);
+                _isWakeOnGazeCapabilityAvailable = IsInternalCapabilitySupported(tobii_internal_capability_t.TOBII_INTERNAL_CAPABILITY_REMOTE_WAKE);
+                _isFaceIdCapabilityAvailable = IsInternalCapabilitySupported(tobii_internal_capability_t.TOBII_INTERNAL_CAPABILITY_FACE_ID);
+                return EyeXInternalErrorCode.NoError;
+            }
+            catch (TobiiApiException e)
+            {
+                this.LogInfo($"Connect failed with error ({e.ResultCode})");
+                return InternalApiHelper.ApiResultToEyeXInternalErrorCode(e.ResultCode);
+            }
+            catch (Exception e)
+            {
+                this.LogWarning("Connect failed", e);
+                return EyeXInternalErrorCode.UnknownError;
+            }
+        }
+
+        private bool IsInternalCapabilitySupported(tobii_internal_capability_t capability)
+        {
+            bool supported;
+            var result = tobii_internal_capability_supported(EyeTracker.Context, capability, out supported);
+            return result == tobii_error_t.TOBII_ERROR_NO_ERROR && supported;
+        }
 
         public EyeXInternalErrorCode Reconnect()
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
 
 namespace Tobii.EyeX.EyeTracking
 {

@@ -41,15 +41,6 @@ namespace Tobii.EyeX.EyeTracking
     }
 
     /// <summary>
-    /// Whether an item is available, with two values.
-    /// </summary>
-    public enum AvailabilityStatus
-    {
-        NotAvailable,
-        Available
-    }
-
-    /// <summary>
     /// Presence state of the user; Unknown is the default value 0.
     /// </summary>
     public enum PresenceStatus

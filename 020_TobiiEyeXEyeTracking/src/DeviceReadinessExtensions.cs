@@ -1,5 +1,6 @@
 using System;
 using Tobii.StreamEngine;
+using Tobii.EyeX.EyeTracking.StateComponents;
 
 namespace Tobii.EyeX.EyeTracking
 {

@@ -15,6 +15,8 @@ namespace Tobii.EyeX.EyeTracking
     public enum EyeXInternalErrorCode
     {
         NoError = 0,
+        Ok = NoError,
+        Success = NoError,
 
         Internal = 1,
         InsufficientLicense = 2,
@@ -64,7 +66,8 @@ namespace Tobii.EyeX.EyeTracking
         Both,
         Left,
         Right,
-        None
+        None,
+        NotSet
     }
 
     /// <summary>

@@ -6,7 +6,6 @@ using Tobii.EyeX.Common.Statistics;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Helpers;
-using Tobii.EyeX.Framework.States.Notifications;
 using Tobii.EyeX.EyeTracking.DevicesCommunication;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.Registry;
@@ -374,16 +373,16 @@ namespace Tobii.EyeX.EyeTracking
     internal sealed class CommandHandler : ICommandHandler
     {
         private readonly Action<ICommand> _commandHandler;
-        private readonly Interaction.Framework.CommandType _commandType;
+        private readonly Tobii.Interaction.Framework.CommandType _commandType;
 
-        public CommandHandler(Interaction.Framework.CommandType commandType,
+        public CommandHandler(Tobii.Interaction.Framework.CommandType commandType,
             Action<ICommand> commandHandler)
         {
             _commandHandler = commandHandler;
             _commandType = commandType;
         }
 
-        public Interaction.Framework.CommandType GetCommandType()
+        public Tobii.Interaction.Framework.CommandType GetCommandType()
         {
             return _commandType;
         }

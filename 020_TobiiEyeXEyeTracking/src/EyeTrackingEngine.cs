@@ -10,7 +10,6 @@ namespace Tobii.EyeX.EyeTracking
 
     using Experience.Logging.Abstractions;
     using Experience.Streaming.Domain.Streams.Device.DisplayId;
-    using Experience.Streaming.Service.Application;
 
     using Tobii.EyeX.Common;
     using Tobii.EyeX.Common.Statistics;
@@ -26,6 +25,9 @@ namespace Tobii.EyeX.EyeTracking
     using Tobii.Tech.NETCommon.Displays;
     using Tobii.Tech.NETCommon.Mathematics;
     using Tobii.Tech.NETCommon.Timing;
+    using ScreenInformation = Tobii.EyeX.EyeTracking.StateComponents.ScreenInformation;
+    using TrackedEyes = Tobii.EyeX.Config.TrackedEyes;
+    using MonitorRotation = Tobii.EyeX.Config.MonitorRotation;
 
     internal class EyeTrackingEngine : StateMachine<EngineState>, IEyeTrackingEngine
     {
@@ -535,12 +537,12 @@ namespace Tobii.EyeX.EyeTracking
                     _capabilities[streamType] = new Capability
                     {
                         Id = streamType,
-                        Availability = Availability.NotImplemented,
+                        Availability = Availability.NotAvailable,
                         Enabled = false
                     };
                 }
 
-                // Capabilities are marked NotImplemented while no device is present; the event is
+                // Capabilities are marked NotAvailable while no device is present; the event is
                 // raised off the lock on a worker thread.
                 Task.Run(() =>
                 {

@@ -1,6 +1,5 @@
 using System.ServiceModel;
 using Microsoft.Win32;
-using Tobii.EyeX.EyeTracking.Diagnostics;
 using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.EyeTracking

@@ -1,4 +1,5 @@
 using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
 
 namespace Tobii.EyeX.EyeTracking
 {

@@ -1,7 +1,9 @@
 using System;
 using Tobii.EyeX.Common;
+using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Logging;
 using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
 
 namespace Tobii.EyeX.EyeTracking
 {

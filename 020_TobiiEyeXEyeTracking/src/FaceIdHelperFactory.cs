@@ -1,4 +1,5 @@
 using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
 using Tobii.EyeX.Common;
 using System.ComponentModel.Composition;
 

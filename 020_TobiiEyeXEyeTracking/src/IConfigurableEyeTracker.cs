@@ -10,6 +10,7 @@ namespace Tobii.EyeX.EyeTracking
     using Experience.Streaming.Domain.Streams.Device.DisplayId;
 
     using Tobii.StreamEngine;
+    using Tobii.StreamEngine.Net;
 
     /// <summary>
     /// A single connected tracker. Commands return EyeXInternalErrorCode instead of throwing

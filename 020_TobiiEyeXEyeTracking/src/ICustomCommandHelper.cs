@@ -1,6 +1,7 @@
 namespace Tobii.EyeX.EyeTracking
 {
     using Tobii.StreamEngine;
+    using Tobii.StreamEngine.Net;
 
     /// <summary>
     /// Issues custom commands to the tracker set with SetEyeTracker.

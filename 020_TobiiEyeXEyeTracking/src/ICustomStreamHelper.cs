@@ -1,6 +1,7 @@
 namespace Tobii.EyeX.EyeTracking
 {
     using Tobii.StreamEngine;
+    using Tobii.StreamEngine.Net;
 
     /// <summary>
     /// Starts and stops custom binary streams, identified by CustomStreamId, on the tracker set

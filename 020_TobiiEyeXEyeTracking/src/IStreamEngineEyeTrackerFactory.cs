@@ -4,6 +4,7 @@ namespace Tobii.EyeX.EyeTracking
     using System.Collections.Generic;
 
     using Tobii.StreamEngine;
+    using Tobii.StreamEngine.Net;
 
     /// <summary>
     /// Wraps the Stream Engine API. Init returns the API handle that is used for device

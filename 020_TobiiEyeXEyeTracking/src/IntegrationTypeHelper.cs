@@ -1,6 +1,7 @@
 using System;
 using Tobii.EyeX.Config;
 using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
 using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.EyeTracking

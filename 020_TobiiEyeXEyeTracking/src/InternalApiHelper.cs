@@ -1,6 +1,7 @@
 using System;
 using Tobii.EyeX.Config;
 using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
 
 namespace Tobii.EyeX.EyeTracking
 {

@@ -18,9 +18,9 @@ namespace Tobii.EyeX.EyeTracking
         {
             string LicenseKeyResourceName = LicenseKeyResourceNameProduction;
 
-            // When the GTP account is installed, the limited key is chosen instead of the
+            // When the temporary stream engine account is installed, the limited key is chosen instead of the
             // production key.
-            if (driverAccountProvider.IsDriverInstalled(DriverAccountName.GTP))
+            if (driverAccountProvider.IsDriverInstalled(DriverAccountName.StreamEngineTemporary))
             {
                 LicenseKeyResourceName = LicenseKeyResourceNameTemporary;
                 driverAccountProvider.LogInfo($"Selected temporary license for evaluation purposes.");

@@ -105,6 +105,16 @@ namespace Tobii.EyeX.EyeTracking
             _states[stateKey] = new State(enterAction, exitAction);
         }
 
+        protected void AddState(T stateKey, Action enterAction = null)
+        {
+            AddState(stateKey, enterAction, null);
+        }
+
+        protected void AddErrorState(T stateKey)
+        {
+            AddErrorState(stateKey, null, null);
+        }
+
         protected void AddErrorState(T stateKey, Action onEnterErrorState, Action onExitErrorState)
         {
             // Only the first error state registered counts; later calls are ignored and their key
@@ -236,6 +246,73 @@ namespace Tobii.EyeX.EyeTracking
         protected void OnStateChanged()
         {
             StateChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The consuming loop: runs on the calling thread until Abort. Each wake-up leaves the
+        /// current state and enters the pending one (entering the same state again runs its actions
+        /// again). An action that throws sends the machine to the error state, if there is one.
+        /// </summary>
+        public void Run()
+        {
+            while (!_aborted && !_disposed)
+            {
+                _stateMachineEvent.WaitOne();
+                if (IsStateLocked)
+                {
+                    _stateLockManualResetEvent.WaitOne();
+                }
+
+                if (_aborted || _disposed)
+                {
+                    return;
+                }
+
+                T nextState;
+                lock (StateTransitionLock)
+                {
+                    nextState = PendingState;
+                }
+
+                try
+                {
+                    MakeTransition(nextState);
+                }
+                catch (Exception e)
+                {
+                    this.LogError($"Transition to state {nextState} failed", e);
+                    if (_hasErrorState)
+                    {
+                        lock (StateTransitionLock)
+                        {
+                            PendingState = _errorState;
+                        }
+                        MakeTransition(_errorState);
+                    }
+                }
+            }
+        }
+
+        private void MakeTransition(T state)
+        {
+            State from;
+            if (_states.TryGetValue(CurrentState, out from))
+            {
+                from.OnExit?.Invoke();
+            }
+
+            lock (_stateLock)
+            {
+                this.LogInfo($"Setting CurrentState: {state} was {CurrentState} ");
+                CurrentState = state;
+                OnStateChanged();
+            }
+
+            State to;
+            if (_states.TryGetValue(state, out to))
+            {
+                to.OnEnter?.Invoke();
+            }
         }
 
         /// <summary>

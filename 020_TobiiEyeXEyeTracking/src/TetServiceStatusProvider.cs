@@ -6,6 +6,7 @@ using System.Threading;
 using System.Timers;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using Timer = System.Timers.Timer;
 
 namespace Tobii.EyeX.EyeTracking

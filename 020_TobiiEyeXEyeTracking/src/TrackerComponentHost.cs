@@ -15,6 +15,7 @@ using Tobii.EyeX.Framework.States.Components;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
+using ScreenInformation = Tobii.EyeX.EyeTracking.StateComponents.ScreenInformation;
 
 namespace Tobii.EyeX.EyeTracking
 {
@@ -614,9 +615,9 @@ namespace Tobii.EyeX.EyeTracking
             else
             {
                 // A missing key logs an empty string.
-                this.LogInfo("EyeTrackingEngine: Machine.Manufacturer='" + monitorInfo.GetValueOrFallback<string>(key: "Manufacturer", string.Empty));
-                this.LogInfo("EyeTrackingEngine: Machine.Model='" + monitorInfo.GetValueOrFallback<string>(key: "Model", string.Empty));
-                this.LogInfo("EyeTrackingEngine: Machine.ModelRange='" + monitorInfo.GetValueOrFallback<string>(key: "Model Range", string.Empty));
+                this.LogInfo("EyeTrackingEngine: Machine.Manufacturer='" + monitorInfo.GetValueOrFallback<string>("Manufacturer", string.Empty));
+                this.LogInfo("EyeTrackingEngine: Machine.Model='" + monitorInfo.GetValueOrFallback<string>("Model", string.Empty));
+                this.LogInfo("EyeTrackingEngine: Machine.ModelRange='" + monitorInfo.GetValueOrFallback<string>("Model Range", string.Empty));
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config;
 

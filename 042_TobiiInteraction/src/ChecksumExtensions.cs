@@ -5,7 +5,7 @@ namespace Tobii.Interaction
 	/// </summary>
 	internal static class ChecksumExtensions
 	{
-		internal static int GetChecksum(Rectangle rect)
+		internal static int GetChecksum(this Rectangle rect)
 		{
 			// Combines the four fields with seed 391 and multiplier 23; e.g. all zero fields with
 			// int hashes of 0 give ((391*23)*23)*23 = 4757197.

@@ -76,7 +76,7 @@ namespace Tobii.Interaction
 
         #region Explicit IChecksummable
 
-        int Framework.IChecksummable.GetChecksum()
+        int IChecksummable.GetChecksum()
         {
             if (!_hasCachedChecksum)
             {

@@ -1,7 +1,6 @@
 namespace Tobii.Interaction
 {
     using System.Diagnostics.CodeAnalysis;
-    using System.Drawing;
     using System.Windows.Forms;
     using System;
 

@@ -175,7 +175,7 @@ namespace Tobii.Interaction
             }
         }
 
-        protected override async Task PopulateSnapshotAsync(Model.Snapshot snapshot, Model.Query query, CancellationToken cancellationToken)
+        protected override async Task PopulateSnapshotAsync(Snapshot snapshot, Query query, CancellationToken cancellationToken)
         {
             await _uiThreadTaskRunner.Run(() =>
             {

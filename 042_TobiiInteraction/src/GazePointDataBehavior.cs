@@ -83,7 +83,7 @@ namespace Tobii.Interaction
 
         #region Explicit IChecksummable
 
-        int Framework.IChecksummable.GetChecksum()
+        int IChecksummable.GetChecksum()
         {
             if (!_hasCachedChecksum)
             {

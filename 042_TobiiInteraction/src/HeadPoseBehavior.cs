@@ -77,7 +77,7 @@ namespace Tobii.Interaction
 
         #region Explicit IChecksummable
 
-        int Framework.IChecksummable.GetChecksum()
+        int IChecksummable.GetChecksum()
         {
             if (!_hasCachedChecksum)
             {

@@ -17,14 +17,14 @@ namespace Tobii.Interaction
 	/// each process that runs single or multiple interactors. A host may contain multiple interactor agents, which
 	/// represent interactors in the host process.
 	/// </summary>
-	public sealed class Host : IHost, IInternalHost
+	public sealed class Host : IHost, IInternalHost, IDisposable
 	{
 		public Host( string name = null)
 		{
 			_name = name;
-			if (!Model.Environment.IsInitialized)
+			if (!Tobii.EyeX.Client.Environment.IsInitialized)
 			{
-				_environment = Model.Environment.Initialize(LogTarget.Disk);
+				_environment = Tobii.EyeX.Client.Environment.Initialize(LogTarget.Disk);
 			}
 
 			_context = new Context(true);
@@ -44,7 +44,7 @@ namespace Tobii.Interaction
 			_commandProvider = new CommandProvider(_context);
 		}
 
-		public static EyeXAvailability EyeXAvailability => Model.Environment.GetEyeXAvailability();
+		public static EyeXAvailability EyeXAvailability => Tobii.EyeX.Client.Environment.GetEyeXAvailability();
 
 		public IContext Context => _context;
 
@@ -309,7 +309,7 @@ namespace Tobii.Interaction
 		/// <returns></returns>
 		private Snapshot CreateSnapshotFor(Rect bounds)
 		{
-			var snapshot = Snapshot.Create(_context);
+			var snapshot = _context.CreateSnapshot();
 
 			using (var boundsParameter = snapshot.CreateBounds(BoundsType.Rectangular))
 			{
@@ -381,7 +381,7 @@ namespace Tobii.Interaction
 
 		private readonly ConcurrentDictionary<string, IInteractorAgent> _agents = new ConcurrentDictionary<string, IInteractorAgent>();
 
-		private readonly Model.Environment _environment;
+		private readonly Tobii.EyeX.Client.Environment _environment;
 
 		private readonly Dictionary<string, Tuple<int, List<string>>> _queryHandlerTickets = new Dictionary<string, Tuple<int, List<string>>>();
 

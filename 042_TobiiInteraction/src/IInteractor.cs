@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Tobii.Interaction.Framework;
 using Tobii.Interaction.Model;
-using Interactor = Tobii.Interaction.Model.Interactor;
-using InteractionEvent = Tobii.Interaction.Model.InteractionEvent;
+using Interactor = Tobii.EyeX.Client.Interactor;
+using InteractionEvent = Tobii.EyeX.Client.InteractionEvent;
 
 namespace Tobii.Interaction
 {
@@ -38,7 +38,7 @@ namespace Tobii.Interaction
         /// <summary>
         /// Copies this interactor's state into the engine model object passed in.
         /// </summary>
-        void PopulateSnapshotInteractor(Interactor targetInteractor);
+        void PopulateSnapshotInteractor(EyeX.Client.Interactor targetInteractor);
         void HandleEvent(InteractionEvent interactionEvent);
     }
 }

@@ -1,9 +1,9 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Snapshot = Tobii.Interaction.Model.Snapshot;
-using Query = Tobii.Interaction.Model.Query;
-using InteractionEvent = Tobii.Interaction.Model.InteractionEvent;
+using Snapshot = Tobii.EyeX.Client.Snapshot;
+using Query = Tobii.EyeX.Client.Query;
+using InteractionEvent = Tobii.EyeX.Client.InteractionEvent;
 
 namespace Tobii.Interaction
 {

@@ -1,6 +1,6 @@
 using Tobii.Interaction.Framework;
 using Tobii.Interaction.Model;
-using InteractionEvent = Tobii.Interaction.Model.InteractionEvent;
+using InteractionEvent = Tobii.EyeX.Client.InteractionEvent;
 
 namespace Tobii.Interaction
 {

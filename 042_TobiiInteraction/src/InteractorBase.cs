@@ -173,7 +173,7 @@ namespace Tobii.Interaction
         /// <returns>Interactor bounds or (+∞, +∞) if disabled.</returns>
         public abstract Rectangle GetBounds();
 
-        void IInteractor.PopulateSnapshotInteractor(Interactor targetInteractor)
+        void IInteractor.PopulateSnapshotInteractor(EyeX.Client.Interactor targetInteractor)
         {
             this.PopulateSnapshotInteractor(targetInteractor);
         }
@@ -187,7 +187,7 @@ namespace Tobii.Interaction
         /// Inheriting classes that do not want to override PopulateSnapshotInteractor can still add behaviors by handling this method.
         /// </summary>
         /// <param name="targetInteractor"></param>
-        protected virtual void PopulateSnapshotInteractor(Interactor targetInteractor)
+        protected virtual void PopulateSnapshotInteractor(EyeX.Client.Interactor targetInteractor)
         {
             var bounds = this.GetBounds();
             var disabled = false;

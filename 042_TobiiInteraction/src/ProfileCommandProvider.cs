@@ -63,7 +63,7 @@ namespace Tobii.Interaction
 			// existing profile and tracker on the engine.
 			return new TaskCompletionSource<AsyncData>()
 				.Work(
-					t => _context.SetCalibrationDataAsync(
+					t => _context.SetProfileCalibrationDataAsync(
 						profileName,
 						trackerUri,
 						timestamp,

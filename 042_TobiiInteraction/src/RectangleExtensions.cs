@@ -26,5 +26,10 @@ namespace Tobii.Interaction
                 Height = rect.Height
             };
         }
+
+        internal static bool OverlapsWithRect(this Rectangle rect, Client.Rect other)
+        {
+            return rect.IntersectsWith(new Rectangle(other.X, other.Y, other.Width, other.Height));
+        }
     }
 }

@@ -12,7 +12,7 @@ namespace Tobii.Interaction
         private readonly IInternalHost _internalHost;
 
         public VirtualWindowsAgent(IHost host)
-            : base(nameof(VirtualWindowsAgent), new VirtualWindowsRepository(), timeout: TimeSpan.FromTicks(-1))
+            : base(nameof(VirtualWindowsAgent), new VirtualWindowsRepository(), cacheTimeout: TimeSpan.FromTicks(-1))
         {
             // The cast may give null for hosts that do not implement IInternalHost. In that case
             // free-floating windows are never force-sent.

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using System.Windows.Threading;
 using Tobii.Interaction.Model;
-using Tobii.Interaction.Model.Internal;
 using Tobii.Interaction.Wpf;
 
 namespace Tobii.Interaction
@@ -203,7 +202,7 @@ namespace Tobii.Interaction
             // The query rectangle is in screen coordinates; only its origin is converted, and
             // width and height are used unscaled in element coordinates.
             var pointOrigin = topLevelElement.PointFromScreen(new Point((double)queryBounds.Value.X, (double)queryBounds.Value.Y));
-            var queryGeometry = new RectangleGeometry(new Rect(pointOrigin, new Size((double)queryBounds.Value.Width, (double)queryBounds.Value.Height)));
+            var queryGeometry = new RectangleGeometry(new Rect(pointOrigin, new System.Windows.Size((double)queryBounds.Value.Width, (double)queryBounds.Value.Height)));
 
             var intersectedElements = new List<FrameworkElement>();
 

@@ -19,6 +19,11 @@ namespace Tobii.EyeX.Foundation
         {
             _behaviorType = behaviorType;
         }
+
+        protected Behavior()
+        {
+        }
+
         public static Behavior Create(BehaviorType behaviorType)
         {
             return new Behavior(behaviorType);

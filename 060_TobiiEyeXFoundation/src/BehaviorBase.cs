@@ -1,5 +1,5 @@
-using Tobii.EyeX.Common.Reflection.Internal;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Reflection;
 
@@ -9,7 +9,7 @@ namespace Tobii.EyeX.Foundation
     /// Abstract base for behaviors; subclasses supply the type and the data bag read through
     /// reflection metadata.
     /// </summary>
-    public abstract class BehaviorBase : InteractionObjectBase, IBehaviorWithReflectionMetadata
+    public abstract class BehaviorBase : InteractionObjectBaseOld, IBehaviorWithReflectionMetadata
     {
         public abstract IPropertyBag Data { get; }
         public abstract BehaviorType BehaviorType { get; }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Diagnostics.DeveloperLogging;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Framework;

@@ -1,5 +1,5 @@
-using Tobii.EyeX.Common.Reflection.Internal;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Reflection;
 
@@ -8,7 +8,7 @@ namespace Tobii.EyeX.Foundation
     /// <summary>
     /// Abstract base for bounds; Validate lets each bounds kind check its own data before use.
     /// </summary>
-    public abstract class BoundsBase : InteractionObjectBase, IBoundsWithReflectionMetadata
+    public abstract class BoundsBase : InteractionObjectBaseOld, IBoundsWithReflectionMetadata
     {
         public abstract void Validate();
         public abstract IPropertyBag Data { get; }

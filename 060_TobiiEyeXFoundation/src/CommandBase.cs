@@ -1,5 +1,5 @@
-using Tobii.EyeX.Common.Reflection.Internal;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Reflection;
 
@@ -9,7 +9,7 @@ namespace Tobii.EyeX.Foundation
     /// Abstract base for commands, each exposing a command type and a data bag through reflection
     /// metadata.
     /// </summary>
-    public abstract class CommandBase : InteractionObjectBase, ICommandWithReflectionMetadata
+    public abstract class CommandBase : InteractionObjectBaseOld, ICommandWithReflectionMetadata
     {
         public abstract IPropertyBag Data { get; }
         public abstract CommandType CommandType { get; }

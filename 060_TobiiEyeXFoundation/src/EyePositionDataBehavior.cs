@@ -2,6 +2,7 @@ using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 
 namespace Tobii.EyeX.Foundation
 {

@@ -1,5 +1,6 @@
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 
 namespace Tobii.EyeX.Foundation
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Diagnostics.DeveloperLogging;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Framework;
 using Tobii.Interaction.Framework;

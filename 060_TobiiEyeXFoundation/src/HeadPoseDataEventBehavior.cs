@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Diagnostics.DeveloperLogging;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.Framework;

@@ -10,7 +10,7 @@ namespace Tobii.EyeX.Foundation
     {
         [Property]
         [ReflectingPropertyName("Type")]
-        Framework.InteractionObjectType Type { get; }
+        Tobii.Interaction.Framework.InteractionObjectType Type { get; }
 
         [Property]
         [ReflectingPropertyName("Data")]

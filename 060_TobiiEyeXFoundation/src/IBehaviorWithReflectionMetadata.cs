@@ -11,7 +11,7 @@ namespace Tobii.EyeX.Foundation
 
         [Property]
         [ReflectingPropertyName("BehaviorType")]
-        new Framework.BehaviorType BehaviorType { get; }
+        new Tobii.Interaction.Framework.BehaviorType BehaviorType { get; }
 
         [Property]
         [ReflectingPropertyName("Data")]

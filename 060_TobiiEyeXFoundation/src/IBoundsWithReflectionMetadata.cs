@@ -1,6 +1,7 @@
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Reflection;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 
 namespace Tobii.EyeX.Foundation
 {

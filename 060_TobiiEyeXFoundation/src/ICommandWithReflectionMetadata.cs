@@ -14,6 +14,6 @@ namespace Tobii.EyeX.Foundation
 
         [Property]
         [ReflectingPropertyName("CommandType")]
-        new Framework.CommandType CommandType { get; }
+        new Tobii.Interaction.Framework.CommandType CommandType { get; }
     }
 }

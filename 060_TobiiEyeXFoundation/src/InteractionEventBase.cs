@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Tobii.EyeX.Common.Reflection.Internal;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Reflection;
@@ -10,7 +9,7 @@ namespace Tobii.EyeX.Foundation
     /// Abstract base for interaction events, naming the target interactor and the behaviors that
     /// the event carries.
     /// </summary>
-    public abstract class InteractionEventBase : InteractionObjectBase, IInteractionEventWithReflectionMetadata
+    public abstract class InteractionEventBase : InteractionObjectBaseOld, IInteractionEventWithReflectionMetadata
     {
         public abstract string InteractorId { get; }
         public abstract IEnumerable<IBehavior> Behaviors { get; }

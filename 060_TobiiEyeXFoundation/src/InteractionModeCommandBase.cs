@@ -1,5 +1,5 @@
-using Tobii.EyeX.Common.Reflection.Internal;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Reflection;
 
@@ -9,7 +9,7 @@ namespace Tobii.EyeX.Foundation
     /// Abstract base for interaction mode commands, which carry only an action type through
     /// reflection metadata.
     /// </summary>
-    public abstract class InteractionModeCommandBase : InteractionObjectBase, IInteractionModeCommandWithReflectionMetadata
+    public abstract class InteractionModeCommandBase : InteractionObjectBaseOld, IInteractionModeCommandWithReflectionMetadata
     {
         public abstract ActionType ActionType { get; }
 

@@ -6,6 +6,7 @@ using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Reflection;
 using Tobii.EyeX.Framework;
+using JetBrains.Annotations;
 
 namespace Tobii.EyeX.Foundation
 {

@@ -99,7 +99,7 @@ namespace Tobii.EyeX.Foundation
             var maskBoundsProperty = sourceBag.GetValueOrFallback<IPropertyBag>("MaskBounds", () => { foundCount--; return default; });
             if (maskBoundsProperty != null)
             {
-                newInstance.MaskBounds = Rectangle.FromPropertyBag(maskBoundsProperty);
+                newInstance.MaskBounds = maskBoundsProperty.ToRectangle();
             }
             var properties = sourceBag.GetProperties();
             // Extra properties exist only when the bag holds more entries than the known ones
@@ -155,7 +155,7 @@ namespace Tobii.EyeX.Foundation
             {
                 return;
             }
-            if (Bounds.BoundsType != Interaction.Framework.BoundsType.Rectangle)
+            if (Bounds.BoundsType != BoundsType.Rectangle)
             {
                 return;
             }

@@ -1,4 +1,3 @@
-using Tobii.EyeX.Common.Reflection.Internal;
 using Tobii.EyeX.Framework;
 using System.Collections.Generic;
 using Tobii.EyeX.Common.PropertyBag;
@@ -10,7 +9,7 @@ namespace Tobii.EyeX.Foundation
     /// Abstract base for interactors; IsDeleted and ParentId let an interactor be removed or placed
     /// within a tree.
     /// </summary>
-    public abstract class InteractorBase : InteractionObjectBase, IInteractorWithReflectionMetadata
+    public abstract class InteractorBase : InteractionObjectBaseOld, IInteractorWithReflectionMetadata
     {
         public abstract bool IsEnabled { get; }
         public abstract bool IsDeleted { get; }
@@ -29,7 +28,7 @@ namespace Tobii.EyeX.Foundation
         /// <summary>
         /// Null means no mask region, matching the default of Mask.
         /// </summary>
-        public virtual Common.Mathematics.Rectangle? MaskBounds { get { return null; } }
+        public virtual Tobii.Tech.NETCommon.Mathematics.Rectangle? MaskBounds { get { return null; } }
 
 
         protected InteractorBase()

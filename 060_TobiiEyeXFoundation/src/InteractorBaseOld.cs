@@ -113,7 +113,7 @@ namespace Tobii.EyeX.Foundation
         /// <value>
         /// The mask bounds.
         /// </value>
-        public virtual Common.Mathematics.Rectangle? MaskBounds 
+        public virtual Tobii.Tech.NETCommon.Mathematics.Rectangle? MaskBounds 
         {
             // Null means no separate mask bounds are given.
             get { return null; }

@@ -1,4 +1,3 @@
-using Tobii.EyeX.Common.Reflection.Internal;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Reflection;
@@ -9,7 +8,7 @@ namespace Tobii.EyeX.Foundation
     /// Abstract base for a mask, a grid of ColumnCount by RowCount described by the Data bytes,
     /// exposed through reflection metadata.
     /// </summary>
-    public abstract class MaskBase : InteractionObjectBase, IMaskWithReflectionMetadata
+    public abstract class MaskBase : InteractionObjectBaseOld, IMaskWithReflectionMetadata
     {
         public abstract int ColumnCount { get; }
         public abstract int RowCount { get; }

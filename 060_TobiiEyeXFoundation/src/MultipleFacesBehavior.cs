@@ -4,7 +4,7 @@ namespace Tobii.EyeX.Foundation
     using Common.PropertyBag;
     using EyeTracking;
     using Framework;
-    using Interaction.Framework;
+    using Tobii.Interaction.Framework;
 
     /// <summary>
     /// Wraps one multiple-faces sample as a timestamped behavior; the fields have no public

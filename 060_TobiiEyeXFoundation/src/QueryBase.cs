@@ -1,4 +1,3 @@
-using Tobii.EyeX.Common.Reflection.Internal;
 using Tobii.EyeX.Framework;
 using System.Collections.Generic;
 using Tobii.EyeX.Common.PropertyBag;
@@ -10,7 +9,7 @@ namespace Tobii.EyeX.Foundation
     /// Abstract base for queries; Bounds and ProcessId have explicit setters, while WindowIds is
     /// exposed read-only.
     /// </summary>
-    public abstract class QueryBase : InteractionObjectBase, IQueryWithReflectionMetadata
+    public abstract class QueryBase : InteractionObjectBaseOld, IQueryWithReflectionMetadata
     {
         public abstract IBounds Bounds { get; }
         public abstract void SetBounds(IBounds value);

@@ -2,6 +2,7 @@ using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 using Tobii.EyeX.Common.PropertyBag;
 
 namespace Tobii.EyeX.Foundation

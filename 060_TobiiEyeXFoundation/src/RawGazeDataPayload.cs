@@ -67,8 +67,8 @@ namespace Tobii.EyeX.Foundation
                     RawData.Right.EyePositionInTrackBoxNormalized,
                     RawData.Right.EyePositionFromScreenCenterMM),
                 RawData.ConfiguredEyesWithGaze,
-                RawData.DetectedEyes,
                 RawData.TrackedEyes,
+                RawData.DetectedEyes,
                 RawData.Timestamp));
 
         public object CreateDeepObjectCopy() => CreateDeepCopy();

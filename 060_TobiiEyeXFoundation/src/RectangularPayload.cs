@@ -31,9 +31,9 @@ namespace Tobii.EyeX.Foundation
         /// <returns>The RectangularPayload.</returns>
         public static RectangularPayload Create(IPropertyBag sourceBag)
         {
-            // Rectangle.FromPropertyBag reads the geometry; only the remaining properties are
+            // ToRectangle reads the geometry; only the remaining properties are
             // copied below as extra properties.
-            Rectangle rect = Rectangle.FromPropertyBag(sourceBag);
+            Rectangle rect = sourceBag.ToRectangle();
             
             var rectangularPayload = new RectangularPayload { Rect = rect };
 

@@ -1,4 +1,3 @@
-using Tobii.EyeX.Common.Reflection.Internal;
 using Tobii.EyeX.Framework;
 using System.Collections.Generic;
 using Tobii.EyeX.Common.PropertyBag;
@@ -10,7 +9,7 @@ namespace Tobii.EyeX.Foundation
     /// Abstract base for snapshots: a timestamp, window ids, interactors and bounds, with Validate
     /// run by subclasses.
     /// </summary>
-    public abstract class SnapshotBase : InteractionObjectBase, ISnapshotWithReflectionMetadata
+    public abstract class SnapshotBase : InteractionObjectBaseOld, ISnapshotWithReflectionMetadata
     {
         public abstract void Validate();
         public abstract double Timestamp { get; }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 
 namespace Tobii.EyeX.Foundation
 {

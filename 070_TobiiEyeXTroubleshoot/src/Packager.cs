@@ -132,7 +132,7 @@ namespace Tobii.EyeX.Troubleshoot
 			return new string[] { zipFilePath, zipFilePathWithED };
 		}
 
-		public static void AddFolder(string folderPath, List<string> filePatterns, string outputFolderName, bool includeSubdirectories, int maxCount = 0, DateTime? lastWriteTime = null)
+		public static void AddFolder(string folderPath, List<string> filePatterns, string outputFolderName, bool includeSubdirectories = true, int maxCount = 0, DateTime? lastWriteTime = null)
 		{
 			Folders.Add(new FolderPackageInfo(folderPath, filePatterns, outputFolderName, includeSubdirectories, maxCount, lastWriteTime));
 		}

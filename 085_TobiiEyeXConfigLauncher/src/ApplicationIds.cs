@@ -11,7 +11,11 @@ namespace Tobii.EyeX.ConfigLauncher
         AlreadyRunning = 2,
         ArgumentError = 3,
         ConfigurationError = 4,
-        Aborted = 5
+        Aborted = 5,
+
+        // The older names the plug-in launcher (013) uses.
+        Canceled = Aborted,
+        Failure = ConfigurationError
     }
 
     /// <summary>
@@ -59,6 +63,17 @@ namespace Tobii.EyeX.ConfigLauncher
         Calibration = Calibrate,
         DisplaySetup = SetupDisplay,
         Resolve = ResolveConfiguration,
-        RetailCalibration = QuickCalibration
+        RetailCalibration = QuickCalibration,
+
+        // The older names the plug-in launcher and its state provider (013) use.
+        CalibrateEyeXIdent = CreateNewProfile,
+        CalibrateEyeX = Calibrate,
+        CalibrateEyeXGuest = GuestCalibration,
+        SetupEyeXDisplay = SetupDisplay,
+        TrackingStatus = EyePosition,
+        ResolveProfile = ResolveConfiguration,
+        ConfigurationEyeCapture = EyeCapture,
+        ConfigurationPage = EyeXSettings,
+        CalibrateEyeXRetail = QuickCalibration
     }
 }

@@ -140,6 +140,14 @@ namespace Tobii.Tech.NETCommon.Mathematics
             return obj is Vector3 other && Equals(other);
         }
 
+        /// <summary>
+        /// True when no coordinate differs by more than the tolerance.
+        /// </summary>
+        public bool Equals(Vector3 other, double tolerance)
+        {
+            return Math.Abs(X - other.X) <= tolerance && Math.Abs(Y - other.Y) <= tolerance && Math.Abs(Z - other.Z) <= tolerance;
+        }
+
         public override int GetHashCode()
         {
             return (X.GetHashCode() * 397 ^ Y.GetHashCode()) * 397 ^ Z.GetHashCode();

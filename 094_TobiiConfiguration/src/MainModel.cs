@@ -73,6 +73,8 @@ namespace Tobii.Configuration
                 return;
             }
 
+            _stopMonitoring.Set();
+
             if (_configurationFlow != null)
             {
                 _configurationFlow.Dispose();
@@ -114,6 +116,10 @@ namespace Tobii.Configuration
                     return _configurationFlowFactory.CreateResolveConfigurationFlow();
                 case FlowType.EyePosition:
                     return _configurationFlowFactory.CreateEyePositionFlow();
+                case FlowType.GuestCalibration:
+                    return _configurationFlowFactory.CreateCalibrationFlow(Common.Calibration.CalibrationType.GuestCalibration);
+                case FlowType.QuickCalibration:
+                    return _configurationFlowFactory.CreateCalibrationFlow(Common.Calibration.CalibrationType.QuickCalibration);
                 case FlowType.ImprovedCalibration:
                     return _configurationFlowFactory.CreateCalibrationFlow(Common.Calibration.CalibrationType.UsingATrackbox);
                 case FlowType.RefineCalibration:

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using Tobii.Configuration.Common.ResourceHandling;
+using Tobii.EyeX.Branding;
 using Tobii.EyeX.Branding.Framework;
 
 namespace Tobii.Configuration

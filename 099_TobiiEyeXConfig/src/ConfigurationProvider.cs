@@ -368,6 +368,15 @@ namespace Tobii.EyeX.Config
             NativeMethodsWrapper.SetCalibration(userProfile, uri, monitorId, userCalibrationData);
         }
 
+        /// <summary>
+        /// Stores the calibration for the given monitor, like the GetCalibration overload that
+        /// takes one.
+        /// </summary>
+        public void SetCalibration(Uri uri, string userProfile, PhysicalMonitorInstanceId monitorId, UserCalibrationData userCalibrationData)
+        {
+            NativeMethodsWrapper.SetCalibration(userProfile, uri, monitorId, userCalibrationData);
+        }
+
         public void DeleteCalibration(Uri uri, string userProfile)
         {
             PhysicalMonitorInstanceId monitorId = NativeMethodsWrapper.GetMonitorInstanceId(uri);

@@ -30,5 +30,29 @@ namespace Tobii.EyeX.Config
         /// Head mounted
         /// </summary>
         HeadMountedDisplay,
+
+        // Further integration types the engine tells apart, kept after the ones above.
+        Glasses,
+        NoLicense,
+        PlatformDriver,
+        PlatformDriverOs,
+        mounted,
+        Companion,
+        IntegratedWithType5,
+        Usb,
+        ScreenSharedTracker,
+        DirectlyConnectedTracker,
+        DirectlyConnectedTrackerWithCustomDevice,
+
+        // Other names the engine's code uses for the types above.
+        Invalid = Unknown,
+        None = Unknown,
+        Undefined = Unknown,
+        Generic = Unknown,
+        Display = Peripheral,
+        REX = Peripheral,
+        Integrated = InternalDisplay,
+        Integrated2Screen = InternalBase,
+        HeadMounted = HeadMountedDisplay,
     }
 }

@@ -9,5 +9,8 @@ namespace Tobii.EyeX.Config
         ROTATE90 = 2,
         ROTATE180 = 3,
         ROTATE270 = 4,
+
+        // Other names the engine's code uses for the values above.
+        Rotate0 = IDENTITY,
     }
 }

@@ -6,6 +6,7 @@ namespace Tobii.EyeX.Config
         /// Explicit values keep the numbering stable; Suspend is the default.
         /// </summary>
         Suspend = 0,
-        Resume = 1
+        Resume = 1,
+        ConnectedStandby = 2
     }
 }

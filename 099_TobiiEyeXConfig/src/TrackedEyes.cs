@@ -7,6 +7,14 @@ namespace Tobii.EyeX.Config
         /// </summary>
         TrackBothEyes,
         TrackOnlyLeftEye,
-        TrackOnlyRightEye
+        TrackOnlyRightEye,
+
+        // Other names the engine's code uses for the values above (Nearest: both eyes tracked, the
+        // nearer valid one reported when only one is seen).
+        LeftAndRight = TrackBothEyes,
+        Both = TrackBothEyes,
+        Nearest = TrackBothEyes,
+        Left = TrackOnlyLeftEye,
+        Right = TrackOnlyRightEye
     }
 }

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Tobii.EyeX.Interaction.UI.Common.Localization;
+using Tobii.Configuration.Common.Calibration;
 
 namespace Tobii.EyeX.Interaction.Core
 {

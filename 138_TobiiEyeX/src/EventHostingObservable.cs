@@ -1,8 +1,8 @@
 using System.Runtime.CompilerServices;
 using Tobii.EyeX;
-using Tobii.EyeX.Wpf;
+using Tobii.Interaction.Wpf;
 
-namespace Tobii.EyeX
+namespace Tobii.Interaction
 {
     /// <summary>
     /// Holds no state or members; the constructor has no effect.

@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.Interop;
 using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.ConfigLauncher;

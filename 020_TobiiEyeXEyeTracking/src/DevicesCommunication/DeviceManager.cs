@@ -254,7 +254,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
         private void OnPowerModeChanged(object sender, PowerModeChangedEventArgs powerModeChangedEventArgs)
         {
             this.LogDebug("DeviceManager Power mode changed: " + powerModeChangedEventArgs.Mode);
-            if (powerModeChangedEventArgs.Mode == PowerModes.On)
+            if (powerModeChangedEventArgs.Mode == PowerModes.Resume)
             {
                 _lastConnectedTrackerManager.RefreshLastConnectedEyeTrackerTimestamp();
             }
@@ -405,7 +405,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                 .Values
                 .Where(context => context.TrackerComponent.IsResolved &&
                                   context.TrackerDeviceStateComponent.IsTrackerPluggedIn &&
-                                   context.TrackerComponent.Availability != FrameworkTrackerAvailability.Unavailable)
+                                   context.TrackerComponent.Availability != AvailabilityStatus.NotAvailable)
                 .Select(context => context.TrackerComponent));
             return availableTrackers;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.EyeTracking.DevicesCommunication
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using System.ComponentModel.Composition;
-using Tobii.EyeX.Common.Composition;
 
 namespace Tobii.EyeX.EyeTracking.DevicesCommunication
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Tobii.EyeX.Common.DependencyInjection;
 using Tobii.EyeX.Common.Logging;
 using Tobii.StreamEngine.Net;
 using StreamEngine = Tobii.StreamEngine.Net;

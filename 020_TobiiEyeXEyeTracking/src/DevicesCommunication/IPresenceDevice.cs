@@ -17,7 +17,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
     {
 		StreamEngineNet.IEyeTracker Device { get; }
         event EventHandler<RawPresenceData> PresenceData;
-        event EventHandler<Notification> NotificationData;
+        event EventHandler<tobii_notification_t> NotificationData;
         bool IsXConfigWritable { get; }
         EyeTrackerIntegrationType IntegrationType { get; }
         EyeXInternalErrorCode Connect();

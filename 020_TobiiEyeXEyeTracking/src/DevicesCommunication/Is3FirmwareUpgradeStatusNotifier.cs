@@ -1,9 +1,10 @@
 using System;
 using Tobii.EyeX.Common;
+using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.FirmwareUpdateContract;
 using Tobii.EyeX.EyeTracking.StateComponents;
-using Tobii.EyeX.Common.DependencyInjection;
 using Tobii.EyeX.Framework.States;
 
 namespace Tobii.EyeX.EyeTracking.DevicesCommunication
@@ -105,7 +106,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
 			}
 			catch (Exception e)
 			{
-				this.LogWarning("Could not handle device state update: " + e.Message, e.StackTrace);
+				this.LogWarning("Could not handle device state update: " + e.Message, e);
 				// Rethrown after logging, so a failing signaller also fails the constructor or the
 				// event raise.
 				throw;

@@ -2,7 +2,9 @@ using System;
 using System.Threading;
 using System.Management;
 using Tobii.EyeX.Common;
+using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.Usb;
 using Tobii.EyeX.Config;
 using Tobii.StreamEngine;
@@ -60,7 +62,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                 bool isWritable;
                 // The returned error code is ignored; on failure isWritable is whatever the call
                 // left in it.
-                Interop.CapabilitySupported(_presenceDevice.Context, Capability.ConfigurationWrite, out isWritable);
+                Interop.tobii_capability_supported(_presenceDevice.Context, tobii_capability_t.TOBII_CAPABILITY_DISPLAY_AREA_WRITABLE, out isWritable);
                 return isWritable;
             }
         }
@@ -86,7 +88,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
         }
 
         public event EventHandler<RawPresenceData> PresenceData;
-        public event EventHandler<Notification> NotificationData;
+        public event EventHandler<tobii_notification_t> NotificationData;
 
 	    public EyeXInternalErrorCode Connect()
 	    {
@@ -94,8 +96,8 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
 	        {
 	            // Starts signalled so Dispose does not block if RunEventLoop never runs.
 	            _messagePumpRunning = new ManualResetEvent(true);
-                _presenceDevice = _streamEngineEyeTrackerFactory.Create(_url, 
-                    new [] { LicenseKeyHelper.GetLicenseKey() }, null);
+                _presenceDevice = _streamEngineEyeTrackerFactory.Create(new Uri(_url), 
+                    new [] { StreamEngine.LicenseKeyHelper.GetLicenseKey() }, null);
 
                 // Notifications are subscribed at connect time; presence data only after
                 // StartTracking.
@@ -114,7 +116,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
             }
         }
 
-        private void NotificationCallback(ref Notification notification)
+        private void NotificationCallback(ref tobii_notification_t notification, IntPtr userData)
         {
             NotificationData.Raise(this, notification);
         }
@@ -138,7 +140,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
             }
         }
 
-	    private void PresenceDataCallback(UserPresenceStatus status, long timestampus)
+	    private void PresenceDataCallback(tobii_user_presence_status_t status, long timestampus, IntPtr userData)
 	    {
 	        PresenceData.Raise(this, new RawPresenceData(InternalApiHelper.UserPresenceStatusToPresenceStatus(status), timestampus));
 	    }
@@ -179,7 +181,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                     if (_processCallbacks)
                     {
                         var error = _presenceDevice.ProcessCallbacks();
-                        if (error != TobiiError.NoError)
+                        if (error != tobii_error_t.TOBII_ERROR_NO_ERROR)
                         {
                             _processCallbacks = false;
                             // The loop flag is cleared first so the finally still sets the event
@@ -210,7 +212,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                 // Errors are only logged; a null device ends up in the generic catch and is logged
                 // too.
                 var error = InternalInterop.PowerSaveActivate(_presenceDevice.Context);
-                if (error != TobiiError.NoError)
+                if (error != tobii_error_t.TOBII_ERROR_NO_ERROR)
                 {
                     this.LogWarning("Activate powersave failed with errorcode " + error);
                 }
@@ -234,7 +236,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
             try
             {
                 var error = InternalInterop.PowerSaveDeactivate(_presenceDevice.Context);
-                if (error != TobiiError.NoError)
+                if (error != tobii_error_t.TOBII_ERROR_NO_ERROR)
                 {
                     this.LogWarning("Deactivate powersave failed with errorcode " + error);
                 }

@@ -6,6 +6,7 @@ using System.Threading;
 
 using diagnostics = System.Diagnostics;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.EyeTracking.DevicesCommunication
 {

@@ -6,6 +6,7 @@ using Tobii.EyeX.Common.Usb;
 
 using threading = System.Threading;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.EyeTracking.DevicesCommunication
 {

@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Management;
 using System.Threading;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.Usb;
 
 namespace Tobii.EyeX.EyeTracking.DevicesCommunication
@@ -78,7 +79,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                 }
                 catch (Exception e)
                 {
-                    this.LogWarning("Exception occured when handling USB event: ", e.Message);
+                    this.LogWarning("Exception occured when handling USB event: ", e);
                 }
                 finally
                 {

@@ -9,6 +9,8 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         FirmwareNotChecked = 1,
         Available = 2,
         FirmwareUpgradeNeeded = 3,
-        FirmwareUpgradeInProgress = 4
+        FirmwareUpgradeInProgress = 4,
+        Blocked = 5,
+        Unavailable = NotAvailable
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.ComponentModel.Composition;
 using System.Reactive.Disposables;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Framework.States.Helpers;

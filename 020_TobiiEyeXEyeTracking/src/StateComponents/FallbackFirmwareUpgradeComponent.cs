@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.ComponentModel.Composition;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Framework.States.Helpers;

@@ -13,8 +13,8 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             Rank = 1000;
             // The angle sensor is reported as unavailable, with an angle of 0, for as long as no
             // other component provides these values.
-            AddValueByContainer(AngleSensorAvailablePath, false);
-            AddValueByContainer(TrackerToScreenAngleValuePath, 0);
+            AddValueByContainer(AngleSensorAvailablePath, false, null);
+            AddValueByContainer(TrackerToScreenAngleValuePath, 0, null);
         }
 
         public override bool EvaluateEligibility(string param, out IStateComponentEvaluationError evaluationError)

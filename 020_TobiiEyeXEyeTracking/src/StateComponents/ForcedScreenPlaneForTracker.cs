@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.EyeX.Common.StateUtils;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
@@ -69,7 +68,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 		    // its native resolution becomes 1 x 1.
 		    var screenBoundsBag = currentScreenPlaneConfiguration.ScreenPlane.GetValueOrDefault<IPropertyBag>("ScreenBounds");
 		    var screenBounds = screenBoundsBag != null 
-		        ? Rectangle.FromPropertyBag(screenBoundsBag) 
+		        ? screenBoundsBag.ToRectangle() 
 		        : new Rectangle(0d, 0d, 1d, 1d);
 
             // We make up a fake screen for this logical setup.

@@ -10,6 +10,8 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         protected readonly IStateGetter _stateGetter;
         protected static readonly PropertyPath IsBuiltInPropertyPath = new PropertyPath("component.tracker.physical.isBuiltIn");
         protected static readonly PropertyPath ServiceChannelPropertyPath = new PropertyPath("component.tracker.capabilities.serviceChannel");
+        protected static readonly PropertyPath GazeCapabilityPropertyPath = new PropertyPath("component.tracker.capabilities.gaze");
+        protected static readonly PropertyPath PresenceCapabilityPropertyPath = new PropertyPath("component.tracker.capabilities.lowPowerPresence");
 
         /// <summary>
         /// This value is published at component.tracker.platform.hardwareType while the component

@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.FirmwareUpdateContract;
 using Tobii.EyeX.EyeTracking.DevicesCommunication;
 using Tobii.FirmwareUpgrade.Net;
@@ -12,7 +13,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         /// <summary>
         /// Registry key under which the named value is looked up.
         /// </summary>
-        private readonly string _shouldSignalBeforeUpgradeKey = Common.EyeXInteractionConstants.CommonSettingsRoot;
+        private readonly string _shouldSignalBeforeUpgradeKey = Tobii.Tech.NETCommon.Registry.RegistryKeys.CommonSettingsRoot;
 
         private readonly IFirmwareUpgradeRunner<FirmwareUpgradeError, FirmwareUpgradeState> _firmwareUpgradeRunner;
         private readonly IFirmwareUpgradeStateSignaller _firmwareUpgradeStateSignaler;

@@ -1,6 +1,5 @@
 using System;
 using System.Reactive.Linq;
-using Tobii.EyeX.Common.StateUtils;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Framework.States.Helpers;

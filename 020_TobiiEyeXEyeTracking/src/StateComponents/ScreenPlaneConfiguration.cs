@@ -95,15 +95,15 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
 			MachineDependent = !propertyBag.TryGetProperty("machineDependent", out IProperty machineDependentProperty)
 				? new MutablePropertyBag()
-				: machineDependentProperty.Value.CreateDeepCopy();
+				: ((IPropertyBag)machineDependentProperty.Value).CreateDeepCopy();
 
 			ScreenDependent = !propertyBag.TryGetProperty("screenDependent", out IProperty screenDependentProperty)
 				? new MutablePropertyBag()
-				: screenDependentProperty.Value.CreateDeepCopy();
+				: ((IPropertyBag)screenDependentProperty.Value).CreateDeepCopy();
 
 			TrackerDependent = !propertyBag.TryGetProperty("trackerDependent", out IProperty trackerDependentProperty)
 				? new MutablePropertyBag()
-				: trackerDependentProperty.Value.CreateDeepCopy();
+				: ((IPropertyBag)trackerDependentProperty.Value).CreateDeepCopy();
 
 			// Partial or template planes are approximate, so their size and internal offset may be
 			// missing. ExternalOffsetMm is still required for every plane.
@@ -159,15 +159,15 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 			// Same assignments as above, repeated after validation; the values end up unchanged.
 			MachineDependent = !propertyBag.TryGetProperty("machineDependent", out machineDependentProperty)
 				? new MutablePropertyBag()
-				: machineDependentProperty.Value.CreateDeepCopy();
+				: ((IPropertyBag)machineDependentProperty.Value).CreateDeepCopy();
 
 			ScreenDependent = !propertyBag.TryGetProperty("screenDependent", out screenDependentProperty)
 				? new MutablePropertyBag()
-				: screenDependentProperty.Value.CreateDeepCopy();
+				: ((IPropertyBag)screenDependentProperty.Value).CreateDeepCopy();
 
 			TrackerDependent = !propertyBag.TryGetProperty("trackerDependent", out trackerDependentProperty)
 				? new MutablePropertyBag()
-				: trackerDependentProperty.Value.CreateDeepCopy();
+				: ((IPropertyBag)trackerDependentProperty.Value).CreateDeepCopy();
 		}
 
 
@@ -185,13 +185,13 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 				return false;
 
 			// meta information needs to be same
-			if (!PropertyBagUtils.ComparePropertyBags(MachineDependent, other.MachineDependent))
+			if (!PropertyBagUtils.ComparePropertyBags(MachineDependent, other.MachineDependent, false))
 				return false;
 
-			if (!PropertyBagUtils.ComparePropertyBags(ScreenDependent, other.ScreenDependent))
+			if (!PropertyBagUtils.ComparePropertyBags(ScreenDependent, other.ScreenDependent, false))
 				return false;
 
-			return PropertyBagUtils.ComparePropertyBags(TrackerDependent, other.TrackerDependent);
+			return PropertyBagUtils.ComparePropertyBags(TrackerDependent, other.TrackerDependent, false);
 		}
 
 		/// <summary>

@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Config;

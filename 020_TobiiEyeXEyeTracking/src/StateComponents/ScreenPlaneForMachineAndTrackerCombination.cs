@@ -223,10 +223,10 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 			MonitorSize = new Size(physicalMonitorSizeMm.GetValueLean<double>("Width"), physicalMonitorSizeMm.GetValueLean<double>("Height"));
 
 			var internalOffsetMmBag = screenPlane.GetValueOrFallback("InternalOffsetMm", (IPropertyBag) null);
-			InternalOffsetMm = Vector3.FromPropertyBag(internalOffsetMmBag);
+			InternalOffsetMm = internalOffsetMmBag.ToVector3();
 
 			var externalOffsetMmBag = screenPlane.GetValueOrFallback("ExternalOffsetMm", (IPropertyBag) null);
-			ExternalOffsetMm = Vector3.FromPropertyBag(externalOffsetMmBag);
+			ExternalOffsetMm = externalOffsetMmBag.ToVector3();
 
 			Angle = screenPlane.GetValueOrFallback("AngleDegrees", DefaultAngle);
 		}

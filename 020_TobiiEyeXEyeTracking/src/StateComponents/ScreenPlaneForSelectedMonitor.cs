@@ -73,7 +73,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             // which is reported as NoScreen.
             if (string.IsNullOrEmpty(selectedTrackingSpace))
             {
-                error = new ScreenPlaneConfigurationError(ConfigurationStatusCodes.NoScreen);
+                error = new ScreenPlaneConfigurationError(ConfigurationStatus.ScreenNotFound);
                 return false;
             }
 
@@ -315,14 +315,14 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
             if (suitableScreen == null)
             {
-                error = new ScreenPlaneConfigurationError(ConfigurationStatusCodes.NoScreen);
+                error = new ScreenPlaneConfigurationError(ConfigurationStatus.ScreenNotFound);
                 return false;
             }
 
             var screenPlaneConfiguration = FindScreenPlaneConfigurationForTracker(uri, selectedTrackingSpace, mountingCradle, suitableScreen.ScreenInformation.IsMachineInternal);
             if (screenPlaneConfiguration == null)
             {
-                error = new ScreenPlaneConfigurationError(ConfigurationStatusCodes.NoScreen);
+                error = new ScreenPlaneConfigurationError(ConfigurationStatus.ScreenNotFound);
                 return false;
             }
 
@@ -345,7 +345,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                 if ((template == null && matchingTemplateConfiguration == null) ||
                     (!mountingCradle.IsNullOrEmpty() && matchingTemplateConfiguration == null && suitableScreen.ScreenInformation.IsMachineInternal))
                 {
-                    error = new ScreenPlaneConfigurationError(ConfigurationStatusCodes.NoScreen);
+                    error = new ScreenPlaneConfigurationError(ConfigurationStatus.ScreenNotFound);
                     return false;
                 }
 
@@ -375,15 +375,15 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
                 if (trackerExternalOffset != null)
                 {
-                    externalOffset += Vector3.FromPropertyBag(trackerExternalOffset);
+                    externalOffset += trackerExternalOffset.ToVector3();
                 }
                 if (screenExternalOffset != null)
                 {
-                    externalOffset += Vector3.FromPropertyBag(screenExternalOffset);
+                    externalOffset += screenExternalOffset.ToVector3();
                 }
                 if (partialExternalOffset != null)
                 {
-                    externalOffset += Vector3.FromPropertyBag(partialExternalOffset);
+                    externalOffset += partialExternalOffset.ToVector3();
                 }
 
                 // This overwrites whatever ExternalOffsetMm the union kept with the summed value.

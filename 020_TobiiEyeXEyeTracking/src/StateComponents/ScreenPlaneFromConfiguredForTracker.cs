@@ -45,7 +45,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             // activation covers them.
             if (!IsActive) return;
 
-            var primaryActiveTrackerUri = _configurationProvider.GetDefaultEyeTrackerUrl();
+            var primaryActiveTrackerUri = _configurationProvider.GetDefaultEyeTrackerUri();
             PhysicalMonitorInstanceId monitorInstanceId = _configurationProvider.GetMonitorInstanceId(primaryActiveTrackerUri);
             // With no monitor configured for the default tracker there is nothing to compare
             // against, and the last-seen pair stays untouched.

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Tobii.Tech.NETCommon.ClrExtensions;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.Experience.Logging.Abstractions;
 using System.Linq;
 using System.Text;
@@ -139,7 +140,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
             // A leaf that starts with "Q(" but has no parsable term answers null, the same as a
             // leaf that is not a query at all.
-            if (matches.IsEmpty())
+            if (matches.Count == 0)
             {
                 return Task.FromResult((IStateBag)null);
             }

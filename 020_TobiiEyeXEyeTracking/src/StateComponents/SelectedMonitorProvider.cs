@@ -16,7 +16,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
     /// Provides the state for the tracker's selected monitor and the trackingspaces associated with it
     /// Provides PathParameter "id" to get trackingspace
     /// </summary>
-    internal class SelectedMonitorProvider : IRankedResourceComponent
+    internal class SelectedMonitorProvider : IRankedResourceComponent, IStateObserver
     {
         private readonly IStateManager _stateManager;
         private readonly IStateComponentManager _stateComponentManager;
@@ -256,7 +256,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             var key = kvp.Key;
             var value = kvp.Value;
 
-            var physicalMonitorSizeMm = value.GetValueOrFallback<IPropertyBag>(PhysicalSizeMillimeters, null); // PhysicalSizeMillimeters = "PhysicalMonitorSizeMm"
+            var physicalMonitorSizeMm = value.GetValueOrFallback<IPropertyBag>(PhysicalSizeMillimeters, (IPropertyBag)null); // PhysicalSizeMillimeters = "PhysicalMonitorSizeMm"
             // Either a physical size with positive width and height or a mounting cradle property
             // is required; a zero or negative dimension rejects the whole update.
             if (physicalMonitorSizeMm != null)
@@ -302,7 +302,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             var key = TrackingSpaceGeometryIdentifier.ParseString(kvp.Key);
             var value = kvp.Value;
 
-            var externalOffsetMillimeters = value.GetValueOrFallback<IPropertyBag>(ExternalOffsetMillimeters, null); // ExternalOffsetMillimeters = "ExternalOffsetMm"
+            var externalOffsetMillimeters = value.GetValueOrFallback<IPropertyBag>(ExternalOffsetMillimeters, (IPropertyBag)null); // ExternalOffsetMillimeters = "ExternalOffsetMm"
             if (externalOffsetMillimeters != null)
             {
                 // The offset is accepted when at least one of X, Y or Z reads as a double; the

@@ -9,6 +9,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.Marshalling;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.Tech.NETCommon.Registry;
@@ -19,6 +20,7 @@ using Tobii.FirmwareUpgrade.Net;
 
 namespace Tobii.EyeX.EyeTracking.StateComponents
 {
+    using FirmwareUpgrade = Tobii.FirmwareUpgrade.Net.FirmwareUpgrade;
 
     public class Is4FirmwareUpgradeRunner : IFirmwareUpgradeRunner<FirmwareUpgradeError, FirmwareUpgradeState>
     {
@@ -325,7 +327,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             _stateManager = stateManager;
             _firmwareUpgradeStateSignaller = firmwareUpgradeStateSignaller;
             _tetServerStatusProvider = tetServerStatusProvider;
-            AddNeededPath("component.tracker.platform.hardwareType".Path());
+            AddNeededPath("component.tracker.platform.hardwareType".Path(), true);
             AddValueByGetter("component.tracker.fwUpgradeHandler".Path(), _ => _handler);
 
             // Rank is set before the handler is created. The handler is published through the
@@ -561,7 +563,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                     throw new NotImplementedException("Support for || (logical OR) is not yet implemented for state queries");
                 }
 
-                if (matches.IsEmpty())
+                if (matches.Count == 0)
                     return Task.FromResult<IStateBag>(null);
 
                 var matchingConfigurations = _screenPlaneConfigurations;
@@ -578,7 +580,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
                     matchingConfigurations = matchingConfigurations.Where(configuration =>
                     {
-                        var value = StateBag.CreateForValue(ScreenPlanesProperty, configuration.Dependencies).GetValueOrFallback<object>("screenPlanes." + subPath.Value);
+                        var value = StateBag.CreateForValue(ScreenPlanesProperty, configuration.Dependencies).GetValueOrFallback<object>("screenPlanes." + subPath.Value, null);
                         // A configuration that lacks the sub-path never matches, not even for !=.
                         if (value == null) return false;
                         value = value.ToString().ToLowerInvariant();

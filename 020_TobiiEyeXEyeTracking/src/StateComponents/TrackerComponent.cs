@@ -8,8 +8,8 @@ using Tobii.EyeX.Config;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Framework.States.Helpers;
-using Tobii.Experience.Streaming.Domain.Platform.Values;
 using Tobii.Tech.NETCommon.ClrExtensions;
+using Tobii.EyeX.Common.Extensions;
 
 namespace Tobii.EyeX.EyeTracking.StateComponents
 {

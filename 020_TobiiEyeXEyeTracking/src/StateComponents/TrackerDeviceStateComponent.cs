@@ -1,8 +1,8 @@
-using Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tobii.Tech.NETCommon.Mathematics;
+using Tobii.Configuration.Common.Extensions;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;

@@ -129,7 +129,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             // container after a re-resolve.
             if (_screenPlaneContainer == null)
             {
-                _screenPlaneContainer = _containerClient.GetNotifyingContainer<Parallelogram3>($"{{{TrackerId}}}.component.tracker.trackingSpaces.primary.screenPlane");
+                _screenPlaneContainer = (NotifyingStateValueContainer<Parallelogram3>)_containerClient.GetNotifyingContainer<Parallelogram3>($"{{{TrackerId}}}.component.tracker.trackingSpaces.primary.screenPlane");
             }
 
             var screenId = _stateComponentManager.GetStateValueOrDefault<int>($"{{{TrackerId}}}.component.tracker.trackingSpaces.primary.id");

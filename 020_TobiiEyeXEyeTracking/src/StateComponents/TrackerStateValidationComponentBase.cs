@@ -11,6 +11,7 @@ using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.Tech.NETCommon.ClrExtensions;
+using Tobii.EyeX.Common.Extensions;
 
 namespace Tobii.EyeX.EyeTracking.StateComponents
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tobii.Tech.NETCommon.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics.Filtering;
 using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.EyeTracking.Toolkit

@@ -203,10 +203,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Device
                     return HasFacialLandmarks3d;
                 case DeviceCapability.RemoteCamerasChangedStream:
                     return HasRemoteCamerasChanged;
+                // Calibration (what the calibration subscription asks for) is the device's own answer.
+                case DeviceCapability.Calibration2D:
+                    return _streamEngineWrapper.CapabilitySupported(SEC_CapabilityType.Calibration2D, out var calibration2D) == ResultCode.Success && calibration2D;
                 // These capabilities are known but not probed by this class, so they fall through
                 // to false without logging.
                 case DeviceCapability.DisplayAreaWritable:
-                case DeviceCapability.Calibration2D:
                 case DeviceCapability.Calibration3D:
                 case DeviceCapability.PersistentStorage:
                 case DeviceCapability.CalibrationPerEye:

@@ -8,7 +8,6 @@ using Tobii.EyeTracking.Integration.Framework.IntegrationId.Extensions;
 using Tobii.Interaction;
 using Tobii.Interaction.Client;
 using Tobii.Interaction.Model;
-using Tobii.Interaction.Net;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeTracking.Integration.Framework.Client

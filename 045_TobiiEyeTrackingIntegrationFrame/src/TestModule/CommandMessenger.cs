@@ -75,7 +75,7 @@ namespace Tobii.EyeTracking.Integration.Framework.TestModule
 
                 _testModules.Add(testModuleId, testModule);
                 // One observer per module. It listens for commands addressed to that module id.
-                var commandObserver = new CommandObserver(typeof(TestCommand), _context, testModuleId);
+                var commandObserver = new CommandObserver(_context, testModuleId);
                 commandObserver.CommandReceived += CommandObserverOnCommandReceived;
                 _testModuleCommandObservers.Add(testModuleId, commandObserver);
             }

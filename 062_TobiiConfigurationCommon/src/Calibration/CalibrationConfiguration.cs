@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using Tobii.Configuration.Common.EyeTrackerConnection;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.Tech.NETCommon.TrackingDevice.Config;
+using Tobii.EyeX.Config;
 
 namespace Tobii.Configuration.Common.Calibration
 {

@@ -193,7 +193,7 @@ namespace Tobii.Configuration.Common.Calibration
             if (calibrationPoints == null)
             {
                 // With no instance to log from, a throwaway object is the log source.
-                new Object().LogInfo($"Failed to read calibration point data with result code {CalibrationPointsStatus.CouldNotComputeCalibration}");
+                new Object().LogInfo($"Failed to read calibration point data with result code CouldNotComputeCalibration");
                 return;
             }
 

@@ -1,4 +1,4 @@
-namespace Tobii.EyeX.Interaction.Core
+namespace Tobii.Configuration.Common.Calibration
 {
   /// <summary>
   /// Gaze filter setting for correction of not having used glasses or contact lenses when calibrating.

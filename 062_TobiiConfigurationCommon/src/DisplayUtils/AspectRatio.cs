@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using Tobii.Configuration.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Mathematics;
 

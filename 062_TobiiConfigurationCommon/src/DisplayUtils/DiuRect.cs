@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Windows;
+using Tobii.GazeViewer.Common.DisplayAreaHandling;
 
 namespace Tobii.Configuration.Common.DisplayUtils
 {

@@ -60,12 +60,16 @@ namespace Tobii.Configuration.Common.DisplayUtils
 
         public string GetDisplayDeviceName(int index)
         {
-            return _displayUtils.GetDisplayDeviceName(index);
+            // The display utilities give an empty name past the last device, and the enumeration
+            // of the virtual screen ends at null.
+            var displayDeviceName = _displayUtils.GetDisplayDeviceName(index);
+            return string.IsNullOrEmpty(displayDeviceName) ? null : displayDeviceName;
         }
 
         public string GetMonitorDeviceName(string displayDeviceName, int index)
         {
-            return _displayUtils.GetMonitorDeviceName(displayDeviceName, index);
+            var monitorDeviceName = _displayUtils.GetMonitorDeviceName(displayDeviceName, index);
+            return string.IsNullOrEmpty(monitorDeviceName) ? null : monitorDeviceName;
         }
 
         /// <summary>

@@ -1,6 +1,4 @@
 using System;
-using Tobii.Configuration.Common.DisplayUtils.Interfaces;
-using Tobii.Configuration.Common.Interfaces.Displays;
 using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.Configuration.Common.DisplayUtils

@@ -1,5 +1,7 @@
 using System.Windows;
 using Tobii.Configuration.Common.DisplayUtils;
+using DiuPoint = Tobii.GazeViewer.Common.DisplayAreaHandling.DiuPoint;
+using DiuSize = Tobii.GazeViewer.Common.DisplayAreaHandling.DiuSize;
 using Tobii.Tech.NETCommon.Mathematics;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;

@@ -19,6 +19,7 @@ namespace Tobii.Configuration.Common.Presentation
     public enum WindowPresenterType
     {
         FullScreen,
-        BottomStrip
+        BottomStrip,
+        BorderlessActive
     }
 }

@@ -146,10 +146,10 @@ namespace Tobii.EyeX.Troubleshoot.Monitor
                 return false;
             }
 
-            var capabilities = (WinApi.DisplayDeviceStateFlags)(int)Marshal.ReadInt64(buffer);
+            var capabilities = (WinApi.DeviceCapabilitiesFlags)(int)Marshal.ReadInt64(buffer);
             // True only when every bit of the Removable pattern is set in the capability value.
-            isRemovable = ((int) capabilities & (int) WinApi.DisplayDeviceStateFlags.Removable) ==
-                          (int) WinApi.DisplayDeviceStateFlags.Removable;
+            isRemovable = ((int) capabilities & (int) WinApi.DeviceCapabilitiesFlags.Removable) ==
+                          (int) WinApi.DeviceCapabilitiesFlags.Removable;
             Marshal.FreeHGlobal(buffer);
             return true;
         }

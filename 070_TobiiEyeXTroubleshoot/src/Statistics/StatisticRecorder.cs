@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.Statistics.Client.Common;
 using Tobii.Statistics.Client.Common.Sessions;
 using Tobii.Statistics.Client.Engine;
@@ -42,7 +42,7 @@ namespace Tobii.EyeX.Troubleshoot.Statistics
             {
                 // Rect, Point and Size values are flattened into plain numbers before recording.
                 var newArgumentList = ExpandKnownTypes(arguments);
-                Statistics.Record(key, Level.TEMP | Level.USER_ACTION, newArgumentList.ToArray());
+                Statistics.Record(key, Level.TobiiUsage, newArgumentList.ToArray());
                 return;
             }
             this.LogWarning("Statistics were not recording due to not matching installed and acknowledged version of EULA");

@@ -12,7 +12,7 @@ namespace Tobii.EyeX.Troubleshoot.Statistics
     {
         /// <summary>
         /// Recording and immediate submission happen only when the installed and acknowledged
-        /// licence versions match. Otherwise the recording level is NONE.
+        /// licence versions match. Otherwise the recording level is None.
         /// </summary>
         public static void Init(IStatisticRecorder statisticRecorder, String applicationName)
         {
@@ -20,12 +20,12 @@ namespace Tobii.EyeX.Troubleshoot.Statistics
             // The version parts are concatenated without separators, so 1.2.3 gives 123 and 1.12.3
             // gives 1123.
             var iStatisticsViersion = String.Format("{0}{1}{2}", version.Major, version.Minor, version.Build);
-            Configuration config = new Configuration();
+            Tobii.Statistics.Client.Engine.Configuration config = new Tobii.Statistics.Client.Engine.Configuration();
             config.DeveloperSessionToTempDir = !IsDeployed() || IsTobiiComputer();
             var shouldRecord = InstalledAndAcknowledgedEulaMatches();
-            config.RecordingLevel = shouldRecord ? Level.DEV_FIRST_TIER : Level.NONE; // only on the installed and acknowledged version of EULA
-            config.SubmissionPolicy = shouldRecord ? SubmissionPolicy.IMMEDIATE : SubmissionPolicy.SESSION_END;
-            UsageStatistics statistics = UsageStatistics.Create(applicationName, int.Parse(iStatisticsViersion), new StatisticsLogger(), config);
+            config.RecordingLevel = shouldRecord ? Level.TobiiUsage : Level.None; // only on the installed and acknowledged version of EULA
+            config.SubmissionPolicy = shouldRecord ? SubmissionPolicy.RightHereRightNow : SubmissionPolicy.ThisSessionOnDispose;
+            UsageStatistics statistics = UsageStatistics.Create(applicationName, int.Parse(iStatisticsViersion), "", new StatisticsLogger(), config);
             statisticRecorder.Statistics = statistics;
         }
 

@@ -1,5 +1,6 @@
 using Tobii.Statistics.Client.Common.Infrastructure;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
+using ILogger = Tobii.Statistics.Client.Common.Infrastructure.ILogger;
 
 namespace Tobii.EyeX.Troubleshoot.Statistics
 {

@@ -10,6 +10,7 @@ using Tobii.EyeX.Troubleshoot.Scanning.Logging;
 using Tobii.EyeX.Troubleshoot.Services;
 using Tobii.EyeX.Troubleshoot.Utils;
 using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
 
 namespace Tobii.EyeX.Troubleshoot.StreamEngine
 {

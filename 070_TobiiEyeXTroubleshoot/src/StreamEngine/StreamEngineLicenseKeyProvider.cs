@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using Tobii.Configuration.Common.Utils;
 
 namespace Tobii.EyeX.Troubleshoot.StreamEngine
 {

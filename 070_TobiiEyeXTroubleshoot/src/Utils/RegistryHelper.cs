@@ -130,7 +130,7 @@ namespace Tobii.EyeX.Troubleshoot.Utils
             }
             catch (Exception ex)
             {
-                Common.Logging.LogExtensions.LogWarning(new object(), string.Format("Couldn't get {0} with exception: {1}", fieldName, ex));
+                Tobii.Tech.NETCommon.Logging.LogExtensions.LogWarning(new object(), string.Format("Couldn't get {0} with exception: {1}", fieldName, ex));
                 return null;
             }
         }

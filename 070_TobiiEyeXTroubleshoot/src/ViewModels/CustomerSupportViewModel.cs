@@ -5,7 +5,7 @@ using System.Linq.Expressions;
 using System.Web;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Troubleshoot.Commands;
 using Tobii.EyeX.Troubleshoot.Localization;
 using Tobii.EyeX.Troubleshoot.Statistics;

@@ -10,7 +10,7 @@ using System.Windows.Threading;
 using Caliburn.Micro;
 using Castle.Core.Internal;
 using Newtonsoft.Json;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Troubleshoot.Extensions;
 using Tobii.EyeX.Troubleshoot.Localization;
 using Tobii.EyeX.Troubleshoot.Scanning;
@@ -20,7 +20,6 @@ using Tobii.EyeX.Troubleshoot.Scanning.Helpers;
 using Tobii.EyeX.Troubleshoot.Services;
 using Tobii.EyeX.Troubleshoot.Statistics;
 using Tobii.EyeX.Troubleshoot.ViewModels.PageMachine;
-using Tobii.Statistics.Client.Helpers;
 using Tobii.Statistics.Client.Recorders;
 using Timer = System.Timers.Timer;
 
@@ -283,7 +282,7 @@ namespace Tobii.EyeX.Troubleshoot.ViewModels
                 }
             }
 
-            if (info.ScanningStep == ScanningSteps.Unknown)
+            if (info.ScanningStep == ScanningSteps.None)
             {
                 Description = info.Message;
             }

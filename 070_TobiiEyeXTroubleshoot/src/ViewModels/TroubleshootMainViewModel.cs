@@ -7,15 +7,13 @@ using System.Web.Configuration;
 using System.Windows;
 using Caliburn.Micro;
 using Newtonsoft.Json;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Troubleshoot.Localization;
 using Tobii.EyeX.Troubleshoot.Scanning;
 using Tobii.EyeX.Troubleshoot.Scanning.Analysers.Interfaces;
 using Tobii.EyeX.Troubleshoot.Scanning.Helpers;
 using Tobii.EyeX.Troubleshoot.Services;
 using Tobii.EyeX.Troubleshoot.Statistics;
-using Tobii.Statistics.Client.Helpers;
-using Tobii.Statistics.Client.NET45;
 using Tobii.Statistics.Client.Recorders;
 
 namespace Tobii.EyeX.Troubleshoot.ViewModels
@@ -62,16 +60,14 @@ namespace Tobii.EyeX.Troubleshoot.ViewModels
             _monitorAnalyser = monitorAnalyser;
             _trackerInfoService = trackerInfoService;
 
-            // The crash handler is assigned only after InitStatistics runs, so the subscription
-            // there adds a null handler and the crash record is never made.
-            InitStatistics();
-            InitLogging();
-            OpenScanAndFixPage();
-
             _unhandledExceptionHandler = (s, exception) =>
             {
                 _statisticRecorder.Record("troubleshoot.crasched");
             };
+
+            InitStatistics();
+            InitLogging();
+            OpenScanAndFixPage();
         }
 
         private static void InitLogging()

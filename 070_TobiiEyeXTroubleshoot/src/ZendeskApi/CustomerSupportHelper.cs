@@ -1,7 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 
 namespace Tobii.EyeX.Troubleshoot.ZendeskApi
 {

@@ -5,7 +5,7 @@ using System.Runtime.Serialization.Json;
 using System.Threading;
 using System.Text;
 using System.Threading.Tasks;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using ZendeskApi.Client;
 using ZendeskApi.Contracts;
 using ZendeskApi.Contracts.Models;

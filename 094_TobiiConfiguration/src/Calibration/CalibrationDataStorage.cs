@@ -7,6 +7,7 @@ using Tobii.Experience.Streaming.DeviceAdapter.Device;
 using Tobii.Experience.Streaming.Domain.Streams.Device.DisplayId;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
 using Tobii.Tech.NETCommon.TrackingDevice.Config;
+using Tobii.EyeX.Config;
 
 namespace Tobii.Configuration.Calibration
 {

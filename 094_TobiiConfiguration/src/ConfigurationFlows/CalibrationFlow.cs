@@ -161,22 +161,21 @@ namespace Tobii.Configuration.ConfigurationFlows
         {
             switch (e.Result)
             {
-                case CalibrationResult.OK:
+                case CalibrationResult.Success:
                     ApplyCalibrationProfile(e.CalibrationData);
                     break;
 
+                case CalibrationResult.AllPointsFailed:
+                case CalibrationResult.CalibrationError:
+                    HandleDone(ConfigurationResult.Failed);
+                    break;
+
+                // Completing without a connection counts as a failure, not a cancel.
+                case CalibrationResult.ConnectionError:
+                    HandleDone(ConfigurationResult.Failed);
+                    break;
+
                 case CalibrationResult.Aborted:
-                    HandleDone(ConfigurationResult.Failed);
-                    break;
-
-                // Completing while still connecting or without a connection counts as a failure,
-                // not a cancel.
-                case CalibrationResult.Connecting:
-                case CalibrationResult.NotConnected:
-                    HandleDone(ConfigurationResult.Failed);
-                    break;
-
-                case CalibrationResult.Canceled:
                     HandleDone(ConfigurationResult.Cancelled);
                     break;
                 

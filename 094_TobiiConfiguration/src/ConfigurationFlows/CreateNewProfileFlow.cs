@@ -181,7 +181,7 @@ namespace Tobii.Configuration.ConfigurationFlows
         {
             switch (calibrationResultEventArgs.Result)
             {
-                case CalibrationResult.OK:
+                case CalibrationResult.Success:
                     // Data is held until the user confirms a name; cancelling the name window
                     // drops it without storing.
                     _calibrationData = calibrationResultEventArgs.CalibrationData;
@@ -194,16 +194,16 @@ namespace Tobii.Configuration.ConfigurationFlows
                         });
                     break;
 
+                case CalibrationResult.AllPointsFailed:
+                case CalibrationResult.CalibrationError:
+                    HandleDone(ConfigurationResult.Failed);
+                    break;
+
+                case CalibrationResult.ConnectionError:
+                    HandleDone(ConfigurationResult.Failed);
+                    break;
+
                 case CalibrationResult.Aborted:
-                    HandleDone(ConfigurationResult.Failed);
-                    break;
-
-                case CalibrationResult.Connecting:
-                case CalibrationResult.NotConnected:
-                    HandleDone(ConfigurationResult.Failed);
-                    break;
-
-                case CalibrationResult.Canceled:
                     HandleDone(ConfigurationResult.Cancelled);
                     break;
                 

@@ -44,7 +44,7 @@ namespace Tobii.Configuration.ConfigurationFlows
             // Eye positioning always runs as a profile recalibration and closes by itself once
             // done.
             EyesPositioningViewModel.CalibrationType = CalibrationType.RecalibrateProfile;
-            EyesPositioningViewModel.EyePositioningCloseStrategy = EyePositioningCloseStrategy.Automatically;
+            EyesPositioningViewModel.EyePositioningCloseStrategy = EyePositioningCloseStrategy.ClosedIfValidEyePosition;
             // Start is deferred until the view model reports Activated, that is until its window
             // is active.
             EyesPositioningViewModel.Activated += EyesPositioningViewModelOnActivated;
@@ -125,17 +125,17 @@ namespace Tobii.Configuration.ConfigurationFlows
             
             switch (calibrationResult)
             {
-                case CalibrationResult.OK:
+                case CalibrationResult.Success:
                     HandleCompleted(ConfigurationResult.Success);
                     break;
 
                 // Cancel eye positioning and this is still ok.
-                case CalibrationResult.Canceled:
+                case CalibrationResult.Aborted:
                     HandleCompleted(ConfigurationResult.Cancelled);
                     break;
 
                 // In calibration update basically the same as for start of calibration, so this is a weird thing to happen
-                case CalibrationResult.Aborted:
+                case CalibrationResult.AllPointsFailed:
 
                 default:
                     HandleCompleted(ConfigurationResult.Failed);

@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Annotations;
-using Tobii.Configuration.Calibration.MultiMonitor;
 using Tobii.Configuration.Common.Calibration;
 using Tobii.Configuration.Common.DisplayUtils;
 using Tobii.Configuration.InteractionEngine;

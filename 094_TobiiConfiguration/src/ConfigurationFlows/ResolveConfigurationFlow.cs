@@ -8,7 +8,7 @@ using Tobii.Configuration.InteractionEngine;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
-using Tobii.Tech.NETCommon.TrackingDevice.Config;
+using Tobii.EyeX.Config;
 
 namespace Tobii.Configuration.ConfigurationFlows
 {

@@ -1,6 +1,6 @@
 using System.Text;
 using Tobii.Configuration.Common.EyeTrackerConnection;
-using Tobii.Tech.NETCommon.TrackingDevice.Config;
+using Tobii.EyeX.Config;
 
 namespace Tobii.Configuration.ConfigurationFlows
 {

@@ -1,18 +1,18 @@
 using System;
 using System.Linq;
 using JetBrains.Annotations;
-using Tobii.Configuration.Common.Displays;
 using Tobii.Configuration.Common.DisplayUtils;
 using Tobii.Configuration.Common.EyeTrackerConnection;
 using Tobii.Configuration.Common.Utils;
 using Tobii.Configuration.Contract;
-using Tobii.Configuration.DisplayMapping;
 using Tobii.Configuration.MonitorMapping;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Displays;
+using IEyeTrackingScreenProvider = Tobii.EyeX.Interaction.TemporaryCommon.IEyeTrackingScreenProvider;
 using Tobii.Tech.NETCommon.Mathematics;
+using DisposableBase = Tobii.Configuration.Common.Utils.DisposableBase;
 
 namespace Tobii.Configuration.ConfigurationFlows
 {

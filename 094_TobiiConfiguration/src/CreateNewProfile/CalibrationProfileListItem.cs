@@ -1,5 +1,5 @@
 using Tobii.Configuration.Common.Utils;
-using Tobii.Tech.NETCommon.TrackingDevice.Config;
+using Tobii.Configuration.Common.Calibration;
 
 namespace Tobii.Configuration.CreateNewProfile
 {

@@ -1,4 +1,5 @@
 using System;
+using Tobii.Configuration.Common.Calibration;
 
 namespace Tobii.Configuration.CreateNewProfile
 {

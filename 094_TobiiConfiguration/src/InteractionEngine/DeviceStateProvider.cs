@@ -4,6 +4,7 @@ using System.Linq;
 using Tobii.Configuration.Common;
 using Tobii.Configuration.Common.DisplayUtils;
 using Tobii.Configuration.Common.EyeTrackerConnection;
+using Tobii.Configuration.InteractionEngine.Extensions;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.Displays;
 using Tobii.Tech.NETCommon.Mathematics;
@@ -12,6 +13,8 @@ using Tobii.Tech.NETCommon.TrackingDevice.API.Calibration;
 using Tobii.Tech.NETCommon.TrackingDevice.CommandInterfaceHandling;
 using Tobii.Tech.NETCommon.TrackingDevice.Config;
 using Tobii.Tech.NETCommon.TrackingDevice.Utility;
+using Tobii.EyeX.Config;
+using TrackedEyes = Tobii.Configuration.Common.Calibration.TrackedEyes;
 
 namespace Tobii.Configuration.InteractionEngine
 {
@@ -75,7 +78,7 @@ namespace Tobii.Configuration.InteractionEngine
             // belong to a profile that does not exist.
             try
             {
-                trackedEyes = _configManager.GetTrackedEye(profileName);
+                trackedEyes = _configManager.GetTrackedEye(profileName).ToConfigTrackedEyes();
             }
             catch (Exception e)
             {
@@ -107,7 +110,7 @@ namespace Tobii.Configuration.InteractionEngine
             {
                 // Devices without calibration support stop here and never reach the monitor or
                 // calibration checks.
-                if (_temporaryDeviceAccessor.Devices.Device.Capabilities.HasCapability(Experience.Streaming.DeviceAdapter.Capability.DeviceCapability.CalibrationSupport) == false)
+                if (_temporaryDeviceAccessor.Devices.Device.Capabilities.HasCapability(Experience.Streaming.DeviceAdapter.Capability.DeviceCapability.Calibration2D) == false)
                 {
                     configurationStatus = ConfigurationStatus.UnsupportedByTrackingDevice;
                     return true;
@@ -214,7 +217,7 @@ namespace Tobii.Configuration.InteractionEngine
             }
             catch (Exception e)
             {
-                integrationType = EyeTrackerIntegrationType.None;
+                integrationType = EyeTrackerIntegrationType.Unknown;
                 this.LogError("Failed to get eye tracker integration type", e);
                 return false;
             }

@@ -3,6 +3,7 @@ using Tobii.Configuration.Common.Calibration;
 using Tobii.Configuration.Common.EyeTrackerConnection;
 using Tobii.Interaction.Framework;
 using Tobii.Tech.NETCommon.Mathematics;
+using Tobii.EyeX.Config;
 using TrackedEyes = Tobii.Configuration.Common.Calibration.TrackedEyes;
 
 namespace Tobii.Configuration.InteractionEngine

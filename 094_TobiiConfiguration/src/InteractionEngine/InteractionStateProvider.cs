@@ -6,6 +6,7 @@ using Tobii.Configuration.InteractionEngine.Extensions;
 using Tobii.Interaction.Framework;
 using Tobii.Tech.NETCommon.Logging;
 using Tobii.Tech.NETCommon.Mathematics;
+using Tobii.EyeX.Config;
 using TrackedEyes = Tobii.Configuration.Common.Calibration.TrackedEyes;
 
 namespace Tobii.Configuration.InteractionEngine
@@ -27,7 +28,7 @@ namespace Tobii.Configuration.InteractionEngine
             {
                 // False when the engine state is not an enumerable of strings; exceptions are
                 // logged and also give false.
-                if (!_context.GetState("eyeTracking.profiles").TryGetStateValueAsEnumerable("eyeTracking.profiles", out IEnumerable<string> profilesString))
+                if (!_context.GetState("eyeTracking.profiles").TryGetStateValueAsEnumerable(out IEnumerable<string> profilesString, "eyeTracking.profiles"))
                 {
                     return false;
                 }
@@ -100,11 +101,11 @@ namespace Tobii.Configuration.InteractionEngine
                 configurationStatus = _context.GetState(configurationStatusPath).GetStateValueOrDefault<EyeTrackingConfigurationStatus>(configurationStatusPath);
                 // Undefined, which includes a missing value, is reported as failure while still
                 // being written to the out parameter.
-                return configurationStatus != EyeTrackingConfigurationStatus.Undefined;
+                return configurationStatus != default(EyeTrackingConfigurationStatus);
             }
             catch (Exception e)
             {
-                configurationStatus = EyeTrackingConfigurationStatus.Undefined;
+                configurationStatus = default(EyeTrackingConfigurationStatus);
                 this.LogInfo($"Failed to get eye tracking configuration status", e);
                 return false;
             }
@@ -150,7 +151,7 @@ namespace Tobii.Configuration.InteractionEngine
             try
             {
                 var screenBoundsPath = "eyeTracking.screenBounds";
-                var screenBoundsInteger = _context.GetState(screenBoundsPath).GetStateValueOrDefault<Interaction.Rectangle>(screenBoundsPath);
+                var screenBoundsInteger = _context.GetState(screenBoundsPath).GetStateValueOrDefault<Rectangle>(screenBoundsPath);
                 // Copies the engine rectangle field by field into the mathematics Rectangle type.
                 screenBounds = new Rectangle(screenBoundsInteger.X, screenBoundsInteger.Y,
                     screenBoundsInteger.Width, screenBoundsInteger.Height);

@@ -42,7 +42,7 @@ namespace Tobii.Configuration.MonitorMapping
 
             // Decompose yields the external offset and the display size. Size X and Y become width
             // and height in millimetres.
-            var decomposedDisplayArea = displayArea.Decompose(new DisplayAreaGeometry(mountingGeometry.AngleDegrees, mountingGeometry.ExternalOffsetMm, mountingGeometry.InternalOffsetMm), out var size);
+            var decomposedDisplayArea = DisplayAreaUtils.DecomposeDisplayArea(displayArea, new DisplayAreaGeometry(mountingGeometry.AngleDegrees, mountingGeometry.ExternalOffsetMm, mountingGeometry.InternalOffsetMm), out var size);
             Size monitorSizeMillimeters = new Size(size.X, size.Y);
 
             this.LogDebug($"Stored monitor size is {monitorSizeMillimeters.Width} by {monitorSizeMillimeters.Height} mm");

@@ -6,6 +6,7 @@ using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter.DisplaySetup;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
+using DisposableBase = Tobii.Configuration.Common.Utils.DisposableBase;
 
 namespace Tobii.Configuration.MonitorMapping
 {

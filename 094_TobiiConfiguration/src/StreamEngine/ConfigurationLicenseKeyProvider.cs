@@ -9,13 +9,18 @@ namespace Tobii.Configuration.StreamEngine
     /// <summary>
     ///     Provides the stream engine license key.
     /// </summary>
-    public class ConfigurationLicenseKeyProvider: ILicenseKeyProvider
+    public class ConfigurationLicenseKeyProvider: ILicenseKeyProvider, Experience.Streaming.Definitions.ILicenseProvider
     {
         /// <summary>
         /// The name of the embedded resource that holds the key, looked up in both assemblies
         /// below.
         /// </summary>
         private const string LicenseKeyResourceName = "se_license_key_tobii";
+
+        /// <summary>
+        ///     The key the stream engine connection is opened with.
+        /// </summary>
+        public string Key => GetLicenseKey();
 
         /// <summary>
         ///     Loads the license key text from embedded resource.

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using Tobii.EyeTracking.Integration.Framework;
+using IntegrationId = Tobii.EyeTracking.Integration.Framework.IntegrationId;
 using Tobii.EyeTracking.Integration.Framework.Wpf;
 using Tobii.Tech.NETCommon.Logging;
 

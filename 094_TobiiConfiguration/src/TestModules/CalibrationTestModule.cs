@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Tobii.Configuration.Common.Calibration.ViewModels;
 using Tobii.EyeTracking.Integration.Framework;
+using IntegrationId = Tobii.EyeTracking.Integration.Framework.IntegrationId;
 
 namespace Tobii.Configuration.TestModules
 {
@@ -40,7 +41,7 @@ namespace Tobii.Configuration.TestModules
             }
             catch
             {
-                throw new IntegrationException(Result.EITF_TestModule_InvalidArgument);
+                throw new IntegrationException(Result.Error);
             }
 
             return result;

@@ -13,7 +13,7 @@ namespace Tobii.EyeX.Common.PropertyBag
 		/// </summary>
 		private CustomMutablePropertyBag _bag = new CustomMutablePropertyBag();
 
-		public void Add(string name, object value)
+		public PropertyBagBuilder Add(string name, object value)
         {
 			// A nested builder is built first, so the stored value is a bag rather than the
 			// builder itself.
@@ -25,6 +25,7 @@ namespace Tobii.EyeX.Common.PropertyBag
             // Properties are added without rebuilding the cache, so they stay invisible to
             // enumeration until Build is called.
             _bag.CreateProperty(name, value);
+			return this;
 		}
 
 		public PropertyBagBuilder Add(string name, object value, Type type)

@@ -14,6 +14,16 @@ namespace Tobii.EyeX.Common.Rx
     public static class RxExtensions
     {
         /// <summary>
+        /// Maps the data of each item through the selector, keeping the item's timestamp.
+        /// </summary>
+        public static IObservable<ITimestampedData<TResult>> Transform<T, TResult>(
+            this IObservable<ITimestampedData<T>> source,
+            Func<T, TResult> selector)
+        {
+            return source.Select(item => (ITimestampedData<TResult>)item.Transform(selector));
+        }
+
+        /// <summary>
         /// Like Sample, but the first value is passed on immediately instead of waiting for the
         /// first interval to end.
         /// </summary>

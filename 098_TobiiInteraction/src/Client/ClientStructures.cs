@@ -28,7 +28,10 @@ namespace Tobii.Interaction.Client
         None = 0,
         Console = 1 << 0,
         Trace = 1 << 1,
-        Custom = 1 << 2
+        Custom = 1 << 2,
+        File = 1 << 3,
+        // The name the interaction library (042) uses.
+        Disk = File
     }
 
     public delegate void LogWriterHandler(LogLevel level, string scope, string message);

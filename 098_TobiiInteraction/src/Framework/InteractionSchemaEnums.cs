@@ -234,6 +234,7 @@ namespace Tobii.Interaction.Framework
         Internal_LowFreqHeadPositionData = 10000003,
         Internal_LowFreqHeadRotationData = 10000004,
         Internal_MultipleFacesData = 10000005,
+        Internal_LowFreqHeadPoseData = 10000006,
 
         // The names the interaction library (042) and the engine (036, 057, 113) use.
         GazePoint = GazePointData,
@@ -242,7 +243,18 @@ namespace Tobii.Interaction.Framework
         HeadPose = HeadPoseData,
         LowFreqHeadPosition = Internal_LowFreqHeadPositionData,
         LowFreqHeadRotation = Internal_LowFreqHeadRotationData,
-        MultipleFaces = Internal_MultipleFacesData
+        MultipleFaces = Internal_MultipleFacesData,
+        TobiiLowFreqHeadPose = Internal_LowFreqHeadPoseData,
+        // The names the engine's interaction objects (060) use.
+        Activation = Activatable,
+        Fixation = FixationData,
+        RawGaze = Internal_RawGazeData,
+        RawGazeData = Internal_RawGazeData,
+        ZoomableIntercation = Internal_Zoomable,
+        GazeDataDiagnostics = Internal_GazeDataDiagnostics,
+        LowFreqHeadPositionData = Internal_LowFreqHeadPositionData,
+        LowFreqHeadRotationData = Internal_LowFreqHeadRotationData,
+        MultipleFacesData = Internal_MultipleFacesData
     }
 
     #endregion
@@ -253,7 +265,9 @@ namespace Tobii.Interaction.Framework
     public enum GazePointDataMode
     {
         Unfiltered = 1,
-        LightlyFiltered
+        LightlyFiltered,
+        // The name of the default mode in the interaction library (042).
+        ScreenGaze = LightlyFiltered
     }
 
     [CLSCompliant(true)]
@@ -275,7 +289,11 @@ namespace Tobii.Interaction.Framework
     public enum GazeAwareMode
     {
         Normal = 1,
-        Delayed
+        Delayed,
+        // The names the interaction library (042) uses.
+        Immediate = Normal,
+        Enabled = Delayed,
+        FastEnterDelayedExit = Delayed
     }
 
     [CLSCompliant(true)]
@@ -301,7 +319,11 @@ namespace Tobii.Interaction.Framework
     {
         Pan = 1,
         Step,
-        HandsFree
+        HandsFree,
+
+        // The names the engine's pan payloads (060) use.
+        PanVelocity = Pan,
+        PanStep = Step
     }
 
     /// <summary>
@@ -331,7 +353,12 @@ namespace Tobii.Interaction.Framework
         Vertical,
         VerticalFirstThenHorizontal,
         Radial,
-        HorizontalFirstThenVertical
+        HorizontalFirstThenVertical,
+        // The profiles of the interaction library (042).
+        Smooth,
+        NoRetrigger,
+        // Every profile allowed (the default of a pannable behavior, 060).
+        All
     }
 
     #endregion
@@ -345,7 +372,9 @@ namespace Tobii.Interaction.Framework
         Rectangular,
 
         // The name the engine's interaction objects (057, 060, 090) use.
-        Rectangle = Rectangular
+        Rectangle = Rectangular,
+        // The bounds of the global (device-wide) interactors of the interaction library (042).
+        Device = None
     }
 
     #endregion
@@ -359,6 +388,8 @@ namespace Tobii.Interaction.Framework
         /// Single member; a zeroed MaskType matches no named value.
         /// </summary>
         Default = 1,
+        // The name the interaction library (042) uses.
+        Floats = Default,
     }
 
     #endregion
@@ -409,7 +440,17 @@ namespace Tobii.Interaction.Framework
         FirmwareUpgrade,
         CheckForUpdates,
         RetailCalibration,
-        Resolve
+        Resolve,
+
+        // No tool; and the older names the active-tools state provider (013) uses.
+        None = 0,
+        CalibrationAndPreferences = CreateNewProfile,
+        Calibrate = Recalibrate,
+        CalibrateGuest = GuestCalibration,
+        TrackingStatus = EyePosition,
+        ConfigurationPage = EyeXSettings,
+        ResolveProfile = Resolve,
+        CalibrateRetail = RetailCalibration
     }
 
     [CLSCompliant(true)]

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls.Primitives;
 
-namespace Tobii.EyeX.Wpf
+namespace Tobii.Interaction.Wpf
 {
     /// <summary>
     /// A default element event handle for clicking buttons.

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace Tobii.EyeX.Wpf
+namespace Tobii.Interaction.Wpf
 {
     /// <summary>
     /// A default element event handle for activating combo boxes.

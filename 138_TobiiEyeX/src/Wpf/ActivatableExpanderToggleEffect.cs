@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-namespace Tobii.EyeX.Wpf
+namespace Tobii.Interaction.Wpf
 {
     /// <summary>
     /// A default element event handle toggling expanders.

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Tobii.EyeX.Wpf
+namespace Tobii.Interaction.Wpf
 {
     /// <summary>
     /// A default element event handle for selecting tab items.

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace Tobii.EyeX.Wpf
+namespace Tobii.Interaction.Wpf
 {
     /// <summary>
     /// Routed event arguments for the ActivationFocusChanged event.

@@ -1,4 +1,4 @@
-namespace Tobii.EyeX.Wpf
+namespace Tobii.Interaction.Wpf
 {
     public class BehaviorCommandParameters
     {

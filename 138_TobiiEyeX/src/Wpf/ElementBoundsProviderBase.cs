@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-namespace Tobii.EyeX.Wpf
+namespace Tobii.Interaction.Wpf
 {
     /// <summary>
     /// A base class for element bounds providers.

@@ -120,6 +120,8 @@ namespace Tobii.EyeX.Client.Interop
 
         static Engine()
         {
+            // The engine always publishes its profile list, empty until a profile is created.
+            SetStoreValue(StatePaths.EyeTrackingProfiles, ToEngineValue(new string[0]));
             new Thread(() =>
             {
                 foreach (var job in Queue.GetConsumingEnumerable())
@@ -158,6 +160,17 @@ namespace Tobii.EyeX.Client.Interop
                 count += Deliver(ctx, MessageType.Query, query, processId);
             }
             return count;
+        }
+
+        /// <summary>
+        /// Raised when a client asks the engine to launch a configuration tool (there are no tools here).
+        /// </summary>
+        public static event Action<ConfigurationTool> ConfigurationToolLaunched;
+
+        internal static void LaunchConfigurationTool(ConfigurationTool tool)
+        {
+            Console.WriteLine("EyeX engine stand-in: configuration tool {0} requested", tool);
+            ConfigurationToolLaunched?.Invoke(tool);
         }
 
         /// <summary>

@@ -320,10 +320,12 @@ namespace Tobii.Interaction.Client.Interop
             return Run(Get<Ctx>(context), CommandType.DeleteProfile, ProfileCommand(profileName), completion, userParam);
         }
 
-        /// <summary>There are no configuration tools here; the launch is acknowledged.</summary>
+        /// <summary>There are no configuration tools here; the request is shown and acknowledged.</summary>
         public static ResultCode LaunchConfigurationTool(SafeHandle context, ConfigurationTool tool, AsyncDataCallback completion, IntPtr userParam)
         {
-            return Run(Get<Ctx>(context), CommandType.LaunchConfigurationTool, null, completion, userParam);
+            var ctx = Get<Ctx>(context);
+            if (ctx?.State == ConnectionState.Connected) Engine.LaunchConfigurationTool(tool);
+            return Run(ctx, CommandType.LaunchConfigurationTool, null, completion, userParam);
         }
 
         public static ResultCode EnableBuiltinKeys(SafeHandle context, string windowId, AsyncDataCallback completion, IntPtr userParam)

@@ -61,6 +61,8 @@ namespace Tobii.StreamEngine
     public static class PartnerInterop
     {
         public static tobii_error_t tobii_pause_device(IntPtr device) => InternalInterop.Unlicensed(device);
+        public static tobii_error_t tobii_remote_wake_activate(IntPtr device) => InternalInterop.Unlicensed(device);
+        public static tobii_error_t tobii_remote_wake_deactivate(IntPtr device) => InternalInterop.Unlicensed(device);
         public static tobii_error_t tobii_resume_device(IntPtr device) => InternalInterop.Unlicensed(device);
 
         public static tobii_error_t tobii_internal_capability_supported(IntPtr device, tobii_internal_capability_t capability, out bool supported)

@@ -70,6 +70,11 @@ namespace Tobii.EyeX.Framework.States
       var _path = new PropertyPath(path);
       return _path;
     }
+
+    public static PropertyPath Parse(string path)
+    {
+      return new PropertyPath(path);
+    }
   }
 
   public static class PropertyPathExtensions
@@ -172,6 +177,16 @@ namespace Tobii.EyeX.Framework.States
     public static bool IsEmpty(this PropertyPath path)
     {
       return path.Equals(PropertyPath.Empty);
+    }
+
+    public static PropertyPath ToPropertyPath(this string path)
+    {
+      return new PropertyPath(path);
+    }
+
+    public static PropertyPath Path(this string path)
+    {
+      return new PropertyPath(path);
     }
 
     /// <summary>

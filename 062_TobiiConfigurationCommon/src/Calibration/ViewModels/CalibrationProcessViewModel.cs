@@ -15,6 +15,7 @@ using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Experience.Streaming.DeviceAdapter;
 using Tobii.Experience.Streaming.DeviceAdapter.Calibration;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;
+using Tobii.Experience.Streaming.Domain.Streams.Device;
 using Tobii.Experience.Streaming.Domain.Streams.Device.Gaze;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
@@ -164,7 +165,7 @@ namespace Tobii.Configuration.Common.Calibration.ViewModels
         {
             // A device change is treated as a disconnect. Tracking is stopped directly only when
             // the error was not handled; after the first abort, handling stops tracking itself.
-            if (!HandledError(ResultCode.eGeneralEyetrackerDisconnectedError))
+            if (!HandledError(ResultCode.ConnectionFailed))
             {
                 StopTracking();
             }
@@ -260,7 +261,7 @@ namespace Tobii.Configuration.Common.Calibration.ViewModels
 
             // A missing subscription is treated as a disconnect so the restart aborts instead of
             // calling into a disposed tracker.
-            var result = _calibrationSubscription?.Stop() ?? ResultCode.eGeneralEyetrackerDisconnectedError;
+            var result = _calibrationSubscription?.Stop() ?? ResultCode.ConnectionFailed;
             if (HandledError(result))
             {
                 return;
@@ -1152,13 +1153,13 @@ namespace Tobii.Configuration.Common.Calibration.ViewModels
 
         private static bool EyeTrackerCalibrationFailed(ResultCode errorCode)
         {
-            return (errorCode != ResultCode.OK && errorCode != ResultCode.NotEnoughData);
+            return (errorCode != ResultCode.OK && errorCode != ResultCode.OperationFailed);
         }
 
         private static bool EyeTrackerConnectionFailed(ResultCode errorCode)
         {
-            return errorCode == ResultCode.eGeneralEyetrackerDisconnectedError
-                   || errorCode == ResultCode.eGeneralEyetrackerUnavailableError;
+            return errorCode == ResultCode.ConnectionFailed
+                   || errorCode == ResultCode.NotAvailable;
         }
 
         private class CalibrationStatisticsDataHolder

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using Tobii.Configuration.Common.Extensions;
 using Tobii.Configuration.Common.Localization;
 using Tobii.Configuration.Common.Presentation.Controls;
 using Tobii.Configuration.Common.Utils;
@@ -13,7 +14,7 @@ using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.Tech.NETCommon.TrackingDevice.Config;
+using Tobii.EyeX.Config;
 using Size = Tobii.Tech.NETCommon.Mathematics.Size;
 using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
@@ -226,7 +227,7 @@ public class CalibrationViewModel : PropertyChangedBase
 		_calibrationProcessViewModel.CalibrationType = _calibrationType;
 		// The welcome message is shown only for a new profile.
 		_calibrationProcessViewModel.ShowWelcomeMessage = _calibrationType == CalibrationType.NewProfile;
-		_calibrationProcessViewModel.IsIntegrationTypeBuiltInBase = this._calibrationFlowConfiguration.EyeTrackerIntegrationType == EyeTrackerIntegrationType.BuiltInBase;
+		_calibrationProcessViewModel.IsIntegrationTypeBuiltInBase = this._calibrationFlowConfiguration.EyeTrackerIntegrationType == EyeTrackerIntegrationType.InternalBase;
 		_calibrationProcessViewModel.Activated += CalibrationProcessViewModelOnActivated;
 		_calibrationProcessViewModel.CalibrationCompleted += CalibrationProcessViewModelOnCalibrationCompleted;
 		_calibrationProcessFailedResultViewModel.TriedAgain += CalibrationProcessFailedResultViewModelOnTriedAgain;

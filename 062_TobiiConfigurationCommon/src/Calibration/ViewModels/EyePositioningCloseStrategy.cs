@@ -14,6 +14,11 @@ namespace Tobii.Configuration.Common.Calibration.ViewModels
         /// Implicating the Eye Positioning window will be closed if user is in a valid eye
         /// position. Hence having a close button is optional.
         /// </summary>
-        ClosedIfValidEyePosition
+        ClosedIfValidEyePosition,
+
+        /// <summary>
+        /// Implicating the user may always move forward from Eye Positioning.
+        /// </summary>
+        NotClosable
     }
 }

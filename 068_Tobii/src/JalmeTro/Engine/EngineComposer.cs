@@ -23,7 +23,7 @@ using Tobii.JalmeTro.Core.Nodes;
 using Tobii.JalmeTro.Core.Nodes.Diagnostics;
 using Tobii.JalmeTro.Core.RegistryRead;
 using Tobii.JalmeTro.Core.RegistryWrite;
-using Tobii.JalmeTro.Diagnostics.Framework;
+using Tobii.EyeX.Diagnostics.Framework;
 using Tobii.JalmeTro.EyeTracking;
 using Tobii.JalmeTro.EyeTracking.DevicesCommunication;
 using Tobii.JalmeTro.EyeTracking.StateComponents;

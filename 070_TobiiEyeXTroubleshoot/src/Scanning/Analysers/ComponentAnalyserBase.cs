@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Troubleshoot.Scanning.Analysers.Interfaces;
 using Tobii.EyeX.Troubleshoot.Scanning.Helpers;
 using Tobii.EyeX.Troubleshoot.Scanning.Logging;

@@ -34,9 +34,9 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
 
         public InteractionEngineAnalyser()
         {
-            _gazePointValidator = new GazePointValidator(expectedCount:60,
-                variancePercentage: 3,
-                secondsToCollectData: 7);
+            _gazePointValidator = new GazePointValidator(requiredSamples:60,
+                sampleTimeSeconds: 3,
+                validationTimeoutSeconds: 7);
         }
 
         public override ComponentId ComponentId => ComponentId.InteractionEngine;

@@ -9,6 +9,7 @@ using Tobii.EyeX.Troubleshoot.Scanning.Helpers.GazeValidation;
 using Tobii.EyeX.Troubleshoot.StreamEngine;
 using Tobii.EyeX.Troubleshoot.Utils;
 using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
 using TobiiError = Tobii.StreamEngine.tobii_error_t;
 
 namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
@@ -30,12 +31,12 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
         {
             // Don't get logs for errors that occur when stream engine fails to load, when the internal logging part starts up
             EyeTrackerFactory.Init(null);
-            // One validator instance is reused for every tracker, so its thresholds (60 samples, 3
-            // reconnects, 7 second timeout) apply per tracker in turn.
+            // One validator instance is reused for every tracker, so its thresholds (60 samples in 3
+            // seconds, 7 second timeout) apply per tracker in turn.
             _gazePointValidator = new GazePointValidator(
-                numberOfGazeSamplesRequired: 60,
-                maxReconnectAttempts: 3,
-                gazeTimeoutInSeconds: 7
+                requiredSamples: 60,
+                sampleTimeSeconds: 3,
+                validationTimeoutSeconds: 7
                 );
         }
 
@@ -202,8 +203,8 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
                 var validationResults = new List<tobii_license_validation_result_t>();
                 _eyeTracker = EyeTrackerFactory.Create(
                     url: url.TrimEnd('/'),
-                    licenseKeys: new [] {LicenseKeyProvider.GetLicenseKey()},
-                    validationResults: validationResults);
+                    license: new [] {LicenseKeyProvider.GetLicenseKey()},
+                    licenseResults: validationResults);
 
                 // Licence problems are reported as warnings only; connection fails only when no
                 // tracker was created.
@@ -291,14 +292,14 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
             }
         }
 
-        private Common.Mathematics.Size CalculateMonitorSizeInMMFromDisplayArea(tobii_display_area_t displayArea)
+        private Tobii.Tech.NETCommon.Mathematics.Size CalculateMonitorSizeInMMFromDisplayArea(tobii_display_area_t displayArea)
         {
-            var displayParallelogram = new Common.Mathematics.Parallelogram3(
-                new Common.Mathematics.Vector3(displayArea.top_left_mm_xyz.x, displayArea.top_left_mm_xyz.y,
+            var displayParallelogram = new Tobii.Tech.NETCommon.Mathematics.Parallelogram3(
+                new Tobii.Tech.NETCommon.Mathematics.Vector3(displayArea.top_left_mm_xyz.x, displayArea.top_left_mm_xyz.y,
                     displayArea.top_left_mm_xyz.z),
-                new Common.Mathematics.Vector3(displayArea.top_right_mm_xyz.x, displayArea.top_right_mm_xyz.y,
+                new Tobii.Tech.NETCommon.Mathematics.Vector3(displayArea.top_right_mm_xyz.x, displayArea.top_right_mm_xyz.y,
                     displayArea.top_right_mm_xyz.z),
-                new Common.Mathematics.Vector3(displayArea.bottom_left_mm_xyz.x, displayArea.bottom_left_mm_xyz.y,
+                new Tobii.Tech.NETCommon.Mathematics.Vector3(displayArea.bottom_left_mm_xyz.x, displayArea.bottom_left_mm_xyz.y,
                     displayArea.bottom_left_mm_xyz.z));
 
             // Width uses only the X difference of the top corners, while height is the full length
@@ -307,7 +308,7 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
             double monitorWidthMM = displayParallelogram.TopRight.X - displayParallelogram.TopLeft.X;
             var leftHeight = displayParallelogram.TopLeft - displayParallelogram.BottomLeft;
             double monitorHeightMM = leftHeight.Length();
-            return new Common.Mathematics.Size(monitorWidthMM, monitorHeightMM);
+            return new Tobii.Tech.NETCommon.Mathematics.Size(monitorWidthMM, monitorHeightMM);
         }
 
         private bool VallidateGazeData(CancellationToken cancellationToken)
@@ -345,10 +346,10 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
             }
         }
 
-        private void EyeTrackerOnGazeOrigin(ref tobii_gaze_origin_t gazeOrigin)
+        private void EyeTrackerOnGazeOrigin(ref tobii_gaze_origin_t gazeOrigin, IntPtr userData)
         {
-            var leftGazeOriginMm = new Common.Mathematics.Vector2(gazeOrigin.left.x, gazeOrigin.left.y);
-            var rightGazeOriginMm = new Common.Mathematics.Vector2(gazeOrigin.right.x, gazeOrigin.right.y);
+            var leftGazeOriginMm = new Tobii.Tech.NETCommon.Mathematics.Vector2(gazeOrigin.left.x, gazeOrigin.left.y);
+            var rightGazeOriginMm = new Tobii.Tech.NETCommon.Mathematics.Vector2(gazeOrigin.right.x, gazeOrigin.right.y);
             // Called on the event loop thread; only the x and y of each eye's gaze origin are
             // passed on.
             _gazePointValidator?.HandleGazeData(leftGazeOriginMm, rightGazeOriginMm);

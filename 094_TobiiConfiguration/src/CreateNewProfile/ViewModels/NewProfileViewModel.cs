@@ -7,7 +7,6 @@ using Tobii.Configuration.Common.Calibration;
 using Tobii.Configuration.Common.Localization;
 using Tobii.Configuration.Common.Utils;
 using Tobii.Configuration.Common.Presentation;
-using Tobii.Configuration.Common.String;
 using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.Configuration.CreateNewProfile.ViewModels

@@ -66,7 +66,7 @@ namespace Tobii.Configuration.CreateNewProfile.Views
                 vm.CloseWindow -= ViewModelOnCloseWindow;
             }
             // The view may have no window, in which case nothing is closed.
-            GetWindow(this)?.Close();
+            Window.GetWindow(this)?.Close();
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Tobii.Configuration.InteractionEngine.Extensions
         /// <summary>
         /// Checks the exception and its inner exception for an <see cref="InteractionApiException"/>
         /// and tries to extract the result code holding that exception.
-        /// If no  <see cref="InteractionApiException"/> is found the method returns false and resultCode is set to <see cref="ResultCode.UnknownFatalError"/>.
+        /// If no  <see cref="InteractionApiException"/> is found the method returns false and resultCode is set to <see cref="ResultCode.Unknown"/>.
         /// </summary>
         /// <param name="exception"></param>
         /// <param name="resultCode"></param>
@@ -17,7 +17,7 @@ namespace Tobii.Configuration.InteractionEngine.Extensions
         public static bool TryGetInteractionApiResultcode(this Exception exception, out ResultCode resultCode)
         {
             // Assume the worst
-            resultCode = ResultCode.UnknownFatalError;
+            resultCode = ResultCode.Unknown;
 
             // Looks only one level deep: the exception itself or its direct inner exception. A
             // null exception gives false.

@@ -1,4 +1,4 @@
-using Tobii.Tech.NETCommon.TrackingDevice.Config;
+using Tobii.EyeX.Config;
 
 namespace Tobii.Configuration.InteractionEngine.Extensions
 {
@@ -11,23 +11,23 @@ namespace Tobii.Configuration.InteractionEngine.Extensions
 	    private const string EyetrackerIntegrationTypeHeadMounted = "HMD";
 
 		/// <summary>
-		/// Case-sensitive exact match. Null, empty and unknown strings all give None.
+		/// Case-sensitive exact match. Null, empty and unknown strings all give Unknown.
 		/// </summary>
 		public static EyeTrackerIntegrationType ToEyeTrackerIntegrationType(this string value)
         {
 			if (string.IsNullOrEmpty(value))
 			{
-				return EyeTrackerIntegrationType.None;
+				return EyeTrackerIntegrationType.Unknown;
 			}
 
 			if (value == EyetrackerIntegrationTypeInternalDisplay)
 			{
-				return EyeTrackerIntegrationType.IntegratedDisplay;
+				return EyeTrackerIntegrationType.InternalDisplay;
 			}
 
 			if (value == EyetrackerIntegrationTypeInternalBase)
 			{
-				return EyeTrackerIntegrationType.IntegratedKeyboard;
+				return EyeTrackerIntegrationType.InternalBase;
 			}
 
 			if (value == EyetrackerIntegrationTypePeripheral)
@@ -42,10 +42,10 @@ namespace Tobii.Configuration.InteractionEngine.Extensions
 
 		    if (value == EyetrackerIntegrationTypeHeadMounted)
 		    {
-			    return EyeTrackerIntegrationType.HMD;
+			    return EyeTrackerIntegrationType.HeadMountedDisplay;
 		    }
 
-			return EyeTrackerIntegrationType.None;
+			return EyeTrackerIntegrationType.Unknown;
 
 		}
 

@@ -1,6 +1,4 @@
 using System;
-using Tobii.Configuration.ConfigurationDomain.DeviceAdapter;
-using Tobii.Configuration.ConfigurationDomain.TrackingDevice;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Experience.Streaming.Definitions;
@@ -45,7 +43,7 @@ namespace Tobii.Configuration.MonitorMapping.MonitorMappingDevice
             var displayAreaGeometry = new Experience.Streaming.Domain.Streams.Device.DisplayArea.DisplayAreaGeometry(eyeTrackerSpecifications.MountingAngle.AsDegrees,
                                                                   eyeTrackerSpecifications.ExternalOffset + _monitorMapping.ExternalOffsetMillimeters, internalOffset);
 
-            var displayArea = displayAreaGeometry.Compose(_monitorMapping.MonitorSizeMillimeters.ToVector2());
+            var displayArea = Experience.Streaming.Domain.Streams.Device.DisplayArea.DisplayAreaUtils.ComposeDisplayArea(displayAreaGeometry, _monitorMapping.MonitorSizeMillimeters.ToVector2());
 
             var success = ((Experience.Streaming.DeviceAdapter.Device.IConfigurableDevice)_temporaryDeviceAccessor.Devices.Device).SetDisplayArea(displayArea) == Experience.Streaming.DeviceAdapter.ResultCode.Success;
 

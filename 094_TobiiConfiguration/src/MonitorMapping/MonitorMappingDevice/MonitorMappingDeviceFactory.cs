@@ -2,7 +2,6 @@ using Tobii.Configuration.Common.DisplayUtils;
 using Tobii.Configuration.Common.EyeTrackerConnection;
 using Tobii.Configuration.MonitorMapping.CameraSelection;
 using Tobii.Configuration.MonitorMapping.ViewModels;
-using Tobii.Configuration.UI.Elevation;
 using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Experience.Streaming.DeviceAdapter;
 using Tobii.Experience.Streaming.DeviceAdapter.Device;

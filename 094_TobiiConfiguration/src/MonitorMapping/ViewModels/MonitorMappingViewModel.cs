@@ -6,8 +6,6 @@ using Tobii.Configuration.Common.EyeTrackerConnection;
 using Tobii.Configuration.Common.Localization;
 using Tobii.Configuration.Common.Presentation.Controls;
 using Tobii.Configuration.Common.Utils;
-using Tobii.Configuration.ConfigurationDomain.DeviceAdapter;
-using Tobii.Configuration.ConfigurationDomain.TrackingDevice;
 using Tobii.Configuration.MonitorMapping.MonitorMappingDevice;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Logging.Abstractions.Statistics;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq.Expressions;
 using Tobii.Configuration.Common.Utils;
-using Tobii.Configuration.ConfigurationDomain.Devices;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Experience.Streaming.Domain.CommandInterfaces.CameraSelection;

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel;
 using System.Windows.Media.Animation;
+using Tobii.Configuration.Common.Extensions;
 using Tobii.Configuration.Common.Presentation;
 using Tobii.Configuration.MonitorMapping.ViewModels;
 using Tobii.Tech.NETCommon.ClrExtensions;

@@ -7,6 +7,7 @@ using Microsoft.Win32;
 
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.Logging;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.Statistics.Client.Common;
 using Tobii.Statistics.Client.Common.Sessions;
 using Tobii.Statistics.Client.Engine;
@@ -23,7 +24,7 @@ namespace Tobii.EyeX.Common.Statistics
 		private readonly string _applicationName;
 		private readonly string _versionString;
 		private static IStatisticsGuard _statisticsGuard;
-		private readonly Configuration _configuration;
+		private readonly Tobii.Statistics.Client.Engine.Configuration _configuration;
 
 		private static IStatistics Instance { get; set; }
 		private static CommonRecorders CollectedSystemInfo { get; set; }
@@ -42,12 +43,12 @@ namespace Tobii.EyeX.Common.Statistics
 
 			bool isDeployed = IsDeployed();
 
-			Version version = Assembly.GetExecutingAssembly().GetName().Version;
+			System.Version version = Assembly.GetExecutingAssembly().GetName().Version;
 			// Major, Minor and Build are joined with no separator so the result parses as an int.
 			// For example, 1.2.345 gives "12345", which becomes 12345.
 			_versionString = string.Format("{0}{1}{2}", version.Major, version.Minor, version.Build);
 
-			_configuration = new Configuration();
+			_configuration = new Tobii.Statistics.Client.Engine.Configuration();
 
 			bool isConfiguredAsTest = IsConfiguredFor("Test");
 			// Undeployed runs, and runs on in-house machines, send sessions to the temp folder
@@ -72,9 +73,9 @@ namespace Tobii.EyeX.Common.Statistics
 		private void CreateStatistics()
 		{
 			_configuration.UploadEveryDay = true;
-			_configuration.SubmissionPolicy = SubmissionPolicy.DenvelopeEnvelopes;
-			_configuration.RecordingLevel = Level.LevelStatistics;
-			Instance = UsageStatistics.Create(_applicationName, int.Parse(_versionString), "", new StatisticsLogger(), _configuration, _statisticsGuard);
+			_configuration.SubmissionPolicy = SubmissionPolicy.PreviousSessionsOnStartWithinThisProcess;
+			_configuration.RecordingLevel = Level.TobiiUsage;
+			Instance = UsageStatistics.Create(_applicationName, int.Parse(_versionString), "", new StatisticsLogger(), _configuration, new StatisticsGuardAdapter(_statisticsGuard));
 			CollectedSystemInfo = CommonRecorders.Create(Instance);
 		}
 
@@ -136,7 +137,7 @@ namespace Tobii.EyeX.Common.Statistics
 
 			var newArgumentList = ExpandKnownTypes(arguments);
 
-			Instance.Record(key, Level.LevelBasics, newArgumentList.ToArray());
+			Instance.Record(key, Level.GeneralStats, newArgumentList.ToArray());
 		}
 
 		/// <summary>

@@ -22,7 +22,7 @@ namespace Tobii.EyeX.Common.Statistics
 			_statisticsGuard = statisticsGuard;
 			_userSettings = userSettings;
 
-			_statisticsGuard.CanRecordAndTransmitStatisticsChanged += StatisticsGuardOnCanRecordAndTransmitStatisticsChanged;
+			_statisticsGuard.CanTransmitStatisticsChanged += StatisticsGuardOnCanRecordAndTransmitStatisticsChanged;
 			// Writes the current value at once, so the setting is correct before the first change
 			// event.
 			MirrorValueToLocalMachine();
@@ -36,13 +36,13 @@ namespace Tobii.EyeX.Common.Statistics
 		private void MirrorValueToLocalMachine()
 		{
 			// Writes to the per-user settings root even though the method name says local machine.
-			_userSettings.SetBooleanSetting(RegistryKeys.PerUserSettingsRoot, "TransmitUsageData", _statisticsGuard.CanRecordAndTransmitStatistics);
+			_userSettings.SetBooleanSetting(RegistryKeys.LocalMachinePerUserSettingsRoot, "TransmitUsageData", _statisticsGuard.CanTransmitStatistics());
 		}
 
 		public void Dispose()
 		{
 			// Unsubscribing stops the guard from holding this object and writing after disposal.
-			_statisticsGuard.CanRecordAndTransmitStatisticsChanged -= StatisticsGuardOnCanRecordAndTransmitStatisticsChanged;
+			_statisticsGuard.CanTransmitStatisticsChanged -= StatisticsGuardOnCanRecordAndTransmitStatisticsChanged;
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using Tobii.EyeX.Common.Extensions;
-using Tobii.Statistics.Client.Common.Infrastructure;
+using Tobii.Experience.Logging.Abstractions;
+using ILogger = Tobii.Statistics.Client.Common.Infrastructure.ILogger;
 
 namespace Tobii.EyeX.Common.Statistics
 {

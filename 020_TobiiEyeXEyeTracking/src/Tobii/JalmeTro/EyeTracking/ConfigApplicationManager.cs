@@ -4,12 +4,12 @@ using System.Text;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.Events;
 using Tobii.EyeX.Common.Statistics;
-using Tobii.JalmeTro.Config;
-using Tobii.JalmeTro.ConfigLauncher;
+using Tobii.EyeX.Config;
+using Tobii.EyeX.ConfigLauncher;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
-namespace Tobii.JalmeTro.EyeTracking
+namespace Tobii.EyeX.EyeTracking
 {
 	public class ConfigApplicationManager : IConfigApplicationManager, IDisposable
 	{
@@ -73,7 +73,7 @@ namespace Tobii.JalmeTro.EyeTracking
 			StatisticRecorderWrapper.Record("usages.config.begin", applicationId);
 
 			//check if initialized (can fail if jalmetro engine stopped executing)
-			if (_state == EyeTrackingHostState.Unknown)
+			if (_state == EyeTrackingHostState.UnknownError)
 			{
 				return LaunchConfigApplicationResult.InvalidStatus;
 			}

@@ -7,6 +7,7 @@ namespace Tobii.EyeX.Framework.States.Components
     {
         Generic = 0,
         Moonshot = 1,
-        Maverick = 2
+        Maverick = 2,
+        Default = Generic
     }
 }

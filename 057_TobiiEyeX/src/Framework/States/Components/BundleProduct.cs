@@ -7,5 +7,7 @@ namespace Tobii.EyeX.Framework.States.Components
     {
         Generic = 0,
         Gaming = 1,
+        Default = Generic,
+        GameBundle2012 = Gaming,
     }
 }

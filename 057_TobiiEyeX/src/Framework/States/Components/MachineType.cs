@@ -10,5 +10,7 @@ namespace Tobii.EyeX.Framework.States.Components
         /// </summary>
         Generic = 0,
         Known = 1,
+        PersonalComputer = 2,
+        Laptop = 3,
     }
 }

@@ -1,4 +1,4 @@
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using System.Globalization;
 using System.IO;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using System;
 using System.Management;
 using System.IO;

@@ -1,5 +1,5 @@
 using Microsoft.Win32;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using System;
 using System.Management;
 using System.IO;

@@ -1,8 +1,8 @@
 using System;
 using System.IO;
-using Tobii.Common.Logging;
-using Tobii.EyeX.Configuration.Common.EyeTrackerConnection;
-using Tobii.EyeX.Configuration.Common.Helpers;
+using Tobii.Tech.NETCommon.Logging;
+using Tobii.Configuration.Common.EyeTrackerConnection;
+using Tobii.Configuration.Common.Utils;
 
 
 namespace Tobii.EyeX.Diagnostics.Utilities

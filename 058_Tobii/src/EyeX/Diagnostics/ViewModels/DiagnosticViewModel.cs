@@ -5,15 +5,16 @@ using System.IO;
 using Tobii.EyeX.Common.Commands;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.WindowsRegistry;
-using Tobii.EyeX.Configuration.Common;
-using Tobii.EyeX.Configuration.Common.EyeTrackerConnection;
-using Tobii.EyeX.Configuration.Common.Statistics;
+using Tobii.Configuration.Common.Utils;
+using Tobii.Configuration.Common.EyeTrackerConnection;
+using Tobii.Tech.NETCommon.Logging.Statistics;
 using Tobii.EyeX.Diagnostics.Logging;
 using Tobii.Interaction;
 using Tobii.Interaction.Client;
 using Tobii.Interaction.Framework;
 using Tobii.Interaction.Model;
-using Tobii.StreamEngine;
+using Tobii.StreamEngine.Net;
+using Tobii.Tech.NETCommon.Logging;
 
 namespace Tobii.EyeX.Diagnostics.ViewModels
 {
@@ -199,7 +200,7 @@ namespace Tobii.EyeX.Diagnostics.ViewModels
             // types leave no screen active.
             switch (configurationFlowType)
             {
-                case FlowType.Troubleshooter:
+                case FlowType.Troubleshoot:
                     problemScreen.Active = true;
                     break;
                 case FlowType.TroubleshootLite:
@@ -331,7 +332,7 @@ namespace Tobii.EyeX.Diagnostics.ViewModels
         {
             this.LogInfo("DiagnosticViewModel: Launch Position Guide");
             _statisticRecorder.Record("troubleshooter.launch.positionguide");
-            _context.LaunchConfigurationTool(ConfigurationTool.Positioning, null);
+            _context.LaunchConfigurationTool(ConfigurationTool.EyePosition, null);
         }
 
         public void LaunchFaq()

@@ -5,11 +5,11 @@ using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.JalmeTro.Framework;
-using Tobii.JalmeTro.Foundation;
+using Tobii.EyeX.Framework;
+using Tobii.EyeX.Foundation;
 using System.Threading.Tasks;
 
-namespace Tobii.JalmeTro.Diagnostics.Framework
+namespace Tobii.EyeX.Diagnostics.Framework
 {
     // General interface used to support diagnostic capabilities
     public interface IShotgunInfoProvider
@@ -74,7 +74,7 @@ namespace Tobii.JalmeTro.Diagnostics.Framework
         /// </summary>
         public IPropertyBag GetContentAsBag()
         {
-            return BinaryPropertyBagSerializer.Deserialize(Content);
+            return BinaryPropertyBagSerializer.Deserialize(Content, null);
         }
 
         public QueryInfo GetContentAsQueryInfo()
@@ -128,7 +128,7 @@ namespace Tobii.JalmeTro.Diagnostics.Framework
                 // GetContentAsBag reverses.
                 var stream = BinaryPropertyBagSerializer
                     .Serialize(ObjectExtensions.ToPropertyBag(content));
-                data.Content = stream.ToByteArray();
+                data.Content = ((System.IO.MemoryStream)stream).ToArray();
             }
 
             return data;

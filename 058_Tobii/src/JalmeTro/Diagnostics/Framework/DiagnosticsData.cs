@@ -1,9 +1,9 @@
 using System.Linq;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.JalmeTro.Foundation;
+using Tobii.EyeX.Foundation;
 
-namespace Tobii.JalmeTro.Diagnostics.Framework
+namespace Tobii.EyeX.Diagnostics.Framework
 {
     public class DiagnosticsData : InteractionObjectBase
     {

@@ -1,9 +1,9 @@
 using System;
 using System.Globalization;
 using System.IO;
-using Tobii.JalmeTro.Config;
+using Tobii.EyeX.Config;
 
-namespace Tobii.JalmeTro.Diagnostics.Logging
+namespace Tobii.EyeX.Diagnostics.Logging
 {
     public class UserProfileDataCollector : IDataCollector
     {

@@ -1,7 +1,7 @@
 using System.Windows;
-using Tobii.JalmeTro.Configuration.Common;
+using Tobii.Configuration.Common.Utils;
 
-namespace Tobii.JalmeTro.Diagnostics.ViewModels
+namespace Tobii.EyeX.Diagnostics.ViewModels
 {
     /// <summary>
     /// Holds a help text; assigning the value it already has leaves the field untouched.

@@ -1,6 +1,6 @@
-using Tobii.JalmeTro.Configuration.Common;
+using Tobii.Configuration.Common.Utils;
 
-namespace Tobii.JalmeTro.Diagnostics.ViewModels
+namespace Tobii.EyeX.Diagnostics.ViewModels
 {
     public class SecondScreenViewModel : PropertyChangedBase
     {

@@ -5,6 +5,7 @@ namespace Tobii.EyeX.Components.Moonshot {
     using System.Linq;
     using System.ServiceProcess;
     using Common.Extensions;
+    using Tobii.Experience.Logging.Abstractions;
     using Common.PropertyBag;
     using EyeTracking;
     using EyeTracking.StateComponents;

@@ -23,6 +23,11 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.DisplayId
         public string MonitorInstanceId { get; }
         public string MonitorIdentifier { get; }
         public string Rotation { get; }
+
+        /// <summary>
+        /// The mounting rotation as a number (0 when the rotation field is not one).
+        /// </summary>
+        public int Orientation => int.TryParse(Rotation, out var orientation) ? orientation : 0;
         public string Version { get; }
 
         public bool IsValid => MonitorInstanceId.Length > 0;

@@ -8,6 +8,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.Experience.Logging.Abstractions;
+using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Common.Statistics;
 using Tobii.EyeX.ConfigLauncher;
 using Tobii.EyeX.Framework.States;

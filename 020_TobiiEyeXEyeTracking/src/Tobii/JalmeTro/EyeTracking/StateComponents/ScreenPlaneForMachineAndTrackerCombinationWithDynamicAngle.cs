@@ -5,12 +5,12 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using JetBrains.Annotations;
 using Tobii.Tech.NETCommon.Mathematics;
-using Tobii.JalmeTro.Config;
-using Tobii.JalmeTro.Framework.States;
-using Tobii.JalmeTro.Framework.States.Components;
-using Tobii.JalmeTro.Framework.States.Helpers;
+using Tobii.EyeX.Config;
+using Tobii.EyeX.Framework.States;
+using Tobii.EyeX.Framework.States.Components;
+using Tobii.EyeX.Framework.States.Helpers;
 
-namespace Tobii.JalmeTro.EyeTracking.StateComponents
+namespace Tobii.EyeX.EyeTracking.StateComponents
 {
 	[UsedImplicitly]
 	public class ScreenPlaneForMachineAndTrackerCombinationWithDynamicAngle : ScreenPlaneForMachineAndTrackerCombination

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace Tobii.JalmeTro.Troubleshoot.Utils
+namespace Tobii.EyeX.Troubleshoot.Utils
 {
 	/// <summary>
 	/// Disposable object that provides additional disposing functionality.

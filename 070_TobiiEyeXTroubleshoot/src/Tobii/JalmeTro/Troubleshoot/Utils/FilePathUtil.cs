@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace Tobii.JalmeTro.Troubleshoot.Utils
+namespace Tobii.EyeX.Troubleshoot.Utils
 {
 	public static class FilePathUtil
 	{

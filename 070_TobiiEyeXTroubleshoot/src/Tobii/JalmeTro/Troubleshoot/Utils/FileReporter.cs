@@ -1,9 +1,9 @@
 using System.IO;
 using System.Text;
-using Tobii.JalmeTro.Troubleshoot.Scanning.Helpers;
-using Tobii.JalmeTro.Troubleshoot.Scanning.Logging;
+using Tobii.EyeX.Troubleshoot.Scanning.Helpers;
+using Tobii.EyeX.Troubleshoot.Scanning.Logging;
 
-namespace Tobii.JalmeTro.Troubleshoot.Utils
+namespace Tobii.EyeX.Troubleshoot.Utils
 {
     /// <summary>
     /// Lines build up in memory; nothing reaches disk until WriteToFile.

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 
-namespace Tobii.JalmeTro.Troubleshoot.Validation
+namespace Tobii.EyeX.Troubleshoot.Validation
 {
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
     public class RequiredExAttribute : RequiredAttribute, IValidationControl

@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using Tobii.JalmeTro.Troubleshoot.Localization;
+using Tobii.EyeX.Troubleshoot.Localization;
 
-namespace Tobii.JalmeTro.Troubleshoot.Validation
+namespace Tobii.EyeX.Troubleshoot.Validation
 {
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
     public class TicketIdValidator : RegularExpressionAttribute, IValidationControl

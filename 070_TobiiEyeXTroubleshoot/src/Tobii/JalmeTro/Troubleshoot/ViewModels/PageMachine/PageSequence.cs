@@ -1,8 +1,7 @@
 using System;
 using System.Linq;
-using Tobii.JalmeTro.Troubleshoot.Scanning.Models;
 
-namespace Tobii.JalmeTro.Troubleshoot.ViewModels.PageMachine
+namespace Tobii.EyeX.Troubleshoot.ViewModels.PageMachine
 {
     /// <summary>
     /// Tracks the current position in an ordered list of pages; SetWorkflow must be called before

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 
-namespace Tobii.EyeX.Troubleshoot.Scanning.Helpers
+namespace Tobii.Configuration.Common.Utils
 {
 	public class LocalResourceHelper
 	{

@@ -1,0 +1,8 @@
+using Tobii.EyeX.Troubleshoot.Scanning.Analysers.Interfaces;
+
+namespace Tobii.EyeX.Troubleshoot.Monitor
+{
+    public interface IMonitorAnalyser : IComponentAnalyser
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers.Interfaces
+{
+    public interface IInteractionEngineAnalyser : IComponentAnalyser
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace Tobii.EyeX.Troubleshoot.Views
+{
+    /// <summary>
+    /// The shell window; Caliburn.Micro binds the buttons and ActiveItem to TroubleshootMainViewModel by name.
+    /// </summary>
+    public partial class TroubleshootMainView
+    {
+        public TroubleshootMainView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZalreRia.EyeAssist.Client.Taskbar
+{
+    public enum TaskbarSize
+    {
+        Small,
+        Medium,
+        Large
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using Microsoft.Win32;
+using Tobii.EyeX.ConfigLauncher;
+using ConfigApplicationLauncher = Tobii.EyeX.Extension2.Common.Tobii.EyeX.ConfigLauncher.ConfigApplicationLauncher;
+using Xunit;
+
+namespace Tobii.EyeX.Extension2.Tests
+{
+    public class ConfigApplicationLauncherTests : IDisposable
+    {
+        private const string SettingsOverrideKey = @"SOFTWARE\Tobii\EyeX\CustomizedConfigApps\Settings";
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "extension2-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// Points the settings tool's registry override at a script that notes its arguments and
+        /// exits with the code given as its second argument.
+        /// </summary>
+        public ConfigApplicationLauncherTests()
+        {
+            Directory.CreateDirectory(_folder);
+            var script = Path.Combine(_folder, "settings.sh");
+            File.WriteAllText(script, $"echo \"$@\" > {_folder}/args\nexit $2\n");
+            using (var key = Registry.LocalMachine.CreateSubKey(SettingsOverrideKey))
+            {
+                key.SetValue("Path", "/bin/sh");
+                key.SetValue("CommandLineArguments", script + " -X");
+            }
+        }
+
+        public void Dispose()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(SettingsOverrideKey, false);
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void TheSettingsToolRunsFromItsRegistryOverrideAndAFailingExitIsReported()
+        {
+            var launched = new BlockingCollection<ConfigApplicationLaunchedEventArgs>();
+            var exits = new BlockingCollection<ConfigApplicationExitEventArgs>();
+            using (var launcher = new ConfigApplicationLauncher(null))
+            {
+                launcher.ApplicationLaunched += (sender, e) => launched.Add(e);
+                launcher.ApplicationExit += (sender, e) => exits.Add(e);
+
+                Assert.True(launcher.TryLaunch(ConfigApplicationId.ConfigurationPage, "3"));
+
+                Assert.True(launched.TryTake(out var launch, 5000));
+                Assert.Equal(ConfigApplicationId.ConfigurationPage, launch.ApplicationId);
+                Assert.True(exits.TryTake(out var exit, 20000));
+                Assert.Equal(ConfigApplicationExitCode.Failure, exit.ApplicationExitCode);
+                Assert.Equal("-X 3", File.ReadAllText(Path.Combine(_folder, "args")).Trim());
+            }
+        }
+    }
+}
