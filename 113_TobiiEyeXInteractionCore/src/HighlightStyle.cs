@@ -8,5 +8,7 @@ namespace Tobii.EyeX.Interaction.Core
         ModernUi,
         Debug,
         DefaultUi,
+        HighlightCircle,
+        DebugCircle,
     }
 }

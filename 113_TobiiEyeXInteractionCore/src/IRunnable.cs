@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 namespace Tobii.EyeX.Interaction.Core
 {
     /// <summary>
@@ -5,7 +7,7 @@ namespace Tobii.EyeX.Interaction.Core
     /// </summary>
     public interface IRunnable : IKnowIfRunning
     {
-        void Run();
-        void Halt();
+        Task Run();
+        Task Halt();
     }
 }

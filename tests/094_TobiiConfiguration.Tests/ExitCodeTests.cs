@@ -6,7 +6,6 @@ using Tobii.Configuration.ConfigurationFlows;
 using Tobii.Configuration.Contract;
 using Tobii.Configuration.MonitorMapping;
 using Tobii.Tech.NETCommon.Displays;
-using Tobii.Tech.NETCommon.Mathematics;
 using Xunit;
 
 namespace Tobii.Configuration.Tests
@@ -52,13 +51,7 @@ namespace Tobii.Configuration.Tests
 
         private sealed class Screens : Tobii.EyeX.Interaction.TemporaryCommon.IEyeTrackingScreenProvider
         {
-            public IScreenAndDisplayConfiguration Current { get; } = new ScreenAndDisplayConfiguration(new[]
-            {
-                new ScreenInformation("1", true, new Rectangle(0, 0, 1920, 1080), new Vector2(96, 96), new Vector2(96, 96), new Size(510, 290),
-                    new Vector2(3.8, 3.8), new Vector2(1, 1), new Rectangle(0, 0, 1920, 1040),
-                    new[] { new Tobii.Tech.NETCommon.Displays.DisplayDevice("PhysicalDisplayDevice_0", Harness.MonitorInstanceId, false, new MonitorInfo(Harness.MonitorInstanceId, "MON_SIM0001", false, MonitorRotation.Identity, null)) },
-                    MonitorRotation.Identity)
-            });
+            public IScreenAndDisplayConfiguration Current => OneMonitor.Configuration;
             public event EventHandler<Tobii.EyeX.Interaction.TemporaryCommon.TrackedScreenAndDisplayConfigurationEventArgs> TrackedDisplaySettingsChanged;
             public int TrackedScreenIndex => 0;
             public void Dispose() { }

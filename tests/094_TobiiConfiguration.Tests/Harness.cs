@@ -104,7 +104,15 @@ namespace Tobii.Configuration.Tests
         public MonitorRotation GetMonitorRotation(string monitorInstanceId) => MonitorRotation.Identity;
         public void GetEdidData(string monitorInstanceId, out byte[] edidData) => edidData = null;
 
-        public IScreenAndDisplayConfiguration Current { get; } = new ScreenAndDisplayConfiguration();
+        public static readonly IScreenAndDisplayConfiguration Configuration = new ScreenAndDisplayConfiguration(new[]
+        {
+            new ScreenInformation("1", true, new Rectangle(0, 0, 1920, 1080), new Vector2(96, 96), new Vector2(96, 96), new Size(510, 290),
+                new Vector2(3.8, 3.8), new Vector2(1, 1), new Rectangle(0, 0, 1920, 1040),
+                new[] { new Tech.NETCommon.Displays.DisplayDevice("PhysicalDisplayDevice_0", Harness.MonitorInstanceId, false, new MonitorInfo(Harness.MonitorInstanceId, "MON_SIM0001", false, MonitorRotation.Identity, null)) },
+                MonitorRotation.Identity)
+        });
+
+        public IScreenAndDisplayConfiguration Current => Configuration;
         public event EventHandler<ScreenAndDisplayConfigurationEventArgs> DisplaySettingsChanged;
         public void Dispose() { }
 

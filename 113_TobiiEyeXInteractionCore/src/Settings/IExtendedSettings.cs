@@ -1,9 +1,9 @@
-using Tobii.EyeX.Interaction.Core.Settings.Emulation;
-using Tobii.EyeX.Interaction.Core.Settings.EventRecorder;
+using Tobii.EyeX.Interaction.Foundation.Settings.Emulation;
+using Tobii.EyeX.Interaction.Foundation.Settings.EventRecorder;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.EyeX.Interaction.Core.Settings
+namespace Tobii.EyeX.Interaction.Foundation.Settings
 {
     /// <summary>
     /// User settings extended with emulation and event recording sections.

@@ -3,7 +3,7 @@ using Tobii.Interaction.Framework;
 using Tobii.EyeX.Interaction.Settings.Framework;
 using Tobii.Tech.NETCommon.TrackingDevice.API.FaceId;
 
-namespace Tobii.EyeX.Interaction.Core.Settings.Emulation
+namespace Tobii.EyeX.Interaction.Foundation.Settings.Emulation
 {
     /// <summary>
     /// Every property reads and writes a stored string, and null means the real device value is

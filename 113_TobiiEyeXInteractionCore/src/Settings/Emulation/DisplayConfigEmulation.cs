@@ -1,7 +1,7 @@
 using System;
 using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.EyeX.Interaction.Core.Settings.Emulation
+namespace Tobii.EyeX.Interaction.Foundation.Settings.Emulation
 {
     /// <summary>
     /// An empty or unparseable stored value gives null, which means the real display setup is

@@ -1,6 +1,6 @@
 using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.EyeX.Interaction.Core.Settings.Emulation
+namespace Tobii.EyeX.Interaction.Foundation.Settings.Emulation
 {
     /// <summary>
     /// Groups every emulation area under one object, each reading from the same settings root.

@@ -2,7 +2,7 @@ using System;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.EyeX.Interaction.Core.Settings.Emulation
+namespace Tobii.EyeX.Interaction.Foundation.Settings.Emulation
 {
     public class EnvironmentEmulationSettings : SettingsBase
     {

@@ -1,6 +1,6 @@
 using Tobii.EyeX.Interaction.Settings.Framework;
 
-namespace Tobii.EyeX.Interaction.Core.Settings.Emulation
+namespace Tobii.EyeX.Interaction.Foundation.Settings.Emulation
 {
     /// <summary>
     /// A stored "True" or "False" forces the license answer for all features, and null leaves real
