@@ -61,6 +61,8 @@ namespace Tobii.EyeX.Interaction.Settings.IpcContract
         /// <summary>
         /// Halts the screen time updates
         /// </summary>
-        HaltUpdates
+        HaltUpdates,
+        Start = RunUpdates,
+        Stop = HaltUpdates
     }
 }

@@ -29,5 +29,13 @@ namespace Tobii.EyeX.Interaction.Settings.IpcContract
         /// State content type is InteractionScreentimeDistanceToScreen
         /// </remarks>
          public const string ScreenTimeDistanceToScreenUpdate = "signal.screentime.update.distancetoscreen";
+
+        /// <summary>
+        /// State path for state containing movement update
+        /// </summary>
+        /// <remarks>
+        /// State content type is InteractionScreentimeMovement
+        /// </remarks>
+        public const string ScreenTimeMovementUpdate = "signal.screentime.update.movement";
     }
 }

@@ -27,6 +27,8 @@ namespace Tobii.EyeX.Interaction.Settings.IpcContract
         /// Unregisters the calling client to receive notifications about settings changes.
         /// </summary>
         UnregisterClient,
+        Register = RegisterClient,
+        Unregister = UnregisterClient,
     }
 
     /// <summary>

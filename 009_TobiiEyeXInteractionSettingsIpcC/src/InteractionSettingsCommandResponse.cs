@@ -27,7 +27,10 @@ namespace Tobii.EyeX.Interaction.Settings.IpcContract
         /// <remarks>
         /// This is used only in the ECM on shutdown.
         /// </remarks>
-        Timeout
+        Timeout,
+        InvalidParameters,
+        UnsupportedCommand = NotSupported,
+        FailedToExecuteCommand = Error
     }
 
     /// <summary>

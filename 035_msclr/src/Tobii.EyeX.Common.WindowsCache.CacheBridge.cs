@@ -114,31 +114,23 @@ public class WindowDataWithMask : WindowData
 }; // WindowDataWithMask
 
 /// <summary>
-/// Owns one native cache and the managed delegates handed to it; nothing here frees the cache
+/// Owns one window cache and the managed delegates handed to it; nothing here frees the cache
 /// except Dispose.
 /// </summary>
-public sealed class CacheBridge: IDisposable
+public sealed partial class CacheBridge: IDisposable
 {
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate void ActiveStateChangedCallback([MarshalAs(UnmanagedType.U1)] bool state);
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate uint[] EnumerateWindowsCallback();
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    private unsafe delegate EnumeratedWindowsContainer* EnumerateWindowsConverted(EnumeratedWindowsContainer* result);
-    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate string GetWindowClassNameCallback(uint handle);
-    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    private unsafe delegate @std.bj* GetWindowClassNameConverted(@std.bj* result, UInt64 handle);
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate IntPtr GetWindowFromPointCallback(int x, int y);
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate void GetWindowInfoCallback(IntPtr hwnd, out ScreenRect winRect, out int exStyle);
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    private unsafe delegate WindowInfo* GetWindowInfoCallbackConverted(WindowInfo* result, IntPtr hwnd);
-    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate void GetWindowRectangleCallback(IntPtr hwnd, out ScreenRect winRect);
-    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    private unsafe delegate bk* GetWindowRectangleConverted(bk* result, IntPtr hwnd);
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate void LoggingCallback(uint logType, string message);
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
@@ -153,57 +145,43 @@ public sealed class CacheBridge: IDisposable
     public delegate void WindowRemovedCallback(IntPtr hwnd);
 
     /// <summary>
-    /// Native pointer owned by this instance; zero after release, and the native calls below pass
-    /// it through unchecked.
+    /// Cache owned by this instance; null after release, and the calls below pass through to it
+    /// unchecked.
     /// </summary>
-    private unsafe Cache *_windowsCache;
+    private WindowsCache _windowsCache;
 
     private ActiveStateChangedCallback _activeSamplingStateChangedCallback;
     private PointCacheUpdatedCallback  _cacheUpdatedCallback;
     private WindowRemovedCallback      _windowRemovedCallback;
     private GetWindowFromPointCallback _getWindowFromPoint;
     private GetWindowInfoCallback _getWindowInfoCallback;
-    /// <summary>
-    /// Converted delegates are kept in fields so the garbage collector does not reclaim them while
-    /// native code may still call through them.
-    /// </summary>
-    private GetWindowInfoCallbackConverted _getWindowManagedDelegate;
     private GetWindowClassNameCallback _getWindowClassName;
-    private GetWindowClassNameConverted _getWindowClassNameDelegate;
     private GetWindowRectangleCallback _getWindowRectangleCallback;
-    private GetWindowRectangleConverted _getWindowRectangleRectangleDelegate;
     
     private LoggingCallback _loggingCallback;
     private LoggingCallbackConverted _loggingCallbackDelegate;
     private LoggingCallbackWideConverted _loggingCallbackWideDelegate;
     private EnumerateWindowsCallback _enumerateWindowsCallback;
-    private EnumerateWindowsConverted _enumerateWindowsDelegate;
     private OnEventProcessedCallback _eventProcessedCallback;
 
     /// <summary>
-    /// The native cache is torn down before any delegate is dropped, so native code cannot call
+    /// The cache is torn down before any delegate is dropped, so its sampling cannot call
     /// back into a delegate that is already gone.
     /// </summary>
     private unsafe void ReleaseResources()
     {
-        Cache *cache;
+        WindowsCache cache;
         {
             cache = _windowsCache;
-            // Makes release idempotent: a second call finds the pointer zeroed and skips the
-            // native teardown.
-            if (((cache) != default(Cache*)))
+            // Makes release idempotent: a second call finds the field cleared and skips the
+            // teardown.
+            if (((cache) != null))
             {
-                cache = _windowsCache;
-                // Native shutdown runs before the memory is freed; reversing the two would leave
-                // shutdown working on freed memory.
-                Module1.atf(cache);
-                Module1.delete((void*)cache, 8);
-                // Zeroing the pointer here is what stops a repeated Dispose from freeing the same
-                // block twice.
-                _windowsCache = (Cache*)0;
+                cache.Dispose();
+                _windowsCache = null;
             }
         }
-        // Dropping the delegate references lets the collector reclaim them once the native side no
+        // Dropping the delegate references lets the collector reclaim them once the cache no
         // longer holds them.
         if (((_loggingCallbackWideDelegate) != ((LoggingCallbackWideConverted)null)))
         {
@@ -217,10 +195,6 @@ public sealed class CacheBridge: IDisposable
         {
             _loggingCallback = (LoggingCallback)null;
         }
-        if (((_enumerateWindowsDelegate) != ((EnumerateWindowsConverted)null)))
-        {
-            _enumerateWindowsDelegate = (EnumerateWindowsConverted)null;
-        }
         if (((_enumerateWindowsCallback) != ((EnumerateWindowsCallback)null)))
         {
             _enumerateWindowsCallback = (EnumerateWindowsCallback)null;
@@ -229,25 +203,13 @@ public sealed class CacheBridge: IDisposable
         {
             _eventProcessedCallback = (OnEventProcessedCallback)null;
         }
-        if (((_getWindowRectangleRectangleDelegate) != ((GetWindowRectangleConverted)null)))
-        {
-            _getWindowRectangleRectangleDelegate = (GetWindowRectangleConverted)null;
-        }
         if (((_getWindowRectangleCallback) != ((GetWindowRectangleCallback)null)))
         {
             _getWindowRectangleCallback = (GetWindowRectangleCallback)null;
         }
-        if (((_getWindowClassNameDelegate) != ((GetWindowClassNameConverted)null)))
-        {
-            _getWindowClassNameDelegate = (GetWindowClassNameConverted)null;
-        }
         if (((_getWindowClassName) != ((GetWindowClassNameCallback)null)))
         {
             _getWindowClassName = (GetWindowClassNameCallback)null;
-        }
-        if (((_getWindowManagedDelegate) != ((GetWindowInfoCallbackConverted)null)))
-        {
-            _getWindowManagedDelegate = (GetWindowInfoCallbackConverted)null;
         }
         if (((_getWindowInfoCallback) != ((GetWindowInfoCallback)null)))
         {
@@ -268,12 +230,12 @@ public sealed class CacheBridge: IDisposable
     }
 
     /// <summary>
-    /// Forwards one window event and its handle to the native cache.
+    /// Forwards one window event and its handle to the cache.
     /// </summary>
     public unsafe void PushWindowsEvent(uint windowsEvent, IntPtr hwnd)
     {
-        Module1.ate(_windowsCache, windowsEvent, (HWND__*)hwnd.ToPointer());
-        // Keeps this object, and with it the cache and callbacks, alive until the native call has
+        _windowsCache.PushWindowsEvent(windowsEvent, hwnd);
+        // Keeps this object, and with it the cache and callbacks, alive until the call has
         // returned.
         GC.KeepAlive((object)this);
     }
@@ -285,7 +247,7 @@ public sealed class CacheBridge: IDisposable
     public unsafe bool IsRunning()
     {
         {
-            bool @return = Module1.atb(_windowsCache);
+            bool @return = _windowsCache.IsRunning;
             GC.KeepAlive((object)this);
             return @return;
         }
@@ -295,7 +257,7 @@ public sealed class CacheBridge: IDisposable
     public unsafe bool GetActiveSamplingState()
     {
         {
-            bool @return = Module1.asu(_windowsCache);
+            bool @return = _windowsCache.ActiveSampling;
             GC.KeepAlive((object)this);
             return @return;
         }
@@ -305,7 +267,7 @@ public sealed class CacheBridge: IDisposable
     public unsafe bool Invalidated()
     {
         {
-            bool @return = Module1.ast(_windowsCache);
+            bool @return = _windowsCache.Invalidated;
             GC.KeepAlive((object)this);
             return @return;
         }

@@ -37,7 +37,7 @@ namespace Tobii.EyeX.Mediation
 
     public class FixationDataBehaviorConverter : BehaviorConverterBase
     {
-        public override BehaviorType ConverterFor => BehaviorType.FixationDataBehavior;
+        public override BehaviorType ConverterFor => BehaviorType.FixationData;
 
         public override void ToPixelSpace(IBehavior behavior)
         {
@@ -56,7 +56,7 @@ namespace Tobii.EyeX.Mediation
 
     public class InternalZoomableBehaviorConverter : BehaviorConverterBase
     {
-        public override BehaviorType ConverterFor => BehaviorType.InternalZoomableBehavior;
+        public override BehaviorType ConverterFor => BehaviorType.Internal_Zoomable;
 
         public override void ToPixelSpace(IBehavior behavior)
         {
@@ -82,7 +82,7 @@ namespace Tobii.EyeX.Mediation
 
     public class PannableBehaviorConverter : BehaviorConverterBase
     {
-        public override BehaviorType ConverterFor => BehaviorType.PannableBehavior;
+        public override BehaviorType ConverterFor => BehaviorType.Pannable;
 
         /// <summary>
         /// Pan steps and velocities are relative amounts, so they use ToPixelUnit rather than
@@ -101,7 +101,7 @@ namespace Tobii.EyeX.Mediation
 
             switch (eventType)
             {
-                case PannableEventType.Start:
+                case PannableEventType.PanStep:
                     {
                         // A missing value leaves the default 0, which is then converted and
                         // written back.
@@ -114,8 +114,8 @@ namespace Tobii.EyeX.Mediation
                         data.SetValue("PanStepY", convertedPoint.Y);
                         break;
                     }
-                // Event types other than Start and Update are not converted.
-                case PannableEventType.Update:
+                // Event types other than PanStep and PanVelocity are not converted.
+                case PannableEventType.PanVelocity:
                     {
                         data.TryGetValueLean<double>("PanVelocityX", out var panVelocityX);
                         data.TryGetValueLean<double>("PanVelocityY", out var panVelocityY);
@@ -138,24 +138,24 @@ namespace Tobii.EyeX.Mediation
 
     public class EnterLeaveBehaviorConverter : BehaviorConverterBase
     {
-        public override BehaviorType ConverterFor => BehaviorType.WidgetEnterLeaveBehavior;
+        public override BehaviorType ConverterFor => BehaviorType.GazeAware;
 
         // No conversions needed
     }
     public class EyePositionDataBehaviorConverter : BehaviorConverterBase
     {
-        public override BehaviorType ConverterFor => BehaviorType.EyePositionDataBehavior;
+        public override BehaviorType ConverterFor => BehaviorType.EyePositionData;
         // No conversions needed
     }
 
     public class GazeDataDiagnosticsBehaviorConverter : BehaviorConverterBase
     {
-        public override BehaviorType ConverterFor => BehaviorType.InternalGazeDataDiagnosticsBehavior;
+        public override BehaviorType ConverterFor => BehaviorType.Internal_GazeDataDiagnostics;
     }
 
     public class InternalRawGazeDataBehaviorConverter : BehaviorConverterBase
     {
-        public override BehaviorType ConverterFor => BehaviorType.InternalRawGazeData;
+        public override BehaviorType ConverterFor => BehaviorType.Internal_RawGazeData;
     }
 
 }

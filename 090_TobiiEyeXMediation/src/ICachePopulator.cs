@@ -5,7 +5,7 @@ namespace Tobii.EyeX.Mediation
 {
     internal interface IShotgunPattern
     {
-        System.Collections.Generic.IEnumerable<Common.Interop.Win32Point> GetPattern(Common.Mathematics.Rectangle rect);
+        System.Collections.Generic.IEnumerable<Tobii.Tech.NETCommon.Interop.Win32Point> GetPattern(Tobii.Tech.NETCommon.Mathematics.Rectangle rect);
     }
     /// <summary>
     /// Lets callers ask for a cache refresh without rebuilding on every request, and tells them

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Tobii.EyeX.Common.Contexts;
 using Tobii.EyeX.Common.Windows;
 
 namespace Tobii.EyeX.Mediation

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Tobii.EyeX.Common.Contexts;
 using Tobii.EyeX.Common.Interop;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Windows;

@@ -13,6 +13,7 @@ using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.Experience.Logging.Abstractions;
+using Tobii.Interaction.Framework;
 
 namespace Tobii.EyeX.Mediation
 {

@@ -96,7 +96,7 @@ namespace Tobii.EyeX.Mediation
                     var virtualWindowId = _windowManager.VirtualWindowIdToShotgunId(interactor.Id);
                     if (interactor.IsDeleted) { _windowManager.RemoveVirtualWindow(virtualWindowId); continue; }
 
-                    var zLinkBehavior = interactor.Behaviors.FirstOrDefault(behavior => behavior.BehaviorType == BehaviorType.ZLink);
+                    var zLinkBehavior = interactor.Behaviors.FirstOrDefault(behavior => behavior.BehaviorType == BehaviorType.VirtualWindow);
                     if (interactor.Bounds.BoundsType == BoundsType.Rectangular && zLinkBehavior != null)
                     {
                         var vwBounds = interactor.Bounds.ToRectangleNoTypeCheck();

@@ -103,6 +103,29 @@ namespace Tobii.EyeX.Common
         /// <summary>
         ///     Noof node activation send to agent.
         /// </summary>
-        NodeActivation
+        NodeActivation,
+
+        // Counters the engine's world manager (041), gaze-processing nodes (036), brokering (121) and
+        // program (068) count.
+        HandleQueryInteractorSnapshotSentCounter,
+        HandleQueryForwadedCounter,
+        HandleSnapshotDroppedNoOverlapCounter,
+        DataReceived,
+        ET2STATUS,
+        EnterLeaveNodeInputDataCount,
+        GazeAwareNode,
+        InteractionModeAggregatorInput,
+        InteractorSnapshotsReceived,
+        InteractorsInInteractorSetItemUpdated,
+        InternalEventReceived,
+        JsonMessagesDeserialized,
+        JsonMessagesSerialized,
+        MessageDeserializers,
+        MessageSerializers,
+        MessagesMarshaled,
+        MessagesReceivedInput,
+        MessagesUnmarshaled,
+        NodeWantsDataProcessed,
+        TimestampedEyeInfoDataReceived
     }
 }

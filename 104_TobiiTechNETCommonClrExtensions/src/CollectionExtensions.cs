@@ -17,6 +17,29 @@ namespace Tobii.Tech.NETCommon.ClrExtensions {
         }
 
         /// <summary>
+        ///     The value under the key; a missing one is created by the factory and added first.
+        /// </summary>
+        public static TValue GetValue<TKey, TValue>(this IDictionary<TKey, TValue> self, TKey key, Func<TValue> createValue) {
+            if (!self.TryGetValue(key, out var value)) {
+                value = createValue();
+                self.Add(key, value);
+            }
+            return value;
+        }
+
+        /// <summary>
+        ///     Reads and removes the entry in one call; false, leaving the dictionary as it was, when
+        ///     the key is not there.
+        /// </summary>
+        public static bool TryConsumeValue<TKey, TValue>(this IDictionary<TKey, TValue> self, TKey key, out TValue value) {
+            if (!self.TryGetValue(key, out value)) {
+                return false;
+            }
+            self.Remove(key);
+            return true;
+        }
+
+        /// <summary>
         ///     Removes the key; false when it was not there.
         /// </summary>
         public static bool Remove<TKey, TValue>(this ConcurrentDictionary<TKey, TValue> self, TKey key) {

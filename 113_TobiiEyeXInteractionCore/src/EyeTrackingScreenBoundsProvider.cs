@@ -25,7 +25,7 @@ namespace Tobii.EyeX.Interaction.Core
         public EyeTrackingScreenBoundsProvider(IContext context) : base(context)
         {
             var bounds = Screen.PrimaryScreen.Bounds;
-            ScreenBounds = new Tobii.Common.Mathematics.Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height).ToOldRectangle();
+            ScreenBounds = new Tobii.Tech.NETCommon.Mathematics.Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height).ToOldRectangle();
 
             RegisterForStates("eyeTracking.screenBounds");
         }
@@ -52,7 +52,7 @@ namespace Tobii.EyeX.Interaction.Core
             if (notification.StatePath == "eyeTracking.screenBounds")
             {
                 // A missing value falls back to the default rectangle.
-                ScreenBounds = notification.GetStateValueOrDefault<Tobii.Common.Mathematics.Rectangle>("eyeTracking.screenBounds").ToOldRectangle();
+                ScreenBounds = notification.GetStateValueOrDefault<Tobii.Tech.NETCommon.Mathematics.Rectangle>("eyeTracking.screenBounds").ToOldRectangle();
             }
         }
     }

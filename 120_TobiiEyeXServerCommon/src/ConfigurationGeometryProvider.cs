@@ -22,7 +22,7 @@ namespace Tobii.EyeX.Server.Common
             _configurationProvider = configurationProvider;
         }
 
-        public bool TryGetGeometry(out Rectangle screenBounds, out Tobii.EyeX.Common.Mathematics.Size displaySize)
+        public bool TryGetGeometry(out Rectangle screenBounds, out Tobii.Tech.NETCommon.Mathematics.Size displaySize)
         {
             // An active host that can supply geometry itself takes precedence over the stored
             // configuration.
@@ -38,17 +38,17 @@ namespace Tobii.EyeX.Server.Common
             if (defaultEyeTrackerUrl == null)
             {
                 screenBounds = Rectangle.Empty;
-                displaySize = Tobii.EyeX.Common.Mathematics.Size.Empty;
+                displaySize = Tobii.Tech.NETCommon.Mathematics.Size.Empty;
                 return true;
             }
 
             screenBounds = _configurationProvider.GetScreenBoundsPixels(defaultEyeTrackerUrl);
             var displayArea = _configurationProvider.GetDisplayArea(defaultEyeTrackerUrl);
-            displaySize = displayArea != null ? displayArea.GetSize() : Tobii.EyeX.Common.Mathematics.Size.Empty;
+            displaySize = displayArea != null ? displayArea.GetSize() : Tobii.Tech.NETCommon.Mathematics.Size.Empty;
 
             // Success requires a known display size; screen bounds alone do not count, so a
             // missing display area returns false even when bounds were read.
-            return (displaySize != Tobii.EyeX.Common.Mathematics.Size.Empty);
+            return (displaySize != Tobii.Tech.NETCommon.Mathematics.Size.Empty);
         }
     }
 }

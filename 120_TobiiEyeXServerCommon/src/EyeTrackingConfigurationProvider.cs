@@ -227,60 +227,58 @@ namespace Tobii.EyeX.Server.Common
 		}
 
 		/// <summary>
-		/// Several startup states collapse to Initializing, and both StartingServicesNotRunning and
-		/// FoundNoDrivers collapse to ServiceNotRunning. Any host state not listed maps to Unknown.
+		/// Idle and Initializing collapse to Initializing; waiting for the device or the
+		/// connection, and a strobe or firmware upgrade, make the device unavailable. Any host
+		/// state not listed maps to UnknownError.
 		/// </summary>
 		private static EyeTrackingDeviceStatus ToEyeTrackingStatus(Tobii.EyeX.EyeTracking.EyeTrackingHostState state)
 		{
 			switch (state)
 			{
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.Uninitialized:
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.Created:
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.StartingEyeTrackingDriver:
+				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.Idle:
+				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.Initializing:
 					return EyeTrackingDeviceStatus.Initializing;
 				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.Tracking:
 					return EyeTrackingDeviceStatus.Tracking;
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.EyesNotFound:
-					return EyeTrackingDeviceStatus.EyesNotFound;
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.TrackingCalibratingUser:
-					return EyeTrackingDeviceStatus.TrackingCalibratingUser;
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.PresenceNotFound:
-					return EyeTrackingDeviceStatus.PresenceNotFound;
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.TrackingPresence:
-					return EyeTrackingDeviceStatus.TrackingPresence;
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.TrackingCalibratingDevice:
-					return EyeTrackingDeviceStatus.TrackingCalibratingDevice;
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.DeviceNotAvailable:
-					return EyeTrackingDeviceStatus.DeviceNotAvailable;
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.StartingServicesNotRunning:
-				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.FoundNoDrivers:
-					return EyeTrackingDeviceStatus.ServiceNotRunning;
+				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.WaitingForValidConfiguration:
+					return EyeTrackingDeviceStatus.InvalidConfiguration;
+				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.WaitingForDevice:
+					return EyeTrackingDeviceStatus.DeviceNotConnected;
+				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.WaitingForEyeTrackingToBecomeEnabled:
+					return EyeTrackingDeviceStatus.TrackingPaused;
+				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.Configuring:
+					return EyeTrackingDeviceStatus.Configuring;
+				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.ConnectionError:
+				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.WaitingForConnection:
+					return EyeTrackingDeviceStatus.ConnectionError;
+				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.Strobe:
+				case Tobii.EyeX.EyeTracking.EyeTrackingHostState.FirmwareUpgrade:
+					return EyeTrackingDeviceStatus.TrackingUnavailable;
 				default:
-					return EyeTrackingDeviceStatus.Unknown;
+					return EyeTrackingDeviceStatus.UnknownError;
 			}
 		}
 
 		/// <summary>
-		/// CalibratingUser and ConfiguringDevice both map to Configuring.
-		/// DeviceConfigurationRequired and SettingUpDeviceFirmware map to ConfiguringDevice.
+		/// An incomplete monitor setup counts as an invalid one, and a missing calibration or user
+		/// profile as an invalid calibration. Any other status maps to UnknownError.
 		/// </summary>
 		private static EyeTrackingConfigurationStatus ToEyeTrackingConfigurationStatus(ConfigurationStatus status)
 		{
 			switch (status)
 			{
-				case ConfigurationStatus.CalibrationRequired:
-					return EyeTrackingConfigurationStatus.CalibrationRequired;
-				case ConfigurationStatus.CalibratingUser:
-				case ConfigurationStatus.ConfiguringDevice:
-					return EyeTrackingConfigurationStatus.Configuring;
-				case ConfigurationStatus.DeviceConfigurationRequired:
-				case ConfigurationStatus.SettingUpDeviceFirmware:
-					return EyeTrackingConfigurationStatus.ConfiguringDevice;
-				case ConfigurationStatus.NotApplicable:
-					return EyeTrackingConfigurationStatus.NotApplicable;
-				case ConfigurationStatus.Unknown:
+				case ConfigurationStatus.ConfigurationValid:
+					return EyeTrackingConfigurationStatus.Valid;
+				case ConfigurationStatus.InvalidMonitorConfiguration:
+				case ConfigurationStatus.IncompleteMonitorConfiguration:
+					return EyeTrackingConfigurationStatus.InvalidMonitorConfiguration;
+				case ConfigurationStatus.NoCalibration:
+				case ConfigurationStatus.IncompleteUserProfile:
+					return EyeTrackingConfigurationStatus.InvalidCalibration;
+				case ConfigurationStatus.TrackedMonitorNotAvailableForBuiltInTracker:
+					return EyeTrackingConfigurationStatus.TrackedMonitorNotAvailableForBuiltInTracker;
 				default:
-					return EyeTrackingConfigurationStatus.Unknown;
+					return EyeTrackingConfigurationStatus.UnknownError;
 			}
 		}
 

@@ -4,7 +4,6 @@ using System.Reactive.Disposables;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Common.Events;
-using Tobii.EyeX.Common.FrameInfo;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.EyeTracking;

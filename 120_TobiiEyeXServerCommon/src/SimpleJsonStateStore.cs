@@ -226,8 +226,10 @@ namespace Tobii.EyeX.Server.Common
         /// </summary>
         private void AddToStore(IPropertyBag propertyBag, Action<StateBag> adder)
         {
-            ((MutablePropertyBag)propertyBag.CreateDeepCopy()).ForEach((path, bag) =>
+            ((MutablePropertyBag)propertyBag.CreateDeepCopy()).ForEach(property =>
             {
+                var path = property.Key;
+                var bag = property.Value;
                 var failed = false;
 
                 var stateBag = StateBag.CreateForValue(path, bag);

@@ -13,10 +13,10 @@ namespace Tobii.EyeX.Server.Common
             switch (trackedEyes)
             {
                 case Config.TrackedEyes.Left:
-                    return Framework.TrackedEyes.Left;
+                    return Framework.TrackedEyes.OnlyLeftEye;
 
                 case Config.TrackedEyes.Right:
-                    return Framework.TrackedEyes.Right;
+                    return Framework.TrackedEyes.OnlyRightEye;
 
                 case Config.TrackedEyes.Both:
                     return Framework.TrackedEyes.Both;
@@ -32,10 +32,10 @@ namespace Tobii.EyeX.Server.Common
         {
             switch (trackedEyes)
             {
-                case Framework.TrackedEyes.Left:
+                case Framework.TrackedEyes.OnlyLeftEye:
                     return Config.TrackedEyes.Left;
 
-                case Framework.TrackedEyes.Right:
+                case Framework.TrackedEyes.OnlyRightEye:
                     return Config.TrackedEyes.Right;
 
                 case Framework.TrackedEyes.Both:

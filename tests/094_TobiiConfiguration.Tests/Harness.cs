@@ -42,6 +42,9 @@ namespace Tobii.Configuration.Tests
         public Harness()
         {
             Environment.SetEnvironmentVariable("TETCONFIG_DIR", _store);
+            // The simulated tracker keeps an applied calibration for the whole process: each test
+            // starts with a tracker that has none, like its fresh store.
+            typeof(SimulatedEyeTracker).GetField("Calibration", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             DevicesAndStreams = new StreamEngineApi(new NoLicence(), new DefaultTimerFactory(), new UserNameProvider(), _wrapperFactory, false);
             DeviceAccessor = new TemporaryDeviceAccessor(DevicesAndStreams);
             // The tracking device library's command interface manager, registered as the program does.

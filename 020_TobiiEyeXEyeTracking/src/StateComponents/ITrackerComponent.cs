@@ -15,7 +15,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
         Uri Uri { get; }
 
-        AvailabilityStatus Availability { get; set; }
+        AvailabilityStatus Availability { get; }
 
         bool IsResolved { get; }
 
@@ -24,8 +24,6 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         IEnumerable<string> ValidationErrors { get; }
 
         bool IsPluggedIn { get; }
-
-        bool IsBuiltIn { get; }
 
         bool HasWritableDisplayArea { get; }
 
@@ -45,14 +43,6 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
         bool HasHeadPose { get; }
 
-        bool HasLowFreqHeadPosition { get; }
-
-        bool HasLowFreqHeadRotation { get; }
-
-        bool HasMultipleFaces { get; }
-
-        bool HasFaceId { get; }
-
         ITrackerScreenComponent PrimaryTrackerScreenComponent { get; }
 
         event Action PrimaryTrackingSpaceChanged;
@@ -66,8 +56,6 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         event Action<ConfigurationStatus, ConfigurationStatus> GazeTrackingValidationStatusChanged;
 
         MonitorRotation GetRotation();
-
-        void UnResolve();
 
         string GetFirstResolveError();
 

@@ -1,5 +1,4 @@
 using System;
-using Tobii.EyeX.Config;
 using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.EyeTracking.StateComponents
@@ -9,20 +8,10 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
     /// </summary>
     public interface ITrackerScreenComponent
     {
-        int TrackerId { get; }
-
-        int ScreenId { get; }
-
         ScreenInformation ScreenInformation { get; }
 
         Parallelogram3 ScreenPlane { get; }
 
         IObservable<Parallelogram3> ScreenPlaneUpdatedObservable { get; }
-
-        ConfigurationStatus ResolveScreenDependencies();
-
-        bool SetIsActive();
-
-        bool SetIsInactive();
     }
 }

@@ -154,7 +154,7 @@ namespace Tobii.EyeX.Interaction.Foundation
             const int errorMarginSizeInDip = 40;
             activationWindowWithErrorMargins.Inflate(errorMarginSizeInDip, errorMarginSizeInDip);
 
-            Tobii.Common.Mathematics.Vector2 gazePoint = _gazeManager.LastLightlyFiltered.ToVector2();
+            Tobii.Tech.NETCommon.Mathematics.Vector2 gazePoint = _gazeManager.LastLightlyFiltered.ToVector2();
 
             if (!activationWindowWithErrorMargins.Contains(gazePoint))
             {

@@ -5,7 +5,7 @@ using Tobii.EyeX.Interaction.Settings.Framework;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.Input;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine;
-using Tobii.EyeX.ConfigLauncher.ConfigurationContract;
+using Tobii.Interaction.Framework;
 
 namespace Tobii.EyeX.Interaction.Foundation
 {
@@ -104,7 +104,7 @@ namespace Tobii.EyeX.Interaction.Foundation
             try
             {
                 this.LogInfo("Launching guest calibration triggered by shortcut");
-                await _configurationFlowLauncher.LaunchConfigurationFlow(FlowType.GuestCalibration);
+                await _configurationFlowLauncher.LaunchConfigurationFlow(ConfigurationTool.GuestCalibration);
             }
             finally
             {

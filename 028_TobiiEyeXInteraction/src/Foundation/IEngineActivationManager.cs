@@ -8,6 +8,7 @@ using Tobii.Tech.NETCommon.Displays;
 using Tobii.Tech.NETCommon.Input;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine.Analysis.InputTokens;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 namespace Tobii.EyeX.Interaction.Foundation
 {

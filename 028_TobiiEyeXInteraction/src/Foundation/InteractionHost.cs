@@ -1,5 +1,5 @@
 using System;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Client;
 
 namespace Tobii.EyeX.Interaction.Foundation

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Snooze;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.ClrExtensions;

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Caliburn.Micro;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;

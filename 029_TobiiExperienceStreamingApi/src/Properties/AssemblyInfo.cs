@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
 
 // The interaction app builds the feature API with its own services (CoreInstaller).
-[assembly: InternalsVisibleTo("Tobii.EyeX.Interaction")]
+[assembly: InternalsVisibleTo("Tobii.EyeX.Interaction.Core")]
 [assembly: InternalsVisibleTo("029_TobiiExperienceStreamingApi.Tests")]

@@ -12,6 +12,7 @@ using Tobii.Interaction.Framework;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Size = Tobii.Tech.NETCommon.Mathematics.Size;
+using DisposableBase = Tobii.Tech.NETCommon.ClrExtensions.DisposableBase;
 
 namespace Tobii.EyeX.Diagnostics.Application
 {
@@ -195,7 +196,7 @@ namespace Tobii.EyeX.Diagnostics.Application
 
         private void RaiseWorldModelUpdatedEvent()
         {
-            WorldModelUpdated.Raise(this);
+            WorldModelUpdated.Raise(this, EventArgs.Empty);
         }
 
         private void RaiseQueryEvent(QueryInfo queryInfo)

@@ -239,18 +239,18 @@ namespace Tobii.EyeX.Diagnostics.Application
             }
         }
 
-        public static bool GetWindowRectangle(IntPtr hwnd, out Common.Mathematics.Rectangle rectangle)
+        public static bool GetWindowRectangle(IntPtr hwnd, out Tobii.Tech.NETCommon.Mathematics.Rectangle rectangle)
         {
             var windowInfo = new NativeRect();
             if (GetWindowRect(hwnd, out windowInfo))
             {
                 // RECT holds edges, so size is right minus left and bottom minus top. For example,
                 // 100,50,900,650 gives 800x600 at 100,50.
-                rectangle = new Common.Mathematics.Rectangle(windowInfo.Left, windowInfo.Top, windowInfo.Right - windowInfo.Left, windowInfo.Bottom - windowInfo.Top);
+                rectangle = new Tobii.Tech.NETCommon.Mathematics.Rectangle(windowInfo.Left, windowInfo.Top, windowInfo.Right - windowInfo.Left, windowInfo.Bottom - windowInfo.Top);
                 return true;
             }
 
-            rectangle = Common.Mathematics.Rectangle.Empty;
+            rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle.Empty;
             return false;
         }
 

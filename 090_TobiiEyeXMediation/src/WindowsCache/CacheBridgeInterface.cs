@@ -255,10 +255,10 @@ namespace Tobii.EyeX.Mediation.WindowsCache
             {
                 hwnd = win.Handle,
                 z = win.RelativeZ,
-                winRect = new Rectangle(win.WinRect.Left, win.WinRect.Top, win.WinRect.Right, win.WinRect.Bottom),
+                winRect = new Rectangle(win.WinRect.Left, win.WinRect.Top, win.WinRect.Right - win.WinRect.Left, win.WinRect.Bottom - win.WinRect.Top),
                 maskCols = win.Cols,
                 maskRows = win.Rows,
-                maskRect = new Rectangle(win.MaskRect.Left, win.MaskRect.Top, win.MaskRect.Right, win.MaskRect.Bottom),
+                maskRect = new Rectangle(win.MaskRect.Left, win.MaskRect.Top, win.MaskRect.Right - win.MaskRect.Left, win.MaskRect.Bottom - win.MaskRect.Top),
                 _points = (byte[])win.MaskPoints.Clone()
             };
         }

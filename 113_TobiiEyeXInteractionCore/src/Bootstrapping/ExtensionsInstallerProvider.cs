@@ -7,7 +7,7 @@ namespace Tobii.EyeX.Interaction.Core.Bootstrapping
 
   using Castle.MicroKernel.Registration;
 
-  using Tobii.Common.Logging;
+  using Tobii.Tech.NETCommon.Logging;
 
   /// <summary>
   /// Provides a installer by loading it from the extensions DLL.

@@ -1,5 +1,5 @@
 using System;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Interaction.Core.EngineStates;
 using Tobii.EyeX.Interaction.Core.Settings;
 using Tobii.EyeX.Interaction.Settings.Configuration;

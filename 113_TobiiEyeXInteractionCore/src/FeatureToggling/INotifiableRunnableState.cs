@@ -1,4 +1,4 @@
-using System;
+using Microsoft.VisualStudio.Threading;
 
 namespace Tobii.EyeX.Interaction.Core.FeatureToggling
 {
@@ -8,6 +8,6 @@ namespace Tobii.EyeX.Interaction.Core.FeatureToggling
     public interface INotifiableRunnableState
     {
         bool Enabled { get; }
-        event EventHandler EnabledChanged;
+        event AsyncEventHandler EnabledChanged;
     }
 }

@@ -5,7 +5,7 @@ using Tobii.Interaction;
 using Tobii.Tech.NETCommon.Mathematics;
 using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
-namespace Tobii.EyeX.Interaction.Core.Interactors
+namespace Tobii.EyeX.Interaction.Foundation.Interactors
 { 
     /// <summary>
     /// Occluding rectangle for a window. Its own Id is a throwaway counter value; grouping is by
@@ -50,7 +50,7 @@ namespace Tobii.EyeX.Interaction.Core.Interactors
         /// <summary>
         /// Reports OccluderBounds, not ClipBounds.
         /// </summary>
-        public override Tobii.Interaction.Rectangle GetBounds() {
+        public override Tobii.Tech.NETCommon.Mathematics.Rectangle GetBounds() {
             return OccluderBounds.ToEyeXRect();
         }
 

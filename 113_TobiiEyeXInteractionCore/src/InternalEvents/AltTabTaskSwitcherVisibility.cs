@@ -1,4 +1,4 @@
-namespace Tobii.EyeX.Interaction.Core.InternalEvents
+namespace Tobii.EyeX.Interaction.Foundation.InternalEvents
 {
     /// <summary>
     /// Conveys whether the Task Switcher is activated or not using ALT-TAB

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 
-namespace Tobii.EyeX.Interaction.Core.InternalEvents
+namespace Tobii.EyeX.Interaction.Foundation.InternalEvents
 {
     public class EventPublisher : IEventPublisher
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Tobii.EyeX.Interaction.Core.InternalEvents
+namespace Tobii.EyeX.Interaction.Foundation.InternalEvents
 {
     /// <summary>
     /// In-process event bus: publish an event and observe all events of a type.

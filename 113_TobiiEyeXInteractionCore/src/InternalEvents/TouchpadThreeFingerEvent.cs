@@ -1,4 +1,4 @@
-namespace Tobii.EyeX.Interaction.Core.InternalEvents
+namespace Tobii.EyeX.Interaction.Foundation.InternalEvents
 {
     /// <summary>
     /// Event sent internally to indicate a change in the three finger touchpad gesture

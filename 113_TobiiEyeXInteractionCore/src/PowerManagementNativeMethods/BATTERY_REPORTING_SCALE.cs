@@ -1,4 +1,4 @@
-namespace Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods
+namespace Tobii.EyeX.Interaction.Foundation.PowerManagementNativeMethods
 {
   // struct BATTERY_REPORTING_SCALE, MSDN:
   // http://msdn.microsoft.com/en-us/library/windows/desktop/aa372677.aspx

@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Win32;
 
-namespace Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods
+namespace Tobii.EyeX.Interaction.Foundation.PowerManagementNativeMethods
 {
     /// <summary>
     /// Raises an event when the system power mode changes.

@@ -1,4 +1,4 @@
-namespace Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods
+namespace Tobii.EyeX.Interaction.Foundation.PowerManagementNativeMethods
 {
   using System;
   using System.Runtime.InteropServices;

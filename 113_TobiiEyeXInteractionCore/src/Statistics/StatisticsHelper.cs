@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Common.Logging;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.Statistics.Client.Common;

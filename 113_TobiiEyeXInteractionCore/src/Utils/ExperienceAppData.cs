@@ -12,6 +12,25 @@ namespace Tobii.EyeX.Interaction.Core.Utils
     {
         private const string ExperiencePackageFamilyName = "TobiiAB.TobiiEyeTrackingPortal_j9ea20k37yd2w";
 
+        public event ExperienceAppDataChanged DataChanged;
+
+        /// <summary>
+        /// Forwards the store app's own data-changed notification; without the app installed
+        /// DataChanged is never raised.
+        /// </summary>
+        public ExperienceAppData()
+        {
+            try
+            {
+                ApplicationDataManager.CreateForPackageFamily(ExperiencePackageFamilyName).DataChanged +=
+                    (sender, args) => DataChanged?.Invoke(this, args);
+            }
+            catch (Exception exception)
+            {
+                this.LogInfo("No data-changed notifications from TobiiEyeTrackingPortal: " + exception.Message);
+            }
+        }
+
         public IDictionary<string, object> LocalSettingsValues
         {
             get { return GetLocalSettings(); }

@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Win32;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 
 namespace Tobii.EyeX.Interaction.Core.Utils
 {

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using Tobii.EyeX.Interaction.Core.Processes;
 using Tobii.EyeX.Interaction.Core.Utils;
-using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
+using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.Interop;
 using Tobii.Tech.NETCommon.Mathematics;
 
@@ -127,7 +127,7 @@ namespace Tobii.EyeX.Interaction.Core.Win32
         /// </summary>
         private void CheckForWin10Topmost(WindowInfo windowInfo, IntPtr windowHandle, int processId)
         {
-            if (!_environmentHelper.IsWindowsVersionOrHigher(WindowsVersionEnum.Win10))
+            if (!_environmentHelper.IsWindowsVersionOrHigher(WindowsVersionEnum.Windows10))
             {
                 return;
             }

@@ -7,7 +7,8 @@ namespace ZalreRia.EyeAssist.Menus
 
     /// <summary>
     /// A menu whose pages have views: each page's view is made the first time the page is shown and is
-    /// then the menu's <see cref="CurrentMenuItemContent"/>, with the page as its data context.
+    /// then the menu's <see cref="CurrentMenuItemContent"/>, with the page as its data context (a page
+    /// added without a view has none).
     /// </summary>
     public class Menu : MenuBase
     {
@@ -37,7 +38,8 @@ namespace ZalreRia.EyeAssist.Menus
 
         protected override void OnCurrentMenuItemChanged()
         {
-            CurrentMenuItemContent = _views[CurrentMenuItemName].Value;
+            Lazy<FrameworkElement> view;
+            CurrentMenuItemContent = _views.TryGetValue(CurrentMenuItemName, out view) ? view.Value : null;
         }
     }
 }

@@ -152,7 +152,10 @@ namespace ZalreRia.EyeAssist.Menus
             GC.SuppressFinalize(this);
         }
 
-        protected void AddMenuItem(MenuItem menuItem)
+        /// <summary>
+        /// Adds a page (replacing one of the same name).
+        /// </summary>
+        public void AddMenuItem(MenuItem menuItem)
         {
             _menuItems[menuItem.Name] = menuItem;
         }

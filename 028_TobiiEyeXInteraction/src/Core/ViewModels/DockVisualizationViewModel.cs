@@ -4,6 +4,7 @@ using System.Windows.Threading;
 using Caliburn.Micro;
 using Mathematics = Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Tech.NETCommon.Displays;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 namespace Tobii.EyeX.Interaction.Core.ViewModels
 {

@@ -7,6 +7,7 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
   using System.Windows;
   using System.Windows.Media;
   using Caliburn.Micro;
+  using Action = System.Action;
   using Tech.NETCommon.ClrExtensions;
   using Tech.NETCommon.Displays;
   using Foundation;
@@ -15,7 +16,7 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
   using Tech.NETCommon.Mathematics;
   using TemporaryCommon;
   using Rectangle = Tech.NETCommon.Mathematics.Rectangle;
-  using Settings.Configuration;
+  using Tobii.EyeX.Interaction.Settings.Configuration;
 
   /// <summary>
   /// Holds the highlight frames currently on screen. Every public entry point re-invokes itself on

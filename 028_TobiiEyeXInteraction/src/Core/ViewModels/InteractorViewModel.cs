@@ -9,7 +9,7 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
 
   using Tech.NETCommon.Mathematics;
   using Rectangle = Tech.NETCommon.Mathematics.Rectangle;
-  using Settings.Configuration;
+  using Tobii.EyeX.Interaction.Settings.Configuration;
   using TemporaryCommon;
 
   [SuppressMessage("Microsoft.Naming", "CA1711:IdentifiersShouldNotHaveIncorrectSuffix", Justification = "ViewModel is the correct suffix in this case.")]

@@ -1,5 +1,6 @@
 using System.Windows;
 using Tobii.Tech.NETCommon.Displays;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 namespace Tobii.EyeX.Interaction.Core.Views
 {

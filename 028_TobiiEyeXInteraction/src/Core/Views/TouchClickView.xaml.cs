@@ -3,6 +3,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Tobii.EyeX.Interaction.Core.ViewModels;
 using Tobii.Tech.NETCommon.Displays;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 namespace Tobii.EyeX.Interaction.Core.Views
 {

@@ -3,6 +3,8 @@ using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.Interaction.Foundation.BatterySaverMode
 {
+    using Settings = Tobii.EyeX.Interaction.Settings;
+
     /// <summary>
     /// Keeps the battery saver on/off state and a set of ignore flags, and reports the current
     /// flags on every change.

@@ -12,7 +12,7 @@ using Tobii.Interaction.Client;
 using Tobii.Interaction.Framework;
 using Tobii.Interaction.Model;
 using Tobii.Tech.NETCommon.ClrExtensions;
-using Environment = Tobii.Interaction.Model.Environment;
+using Environment = Tobii.EyeX.Client.Environment;
 
 namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
 {

@@ -1,5 +1,7 @@
 using Tobii.EyeX.Interaction.Foundation.Settings;
 using Tobii.Experience.Streaming.Domain.Windows;
+using WindowsVersionEnum = Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes.WindowsVersionEnum;
+using DomainWindowsVersion = Tobii.Experience.Streaming.Domain.Windows.WindowsVersionEnum;
 
 namespace Tobii.EyeX.Interaction.Foundation.Constraints
 {
@@ -26,7 +28,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Constraints
                 return _settings.Emulation.Environment.WindowsVersion.Value >= windowsVersion;
             }
 
-            return _environmentHelper.IsWindowsVersionOrHigher(windowsVersion);
+            return _environmentHelper.IsWindowsVersionOrHigher(ToDomain(windowsVersion));
         }
 
         public bool IsWindowsVersionOrLower(WindowsVersionEnum windowsVersion)
@@ -36,7 +38,27 @@ namespace Tobii.EyeX.Interaction.Foundation.Constraints
                 return _settings.Emulation.Environment.WindowsVersion.Value <= windowsVersion;
             }
 
-            return _environmentHelper.IsWindowsVersionOrLower(windowsVersion);
+            return _environmentHelper.IsWindowsVersionOrLower(ToDomain(windowsVersion));
+        }
+
+        /// <summary>
+        /// The environment helper knows the major releases only: 8.1 counts as 8 and the 1809
+        /// update as 10; None and Latest are the open ends.
+        /// </summary>
+        private static DomainWindowsVersion ToDomain(WindowsVersionEnum windowsVersion)
+        {
+            switch (windowsVersion)
+            {
+                case WindowsVersionEnum.None: return DomainWindowsVersion.NoMinLimit;
+                case WindowsVersionEnum.Windows7: return DomainWindowsVersion.Windows7;
+                case WindowsVersionEnum.Windows8:
+                case WindowsVersionEnum.Win8_1:
+                case WindowsVersionEnum.Win81_R2: return DomainWindowsVersion.Windows8;
+                case WindowsVersionEnum.Windows10:
+                case WindowsVersionEnum.Windows10_v1809: return DomainWindowsVersion.Windows10;
+                case WindowsVersionEnum.Windows11: return DomainWindowsVersion.Windows11;
+                default: return DomainWindowsVersion.NoMaxLimit;
+            }
         }
     }
 }

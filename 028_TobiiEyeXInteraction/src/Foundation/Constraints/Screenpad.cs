@@ -5,12 +5,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Win32;
-using Tobii.EyeX.Interaction.Core.Utils.IpcAgent;
 using Tobii.EyeX.Interaction.Settings;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.EyeX.Interaction.Settings.Framework;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.Registry;
+using IRegistryMonitor = Tobii.EyeX.Interaction.Core.Utils.IRegistryMonitor;
+using IRegistryMonitorFactory = Tobii.EyeX.Interaction.Core.Utils.IRegistryMonitorFactory;
 
 namespace Tobii.EyeX.Interaction.Foundation.Constraints
 {

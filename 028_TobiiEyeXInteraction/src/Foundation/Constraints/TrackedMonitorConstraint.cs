@@ -2,6 +2,7 @@ using System;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 using Tobii.Tech.NETCommon.Displays;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 
 namespace Tobii.EyeX.Interaction.Foundation.Constraints

@@ -1,6 +1,7 @@
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 using Tobii.Tech.NETCommon.Displays;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 
 namespace Tobii.EyeX.Interaction.Foundation.Constraints

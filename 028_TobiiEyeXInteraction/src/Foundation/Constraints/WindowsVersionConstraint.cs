@@ -61,11 +61,10 @@ namespace Tobii.EyeX.Interaction.Foundation.Constraints
 
         private void SetConstraintLevel()
         {
-            // Undefined as the minimum means no lower bound, and Win11 as the maximum means no
-            // upper bound. Either one skips the strategy call, so Undefined..Win11 always gives
-            // High.
-            var isMinVersionOrHigher = _windowsVersionConstraintAttribute.WindowsMinVersion == Experience.Streaming.Domain.Windows.WindowsVersionEnum.Undefined || _getWindowsVersionStrategy.IsWindowsVersionOrHigher(_windowsVersionConstraintAttribute.WindowsMinVersion);
-            var isMaxVersionOrLower = _windowsVersionConstraintAttribute.WindowsMaxVersion == Experience.Streaming.Domain.Windows.WindowsVersionEnum.Win11 || _getWindowsVersionStrategy.IsWindowsVersionOrLower(_windowsVersionConstraintAttribute.WindowsMaxVersion);
+            // None as the minimum means no lower bound, and Latest as the maximum means no upper
+            // bound. Either one skips the strategy call, so None..Latest always gives High.
+            var isMinVersionOrHigher = _windowsVersionConstraintAttribute.WindowsMinVersion == WindowsVersionEnum.None || _getWindowsVersionStrategy.IsWindowsVersionOrHigher(_windowsVersionConstraintAttribute.WindowsMinVersion);
+            var isMaxVersionOrLower = _windowsVersionConstraintAttribute.WindowsMaxVersion == WindowsVersionEnum.Latest || _getWindowsVersionStrategy.IsWindowsVersionOrLower(_windowsVersionConstraintAttribute.WindowsMaxVersion);
             // The level here is always High or Low rather than taken from the attribute. The field
             // is written directly, so no ConstraintLevelChanged is raised.
             _constraintLevel = isMinVersionOrHigher && isMaxVersionOrLower ? ConstraintLevel.High : ConstraintLevel.Low;

@@ -1,4 +1,5 @@
 using Tobii.Interaction;
+using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Interaction.Foundation.Extensions
 {

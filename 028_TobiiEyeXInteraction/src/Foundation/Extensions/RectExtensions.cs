@@ -5,7 +5,7 @@ using Size = System.Windows.Size;
 using TRect = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 using Point = System.Windows.Point;
 using ClientRect = Tobii.Interaction.Client.Rect;
-using InteractionRectangle = Tobii.Interaction.Rectangle;
+using InteractionRectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 
 namespace Tobii.EyeX.Interaction.Foundation.Extensions
 {

@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using Microsoft.VisualStudio.Threading;
+using Tobii.EyeX.Interaction.Core.FeatureToggling;
 using Tobii.EyeX.Interaction.Foundation.Extensions;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
 using Tobii.EyeX.Interaction.Settings.Configuration;

@@ -14,6 +14,9 @@ using Tobii.EyeX.Interaction.Settings.Configuration.VCam;
 using Tobii.EyeX.Interaction.Settings.Configuration.WindowsCore;
 using Tobii.EyeX.Interaction.Settings.Framework;
 using System;
+using Tobii.EyeX.Interaction.Settings.Configuration.Touchpad;
+using Tobii.EyeX.Interaction.Settings.Configuration.PrecisionTouchpad;
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 
 namespace Tobii.EyeX.Interaction.Foundation.Settings
 {
@@ -44,6 +47,8 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings
             BatterySaver = new BatterySaverSettings(this);
             BatterySaverNotification = new BatterySaverNotificationSettings(this);
             AmbientLightLevelLogger = new AmbientLightLevelLoggerSettings(this);
+            Touchpad = new TouchpadSettings(this);
+            PrecisionTouchpad = new PrecisionTouchpadSettings(this);
         }
 
         public PointersSettings Pointers { get; private set; }
@@ -103,6 +108,20 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings
         public BatterySaverNotificationSettings BatterySaverNotification { get; }
 
         public AmbientLightLevelLoggerSettings AmbientLightLevelLogger { get; }
+
+        public TouchpadSettings Touchpad { get; }
+
+        public PrecisionTouchpadSettings PrecisionTouchpad { get; }
+
+        /// <summary>
+        /// Stored as the name of the maturity level; anything below Production turns on the beta
+        /// features.
+        /// </summary>
+        [Setting("Production")]
+        public ReleaseMaturity ReleaseMaturityLevel
+        {
+            get { return (ReleaseMaturity)Enum.Parse(typeof(ReleaseMaturity), GetPropertyValue(nameof(ReleaseMaturityLevel))); }
+        }
 
         /// <summary>
         /// Explicit implementation that hands the interface property on to the base root's

@@ -1,7 +1,7 @@
 using System;
 using Tobii.EyeX.Interaction.Core.EngineStates;
-using Tobii.EyeX.Interaction.Settings.Development;
-using Tobii.EyeX.Model;
+using Tobii.Interaction;
+using Tobii.Interaction.Model;
 
 namespace Tobii.EyeX.Interaction.Foundation.States
 {

@@ -1,6 +1,5 @@
 using System;
 using Tobii.Experience.Streaming.Domain.Streams.Device.HeadPose;
-using Tobii.Experience.Streaming.Domain.Streams.Device.UserPosition;
 
 namespace Tobii.EyeX.Interaction.Foundation.Streams
 {

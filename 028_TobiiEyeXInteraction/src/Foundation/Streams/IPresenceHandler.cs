@@ -1,5 +1,7 @@
 using System;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
+using Tobii.Experience.Streaming.Domain.Streams.Device.Presence;
+using Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence;
 
 namespace Tobii.EyeX.Interaction.Foundation.Streams
 {

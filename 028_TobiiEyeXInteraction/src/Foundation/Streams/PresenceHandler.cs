@@ -3,9 +3,15 @@ using Tobii.EyeX.Interaction.Core.Extensions;
 using Tobii.EyeX.Interaction.Foundation.Device;
 using Tobii.Tech.NETCommon.Logging;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
+using Tobii.Experience.Streaming.Domain.Streams.Device.Presence;
+using Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence;
+using Tobii.Tech.NETCommon.TrackingDevice.API.Presence;
+using Tobii.Tech.NETCommon.TrackingDevice.API.UserPresence;
 
 namespace Tobii.EyeX.Interaction.Foundation.Streams
 {
+    using Settings = Tobii.EyeX.Interaction.Settings;
+
     /// <summary>
     ///     Provides functionality for subscribing to the presence and user presence streams
     /// </summary>

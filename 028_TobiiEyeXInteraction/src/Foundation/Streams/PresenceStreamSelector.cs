@@ -8,6 +8,7 @@ using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.EyeX.Interaction.Settings.Configuration.Presence;
 using Tobii.Tech.NETCommon.Displays;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 namespace Tobii.EyeX.Interaction.Foundation.Streams
 {

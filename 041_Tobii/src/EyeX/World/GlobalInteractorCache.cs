@@ -221,7 +221,7 @@ namespace Tobii.EyeX.World
         {
             // Global snapshots are kept by this cache and are not propagated upward. All other
             // snapshots pass through to the base class.
-            if (snapshot.Bounds.BoundsType == BoundsType.Global)
+            if (snapshot.Bounds.BoundsType == BoundsType.None)
             {
                 UpdateGlobalInteractors(snapshot.Interactors);
                 return;

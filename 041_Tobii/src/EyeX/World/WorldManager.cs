@@ -226,7 +226,7 @@ namespace Tobii.EyeX.World
             // appears anywhere in its Id.
             foreach (var interactor in interactors.Where(interactor => _clientsWithGlobalSmallItemActivation.Any(id => interactor.Id.Contains(id))))
             {
-                var behaviorWithGlobalSmallItemActivation = interactor.Behaviors.FirstOrDefault(behavior => behavior.BehaviorType == BehaviorType.SmallItemActivation);
+                var behaviorWithGlobalSmallItemActivation = interactor.Behaviors.FirstOrDefault(behavior => behavior.BehaviorType == BehaviorType.Activatable);
                 behaviorWithGlobalSmallItemActivation?.Data.SetValue("IsSmallItemDetectionEnabled", 1);
             }
         }
@@ -276,7 +276,7 @@ namespace Tobii.EyeX.World
 
             switch (_lastForwardedQueryBounds.BoundsType)
             {
-                case BoundsType.Global:
+                case BoundsType.None:
                     return false; // No global matching yet.
 
                 case BoundsType.Rectangular:

@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.Mathematics;
+using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Common.PropertyBag;
-using Tobii.JalmeTro.Foundation;
-using Tobii.JalmeTro.Framework;
+using Tobii.EyeX.Foundation;
+using Tobii.EyeX.Framework;
 using Tobii.Interaction.Framework;
 using Tobii.Tech.NETCommon.ClrExtensions;
 
-namespace Tobii.JalmeTro.World
+namespace Tobii.EyeX.World
 {
     public class WorldModel
     {

@@ -24,7 +24,7 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
   {
     private InputType _currentInputType;
     private readonly int _minScreenEdgeDistance;
-    private readonly Tobii.Common.Input.Mouse.IMouse _mouse;
+    private readonly Tobii.Tech.NETCommon.Input.Mouse.IMouse _mouse;
     private readonly User32Facade _user32;
     private readonly MouseRawInputProvider _mouseRawInputProvider;
     private readonly IEyeTrackingScreenProvider _eyeTrackingScreenProvider;
@@ -34,7 +34,7 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
     /// <summary>
     /// Each event starts with an empty handler so it can be raised without a null check.
     /// </summary>
-    public event EventHandler<Tobii.Common.Input.EventArguments.MouseMoveEventArgs> MouseMove = (sender, args) =>
+    public event EventHandler<Tobii.Tech.NETCommon.Input.EventArguments.MouseMoveEventArgs> MouseMove = (sender, args) =>
                                                                                                     {
                                                                                                     };
 
@@ -74,7 +74,7 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
 
     public long RawMouseEventCount { get; private set; }
 
-    public MouseManager(IEyeTrackingScreenProvider eyeTrackingScreenProvider, IUserSettings userSettings, Tobii.Common.Input.Mouse.IMouse mouse, User32Facade user32, MouseRawInputProvider mouseRawInputProvider, IMouseStateManager mouseStateManager)
+    public MouseManager(IEyeTrackingScreenProvider eyeTrackingScreenProvider, IUserSettings userSettings, Tobii.Tech.NETCommon.Input.Mouse.IMouse mouse, User32Facade user32, MouseRawInputProvider mouseRawInputProvider, IMouseStateManager mouseStateManager)
     {
       this.MouseState = mouseStateManager;
       // Starts empty so the first raw input event always triggers device detection.
@@ -93,20 +93,20 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
     {
       // Handlers are attached in OnRun and removed in OnHalt with matching delegates, so run/halt
       // cycles do not stack subscriptions.
-      this._mouse.MouseMove += new EventHandler<Tobii.Common.Input.EventArguments.MouseMoveEventArgs>(this.OnMouseMove);
-      this._mouse.MouseDown += new EventHandler<Tobii.Common.Input.EventArguments.MouseButtonEventArgs>(this.OnMouseDown);
-      this._mouse.MouseUp += new EventHandler<Tobii.Common.Input.EventArguments.MouseButtonEventArgs>(this.OnMouseUp);
-      this._mouse.MouseWheel += new EventHandler<Tobii.Common.Input.EventArguments.MouseWheelEventArgs>(this.OnMouseWheel);
-      this._mouseRawInputProvider.RawInputData += new EventHandler<Tobii.Common.Input.RawInput.RawMouseInputDataEventArgs>(this.RawprovOnRawInputData);
+      this._mouse.MouseMove += new EventHandler<Tobii.Tech.NETCommon.Input.EventArguments.MouseMoveEventArgs>(this.OnMouseMove);
+      this._mouse.MouseDown += new EventHandler<Tobii.Tech.NETCommon.Input.EventArguments.MouseButtonEventArgs>(this.OnMouseDown);
+      this._mouse.MouseUp += new EventHandler<Tobii.Tech.NETCommon.Input.EventArguments.MouseButtonEventArgs>(this.OnMouseUp);
+      this._mouse.MouseWheel += new EventHandler<Tobii.Tech.NETCommon.Input.EventArguments.MouseWheelEventArgs>(this.OnMouseWheel);
+      this._mouseRawInputProvider.RawInputData += new EventHandler<Tobii.Tech.NETCommon.Input.RawInput.RawMouseInputDataEventArgs>(this.RawprovOnRawInputData);
     }
 
     protected override void OnHalt()
     {
-      this._mouse.MouseMove -= new EventHandler<Tobii.Common.Input.EventArguments.MouseMoveEventArgs>(this.OnMouseMove);
-      this._mouse.MouseDown -= new EventHandler<Tobii.Common.Input.EventArguments.MouseButtonEventArgs>(this.OnMouseDown);
-      this._mouse.MouseUp -= new EventHandler<Tobii.Common.Input.EventArguments.MouseButtonEventArgs>(this.OnMouseUp);
-      this._mouse.MouseWheel -= new EventHandler<Tobii.Common.Input.EventArguments.MouseWheelEventArgs>(this.OnMouseWheel);
-      this._mouseRawInputProvider.RawInputData -= new EventHandler<Tobii.Common.Input.RawInput.RawMouseInputDataEventArgs>(this.RawprovOnRawInputData);
+      this._mouse.MouseMove -= new EventHandler<Tobii.Tech.NETCommon.Input.EventArguments.MouseMoveEventArgs>(this.OnMouseMove);
+      this._mouse.MouseDown -= new EventHandler<Tobii.Tech.NETCommon.Input.EventArguments.MouseButtonEventArgs>(this.OnMouseDown);
+      this._mouse.MouseUp -= new EventHandler<Tobii.Tech.NETCommon.Input.EventArguments.MouseButtonEventArgs>(this.OnMouseUp);
+      this._mouse.MouseWheel -= new EventHandler<Tobii.Tech.NETCommon.Input.EventArguments.MouseWheelEventArgs>(this.OnMouseWheel);
+      this._mouseRawInputProvider.RawInputData -= new EventHandler<Tobii.Tech.NETCommon.Input.RawInput.RawMouseInputDataEventArgs>(this.RawprovOnRawInputData);
     }
 
     public bool IsHidden
@@ -124,7 +124,7 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
       }
     }
 
-    private void RawprovOnRawInputData(object sender, Tobii.Common.Input.RawInput.RawMouseInputDataEventArgs data)
+    private void RawprovOnRawInputData(object sender, Tobii.Tech.NETCommon.Input.RawInput.RawMouseInputDataEventArgs data)
     {
       // Counts every raw event, including those from the same device.
       this.RawMouseEventCount = this.RawMouseEventCount + 1L;
@@ -138,7 +138,7 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
       this._lastInputName = name;
     }
 
-    private void OnMouseMove(object sender, Tobii.Common.Input.EventArguments.MouseMoveEventArgs e)
+    private void OnMouseMove(object sender, Tobii.Tech.NETCommon.Input.EventArguments.MouseMoveEventArgs e)
     {
       // Moves that the state manager rejects are not forwarded to listeners.
       if (!this.MouseState.AddHistory(e))
@@ -147,21 +147,21 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
       this.AnyMouseEvent((object) this, (EventArgs) e);
     }
 
-    private void OnMouseDown(object sender, Tobii.Common.Input.EventArguments.MouseButtonEventArgs e)
+    private void OnMouseDown(object sender, Tobii.Tech.NETCommon.Input.EventArguments.MouseButtonEventArgs e)
     {
       this.MouseState.LastButtonToggle = DateTime.UtcNow;
       this.MouseNonMoveEvent((object) this, (EventArgs) null);
       this.AnyMouseEvent((object) this, (EventArgs) null);
     }
 
-    private void OnMouseUp(object sender, Tobii.Common.Input.EventArguments.MouseButtonEventArgs e)
+    private void OnMouseUp(object sender, Tobii.Tech.NETCommon.Input.EventArguments.MouseButtonEventArgs e)
     {
       this.MouseState.LastButtonToggle = DateTime.UtcNow;
       this.MouseNonMoveEvent((object) this, (EventArgs) null);
       this.AnyMouseEvent((object) this, (EventArgs) null);
     }
 
-    private void OnMouseWheel(object sender, Tobii.Common.Input.EventArguments.MouseWheelEventArgs e)
+    private void OnMouseWheel(object sender, Tobii.Tech.NETCommon.Input.EventArguments.MouseWheelEventArgs e)
     {
       this.MouseState.LastWheelTime = DateTime.UtcNow;
       StatisticRecorder.Record("mouse.wheel", (object) e.Data.Delta, (object) e.Data.CurrentPositionPx.X, (object) e.Data.CurrentPositionPx.Y);

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.TemporaryCommon;
-using Tobii.EyeX.Interaction.Foundation.Additions;
 using Tobii.Experience.Logging.Abstractions;
-using Tobii.Experience.Logging.Abstractions.DataPrivacy;
 using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Tech.NETCommon.Interop;
 

@@ -8,12 +8,12 @@ using Tobii.EyeX.Interaction.Foundation.Extensions;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.EyeX.Interaction.Settings.Framework;
 using Tobii.Experience.Logging.Abstractions;
-using Tobii.Experience.Logging.Abstractions.DataPrivacy;
 using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Displays;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Tech.NETCommon.Timing;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 namespace Tobii.EyeX.Interaction.Foundation.Input.Mouse
 {

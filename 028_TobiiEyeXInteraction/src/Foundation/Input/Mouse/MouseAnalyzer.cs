@@ -15,6 +15,7 @@ using Tobii.EyeX.Interaction.Settings;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.EyeX.Interaction.Settings.Configuration.Pointers;
 using Tobii.EyeX.Interaction.Settings.Framework;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 namespace Tobii.EyeX.Interaction.Foundation.Input.Mouse
 {

@@ -48,12 +48,21 @@ namespace Tobii.EyeX.Diagnostics.Framework
     }
 
     // Type of data represented by an DiagnosticsData instance
+    // The names its users spell the values with (engine broker, world-model viewer) are aliases of the same values.
     public enum DiagnosticsDataType
     {
         WorldUpdated = 1,
         GetSnapshot = 2,
         Query = 3,
-        GetPointCache = 4
+        GetPointCache = 4,
+
+        WorldUpdate = WorldUpdated,
+        WorldModelUpdated = WorldUpdated,
+        WorldSnapshot = GetSnapshot,
+        Snapshot = GetSnapshot,
+        QueryInfo = Query,
+        PointCache = GetPointCache,
+        PointCacheImage = GetPointCache
     }
 
     /// <summary>
@@ -341,9 +350,16 @@ namespace Tobii.EyeX.Diagnostics.Framework
         }
     }
 
+    // The original query is the one received (a gaze-aware query), the inflated one is forwarded to build a
+    // snapshot: the names the world manager and the world-model viewer use are aliases of the same values.
     public enum QueryType
     {
         Original,
-        Inflated
+        Inflated,
+
+        Received = Original,
+        GazeAware = Original,
+        Forwarded = Inflated,
+        Snapshot = Inflated
     }
 }

@@ -3,15 +3,16 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using Tobii.Common.Logging;
-using Tobii.JalmeTro.Framework;
-using Tobii.JalmeTro.Interaction.Foundation.States;
-using Tobii.JalmeTro.Model;
+using Tobii.Tech.NETCommon.Logging;
+using Tobii.Interaction.Framework;
+using Tobii.EyeX.Interaction.Foundation.States;
+using Tobii.Interaction;
+using Tobii.Interaction.Model;
 
-namespace Tobii.JalmeTro.Interaction.Foundation
+namespace Tobii.EyeX.Interaction.Foundation
 {
 	/// <summary>
-	/// Provides methods for launching the <see cref="T:Tobii.JalmeTro.Framework.ConfigurationTool" /> flows asynchronously.
+	/// Provides methods for launching the <see cref="T:Tobii.EyeX.Framework.ConfigurationTool" /> flows asynchronously.
 	/// </summary>
 	public class ConfigurationFlowLauncher : IConfigurationFlowLauncher
 	{

@@ -1,18 +1,19 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Tobii.JalmeTro.Framework;
-using Tobii.JalmeTro.Interaction.Core;
-using Tobii.JalmeTro.Interaction.Core.Extensions;
-using Tobii.JalmeTro.Interaction.Core.ForegroundManager;
-using Tobii.JalmeTro.Interaction.Core.Gaze;
-using Tobii.JalmeTro.Interaction.Foundation.States;
-using Tobii.JalmeTro.Mediation;
+using Tobii.EyeX.Framework;
+using Tobii.EyeX.Interaction.Core;
+using Tobii.EyeX.Interaction.Core.Extensions;
+using Tobii.EyeX.Interaction.Core.ForegroundManager;
+using Tobii.EyeX.Interaction.Core.Gaze;
+using Tobii.EyeX.Interaction.Foundation.States;
+using Tobii.EyeX.Mediation;
 using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Utils;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
-namespace Tobii.JalmeTro.Interaction.Foundation
+namespace Tobii.EyeX.Interaction.Foundation
 {
     /// <summary>
     /// Reacts to failed gaze actions while running: notifies listeners, then may bring the gazed

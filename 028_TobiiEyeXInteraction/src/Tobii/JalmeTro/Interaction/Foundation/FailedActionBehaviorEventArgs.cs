@@ -1,7 +1,7 @@
 using System;
-using Tobii.JalmeTro.Framework;
+using Tobii.EyeX.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Foundation {
+namespace Tobii.EyeX.Interaction.Foundation {
   public class FailedActionBehaviorEventArgs : EventArgs {
     public FailedActionType FailedActionType { get; private set; }
 

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
-using Tobii.JalmeTro.Framework;
+using Tobii.Interaction.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Foundation
+namespace Tobii.EyeX.Interaction.Foundation
 {
 	/// <summary>
 	/// Provides methods for launching the configuration flows asynchronously.

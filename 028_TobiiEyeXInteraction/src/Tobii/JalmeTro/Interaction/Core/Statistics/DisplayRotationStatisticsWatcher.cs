@@ -3,7 +3,7 @@ using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Tech.NETCommon.Displays;
 using Tobii.Tech.NETCommon.TrackingDevice.DisplayRotation;
 
-namespace Tobii.JalmeTro.Interaction.Core.Statistics
+namespace Tobii.EyeX.Interaction.Core.Statistics
 {
     public class DisplayRotationStatisticsWatcher : IDisplayRotationStatisticsWatcher
     {

@@ -1,4 +1,4 @@
-namespace Tobii.JalmeTro.Interaction.Core.Statistics
+namespace Tobii.EyeX.Interaction.Core.Statistics
 {
     using System.Collections.Concurrent;
     using Tobii.Experience.Logging.Abstractions.Statistics;

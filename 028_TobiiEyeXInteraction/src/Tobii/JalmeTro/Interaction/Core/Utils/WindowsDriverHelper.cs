@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Tobii.Tech.NETCommon.Interop;
 using Tobii.Experience.Logging.Abstractions;
 
-namespace Tobii.JalmeTro.Interaction.Core.Utils
+namespace Tobii.EyeX.Interaction.Core.Utils
 {
     class WindowsDriverHelper : IWindowsDriverHelper
     {

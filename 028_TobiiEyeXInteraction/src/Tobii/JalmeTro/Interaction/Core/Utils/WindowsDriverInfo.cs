@@ -1,6 +1,6 @@
 using System;
 
-namespace Tobii.JalmeTro.Interaction.Core.Utils
+namespace Tobii.EyeX.Interaction.Core.Utils
 {
     public class WindowsDriverInfo
     {

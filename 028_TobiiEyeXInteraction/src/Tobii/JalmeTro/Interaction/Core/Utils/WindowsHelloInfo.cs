@@ -1,11 +1,11 @@
-namespace Tobii.JalmeTro.Interaction.Core.Utils
+namespace Tobii.EyeX.Interaction.Core.Utils
 {
     using System;
     using System.IO;
     using System.Security;
     using Microsoft.Win32;
-    using Settings.AvailabilityControl;
-    using Settings.AvailabilityControl.ConstraintAttributes;
+    using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
+    using Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
     using System.Security.Principal;
 
     public class WindowsHelloInfo

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Tobii.Tech.NETCommon.UWP;
 using System.Globalization;
 
-namespace Tobii.JalmeTro.Interaction.Core.Utils
+namespace Tobii.EyeX.Interaction.Core.Utils
 {
     public class WindowsStoreAppHelper : IWindowsStoreAppHelper
     {

@@ -1,13 +1,13 @@
 using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using Tobii.JalmeTro.Interaction.Foundation.States;
+using Tobii.EyeX.Interaction.Foundation.States;
 using Tobii.Interaction;
 using Tobii.Interaction.Framework;
 using Tobii.Interaction.Model;
 using Tobii.Tech.NETCommon.Logging;
 
-namespace Tobii.JalmeTro.Interaction.Foundation.Applications
+namespace Tobii.EyeX.Interaction.Foundation.Applications
 {
     public class ConfigurationFlowLauncher : IConfigurationFlowLauncher
     {

@@ -2,20 +2,20 @@ using Castle.MicroKernel;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
-using Tobii.JalmeTro.Interaction.Core;
-using Tobii.JalmeTro.Interaction.Core.EngineStates;
-using Tobii.JalmeTro.Interaction.Core.Gaze;
-using Tobii.JalmeTro.Interaction.Core.Snapping;
-using Tobii.JalmeTro.Interaction.Foundation.ScreenRegionSelecting;
-using Tobii.JalmeTro.Interaction.Foundation.ScreenRegionSelecting.ViewModels;
-using Tobii.JalmeTro.Interaction.Foundation.Snapping;
-using Tobii.JalmeTro.Interaction.Foundation.States;
-using Tobii.JalmeTro.Interaction.Foundation.Streams;
-using Tobii.JalmeTro.Interaction.Views;
-using Tobii.JalmeTro.Model;
+using Tobii.EyeX.Interaction.Core;
+using Tobii.EyeX.Interaction.Core.EngineStates;
+using Tobii.EyeX.Interaction.Core.Gaze;
+using Tobii.EyeX.Interaction.Core.Snapping;
+using Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting;
+using Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting.ViewModels;
+using Tobii.EyeX.Interaction.Foundation.Snapping;
+using Tobii.EyeX.Interaction.Foundation.States;
+using Tobii.EyeX.Interaction.Foundation.Streams;
+using Tobii.EyeX.Interaction.Views;
+using Tobii.EyeX.Model;
 using Tobii.EyeX.Common;
 
-namespace Tobii.JalmeTro.Interaction.Foundation.Bootstrapping
+namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
 {
 	public class NewFoundationInstaller : IWindsorInstaller
 	{

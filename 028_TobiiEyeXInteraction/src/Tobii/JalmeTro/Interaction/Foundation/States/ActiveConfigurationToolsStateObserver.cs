@@ -3,7 +3,7 @@ using Tobii.Interaction;
 using Tobii.Interaction.Framework;
 using Tobii.Interaction.Model;
 
-namespace Tobii.JalmeTro.Interaction.Foundation.States
+namespace Tobii.EyeX.Interaction.Foundation.States
 {
     public class ActiveConfigurationToolsStateObserver : EngineStateObserver<List<ConfigurationTool>>, IActiveConfigurationToolsStateObserver
     {

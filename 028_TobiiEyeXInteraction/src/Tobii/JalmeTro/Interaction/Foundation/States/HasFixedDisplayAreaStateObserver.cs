@@ -1,6 +1,7 @@
-namespace Tobii.JalmeTro.Interaction.Foundation.States
+namespace Tobii.EyeX.Interaction.Foundation.States
 {
-    using Model;
+    using Tobii.Interaction;
+    using Tobii.Interaction.Model;
 
     /// <summary>
     /// Used to get a current value or to listen for updates to whether the tracker's display area is fixed.

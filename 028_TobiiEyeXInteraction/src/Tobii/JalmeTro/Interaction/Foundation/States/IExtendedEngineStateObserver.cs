@@ -1,8 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using Tobii.JalmeTro.Framework;
+using Tobii.Interaction;
+using Tobii.Interaction.Framework;
 
-namespace Tobii.JalmeTro.Interaction.Foundation.States
+namespace Tobii.EyeX.Interaction.Foundation.States
 {
     public interface IExtendedEngineStateObserver<T> : IEngineStateObserver<T>, IDisposable
     {

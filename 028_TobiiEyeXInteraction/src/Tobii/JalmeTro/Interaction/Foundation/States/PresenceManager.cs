@@ -1,7 +1,8 @@
-namespace Tobii.JalmeTro.Interaction.Foundation.States
+namespace Tobii.EyeX.Interaction.Foundation.States
 {
-    using Framework;
-    using Model;
+    using Tobii.Interaction;
+    using Tobii.Interaction.Framework;
+    using Tobii.Interaction.Model;
 
     /// <summary>
     /// Used to get a current value or to listen for updates to presence, as it entered or left the tracker's view.

@@ -1,6 +1,7 @@
-namespace Tobii.JalmeTro.Interaction.Foundation.States
+namespace Tobii.EyeX.Interaction.Foundation.States
 {
-    using Tobii.JalmeTro.Model;
+    using Tobii.Interaction;
+    using Tobii.Interaction.Model;
 
     /// <summary>
     /// Tracks the boolean engine state "smallitemsselect.enabled".

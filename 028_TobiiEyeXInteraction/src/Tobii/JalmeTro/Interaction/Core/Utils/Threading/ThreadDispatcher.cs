@@ -1,4 +1,4 @@
-namespace Tobii.JalmeTro.Interaction.Core.Utils.Threading
+namespace Tobii.EyeX.Interaction.Core.Utils.Threading
 {
     using System;
     using System.Collections.Generic;
