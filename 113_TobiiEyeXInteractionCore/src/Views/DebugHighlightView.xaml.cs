@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Tobii.EyeX.Interaction.Core.InteractorViewModels;
 using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Interaction.Core.Views

@@ -15,6 +15,11 @@ namespace ZalreRia.EyeAssist.Menus
         private readonly Dictionary<string, Lazy<FrameworkElement>> _views = new Dictionary<string, Lazy<FrameworkElement>>();
         private FrameworkElement _currentMenuItemContent;
 
+        /// <summary>
+        /// What the window's close button does (the program sets it).
+        /// </summary>
+        public System.Windows.Input.ICommand CloseCommand { get; set; }
+
         public virtual FrameworkElement CurrentMenuItemContent
         {
             get { return _currentMenuItemContent; }

@@ -11,7 +11,7 @@ using System.ServiceModel;
 using System.Threading.Tasks;
 using ZalreRia.EyeAssist.Client.Calibration;
 using ZalreRia.EyeAssist.Client.Contracts;
-using ZalreRia.EyeAssist.Client.InteractionFrameworkClient;
+using ZalreRia.EyeAssist.Client.Settings;
 
 namespace ZalreRia.EyeAssist.Server
 {

@@ -148,6 +148,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
                                Component.For<IHighlightDisplay>().ImplementedBy<HighlightViewModel>(),
                                Component.For<IDockVisualizer>().ImplementedBy<DockVisualizationViewModel>(),
                                Component.For<IInputEmulationProvider>().ImplementedBy<InputEmulationProvider>(),
+                               Component.For<IMouseEmulator>().ImplementedBy<MouseEmulator>(),
                                Component.For<ICursorConcealManager, CursorConcealManager>().ImplementedBy<CursorConcealManager>(),
                                Component.For<ICursorPositionManager>().ImplementedBy<CursorPositionManager>(),
                                Component.For<ICursorPositionAccessor>().ImplementedBy<WindowsCursorPositionAccessor>(),

@@ -32,7 +32,7 @@ namespace ZalreRia.EyeAssist.Tutorial.Models.WindowsControl
         {
             LocalizedResources = localizedResources;
             TutorialSteps = new Dictionary<string, TutorialStep>();
-            foreach (var name in typeof(WindowsControlTutorialStepName).GetConstFieldValues<string>(false, WindowsControlTutorialStepName.Root))
+            foreach (var name in typeof(WindowsControlTutorialStepName).GetConstFieldValues<string>(false, WindowsControlTutorialStepName.Root) ?? new string[0])
             {
                 TutorialSteps.Add(name, new TutorialStep(name));
             }

@@ -29,6 +29,16 @@ namespace Tobii.EyeX.Interaction.Settings.AvailabilityControl
         /// <summary>
         /// The flag the feature toggler checks before running a feature.
         /// </summary>
-        Unavailable = Disabled
+        Unavailable = Disabled,
+
+        /// <summary>
+        /// Names the interaction core (028) uses: Available and High are no restriction, Locked and
+        /// Low leave the feature shown but unable to run, H11Locked hides it.
+        /// </summary>
+        Available = Enabled,
+        High = Enabled,
+        Low = Disabled,
+        Locked = Disabled,
+        H11Locked = NotExposed
     }
 }

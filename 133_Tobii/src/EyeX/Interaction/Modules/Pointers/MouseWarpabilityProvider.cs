@@ -2,7 +2,6 @@ using System.Runtime.InteropServices;
 using Tobii.Tech.NETCommon.Interop;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Interaction.Core.Input.Mouse;
-using Tobii.EyeX.Interaction.Core.Logging;
 
 namespace Tobii.EyeX.Interaction.Modules.Pointers
 {
@@ -46,7 +45,7 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers
 
             // If the cursor info cannot be read, the pointer is treated as hidden, so warping is
             // refused.
-            if (!_user32.GetCursorInfo(ref cursorInfo))
+            if (!_user32.GetCursorInfo(out cursorInfo))
             {
                 return false;
             }

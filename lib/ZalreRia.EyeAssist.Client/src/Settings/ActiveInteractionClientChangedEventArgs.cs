@@ -1,4 +1,4 @@
-namespace ZalreRia.EyeAssist.Client.InteractionFrameworkClient
+namespace ZalreRia.EyeAssist.Client.Settings
 {
     using System;
     using System.Runtime.Serialization;
