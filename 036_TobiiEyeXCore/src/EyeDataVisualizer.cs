@@ -65,6 +65,7 @@ namespace Tobii.EyeX.Core
                             // The new window gets the current bounds pushed right away rather than
                             // waiting for the next screen-bounds state change.
                             _window = new EyeDataVisualizerWindow(this);
+                            _window.Show();
                             var screenBounds = _screenManager.ScreenBounds;
                             OnScreenBoundsChanged(screenBounds);
                         }

@@ -101,7 +101,7 @@ namespace Tobii.EyeX.Core
         {
             return Observable.Create<ITimestampedData<Vector2>>(observer =>
             {
-                return source.Select(data => new Common.Timing.TimestampedData<Vector2>() { Timestamp = data.Timestamp, Data = data.Data.ToCombinedGazePoint() }).Subscribe(observer);
+                return source.Select(data => new TimestampedData<Vector2>() { Timestamp = data.Timestamp, Data = data.Data.ToCombinedGazePoint() }).Subscribe(observer);
             });
         }
 

@@ -3,6 +3,7 @@ using System.Reactive.Disposables;
 using System.Threading;
 
 using Tobii.EyeX.Common;
+using Tobii.EyeX.Common.Statistics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Threading;
 using Tobii.EyeX.ConfigLauncher;
@@ -157,7 +158,7 @@ namespace Tobii.EyeX.Core
 
         private void RegisterCommands(ICommandManager commandManager)
         {
-            commandManager.RegisterCommandHandler(Interaction.Framework.CommandType.SetClientPresence, cmd =>
+            commandManager.RegisterCommandHandler(Tobii.Interaction.Framework.CommandType.SetClientPresence, cmd =>
             {
                 IProperty connected;
                 // A command without this property is ignored silently, unlike LaunchConfigTool,
@@ -168,12 +169,12 @@ namespace Tobii.EyeX.Core
                 var atLeastOneClientConnected = connected.GetConvertedValue<bool>();
                 _eyeTrackingEnabler.SetClientConnected(atLeastOneClientConnected);
             });
-            commandManager.RegisterCommandHandler(Interaction.Framework.CommandType.LaunchEyeTrackingSettings, cmd =>
+            commandManager.RegisterCommandHandler(Tobii.Interaction.Framework.CommandType.LaunchEyeTrackingSettings, cmd =>
             {
                 LaunchApplication(ConfigApplicationId.Eye_Tracking_Settings);
             });
 
-            commandManager.RegisterCommandHandler(Interaction.Framework.CommandType.LaunchConfigTool, cmd =>
+            commandManager.RegisterCommandHandler(Tobii.Interaction.Framework.CommandType.LaunchConfigTool, cmd =>
             {
 
                 IProperty value;

@@ -14,7 +14,7 @@ namespace Tobii.EyeX.Core
         /// </summary>
         public static bool IsSmallItemDetectionEnabled(this IInteractor interactor)
         {
-            var smallItemDetectionBehavior = interactor.Behaviors.FirstOrDefault(behavior => behavior.BehaviorType == Interaction.Framework.BehaviorType.RegionOfInterest);
+            var smallItemDetectionBehavior = interactor.Behaviors.FirstOrDefault(behavior => behavior.BehaviorType == Tobii.Interaction.Framework.BehaviorType.RegionOfInterest);
             if (smallItemDetectionBehavior != null && smallItemDetectionBehavior.Data != null)
                 return (smallItemDetectionBehavior.Data.GetValueOrDefault<Boolean>("IsSmallItemDetectionEnabled"));
             return false;

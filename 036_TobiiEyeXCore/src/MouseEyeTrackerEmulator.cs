@@ -87,10 +87,10 @@ namespace Tobii.EyeX.Core
             Capabilities = new List<Capability>
             {
                 new Capability { Id = StreamTypeBits.Gaze,
-                                 Availability = Interaction.Framework.Availability.Confirmed, 
+                                 Availability = Tobii.Interaction.Framework.Availability.Confirmed, 
                                  Enabled = true},
                 new Capability { Id = StreamTypeBits.Head, 
-                                 Availability = Interaction.Framework.Availability.Denied, 
+                                 Availability = Tobii.Interaction.Framework.Availability.Denied, 
                                  Enabled = false}
             };
             CapabilitiesChanged.Raise(this, Capabilities);
@@ -145,8 +145,8 @@ namespace Tobii.EyeX.Core
 
             var eyeInfo = new EyeInfo(new Vector2(), gazePoint, new Vector3(), new Vector3());
 
-            var eyeInfoData = new EyeInfoData(eyeInfo, eyeInfo, EyeConfiguration.Default, EyeConfiguration.Default,
-                EyeConfiguration.Default, timestamp);
+            var eyeInfoData = new EyeInfoData(eyeInfo, eyeInfo, EyeConfiguration.Both, EyeConfiguration.Both,
+                EyeConfiguration.Both, timestamp);
 
             return eyeInfoData;
         }

@@ -6,7 +6,7 @@ namespace Tobii.EyeX.Core
 {
     internal static class SplineHelper
     {
-        public static Tobii.EyeX.Common.Mathematics.SplineFunction CreateTwoSegmentSplineFunction(double q, double p, double yq)
+        public static Tobii.Tech.NETCommon.Mathematics.SplineFunction CreateTwoSegmentSplineFunction(double q, double p, double yq)
         {
             var qq = q * q;
             var qqq = q * qq;
@@ -15,7 +15,7 @@ namespace Tobii.EyeX.Core
             var pqpqpq = pq * pqpq;
 
             var coefficients =
-                Tobii.EyeX.Common.Mathematics.GaussianEliminationSolver.Solve(
+                Tobii.Tech.NETCommon.Mathematics.GaussianEliminationSolver.Solve(
                     new[]
                     {
                         // Eq 1 : f(0) = 1
@@ -43,7 +43,7 @@ namespace Tobii.EyeX.Core
                         new[] { 0, 0, 0, 0, 0, 0, 2, 6 * pq, 0 }
                     });
 
-            return new Tobii.EyeX.Common.Mathematics.SplineFunction(new[] { 0.0, q }, new[] { coefficients.Take(4).ToArray(), coefficients.Skip(4).ToArray() });
+            return new Tobii.Tech.NETCommon.Mathematics.SplineFunction(new[] { 0.0, q }, new[] { coefficients.Take(4).ToArray(), coefficients.Skip(4).ToArray() });
         }
     }
 }

@@ -12,12 +12,12 @@ namespace Tobii.EyeX.Brokering
 
     using Common;
     using Common.PropertyBag;
-    using Common.Timing;
+    using Tobii.Tech.NETCommon.Timing;
 
     using Experience.Logging.Abstractions;
 
     using Foundation;
-    using Interaction.Framework;
+    using Tobii.Interaction.Framework;
 
     /// <summary>
     /// Base for a connected client: request dispatch, command handling and ordered notifications

@@ -19,7 +19,7 @@ namespace Tobii.EyeX.Brokering
     using Experience.Logging.Abstractions;
 
     using Foundation;
-    using Interaction.Framework;
+    using Tobii.Interaction.Framework;
 
     /// <summary>
     /// Owns the connection: received messages are run one after another on an ActionQueue, and the

@@ -31,7 +31,7 @@ namespace Tobii.EyeX.Core.Nodes
         };
 
         public ActivationFocusNode()
-            : base(isOneToManyNode: false)
+            : base(moreThanOneLink: false)
         {
             // We want the ActivationFocusNode to produce a new focused interactor if something about its state changes.
             var focusedInteractorSource = Input1Observable.Select(focusedInteractors => new

@@ -37,7 +37,7 @@ namespace Tobii.EyeX.Core.Nodes
         };
 
         public AggregatingModeNode(bool moreThanOneLink)
-            : base(moreThanOneLink, isOneToManyNode: false)
+            : base(moreThanOneLink, singleProducerConstrained: false)
         {
             // Empty batches are dropped. Every message in a batch yields one aggregated mode, and
             // internal-only modes are filtered out after the transitions are pruned. The Idle seed

@@ -15,6 +15,8 @@ namespace Tobii.EyeX.Core.Nodes
         PanningMode = 4,
         JumpPanning = 8,
         AutoPanToggle = 16,
-        JumpZooming = 128
+        JumpZooming = 128,
+        Zooming = JumpZooming,
+        NavigationMode = PanningMode | JumpPanning
     }
 }

@@ -17,7 +17,7 @@ namespace Tobii.EyeX.Core.Nodes
     internal static class EyeInfoDataFixationExtensions
     {
         private static readonly TimestampedEyeInfoData EmptyTimestampedEyeInfoData =
-            new TimestampedEyeInfoData(0, new EyeInfoData(new EyeInfo(Vector2.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero), new EyeInfo(Vector2.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero), EyeConfiguration.Center, EyeConfiguration.Center, EyeConfiguration.Center, 0));
+            new TimestampedEyeInfoData(0, new EyeInfoData(new EyeInfo(Vector2.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero), new EyeInfo(Vector2.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero), EyeConfiguration.None, EyeConfiguration.None, EyeConfiguration.None, 0));
 
         public static IObservable<ITimestampedData<FixationData>> GetFixations(this IObservable<ITimestampedData<EyeInfoData>> source, int numNeededForFixation, int numSpeedyAllowed, double mergeTimeMs, TimeSpan timeWindowForNoiseMeasurement, double longMedianFactor, double speedLimitMax, double speedLimitMin, double softNoiseLimitFactor, double hardNoiseLimitFactor)
         {

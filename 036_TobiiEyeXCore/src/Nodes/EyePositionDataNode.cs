@@ -39,10 +39,10 @@ namespace Tobii.EyeX.Core.Nodes
                                     eyeData.Data.Right.EyePositionFromScreenCenterMM,
                                     eyeData.Data.Left.EyePositionInTrackBoxNormalized,
                                     eyeData.Data.Right.EyePositionInTrackBoxNormalized, 
-                                    eyeData.Data.TrackedEyes == EyeConfiguration.BothEyes || eyeData.Data.TrackedEyes == EyeConfiguration.LeftEyeOnly,
-                                    eyeData.Data.TrackedEyes == EyeConfiguration.BothEyes || eyeData.Data.TrackedEyes == EyeConfiguration.RightEyeOnly,
-                                    eyeData.Data.TrackedEyes == EyeConfiguration.BothEyes || eyeData.Data.TrackedEyes == EyeConfiguration.LeftEyeOnly,
-                                    eyeData.Data.TrackedEyes == EyeConfiguration.BothEyes || eyeData.Data.TrackedEyes == EyeConfiguration.RightEyeOnly)
+                                    eyeData.Data.TrackedEyes == EyeConfiguration.Both || eyeData.Data.TrackedEyes == EyeConfiguration.Left,
+                                    eyeData.Data.TrackedEyes == EyeConfiguration.Both || eyeData.Data.TrackedEyes == EyeConfiguration.Right,
+                                    eyeData.Data.TrackedEyes == EyeConfiguration.Both || eyeData.Data.TrackedEyes == EyeConfiguration.Left,
+                                    eyeData.Data.TrackedEyes == EyeConfiguration.Both || eyeData.Data.TrackedEyes == EyeConfiguration.Right)
                     }
                 })
                 .Subscribe(OutputObserver)

@@ -7,7 +7,7 @@ namespace Tobii.EyeX.Core.Nodes
     using System.Linq;
     using Base;
     using InteractorSelection;
-    using Interaction.Framework;
+    using Tobii.Interaction.Framework;
     using Tobii.EyeX.Common.PropertyBag;
 
     /// <summary>

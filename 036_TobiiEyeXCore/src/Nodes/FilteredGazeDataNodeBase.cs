@@ -13,15 +13,12 @@ namespace Tobii.EyeX.Core.Nodes
     using Tobii.EyeX.Framework.States;
     using Tobii.EyeX.Framework.States.Helpers;
     using Diagnostics;
-    using Mathematics;
-    using PropertyBag;
     using System;
     using System.Globalization;
     using System.Reactive.Disposables;
     using System.Reactive.Linq;
     using System.Reactive.Subjects;
     using System.Windows.Media;
-    using GeometryExtensions = Tobii.EyeX.Core.Mathematics.GeometryExtensions;
 
     /// <summary>
     /// Base for gaze filters. Only samples judged valid are combined into a single gaze point,

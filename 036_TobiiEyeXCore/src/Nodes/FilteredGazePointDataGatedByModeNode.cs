@@ -12,7 +12,7 @@ namespace Tobii.EyeX.Core.Nodes
 	/// </summary>
 	class FilteredGazePointDataGatedByModeNode : GazePointDataGatedByModeNode<Foundation.TimestampedVector2Package, Foundation.TimestampedVector2Package>
 	{
-		public FilteredGazePointDataGatedByModeNode(Interaction.Framework.GazePointDataMode mode, bool moreThanOneLink) : base(mode, moreThanOneLink)
+		public FilteredGazePointDataGatedByModeNode(Tobii.Interaction.Framework.GazePointDataMode mode, bool moreThanOneLink) : base(mode, moreThanOneLink)
 		{
 		}
 
@@ -24,7 +24,7 @@ namespace Tobii.EyeX.Core.Nodes
 
 	class UnfilteredGazePointDataGatedByModeNode : GazePointDataGatedByModeNode<Foundation.TimestampedVector2Package, Foundation.TimestampedVector2Package>
 	{
-		public UnfilteredGazePointDataGatedByModeNode(Interaction.Framework.GazePointDataMode mode, bool moreThanOneLink) : base(mode, moreThanOneLink)
+		public UnfilteredGazePointDataGatedByModeNode(Tobii.Interaction.Framework.GazePointDataMode mode, bool moreThanOneLink) : base(mode, moreThanOneLink)
 		{
 		}
 

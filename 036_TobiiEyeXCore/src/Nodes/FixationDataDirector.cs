@@ -3,7 +3,7 @@ namespace Tobii.EyeX.Core.Nodes
     using System.Collections.Generic;
     using Tobii.EyeX.Foundation;
     using Tobii.EyeX.Framework;
-    using Interaction.Framework;
+    using Tobii.Interaction.Framework;
 
     using Tobii.Tech.NETCommon.Timing;
     using Tobii.EyeX.Common.PropertyBag;

@@ -8,7 +8,6 @@ using System;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using Tobii.Interaction.Framework;
-using Tobii.EyeX.Common.Ticket;
 
 namespace Tobii.EyeX.Core.Nodes
 {
@@ -72,7 +71,7 @@ namespace Tobii.EyeX.Core.Nodes
 			return Observable.Create<ITimestampedData<bool>>(observer =>
 			{
 				// A sample counts as tracked when any eye configuration with gaze is present.
-				var eyesTrackedStream = source.Transform(eyeData => eyeData.Data.ConfiguredEyesWithGaze != EyeTracking.EyeConfiguration.Unconfigured);
+				var eyesTrackedStream = source.Transform(eyeData => eyeData.Data.ConfiguredEyesWithGaze != EyeTracking.EyeConfiguration.None);
 				return eyesTrackedStream.Subscribe(observer);
 			});
 		}

@@ -43,39 +43,39 @@ namespace Tobii.EyeX.Core.Nodes
             // ordering.
             switch (modeCommand.Data.ActionType)
             {
-                case Interaction.Framework.ActionType.Activate:
+                case Tobii.Interaction.Framework.ActionType.Activate:
                     // Using hardware buttons to activate doesn't set the Activation Mode - it's an implicit effect of the button down/up events.
                     PulseMode(modeCommand.Timestamp, EngineInteractionModes.Activating, sendQueue, source);
                     // Clears ActivationMode after the pulse so an earlier ActivateBegin with no
                     // ActivateEnd does not leave it set.
                     SetMode(modeCommand.Timestamp, EngineInteractionModes.ActivationMode, false, sendQueue, source);
                     break;
-                case Interaction.Framework.ActionType.ActivateBegin:
+                case Tobii.Interaction.Framework.ActionType.ActivateBegin:
                     SetMode(modeCommand.Timestamp, EngineInteractionModes.ActivationMode, true, sendQueue, source);
                     break;
-                case Interaction.Framework.ActionType.ActivateEnd:
+                case Tobii.Interaction.Framework.ActionType.ActivateEnd:
                     SetMode(modeCommand.Timestamp, EngineInteractionModes.ActivationMode, false, sendQueue, source);
                     break;
-                case Interaction.Framework.ActionType.PanBegin:
+                case Tobii.Interaction.Framework.ActionType.PanBegin:
                     SetMode(modeCommand.Timestamp, EngineInteractionModes.PanningMode, true, sendQueue, source);
                     break;
-                case Interaction.Framework.ActionType.PanEnd:
+                case Tobii.Interaction.Framework.ActionType.PanEnd:
                     SetMode(modeCommand.Timestamp, EngineInteractionModes.PanningMode, false, sendQueue, source);
                     break;
-                case Interaction.Framework.ActionType.JumpPan:
+                case Tobii.Interaction.Framework.ActionType.JumpPan:
                     // Jump panning is pulsed while panning mode is on, then panning is switched
                     // off again: five messages in all.
                     SetMode(modeCommand.Timestamp, EngineInteractionModes.PanningMode, true, sendQueue, source);
                     PulseMode(modeCommand.Timestamp, EngineInteractionModes.JumpPanning, sendQueue, source);
                     SetMode(modeCommand.Timestamp, EngineInteractionModes.PanningMode, false, sendQueue, source);
                     break;
-                case Interaction.Framework.ActionType.ZoomIn:
+                case Tobii.Interaction.Framework.ActionType.ZoomIn:
                     PulseMode(modeCommand.Timestamp, EngineInteractionModes.Zooming, sendQueue, source, new PropertyBagBuilder().Add("ZoomDirection", ZoomDirection.ZoomIn).Build());
                     break;
-                case Interaction.Framework.ActionType.ZoomOut:
+                case Tobii.Interaction.Framework.ActionType.ZoomOut:
                     PulseMode(modeCommand.Timestamp, EngineInteractionModes.Zooming, sendQueue, source, new PropertyBagBuilder().Add("ZoomDirection", ZoomDirection.ZoomOut).Build());
                     break;
-                case Interaction.Framework.ActionType.AutopanToggle:
+                case Tobii.Interaction.Framework.ActionType.AutopanToggle:
                     PulseMode(modeCommand.Timestamp, EngineInteractionModes.AutoPanToggle, sendQueue, source);
                     break;
                 default:

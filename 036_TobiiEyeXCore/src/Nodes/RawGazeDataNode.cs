@@ -11,7 +11,7 @@ namespace Tobii.EyeX.Core.Nodes
     using EyeX.EyeTracking;
     using EyeX.Framework.States;
     using EyeX.Framework.States.Helpers;
-    using Interaction.Framework;
+    using Tobii.Interaction.Framework;
     using System.Windows.Media;
     using System.Reactive.Linq;
     using System.Collections.Generic;

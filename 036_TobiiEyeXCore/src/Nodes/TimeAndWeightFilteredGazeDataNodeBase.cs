@@ -1,6 +1,7 @@
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using Tobii.Tech.NETCommon.Mathematics;
+using Tobii.Tech.NETCommon.Mathematics.Filtering;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.EyeTracking.Toolkit;
 using Tobii.EyeX.Foundation;
@@ -10,6 +11,13 @@ namespace Tobii.EyeX.Core.Nodes
     internal abstract class TimeAndWeightFilteredGazeDataNodeBase : FilteredGazeDataNodeBase
     {
         private readonly ITimestampedDataFilter<Vector2> _filter;
+
+        protected TimeAndWeightFilteredGazeDataNodeBase(System.TimeSpan timeWindow, Core.IEyeDataVisualizer eyeDataVisualizer,
+            Framework.States.IStateManager stateManager, bool moreThanOneLink)
+            : base(eyeDataVisualizer, stateManager, moreThanOneLink)
+        {
+            _filter = new TimeAndSpeedWeightedFilter(timeWindow);
+        }
 
         /// <summary>
         /// Wraps the filter result as a new timestamped vector.

@@ -26,7 +26,7 @@ namespace Tobii.EyeX.Core.Nodes
                 new TimestampedEyeInfoData(0, new EyeInfoData(
                     new EyeInfo(Vector2.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero),
                     new EyeInfo(Vector2.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero),
-                    EyeConfiguration.Missing, EyeConfiguration.Missing, EyeConfiguration.Missing, 0));
+                    EyeConfiguration.None, EyeConfiguration.None, EyeConfiguration.None, 0));
 
         /// <summary>
         /// Placeholder with negative infinity timestamps so any real sample compares as newer;
@@ -36,6 +36,6 @@ namespace Tobii.EyeX.Core.Nodes
                 new TimestampedEyeInfoData(double.NegativeInfinity, new EyeInfoData(
                     new EyeInfo(Vector2.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero),
                     new EyeInfo(Vector2.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero),
-                    EyeConfiguration.Missing, EyeConfiguration.Missing, EyeConfiguration.Missing, double.NegativeInfinity));
+                    EyeConfiguration.None, EyeConfiguration.None, EyeConfiguration.None, double.NegativeInfinity));
     }
 }

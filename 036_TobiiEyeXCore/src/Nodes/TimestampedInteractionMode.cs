@@ -32,7 +32,7 @@ namespace Tobii.EyeX.Core.Nodes
     /// </summary>
     class TimestampedEngineInteractionModeMessage : TimestampedData<EngineInteractionModeMessage>
     {
-        public TimestampedEngineInteractionModeMessage(double timestamp, EngineInteractionModes modes, bool areActive, string source, IPropertyBag data)
+        public TimestampedEngineInteractionModeMessage(double timestamp, EngineInteractionModes modes, bool areActive, string source, IPropertyBag data = null)
         {
             Timestamp = timestamp;
             Data = new EngineInteractionModeMessage(modes, areActive, source, data);

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Media;
 using Tobii.EyeX.Common.Extensions;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 using Tobii.Tech.NETCommon.Mathematics;
 
 namespace Tobii.EyeX.Core.Views

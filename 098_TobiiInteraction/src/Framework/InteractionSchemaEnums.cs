@@ -70,14 +70,23 @@ namespace Tobii.Interaction.Framework
         Notification = 10000000,
         Request,
         Response,
-        Custom = 10000003
+        Custom = 10000003,
+
+        // The names the engine's brokering (121) uses.
+        Invalid = 0,
+        QueryMessageCreate = Query,
+        EventMessage = Event,
+        CallbackRequest = Request,
+        CallbackResponse = Response
     }
 
     [CLSCompliant(true)]
     public enum NotificationType
     {
         StateChanged = 1,
-        DiagnosticsData
+        DiagnosticsData,
+        // The name the engine's brokering (121) uses.
+        Diagnostics = DiagnosticsData
     }
 
     [CLSCompliant(true)]
@@ -86,7 +95,9 @@ namespace Tobii.Interaction.Framework
         // InteractionLib related requests
         Command = 1,
 
-        Custom = 10000000
+        Custom = 10000000,
+        // The name the engine's brokering (121) uses.
+        CommandRequest = Command
     }
 
     /// <summary>
@@ -134,11 +145,24 @@ namespace Tobii.Interaction.Framework
         NullInteractionObject,
         ReadOnlyInteractionObject,
 
+        // Engine replies to its clients (brokering, 121).
+        RequestTypeNotSupported,
+        NotAvailable,
+        BadInputValue,
+        MissingSignedPermission,
+        InternalServerError,
+
         // Extensions codes
         FaceIdEnrollmentInvalidFace = 10000000,
 
         // The name the interaction library and the apps (028, 042, 094) use for Ok.
-        Success = Ok
+        Success = Ok,
+        // The names the engine's brokering (121) uses.
+        OK = Ok,
+        SnapshotCommitted = Ok,
+        SnapshotInvalid = InvalidSnapshot,
+        InvalidParameter = InvalidArgument,
+        UnknownError = Unknown
     }
 
     #endregion
@@ -420,7 +444,22 @@ namespace Tobii.Interaction.Framework
         RenameProfile,
         SetProfileCalibrationData,
         FaceIdEnrollment,
-        ClearFaceIdEnrollment
+        ClearFaceIdEnrollment,
+        // Engine-internal: whether any client agent needs tracking (sent by the broker, handled by the engine).
+        SetClientPresence,
+
+        // The names the engine's brokering (121) and the world-model viewer (087) use.
+        CreateSnapshot = CommitSnapshot,
+        GetProcessIds = ClientProcessIdList,
+        StartObserveState = RegisterStateObserver,
+        StopObserveState = UnregisterStateObserver,
+        AgentRegisterQueryHandler = RegisterQueryHandler,
+        AgentUnregisterQueryHandler = UnregisterQueryHandler,
+        QueryProcessRegistrationStatus = RegisterQueryHandler,
+        QueryProcessRemoveStatus = UnregisterQueryHandler,
+        GetInteractionObject = GetState,
+        Diagnostics = DiagnosticsRequest,
+        ResetIdleTimer = SetClientPresence
     }
 
     [CLSCompliant(true)]

@@ -53,6 +53,44 @@ namespace Tobii.EyeX.Brokering.Agents
         }
 
         /// <summary>
+        /// Adds the agent under agentId (an id already held throws) and follows its interactor updates.
+        /// </summary>
+        public void AddAgent(string agentId, TAgent agent)
+        {
+            lock (AgentsLock)
+            {
+                if (!_agents.TryAdd(agentId, agent))
+                {
+                    throw new ArgumentException($"Agent already added: {agentId}");
+                }
+
+                agent.InteractorsUpdated += AgentOnInteractorsUpdated;
+            }
+
+            OnAgentAdded(agentId, agent);
+        }
+
+        /// <summary>
+        /// Removes and returns the agent held under agentId, or the default value when there is none.
+        /// </summary>
+        public TAgent RemoveAgent(string agentId)
+        {
+            TAgent agent;
+            lock (AgentsLock)
+            {
+                if (!_agents.TryRemove(agentId, out agent))
+                {
+                    return default(TAgent);
+                }
+
+                agent.InteractorsUpdated -= AgentOnInteractorsUpdated;
+            }
+
+            OnAgentRemoved(agentId, agent);
+            return agent;
+        }
+
+        /// <summary>
         /// Called when instance is disposing managed resources.
         /// </summary>
         protected override void DisposeManagedResources()

@@ -6,7 +6,6 @@ using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.Tech.NETCommon.Timing;
-using Tobii.EyeX.Diagnostics.EyetrackerModel;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;

@@ -104,6 +104,13 @@ using System.Diagnostics.CodeAnalysis;
 using VCamInterfaceWrapper;
 using IInvoker = Tobii.Tech.NETCommon.TrackingDevice.API.IInvoker;
 using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
+using ProcessInfoFactory = Tobii.EyeX.Common.ProcessInfoFactory;
+using IRegistryMonitorFactory = Tobii.EyeX.Interaction.Core.Utils.IRegistryMonitorFactory;
+using RegistryMonitorFactory = Tobii.EyeX.Interaction.Core.Utils.RegistryMonitorFactory;
+using EnvironmentHelper = Tobii.Experience.Streaming.WindowsAdapter.Core.EnvironmentHelper;
+using IUserNameProvider = Tobii.Experience.Streaming.DeviceAdapter.Util.IUserNameProvider;
+using ILicenseProvider = Tobii.Experience.Streaming.Definitions.ILicenseProvider;
+using LicenseProvider = Tobii.Experience.Streaming.DeviceAdapter.Util.LicenseProvider;
 
 namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
 {

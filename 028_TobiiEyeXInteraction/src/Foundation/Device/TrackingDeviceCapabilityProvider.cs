@@ -49,13 +49,13 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
         {
             StreamType.UserPresence,
             StreamType.Presence,
-            StreamType.Head,
-            StreamType.LowFrequencyHeadPose,
-            StreamType.LowFrequencyHeadRotation,
-            StreamType.FaceId,
-            StreamType.MultipleFaces,
+            StreamType.HeadPose,
+            StreamType.LowFreqHeadPosition,
+            StreamType.LowFreqHeadRotation,
+            StreamType.FaceIdState,
+            StreamType.MultiFace,
             StreamType.AmbientLightLevel,
-            StreamType.FaceImage,
+            StreamType.SecondaryCameraImage,
             StreamType.FacialLandmarks
         };
 
@@ -144,9 +144,9 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
                 {
                     var deviceCapability = CapabilityForStreamType(capability.StreamType);
 
-                    var deviceCapabilityAvailable = state == CapabilityState.Available ||
-                        state == CapabilityState.Enabled;
-                    var enabled = state == CapabilityState.Enabled;
+                    var deviceCapabilityAvailable = state == CapabilityState.AvailableButNotReadyToUse ||
+                        state == CapabilityState.ReadyToUse;
+                    var enabled = state == CapabilityState.ReadyToUse;
 
                     this.LogDebug(
                         $"Capability availability for {deviceCapability} was changed to {deviceCapabilityAvailable} (enabled: {enabled})");
@@ -246,25 +246,25 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
         {
             switch (streamType)
             {
-                case StreamType.FaceId:
+                case StreamType.FaceIdState:
                     return DeviceCapability.FaceId;
                 case StreamType.UserPresence:
                     return DeviceCapability.UserPresence;
                 case StreamType.Presence:
                     return DeviceCapability.Presence;
-                case StreamType.Head:
+                case StreamType.HeadPose:
                     return DeviceCapability.HeadPose;
-                case StreamType.Gaze:
+                case StreamType.GazePoint:
                     return DeviceCapability.GazeTracking;
-                case StreamType.LowFrequencyHeadPose:
+                case StreamType.LowFreqHeadPosition:
                     return DeviceCapability.LowFrequencyHeadPosition;
-                case StreamType.LowFrequencyHeadRotation:
+                case StreamType.LowFreqHeadRotation:
                     return DeviceCapability.LowFrequencyHeadRotation;
-                case StreamType.MultipleFaces:
+                case StreamType.MultiFace:
                     return DeviceCapability.MultipleFaces;
                 case StreamType.AmbientLightLevel:
                     return DeviceCapability.AmbientLightLevel;
-                case StreamType.FaceImage:
+                case StreamType.SecondaryCameraImage:
                     return DeviceCapability.SecondaryCameraImage;
                 case StreamType.FacialLandmarks:
                     return DeviceCapability.FacialLandmarks;

@@ -110,21 +110,21 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
             //Convert to DeviceStatus
             DeviceStatus deviceStatusInternal = DeviceStatus.DontCare;
             // Reduces the detailed tracker status to Available or Unavailable; a device that is
-            // connected but not yet configured counts as Unavailable.
+            // connected but not configured, or in error, counts as Unavailable.
             switch (deviceStatus)
             {
                 case EyeTrackingDeviceStatus.Tracking:
-                case EyeTrackingDeviceStatus.FaceTracking:
-                case EyeTrackingDeviceStatus.ConfigLoaded:
-                case EyeTrackingDeviceStatus.ConfiguringCalibration:
-                case EyeTrackingDeviceStatus.Calibrating:
-                case EyeTrackingDeviceStatus.Calibrated:
-                case EyeTrackingDeviceStatus.ConfiguringPerformance:
-                case EyeTrackingDeviceStatus.PerformancesConfigurated:
+                case EyeTrackingDeviceStatus.TrackingPaused:
+                case EyeTrackingDeviceStatus.Configuring:
                     deviceStatusInternal = DeviceStatus.Available;
                     break;
-                case EyeTrackingDeviceStatus.DeviceConnected:
-                case EyeTrackingDeviceStatus.NotConnected:
+                case EyeTrackingDeviceStatus.Initializing:
+                case EyeTrackingDeviceStatus.NotAvailable:
+                case EyeTrackingDeviceStatus.InvalidConfiguration:
+                case EyeTrackingDeviceStatus.DeviceNotConnected:
+                case EyeTrackingDeviceStatus.UnknownError:
+                case EyeTrackingDeviceStatus.ConnectionError:
+                case EyeTrackingDeviceStatus.TrackingUnavailable:
                     deviceStatusInternal = DeviceStatus.Unavailable;
                     break;
                 default:

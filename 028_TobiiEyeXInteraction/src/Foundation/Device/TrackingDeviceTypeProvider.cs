@@ -5,6 +5,7 @@ using Tobii.EyeX.Interaction.Core.Settings.AvailabilityControl;
 using Tobii.EyeX.Interaction.Foundation.States;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
 using Tobii.Interaction;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.Interaction.Foundation.Device
 {

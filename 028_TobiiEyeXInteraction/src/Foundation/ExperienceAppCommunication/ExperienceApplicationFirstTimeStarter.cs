@@ -5,7 +5,7 @@ using Tobii.EyeX.Interaction.Core.Win32;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.Tech.NETCommon.UWP;
-using static Tobii.Experience.Logging.Abstractions.LogExtensions;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication
 {
@@ -72,7 +72,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication
                                  ? StartupOption.StartExperienceApplication
                                  : StartupOption.StartSilentBackgroundProcessing;
             
-            LogInfo(this, $"Start waiting for Tobii Experience application to be installed, with startup option {_startupOption}");
+            this.LogInfo($"Start waiting for Tobii Experience application to be installed, with startup option {_startupOption}");
 
             _startTime = _timeProvider.Timestamp;
             _checkIfExperienceAppIsInstalledTimer = _timerFactory.Create(CheckIfExperienceAppIsInstalledTimerCallback);
@@ -92,13 +92,13 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication
             // every 15 minutes.
             if (_timeProvider.Timestamp - _startTime >= _waitForDownloadOfExperienceAppAfterInstallationTimeout)
             {
-                LogWarning(this, $"Experience app not installed within timeout after start of {_waitForDownloadOfExperienceAppAfterInstallationTimeout.TotalMinutes} minutes");
+                this.LogWarning($"Experience app not installed within timeout after start of {_waitForDownloadOfExperienceAppAfterInstallationTimeout.TotalMinutes} minutes");
                 if (_startupOption == StartupOption.StartExperienceApplication)
                 {
                     OpenWindowsStore();
                 }
                 
-                LogInfo(this, $"scheduling another try within {TimeSpan.FromMilliseconds(_defaultPollingIntervalMs).TotalMinutes} minutes to start it silently");
+                this.LogInfo($"scheduling another try within {TimeSpan.FromMilliseconds(_defaultPollingIntervalMs).TotalMinutes} minutes to start it silently");
                 // Switching to silent mode means the store opens at most once here and a later
                 // install is not launched automatically.
                 _startupOption = StartupOption.StartSilentBackgroundProcessing;
@@ -106,7 +106,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication
             }
             else
             {
-                LogDebug(this, $"Scheduling another try withing {TimeSpan.FromMilliseconds(_initialPollingIntervalMs).TotalSeconds} seconds");
+                this.LogDebug($"Scheduling another try withing {TimeSpan.FromMilliseconds(_initialPollingIntervalMs).TotalSeconds} seconds");
                 _checkIfExperienceAppIsInstalledTimer.Change(_initialPollingIntervalMs, Timeout.Infinite);
             }
         }
@@ -128,7 +128,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication
             {
                 // Failure is not retried: the flag stays false, so the whole routine runs again on
                 // the next call.
-                LogWarning(this, $"Failed to launch Experience app, abort trying to launch application");
+                this.LogWarning($"Failed to launch Experience app, abort trying to launch application");
                 return;
             }
 
@@ -143,7 +143,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication
                 return;
             }
             
-            LogInfo(this, "Open windows store");
+            this.LogInfo("Open windows store");
             _systemLauncher.OpenWindowsStore();
             _userSettings.PersistentSettings.HasLaunchedWindowsStore = true;
         }
@@ -156,7 +156,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication
         {
             var installCheckTask = _systemLauncher.IsExperienceAppInstalled();
             var isInstalled = installCheckTask.Result;
-            LogDebug(this, $"Checked if Experience app is installed. Is installed: {isInstalled}");
+            this.LogDebug($"Checked if Experience app is installed. Is installed: {isInstalled}");
             
             if (isInstalled)
             {

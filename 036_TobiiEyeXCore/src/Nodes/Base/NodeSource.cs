@@ -84,6 +84,11 @@ namespace Tobii.EyeX.Core.Nodes.Base {
 
         protected ISourceBlock<TOutput> Source { get; set; }
 
+        /// <summary>
+        /// The posting point: Source as the pass-through (or broadcast) block it always is.
+        /// </summary>
+        protected IPropagatorBlock<TOutput, TOutput> SourceBlock => (IPropagatorBlock<TOutput, TOutput>) Source;
+
         protected virtual void OnAnyTargetWantsDataChanged() {
             AnyTargetWantsDataChanged.Raise(this, EventArgs.Empty);
         }

@@ -1,6 +1,5 @@
 using System.Threading.Tasks.Dataflow;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.CodeContract;
 using Tobii.EyeX.Common.Logging;
 
 namespace Tobii.EyeX.Core.Nodes.Base

@@ -1,7 +1,7 @@
 namespace Tobii.EyeX.Core.Nodes.Base {
     using System;
     using System.Threading.Tasks.Dataflow;
-    using Logging.Abstractions;
+    using Experience.Logging.Abstractions;
 
     /// <summary>
     /// A helper class to construct <see cref="ActionBlock{T}"/> where the delegate is wrapped in a safety wrapper that guarantees 

@@ -5,7 +5,7 @@ namespace Tobii.EyeX.Core.Nodes.Diagnostics {
     using System.IO;
     using System.Threading;
     using System.Threading.Tasks;
-    using Logging.Abstractions;
+    using Experience.Logging.Abstractions;
 
     /// <summary>
     /// Background writer that drains a queue of lines and appends them to one file. Writing happens

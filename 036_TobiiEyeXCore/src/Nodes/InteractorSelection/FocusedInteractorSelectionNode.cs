@@ -14,7 +14,6 @@ using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.EyeTracking.Toolkit;
-using Tobii.EyeX.EyeTracking.Toolkit.StateVariables;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Helpers;

@@ -5,11 +5,11 @@ using Tobii.EyeX.Framework;
 namespace Tobii.EyeX.Core.Nodes.Panning {
     internal class PositionBasedStepPanRegion : PanRegionBase {
         private readonly double _dwellTime;
-        private readonly Func<Common.Mathematics.Vector2, double> _stepTimeCalculator;
-        private readonly Func<Common.Mathematics.Vector2, Common.Mathematics.Vector2> _velocityFactorPerPosition;
+        private readonly Func<Tobii.Tech.NETCommon.Mathematics.Vector2, double> _stepTimeCalculator;
+        private readonly Func<Tobii.Tech.NETCommon.Mathematics.Vector2, Tobii.Tech.NETCommon.Mathematics.Vector2> _velocityFactorPerPosition;
 
-        public PositionBasedStepPanRegion(string id, IInteractor interactor, Common.Mathematics.Rectangle bounds, double baseSpeed, double dwellTime, Func<Common.Mathematics.Vector2, double> stepTimeCalculator,
-            Func<Common.Mathematics.Vector2, Common.Mathematics.Vector2> velocityFactorPerPosition) : base(id, interactor, bounds, baseSpeed) {
+        public PositionBasedStepPanRegion(string id, IInteractor interactor, Tobii.Tech.NETCommon.Mathematics.Rectangle bounds, double baseSpeed, double dwellTime, Func<Tobii.Tech.NETCommon.Mathematics.Vector2, double> stepTimeCalculator,
+            Func<Tobii.Tech.NETCommon.Mathematics.Vector2, Tobii.Tech.NETCommon.Mathematics.Vector2> velocityFactorPerPosition) : base(id, interactor, bounds, baseSpeed) {
             _dwellTime = dwellTime;
             _stepTimeCalculator = stepTimeCalculator;
             _velocityFactorPerPosition = velocityFactorPerPosition;
@@ -20,27 +20,27 @@ namespace Tobii.EyeX.Core.Nodes.Panning {
         /// </summary>
         public override bool NeedsContinousGazeData => _dwellTime > 1e-6f;
 
-        protected override Common.Mathematics.Vector2 GetVelocityFactorForPosition(Common.Mathematics.Vector2 pos, PanInputMode inputMode) {
+        protected override Tobii.Tech.NETCommon.Mathematics.Vector2 GetVelocityFactorForPosition(Tobii.Tech.NETCommon.Mathematics.Vector2 pos, PanInputMode inputMode) {
             return _velocityFactorPerPosition(pos);
         }
 
-        protected override Common.Mathematics.Vector2 GetVelocityFactorForTime(double time, double lastTime, Common.Mathematics.Vector2 currentVelocity, Common.Mathematics.Vector2 pos, double aggregate, PanInputMode inputMode) {
+        protected override Tobii.Tech.NETCommon.Mathematics.Vector2 GetVelocityFactorForTime(double time, double lastTime, Tobii.Tech.NETCommon.Mathematics.Vector2 currentVelocity, Tobii.Tech.NETCommon.Mathematics.Vector2 pos, double aggregate, PanInputMode inputMode) {
             // Infinity means a step fires now; any positive value means a step is in progress,
             // reported as NaN; dwell or idle gives zero.
             if (double.IsPositiveInfinity(aggregate)) {
-                return new Common.Mathematics.Vector2(double.PositiveInfinity);
+                return new Tobii.Tech.NETCommon.Mathematics.Vector2(double.PositiveInfinity);
             }
             if (aggregate > 1e-6f) {
-                return new Common.Mathematics.Vector2(double.NaN);
+                return new Tobii.Tech.NETCommon.Mathematics.Vector2(double.NaN);
             }
-            return new Common.Mathematics.Vector2(0);
+            return new Tobii.Tech.NETCommon.Mathematics.Vector2(0);
         }
 
         /// <summary>
         /// Aggregate encoding: a negative value counts dwell up towards zero, positive infinity
         /// means a step is due, and values above 100 time the step being shown.
         /// </summary>
-        protected override double UpdateAggregate(double time, double lastTime, Common.Mathematics.Vector2 currentVelocity, Common.Mathematics.Vector2 pos, double aggregate, PanInputMode inputMode) {
+        protected override double UpdateAggregate(double time, double lastTime, Tobii.Tech.NETCommon.Mathematics.Vector2 currentVelocity, Tobii.Tech.NETCommon.Mathematics.Vector2 pos, double aggregate, PanInputMode inputMode) {
             // Once input stops accelerating and no dwell or step is in progress, the state stays
             // at rest.
             if ((inputMode != PanInputMode.Accelerating) && MathHelper.Approximately(aggregate, 0)) {

@@ -10,9 +10,9 @@ namespace Tobii.EyeX.Core.Nodes.Panning {
         /// Shared fallback that covers an 4000 by 4000 area centred on the origin.
         /// </summary>
         public static readonly StillPanRegion Default = new StillPanRegion("DefaultStillPanRegion", Foundation.Interactor.Default,
-            new Common.Mathematics.Rectangle(-2000, -2000, 4000, 4000));
+            new Tobii.Tech.NETCommon.Mathematics.Rectangle(-2000, -2000, 4000, 4000));
 
-        public StillPanRegion(string id, IInteractor interactor, Common.Mathematics.Rectangle bounds) : base(id, interactor, bounds, 0.0) {
+        public StillPanRegion(string id, IInteractor interactor, Tobii.Tech.NETCommon.Mathematics.Rectangle bounds) : base(id, interactor, bounds, 0.0) {
         }
 
         /// <summary>
@@ -21,12 +21,12 @@ namespace Tobii.EyeX.Core.Nodes.Panning {
         /// </summary>
         public override bool NeedsContinousGazeData => true;
 
-        protected override Common.Mathematics.Vector2 GetVelocityFactorForPosition(Common.Mathematics.Vector2 pos, PanInputMode inputMode) {
-            return Common.Mathematics.Vector2.Zero;
+        protected override Tobii.Tech.NETCommon.Mathematics.Vector2 GetVelocityFactorForPosition(Tobii.Tech.NETCommon.Mathematics.Vector2 pos, PanInputMode inputMode) {
+            return Tobii.Tech.NETCommon.Mathematics.Vector2.Zero;
         }
 
-        protected override Common.Mathematics.Vector2 GetVelocityFactorForTime(double time, double lastTime, Common.Mathematics.Vector2 currentVelocity, Common.Mathematics.Vector2 pos, double aggregate, PanInputMode inputMode) {
-            return Common.Mathematics.Vector2.Zero;
+        protected override Tobii.Tech.NETCommon.Mathematics.Vector2 GetVelocityFactorForTime(double time, double lastTime, Tobii.Tech.NETCommon.Mathematics.Vector2 currentVelocity, Tobii.Tech.NETCommon.Mathematics.Vector2 pos, double aggregate, PanInputMode inputMode) {
+            return Tobii.Tech.NETCommon.Mathematics.Vector2.Zero;
         }
     }
 }

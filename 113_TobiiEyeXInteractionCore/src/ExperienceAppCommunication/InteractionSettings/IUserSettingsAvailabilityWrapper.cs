@@ -1,7 +1,7 @@
 using System;
 using Tobii.EyeX.Interaction.Settings.IpcContract;
 
-namespace Tobii.EyeX.Interaction.Core.ExperienceAppCommunication.InteractionSettings
+namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.InteractionSettings
 {
     /// <summary>
     /// Looks up whether a setting is available; on failure the failed criteria explain why.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Tobii.EyeX.Interaction.Core.ExperienceAppCommunication.InteractionSettings
+namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.InteractionSettings
 {
     /// <summary>
     /// Reads and writes settings by string key; the Try methods report failure through their bool

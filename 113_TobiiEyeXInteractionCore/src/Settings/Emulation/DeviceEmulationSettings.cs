@@ -279,5 +279,49 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings.Emulation
             }
             set { SetPropertyValue(value.ToString()); }
         }
+
+        [EmulatedSetting("")]
+        public virtual bool? HasCapabilitySecondaryCameraImage
+        {
+            get
+            {
+                bool b;
+                return bool.TryParse(GetPropertyValue(), out b) ? (bool?)b : null;
+            }
+            set { SetPropertyValue(value.ToString()); }
+        }
+
+        [EmulatedSetting("")]
+        public virtual bool? CapabilitySecondaryCameraImageEnabled
+        {
+            get
+            {
+                bool b;
+                return bool.TryParse(GetPropertyValue(), out b) ? (bool?)b : null;
+            }
+            set { SetPropertyValue(value.ToString()); }
+        }
+
+        [EmulatedSetting("")]
+        public virtual bool? HasCapabilityFacialLandmarks
+        {
+            get
+            {
+                bool b;
+                return bool.TryParse(GetPropertyValue(), out b) ? (bool?)b : null;
+            }
+            set { SetPropertyValue(value.ToString()); }
+        }
+
+        [EmulatedSetting("")]
+        public virtual bool? CapabilityFacialLandmarksEnabled
+        {
+            get
+            {
+                bool b;
+                return bool.TryParse(GetPropertyValue(), out b) ? (bool?)b : null;
+            }
+            set { SetPropertyValue(value.ToString()); }
+        }
     }
 }

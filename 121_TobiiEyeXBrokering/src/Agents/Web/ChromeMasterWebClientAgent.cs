@@ -6,6 +6,7 @@ using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Foundation;
+using Tobii.Interaction.Framework;
 
 namespace Tobii.EyeX.Brokering.Agents.Web
 {

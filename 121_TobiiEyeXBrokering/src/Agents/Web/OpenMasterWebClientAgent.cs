@@ -9,6 +9,7 @@ using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Foundation;
+using Tobii.Interaction.Framework;
 using System;
 
 namespace Tobii.EyeX.Brokering.Agents.Web

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Tobii.EyeX.Brokering.Communication;
 using Tobii.EyeX.Brokering.Serializers;
 using Tobii.EyeX.Common;
-using Tobii.EyeX.Common.Diagnostics;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Licensing;

@@ -1,7 +1,6 @@
 using System;
 using Fleck;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Server.Common.Communication;
 using Stream = System.IO.Stream;
 
 namespace Tobii.EyeX.Brokering.Communication.WebSockets

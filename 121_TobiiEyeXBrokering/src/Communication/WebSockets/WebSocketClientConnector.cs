@@ -455,10 +455,10 @@ namespace Tobii.EyeX.Brokering.Communication.WebSockets
             private static IPropertyBag EnumToBag(Type enumType)
             {
                 var enumBuilder = new PropertyBagBuilder();
-                foreach (object o in Enum.GetValues(enumType))
+                // By name: the enums carry aliases (several names for one value).
+                foreach (var name in Enum.GetNames(enumType))
                 {
-                    var name = Enum.GetName(enumType, o);
-                    enumBuilder.Add(name, o);
+                    enumBuilder.Add(name, Enum.Parse(enumType, name));
                 }
                 return enumBuilder.Build();
             }

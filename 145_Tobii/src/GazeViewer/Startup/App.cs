@@ -72,7 +72,7 @@ namespace Tobii.GazeViewer.Startup
 		{
 			Log.Info("Shutting down application");
 
-			StatisticsProxy.Instance.Record("app.shutdown", Level.Debug);
+			StatisticsProxy.Instance.Record("app.shutdown", Level.GeneralStats);
 
 			_argumentInputDispatcher.Close();
 
@@ -185,14 +185,14 @@ namespace Tobii.GazeViewer.Startup
 				case SourceContext.Mouse:
 					Log.Info("Running with mouse tracking");
 
-					StatisticsProxy.Instance.Record("source.context", Level.Debug, "Mouse");
+					StatisticsProxy.Instance.Record("source.context", Level.GeneralStats, "Mouse");
 					sourceContext = new MouseSourceContext(DispatcherWrapper);
 					break;
 
 				case SourceContext.EyeX:
 					Log.Info("EyeX is available, using EyeX as source of gaze data.");
 
-					StatisticsProxy.Instance.Record("source.context", Level.Debug, "EyeX");
+					StatisticsProxy.Instance.Record("source.context", Level.GeneralStats, "EyeX");
 					var eyeXSourceContext = new EyeXSourceContext(DispatcherWrapper);
 					eyeXSourceContext.Init();
 					_disposableReferences.Add(eyeXSourceContext);
@@ -203,7 +203,7 @@ namespace Tobii.GazeViewer.Startup
 				case SourceContext.Tec:
 					Log.Info("TecClient is available, using as source of gaze data.");
 
-					StatisticsProxy.Instance.Record("source.context", Level.Debug, "Tec");
+					StatisticsProxy.Instance.Record("source.context", Level.GeneralStats, "Tec");
 					var tecSourceContext = new TecSourceContext(DispatcherWrapper);
 					tecSourceContext.Init();
 					_disposableReferences.Add(tecSourceContext);
@@ -215,7 +215,7 @@ namespace Tobii.GazeViewer.Startup
 				default:
 					Log.Info("No engine to use as gaze data source - shutting down.");
 
-					StatisticsProxy.Instance.Record("source.context", Level.Debug, "None");
+					StatisticsProxy.Instance.Record("source.context", Level.GeneralStats, "None");
 					MessageBox.Show(MissingEngineOrServerError, ApplicationName, MessageBoxButton.OK, MessageBoxImage.Error);
 					Shutdown();
 					return;
@@ -289,7 +289,7 @@ namespace Tobii.GazeViewer.Startup
 			}
 
 			Log.Info("Application is started");
-			StatisticsProxy.Instance.Record("app.start", Level.Debug);
+			StatisticsProxy.Instance.Record("app.start", Level.GeneralStats);
 
 			UpdateIsChangeLicenseEnabled();
 
@@ -303,7 +303,7 @@ namespace Tobii.GazeViewer.Startup
 			var licensingManager = new LicensingManager();
 			var licensingInformationProvider = new LicensingInformationProvider(eyeTrackerIdentificationProvider);
 
-			var passCondition = new LicensePassCondition(licensingManager, QlmLicenseProduct.GazeViewerApp);
+			var passCondition = new LicensePassCondition(licensingManager, QlmLicenseProduct.TobiiGazeViewer);
 			_iseriesPassCondition = new DevicePassCondition(DeviceType.Satellite);
 			_iseriesPassCondition.ConditionChanged += (sender, args) =>
 			{

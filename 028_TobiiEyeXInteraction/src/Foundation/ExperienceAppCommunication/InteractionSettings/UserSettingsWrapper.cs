@@ -7,6 +7,16 @@ using Tobii.EyeX.Interaction.Settings.Framework;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Microsoft.VisualStudio.Threading;
+using Tobii.EyeX.Interaction.Settings.Configuration.Pointers;
+using Tobii.EyeX.Interaction.Settings.Configuration.Presence;
+using Tobii.EyeX.Interaction.Settings.Configuration.BatterySaver;
+using Tobii.EyeX.Interaction.Settings.Configuration.FoveatedPrivacy;
+using Tobii.EyeX.Interaction.Settings.Configuration.KeyboardLight;
+using Tobii.EyeX.Interaction.Settings.Configuration.Moonshot;
+using Tobii.EyeX.Interaction.Settings.Configuration.Screentime;
+using Tobii.EyeX.Interaction.Settings.Configuration.VCam;
+using Tobii.EyeX.Interaction.Settings.Configuration.WindowsCore;
+using Tobii.EyeX.Interaction.Settings.Configuration.WindowsCore.ActionCenter;
 
 namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.InteractionSettings
 {
@@ -138,11 +148,11 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Interacti
                 },
                 {
                     "securityandprivacy.highprivacy.enabled",
-                    new SettingPropertyInfo(_userSettings.Security.BlurScreen.HighPrivacyMode, nameof(HighPrivacySettings.Enabled))
+                    new SettingPropertyInfo(_userSettings.Security.BlurScreen.HighPrivacyMode, nameof(HighPrivacyModeSettings.Enabled))
                 },
                 {
                     "securityandprivacy.highprivacy.mode",
-                    new SettingPropertyInfo(_userSettings.Security.BlurScreen.HighPrivacyMode, nameof(HighPrivacySettings.Mode))
+                    new SettingPropertyInfo(_userSettings.Security.BlurScreen.HighPrivacyMode, nameof(HighPrivacyModeSettings.Mode))
                 },
                 {
                     "keyboardlight.lightupkeyboard.enabled",
@@ -150,7 +160,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Interacti
                 },
                 {
                     "keyboardlight.lightupkeyboard.strategy",
-                    new SettingPropertyInfo(_userSettings.Moonshot.Keyboard, nameof(KeyboardLitUpSettings.Strategy))
+                    new SettingPropertyInfo(_userSettings.Moonshot.Keyboard, nameof(KeyboardSettings.Strategy))
                 },
                 {
                     "keyboardlight.turnofflights.enabled",
@@ -162,11 +172,11 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Interacti
                 },
                 {
                     "screentime.distancetoscreen.enabled",
-                    new SettingPropertyInfo(_userSettings.Screentime.DistanceToScreen, nameof(ScreentimeDistanceToScreenSettings.Enabled))
+                    new SettingPropertyInfo(_userSettings.Screentime.DistanceToScreen, nameof(DistanceToScreenSettings.Enabled))
                 },
                 {
                     "screentime.screenbreaks.enabled",
-                    new SettingPropertyInfo(_userSettings.Screentime.ScreenBreaks, nameof(ScreentimeScreenBreaksSettings.Enabled))
+                    new SettingPropertyInfo(_userSettings.Screentime.ScreenBreaks, nameof(ScreenBreaksSettings.Enabled))
                 },
                 {
                     "pointer.windowlooktomove.enabled",

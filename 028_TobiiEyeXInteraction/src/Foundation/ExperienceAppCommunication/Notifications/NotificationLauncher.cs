@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.Experience.Streaming.Domain.Windows;
-using static Tobii.Experience.Logging.Abstractions.LogExtensions;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Notifications
 {
@@ -31,11 +31,11 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Notificat
         /// </summary>
         public bool ShowNotification(NotificationType notificationType)
         {
-            LogInfo(this, $"Show notification notificationType: {notificationType}");
+            this.LogInfo($"Show notification notificationType: {notificationType}");
 
             if (!_sessionWatcher.SessionIsActive)
             {
-                LogInfo(this, $"Ignoring notification request since session is not active");
+                this.LogInfo($"Ignoring notification request since session is not active");
                 return false;
             }
             

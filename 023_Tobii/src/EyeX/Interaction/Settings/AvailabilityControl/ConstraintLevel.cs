@@ -32,12 +32,15 @@ namespace Tobii.EyeX.Interaction.Settings.AvailabilityControl
         Unavailable = Disabled,
 
         /// <summary>
-        /// Names the interaction core (028) uses: Available and High are no restriction, Locked and
-        /// Low leave the feature shown but unable to run, H11Locked hides it.
+        /// Names the interaction core (028, 113) uses: Available, High and Satisfied are no
+        /// restriction, Locked, Low and Unsatisfied leave the feature shown but unable to run,
+        /// H11Locked hides it.
         /// </summary>
         Available = Enabled,
         High = Enabled,
+        Satisfied = Enabled,
         Low = Disabled,
+        Unsatisfied = Disabled,
         Locked = Disabled,
         H11Locked = NotExposed
     }

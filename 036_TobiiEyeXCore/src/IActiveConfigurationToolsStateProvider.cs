@@ -1,10 +1,10 @@
 using Tobii.EyeX.Framework.States;
 
-namespace Tobii.EyeX.Extension2.StateProviders
+namespace Tobii.EyeX.Core
 {
     /// <summary>
-    /// Provides "status.configurationtool.active": the configuration tools that currently show a
-    /// window.
+    /// Provides "status.configurationtool.active": the configuration tools that are currently
+    /// active.
     /// </summary>
     public interface IActiveConfigurationToolsStateProvider : IStateProvider
     {

@@ -1,0 +1,25 @@
+using System.IO;
+
+namespace Tobii.EyeX.Core.Nodes.Diagnostics
+{
+    /// <summary>
+    /// Appends each item written, one line per item, to a file through a background writer.
+    /// </summary>
+    public class FileSerialDataStore<T>
+    {
+        private readonly IDataSerializer<T> _serializer;
+        private readonly ThreadedFile _file;
+
+        public FileSerialDataStore(string fileName, IDataSerializer<T> serializer)
+        {
+            _serializer = serializer;
+            Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+            _file = new ThreadedFile(fileName) { IsWriting = true };
+        }
+
+        public void Write(T data)
+        {
+            _file.Write(_serializer.ToStringRepresentation(data));
+        }
+    }
+}
