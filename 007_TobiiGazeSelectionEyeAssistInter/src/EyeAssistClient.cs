@@ -53,7 +53,7 @@ namespace Tobii.GazeSelection.EyeAssistInteraction
 		private          GazePointDataStream           _gazePointDataStream;
 		private volatile EyePositionData               _eyePositionData;
 		private          EyeAssistServiceCallback      _serviceCallback;
-		private          EngineStateObserver<Tobii.Interaction.Size> _displaySizeObserver;
+		private          EngineStateObserver<Tobii.Tech.NETCommon.Mathematics.Size> _displaySizeObserver;
 		private          EngineStateObserver<string>   _userProfileNameObserver;
 		private          EngineStateObserver<Rectangle> _screenBoundsObserver;
 		private          ILicensingManager             _licensingManager;
@@ -109,7 +109,7 @@ namespace Tobii.GazeSelection.EyeAssistInteraction
 		{
 			get
 			{
-				var availability = Tobii.Interaction.Model.Environment.GetEyeXAvailability();
+				var availability = Tobii.EyeX.Client.Environment.GetEyeXAvailability();
 				return availability == EyeXAvailability.NotRunning || availability == EyeXAvailability.Running;
 			}
 		}
@@ -771,7 +771,7 @@ namespace Tobii.GazeSelection.EyeAssistInteraction
 			RawGazeData.Raise(sender, eventArgs);
 		}
 
-		private void DisplaySizeObserverOnChanged(object sender, EngineStateValue<Tobii.Interaction.Size> e)
+		private void DisplaySizeObserverOnChanged(object sender, EngineStateValue<Tobii.Tech.NETCommon.Mathematics.Size> e)
 		{
 			UpdateDisplaySize();
 
@@ -840,7 +840,7 @@ namespace Tobii.GazeSelection.EyeAssistInteraction
 			{
 				return;
 			}
-			Tobii.Interaction.Size displaySizeObservable = _displaySizeObserver.CurrentValue.Value;
+			Tobii.Tech.NETCommon.Mathematics.Size displaySizeObservable = _displaySizeObserver.CurrentValue.Value;
 			DisplaySize = new System.Windows.Size(displaySizeObservable.Width, displaySizeObservable.Height);
 
 			DisplaySizeChanged.Raise(this, new DisplaySizeChangedEventArgs(DisplaySize));

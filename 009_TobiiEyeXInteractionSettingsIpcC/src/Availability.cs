@@ -24,13 +24,7 @@ namespace Tobii.EyeX.Interaction.Settings.IpcContract
         /// <summary>
         /// Feature is not available and cannot be made available until a certain criteria are met
         /// </summary>
-        NotAvailable,
-
-        /// <summary>
-        /// Names the interaction core uses for a feature that is shown but cannot run, and one that is not available at all.
-        /// </summary>
-        Locked = AvailableButDisabled,
-        H11Locked = NotAvailable
+        NotAvailable
     }
 
     /// <summary>

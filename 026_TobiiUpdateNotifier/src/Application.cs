@@ -18,7 +18,7 @@ using Tobii.Cx.Popup.Common.ServiceBase.Contracts;
 using Tobii.Cx.Popup.Common.SettingsProviders;
 using Tobii.Cx.Popup.Common.Utilities;
 using Tobii.Cx.Popup.Common.Win32;
-using Tobii.UpdateNotifier.DisplayAreaHandling;
+using Tobii.GazeViewer.Common.DisplayAreaHandling;
 using Tobii.UpdateNotifier.EyeControl;
 using Tobii.UpdateNotifier.Presentation;
 using Tobii.UpdateNotifier.UpdateProcess;

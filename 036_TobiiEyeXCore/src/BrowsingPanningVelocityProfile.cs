@@ -112,7 +112,7 @@ namespace Tobii.EyeX.Core
         /// </summary>
         private const double BaseViewportWidthMm = 200.0;
 
-        private static readonly SplineFunction _spline = SplineHelper.CreateTwoSegmentSplineFunction(timeDampingMinimum: 0.3, timeDampingMaximum: 1.0, maxBreakFactor: 0.8);
+        private static readonly SplineFunction _spline = SplineHelper.CreateTwoSegmentSplineFunction(q: 0.3, p: 1.0, yq: 0.8);
 
 
         #endregion

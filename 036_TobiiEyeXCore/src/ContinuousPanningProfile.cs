@@ -54,9 +54,9 @@ namespace Tobii.EyeX.Core
                 _panningProfile == PanningProfile.HorizontalFirstThenVertical)
             {
                 horizontalVelocity = _pixelsPerMillimeter * _profile.GetPanningVelocityMmPerSecond(
-                    xPosition: gazePoint.X / _pixelsPerMillimeter,
-                    xLeft: pannableBounds.Left / _pixelsPerMillimeter,
-                    xRight: pannableBounds.Right / _pixelsPerMillimeter);
+                    positionMm: gazePoint.X / _pixelsPerMillimeter,
+                    lowerBoundMm: pannableBounds.Left / _pixelsPerMillimeter,
+                    upperBoundMm: pannableBounds.Right / _pixelsPerMillimeter);
             }
 
             if (_panningProfile == PanningProfile.Vertical ||
@@ -67,9 +67,9 @@ namespace Tobii.EyeX.Core
                 // The profile takes one axis only, so the vertical axis is passed through its
                 // x-named parameters with top and bottom as the edges.
                 verticalVelocity = _pixelsPerMillimeter * _profile.GetPanningVelocityMmPerSecond(
-                    xPosition: gazePoint.Y / _pixelsPerMillimeter,
-                    xLeft: pannableBounds.Top / _pixelsPerMillimeter,
-                    xRight: pannableBounds.Bottom / _pixelsPerMillimeter);
+                    positionMm: gazePoint.Y / _pixelsPerMillimeter,
+                    lowerBoundMm: pannableBounds.Top / _pixelsPerMillimeter,
+                    upperBoundMm: pannableBounds.Bottom / _pixelsPerMillimeter);
             }
 
             // For the "first then" profiles only one axis moves at a time: the preferred axis wins

@@ -55,7 +55,7 @@ namespace Tobii.EyeX.Core
                 value.Add(_applicationStatePaths[EyeXInteractionName].Leaf().Path, GetVersionOfApp(EyeXInteractionName));
                 value.Add(_applicationStatePaths[EyeXConfigName].Leaf().Path, GetVersionOfApp(EyeXConfigName));
                 value.Add(_applicationStatePaths[EyeXBundleName].Leaf().Path, GetVersionOfApp(EyeXBundleName));
-                return Task.FromResult(StateBag.CreateForValue(pathToState, value.Build()));
+                return Task.FromResult<IStateBag>(StateBag.CreateForValue(pathToState, value.Build()));
             }
 
             if (pathToState.Equals((PropertyPath)"engine.info.internal"))
@@ -67,13 +67,13 @@ namespace Tobii.EyeX.Core
                 value.Add(_applicationStatePaths[EyeXInteractionName].Leaf().Path, GetVersionOfApp(EyeXInteractionName));
                 value.Add(_applicationStatePaths[EyeXConfigName].Leaf().Path, GetVersionOfApp(EyeXConfigName));
                 value.Add(_applicationStatePaths[EyeXBundleName].Leaf().Path, GetVersionOfApp(EyeXBundleName));
-                return Task.FromResult(StateBag.CreateForValue(pathToState, value.Build()));
+                return Task.FromResult<IStateBag>(StateBag.CreateForValue(pathToState, value.Build()));
             }
 
             // "engineVersion" is another name for "engine.info.version".
             if (pathToState.Equals((PropertyPath)"engine.info.version") || pathToState.Equals((PropertyPath)"engineVersion"))
             {
-                return Task.FromResult(StateBag.CreateForValue(pathToState, Version));
+                return Task.FromResult<IStateBag>(StateBag.CreateForValue(pathToState, Version));
             }
 
             foreach (var state in _applicationStatePaths)
@@ -81,7 +81,7 @@ namespace Tobii.EyeX.Core
                 if (pathToState.Equals(state.Value))
                 {
                     // A component with no known version is reported as an empty string, not null.
-                    return Task.FromResult(StateBag.CreateForValue(pathToState, _systemInformation.GetVersionOfApp(state.Key) ?? ""));
+                    return Task.FromResult<IStateBag>(StateBag.CreateForValue(pathToState, _systemInformation.GetVersionOfApp(state.Key) ?? ""));
                 }
             }
 

@@ -176,7 +176,7 @@ namespace Tobii.EyeX.Core
         /// Timestamped form with dot colour, size and window passed to the overlay. The output is
         /// the untouched input stream.
         /// </summary>
-        public static IObservable<ITimestampedData<EyeInfoData>> Visualize(this IObservable<ITimestampedData<EyeInfoData>> source, IEyeDataVisualizer eyeDataVisualizer, Color dotColor, double dotSize, int pointWindowSize)
+        public static IObservable<ITimestampedData<EyeInfoData>> Visualize(this IObservable<ITimestampedData<EyeInfoData>> source, IEyeDataVisualizer eyeDataVisualizer, Color dotColor, double dotSize = 4.0, int pointWindowSize = 30)
         {
             return Observable.Create<ITimestampedData<EyeInfoData>>(observer =>
             {
@@ -308,7 +308,7 @@ namespace Tobii.EyeX.Core
                                                                            double lineThickness, 
                                                                            int pointWindowSize, 
                                                                            bool showDots, 
-                                                                           bool showLines)
+                                                                           bool showLines = false)
         {
             return Observable.Create<Tuple<Vector2, double, Color>>(
                 observer =>

@@ -13,6 +13,7 @@ using Tobii.Experience.Logging.Abstractions;
 using Tobii.Interaction.Framework;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.Tech.NETCommon.ClrExtensions;
+using TrackedEyes = Tobii.Interaction.Framework.TrackedEyes;
 
 namespace Tobii.EyeX.Core
 {
@@ -116,7 +117,7 @@ namespace Tobii.EyeX.Core
                 }
 
                 var data = commandData.GetValueOrDefault<byte[]>("Data");
-                if (data.IsNullOrEmpty())
+                if (data == null || data.Length == 0)
                 {
                     var errorMessage = new PropertyBagBuilder();
                     errorMessage.Add("ErrorMessage", "Calibration data cannot be null");

@@ -43,6 +43,7 @@ namespace Tobii.EyeX.Core
                                  IUiDispatcherProvider uiDispatcherProvider, IRegistryHelper registryHelper, IEyeTrackerToggle eyeTrackerToggle)
         {
             _nodeGraph = nodeGraph;
+            _stateManager = stateManager;
             _uiDispatcherProvider = uiDispatcherProvider;
 
             _eyeTrackingHostManager = eyeTrackingHostManager;
@@ -199,7 +200,7 @@ namespace Tobii.EyeX.Core
         {
             var result = _configApplicationManager.TryLaunchApplication(applicationId, "");
 
-            if(result == LaunchConfigApplicationResult.EyetrackerError)
+            if(result == LaunchConfigApplicationResult.InvalidStatus)
             {
                 var errorMessage = new PropertyBagBuilder();
                 // The host State and ConfigurationStatus are read at the moment of failure, so the
@@ -212,7 +213,7 @@ namespace Tobii.EyeX.Core
                         _eyeTrackingHost.ConfigurationStatus));
                 throw new CommandException(errorMessage.Build(), ResultCode.ConnectionUnavailable);
             }
-            if (result == LaunchConfigApplicationResult.GeneralError)
+            if (result == LaunchConfigApplicationResult.LaunchError)
             {
                 var errorMessage = new PropertyBagBuilder();
                 errorMessage.Add("ErrorMessage",

@@ -9,6 +9,7 @@ using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.EyeX.Server.Common;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.Interaction.Framework;
 
 namespace Tobii.EyeX.Core

@@ -89,7 +89,7 @@ namespace Tobii.EyeX.Core
                 new Capability { Id = StreamTypeBits.Gaze,
                                  Availability = Tobii.Interaction.Framework.Availability.Confirmed, 
                                  Enabled = true},
-                new Capability { Id = StreamTypeBits.Head, 
+                new Capability { Id = StreamTypeBits.HeadPose, 
                                  Availability = Tobii.Interaction.Framework.Availability.Denied, 
                                  Enabled = false}
             };
@@ -211,7 +211,7 @@ namespace Tobii.EyeX.Core
 
         public void Stop()
         {
-            RaiseStateChanged(EyeTrackingHostState.Stopped);
+            RaiseStateChanged(EyeTrackingHostState.Idle);
         }
 
         public void Restart(ITrackerComponent component)

@@ -28,7 +28,8 @@ using ZalreRia.EyeAssist.ConfigurationGuide.Views;
 using ZalreRia.EyeAssist.Foundation;
 using ZalreRia.EyeAssist.Foundation.Configuration;
 using ZalreRia.EyeAssist.Foundation.EyeTracker;
-using ZalreRia.EyeAssist.Foundation.Region.Wpf;
+using Tobii.GazeSelection.FrameworkAbstraction;
+using Tobii.GazeSelection.FrameworkAbstraction.EyeX;
 using ZalreRia.EyeAssist.Foundation.Screen;
 using ZalreRia.EyeAssist.Menus;
 using ZalreRia.EyeAssist.Menus.Extensions;
@@ -49,6 +50,8 @@ using ZalreRia.SharedComponents.Logging;
 using ZalreRia.SharedComponents.Resolution;
 using ZalreRia.SharedComponents.Utilities;
 using Logger = ZalreRia.EyeAssist.Common.ClientLog;
+using NotificationType = ZalreRia.EyeAssist.Client.Settings.NotificationType;
+using FirmwareUpdateContract = Tobii.EyeX.Common.FirmwareUpdateContract;
 
 namespace ZalreRia.WindowsControl.ConfigurationGuide
 {
@@ -79,8 +82,8 @@ namespace ZalreRia.WindowsControl.ConfigurationGuide
         private EngineStateObserver<GazeTracking> _gazeTrackingObserver;
         private EngineStateObserver<EyeTrackingDeviceStatus> _eyeTrackerStatusObserver;
         private ActiveConfigurationToolsStateObserver _activeConfigurationToolsStateObserver;
-        private EngineStateObserver<Rectangle> _screenBoundsObserver;
-        private EngineStateObserver<Tobii.Interaction.Size> _displaySizeObserver;
+        private EngineStateObserver<Tobii.Tech.NETCommon.Mathematics.Rectangle> _screenBoundsObserver;
+        private EngineStateObserver<Tobii.Tech.NETCommon.Mathematics.Size> _displaySizeObserver;
         private IFundedDeviceHelper _fundedDeviceHelper;
         private ILicensingManager _licensingManager;
         private ConfirmCloseWindow _confirmCloseWindow;

@@ -22,6 +22,39 @@ namespace Tobii.EyeX.Common
 
         public event EventHandler DisplaySettingsChanged;
 
+        /// <summary>
+        /// The system DPI (the desktop's), e.g. 96 x 96 at 100 % scaling.
+        /// </summary>
+        public static Vector2 GetSystemDpi()
+        {
+            using (var graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
+            {
+                return new Vector2(graphics.DpiX, graphics.DpiY);
+            }
+        }
+
+        /// <summary>
+        /// Converts a point in screen pixels into the device-independent units of the visual's
+        /// presentation source; without a source (the window not yet shown) the system DPI is used.
+        /// </summary>
+        public static System.Windows.Point PixelsToDiu(System.Windows.Media.Visual visual, System.Windows.Point pixels)
+        {
+            var source = visual == null ? null : System.Windows.PresentationSource.FromVisual(visual);
+            if (source?.CompositionTarget != null)
+            {
+                return source.CompositionTarget.TransformFromDevice.Transform(pixels);
+            }
+
+            var dpi = GetSystemDpi();
+            return new System.Windows.Point(pixels.X * 96.0 / dpi.X, pixels.Y * 96.0 / dpi.Y);
+        }
+
+        public static Vector2 PixelsToDiu(System.Windows.Media.Visual visual, Vector2 pixels)
+        {
+            var diu = PixelsToDiu(visual, new System.Windows.Point(pixels.X, pixels.Y));
+            return new Vector2(diu.X, diu.Y);
+        }
+
         public IEnumerable<ScreenInformation> Screens => _screens;
 
         public ScreenInformation PrimaryScreen => _screens.FirstOrDefault(screen => screen.IsPrimaryScreen);

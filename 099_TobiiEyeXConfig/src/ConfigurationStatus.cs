@@ -58,5 +58,10 @@ namespace Tobii.EyeX.Config
         MonitorSwitchInProgress = Pending,
         HeadProfileError = HeadMounted,
         ConfigError = Corrupted,
+        // Names the engine's core (036) uses: a configuration at rest (the mouse emulator's), and
+        // the two monitor-configuration faults it reports.
+        Idle = ConfigurationValid,
+        ConfigurationInvalid = InvalidMonitorConfiguration,
+        DataMissing = IncompleteMonitorConfiguration,
     }
 }

@@ -66,7 +66,7 @@ namespace Tobii.GazeSelection.EyeAssistInteraction.Display
             }
 
             // e.Value is assumed non-null whenever IsValid is true.
-            IsDisplaySetupInProgress = e.Value.Contains(ConfigurationTool.DisplaySetup);
+            IsDisplaySetupInProgress = e.Value.Contains(ConfigurationTool.SetupDisplay);
         }
     }
 }

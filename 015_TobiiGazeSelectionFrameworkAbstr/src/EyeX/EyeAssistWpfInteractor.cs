@@ -5,7 +5,6 @@ using Tobii.Interaction.Wpf;
 using System.Windows.Threading;
 using System.Windows.Input;
 using System.Globalization;
-using Tobii.GazeSelection.TecSuiteInteraction.Interactors;
 
 namespace Tobii.GazeSelection.FrameworkAbstraction.EyeX
 {

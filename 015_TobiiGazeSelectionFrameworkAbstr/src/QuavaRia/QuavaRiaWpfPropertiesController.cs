@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Tobii.GazeSelection.TecSuiteInteraction.Interactors;
 using Tobii.QuavaRia.Client;
 using Tobii.QuavaRia.Client.Interaction;
 using Tobii.QuavaRia.Client.Interaction.Wpf;

@@ -26,7 +26,7 @@ namespace Tobii.EyeX.Interaction.Foundation
 
         public Task<InteractionObject> SendActionCommandAsync(ActionType actionType)
         {
-            return _context.CreateActionCommand(actionType).ExecuteAsync();
+            return (Task<InteractionObject>)_context.CreateActionCommand(actionType).ExecuteAsync();
         }
     }
 
@@ -154,7 +154,7 @@ namespace Tobii.EyeX.Interaction.Foundation
             const int errorMarginSizeInDip = 40;
             activationWindowWithErrorMargins.Inflate(errorMarginSizeInDip, errorMarginSizeInDip);
 
-            Tobii.Tech.NETCommon.Mathematics.Vector2 gazePoint = _gazeManager.LastLightlyFiltered.ToVector2();
+            Tobii.Tech.NETCommon.Mathematics.Vector2 gazePoint = _gazeManager.GetSuggestedFixationPoint();
 
             if (!activationWindowWithErrorMargins.Contains(gazePoint))
             {
@@ -171,7 +171,7 @@ namespace Tobii.EyeX.Interaction.Foundation
             var mm10ToDipFactorX = 10 * dpi.X / 25.4;
             var mm10ToDipFactorY = 10 * dpi.Y / 25.4;
 
-            var gazePoint = _gazeManager.LastLightlyFiltered.ToVector2();
+            var gazePoint = _gazeManager.GetSuggestedFixationPoint();
 
             // The gaze point plus four points 10 mm away along each axis, tolerating tracker
             // inaccuracy near the window edge.

@@ -76,7 +76,7 @@ namespace Tobii.EyeX.Interaction.Foundation
         /// </summary>
         public static bool IsRightKeyClickButton(VirtualKey key)
         {
-            if (Keyboard.KeyboardModifiers.IsShiftKey(key))
+            if (Tobii.Tech.NETCommon.Input.Keyboard.KeyboardModifiers.IsShiftKey(key))
             {
                 PressedRightClickButtonKey = key;
                 return true;
@@ -99,23 +99,23 @@ namespace Tobii.EyeX.Interaction.Foundation
 
             var interactionMode = stateBag.GetStateValueOrDefault<InteractionModes>(InteractionMode);
 
-            // Entering PassThroughLayer means panning key down; leaving it for any mode means up.
-            if(interactionMode == InteractionModes.PassThroughLayer && _previousMode != InteractionModes.PassThroughLayer)
+            // Entering panning mode means panning key down; leaving it for any mode means up.
+            if(interactionMode == InteractionModes.PanningMode && _previousMode != InteractionModes.PanningMode)
             {
                 PanningKeyStateChange(this, new IsPanningKeyDownEventArgs(true));
             }
-            else if (interactionMode != InteractionModes.PassThroughLayer && _previousMode == InteractionModes.PassThroughLayer)
+            else if (interactionMode != InteractionModes.PanningMode && _previousMode == InteractionModes.PanningMode)
             {
                 PanningKeyStateChange(this, new IsPanningKeyDownEventArgs(false));
             }
 
-            // Activation goes down on entering Engagement from any mode, but up only on a direct
-            // Engagement to Disengagement step; other exits from Engagement raise no release.
-            if (interactionMode == InteractionModes.Engagement && _previousMode != InteractionModes.Engagement)
+            // Activation goes down on entering activation mode from any mode, but up only on a direct
+            // step from activation mode to none; other exits from activation mode raise no release.
+            if (interactionMode == InteractionModes.ActivationMode && _previousMode != InteractionModes.ActivationMode)
             {
                 ActivationKeyStateChange(this, new IsActivationKeyDownEventArgs(true));
             }
-            else if (interactionMode == InteractionModes.Disengagement && _previousMode == InteractionModes.Engagement)
+            else if (interactionMode == InteractionModes.None && _previousMode == InteractionModes.ActivationMode)
             {
                 ActivationKeyStateChange(this, new IsActivationKeyDownEventArgs(false));
             }
@@ -134,8 +134,8 @@ namespace Tobii.EyeX.Interaction.Foundation
             if (keyBoardInputToken == null) return;
             if (IsRightKeyClickButton(keyBoardInputToken.Button))
             {
-                // Pushed selects ClickLigh and any other button state selects ClickFull.
-                ActivateMode = keyBoardInputToken.State == ButtonState.Pushed ? ActivateMode.ClickLigh : ActivateMode.ClickFull;
+                // Pushed selects Secondary and any other button state selects Primary.
+                ActivateMode = keyBoardInputToken.State == ButtonState.Pushed ? ActivateMode.Secondary : ActivateMode.Primary;
             }
         }
     }

@@ -21,6 +21,7 @@ using Tobii.Interaction.Framework;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
 using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
+using IEyeTrackingScreenProvider = Tobii.EyeX.Interaction.TemporaryCommon.IEyeTrackingScreenProvider;
 
 namespace Tobii.EyeX.Interaction.Views
 {
@@ -192,7 +193,7 @@ namespace Tobii.EyeX.Interaction.Views
             if (rects.Any(a => rects.Any(b => b != a && b.IntersectsWith(a))))
             {
                 interactors = interactors.Where(i => i.WindowId == foregroundWindow.ToString()
-                    || _user32.IsChild(foregroundWindow, new IntPtr(int.Parse(i.WindowId))));
+                    || IsChild(foregroundWindow, new IntPtr(int.Parse(i.WindowId))));
             }
 
             foreach (IInteractor interactor in interactors)
@@ -325,6 +326,22 @@ namespace Tobii.EyeX.Interaction.Views
         private IEnumerable<IInteractor> GetInteractors()
         {
             return new List<IInteractor>();
+        }
+
+        /// <summary>
+        /// True when the window descends from the parent (its parent chain reaches it).
+        /// </summary>
+        private bool IsChild(IntPtr parent, IntPtr window)
+        {
+            for (var current = _user32.GetParent(window); current != IntPtr.Zero; current = _user32.GetParent(current))
+            {
+                if (current == parent)
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
     }
 }

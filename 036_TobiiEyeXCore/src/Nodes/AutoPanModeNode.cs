@@ -50,12 +50,12 @@ namespace Tobii.EyeX.Core.Nodes
             var stateSubject = new BehaviorSubject<ITimestampedData<bool>>(TimestampedData.Create(_isGlobalHandsfreeEnabled));
             // External writes to the state path update the flag and re-emit it through
             // stateSubject, merging with toggles from the engine.
-            stateProvider.BeStoreForState(GlobalHandsFreeEnabledPath, () => _isGlobalHandsfreeEnabled, val =>
+            stateProvider.BeStoreForState<bool>(GlobalHandsFreeEnabledPath, () => _isGlobalHandsfreeEnabled, val =>
                 {
                     _isGlobalHandsfreeEnabled = val;
                     ITimestampedData<bool> timestampedData = TimestampedData.Create(_isGlobalHandsfreeEnabled, timestamper.GetTimestampMs());
                     stateSubject.OnNext(timestampedData);
-                });
+                }, false);
 
             // We track focusedDefaultHandsfreeInteractorId here because it is the only one which can toggle handsfree pan
             IObservable<ITimestampedData<(string interactorId, bool isAlwaysPannable)>> focusedDefaultHandsfreeInteractorId =

@@ -87,7 +87,7 @@ namespace Tobii.EyeX.Core.Nodes
             // find the candidates for the specified client
             IEnumerable<ScoredInteractorCandidate> candidates = focusedInteractor.Candidates
                 .Where(scoreId => scoreId.Id.Contains(getStateCompletion.ClientId))
-                .Select(scoredId => new ScoredInteractorCandidate(scoredId.Id.RemovePrefix(), scoredId.WindowId, scoredId.Score, scoredId.Bounds, scoredId.SmallItemDetectionEnabled));
+                .Select(scoredId => new ScoredInteractorCandidate(ClientPrefixHelper.RemovePrefix(scoredId.Id), scoredId.WindowId, scoredId.Score, scoredId.Bounds, scoredId.SmallItemDetectionEnabled));
 
             // The result path rebuilds the braced namespace so the bag lands under the requesting
             // client.

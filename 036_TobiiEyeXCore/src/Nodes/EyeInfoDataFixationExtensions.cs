@@ -39,7 +39,7 @@ namespace Tobii.EyeX.Core.Nodes
                     sourceSubject
                     .Zip(
                         sourceSubject.HasFixationSpeed(timeWindowForNoiseMeasurement, longMedianFactor, speedLimitMax, speedLimitMin, softNoiseLimitFactor, hardNoiseLimitFactor),
-                        sourceSubject.GetNoise(timeWindowForNoiseMeasurement),
+                        sourceSubject.NoiseSizeMm(timeWindowForNoiseMeasurement),
                         (rawData, hasFixationSpeed, noise) =>
                             new
                             {

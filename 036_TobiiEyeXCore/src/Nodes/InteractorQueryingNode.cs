@@ -1,4 +1,5 @@
 using System;
+using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Foundation;

@@ -1,4 +1,6 @@
 using System;
+using Tobii.EyeX.Common;
+using Tobii.Interaction.Framework;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;

@@ -1,5 +1,6 @@
 using System.Linq;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 
 namespace Tobii.EyeX.Core.Nodes
 {

@@ -121,7 +121,7 @@ namespace Tobii.EyeX.Core.Nodes
 					{
 						return UserPresence.Unknown;
 					}
-					if (data.Data.PresenceStatus.Equals(PresenceStatus.UserFound))
+					if (data.Data.PresenceStatus.Equals(PresenceStatus.Present))
 					{
 						return UserPresence.Present;
 					}

@@ -3,6 +3,7 @@ namespace Tobii.EyeX.Core.Nodes
     using System.Linq;
 
     using Tobii.EyeX.Framework;
+    using Tobii.Interaction.Framework;
 
     internal class RawGazeDataGateNode : InteractorsWithDataGatedByConditionNode<TimestampedEyeInfoData>
     {

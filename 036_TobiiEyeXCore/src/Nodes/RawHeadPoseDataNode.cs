@@ -1,5 +1,6 @@
 namespace Tobii.EyeX.Core.Nodes
 {
+    using System;
     using System.Reactive.Disposables;
     using EyeX.Common.Rx;
     using Tech.NETCommon.Timing;

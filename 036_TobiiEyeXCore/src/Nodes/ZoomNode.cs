@@ -1,7 +1,9 @@
+using System;
 using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Rx;
 using Tobii.EyeX.Core.Nodes.Base;
 using Tobii.EyeX.Foundation;

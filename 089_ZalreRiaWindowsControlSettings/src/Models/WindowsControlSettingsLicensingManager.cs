@@ -2,6 +2,7 @@ using System;
 using Tobii.Licensing;
 using ZalreRia.SharedComponents.Licensing;
 using ZalreRia.SharedComponents.Utilities;
+using DisposableBase = ZalreRia.SharedComponents.Utilities.DisposableBase;
 
 namespace ZalreRia.WindowsControl.Settings.Models
 {

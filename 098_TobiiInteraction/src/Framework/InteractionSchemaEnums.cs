@@ -13,7 +13,11 @@ namespace Tobii.Interaction.Framework
     {
         None = 0,
         ActivationMode = 1 << 0,
-        PanningMode = 1 << 2
+        PanningMode = 1 << 2,
+
+        // The names the engine's mode provider (036) uses.
+        Activation = ActivationMode,
+        Pan = PanningMode
     }
 
     [CLSCompliant(true)]
@@ -154,6 +158,11 @@ namespace Tobii.Interaction.Framework
 
         // Extensions codes
         FaceIdEnrollmentInvalidFace = 10000000,
+        // Engine replies to profile and face id commands (036).
+        InvalidProfileName,
+        Failed,
+        NoCamera,
+        CameraProblem,
 
         // The name the interaction library and the apps (028, 042, 094) use for Ok.
         Success = Ok,
@@ -162,7 +171,12 @@ namespace Tobii.Interaction.Framework
         SnapshotCommitted = Ok,
         SnapshotInvalid = InvalidSnapshot,
         InvalidParameter = InvalidArgument,
-        UnknownError = Unknown
+        UnknownError = Unknown,
+        // The names the engine's command handlers (036) use.
+        CommandArgumentError = InvalidArgument,
+        InternalError = InternalServerError,
+        ConnectionUnavailable = InvalidEyeTrackerState,
+        ProfileAlreadyExists = ProfileNameAlreadyExists
     }
 
     #endregion
@@ -180,7 +194,23 @@ namespace Tobii.Interaction.Framework
         PanningStep,
         ZoomIn,
         ZoomOut,
-        PanningToggleHandsFree
+        PanningToggleHandsFree,
+
+        // The engine's keyboard actions (036), which no client sends.
+        PanLockIn,
+        PanStep,
+        StartPanUsingKey,
+        StopPanUsingKey,
+        Click,
+        ActivateRepeat,
+
+        // The names the engine's input node (036) uses.
+        ActivateBegin = ActivationModeOn,
+        ActivateEnd = ActivationModeOff,
+        PanBegin = PanningBegin,
+        PanEnd = PanningEnd,
+        JumpPan = PanningStep,
+        AutopanToggle = PanningToggleHandsFree
     }
 
     [CLSCompliant(true)]
@@ -192,7 +222,12 @@ namespace Tobii.Interaction.Framework
         ActivationDuringNoTracking,
         PanDuringNoTracking,
         ZoomDuringNoTracking,
-        ActivationSmallItems
+        ActivationSmallItems,
+
+        // The engine's (036) reasons for an action that hit nothing.
+        UserDidNotLookAtInteractor,
+        NoUserPresent,
+        NotClosestCandidate = ActivationSmallItems
     }
 
     [CLSCompliant(true)]
@@ -208,7 +243,11 @@ namespace Tobii.Interaction.Framework
     {
         Available = 1,
         NotAvailable,
-        Unknown
+        Unknown,
+
+        // The names the engine's capabilities (036) use.
+        Confirmed = Available,
+        Denied = NotAvailable
     }
 
     [CLSCompliant(true)]
@@ -269,6 +308,8 @@ namespace Tobii.Interaction.Framework
         LowFreqHeadRotation = Internal_LowFreqHeadRotationData,
         MultipleFaces = Internal_MultipleFacesData,
         TobiiLowFreqHeadPose = Internal_LowFreqHeadPoseData,
+        // The name the engine's brokering (121) gives the behavior of the virtual-window interactors it deletes.
+        ActivatableOnlyWhenEngaged = Activatable,
         // The names the engine's interaction objects (060) use.
         Activation = Activatable,
         Fixation = FixationData,
@@ -278,7 +319,13 @@ namespace Tobii.Interaction.Framework
         GazeDataDiagnostics = Internal_GazeDataDiagnostics,
         LowFreqHeadPositionData = Internal_LowFreqHeadPositionData,
         LowFreqHeadRotationData = Internal_LowFreqHeadRotationData,
-        MultipleFacesData = Internal_MultipleFacesData
+        MultipleFacesData = Internal_MultipleFacesData,
+        // The names the engine (036) uses: small-item detection is read from the activatable
+        // behavior, hands-free panning from the pannable one, whose events carry it back.
+        RegionOfInterest = Activatable,
+        HandsFreePan = Pannable,
+        TrackingHandsFree = Pannable,
+        RawGazeDataEvent = Internal_RawGazeData
     }
 
     #endregion
@@ -347,7 +394,9 @@ namespace Tobii.Interaction.Framework
 
         // The names the engine's pan payloads (060) use.
         PanVelocity = Pan,
-        PanStep = Step
+        PanStep = Step,
+        // The name the engine's pan director (036) uses for a hands-free toggle.
+        Enter = HandsFree
     }
 
     /// <summary>
@@ -362,7 +411,9 @@ namespace Tobii.Interaction.Framework
         Right = 1 << 1,
         Up = 1 << 2,
         Down = 1 << 3,
-        All = 15
+        All = 15,
+        // The centre area of a pannable (036).
+        Middle = None
     }
 
     [CLSCompliant(true)]
@@ -382,7 +433,12 @@ namespace Tobii.Interaction.Framework
         Smooth,
         NoRetrigger,
         // Every profile allowed (the default of a pannable behavior, 060).
-        All
+        All,
+        // The engine's (036) spherical layouts; RadialCentric is its name for Radial.
+        Spherical,
+        LooseSpherical,
+        MonitorOptimized,
+        RadialCentric = Radial
     }
 
     #endregion
@@ -398,7 +454,12 @@ namespace Tobii.Interaction.Framework
         // The name the engine's interaction objects (057, 060, 090) use.
         Rectangle = Rectangular,
         // The bounds of the global (device-wide) interactors of the interaction library (042).
-        Device = None
+        Device = None,
+        // The names the engine's nodes (036) use: global interactors, and snapshots laid over the screen.
+        Global = None,
+        Screen = Rectangular,
+        // The name the engine's brokering (121) uses.
+        Empty = None
     }
 
     #endregion
@@ -447,6 +508,9 @@ namespace Tobii.Interaction.Framework
         ClearFaceIdEnrollment,
         // Engine-internal: whether any client agent needs tracking (sent by the broker, handled by the engine).
         SetClientPresence,
+        // Key presses forwarded to the engine (036).
+        KeyPressKeyDown,
+        KeyPressKeyUp,
 
         // The names the engine's brokering (121) and the world-model viewer (087) use.
         CreateSnapshot = CommitSnapshot,
@@ -459,7 +523,16 @@ namespace Tobii.Interaction.Framework
         QueryProcessRemoveStatus = UnregisterQueryHandler,
         GetInteractionObject = GetState,
         Diagnostics = DiagnosticsRequest,
-        ResetIdleTimer = SetClientPresence
+        ResetIdleTimer = SetClientPresence,
+        // The names the engine's command handlers (036) use.
+        LaunchEyeTrackingSettings = LaunchEyeTrackingControlPanel,
+        LaunchConfigTool = LaunchConfigurationTool,
+        AddCalibrationToProfile = SetProfileCalibrationData,
+        CreateUserProfile = CreateProfile,
+        DeleteUserProfile = DeleteProfile,
+        RenameUserProfile = RenameProfile,
+        FaceIdAddEnrollment = FaceIdEnrollment,
+        FaceIdClearEnrollment = ClearFaceIdEnrollment
     }
 
     [CLSCompliant(true)]
@@ -489,7 +562,32 @@ namespace Tobii.Interaction.Framework
         TrackingStatus = EyePosition,
         ConfigurationPage = EyeXSettings,
         ResolveProfile = Resolve,
-        CalibrateRetail = RetailCalibration
+        CalibrateRetail = RetailCalibration,
+
+        // The tools the engine (036) launches and reports as active; the first two are the
+        // settings and calibration tools above.
+        EyeTrackingSettings = EyeXSettings,
+        Calibration = Recalibrate,
+        GTCadaptiveSettings = Resolve + 1,
+        Home,
+        DotWriter,
+        Dashboard,
+        Legacy,
+        NewWorldsLauncher,
+        Gwm2WorldsLauncher,
+        GazeSampleApp,
+        PlatformEyeAwareness,
+        GameAwareness,
+        LightingController,
+        DeviceStatus,
+        EyeTracking,
+        EyeTrackingOverlay,
+        Gaze,
+        Snap,
+        UserPresence,
+
+        // The status-message tool the interaction core (028) launches without waiting for it.
+        StatusMessages
     }
 
     [CLSCompliant(true)]

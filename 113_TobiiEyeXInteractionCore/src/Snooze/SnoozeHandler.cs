@@ -1,5 +1,5 @@
 using System;
-using Tobii.EyeX.Interaction.Core.ExperienceAppCommunication.Notifications;
+using Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Notifications;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.Interaction.Client;
 using Tobii.Interaction.Model;
@@ -74,7 +74,7 @@ namespace Tobii.EyeX.Interaction.Core.Snooze
 
                 // The invoker is reset before EndSnooze is scheduled again with the new duration.
                 _snoozeTimeInvoker.Reset();
-                _snoozeTimeInvoker.Trigger(EndSnooze, _snoozePlannedDuration, TriggerMethod.Throttle);
+                _snoozeTimeInvoker.Trigger(EndSnooze, _snoozePlannedDuration, TriggerMethod.IgnoreIfAlreadyTriggered);
                 // The key is read under the lock. The event and the statistics call run after the
                 // lock is released, so handlers never run while _syncRoot is held.
                 prolongSnoozeStatKey = _client.SnoozeTimeIncreasedStatisticsKey;
@@ -110,7 +110,7 @@ namespace Tobii.EyeX.Interaction.Core.Snooze
 
                 this.LogDebug($"Snoozing... Planned duration = {_snoozePlannedDuration}");
 
-                _snoozeTimeInvoker.Trigger(EndSnooze, _snoozePlannedDuration, TriggerMethod.Throttle);
+                _snoozeTimeInvoker.Trigger(EndSnooze, _snoozePlannedDuration, TriggerMethod.IgnoreIfAlreadyTriggered);
             }
 
             SnoozeStarted?.Invoke(this, new EventArgs());

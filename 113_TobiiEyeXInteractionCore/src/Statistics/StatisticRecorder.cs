@@ -27,9 +27,9 @@ namespace Tobii.EyeX.Interaction.Core.Statistics
             // primitive values.
             List<object> augmentedArguments = ExpandKnownTypes(arguments);
             // Statistics must be assigned before the first call, or this line dereferences null.
-            // Every record goes out at the fixed UsedPluginInternal level, and the caller cannot
+            // Every record goes out at the fixed TobiiUsage level (the plug-in-internal level of the older client), and the caller cannot
             // choose another level.
-            this.Statistics.Record(key, Level.UsedPluginInternal, augmentedArguments.ToArray());
+            this.Statistics.Record(key, Level.TobiiUsage, augmentedArguments.ToArray());
         }
 
         /// <summary>

@@ -112,7 +112,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
                                 // Bursts of changes are throttled into fewer RegistryUpdated
                                 // calls, which run from the throttled invoker rather than this
                                 // thread.
-                                _delayedSettingsUpdatedHandler.Trigger(OnRegistryUpdated);
+                                _delayedSettingsUpdatedHandler.Trigger(OnRegistryUpdated, 500);
                             }
                             else
                             {

@@ -31,7 +31,7 @@ namespace Tobii.EyeX.Interaction.Core.Win32
 
             // Clears only the Shift shortcut bit. The other sticky-key options keep their current
             // values.
-            newFlags &= ~StickyKeyFlags.ShiftStick;
+            newFlags &= ~StickyKeyFlags.SKF_HOTKEYACTIVE;
             _user32.SetStickyFlags(newFlags);
 
             _disabledKeys = true;

@@ -1,3 +1,4 @@
+using WindowState = System.Windows.WindowState;
 using System;
 using System.Text;
 using Tobii.EyeX.Interaction.Core.Processes;

@@ -264,10 +264,10 @@ public abstract class ClientAgentBase : Client, IInteractionAgent
             snapshot.ConvertToServerCoordinates(QuerySnapshotLocalSpaceChanger);
 
             //Ensure prefixes for clientId to interactors, windows and windowIds
-            snapshot.AddPrefixToInteractors(ClientId);
+            ClientPrefixHelper.AddPrefixToInteractors(snapshot, ClientId);
             // Prefixing with ClientId keeps interactor and window ids from different clients from
             // colliding on the server.
-            snapshot.AddPrefixToWindowIds(ClientId);
+            ClientPrefixHelper.AddPrefixToWindowIds(snapshot, ClientId);
             ClientPrefixHelper.AddPrefixToNonAuthorativeWindowIds(snapshot, ClientId);
 
             // Store the snapshot before the subclass handles it, so cleanup tracking holds even if
@@ -518,7 +518,7 @@ public abstract class ClientAgentBase : Client, IInteractionAgent
                 spaceChanger = DefaultSpaceChanger;
                 break;
             default: // "explicit"
-                var rectData = spaceData.GetValueOrFallback<IPropertyBag>("explicit", null);
+                var rectData = spaceData.GetValueOrFallback<IPropertyBag>("explicit", (IPropertyBag)null);
                 // Bounds come from a nested "explicit" bag when one is present, otherwise from
                 // top-level X/Y/Width/Height.
                 var rectangle = rectData == null ?
@@ -527,7 +527,7 @@ public abstract class ClientAgentBase : Client, IInteractionAgent
                         spaceData.GetValue<double>("Y"),
                         spaceData.GetValue<double>("Width"),
                         spaceData.GetValue<double>("Height"))
-                    : Rectangle.FromPropertyBag(rectData);
+                    : rectData.ToRectangle();
                 spaceChanger = new ExplicitSpaceChanger(rectangle, StateManager);
                 break;
         }

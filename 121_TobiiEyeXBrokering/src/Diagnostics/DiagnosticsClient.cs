@@ -114,7 +114,7 @@ namespace Tobii.EyeX.Brokering.Diagnostics
         private async Task<DiagnosticsData2> GetSnapshot(DiagnosticsData2 data)
         {
             // The requested area is read from the content of the request.
-            var rectangle = Rectangle.FromPropertyBag(data.GetContentAsBag());
+            var rectangle = data.GetContentAsBag().ToRectangle();
 
             var snapshot = await WorldInfoProvider.GetSnapshot(rectangle);
 

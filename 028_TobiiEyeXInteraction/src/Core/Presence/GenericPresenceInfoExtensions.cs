@@ -107,13 +107,13 @@ namespace Tobii.EyeX.Interaction.Core.Presence
 
             switch (ambientLightLevelData.Status)
             {
-                case AmbientLightLevelStatus.Available:
+                case AmbientLightLevelStatus.Good:
                     status = GenericPresenceInfo.PresenceStatus.Ignore;
                     break;
-                case AmbientLightLevelStatus.NoSensor:
+                case AmbientLightLevelStatus.NotSupported:
                     status = GenericPresenceInfo.PresenceStatus.Error;
                     break;
-                case AmbientLightLevelStatus.Unavailable:
+                case AmbientLightLevelStatus.Unknown:
                     status = GenericPresenceInfo.PresenceStatus.Ignore;
                     break;
             }

@@ -145,7 +145,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
         foreach (var subscription in deviceEngineStreams.Value.Properties)
         {
           // As we get the property as an interactionItem, there should be the property "subscriptionCount" and the value as the count
-          if (subscription.GetValueAs<PropertyBag>().TryGetProperty("subscriptionCount", out var count))
+          if (subscription.GetValueAs<PropertyBag>().TryGetProperty("subscriptionCount", out Tobii.EyeX.Client.Property count))
           {
             _registryHelper.WriteKey(subscription.Name, count.Value);
           }

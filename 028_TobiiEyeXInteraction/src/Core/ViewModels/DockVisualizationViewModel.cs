@@ -73,7 +73,7 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
         
         private void Init()
         {
-            _windowManager.ShowWindowAsync(this);
+            _windowManager.ShowWindow(this);
             _initialized = true;
         }
 

@@ -54,7 +54,7 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
         {
             // The view has to exist before Window can resolve it through GetView, so the window is
             // shown before it is sized.
-            _windowManager.ShowWindowAsync(this);
+            _windowManager.ShowWindow(this);
             Window.Width = _windowDiameterInPixels;
             Window.Height = _windowDiameterInPixels;
         }

@@ -31,7 +31,7 @@ namespace Tobii.EyeX.Interaction.Core.Views
         private void OnEmergencyVisibility(object sender, System.EventArgs e)
         {
             // DataContext must be a HighlightViewModel at this point, otherwise the cast throws.
-            if(((HighlightViewModel)DataContext).WindowVisibility == Common.WindowVisibility.Visible)
+            if(((HighlightViewModel)DataContext).WindowVisibility == Visibility.Visible)
             {
                 // The fade Tasks are not awaited, so bringing to front happens at the start of the
                 // fade.

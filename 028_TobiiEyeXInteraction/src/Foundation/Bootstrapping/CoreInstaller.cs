@@ -14,6 +14,7 @@ using Tobii.AvatarCommunication.CommunicationApis;
 using Tobii.AvatarCommunication.Host;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Processes;
+using Tobii.EyeX.Interaction.Core.Input.Raw;
 using Tobii.EyeX.Interaction.Core.Screentime;
 using Tobii.EyeX.Interaction.Core.Snooze;
 using Tobii.EyeX.Interaction.Core.Snapping;
@@ -163,6 +164,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
                                Component.For<IProcessManager>().ImplementedBy<ProcessManager>(),
                                Component.For<IWindowInfoManager>().ImplementedBy<WindowInfoManager>(),
                                Component.For<IWindowInfoFactory>().ImplementedBy<WindowInfoFactory>(),
+                               Component.For<Tobii.EyeX.Interaction.Core.ForegroundManager.IForegroundWindowManager>().ImplementedBy<Tobii.EyeX.Interaction.Core.ForegroundManager.ForegroundWindowManager>(),
                                Component.For<IInteractorVisualizer, InteractorVisualizerViewModel>().ImplementedBy<InteractorVisualizerViewModel>(),
                                Component.For<IThreadDispatcherPool>().ImplementedBy<ThreadDispatcherPool>(),
                                Component.For<NativeScreenshotProvider>(),

@@ -93,15 +93,15 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
             }
 
             // Any PresenceOrCover bit is enough here, whatever the monitor count.
-            if ((_trackingDeviceCapabilityProvider.EnabledDeviceCapability & TrackingDeviceCapabilities.PresenceOrCover) !=
-                TrackingDeviceCapabilities.None)
+            if ((_trackingDeviceCapabilityProvider.EnabledDeviceCapability & DeviceCapability.Presence) !=
+                DeviceCapability.None)
             {
                 ConstraintLevel = _constraintAttribute.TrueValue;
                 return;
             }
 
-            if ((_trackingDeviceCapabilityProvider.EnabledDeviceCapability & TrackingDeviceCapabilities.UserPresent) ==
-                TrackingDeviceCapabilities.None)
+            if ((_trackingDeviceCapabilityProvider.EnabledDeviceCapability & DeviceCapability.UserPresence) ==
+                DeviceCapability.None)
             {
                 ConstraintLevel = _constraintAttribute.FalseValue;
                 return;

@@ -58,7 +58,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
             // By default sharing any single bit with the requested capability is enough. An
             // enabled value of A matches a requirement of A|B.
             bool matchContains = (_trackingDeviceCapabilityProvider.EnabledDeviceCapability & _constraintAttribute.DeviceCapability) !=
-                                 TrackingDeviceCapabilities.None;
+                                 DeviceCapability.None;
 
             // When MatchContains is set, the test instead requires equality, so the same A no
             // longer matches A|B, and A|B|C would not match A|B either.

@@ -2,6 +2,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
 {
     using Extensions;
     using ExperienceAppCommunication.Notifications;
+    using NotificationType = Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Notifications.NotificationType;
     using JetBrains.Annotations;
     using Settings;
     using System;

@@ -1,7 +1,6 @@
 using System;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Interaction.Core.Constraints;
-using Tobii.EyeX.Interaction.Core.Settings.AvailabilityControl;
 using Tobii.EyeX.Interaction.Foundation.States;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
 using Tobii.Interaction;

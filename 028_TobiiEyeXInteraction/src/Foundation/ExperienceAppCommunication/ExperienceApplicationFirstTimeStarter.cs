@@ -113,7 +113,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication
 
         private void HandleExperienceApplicationIsInstalled()
         {
-            LogInfo(this,$"Experience app is installed: elapsed time after start {ElapsedTimeSinceStart.TotalSeconds} seconds");
+            this.LogInfo($"Experience app is installed: elapsed time after start {ElapsedTimeSinceStart.TotalSeconds} seconds");
             // In silent mode the app is detected but not launched, and the timer is not
             // rescheduled, so polling stops.
             if (_startupOption != StartupOption.StartExperienceApplication)

@@ -6,6 +6,16 @@ namespace Tobii.EyeX.Interaction.Foundation.Extensions
 {
     public static class EventHandlerExtensions
     {
+        public static void Raise(EventHandler eventHandler, object sender, EventArgs eventArgs)
+        {
+            eventHandler?.Invoke(sender, eventArgs);
+        }
+
+        public static void Raise<T>(EventHandler<T> eventHandler, object sender, T eventArgs)
+        {
+            eventHandler?.Invoke(sender, eventArgs);
+        }
+
         /// <summary>
         /// Starts every handler in parallel on pool threads, then blocks until all of them finish;
         /// the caller should not be a thread the handlers need.

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Tobii.Interaction;
+using Tobii.Tech.NETCommon.Mathematics;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
 

@@ -1,4 +1,5 @@
 using System;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Tech.NETCommon.TrackingDevice.API.FilteredCombinedAdvancedGaze;
 
 namespace Tobii.EyeX.Interaction.Foundation.Gaze
@@ -14,5 +15,15 @@ namespace Tobii.EyeX.Interaction.Foundation.Gaze
         FilteredCombinedAdvancedGazeData LastLightlyFiltered { get; }
 
         bool IsValid(FilteredCombinedAdvancedGazeData gazePointData);
+
+        /// <summary>
+        /// True while the latest sample is invalid or too old to act on.
+        /// </summary>
+        bool IsOld { get; }
+
+        /// <summary>
+        /// The latest lightly filtered gaze point in screen pixels, on the tracked screen.
+        /// </summary>
+        Vector2 GetSuggestedFixationPoint();
     }
 }

@@ -357,7 +357,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings
                         }
                         // Bursts of registry writes are throttled into fewer SettingsUpdated
                         // calls.
-                        _delayedSettingsUpdatedHandler.Trigger(() => OnSettingsUpdated());
+                        _delayedSettingsUpdatedHandler.Trigger(() => OnSettingsUpdated(), 500);
                     }
                 }
             });

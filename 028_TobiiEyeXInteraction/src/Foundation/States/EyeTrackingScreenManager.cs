@@ -20,7 +20,7 @@ namespace Tobii.EyeX.Interaction.Foundation.States
     /// bounds, and recomputes it when displays or bounds change.
     /// </summary>
     [System.Diagnostics.DebuggerDisplay("TrackedScreen: {Current[TrackedScreenIndex].DeviceBounds}")]
-    public sealed class EyeTrackingScreenManager : ScreenManagerBase<TrackedScreenAndDisplayConfigurationEventArgs>, IEyeTrackingScreenProvider
+    public sealed class EyeTrackingScreenManager : ScreenManagerBase<TrackedScreenAndDisplayConfigurationEventArgs>, IEyeTrackingScreenProvider, IScreenManager
     {
         private readonly IEyeTrackingScreenBoundsProvider _eyeTrackingScreenBoundsProvider;
         private readonly AtomicLong _trackedScreenIndex;

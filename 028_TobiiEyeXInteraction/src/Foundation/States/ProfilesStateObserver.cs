@@ -24,7 +24,7 @@ namespace Tobii.EyeX.Interaction.Foundation.States
 		public EngineStateValue<List<string>> ExtractProfiles(StateBag stateBag, string statePath)
 		{
 			// The path is fixed, so the statePath argument is ignored.
-			if (stateBag.TryGetStateValueAsEnumerable("eyeTracking.profiles", out IEnumerable<string> profiles))
+			if (stateBag.TryGetStateValueAsEnumerable(out IEnumerable<string> profiles, "eyeTracking.profiles"))
 			{
 				// The enumerable is copied so later engine changes do not alter the returned list.
 				return new EngineStateValue<List<string>>(new List<string>(profiles));

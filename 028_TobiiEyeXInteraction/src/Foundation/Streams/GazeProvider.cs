@@ -7,6 +7,7 @@ using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
 using Tobii.Tech.NETCommon.TrackingDevice.API.FilteredCombinedAdvancedGaze;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 using Validity = Tobii.Experience.Streaming.Domain.Streams.Device.Validity;
 using Timestamp = Tobii.Experience.Streaming.Domain.Timestamp;
 
@@ -15,6 +16,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
     public class GazeProvider : DisposableBase, IGazeManager
     {
         private readonly ITimestamper _timestamper;
+        private readonly IEyeTrackingScreenProvider _eyeTrackingScreenProvider;
         private readonly IFilteredCombinedAdvancedGazeSubscription _gazeSubscription;
         private readonly TimeSpan _pointValidityTime = TimeSpan.FromMilliseconds(300);
 
@@ -56,10 +58,11 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
             }
         }
 
-        public GazeProvider(IStreamManager streamManager, ITimestamper timestamper)
+        public GazeProvider(IStreamManager streamManager, ITimestamper timestamper, IEyeTrackingScreenProvider eyeTrackingScreenProvider)
         {
             _lock = new object();
             _timestamper = timestamper;
+            _eyeTrackingScreenProvider = eyeTrackingScreenProvider;
             _gazeSubscription = streamManager.Subscribe(StreamType.FilteredCombinedAdvancedGaze, null, null) as IFilteredCombinedAdvancedGazeSubscription;
 
             // Starts with an invalid sample, so LastLightlyFiltered is never null and IsValid
@@ -84,6 +87,17 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
             var timeSinceLastGazePoint = _timestamper.GetTimestampUs() - gazePointData.Timestamp.Value;
             double valueMs = timeSinceLastGazePoint / 1000d;
             return valueMs < _pointValidityTime.Milliseconds;
+        }
+
+        public bool IsOld => !IsValid(_latestGazeData);
+
+        /// <summary>
+        /// Maps the normalized point of the latest sample onto the tracked screen's pixel bounds,
+        /// e.g. (0.5, 0.5) on a 1920 x 1080 screen at the origin gives (960, 540).
+        /// </summary>
+        public Vector2 GetSuggestedFixationPoint()
+        {
+            return _latestGazeData.ToScreenSpace(_eyeTrackingScreenProvider.TrackedScreen().DeviceBounds);
         }
 
         /// <summary>

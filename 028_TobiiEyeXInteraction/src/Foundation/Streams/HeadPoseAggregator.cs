@@ -2,6 +2,7 @@ using System;
 using Tobii.EyeX.Interaction.Foundation.Device;
 using Tobii.EyeX.Interaction.Foundation.Extensions;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
+using ConstraintAttributes = Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.Domain;
 using Tobii.Experience.Streaming.Domain.Streams.Device;
@@ -272,7 +273,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
 
                 HeadPoseType = HeadPoseType.LowFrequency;
             }
-            else if (_trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(ConstraintAttributes.DeviceCapability.HeadPoseData))
+            else if (_trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(ConstraintAttributes.DeviceCapability.HeadPosition))
             {
                 if (_headPoseSubscription == null)
                 {
@@ -287,7 +288,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
             {
                 // Nothing is subscribed here and HeadPoseType is left as it was, so the caller's
                 // handler is still added but never raised.
-                this.LogError($"Error, no supported stream ({ConstraintAttributes.DeviceCapability.HeadPoseData} or {ConstraintAttributes.DeviceCapability.LowFrequencyHeadPosition}) available.");
+                this.LogError($"Error, no supported stream ({ConstraintAttributes.DeviceCapability.HeadPosition} or {ConstraintAttributes.DeviceCapability.LowFrequencyHeadPosition}) available.");
             }
         }
 
@@ -320,7 +321,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
 
                 HeadPoseType = HeadPoseType.LowFrequency;
             }
-            else if (_trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(ConstraintAttributes.DeviceCapability.HeadPoseData))
+            else if (_trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(ConstraintAttributes.DeviceCapability.HeadPosition))
             {
                 if (_headPoseSubscription == null)
                 {
@@ -333,7 +334,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
             }
             else
             {
-                this.LogError($"Error, no supported stream ({ConstraintAttributes.DeviceCapability.HeadPoseData} or {ConstraintAttributes.DeviceCapability.LowFrequencyHeadRotation}) available.");
+                this.LogError($"Error, no supported stream ({ConstraintAttributes.DeviceCapability.HeadPosition} or {ConstraintAttributes.DeviceCapability.LowFrequencyHeadRotation}) available.");
             }
         }
 

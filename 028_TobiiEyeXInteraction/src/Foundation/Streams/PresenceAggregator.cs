@@ -268,7 +268,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams {
         /// </summary>
         private void StartPresenceStreams()
         {
-            foreach (var presenceProvider in _presenceProviders.Where(presenceProvider => presenceProvider.Type == PresenceProviderType.PresenceSensor || presenceProvider.Type == PresenceProviderType.UserPresence))
+            foreach (var presenceProvider in _presenceProviders.Where(presenceProvider => presenceProvider.Type == PresenceProviderType.Presence || presenceProvider.Type == PresenceProviderType.UserPresence))
             {
                 presenceProvider.Start();
             }
@@ -276,7 +276,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams {
 
         private void StopPresenceStreams()
         {
-            foreach (var presenceProvider in _presenceProviders.Where(presenceProvider => presenceProvider.Type == PresenceProviderType.PresenceSensor || presenceProvider.Type == PresenceProviderType.UserPresence))
+            foreach (var presenceProvider in _presenceProviders.Where(presenceProvider => presenceProvider.Type == PresenceProviderType.Presence || presenceProvider.Type == PresenceProviderType.UserPresence))
             {
                 presenceProvider.Stop();
             }

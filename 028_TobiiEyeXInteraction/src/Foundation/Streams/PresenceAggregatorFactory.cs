@@ -53,7 +53,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
                 case StreamType.UserPresence:
                     return new UserPresenceProvider(_streamManager);
 
-                case StreamType.PresenceSensor:
+                case StreamType.Presence:
                     return new PresenceProvider(_streamManager);
 
                 case StreamType.AmbientLightLevel:

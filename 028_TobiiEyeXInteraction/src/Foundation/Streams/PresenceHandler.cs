@@ -1,5 +1,5 @@
 using System;
-using Tobii.EyeX.Interaction.Core.Extensions;
+using Tobii.EyeX.Interaction.Foundation.Extensions;
 using Tobii.EyeX.Interaction.Foundation.Device;
 using Tobii.Tech.NETCommon.Logging;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
@@ -32,12 +32,12 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
         /// <summary>
         ///     Gets a flag indicating whether the presence stream is available
         /// </summary>
-        public bool IsPresenceAvailable { get { return _trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(Settings.AvailabilityControl.ConstraintAttributes.DeviceCapability.PresenceStream); } }
+        public bool IsPresenceAvailable { get { return _trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(Settings.AvailabilityControl.ConstraintAttributes.DeviceCapability.Presence); } }
 
         /// <summary>
         ///     Gets a flag indicating whether the user presence stream is available
         /// </summary>
-        public bool IsUserPresenceAvailable { get { return _trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(Settings.AvailabilityControl.ConstraintAttributes.DeviceCapability.UserPresenceStream); } }
+        public bool IsUserPresenceAvailable { get { return _trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(Settings.AvailabilityControl.ConstraintAttributes.DeviceCapability.UserPresence); } }
 
         /// <summary>
         ///     Gets the current presence status

@@ -4,6 +4,7 @@ using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.Api.StreamSelectors;
 using Tobii.EyeX.Interaction.Foundation.Device;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
+using ConstraintAttributes = Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttributes;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.EyeX.Interaction.Settings.Configuration.Presence;
 using Tobii.Tech.NETCommon.Displays;
@@ -114,7 +115,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
             }
 
             this.LogInfo("Single monitor connected or presence not available, selecting user presence");
-            return StreamType.UserPresenceOld;
+            return StreamType.UserPresence;
         }
     }
 }

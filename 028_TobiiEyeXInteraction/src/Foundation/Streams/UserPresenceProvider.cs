@@ -12,7 +12,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
     internal sealed class UserPresenceProvider : PresenceProviderStreamBase
     {
         public UserPresenceProvider(IStreamManager streamManager)
-            : base(streamManager.Subscribe(StreamType.UserPresenceOld))
+            : base(streamManager.Subscribe(StreamType.UserPresence))
         {
         }
 

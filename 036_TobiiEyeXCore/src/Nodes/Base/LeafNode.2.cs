@@ -38,13 +38,13 @@ namespace Tobii.EyeX.Core.Nodes.Base {
         /// The entry point for incoming data. This INodeTarget will only post (accept) data while <see cref="WantsData"/> is true,
         /// Posting data even when <see cref="WantsData"/> is false is safe, but will be ignored.
         /// </summary>
-        public INodeTarget<TInput1> Target1 => _nodeTarget1;
+        public NodeTarget<TInput1> Target1 => _nodeTarget1;
 
         /// <summary>
         /// The entry point for incoming data. This INodeTarget will only post (accept) data while <see cref="WantsData"/> is true,
         /// Posting data even when <see cref="WantsData"/> is false is safe, but will be ignored.
         /// </summary>
-        public INodeTarget<TInput2> Target2 => _nodeTarget2;
+        public NodeTarget<TInput2> Target2 => _nodeTarget2;
 
         /// <summary>
         /// Each change notifies both targets so that sources linked to either input re-evaluate.

@@ -43,13 +43,13 @@ namespace Tobii.EyeX.Core.Nodes.Base {
         /// The entry point for incoming data. This block will only post (accept) data while <see cref="PropagatorNode{TInput1,TInput2,TOutput}.WantsData"/> is true,
         /// Posting data even when <see cref="PropagatorNode{TInput1,TInput2,TOutput}.WantsData"/> is false is safe, but will be ignored.
         /// </summary>
-        public INodeTarget<TInput1> Target1 => _nodeTarget1;
+        public NodeTarget<TInput1> Target1 => _nodeTarget1;
 
         /// <summary>
         /// The entry point for incoming data. This block will only post (accept) data while <see cref="PropagatorNode{TInput1,TInput2,TOutput}.WantsData"/> is true,
         /// Posting data even when <see cref="PropagatorNode{TInput1,TInput2,TOutput}.WantsData"/> is false is safe, but will be ignored.
         /// </summary>
-        public INodeTarget<TInput2> Target2 => _nodeTarget2;
+        public NodeTarget<TInput2> Target2 => _nodeTarget2;
 
         /// <summary>
         /// If true, this node will always process incoming data, rather than just when a node is linked on the output.

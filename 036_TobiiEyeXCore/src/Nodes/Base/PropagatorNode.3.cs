@@ -49,19 +49,19 @@ namespace Tobii.EyeX.Core.Nodes.Base {
         /// The entry point for incoming data. This block will only post (accept) data while <see cref="WantsData"/> is true,
         /// Posting data even when <see cref="WantsData"/> is false is safe, but will be ignored.
         /// </summary>
-        public INodeTarget<TInput1> Target1 => _nodeTarget1;
+        public NodeTarget<TInput1> Target1 => _nodeTarget1;
 
         /// <summary>
         /// The entry point for incoming data. This block will only post (accept) data while <see cref="WantsData"/> is true,
         /// Posting data even when <see cref="WantsData"/> is false is safe, but will be ignored.
         /// </summary>
-        public INodeTarget<TInput2> Target2 => _nodeTarget2;
+        public NodeTarget<TInput2> Target2 => _nodeTarget2;
 
         /// <summary>
         /// The entry point for incoming data. This block will only post (accept) data while <see cref="WantsData"/> is true,
         /// Posting data even when <see cref="WantsData"/> is false is safe, but will be ignored.
         /// </summary>
-        public INodeTarget<TInput3> Target3 => _nodeTarget3;
+        public NodeTarget<TInput3> Target3 => _nodeTarget3;
 
         /// <summary>
         /// If true, this node will always process incoming data, rather than just when a node is linked on the output.

@@ -61,27 +61,27 @@ namespace Tobii.EyeX.Core.Nodes.Base
             AnyTargetWantsDataChanged += (s, e) => SendWantsDataChanged();
         }
 
-        public INodeTarget<TInput1> Target1
+        public NodeTarget<TInput1> Target1
         {
             get { return _nodeTarget1; }
         }
 
-        public INodeTarget<TInput2> Target2
+        public NodeTarget<TInput2> Target2
         {
             get { return _nodeTarget2; }
         }
 
-        public INodeTarget<TInput3> Target3
+        public NodeTarget<TInput3> Target3
         {
             get { return _nodeTarget3; }
         }
 
-        public INodeTarget<TInput4> Target4
+        public NodeTarget<TInput4> Target4
         {
             get { return _nodeTarget4; }
         }
 
-        public INodeTarget<TInput5> Target5
+        public NodeTarget<TInput5> Target5
         {
             get { return _nodeTarget5; }
         }

@@ -1,9 +1,11 @@
 using System.IO;
+using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Core.Nodes.Diagnostics
 {
     /// <summary>
-    /// Appends each item written, one line per item, to a file through a background writer.
+    /// Appends the data of each item written, one line per item, to a file through a background
+    /// writer.
     /// </summary>
     public class FileSerialDataStore<T>
     {
@@ -17,9 +19,9 @@ namespace Tobii.EyeX.Core.Nodes.Diagnostics
             _file = new ThreadedFile(fileName) { IsWriting = true };
         }
 
-        public void Write(T data)
+        public void Write(ITimestampedData<T> item)
         {
-            _file.Write(_serializer.ToStringRepresentation(data));
+            _file.Write(_serializer.ToStringRepresentation(item.Data));
         }
     }
 }

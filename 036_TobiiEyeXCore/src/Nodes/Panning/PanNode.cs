@@ -113,7 +113,7 @@ namespace Tobii.EyeX.Core.Nodes.Panning
       var allPanning = new MultiMergeObservable<Tuple<string, TimestampedPanInfo>>(false);
       var allPanning2 = new BehaviorSubject<IList<ITimestampedData<Tuple<string, Tuple<string, TimestampedPanInfo>>>>>(new ITimestampedData<Tuple<string, Tuple<string, TimestampedPanInfo>>>[0]);
 
-      allPanning.Select(data => TimestampedData.Create(data, data.Item2.Item2.Timestamp))
+      allPanning.Select(data => (ITimestampedData<Tuple<string, Tuple<string, TimestampedPanInfo>>>)TimestampedData.Create(data, data.Item2.Item2.Timestamp))
                 .BufferTimestamped(TimeSpan.FromMilliseconds(500)).Where(
                 data =>
                 {

@@ -1,4 +1,4 @@
-namespace Tobii.EyeX.Interaction.Core.ExperienceAppCommunication.Notifications
+namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Notifications
 {
     public interface INotificationLauncher
     {
@@ -14,6 +14,8 @@ namespace Tobii.EyeX.Interaction.Core.ExperienceAppCommunication.Notifications
         TurnOnScreen,
         UnBlurScreen,
         PrivacyScreenSnoozed,
-        FaceIDEnrollmentNeeded
+        FaceIDEnrollmentNeeded,
+        BatterySave,
+        BatterySaverActive
     }
 }

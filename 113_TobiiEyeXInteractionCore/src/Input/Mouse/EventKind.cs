@@ -9,5 +9,7 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
         LeftClick,
         RightClick,
         LeftDoubleClick,
+        LeftSingleClick = LeftClick,
+        RightSingleClick = RightClick,
     }
 }

@@ -11,6 +11,9 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
   using System.Windows.Controls;
   using System.Windows.Threading;
   using Tobii.EyeX.Common;
+  using IEyeTrackingScreenProvider = Tobii.EyeX.Interaction.TemporaryCommon.IEyeTrackingScreenProvider;
+  using Tobii.Tech.NETCommon.Timing;
+  using ThrottledInvoker = Tobii.EyeX.Common.Utils.ThrottledInvoker;
 
   /// <summary>
   /// This window visualizes the place where we put the mouse cursor when tracking touch. In practice
@@ -70,7 +73,7 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
         {
           // Trailing edge: repeated calls within the delay restart the wait, and only the last
           // point is shown.
-          _throttledTouchTeleportVisualizer.Trigger(() => ShowAtInternal(point), TriggerMethod.TrailingEdge, delay);
+          _throttledTouchTeleportVisualizer.Trigger(() => ShowAtInternal(point), TriggerMethod.Delay, delay);
         }
       });
     }

@@ -4,6 +4,8 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using Tobii.Experience.Logging.Abstractions;
+using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Brokering.Agents.Web
 {
@@ -77,7 +79,7 @@ namespace Tobii.EyeX.Brokering.Agents.Web
                                     }
                                     else
                                     {
-                                        this.LogError(ex);
+                                        this.LogError(ex.Message, ex);
                                     }
                                 }
                             }
@@ -91,7 +93,7 @@ namespace Tobii.EyeX.Brokering.Agents.Web
                 }
                 catch (Exception ex)
                 {
-                    this.LogError(ex);
+                    this.LogError(ex.Message, ex);
                     return 1;
                 }
             }

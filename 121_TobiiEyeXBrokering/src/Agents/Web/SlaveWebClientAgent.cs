@@ -17,6 +17,7 @@ using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Foundation;
 using Tobii.Interaction.Framework;
 using Tobii.EyeX.Brokering.Communication.WebSockets;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.Brokering.Agents.Web
 {
@@ -189,7 +190,7 @@ namespace Tobii.EyeX.Brokering.Agents.Web
                 // A bag that does not parse as a rectangle is ignored and the last rectangle is
                 // kept; the request still goes on to the base handler.
                 if ((int) requestType == (int) WebRequestType.UnregisterSlaves)
-                    _frameBoundingRect = Rectangle.FromPropertyBag(bodyBag);
+                    _frameBoundingRect = bodyBag.ToRectangle();
             }
             catch
             {

@@ -3,6 +3,7 @@ using System.Linq;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Framework;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.Brokering.Agents.Web
 {

@@ -56,7 +56,7 @@ namespace Tobii.EyeX.Brokering.Communication.NamedPipes
             this.LogInfo("Waiting for connection...");
             this.LogDebug("Waiting for connection: " + Name);
 
-            _connectionTask = Stream.GetConnectionAsync();
+            _connectionTask = Stream.WaitForConnectionAsync();
 
             _connectionTask.ContinueWith(
                 getConnectionTask =>

@@ -2,6 +2,7 @@ using System;
 using Fleck;
 using Tobii.EyeX.Common.Extensions;
 using Stream = System.IO.Stream;
+using Tobii.Experience.Logging.Abstractions;
 
 namespace Tobii.EyeX.Brokering.Communication.WebSockets
 {

@@ -23,6 +23,8 @@ using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Server.Common;
 using Tobii.Interaction.Framework;
 using Tobii.EyeX.Common.Ioc;
+using Tobii.Experience.Logging.Abstractions;
+using Tobii.Tech.NETCommon.ClrExtensions;
 
 namespace Tobii.EyeX.Brokering.Communication.WebSockets
 {
@@ -161,7 +163,7 @@ namespace Tobii.EyeX.Brokering.Communication.WebSockets
                     }
                     catch (Exception exception)
                     {
-                        this.LogWarning(exception.Message, exception.StackTrace);
+                        this.LogWarning(exception.Message, exception);
                     }
                 };
             });
@@ -344,7 +346,7 @@ namespace Tobii.EyeX.Brokering.Communication.WebSockets
             }
             catch (Exception e)
             {
-                this.LogWarning("Failed to close socket, probably closed already. Exception message: ", e.Message);
+                this.LogWarning("Failed to close socket, probably closed already. Exception message: " + e.Message);
             }
 
             base.DisposeManagedResources();

@@ -88,32 +88,31 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Interacti
             // add none either.
             _displayConfigJustificationToFailedCriteriaMapping = new FailedCriteriaMapper<DisplayConfig>(new Dictionary<DisplayConfig, FailedCriteria>
             {
-                {DisplayConfig.HDRIMHA, FailedCriteria.None},
-                {DisplayConfig.HDREnabled, FailedCriteria.DolbyVision},
-                {DisplayConfig.HCTEnabled, FailedCriteria.HDR},
-                {DisplayConfig.IMHA, FailedCriteria.HCT},
-                {DisplayConfig.SDR, FailedCriteria.IMHA},
-                {DisplayConfig.Extended, FailedCriteria.MultipleDisplaysInExtendedMode},
-                {DisplayConfig.Cloned, FailedCriteria.MultipleDisplaysInCloneMode}
+                {DisplayConfig.SingleMonitor, FailedCriteria.RequiresOneDisplayOnly},
+                {DisplayConfig.MultipleMonitors, FailedCriteria.RequiresMultipleScreens},
+                {DisplayConfig.NoDisplayDuplication, FailedCriteria.RequiresNoScreenDuplication},
+                {DisplayConfig.SingleMonitorSpotlights, FailedCriteria.RequiresNoExternalScreen},
+                {DisplayConfig.NoDisplayDuplicationSpotlights, FailedCriteria.RequiresNoDuplicationOnExternalScreen},
+                {DisplayConfig.AnyMonitorSupportsWmiBrightness, FailedCriteria.RequiresDimmableScreen}
             });
             _trackedMonitorJustificationFailedCriteriaMapping = new FailedCriteriaMapper<TrackedMonitorStatus>(new Dictionary<TrackedMonitorStatus, FailedCriteria>
             {
-                { TrackedMonitorStatus.NotTracked, FailedCriteria.NoTrackedMonitor },
+                { TrackedMonitorStatus.NotTracked, FailedCriteria.RequiresTrackedMonitor },
                 { TrackedMonitorStatus.Tracked, FailedCriteria.None }
             });
             _windowsVersionSupportedFailedCriteriaMapping = new FailedCriteriaMapper<WindowsVersionSupportedStatus>(new Dictionary<WindowsVersionSupportedStatus, FailedCriteria>
             {
-                { WindowsVersionSupportedStatus.Unsupported, FailedCriteria.WindowsVersionNotSupported },
-                { WindowsVersionSupportedStatus.Supported, FailedCriteria.None }
+                { WindowsVersionSupportedStatus.WindowsVersionUnsupported, FailedCriteria.RequiresSupportedWindowsVersion },
+                { WindowsVersionSupportedStatus.WindowsVersionSupported, FailedCriteria.None }
             });
             _powerSourceJustificationFailedCriteriaMapping = new FailedCriteriaMapper<BatterySaverStatus>(new Dictionary<BatterySaverStatus, FailedCriteria>
             {
-                { BatterySaverStatus.On, FailedCriteria.BatterySaverEnabled },
+                { BatterySaverStatus.On, FailedCriteria.RequiresAcPowerSource },
                 { BatterySaverStatus.Off, FailedCriteria.None }
             });
             _avatarEnabledJustificationFailedCriteriaMapping = new FailedCriteriaMapper<AvatarFeatureStatus>(new Dictionary<AvatarFeatureStatus, FailedCriteria>
             {
-                { AvatarFeatureStatus.NotWhitelisted, FailedCriteria.AvatarNotWhitelisted },
+                { AvatarFeatureStatus.NotWhitelisted, FailedCriteria.RequiresAvatarDisabled },
                 { AvatarFeatureStatus.Whitelisted, FailedCriteria.None }
             });
         }
@@ -125,7 +124,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Interacti
         /// </summary>
         public bool TryGetAvailability(string key, out Availability availability, out FailedCriteria failedCriteria)
         {
-            availability = Availability.Unavailable;
+            availability = Availability.NotAvailable;
             failedCriteria = FailedCriteria.None;
 
             if (!_keyToSettingsObjectMapping.ContainsKey(key))
@@ -149,14 +148,14 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Interacti
             // Swapping these checks would change which state wins.
             if (constraintLevel.Value.HasFlag(ConstraintLevel.H11Locked))
             {
-                availability = Availability.H11Locked;
+                availability = Availability.NotAvailable;
                 failedCriteria = GetFailedCriteriaFor(type);
                 return true;
             }
 
             if (constraintLevel.Value.HasFlag(ConstraintLevel.Locked))
             {
-                availability = Availability.Locked;
+                availability = Availability.AvailableButDisabled;
                 failedCriteria = GetFailedCriteriaFor(type);
                 return true;
             }

@@ -24,7 +24,7 @@ namespace Tobii.EyeX.Interaction.Foundation.States
         public EngineStateValue<List<ConfigurationTool>> ExtractValues(StateBag stateBag, string statePath)
         {
             IEnumerable<ConfigurationTool> configurationTools;
-            if (stateBag.TryGetStateValueAsEnumerable(statePath, out configurationTools))
+            if (stateBag.TryGetStateValueAsEnumerable(out configurationTools, statePath))
             {
                 // Copy the enumerable into a new list so the value handed to subscribers does not
                 // depend on the state bag's sequence.

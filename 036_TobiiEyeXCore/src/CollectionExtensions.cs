@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Tobii.EyeX.Core
+{
+    internal static class CollectionExtensions
+    {
+        public static IEnumerable<T> DistinctBy<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
+        {
+            var seenKeys = new HashSet<TKey>();
+            return source.Where(item => seenKeys.Add(keySelector(item)));
+        }
+
+        public static T LastOrFallback<T>(this IEnumerable<T> source, T fallback)
+        {
+            var last = fallback;
+            foreach (var item in source)
+            {
+                last = item;
+            }
+
+            return last;
+        }
+
+        public static TValue GetValueOrFallback<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue fallback)
+        {
+            return dictionary.TryGetValue(key, out var value) ? value : fallback;
+        }
+    }
+}
