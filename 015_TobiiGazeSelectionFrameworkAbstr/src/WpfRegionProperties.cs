@@ -104,12 +104,10 @@ namespace Tobii.GazeSelection.FrameworkAbstraction
             obj.SetValue(HasGazeProperty, value);
         }
 
-        public static bool GetActivationMethod(DependencyObject obj)
+        public static string GetActivationMethod(DependencyObject obj)
         {
-            if (obj == null) { return false; }
-            // The property holds a string, so this unboxing cast throws for any stored value,
-            // including the default empty string.
-            return (bool)obj.GetValue(ActivationMethodProperty);
+            if (obj == null) { return null; }
+            return (string)obj.GetValue(ActivationMethodProperty);
         }
 
         public static void SetActivationMethod(DependencyObject obj, string value)

@@ -59,8 +59,11 @@ using Window = System.Windows.Window;
 
 namespace Tobii.GazeSelection.Startup
 {
+    // Inside the namespace, so that it is found before the namespace Tobii.Configuration.
+    using Configuration = Tobii.Statistics.Client.Engine.Configuration;
+
     [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Application composition root")]
-    public class App : Application, IDisposable, IRestartable
+    public partial class App : Application, IDisposable, IRestartable
     {
         #region Statistics
         private const string ApplicationStatisticsName = "TDWindowsControl";
@@ -1169,13 +1172,14 @@ namespace Tobii.GazeSelection.Startup
                 DeveloperSessionToTempDir = developerSession,
                 UploadEveryDay = true,
                 RecordingLevel = SettingsStore.Instance.GetValueOrDefault<bool>(GazeSelectionSettings.GatherStatisticsEnabled)
-                    ? Level.Normal
-                    : Level.Off
+                    ? Level.TobiiUsage
+                    : Level.None
             };
 
             _usageStatistics = UsageStatistics.Create(
                 ApplicationStatisticsName,
                 Tobii.Statistics.Client.Common.Version.FromMyAssembly,
+                "",
                 _statisticsConfiguration);
 
             _commonRecorders = CommonRecorders.Create(_usageStatistics);
@@ -1396,7 +1400,7 @@ namespace Tobii.GazeSelection.Startup
                 var isEnabled = settingsChangedEventArgs.NewValue;
                 // Only the recording level changes. The configuration object is shared with the
                 // running statistics instance.
-                _statisticsConfiguration.RecordingLevel = isEnabled ? Level.Normal : Level.Off;
+                _statisticsConfiguration.RecordingLevel = isEnabled ? Level.TobiiUsage : Level.None;
                 Log.Info("Statistics recording level changed to: " + _statisticsConfiguration.RecordingLevel);
             }
         }

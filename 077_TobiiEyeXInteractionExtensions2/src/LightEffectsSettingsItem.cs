@@ -1,4 +1,4 @@
-using Tobii.EyeX.Interaction.Core.Settings.AvailabilityControl;
+using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.EyeX.Interaction.Core.Statistics;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
 using Tobii.EyeX.Interaction.Settings.Configuration;
@@ -49,13 +49,13 @@ namespace Tobii.EyeX.Interaction.Extensions2
 			// enabled, which is the same rule the parent uses.
 			var targetkeyboardCheckBox = _settingItemFactory.CreateCheckboxSettingViewModel(
 					LanguageResources.PowerKeyBoard_MultipleChoice_KeyboardZone,
-					() => _userSettings.Moonshot.Keyboard.Strategy == KeyboardStrategyType.PlayfieldZones,
+					() => (KeyboardStrategyType)_userSettings.Moonshot.Keyboard.Strategy == KeyboardStrategyType.PlayfieldZones,
 					(i) =>
 					{
 						// Checked selects PlayfieldZones and unchecked selects GridReact. Only
 						// PlayfieldZones reads back as checked, so any other strategy appears
 						// unchecked.
-						_userSettings.Moonshot.Keyboard.Strategy = i == true ? KeyboardStrategyType.PlayfieldZones : KeyboardStrategyType.GridReact;
+						_userSettings.Moonshot.Keyboard.Strategy = (int)(i == true ? KeyboardStrategyType.PlayfieldZones : KeyboardStrategyType.GridReact);
 						_statisticRecorder.Record("settings.keyboardlightcontrol.keyboard.strategy", i);
 					},
 					() => _availabilityController.CreateIsVisibleFunc<KeyboardSettings>().Invoke() && _userSettings.Moonshot.Keyboard.Enabled,

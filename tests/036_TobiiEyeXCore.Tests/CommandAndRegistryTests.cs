@@ -58,10 +58,10 @@ namespace Tobii.EyeX.Core.Tests
                     .Build()));
 
                 Assert.Same(result.Changed.Task, await Task.WhenAny(result.Changed.Task, Task.Delay(10000)));
-                var response = (IPropertyBag)result.Changed.Task.Result.Data.GetProperties()[0].Value;
-                Assert.Equal("hello", response.GetValue<string>("FieldValue"));
-                Assert.Equal("42", response.GetValue<string>("Id"));
-                Assert.True(response.GetValue<bool>("IsSuccessful"));
+                var response = (RegistryReadResponse)result.Changed.Task.Result.Data.GetProperties()[0].Value;
+                Assert.True(response.IsSuccessful);
+                Assert.Equal("hello", response.FieldValue);
+                Assert.Equal("42", response.Id);
             }
             finally
             {

@@ -28,6 +28,8 @@ namespace Tobii.EyeX.Brokering.Tests
     /// A client's requests through the broker as the engine joins it (connector, client manager, broker, client
     /// agent, binary serializer), below the named pipe: the connection hands over the bytes the pipe would.
     /// </summary>
+    // Composition is process-wide: the test classes that set it up run one after another.
+    [Collection("Composition")]
     public class ClientRequestTests : IDisposable
     {
         internal class NoInstrumentation : IInstrumentation

@@ -19,6 +19,7 @@ namespace Tobii.EyeX.Brokering.Tests
     /// A browser page on this machine connecting to the websocket connector: its licence names the sites it may be
     /// used from, and the page's origin decides.
     /// </summary>
+    [Collection("Composition")]
     public class WebSocketOriginTests : IDisposable
     {
         private const string AppKey = "app-key";

@@ -25,7 +25,7 @@ namespace Tobii.GazeSelection.FrameworkAbstraction.EyeX
         /// </summary>
         static EyeXWpfPropertiesController()
         {
-            WpfGazeElementFactory.RegisterCreator (e => new EyeXWpfGazeElement (e));
+            WpfGazeElementFactory.RegisterCreator<EyeXWpfGazeElement> (e => new EyeXWpfGazeElement (e));
         }
 
         public EyeXWpfPropertiesController( Host host, string applicationName)

@@ -21,7 +21,7 @@ namespace Tobii.EyeX.Core.Nodes
             : base(moreThanOneLink)
         {
             var path = $"global.fixationFilters.constants.{Mode}";
-            IStateBag settings = stateManager.GetState(path).Result;
+            IStateBag settings = stateManager.GetState(path).Result ?? StateBag.CreateEmpty(path);
 
             InputObservable
                 .GetFixations(

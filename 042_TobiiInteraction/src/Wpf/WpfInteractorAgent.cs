@@ -54,6 +54,14 @@ namespace Tobii.Interaction.Wpf
             return interactor;
         }
 
+        /// <summary>
+        /// Deletes the element's interactor, if it has one.
+        /// </summary>
+        public void RemoveInteractor(FrameworkElement element)
+        {
+            Provider.RemoveInteractor(element);
+        }
+
         WpfInteractor IWpfInteractorAgentXaml.FindInteractor(FrameworkElement element)
         {
             return FindInteractor(element);

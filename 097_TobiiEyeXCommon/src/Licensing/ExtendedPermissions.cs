@@ -8,6 +8,7 @@ namespace Tobii.EyeX.Common.Licensing
     [Flags]
     public enum ExtendedPermissions : ulong
     {
+        None = 0,
         WebCollectStatistics = 1
     }
 }

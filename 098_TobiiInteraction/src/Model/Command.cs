@@ -40,6 +40,7 @@ namespace Tobii.Interaction.Model
         public IPropertyBag Data
         {
             get { return GetPropertyValue<InteractionObject>(Literals.Data); }
+            set { SetPropertyValue(Literals.Data, value); }
         }
 
         /// <summary>
@@ -64,9 +65,10 @@ namespace Tobii.Interaction.Model
         }
 
         /// <summary>
-        /// Sends the command; the task fails with an <see cref="InteractionApiException"/> when the engine refuses it.
+        /// Sends the command; the task gives the engine's result data, and fails with an
+        /// <see cref="InteractionApiException"/> when the engine refuses the command.
         /// </summary>
-        public Task ExecuteAsync()
+        public Task<InteractionObject> ExecuteAsync()
         {
             return new TaskCompletionSource<InteractionObject>().Work(source => ExecuteAsync(asyncData => source.CompleteAsyncOperation(asyncData)));
         }

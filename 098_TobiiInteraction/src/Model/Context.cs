@@ -23,6 +23,17 @@ namespace Tobii.EyeX.Client
             return result;
         }
 
+        /// <summary>
+        /// The connection parameters (such as the client mode), set before the connection is enabled.
+        /// </summary>
+        public void SetParams(IPropertyBag parameters)
+        {
+            using (var parametersObject = CreateInteractionObject(parameters))
+            {
+                Tobii.Interaction.Client.Interop.EyeX.SetContextParams(this, parametersObject).Validate();
+            }
+        }
+
         InteractionObject IContext.CreateInteractionObject(PropertyBag sourcePropertyBag)
         {
             return CreateInteractionObject((IPropertyBag)sourcePropertyBag);

@@ -1,5 +1,7 @@
 using System;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
+using Tobii.Experience.Streaming.Domain.Streams.Device.Presence;
+using Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence;
 
 namespace Tobii.EyeX.Interaction.Core.Presence
 {
@@ -50,20 +52,20 @@ namespace Tobii.EyeX.Interaction.Core.Presence
             switch (presenceStatus)
             {
                 case GenericPresenceStatus.Unknown:
-                    return Tech.NETCommon.TrackingDevice.API.UserPresenceStatus.Unknown;
+                    return Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence.UserPresenceStatus.Unknown;
                 case GenericPresenceStatus.Present:
                 case GenericPresenceStatus.LookingAtScreen:
-                    return Tech.NETCommon.TrackingDevice.API.UserPresenceStatus.LookingAtScreen;
+                    return Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence.UserPresenceStatus.LookingAtScreen;
                 case GenericPresenceStatus.Away:
                 case GenericPresenceStatus.LookingAway:
-                    return Tech.NETCommon.TrackingDevice.API.UserPresenceStatus.LookingAway;
+                    return Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence.UserPresenceStatus.LookingAway;
                 default:
                     // Any status value outside the enum throws instead of mapping to Unknown.
                     throw new ArgumentOutOfRangeException(nameof(presenceStatus), presenceStatus, null);
             }
         }
 
-        public static Tech.NETCommon.TrackingDevice.API.PresenceStatus? ToPresenceStatus(
+        public static Tobii.Experience.Streaming.Domain.Streams.Device.Presence.PresenceStatus? ToPresenceStatus(
             this GenericPresenceStatus? presenceStatus)
         {
             // A null input gives null rather than Unknown.
@@ -74,19 +76,19 @@ namespace Tobii.EyeX.Interaction.Core.Presence
         /// LookingAtScreen folds into Present and LookingAway into Away, so a round trip returns
         /// Present or Away.
         /// </summary>
-        public static Tech.NETCommon.TrackingDevice.API.PresenceStatus? ToPresenceStatus(
+        public static Tobii.Experience.Streaming.Domain.Streams.Device.Presence.PresenceStatus? ToPresenceStatus(
             this GenericPresenceStatus presenceStatus)
         {
             switch (presenceStatus)
             {
                 case GenericPresenceStatus.Unknown:
-                    return Tech.NETCommon.TrackingDevice.API.PresenceStatus.Unknown;
+                    return Tobii.Experience.Streaming.Domain.Streams.Device.Presence.PresenceStatus.Unknown;
                 case GenericPresenceStatus.Present:
                 case GenericPresenceStatus.LookingAtScreen:
-                    return Tech.NETCommon.TrackingDevice.API.PresenceStatus.Present;
+                    return Tobii.Experience.Streaming.Domain.Streams.Device.Presence.PresenceStatus.Present;
                 case GenericPresenceStatus.Away:
                 case GenericPresenceStatus.LookingAway:
-                    return Tech.NETCommon.TrackingDevice.API.PresenceStatus.Away;
+                    return Tobii.Experience.Streaming.Domain.Streams.Device.Presence.PresenceStatus.Away;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(presenceStatus), presenceStatus, null);
             }
@@ -108,11 +110,11 @@ namespace Tobii.EyeX.Interaction.Core.Presence
         {
             switch (userPresenceStatus)
             {
-                case Tech.NETCommon.TrackingDevice.API.UserPresenceStatus.LookingAtScreen:
+                case Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence.UserPresenceStatus.LookingAtScreen:
                     return GenericPresenceStatus.LookingAtScreen;
-                case Tech.NETCommon.TrackingDevice.API.UserPresenceStatus.LookingAway:
+                case Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence.UserPresenceStatus.LookingAway:
                     return GenericPresenceStatus.LookingAway;
-                case Tech.NETCommon.TrackingDevice.API.UserPresenceStatus.Unknown:
+                case Tobii.Experience.Streaming.Domain.Streams.Device.UserPresence.UserPresenceStatus.Unknown:
                     return GenericPresenceStatus.Unknown;
                 default:
                     // Any value not handled above throws, so a new device status needs a case
@@ -130,8 +132,7 @@ namespace Tobii.EyeX.Interaction.Core.Presence
                 case PresenceStatus.Away:
                     return GenericPresenceStatus.Away;
                 // None and Unknown both collapse to Unknown, so None cannot be recovered in the
-                // reverse mapping.
-                case PresenceStatus.None:
+                // reverse mapping. (In the domain enum None is Unknown's alias: one label.)
                 case PresenceStatus.Unknown:
                     return GenericPresenceStatus.Unknown;
                 default:

@@ -95,6 +95,8 @@ namespace Tobii.EyeX.Client.Interop
         public string Name = "";
         public bool TrackObjects;
         public ConnectionState State = ConnectionState.Disconnected;
+        /// <summary>The connection parameters the client set (client mode).</summary>
+        public Obj Params;
         public readonly List<Handler> Handlers = new List<Handler>();
         public readonly HashSet<string> ObservedPaths = new HashSet<string>();
         /// <summary>The interactors of the committed snapshots, by id.</summary>

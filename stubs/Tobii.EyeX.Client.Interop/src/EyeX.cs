@@ -117,6 +117,15 @@ namespace Tobii.Interaction.Client.Interop
             return ResultCode.Ok;
         }
 
+        public static ResultCode SetContextParams(SafeHandle context, SafeHandle parameters)
+        {
+            var ctx = Get<Ctx>(context);
+            var bag = Get<Obj>(parameters);
+            if (ctx == null || bag == null) return ResultCode.InvalidHandle;
+            ctx.Params = bag;
+            return ResultCode.Ok;
+        }
+
         public static ResultCode GetConnectionState(SafeHandle context, out ConnectionState state)
         {
             var ctx = Get<Ctx>(context);

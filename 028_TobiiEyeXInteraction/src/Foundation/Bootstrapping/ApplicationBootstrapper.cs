@@ -6,6 +6,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Caliburn.Micro;
+using Castle.MicroKernel.Registration;
+using Tobii.EyeX.Interaction.Core.Bootstrapping;
 using Tobii.EyeX.Interaction.TemporaryCommon;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Interaction.Client;
@@ -59,6 +61,30 @@ namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
         }
 
         #region Overrides
+        /// <summary>
+        /// Logging first (the log4net provider, the WPF, domain and task handlers), then the EyeX
+        /// client environment and the Host that subclasses hand to their installers, and last the
+        /// plug-in's installer (Tobii.EyeX.Interaction.Extensions2.dll beside the executing
+        /// assembly, loaded only when signed with this assembly's key). Its registrations come
+        /// before every installer a subclass adds after base.Configure(), so they are the bindings
+        /// Windsor resolves for the contracts they cover.
+        /// </summary>
+        protected override void Configure()
+        {
+            base.Configure();
+
+            Container.Register(Component.For<ILoggerProvider>().ImplementedBy<Tobii.Experience.Logging.Log4NetLoggerFactory>());
+            InitInternalLogging();
+            Tobii.Tech.NETCommon.Logging.LoggingService.Init(new Tobii.Tech.NETCommon.Logging.Log4NetLoggerFactory());
+            AddFinalUnhandledExceptionHandlers();
+
+            _foundationEnvironment = Environment.Initialize(
+                (level, scope, message) => LogFoundationMessage((Tobii.Interaction.Client.LogLevel)(int)level, scope, message));
+            Host = new Tobii.Interaction.Host();
+
+            Container.Install(ExtensionsInstallerProvider.GetInstaller(this));
+        }
+
         protected override object GetInstance(Type service, string key)
         {
             // A non-empty key resolves the named component. A null or empty key resolves by type

@@ -164,6 +164,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
                                Component.For<IProcessManager>().ImplementedBy<ProcessManager>(),
                                Component.For<IWindowInfoManager>().ImplementedBy<WindowInfoManager>(),
                                Component.For<IWindowInfoFactory>().ImplementedBy<WindowInfoFactory>(),
+                               Component.For<Tobii.EyeX.Interaction.Core.Input.Generic.IGenericPanRunnerFactory>().ImplementedBy<Tobii.EyeX.Interaction.Core.Input.Generic.GenericPanRunnerFactory>(),
                                Component.For<Tobii.EyeX.Interaction.Core.ForegroundManager.IForegroundWindowManager>().ImplementedBy<Tobii.EyeX.Interaction.Core.ForegroundManager.ForegroundWindowManager>(),
                                Component.For<IInteractorVisualizer, InteractorVisualizerViewModel>().ImplementedBy<InteractorVisualizerViewModel>(),
                                Component.For<IThreadDispatcherPool>().ImplementedBy<ThreadDispatcherPool>(),

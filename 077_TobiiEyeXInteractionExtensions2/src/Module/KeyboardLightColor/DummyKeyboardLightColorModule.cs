@@ -1,5 +1,5 @@
 using Tobii.EyeX.Interaction.Core;
-using Tobii.EyeX.Interaction.Core.FeatureToggling;
+using Tobii.EyeX.Interaction.Foundation.FeatureToggling;
 
 namespace Tobii.EyeX.Interaction.Extensions2.Module.KeyboardLightColor
 {

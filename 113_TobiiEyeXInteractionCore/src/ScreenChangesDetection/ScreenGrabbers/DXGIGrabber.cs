@@ -7,7 +7,6 @@ using SharpDX.DXGI;
 using SharpDX.Direct3D11;
 using Tobii.Tech.NETCommon.Mathematics;
 using Device = SharpDX.Direct3D11.Device;
-using DeviceType = SharpDX.Direct3D11.DeviceType;
 using Format = SharpDX.DXGI.Format;
 using Rectangle = Tobii.Tech.NETCommon.Mathematics.Rectangle;
 

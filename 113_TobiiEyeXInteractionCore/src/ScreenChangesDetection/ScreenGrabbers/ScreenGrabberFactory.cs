@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.EyeX.Common.Configuration;
-using Tobii.EyeX.Discovery.Configurable.Cache.Invalidators.Visual.ScreenGrabbers;
 using Tobii.EyeX.Interaction.Core.Utils;
 using SharpDX.Direct3D9;
 using Castle.Core.Internal;

@@ -9,7 +9,7 @@ namespace Tobii.GazeSelection.Common.EyeTracking
     /// The program's connection to an eye tracking engine: raw gaze, the engine's hooks and
     /// secure-desktop events, its calibration plane, and control over its interaction.
     /// </summary>
-    public interface IEyeTrackingEngineClient : IDisposable
+    public interface IEyeTrackingEngineClient : IInteractionController, IDisposable
     {
         event EventHandler<RawGazeCoordinateEventArgs> RawGazeData;
 
@@ -47,21 +47,19 @@ namespace Tobii.GazeSelection.Common.EyeTracking
         void Wake();
 
         void Calibrate();
+    }
 
+    /// <summary>
+    /// Control over the engine's own gaze interaction.
+    /// </summary>
+    public interface IInteractionController
+    {
         /// <summary>
         /// Stops the engine's own gaze interaction while the program's workflows take the gaze.
         /// </summary>
         void BlockInteraction();
 
         void UnblockInteraction();
-    }
-
-    /// <summary>
-    /// Whether the engine's gaze interaction is on.
-    /// </summary>
-    public interface IInteractionController
-    {
-        bool IsEnabled { get; set; }
     }
 
     /// <summary>

@@ -29,9 +29,9 @@ namespace Tobii.GazeSelection.Common.InputArgument
     }
 
     /// <summary>
-    /// The server end of the named pipe later launches write to: each connection carries one
-    /// launch's arguments, one a line, and is reported once the writer closes it. The pipe is
-    /// opened again for the next launch until the reader is disposed.
+    /// The server end of the named pipe later launches write to (byte mode): each connection
+    /// carries one launch's arguments, one a line, and is reported once the writer closes it. The
+    /// pipe stays open for further launches until the reader is disposed.
     /// </summary>
     public class InputArgumentsReader : IInputArgumentsReader
     {
@@ -55,17 +55,25 @@ namespace Tobii.GazeSelection.Common.InputArgument
             _cancellation.Cancel();
         }
 
+        /// <summary>
+        /// The next listener is opened as soon as a launch has connected, so that a launch right
+        /// after it finds the pipe open.
+        /// </summary>
         private async Task ReadLaunchesAsync()
         {
-            while (!_cancellation.IsCancellationRequested)
+            NamedPipeServerStream listener = null;
+            try
             {
-                var args = new List<string>();
-                try
+                while (!_cancellation.IsCancellationRequested)
                 {
-                    using (var pipe = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+                    var args = new List<string>();
+                    try
                     {
-                        await pipe.WaitForConnectionAsync(_cancellation.Token).ConfigureAwait(false);
-                        using (var reader = new StreamReader(pipe))
+                        listener = listener ?? OpenListener();
+                        await listener.WaitForConnectionAsync(_cancellation.Token).ConfigureAwait(false);
+                        var connected = listener;
+                        listener = OpenListener();
+                        using (var reader = new StreamReader(connected))
                         {
                             string line;
                             while ((line = await reader.ReadLineAsync().ConfigureAwait(false)) != null)
@@ -74,28 +82,30 @@ namespace Tobii.GazeSelection.Common.InputArgument
                             }
                         }
                     }
-                }
-                catch (OperationCanceledException)
-                {
-                    return;
-                }
-                catch (IOException e)
-                {
-                    Log.Warn("Reading the arguments of another launch failed.", e);
-                    try
+                    catch (IOException e)
                     {
+                        Log.Warn("Reading the arguments of another launch failed.", e);
+                        listener?.Dispose();
+                        listener = null;
                         await Task.Delay(1000, _cancellation.Token).ConfigureAwait(false);
-                    }
-                    catch (OperationCanceledException)
-                    {
-                        return;
+                        continue;
                     }
 
-                    continue;
+                    NewInputArgumentReceived?.Invoke(this, new InputArgumentsReceivedEventArgs(args));
                 }
-
-                NewInputArgumentReceived?.Invoke(this, new InputArgumentsReceivedEventArgs(args));
             }
+            catch (OperationCanceledException)
+            {
+            }
+            finally
+            {
+                listener?.Dispose();
+            }
+        }
+
+        private NamedPipeServerStream OpenListener()
+        {
+            return new NamedPipeServerStream(_pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
         }
     }
 }

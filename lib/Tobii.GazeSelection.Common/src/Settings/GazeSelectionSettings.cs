@@ -53,6 +53,10 @@ namespace Tobii.GazeSelection.Common.Settings
         public static readonly Setting<int> KeyboardSecondActivationTimeout = new Setting<int>("KeyboardSecondActivationTimeout", 955);
         public static readonly Setting<string> KeyboardLanguageFilePath = new Setting<string>("KeyboardLanguageFilePath", string.Empty);
 
+        // Controller window position on the desktop (device independent units); NaN until saved
+        public static readonly Setting<double> ControllerWindowLeft = new Setting<double>("ControllerWindowLeft", double.NaN);
+        public static readonly Setting<double> ControllerWindowTop = new Setting<double>("ControllerWindowTop", double.NaN);
+
         public static readonly Setting<bool> GatherStatisticsEnabled = new Setting<bool>("GatherStatisticsEnabled", false);
     }
 }

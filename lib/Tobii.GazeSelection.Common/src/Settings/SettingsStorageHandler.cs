@@ -39,7 +39,7 @@ namespace Tobii.GazeSelection.Common.Settings
                         .ToDictionary(element => (string)element.Attribute("Name"), element => (string)element.Attribute("Value"));
                     foreach (var setting in AllSettings.Where(setting => values.ContainsKey(setting.Name)))
                     {
-                        settingsStore.StoreValue(setting, TypeDescriptor.GetConverter(setting.ValueType).ConvertFromInvariantString(values[setting.Name]));
+                        settingsStore.StoreValue(setting, FromText(setting.ValueType, values[setting.Name]));
                     }
                 }
                 catch (Exception e)
@@ -56,7 +56,7 @@ namespace Tobii.GazeSelection.Common.Settings
             var document = new XDocument(new XElement("Settings", AllSettings.Select(setting => new XElement(
                 "Setting",
                 new XAttribute("Name", setting.Name),
-                new XAttribute("Value", TypeDescriptor.GetConverter(setting.ValueType).ConvertToInvariantString(settingsStore.GetValueOrDefault(setting)) ?? string.Empty)))));
+                new XAttribute("Value", ToText(settingsStore.GetValueOrDefault(setting)))))));
             try
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(SettingsFilePath));
@@ -66,6 +66,19 @@ namespace Tobii.GazeSelection.Common.Settings
             {
                 Log.Error("Could not write the settings file " + SettingsFilePath + ".", e);
             }
+        }
+
+        /// <summary>
+        /// Enumerations by member name, other values by their invariant converter.
+        /// </summary>
+        private static string ToText(object value)
+        {
+            return value is Enum ? value.ToString() : TypeDescriptor.GetConverter(value.GetType()).ConvertToInvariantString(value) ?? string.Empty;
+        }
+
+        private static object FromText(Type valueType, string text)
+        {
+            return valueType.IsEnum ? Enum.Parse(valueType, text) : TypeDescriptor.GetConverter(valueType).ConvertFromInvariantString(text);
         }
     }
 }

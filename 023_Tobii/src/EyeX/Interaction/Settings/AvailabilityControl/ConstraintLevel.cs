@@ -42,6 +42,11 @@ namespace Tobii.EyeX.Interaction.Settings.AvailabilityControl
         Low = Disabled,
         Unsatisfied = Disabled,
         Locked = Disabled,
-        H11Locked = NotExposed
+        H11Locked = NotExposed,
+
+        /// <summary>
+        /// The name the plug-in (077) checks for "a constraint keeps it from being changed".
+        /// </summary>
+        Explicit = Disabled
     }
 }
