@@ -6,4 +6,13 @@ for m in stubs/*/Makefile; do make -s -C "$(dirname "$m")"; done
 dotnet build EyeTrackingSuite.sln -c Release -nologo -v q
 export MONO_IOMAP=all
 export LD_PRELOAD="$PWD/stubs/kernel32/libkernel32.so${LD_PRELOAD:+:$LD_PRELOAD}"
-dotnet test EyeTrackingSuite.sln -c Release --no-build -nologo
+log=$(mktemp)
+status=0
+dotnet test EyeTrackingSuite.sln -c Release --no-build -nologo 2>&1 | tee "$log" || status=$?
+# Repeat the failures last, where a shortened log still shows them.
+if [ "$status" -ne 0 ]; then
+    echo "== failures =="
+    grep -E -A12 "^\s*Failed |Failed!|\[FAIL\]|aborted|error" "$log" | head -150
+fi
+rm -f "$log"
+exit "$status"

@@ -143,6 +143,15 @@ namespace Tobii.GazeSelection.Startup.Tests
             }
         }
 
+        [Fact]
+        public void The_source_argument_names_the_gaze_source_whatever_its_case()
+        {
+            Assert.Equal(SourceContext.TecServices, StartupEventArgsExtensions.ParseSelectedSourceContext(new[] { "-h", "-source", "tec" }));
+            Assert.Equal(SourceContext.EyeX, StartupEventArgsExtensions.ParseSelectedSourceContext(new[] { "-SOURCE", "EyeX" }));
+            Assert.Equal(SourceContext.None, StartupEventArgsExtensions.ParseSelectedSourceContext(new[] { "-source", "unified" }));
+            Assert.Equal(SourceContext.None, StartupEventArgsExtensions.ParseSelectedSourceContext(new[] { "-h", "-source" }));
+        }
+
         /// <summary>
         /// What a later launch does (SingleInstanceApplicationContext.ForwardArgs): one line an argument.
         /// </summary>

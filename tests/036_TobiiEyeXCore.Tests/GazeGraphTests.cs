@@ -7,11 +7,13 @@ using System.Threading.Tasks.Dataflow;
 using Microsoft.Extensions.DependencyInjection;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Ioc;
+using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Core.Nodes;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;
 using Tobii.EyeX.Framework.States;
+using Tobii.EyeX.Framework.States.Helpers;
 using Tobii.Interaction.Framework;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Tech.NETCommon.Timing;
@@ -125,17 +127,120 @@ namespace Tobii.EyeX.Core.Tests
             Assert.True(FeedUntil(new Vector2(180, 120), () => FixationEvents().Skip(begun).Contains(FixationDataEventType.End)), "no fixation end after the jump");
         }
 
+        [Fact]
+        public void An_activate_command_activates_the_activatable_interactor_in_focus_and_is_reported_failed_without_one()
+        {
+            var commands = new CommandManager();
+            var modes = BuildModeGraph(commands);
+            var focused = Node(new FocusedInteractorsNode(true));
+            var activationFocus = Node(new ActivationFocusNode());
+            var director = Node(new ActivationDirector(_world, _stateManager, null));
+            var failedActions = Node(new FailedActionDataDirector(_stateManager));
+            modes.LinkTo(activationFocus.Target2);
+            focused.LinkTo(activationFocus.Target1);
+            activationFocus.LinkTo(director.Target1);
+            director.ActivationMissedSource.LinkTo(failedActions);
+            director.WantsData = true;
+            var failed = new BlockingCollection<FailedActionType>();
+            _stateManager.CreateSimpleStateChangedNotifier<FailedActionType>("failedAction", failed.Add);
+
+            var window = Interactor.Create("app/window", "_RootId", "window", 0, Bounds.CreateRectangular(-200, -150, 400, 300));
+            var button = Interactor.Create("app/button", "app/window", "window", 0, Bounds.CreateRectangular(-40, -40, 80, 80), new IBehavior[] { ActivatableBehavior.Create() });
+            var snapshot = Snapshot.Create(_timestamper.GetTimestampMs(), Bounds.CreateRectangular(-200, -150, 400, 300), new IInteractor[] { window, button }, new[] { "window" });
+            var activate = Command.Create(CommandType.ExecuteAction, new PropertyBagBuilder().Add("ActionType", ActionType.Activate).Build());
+
+            // Commands sent before the focus reaches the activation node do nothing, so each one is
+            // repeated until it takes effect.
+            focused.Target.Post(new TimestampedSnapshotWithGazeFocus(snapshot, "app/window", _timestamper.GetTimestampMs(), null));
+            Assert.True(RepeatUntil(() => commands.HandleCommand(activate), () => failed.Count > 0), "no failed action");
+            Assert.Equal(FailedActionType.NoUserPresent, failed.Take());
+            Assert.Empty(ActivatableEvents("app/button"));
+
+            focused.Target.Post(new TimestampedSnapshotWithGazeFocus(snapshot, "app/button", _timestamper.GetTimestampMs(), null));
+            Assert.True(RepeatUntil(() => commands.HandleCommand(activate), () => ActivatableEvents("app/button").Contains(ActivatableEventType.Activated)), "not activated");
+        }
+
+        [Fact]
+        public void A_zoom_command_zooms_the_zoomable_interactor_in_focus()
+        {
+            var commands = new CommandManager();
+            var modes = BuildModeGraph(commands);
+            var focused = Node(new FocusedInteractorsNode(true));
+            var zoom = Node(new ZoomNode(false));
+            var director = Node(new ZoomDirector(_world));
+            modes.LinkTo(zoom.Target3);
+            focused.LinkTo(zoom.Target2);
+            zoom.LinkTo(director.Target1);
+            director.WantsData = true;
+
+            var map = Interactor.Create("app/map", "_RootId", "window", 0, Bounds.CreateRectangular(-200, -150, 400, 300), new IBehavior[] { ZoomableInterationBehavior.Create() });
+            var snapshot = Snapshot.Create(_timestamper.GetTimestampMs(), Bounds.CreateRectangular(-200, -150, 400, 300), new IInteractor[] { map }, new[] { "window" });
+            focused.Target.Post(new TimestampedSnapshotWithGazeFocus(snapshot, "app/map", _timestamper.GetTimestampMs(), null));
+            var zoomIn = Command.Create(CommandType.ExecuteAction, new PropertyBagBuilder().Add("ActionType", ActionType.ZoomIn).Build());
+
+            Assert.True(RepeatUntil(() => commands.HandleCommand(zoomIn), () => _world.Events.Any(e => e.InteractorId == "app/map")), "no zoom");
+            var zoomed = _world.Events.First(e => e.InteractorId == "app/map").Behaviors.OfType<ZoomableEventBehavior>().Single();
+            Assert.Equal(ZoomDirection.ZoomIn.ToString(), zoomed.Data.ZoomDirection);
+        }
+
+        /// <summary>
+        /// Client action commands through the input node to the aggregated interaction mode.
+        /// </summary>
+        private AggregatingModeNode BuildModeGraph(ICommandManager commands)
+        {
+            var command = Node(new CommandNode(commands, _timestamper, false));
+            var input = Node(new InputNode(true));
+            var modes = Node(new AggregatingModeNode(true));
+            command.LinkTo(input.Target2);
+            input.LinkTo(modes);
+            return modes;
+        }
+
+        private static bool RepeatUntil(Action action, Func<bool> condition)
+        {
+            return Enumerable.Range(0, 50).Any(_ =>
+            {
+                action();
+                return WaitFor(condition, 200);
+            });
+        }
+
+        private List<ActivatableEventType> ActivatableEvents(string interactorId)
+        {
+            return _world.Events.Where(e => e.InteractorId == interactorId)
+                .SelectMany(e => e.Behaviors.OfType<ActivatableEventBehavior>())
+                .Select(behavior => behavior.Data.ActivatableEventType).ToList();
+        }
+
+        [Fact]
+        public void Gaze_samples_make_the_user_present_and_samples_without_eyes_make_the_user_absent()
+        {
+            var raw = Node(new RawGazeDataNode(_rawData, _timestamper));
+            var presence = Node(new PresenceDataNode(_timestamper, _stateManager, true));
+            var director = Node(new PresenceDataDirector(_stateManager));
+            _stateManager.AddProvider(director);
+            raw.LinkTo(presence.Target1);
+            presence.LinkTo(director);
+            director.WantsData = true;
+            _stateManager.SetStateValue("signal.presence.useDedicatedStream", false);
+
+            Assert.True(FeedUntil(new Vector2(0, 0), () => UserPresenceState() == UserPresence.Present), "not present");
+            Assert.True(FeedUntil(new Vector2(0, 0), () => UserPresenceState() == UserPresence.NotPresent, EyeConfiguration.None), "still present");
+        }
+
+        private UserPresence UserPresenceState() => _stateManager.GetStateValueOrFallback(StatePaths.UserPresence, UserPresence.Unknown);
+
         /// <summary>
         /// Sends samples (60 a second, with some measurement noise) at one gaze point until the
         /// condition holds, for at most 10 s.
         /// </summary>
-        private bool FeedUntil(Vector2 gazePoint, Func<bool> condition)
+        private bool FeedUntil(Vector2 gazePoint, Func<bool> condition, EyeConfiguration detectedEyes = EyeConfiguration.Both)
         {
             var deadline = DateTime.UtcNow.AddSeconds(10);
             while (DateTime.UtcNow < deadline)
             {
                 var noise = new Vector2(_noise.NextDouble() - 0.5, _noise.NextDouble() - 0.5);
-                _rawData.Send(Sample(gazePoint + noise, _timestamper.GetTimestampMs()));
+                _rawData.Send(Sample(gazePoint + noise, _timestamper.GetTimestampMs(), detectedEyes));
                 if (condition())
                 {
                     return true;
@@ -147,17 +252,17 @@ namespace Tobii.EyeX.Core.Tests
             return condition();
         }
 
-        private static EyeInfoData Sample(Vector2 gazePointMm, double timestamp)
+        private static EyeInfoData Sample(Vector2 gazePointMm, double timestamp, EyeConfiguration detectedEyes)
         {
             var gaze = new Vector3(gazePointMm.X, gazePointMm.Y, 0);
             var left = new EyeInfo(new Vector2(0.5, 0.5), gaze, new Vector3(0.45, 0.5, 0.5), new Vector3(-32, 0, 600));
             var right = new EyeInfo(new Vector2(0.5, 0.5), gaze, new Vector3(0.55, 0.5, 0.5), new Vector3(32, 0, 600));
-            return new EyeInfoData(left, right, EyeConfiguration.Both, EyeConfiguration.Both, EyeConfiguration.Both, timestamp);
+            return new EyeInfoData(left, right, EyeConfiguration.Both, EyeConfiguration.Both, detectedEyes, timestamp);
         }
 
-        private static bool WaitFor(Func<bool> condition)
+        private static bool WaitFor(Func<bool> condition, int timeoutMs = 10000)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(10);
+            var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             while (!condition() && DateTime.UtcNow < deadline)
             {
                 Thread.Sleep(10);

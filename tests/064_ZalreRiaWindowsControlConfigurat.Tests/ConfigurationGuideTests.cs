@@ -3,6 +3,8 @@ using System.Linq;
 using CommandLine;
 using Xunit;
 using ZalreRia.EyeAssist.Client;
+using ZalreRia.EyeAssist.Client.Calibration;
+using ZalreRia.EyeAssist.Client.Contracts;
 using ZalreRia.EyeAssist.Client.Server;
 using ZalreRia.EyeAssist.Client.Settings;
 using ZalreRia.EyeAssist.Common.Extensions;
@@ -57,7 +59,7 @@ namespace ZalreRia.WindowsControl.ConfigurationGuide.Tests
         [Fact]
         public void WithoutLicenceTrialOrFundedDeviceTheGuideStaysOnTheLicensingPage()
         {
-            using (var serverManager = new ServerManager(new TestLog(), "WindowsControlConfigurationGuide", new EyeAssistSettingsCallback()))
+            using (var serverManager = new NoServer())
             using (var licensingManager = new LicensingManager(serverManager))
             using (var strategy = new LicensingStrategy("Windows Control", null, licensingManager))
             using (var fundedDeviceHelper = new FundedDeviceHelper(new EyeTrackerInformation("EyeMobile Plus")))
@@ -147,23 +149,40 @@ namespace ZalreRia.WindowsControl.ConfigurationGuide.Tests
             }
         }
 
-        private sealed class TestLog : ILog
+        /// <summary>
+        /// No EyeAssist server: its endpoint is fixed, and other test assemblies host it.
+        /// </summary>
+        private sealed class NoServer : IServerManager
         {
-            public void Debug(string message)
-            {
-            }
+            public event EventHandler<CommunicationStateChangedEventArgs> CommunicationStateChanged { add { } remove { } }
 
-            public void Info(string message)
-            {
-            }
+            public event EventHandler<SettingChangedEventArgs> SettingChanged { add { } remove { } }
 
-            public void Warn(string message, Exception exception = null)
-            {
-            }
+            public event EventHandler CalibrationStarted { add { } remove { } }
 
-            public void Error(string message, Exception exception = null)
-            {
-            }
+            public event EventHandler<CalibrationCompletedEventArgs> CalibrationCompleted { add { } remove { } }
+
+            public event EventHandler<EyeTrackerIdentityEventArgs> EyeTrackerChanged { add { } remove { } }
+
+            public bool IsConnected => false;
+
+            public string GetSetting(string name) => null;
+
+            public void SetSetting(string name, string value) { }
+
+            public void ClaimActiveClientStatus() { }
+
+            public void DisclaimActiveClientStatus() { }
+
+            public bool GetIsKeyboardOpen() => false;
+
+            public void HideKeyboard() { }
+
+            public void StartCalibration(CalibrationType calibrationType) { }
+
+            public EyeTrackerIdentity GetEyeTrackerIdentity() => null;
+
+            public void Dispose() { }
         }
     }
 }

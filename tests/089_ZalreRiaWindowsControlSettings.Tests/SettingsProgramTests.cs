@@ -1,11 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.ServiceModel;
 using System.Threading;
 using CommandLine;
 using Xunit;
 using ZalreRia.EyeAssist.Client;
+using ZalreRia.EyeAssist.Client.Calibration;
+using ZalreRia.EyeAssist.Client.Contracts;
 using ZalreRia.EyeAssist.Client.Applet;
 using ZalreRia.EyeAssist.Client.Server;
 using ZalreRia.EyeAssist.Client.Settings;
@@ -48,12 +49,10 @@ namespace ZalreRia.WindowsControl.Settings.Tests
             var settingsFile = Path.GetTempFileName();
             try
             {
-                using (var server = HostServer(settingsFile))
-                using (var serverManager = new ServerManager(new TestLog(), "WindowsControlSettings", new EyeAssistServiceCallback()))
+                using (var server = new InProcessServer(settingsFile))
                 using (var menu = new MenuBase())
                 {
-                    WaitUntil(() => serverManager.IsConnected);
-                    var zoom = new ZoomViewModel("Taskbar.Zoom", menu, null, new SettingsProvider(serverManager), null);
+                    var zoom = new ZoomViewModel("Taskbar.Zoom", menu, null, new SettingsProvider(server), null);
 
                     // The defaults (velocity 4, duration 1400 ms) read back as speed 3, depth 2.
                     Assert.Equal(3, zoom.ZoomSpeedValue);
@@ -107,36 +106,6 @@ namespace ZalreRia.WindowsControl.Settings.Tests
         }
 
         /// <summary>
-        /// The server's endpoint is fixed; another test assembly may hold it for a moment.
-        /// </summary>
-        private static EyeAssistServer HostServer(string settingsFile)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(60);
-            while (true)
-            {
-                try
-                {
-                    return new EyeAssistServer(settingsFile);
-                }
-                catch (CommunicationException) when (DateTime.UtcNow < deadline)
-                {
-                    Thread.Sleep(500);
-                }
-            }
-        }
-
-        private static void WaitUntil(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(10);
-            while (!condition() && DateTime.UtcNow < deadline)
-            {
-                Thread.Sleep(50);
-            }
-
-            Assert.True(condition());
-        }
-
-        /// <summary>
         /// The settings program's single-instance part as App has it: arguments of later instances
         /// arrive through the dispatcher and are parsed with the program's options; --exit shuts it down.
         /// </summary>
@@ -174,23 +143,48 @@ namespace ZalreRia.WindowsControl.Settings.Tests
             }
         }
 
-        private sealed class TestLog : ILog
+        /// <summary>
+        /// The EyeAssist server replacement's service, called in this process: its endpoint is fixed,
+        /// and other test assemblies host it.
+        /// </summary>
+        private sealed class InProcessServer : IServerManager
         {
-            public void Debug(string message)
+            public InProcessServer(string settingsFile)
             {
+                Service = new EyeAssistService(settingsFile, null);
             }
 
-            public void Info(string message)
-            {
-            }
+            public event EventHandler<CommunicationStateChangedEventArgs> CommunicationStateChanged { add { } remove { } }
 
-            public void Warn(string message, Exception exception = null)
-            {
-            }
+            public event EventHandler<SettingChangedEventArgs> SettingChanged { add { } remove { } }
 
-            public void Error(string message, Exception exception = null)
-            {
-            }
+            public event EventHandler CalibrationStarted { add { } remove { } }
+
+            public event EventHandler<CalibrationCompletedEventArgs> CalibrationCompleted { add { } remove { } }
+
+            public event EventHandler<EyeTrackerIdentityEventArgs> EyeTrackerChanged { add { } remove { } }
+
+            public EyeAssistService Service { get; }
+
+            public bool IsConnected => true;
+
+            public string GetSetting(string name) => Service.GetSetting(name);
+
+            public void SetSetting(string name, string value) => Service.SetSetting(name, value);
+
+            public void ClaimActiveClientStatus() { }
+
+            public void DisclaimActiveClientStatus() { }
+
+            public bool GetIsKeyboardOpen() => Service.GetIsKeyboardOpen();
+
+            public void HideKeyboard() { }
+
+            public void StartCalibration(CalibrationType calibrationType) { }
+
+            public EyeTrackerIdentity GetEyeTrackerIdentity() => null;
+
+            public void Dispose() { }
         }
     }
 }

@@ -64,12 +64,12 @@ public class ScreenPlaneStatisticsModule : StatisticsModuleBase
 
     private void TriggerDelayedStatisticsRecording(TimeSpan delay)
     {
-        _statisticsRecordingInvoker.Trigger(() => RecordScreenSetup(),  delay, TriggerMethod.Debounce);
+        _statisticsRecordingInvoker.Trigger(() => RecordScreenSetup(),  delay, TriggerMethod.Delay);
     }
 
     private void TriggerDelayedLogRecording(TimeSpan delay)
     {
-        _logRecordingInvoker.Trigger(() => LogScreenSetup(), delay, TriggerMethod.Debounce);
+        _logRecordingInvoker.Trigger(() => LogScreenSetup(), delay, TriggerMethod.Delay);
     }
 
     private void RecordScreenSetup()

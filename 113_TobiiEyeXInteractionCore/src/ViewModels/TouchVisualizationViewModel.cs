@@ -54,6 +54,23 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
             _timestamper = timestamper;
         }
 
+        /// <summary>
+        /// Shows the window once so it exists, then sizes the circle to the given diameter in
+        /// millimetres on the tracked screen; the window is twice the circle.
+        /// </summary>
+        public void Init(int diameterMm)
+        {
+            if (Window == null)
+            {
+                _windowManager.ShowWindow(this);
+            }
+
+            _circleDiameterDiu = _screenInformation.XPixelToDiu(_screenInformation.XPixelsFromMillimeters(diameterMm));
+            Window.Width = _circleDiameterDiu * 2;
+            Window.Height = _circleDiameterDiu * 2;
+            NotifyOfPropertyChange(() => CircleDiameter);
+        }
+
         public double CircleDiameter
         {
             get

@@ -108,7 +108,7 @@ namespace Tobii.EyeX.Interaction.Core.Visualizers
             _gazeVisualizationCancelationTimer?.Reset();
             // Each call restarts the 1000 ms delay, so the trace stops only once Stop calls have
             // paused for a full second.
-            _gazeVisualizationCancelationTimer?.Trigger(OnStopGazeVisualization, 1000, TriggerMethod.DelayedAfterEvery);
+            _gazeVisualizationCancelationTimer?.Trigger(OnStopGazeVisualization, 1000, TriggerMethod.Delay);
             this.LogInfo("EyeTouchVisualization: Stopping Gaze Visualization in 1000 ms.");
         }
 

@@ -36,7 +36,7 @@ namespace Tobii.EyeX.Interaction.Core.Visualizers
 
             // The handler is attached once; the view model is only re-initialised when the
             // diameter actually changes.
-            _settings.SettingsUpdated += (sender, args) =>
+            _settings.SettingsUpdated += async (sender, args) =>
             {
                 var newSize = _settings.PrecisionTouchpad.VisualizationDiameterMm;
                 if (newSize == _size) return;

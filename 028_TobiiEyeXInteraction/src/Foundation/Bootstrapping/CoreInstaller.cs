@@ -24,6 +24,7 @@ using Tobii.EyeX.Interaction.Core.Utils.Threading;
 using Tobii.EyeX.Interaction.Core.ViewModels;
 using Tobii.EyeX.Interaction.Core.Win32;
 using Tobii.EyeX.Interaction.Core.Views;
+using Tobii.EyeX.Interaction.Core.Visualizers;
 using Tobii.EyeX.Interaction.Core.WindowsEvents;
 using Tobii.EyeX.Interaction.Foundation.BatterySaverMode;
 using Tobii.EyeX.Interaction.Foundation.Constraints;
@@ -155,6 +156,10 @@ namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
                                Component.For<IConstraintFactoryManager>().Instance(new ContainerConstraintFactoryManager(container)),
                                Component.For<IHighlightDisplay>().ImplementedBy<HighlightViewModel>(),
                                Component.For<IDockVisualizer>().ImplementedBy<DockVisualizationViewModel>(),
+                               Component.For<ITouchVisualization>().ImplementedBy<TouchVisualization>(),
+                               Component.For<IGazeTraceVisualization>().ImplementedBy<GazeTraceVisualization>(),
+                               // The window itself is registered with the other windows (RegisterViews).
+                               Component.For<ITouchVisualizationWindow>().UsingFactoryMethod(kernel => kernel.Resolve<TouchVisualizationWindow>()),
                                Component.For<IInputEmulationProvider>().ImplementedBy<InputEmulationProvider>(),
                                Component.For<IMouseEmulator>().ImplementedBy<MouseEmulator>(),
                                Component.For<ICursorConcealManager, CursorConcealManager>().ImplementedBy<CursorConcealManager>(),

@@ -15,6 +15,8 @@ using Tobii.EyeX.ConfigLauncher.ConfigurationRequest;
 using Tobii.Tech.NETCommon.TrackingDevice;
 using Tobii.EyeX.Interaction.Foundation.Snapping;
 using Tobii.EyeX.Interaction.Foundation.Gaze;
+using Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting;
+using Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting.ViewModels;
 
 namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
 {
@@ -41,6 +43,8 @@ namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
                 Component.For<IHost, Host>().Instance(_host),
                 Component.For<IConfigurationFlowLauncher>().ImplementedBy<ConfigurationFlowLauncher>(),
                 Component.For<ISnappingAssistant>().ImplementedBy<InteractorSnappingAssistant>(),
+                Component.For<ScreenRegionSelector>(),
+                Component.For<ScreenRegionSelectorViewModel>(),
                 Component.For<ITrackingDeviceCapabilityProvider>().ImplementedBy<TrackingDeviceCapabilityProvider>().IsFallback(),
                 Component.For<GuestCalibrationLauncher>(),
                 Component.For<IConfigurationAppLauncher>().ImplementedBy<ConfigurationAppLauncher>().LifestyleSingleton().IsFallback(),

@@ -4,10 +4,11 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Caliburn.Micro;
-using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Interaction.Core;
+using Tobii.EyeX.Interaction.Core.ViewModels;
 using Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting.ViewModels;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 namespace Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting
 {
@@ -93,10 +94,10 @@ namespace Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting
             // off-screen gaze rectangles from CreateDockRegions. The vertical offset uses the X
             // conversion as well.
             double overlayMargin = 400;
-            settings.Left = -_eyeTrackingScreenProvider.TrackedScreen.XPixelToDiu(overlayMargin);
-            settings.Top = -_eyeTrackingScreenProvider.TrackedScreen.XPixelToDiu(overlayMargin);
-            settings.MinHeight = _eyeTrackingScreenProvider.TrackedScreen.GetDiuScreenHeight() + _eyeTrackingScreenProvider.TrackedScreen.XPixelToDiu(overlayMargin * 2);
-            settings.MinWidth = _eyeTrackingScreenProvider.TrackedScreen.GetDiuScreenWidth() + _eyeTrackingScreenProvider.TrackedScreen.XPixelToDiu(overlayMargin * 2);
+            settings.Left = -_eyeTrackingScreenProvider.TrackedScreen().XPixelToDiu(overlayMargin);
+            settings.Top = -_eyeTrackingScreenProvider.TrackedScreen().XPixelToDiu(overlayMargin);
+            settings.MinHeight = _eyeTrackingScreenProvider.TrackedScreen().GetDiuScreenHeight() + _eyeTrackingScreenProvider.TrackedScreen().XPixelToDiu(overlayMargin * 2);
+            settings.MinWidth = _eyeTrackingScreenProvider.TrackedScreen().GetDiuScreenWidth() + _eyeTrackingScreenProvider.TrackedScreen().XPixelToDiu(overlayMargin * 2);
 
             // Subscribing and showing happen on the UI thread. Each ShowWindow adds another
             // highlight subscription, and Close removes only one of them.

@@ -15,6 +15,7 @@ using Tobii.EyeX.Common.Threading;
 using Tobii.EyeX.ConfigLauncher;
 using Tobii.EyeX.Core;
 using Tobii.EyeX.Engine.Utils;
+using Tobii.JalmeTro.Engine;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Framework.States.Helpers;
@@ -78,7 +79,7 @@ namespace Tobii.EyeX.Engine
       {
          // Publishes a "not connected" tracker status before anything else runs, so the counter
          // never shows a stale value from an earlier session.
-         new WindowsInstrumentation().RawValue(CounterEnum.ET2STATUS, (uint)Tobii_ET2_Status.ET2STATUS_INTEGER_NOT_CONNECTED);
+         new WindowsInstrumentation().RawValue(CounterEnum.ET2STATUS, (int)Tobii_ET2_Status.ET2STATUS_INTEGER_NOT_CONNECTED);
 
          // A broken debug-logging switch must not stop startup, so any error is logged and
          // ignored.
@@ -170,7 +171,7 @@ namespace Tobii.EyeX.Engine
 
       private SingleInstanceApplicationMutex _siaMutex;
 
-      private readonly AppSettingsPropertyBag _appSettings;
+      private readonly AppSettingsPropertyBag _appSettings = AppSettingsPropertyBag.Shared;
       private StatisticRecorderWrapper _statisticRecorder;
 
       private EngineComponent _engine;
@@ -187,7 +188,7 @@ namespace Tobii.EyeX.Engine
       {
          try
          {
-            _siaMutex = new SingleInstanceApplicationMutex(macPermissions: true);
+            _siaMutex = new SingleInstanceApplicationMutex(true);
          }
          catch (UnauthorizedAccessException)
          {

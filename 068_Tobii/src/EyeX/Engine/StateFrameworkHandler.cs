@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Microsoft.Win32;
+using DisposeHelper = Tobii.Configuration.Common.Utils.DisposeHelper;
 using Tobii.EyeX.Brokering;
 using Tobii.EyeX.Common.Ioc;
 using Tobii.EyeX.Common.PropertyBag;

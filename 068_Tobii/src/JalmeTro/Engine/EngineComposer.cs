@@ -5,35 +5,36 @@ using Tobii.Experience.Logging;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Experience.Logging.Statistics;
-using Tobii.Experience.Logging.Statistics.SessionMonitor;
-using Tobii.JalmeTro.Brokering;
-using Tobii.JalmeTro.Brokering.Agents;
-using Tobii.JalmeTro.Brokering.Communication;
-using Tobii.JalmeTro.Brokering.Communication.NamedPipes;
-using Tobii.JalmeTro.Brokering.Diagnostics;
+using DisposeHelper = Tobii.Configuration.Common.Utils.DisposeHelper;
+using Tobii.EyeX.Brokering;
+using Tobii.EyeX.Brokering.Agents;
+using Tobii.EyeX.Brokering.Communication;
+using Tobii.EyeX.Brokering.Communication.NamedPipes;
+using Tobii.EyeX.Brokering.Diagnostics;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Ioc;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Statistics;
 using Tobii.Tech.NETCommon.Timing;
-using Tobii.JalmeTro.Config;
-using Tobii.JalmeTro.ConfigLauncher;
-using Tobii.JalmeTro.Core;
-using Tobii.JalmeTro.Core.Nodes;
-using Tobii.JalmeTro.Core.Nodes.Diagnostics;
-using Tobii.JalmeTro.Core.RegistryRead;
-using Tobii.JalmeTro.Core.RegistryWrite;
+using Tobii.EyeX.Config;
+using Tobii.EyeX.ConfigLauncher;
+using Tobii.EyeX.Core;
+using Tobii.EyeX.Core.Nodes;
+using Tobii.EyeX.Core.Nodes.Diagnostics;
+using Tobii.EyeX.Core.RegistryRead;
+using Tobii.EyeX.Core.RegistryWrite;
 using Tobii.EyeX.Diagnostics.Framework;
-using Tobii.JalmeTro.EyeTracking;
-using Tobii.JalmeTro.EyeTracking.DevicesCommunication;
-using Tobii.JalmeTro.EyeTracking.StateComponents;
-using Tobii.JalmeTro.Foundation;
-using Tobii.JalmeTro.Framework;
-using Tobii.JalmeTro.Framework.States;
-using Tobii.JalmeTro.Framework.States.Components;
-using Tobii.JalmeTro.Mediation;
-using Tobii.JalmeTro.Server.Common;
-using Tobii.JalmeTro.World;
+using Tobii.EyeX.EyeTracking;
+using Tobii.EyeX.EyeTracking.DevicesCommunication;
+using Tobii.EyeX.EyeTracking.StateComponents;
+using Tobii.EyeX.Foundation;
+using Tobii.EyeX.Framework;
+using Tobii.EyeX.Framework.States;
+using Tobii.EyeX.Framework.States.Components;
+using Tobii.EyeX.Mediation;
+using Tobii.EyeX.Server.Common;
+using Tobii.EyeX.World;
+using Tobii.EyeX.Engine;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Processes;
 using Tobii.Tech.NETCommon.Registry;
@@ -125,7 +126,7 @@ namespace Tobii.JalmeTro.Engine
 			
 			// Tobii.JalmeTro.Common.Statistics
 			var statisticsRecorderAndConsentController = new StatisticsRecorderAndConsentController(new UsageStatisticsFactory(new AssemblyVersionProvider()));
-			statisticsRecorderAndConsentController.Init("interaction_engine", new ProcessUserHelper(), "");
+			statisticsRecorderAndConsentController.Init("interaction.engine", null, "");
 			// The container did not construct this instance, so it will not dispose it. The
 			// forwarding registrations below expose this same object.
 			serviceCollection.AddSingleton(statisticsRecorderAndConsentController);
@@ -252,7 +253,7 @@ namespace Tobii.JalmeTro.Engine
 
 
 			serviceCollection.AddSingleton<IClientConnector, NamedPipeClientConnector>();
-			serviceCollection.AddSingleton<Core.InteractionEngine>();
+			serviceCollection.AddSingleton<InteractionEngine>();
 			serviceCollection.AddSingleton<EngineComponent>();
 		}
 

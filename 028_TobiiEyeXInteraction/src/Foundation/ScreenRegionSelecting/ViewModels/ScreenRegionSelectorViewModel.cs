@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Caliburn.Micro;
-using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Extensions;
 using Tobii.EyeX.Interaction.Core.Extensions;
-using Tobii.EyeX.Interaction.Core.Interactions;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 using Tobii.Interaction;
 
 namespace Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting.ViewModels
@@ -59,10 +58,10 @@ namespace Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting.ViewModels
 
             // Regions are rebuilt whenever the tracked screen's bounds change, so they keep
             // matching the current work area.
-            _eyeTrackingScreenProvider.TrackedScreenBoundsChanged += OnTrackedScreenChanged;
+            _eyeTrackingScreenProvider.TrackedDisplaySettingsChanged += OnTrackedScreenChanged;
         }
 
-        private void OnTrackedScreenChanged(object sender, ScreenBoundsChangedEventArgs e)
+        private void OnTrackedScreenChanged(object sender, TrackedScreenAndDisplayConfigurationEventArgs e)
         {
             CreateScreenRegions();
         }
@@ -71,7 +70,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting.ViewModels
         {
             // Every call makes a fresh region list and adds interactors for it again on the same
             // agent.
-            ScreenRegions = ScreenRegion.CreateDockRegions(_eyeTrackingScreenProvider.TrackedScreen.WorkArea.ToNewRectangle()).ToList();
+            ScreenRegions = ScreenRegion.CreateDockRegions(_eyeTrackingScreenProvider.TrackedScreen().WorkArea.ToNewRectangle()).ToList();
 
             foreach (var screenRegion in ScreenRegions)
             {
