@@ -1,3 +1,5 @@
+// Stands in for SharpDX.Direct3D9 (not served by the registry): the Direct3D 9 types the interaction core's
+// DX9 screen grabber calls; this Direct3D reports no adapters.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using Microsoft.Win32;
 using Tobii.EyeX.ConfigLauncher;
+using Tobii.EyeX.Extension2.Common.Tobii.EyeX.ConfigLauncher;
 using ConfigApplicationLauncher = Tobii.EyeX.Extension2.Common.Tobii.EyeX.ConfigLauncher.ConfigApplicationLauncher;
 using Xunit;
 
@@ -52,6 +53,31 @@ namespace Tobii.EyeX.Extension2.Tests
                 Assert.True(exits.TryTake(out var exit, 20000));
                 Assert.Equal(ConfigApplicationExitCode.Failure, exit.ApplicationExitCode);
                 Assert.Equal("-X 3", File.ReadAllText(Path.Combine(_folder, "args")).Trim());
+            }
+        }
+
+        [Fact]
+        public void A_tool_without_an_override_runs_from_its_installed_folder_with_its_own_argument()
+        {
+            const string appPathKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\Tobii.EyeX.Config.exe";
+            using (var key = Registry.LocalMachine.CreateSubKey(appPathKey))
+            {
+                key.SetValue("Path", _folder);
+            }
+
+            try
+            {
+                var resolver = new ApplicationResolver(null, new ApplicationResolverExtension());
+
+                resolver.GetPathAndCommandLineArguments(ConfigApplicationId.CalibrateEyeX, out var path, out var arguments);
+
+                Assert.Equal(Path.Combine(_folder, "Tobii.EyeX.Configuration.exe"), path);
+                Assert.Equal("-C", arguments);
+                Assert.Throws<NotSupportedException>(() => resolver.GetPathAndCommandLineArguments(ConfigApplicationId.Home, out path, out arguments));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(appPathKey, false);
             }
         }
     }

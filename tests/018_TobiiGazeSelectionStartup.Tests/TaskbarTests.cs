@@ -144,12 +144,17 @@ namespace Tobii.GazeSelection.Startup.Tests
         }
 
         [Fact]
-        public void The_source_argument_names_the_gaze_source_whatever_its_case()
+        public void Launch_options_take_their_values_only_where_they_apply()
         {
-            Assert.Equal(SourceContext.TecServices, StartupEventArgsExtensions.ParseSelectedSourceContext(new[] { "-h", "-source", "tec" }));
-            Assert.Equal(SourceContext.EyeX, StartupEventArgsExtensions.ParseSelectedSourceContext(new[] { "-SOURCE", "EyeX" }));
-            Assert.Equal(SourceContext.None, StartupEventArgsExtensions.ParseSelectedSourceContext(new[] { "-source", "unified" }));
-            Assert.Equal(SourceContext.None, StartupEventArgsExtensions.ParseSelectedSourceContext(new[] { "-h", "-source" }));
+            var launch = LaunchDetails.Parse(new[] { "-HideKeyboard", "closeonenterclick", "-d", "left", "-lang", "sv-SE", "-hide" });
+
+            Assert.False(launch.ShowKeyboard);
+            Assert.True(launch.HideKeyboard);
+            Assert.False(launch.CloseKeyboardOnEnterClick);
+            Assert.Equal(KeyboardDockSide.NotSpecified, launch.KeyboardDockSide);
+            Assert.Equal("sv-SE", launch.Language);
+            Assert.True(launch.DoNotShowTaskbar);
+            Assert.Null(LaunchDetails.Parse(new[] { "-shortcuts" }).Language);
         }
 
         /// <summary>

@@ -173,7 +173,7 @@ namespace Tobii.EyeX.Core.Tests
             zoom.LinkTo(director.Target1);
             director.WantsData = true;
 
-            var map = Interactor.Create("app/map", "_RootId", "window", 0, Bounds.CreateRectangular(-200, -150, 400, 300), new IBehavior[] { ZoomableInterationBehavior.Create() });
+            var map = Interactor.Create("app/map", "_RootId", "window", 0, Bounds.CreateRectangular(-200, -150, 400, 300), new IBehavior[] { Behavior.Create(BehaviorType.ZoomableIntercation) });
             var snapshot = Snapshot.Create(_timestamper.GetTimestampMs(), Bounds.CreateRectangular(-200, -150, 400, 300), new IInteractor[] { map }, new[] { "window" });
             focused.Target.Post(new TimestampedSnapshotWithGazeFocus(snapshot, "app/map", _timestamper.GetTimestampMs(), null));
             var zoomIn = Command.Create(CommandType.ExecuteAction, new PropertyBagBuilder().Add("ActionType", ActionType.ZoomIn).Build());

@@ -70,6 +70,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
                 Component.For<ICurrentProfileTrackedEyesObserver>().ImplementedBy<CurrentProfileTrackedEyesObserver>().LifestyleSingleton().IsFallback(),
                 Component.For<IEyeTrackingDeviceStatusObserver>().ImplementedBy<EyeTrackingDeviceStatusObserver>().LifestyleSingleton().IsFallback(),
                 Component.For<FocusedInteractorStateObserver>(),
+                Component.For<ActiveConfigurationToolsStateObserver>(),
                 Component.For<IEyetrackingConfigurationStatusObserver>().ImplementedBy<EyetrackingConfigurationStatusObserver>().LifestyleSingleton().IsFallback(),
                 Component.For<IEyeTrackerIntegrationTypeStateObserver>().ImplementedBy<EyeTrackerIntegrationTypeStateObserver>().LifestyleSingleton().IsFallback(),
                 Component.For<IEyetrackerPlatformStateObserver>().ImplementedBy<EyetrackerPlatformStateObserver>().LifestyleSingleton().IsFallback(),
