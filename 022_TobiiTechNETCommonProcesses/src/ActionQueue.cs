@@ -8,11 +8,12 @@ namespace Tobii.Tech.NETCommon.Processes
     /// Runs the added actions one after another, in the order added, on a thread of its own. Init starts the
     /// thread; Reset drops what has not run yet and stops it (a later Init starts afresh).
     /// </summary>
-    public class ActionQueue
+    public class ActionQueue : IActionQueue
     {
         private readonly object _lock = new object();
         private BlockingCollection<Action> _actions;
         private CancellationTokenSource _cancellation;
+        private Thread _thread;
 
         public void Init()
         {
@@ -27,7 +28,8 @@ namespace Tobii.Tech.NETCommon.Processes
                 _cancellation = new CancellationTokenSource();
                 var actions = _actions;
                 var token = _cancellation.Token;
-                new Thread(() => Run(actions, token)) { IsBackground = true, Name = "ActionQueue" }.Start();
+                _thread = new Thread(() => Run(actions, token)) { IsBackground = true, Name = "ActionQueue" };
+                _thread.Start();
             }
         }
 
@@ -51,6 +53,14 @@ namespace Tobii.Tech.NETCommon.Processes
                 _cancellation.Cancel();
                 _actions.CompleteAdding();
                 _actions = null;
+            }
+        }
+
+        public void CheckIfCurrentThreadEqualsExecThread()
+        {
+            if (Thread.CurrentThread != _thread)
+            {
+                throw new InvalidOperationException("Called outside the action queue's thread.");
             }
         }
 

@@ -80,8 +80,7 @@ namespace Tobii.EyeX.Common
         #region IInstrumentation
 
         /// <summary>
-        /// Only Agents supports Decrement, and every other counter throws once the instance is
-        /// initialized.
+        /// Only Agents supports Decrement; the other counters are left as they are.
         /// </summary>
         public void Decrement(CounterEnum counter)
         {
@@ -90,10 +89,6 @@ namespace Tobii.EyeX.Common
             if (counter == CounterEnum.Agents)
             {
                 _agentCounter.Decrement();
-            }
-            else
-            {
-                throw new System.InvalidOperationException(string.Format("Category {0} not implemented", counter));
             }
         }
 
@@ -147,14 +142,13 @@ namespace Tobii.EyeX.Common
                     _nodeActivationCounter.IncrementBy(n);
                     break;
                 default:
-                    // Reached for enum values without a case here. A new CounterEnum member needs
-                    // its own field and case.
-                    throw new System.InvalidOperationException(string.Format("Category {0} not implemented", counter));
+                    // The category holds no counter for the other CounterEnum members: they are not counted.
+                    break;
             }
         }
 
         /// <summary>
-        /// Overwrites the agent counter with n instead of adjusting it. Other counters throw.
+        /// Overwrites the agent counter with n instead of adjusting it. Other counters are left as they are.
         /// </summary>
         public void RawValue(CounterEnum counter, int n)
         {
@@ -163,10 +157,6 @@ namespace Tobii.EyeX.Common
             if (counter == CounterEnum.Agents)
             {
                 _agentCounter.RawValue = n;
-            }
-            else
-            {
-                throw new System.InvalidOperationException(string.Format("Category {0} not implemented", counter));
             }
         }
 

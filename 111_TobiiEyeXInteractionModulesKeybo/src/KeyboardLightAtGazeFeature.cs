@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.Core;
 
 namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
@@ -7,15 +8,13 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
     /// </summary>
     public class KeyboardLightAtGazeFeature : RunnableBase
     {
+        protected override string FeatureName => "Keyboard Light At Gaze";
+
         /// <summary>
         /// Both lifecycle hooks are empty, so running or halting this feature changes no lights.
         /// </summary>
-        protected override void OnRun()
-        {
-        }
+        protected override Task OnRun() => Task.CompletedTask;
 
-        protected override void OnHalt()
-        {
-        }
+        protected override Task OnHalt() => Task.CompletedTask;
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Interaction.Core.Extensions;
 using Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Facade;
 using Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Fakes;

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.Core;
 
 namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
@@ -17,13 +18,9 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
 
         protected override string FeatureName => "Keyboard Light Empty";
 
-        protected override void OnRun()
-        {
-        }
+        protected override Task OnRun() => Task.CompletedTask;
 
-        protected override void OnHalt()
-        {
-        }
+        protected override Task OnHalt() => Task.CompletedTask;
 
         #endregion RunnableBase members
     }

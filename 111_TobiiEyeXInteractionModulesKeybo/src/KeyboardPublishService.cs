@@ -7,7 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Tobii.Common.Lifetime;
+using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.EyeX.Common.Interop;
 using Tobii.Tech.NETCommon.Interop;
 

@@ -1,6 +1,6 @@
 using System;
 using LightFX;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Interaction.Modules;
 
 namespace Tobii.EyeX.Interaction.Modules.KeyboardLight

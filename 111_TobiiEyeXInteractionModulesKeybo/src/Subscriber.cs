@@ -8,8 +8,8 @@ using Option = System.IO.Pipes.PipeOptions;
 using Transmstion = System.IO.Pipes.PipeTransmissionMode;
 using NamedPipe = System.IO.Pipes.NamedPipeServerStream;
 
-using Tobii.Common.Lifetime;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.ClrExtensions;
+using Tobii.Tech.NETCommon.Logging;
 
 namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
 {

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.Core;
 
 namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
@@ -7,12 +8,10 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
     /// </summary>
     public class TurnOffLightsFeature : RunnableBase
     {
-        protected override void OnRun()
-        {
-        }
+        protected override string FeatureName => "Turn Off Lights";
 
-        protected override void OnHalt()
-        {
-        }
+        protected override Task OnRun() => Task.CompletedTask;
+
+        protected override Task OnHalt() => Task.CompletedTask;
     }
 }

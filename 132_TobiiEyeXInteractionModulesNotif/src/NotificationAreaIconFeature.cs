@@ -1,10 +1,13 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.FeatureToggling;
 using Tobii.EyeX.Interaction.Core.Snooze;
 using Tobii.EyeX.Interaction.Core.Utils;
+using Tobii.EyeX.Interaction.Foundation;
 using Tobii.EyeX.Interaction.Foundation.Device;
+using Tobii.EyeX.Interaction.Foundation.FeatureToggling;
 using Tobii.EyeX.Interaction.Modules.NotificationArea.ConfirmationDialog;
 using Tobii.EyeX.Interaction.Modules.NotificationArea.ExperienceNotifyIcon;
 using Tobii.EyeX.Interaction.Modules.NotificationArea.IconImage;
@@ -13,7 +16,7 @@ using Tobii.EyeX.Interaction.UI.Common.Localization;
 using Tobii.Interaction.Framework;
 using Tobii.Tech.NETCommon.IO;
 using Tobii.Tech.NETCommon.Logging;
-using Tobii.Tech.NETCommon.Logging.Statistics;
+using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Tech.NETCommon.UWP;
 
 namespace Tobii.EyeX.Interaction.Modules.NotificationArea
@@ -71,7 +74,7 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea
             _experienceAppData = experienceAppData;
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             // Handlers are attached before the initial UpdateIcon so a status change during
             // startup is not lost; OnHalt detaches the same set.
@@ -90,6 +93,7 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea
             // stale icon.
             UpdateIcon();
             ShowIcon();
+            return Task.CompletedTask;
         }
 
         private void ExperienceAppDataChanged(IExperienceAppData data, object args)
@@ -104,7 +108,7 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea
             }
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             HideIcon();
             _trackingDeviceStatusProvider.EyeTrackingDeviceStatusChanged -= EyeTrackingDeviceStatusChanged;
@@ -116,6 +120,7 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea
             // Spinner frames and status icons are released here, so the next run reloads them from
             // resources.
             _notifyIconRepository.ClearCache();
+            return Task.CompletedTask;
         }
 
         private void EulaAcceptanceChanged(object sender, bool accepted)
@@ -175,9 +180,9 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea
             try
             {
                 _systemConfigurationHelper.GetSystemConfiguration(out SystemConfiguration systemConfiguration);
-                // Quitting is persisted as SystemDisabled in the system configuration, not by
+                // Quitting is persisted as SystemQuit in the system configuration, not by
                 // stopping this process.
-                systemConfiguration.SystemDisabled = true;
+                systemConfiguration.SystemQuit = true;
                 _systemConfigurationHelper.WriteSystemConfiguration(systemConfiguration);
             }
             catch (System.IO.IOException)
@@ -239,8 +244,8 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea
                 _experienceNotifyIcon.Icon = _notifyIconRepository.GetIcon(iconInfo.iconName);
                 return;
             }
-            // A null status is treated as Unknown, which the mapper shows as Error.
-            var deviceStatus = _trackingDeviceStatusProvider.EyeTrackingDeviceStatus ?? EyeTrackingDeviceStatus.Unknown;
+            // A null status is treated as UnknownError, which the mapper shows as Error.
+            var deviceStatus = _trackingDeviceStatusProvider.EyeTrackingDeviceStatus ?? EyeTrackingDeviceStatus.UnknownError;
             if (_quitting)
             {
                 // While quitting, the real status is overridden so the spinner runs until the
@@ -262,14 +267,14 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea
                     StartSpinner();
                     break;
 
-                case EyeTrackingDeviceStatus.Disconnected:
-                case EyeTrackingDeviceStatus.Error:
-                case EyeTrackingDeviceStatus.FallbackMode:
+                case EyeTrackingDeviceStatus.DeviceNotConnected:
+                case EyeTrackingDeviceStatus.NotAvailable:
+                case EyeTrackingDeviceStatus.UnknownError:
+                case EyeTrackingDeviceStatus.ConnectionError:
                 case EyeTrackingDeviceStatus.InvalidConfiguration:
                 case EyeTrackingDeviceStatus.Tracking:
                 case EyeTrackingDeviceStatus.TrackingPaused:
-                case EyeTrackingDeviceStatus.Unknown:
-                case EyeTrackingDeviceStatus.RecalibrationRequested:
+                case EyeTrackingDeviceStatus.TrackingUnavailable:
                     {
                         StopSpinner();
                         _experienceNotifyIcon.Icon = _notifyIconRepository.GetIcon(iconName);

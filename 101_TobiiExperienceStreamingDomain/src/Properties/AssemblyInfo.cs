@@ -7,3 +7,6 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("029_TobiiExperienceStreamingApi.Tests")]
 [assembly: InternalsVisibleTo("Tobii.Experience.Streaming.DeviceAdapter")]
 [assembly: InternalsVisibleTo("Tobii.Experience.Streaming.WindowsAdapter")]
+[assembly: InternalsVisibleTo("Tobii.EyeX.Interaction.Modules.Presence")]
+[assembly: InternalsVisibleTo("Tobii.EyeX.Interaction.Modules")]
+[assembly: InternalsVisibleTo("Tobii.EyeX.Interaction.Modules.ScreenTime")]

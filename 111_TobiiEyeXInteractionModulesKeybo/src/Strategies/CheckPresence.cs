@@ -1,4 +1,4 @@
-using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 using Tobii.EyeX.Interaction.Foundation.States;
 
 namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Strategies

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Caliburn.Micro;
 using Tobii.EyeX.Interaction.UI.Common.Localization;
+using Action = System.Action;
 using Application = System.Windows.Application;
 using MouseEventArgs = System.Windows.Forms.MouseEventArgs;
 

@@ -33,18 +33,18 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea.ExperienceNotifyIcon
 			};
 
 		/// <summary>
-		/// FallbackMode, Unknown and RecalibrationRequested all show as Error. A status missing
-		/// from this table makes GetStateBy throw KeyNotFoundException.
+		/// NotAvailable shows as Disconnected; ConnectionError and TrackingUnavailable show as
+		/// Error. A status missing from this table makes GetStateBy throw KeyNotFoundException.
 		/// </summary>
 		private static readonly Dictionary<EyeTrackingDeviceStatus, ExperienceNotifyIconState> DeviceStatusToNotificationAreaIconState =
 			new Dictionary<EyeTrackingDeviceStatus, ExperienceNotifyIconState>
 			{
 				{ EyeTrackingDeviceStatus.Configuring, ExperienceNotifyIconState.Configuring },
-				{ EyeTrackingDeviceStatus.Disconnected, ExperienceNotifyIconState.Disconnected },
-				{ EyeTrackingDeviceStatus.Error, ExperienceNotifyIconState.Error },
-				{ EyeTrackingDeviceStatus.FallbackMode, ExperienceNotifyIconState.Error },
-				{ EyeTrackingDeviceStatus.Unknown, ExperienceNotifyIconState.Error },
-				{ EyeTrackingDeviceStatus.RecalibrationRequested, ExperienceNotifyIconState.Error },
+				{ EyeTrackingDeviceStatus.DeviceNotConnected, ExperienceNotifyIconState.Disconnected },
+				{ EyeTrackingDeviceStatus.NotAvailable, ExperienceNotifyIconState.Disconnected },
+				{ EyeTrackingDeviceStatus.UnknownError, ExperienceNotifyIconState.Error },
+				{ EyeTrackingDeviceStatus.ConnectionError, ExperienceNotifyIconState.Error },
+				{ EyeTrackingDeviceStatus.TrackingUnavailable, ExperienceNotifyIconState.Error },
 				{ EyeTrackingDeviceStatus.Initializing, ExperienceNotifyIconState.Initializing },
 				{ EyeTrackingDeviceStatus.InvalidConfiguration, ExperienceNotifyIconState.InvalidConfiguration },
 				{ EyeTrackingDeviceStatus.Tracking, ExperienceNotifyIconState.Tracking },

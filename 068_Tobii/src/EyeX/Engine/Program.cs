@@ -19,6 +19,7 @@ using Tobii.JalmeTro.Engine;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
 using Tobii.EyeX.Framework.States.Helpers;
+using Tobii.Experience.Logging;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.Registry;
 
@@ -77,6 +78,16 @@ namespace Tobii.EyeX.Engine
       /// </summary>
       protected override void OnStartup(StartupEventArgs e)
       {
+         LoggingService.Init(new Log4NetLoggerFactory());
+         HockeyApp.Init(_appSettings.GetValueOrDefault<string>("HockeyAppIdentifier"));
+         AppDomain.CurrentDomain.UnhandledException += HandleUnhandledExceptions;
+         DispatcherUnhandledException += HandleDispatcherUnhandledExceptions;
+
+         if (!TryInitializeMutex())
+         {
+            return;
+         }
+
          // Publishes a "not connected" tracker status before anything else runs, so the counter
          // never shows a stale value from an earlier session.
          new WindowsInstrumentation().RawValue(CounterEnum.ET2STATUS, (int)Tobii_ET2_Status.ET2STATUS_INTEGER_NOT_CONNECTED);

@@ -79,6 +79,9 @@ namespace Tobii.EyeX.Engine
          //engine.interactionFrameworkModules.txt
          SetupInteractionFrameworkModulesStateStore(settingsFilePaths);
 
+         //engine.debugSettings.txt (optional)
+         BuildDebugSettingsStore(settingsFilePaths);
+
          SetupProviders();
          SetupComponentStateManager();
 

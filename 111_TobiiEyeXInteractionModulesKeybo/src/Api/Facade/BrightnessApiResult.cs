@@ -1,5 +1,5 @@
 using System;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 
 namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Facade
 {

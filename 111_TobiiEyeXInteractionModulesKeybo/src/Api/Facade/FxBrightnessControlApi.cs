@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Tobii.Common.Logging;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Interaction.Core.Constraints;
 using Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Fakes;
 using Zone = Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Fakes.Zone;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tobii.EyeX.Common.Extensions;
-using Tobii.EyeX.Interaction.Core.Adapters.Settings;
 using Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Facade;
 
 namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Fakes

@@ -75,6 +75,11 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Fakes
             _initialized = true;
         }
 
+        public void Release()
+        {
+            _initialized = false;
+        }
+
         public IResult SetBrightnessToZone(IZoneBrightness zoneBrightnessInfo)
         {
             // Throws InvalidOperationException until Initialize has run; setting values does not

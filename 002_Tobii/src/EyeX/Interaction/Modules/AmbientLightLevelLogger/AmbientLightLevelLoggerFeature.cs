@@ -76,11 +76,11 @@ namespace Tobii.EyeX.Interaction.Modules.AmbientLightLevelLogger
             {
                 // Only transitions are acted on; repeated Above or Below statuses leave the
                 // current session alone.
-                if (!_sessionRunning && ambientLightLevelData.Status == AmbientLightLevelStatus.Above)
+                if (!_sessionRunning && ambientLightLevelData.Status == AmbientLightLevelStatus.Good)
                 {
                     StartSession();
                 }
-                else if (_sessionRunning && ambientLightLevelData.Status == AmbientLightLevelStatus.Below)
+                else if (_sessionRunning && ambientLightLevelData.Status == AmbientLightLevelStatus.TooLow)
                 {
                     StopSession();
                 }

@@ -106,7 +106,7 @@ namespace Tobii.EyeX.Interaction.Modules.BatterySaver
                 if (_lastBatteryStatus.BatteryLevel <= _notificationThreshold && !_notificationLaunched && _userSettings.BatterySaver.NotificationEnabled)
                 {
                     this.LogInfo("Launching battery saver mode notification");
-                    _notificationLauncher.ShowNotification(NotificationType.BatterySaverActivate);
+                    _notificationLauncher.ShowNotification(NotificationType.BatterySaverActive);
                     _notificationLaunched = true;
                 }
 

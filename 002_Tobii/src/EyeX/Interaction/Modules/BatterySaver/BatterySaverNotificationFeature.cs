@@ -85,7 +85,7 @@ namespace Tobii.EyeX.Interaction.Modules.BatterySaver
             if (!_notificationLaunched && !isBatterySaverFeatureRunning && _powerStatus != null && _powerStatus.PowerSource == PowerSource.Offline)
             {
                 this.LogInfo("Battery saver feature is disabled while power cable is not connected.");
-                _notificationLauncher.ShowNotification(NotificationType.BatterySaverOff);
+                _notificationLauncher.ShowNotification(NotificationType.BatterySave);
                 _notificationLaunched = true;
             }
         }

@@ -33,8 +33,6 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers
 
             container.Register(Component.For<IWindowMover>().ImplementedBy<WindowMover>());
 
-            container.Register(Component.For<ISystemEvents>().ImplementedBy<SystemEventsAdapter>());
-
             container.Register(Component.For<IDirectionAlgorithmFactory>().ImplementedBy<DirectionAlgorithmFactory>());
             container.Register(Component.For<IScreenRegionProvider>().ImplementedBy<ScreenRegionProvider>());
             // The delegate is built through a factory method, so region computation goes to the

@@ -341,14 +341,14 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             // The recorded value is the length of the blurred period that just ended.
             _statisticsRecorder.Record("security.blur.visuals.hidden", sessionDuration.TotalSeconds);
 
-            if (_notificationLauncher.ShowNotification(NotificationType.StoppedBlur))
+            if (_notificationLauncher.ShowNotification(NotificationType.UnBlurScreen))
             {
                 _statisticsRecorder.Record("security.blur.stop.notification.shown");
             }
 
             if (_faceIdFeature.IsReEnrollmentNeeded)
             {
-                _notificationLauncher.ShowNotification(NotificationType.ReEnroll);
+                _notificationLauncher.ShowNotification(NotificationType.FaceIDEnrollmentNeeded);
             }
 
             this.BlurChanged?.Invoke(this, new BlurChangeEventArgs(isBlurred: false, duration: sessionDuration));

@@ -79,7 +79,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
 
             // An absent status that comes with an error is treated like presence, so a tracker
             // fault never locks the machine.
-            if (aggregatedPresenceInfo.Status == GenericPresenceInfo.PresenceStatus.Absent && !aggregatedPresenceInfo.Error)
+            if (aggregatedPresenceInfo.Status == GenericPresenceInfo.PresenceStatus.Away && !aggregatedPresenceInfo.Error)
             {
                 // Re-triggering with every absent report relies on ThrottledInvoker; the timeout
                 // setting is read anew each time.
@@ -113,7 +113,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             }
             this.LogDebug("Windows is going to be locked");
             _monitorPowerController.LockWindows();
-            _statisticsRecorder.Record("security.lockwindows.activated", EyeXInteractionStatisticsKeys.LockOrigin.AbsentDetection, _userSettings.Security.LockWindows.LockWindowsTimeoutS);
+            _statisticsRecorder.Record("security.lockwindows.activated", EyeXInteractionStatisticsKeys.LockOrigin.Presence, _userSettings.Security.LockWindows.LockWindowsTimeoutS);
         }
     }
 }

@@ -220,9 +220,9 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             // The shorter presence timeout applies only if the device reports user presence and
             // high privacy mode is either EyesNotOnScreen, or EyesOnOtherScreen with more than one
             // screen. Otherwise the general blur timeout applies.
-            if (_trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(ConstraintAttributes.DeviceCapability.UserPresence) && 
-                (IsHighPrivacyMode(HighPrivacyModeSettings.HighPrivacyMode.EyesNotOnScreen) || 
-                    (_eyeTrackingScreenProvider.Current.Screens.Count() > 1 && IsHighPrivacyMode(HighPrivacyModeSettings.HighPrivacyMode.EyesOnOtherScreen))))
+            if (_trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(Settings.AvailabilityControl.ConstraintAttributes.DeviceCapability.UserPresence) && 
+                (IsHighPrivacyMode(HighPrivacyModeSettings.HighPrivacyMode.High) || 
+                    (_eyeTrackingScreenProvider.Current.Screens.Count() > 1 && IsHighPrivacyMode(HighPrivacyModeSettings.HighPrivacyMode.Normal))))
             {
                 return TimeSpan.FromSeconds(_userSettings.Security.BlurScreen.BlurScreenPresenceTimeout);
             }
@@ -297,7 +297,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
                     case GenericPresenceInfo.PresenceStatus.Present:
                         // Only eye-tracker presence sources confirm presence; presence reported by
                         // HID input alone starts an absence time if none is recorded yet.
-                        if (aggregatedPresenceInfo.Senders.Contains(PresenceProviderType.IdentityPresence) ||
+                        if (aggregatedPresenceInfo.Senders.Contains(PresenceProviderType.Presence) ||
                             aggregatedPresenceInfo.Senders.Contains(PresenceProviderType.UserPresence))
                         {
                             _lastAbsenceTimestamp = null;
@@ -315,13 +315,13 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
 
                         break;
                     case GenericPresenceInfo.PresenceStatus.Unknown:
-                    case GenericPresenceInfo.PresenceStatus.Unavailable:
+                    case GenericPresenceInfo.PresenceStatus.Error:
                         break;
-                    case GenericPresenceInfo.PresenceStatus.Absent:
+                    case GenericPresenceInfo.PresenceStatus.Away:
                         // The first absence from an eye-tracker source records the time and starts
                         // the full blur timeout.
                         if (!_lastAbsenceTimestamp.HasValue &&
-                            (aggregatedPresenceInfo.Senders.Contains(PresenceProviderType.IdentityPresence) ||
+                            (aggregatedPresenceInfo.Senders.Contains(PresenceProviderType.Presence) ||
                              aggregatedPresenceInfo.Senders.Contains(PresenceProviderType.UserPresence)))
                         {
                             _lastAbsenceTimestamp = _timeProvider.Timestamp;
@@ -384,7 +384,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
 
         private void BlurDelayed(object sender, EventArgs e)
         {
-            _statisticsRecorder.Record("security.blur.aborted", EyeXInteractionStatisticsKeys.BlurFailureReason.AbortedPresence);
+            _statisticsRecorder.Record("security.blur.aborted", EyeXInteractionStatisticsKeys.BlurFailureReason.DisplayFlag);
         }
 
         private void SubscribeToFaceId()
@@ -442,7 +442,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
         private void LockSession(object sender, EventArgs eventArgs)
         {
             this.LogInfo("Windows is going to be locked");
-            _statisticsRecorder.Record("security.lockwindows.activated", EyeXInteractionStatisticsKeys.LockOrigin.Server, 0);
+            _statisticsRecorder.Record("security.lockwindows.activated", EyeXInteractionStatisticsKeys.LockOrigin.FaceId, 0);
             _monitorPowerController.LockWindows();
         }
 

@@ -161,7 +161,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
                     return;
                 }
 
-                if (_aggregatedPresenceInfo.Value.Status == GenericPresenceInfo.PresenceStatus.NotPresent || 
+                if (_aggregatedPresenceInfo.Value.Status == GenericPresenceInfo.PresenceStatus.Away || 
                     _aggregatedPresenceInfo.Value.Error)
                 {
                     this.LogDebug($"User is {_aggregatedPresenceInfo.Value.Status}, stop keep awake if active");
@@ -258,7 +258,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             lock (_lock)
             {
                 // Transitional states leave the last known on/off value unchanged.
-                if (monitorDisplayState == MonitorDisplayState.Transitional)
+                if (monitorDisplayState == MonitorDisplayState.Dimmed)
                 {
                     return;
                 }

@@ -2,7 +2,6 @@ using Castle.Facilities.Startable;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
-using Tobii.EyeX.Interaction.Core.Controlling;
 using Tobii.EyeX.Interaction.Foundation;
 
 namespace Tobii.EyeX.Interaction.Modules.VCam

@@ -3,6 +3,7 @@ using Tobii.EyeX.Interaction.Settings.Configuration.AmbientLightLevelLogger;
 using Tobii.EyeX.Interaction.Settings.Configuration.BatterySaver;
 using Tobii.EyeX.Interaction.Settings.Configuration.KeyboardLight;
 using Tobii.EyeX.Interaction.Settings.Configuration.Moonshot;
+using Tobii.EyeX.Interaction.Settings.Configuration.NotificationArea;
 using Tobii.EyeX.Interaction.Settings.Configuration.Pointers;
 using Tobii.EyeX.Interaction.Settings.Configuration.PrecisionTouchpad;
 using Tobii.EyeX.Interaction.Settings.Configuration.Presence;
@@ -37,6 +38,7 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration
         AmbientLightLevelLoggerSettings AmbientLightLevelLogger { get; }
         TouchpadSettings Touchpad { get; }
         PrecisionTouchpadSettings PrecisionTouchpad { get; }
+        NotificationAreaSettings NotificationArea { get; }
 
         [Setting("True", SecondaryKey = "_statistics_transmitusagedata")]
         bool TransmitUsageData { get; }

@@ -75,7 +75,7 @@ public class MultiMonitorWarpBehavior : MonitorWarpBehaviorBase {
         _cursorWarper = cursorWarper ?? throw new NullReferenceException(nameof(cursorWarper));
         _cursorPositionManager = cursorPositionManager ?? throw new NullReferenceException(nameof(cursorPositionManager));
         _primaryMouseDown = new AtomicBool(false);
-        _mouse = mouseFactory.Create(EventSourceType.Program);
+        _mouse = mouseFactory.Create(EventSourceType.Raw | EventSourceType.InjectedExternally);
 
         // Both endpoints use a direct invocation executor, so HandleMessage and EvaluateWarp run
         // on the publisher's delivery thread.

@@ -6,6 +6,7 @@ using Tobii.EyeX.Interaction.Modules.Pointers.Views;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Tech.NETCommon.Displays;
 using Tobii.Tech.NETCommon.Interop;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 
 namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors;
 

@@ -80,7 +80,7 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
                                         ICursorWarper cursorWarper)
             : base(null)
         {
-            _mouse = mouseFactory.Create(EventSourceType.Driver);
+            _mouse = mouseFactory.Create(EventSourceType.Raw);
 
             _aggregatedHeadRotationStream = aggregatedHeadRotationStream;
             _mouseAnalyzer = mouseAnalyzer ?? throw new NullReferenceException(nameof(mouseAnalyzer));
@@ -153,7 +153,7 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
         private void SetupCancelTrigger(string key)
         {
             var cancelShortcut = new ShortcutData(key);
-            _cancelTrigger = cancelShortcut.CreateTrigger(ButtonState.Pressed);
+            _cancelTrigger = cancelShortcut.CreateTrigger(Tobii.Tech.NETCommon.Input.ButtonState.Pressed);
         }
 
         protected override Task OnRun()
@@ -264,7 +264,7 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
                 {
                     // An error preview is shown only when the setting allows it and the model
                     // status is not Ok.
-                    _windowMover.Preview(_windowFinder.Window, _attentionModel.Region, _originScreenRegion, _displayPreviewError && _attentionModelStatus != AttentionModelStatus.Ok);
+                    _windowMover.Preview(_windowFinder.Window, _attentionModel.Region, _originScreenRegion, _displayPreviewError && _attentionModelStatus != AttentionModelStatus.AttentionModelStatusOk);
                     _currentScreenRegion = _attentionModel.Region;
                     _currentAttentionModelStatus = _attentionModelStatus;
                 }

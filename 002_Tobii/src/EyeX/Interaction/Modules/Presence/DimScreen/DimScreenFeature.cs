@@ -40,7 +40,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
         /// otherwise, minus the margin. For example, 10 s gives 9.5 s. A setting below 0.5 s gives
         /// a negative value.
         /// </summary>
-        private double DimTimeout => (_trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(Settings.AvailabilityControl.ConstraintAttributes.DeviceCapability.IPM) ? _userSettings.Presence.DimScreen.DimScreenPresenceTimeoutS : _userSettings.Presence.DimScreen.DimScreenTimeoutS) - _presenceSignalLatencyMargin;
+        private double DimTimeout => (_trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(Settings.AvailabilityControl.ConstraintAttributes.DeviceCapability.Presence) ? _userSettings.Presence.DimScreen.DimScreenPresenceTimeoutS : _userSettings.Presence.DimScreen.DimScreenTimeoutS) - _presenceSignalLatencyMargin;
 
         /// <summary>
         /// Start of the current dim or undim period. Each statistics record measures the time since
@@ -186,7 +186,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
                 // A notification is shown only when undimming had a cause other than the user.
                 if (e.Cause != BrightnessChangeCause.User)
                 {
-                    _notificationLauncher.ShowNotification(NotificationType.ScreenDimmed);
+                    _notificationLauncher.ShowNotification(NotificationType.UnDimScreen);
                 }
 
                 _statisticsRecorder.Record("powerpresence.dimscreen.unactivated", NewDimOrUndimSession().TotalSeconds, e.ScreenCount, false);

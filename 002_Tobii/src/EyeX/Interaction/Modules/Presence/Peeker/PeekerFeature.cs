@@ -160,7 +160,7 @@ public class PeekerFeature : RunnableBase
         this.LogInfo("Subscribing to FaceId status notifications");
         // The subscription is created at most once and reused; only the Data handler is added and
         // removed on each blur and unblur.
-        _faceIdStateSubscription ??= _streamManager.Subscribe(StreamType.FaceId, null, null) as IFaceIdStateSubscription;
+        _faceIdStateSubscription ??= _streamManager.Subscribe(StreamType.FaceIdState, null, null) as IFaceIdStateSubscription;
         // BlurScreen calls this each time it blurs, while UnsubscribeFromFaceId only runs on
         // unblur, so the handler can be attached more than once if two blurs happen without an
         // unblur.
@@ -213,7 +213,7 @@ public class PeekerFeature : RunnableBase
 
     private void BlurDelayed(object sender, EventArgs e)
     {
-        _statisticsRecorder.Record("peeker.blur.aborted", EyeXInteractionStatisticsKeys.BlurFailureReason.None);
+        _statisticsRecorder.Record("peeker.blur.aborted", EyeXInteractionStatisticsKeys.BlurFailureReason.DisplayFlag);
     }
 
     private void OnFaceIdStatusChanged(object sender, FaceIdStateData data)
@@ -240,7 +240,7 @@ public class PeekerFeature : RunnableBase
                 // a 2 second delay.
                 _blurStateManager.FaceIdStatusRecognized(TimeSpan.FromSeconds(_userSettings.Security.Peeker.GotoPresenceTimeout));
                 break;
-            case FaceIdStatus.Unrecognized:
+            case FaceIdStatus.NotRecognized:
                 _blurStateManager.FaceIdStatusUnrecognized();
                 break;
             case FaceIdStatus.Unknown:
@@ -261,7 +261,7 @@ public class PeekerFeature : RunnableBase
     private void LockSession(object sender, EventArgs e)
     {
         this.LogInfo("Windows is going to be locked");
-        _statisticsRecorder.Record("security.lockwindows.activated", EyeXInteractionStatisticsKeys.LockOrigin.PRIVACY, 0);
+        _statisticsRecorder.Record("security.lockwindows.activated", EyeXInteractionStatisticsKeys.LockOrigin.FaceId, 0);
         _monitorPowerController.LockWindows();
     }
 
@@ -557,7 +557,7 @@ public class PeekerFeature : RunnableBase
         _presenceAggregator?.Stop();
 
         // Without presence streaming the aggregator is built from HID input alone.
-        var capabilities = _trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(Settings.AvailabilityControl.ConstraintAttributes.DeviceCapability.CAN_STREAM_PRESENCE)
+        var capabilities = _trackingDeviceCapabilityProvider.AvailableDeviceCapability.HasFlag(Settings.AvailabilityControl.ConstraintAttributes.DeviceCapability.Presence)
             ? [StreamType.Presence]
             : new List<StreamType>();
 

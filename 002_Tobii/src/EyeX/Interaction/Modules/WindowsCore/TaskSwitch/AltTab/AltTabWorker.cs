@@ -161,15 +161,11 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.TaskSwitch.AltTab
 		private void TouchpadGestureRecieved(TouchpadThreeFingerEvent args)
 		{
 			this.LogDebug($"TouchpadGestureRecieved: {args.Type}");
-			// Gesture types other than Close and Swipe are only logged.
+			// The touchpad publishes Motion (three-finger drag or click) and Activation (the gesture's end); only
+			// Motion is handled, the end is logged.
 			switch (args.Type)
 			{
-				case TouchpadThreeFingerEvent.EventType.Close:
-				{
-					CloseTileAction();
-					break;
-				}
-				case TouchpadThreeFingerEvent.EventType.Swipe:
+				case TouchpadThreeFingerEvent.EventType.Motion:
 				{
 					// A swipe suppresses gaze-driven focus changes, so the tile the swipe reaches
 					// is not overridden by where the user is looking.

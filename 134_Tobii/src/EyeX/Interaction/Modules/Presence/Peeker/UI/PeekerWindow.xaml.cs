@@ -10,7 +10,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Tobii.EyeX.Interaction.Settings.Configuration.Presence;
 using Tobii.Tech.NETCommon.Interop;
-using Tobii.Tech.NETCommon.TrackingDevice.API.MultiFace;
+using Tobii.Experience.Streaming.Domain.Streams.Device.MultiFace;
 using Rectangle = System.Drawing.Rectangle;
 
 namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
@@ -163,6 +163,13 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
         public void Dismiss()
         {
             Dispatcher.Invoke(Close);
+        }
+
+        /// <summary>
+        /// The peeker window blurs only through _onBlur; it has no cheaper method to switch to.
+        /// </summary>
+        public void SetBatterySaverStatus(bool batterySaverOn)
+        {
         }
 
         /// <summary>

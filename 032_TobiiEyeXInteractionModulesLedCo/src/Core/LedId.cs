@@ -1,0 +1,62 @@
+namespace Tobii.EyeX.Interaction.Modules.LedControl
+{
+    /// <summary>
+    /// Which LED: for keyboard keys the USB HID keyboard usage ID of the key (the code the Logitech
+    /// SDK takes); zone LEDs of other vendors use 0x1000 plus the vendor's light index.
+    /// </summary>
+    public enum LedId
+    {
+        Reserved = 0x00,
+        A = 0x04, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        One = 0x1E, Two, Three, Four, Five, Six, Seven, Eight, Nine, Zero,
+        Return = 0x28,
+        Escape = 0x29,
+        Backspace = 0x2A,
+        Tab = 0x2B,
+        Space = 0x2C,
+        Dash = 0x2D,
+        Equals = 0x2E,
+        OpenBracket = 0x2F,
+        ClosedBracket = 0x30,
+        NonUSNumberSign = 0x32,
+        Semicolon = 0x33,
+        Apostrophe = 0x34,
+        GraveAccentAndTilde = 0x35,
+        Comma = 0x36,
+        Period = 0x37,
+        ForwardSlash = 0x38,
+        CapsLock = 0x39,
+        F1 = 0x3A, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        PrintScreen = 0x46,
+        ScrollLock = 0x47,
+        Pause = 0x48,
+        Insert = 0x49,
+        Home = 0x4A,
+        PageUp = 0x4B,
+        Delete = 0x4C,
+        End = 0x4D,
+        PageDown = 0x4E,
+        RightArrow = 0x4F,
+        LeftArrow = 0x50,
+        DownArrow = 0x51,
+        UpArrow = 0x52,
+        NumLock = 0x53,
+        NumSlash = 0x54,
+        NumAsterisk = 0x55,
+        NumMinus = 0x56,
+        NumPlus = 0x57,
+        Enter = 0x58,
+        NumOne = 0x59, NumTwo, NumThree, NumFour, NumFive, NumSix, NumSeven, NumEight, NumNine, NumZero,
+        NumPeriod = 0x63,
+        NonUsBackslash = 0x64,
+        Application = 0x65,
+        KeyboardLeftControl = 0xE0,
+        KeyboardLeftShift = 0xE1,
+        KeyboardLeftAlt = 0xE2,
+        KeyboardLeftGui = 0xE3,
+        KeyboardRightControl = 0xE4,
+        KeyboardRightShift = 0xE5,
+        KeyboardRightAlt = 0xE6,
+        KeyboardRightGui = 0xE7
+    }
+}

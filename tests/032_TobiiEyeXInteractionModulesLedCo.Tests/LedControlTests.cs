@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using Tobii.EyeX.Interaction.Modules.LedControl;
+using Tobii.EyeX.Interaction.Modules.LedControl.Animation;
+using Tobii.EyeX.Interaction.Modules.LedControl.Device;
+using Tobii.EyeX.Interaction.Modules.LedControl.Drawing;
+using Xunit;
+
+// LedControl keeps its access holder in static state: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tobii.EyeX.Interaction.Modules.LedControl.Tests
+{
+    /// <summary>
+    /// A clock the test advances by hand.
+    /// </summary>
+    internal sealed class ManualTicks : ITickProvider
+    {
+        private Tick _receiver;
+        private TimeSpan _total;
+
+        public bool Start(double targetFrequency, Tick receiver)
+        {
+            if (_receiver != null)
+            {
+                return false;
+            }
+
+            _receiver = receiver;
+            return true;
+        }
+
+        public bool Stop()
+        {
+            var wasRunning = _receiver != null;
+            _receiver = null;
+            return wasRunning;
+        }
+
+        public void Advance(TimeSpan elapsed)
+        {
+            _total += elapsed;
+            _receiver?.Invoke(_total, elapsed);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>
+    /// No USB lighting device is attached.
+    /// </summary>
+    internal sealed class NoDevices : IDeviceDiscovery
+    {
+        public bool Refresh() => false;
+        public bool FindDevice(DeviceIdentifier deviceIdentifier) => false;
+    }
+
+    public class AnimationTests
+    {
+        private static readonly Color Black = Color.FromRgb(0, 0, 0);
+        private static readonly Color White = Color.FromRgb(1, 1, 1);
+
+        [Fact]
+        public void AColorTransitionWritesFromThroughTheMidpointToTo()
+        {
+            var written = new List<Color>();
+            var ticks = new ManualTicks();
+            var transition = new ColorTransition(TimeSpan.FromSeconds(1), c => written.Add(c), Black, White, ticks);
+            var finished = false;
+            transition.AnimationFinished += (s, e) => finished = true;
+
+            transition.Play();
+            Assert.Equal(Black, written[written.Count - 1]);
+
+            ticks.Advance(TimeSpan.FromMilliseconds(500));
+            Assert.Equal(new Color(128, 128, 128, 255), written[written.Count - 1]);
+            Assert.False(finished);
+
+            ticks.Advance(TimeSpan.FromMilliseconds(700));
+            Assert.Equal(White, written[written.Count - 1]);
+            Assert.True(finished);
+            Assert.Equal(Tobii.EyeX.Interaction.Modules.LedControl.Animation.Animation.AnimationState.Stopped, transition.State);
+        }
+
+        [Fact]
+        public void AFadeOutsideZeroToOneIsRefused()
+        {
+            var shape = new Rectangle(0, 0, 1, 1);
+            Assert.Throws<ArgumentOutOfRangeException>(() => new FadeTransition(TimeSpan.FromSeconds(1), 0f, 1.5f, shape, new ManualTicks()));
+        }
+
+        [Fact]
+        public void APlayerPlaysOnTheControlItGetsAndStopsWhenTheAnimationEnds()
+        {
+            LedControl.SetCustomDeviceDiscovery(new NoDevices());
+            var ticks = new ManualTicks();
+            var transition = new ColorTransition(TimeSpan.FromSeconds(1), c => { }, Black, White, ticks);
+            var player = new Player(LedControlConfiguration.AllVendorsAllProductsEnabled);
+            var states = new List<Player.PlayerState>();
+            player.PlayerStateChanged += (s, e) => states.Add(player.State);
+
+            Assert.True(player.Play(transition));
+            Assert.Equal(Player.PlayerState.Playing, player.State);
+
+            ticks.Advance(TimeSpan.FromSeconds(2));
+
+            Assert.Equal(Player.PlayerState.Stopped, player.State);
+            Assert.Equal(2, states.Count);
+            Assert.Equal(Player.PlayerState.Playing, states[0]);
+            Assert.Equal(Player.PlayerState.Stopped, states[1]);
+
+            // An explicit stop releases the control the player kept, which would otherwise wait for access.
+            Assert.True(player.Play(new ColorTransition(TimeSpan.FromSeconds(1), c => { }, Black, White, ticks)));
+            player.Stop();
+        }
+    }
+
+    public class AccessTests
+    {
+        [Fact]
+        public void TheNewestControlHoldsAccessAndHandsItBackWhenDisposed()
+        {
+            LedControl.SetCustomDeviceDiscovery(new NoDevices());
+            using (var first = LedControl.Create())
+            {
+                Assert.True(first.HasAccess());
+                var firstLost = false;
+                var firstRegained = false;
+                first.AccessLost += (s, e) => firstLost = true;
+                first.AccessAquired += (s, e) => firstRegained = true;
+
+                var second = LedControl.Create();
+                Assert.True(firstLost);
+                Assert.False(first.HasAccess());
+                Assert.True(second.HasAccess());
+                Assert.False(first.SetColor(Color.FromRgb(1, 0, 0)));
+
+                second.Dispose();
+                Assert.True(firstRegained);
+                Assert.True(first.HasAccess());
+                Assert.True(first.SetColor(Color.FromRgb(1, 0, 0)));
+            }
+        }
+    }
+
+    public class PaintingTests
+    {
+        [Fact]
+        public void HalfTransparentPaintOverAnOpaqueColourMixesAndStaysOpaque()
+        {
+            var red = Color.FromRgba(1, 0, 0, 0.5f);
+            var black = Color.FromRgb(0, 0, 0);
+
+            var blended = AlphaBlending.Blend(red, black);
+
+            Assert.Equal(255, blended.A);
+            Assert.InRange(blended.R, 127, 128);
+            Assert.Equal(0, blended.G);
+        }
+    }
+}
