@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.TemporaryCommon;
 using Tobii.Tech.NETCommon.Mathematics;
@@ -65,12 +66,13 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
             return GestureType.Scroll;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             _touchpadEvents.Moved -= TouchpadOnMoved;
+            return Task.CompletedTask;
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             // Run resets the state, so each run records fresh start positions and can raise any
             // gesture again, Unknown included.
@@ -78,6 +80,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
             _hasSavedFingerStartPositions = false;
 
             _touchpadEvents.Moved += TouchpadOnMoved;
+            return Task.CompletedTask;
         }
 
         /// <summary>

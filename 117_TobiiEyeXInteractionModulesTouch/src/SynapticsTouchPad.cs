@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Subjects;
@@ -237,7 +238,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
         /// Teardown goes through the touchpad thread, so it cannot interleave with initialization
         /// or acquire updates queued earlier. Unacquire runs even if the device was never acquired.
         /// </summary>
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             this.LogDebug("SynapticsTouchPad OnHalt");
 
@@ -253,13 +254,14 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
                     UnacquireTouchpad();
                 }
             });
+            return Task.CompletedTask;
         }
 
         /// <summary>
         /// Exceptions are logged and not rethrown. The module then stays uninitialized, and later
         /// device calls will find _deviceCtrl null.
         /// </summary>
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             this.LogDebug("SynapticsTouchPad OnRun");
 
@@ -283,6 +285,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
                     this.LogError("Error initializing touchpad", e);
                 }
             });
+            return Task.CompletedTask;
         }
 
         /// <summary>
@@ -350,7 +353,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
 
                 if (shouldAcquireTouchpad.Any())
                 {
-                    this.LogDebug("Touchpad is acquired by the following classes:\r\n" + string.Join("\r\n\t", shouldAcquireTouchpad));
+                    this.LogDebug("Touchpad is acquired by the following classes:\r\n" + string.Join<IAcquireTouchPad>("\r\n\t", shouldAcquireTouchpad));
 
                     AcquireTouchpad();
                 }

@@ -45,7 +45,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
                 // Also reached when no minimum is set, so a missing driver manager fails even a
                 // plugin without a version requirement.
                 ConstraintLevel = _constraintAttribute.FalseValue;
-                Justification = SynapticsTouchpadDriverError.NoDriverManager;
+                Justification = SynapticsTouchpadDriverError.DriverNotExisting;
                 return;
             }
 
@@ -53,7 +53,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
             if (_currentDriverVersion < _minimalDriverVersion)
             {
                 ConstraintLevel = _constraintAttribute.FalseValue;
-                Justification = SynapticsTouchpadDriverError.DriverVersionTooLow;
+                Justification = SynapticsTouchpadDriverError.DriverVersionIsOld;
                 return;
             }
 

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Snooze;
 
@@ -13,9 +14,9 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
 
         protected override string FeatureName { get; } = "Three finger activator";
 
-        protected override void OnRun() {}
+        protected override Task OnRun() { return Task.CompletedTask; }
 
-        protected override void OnHalt() {}
+        protected override Task OnHalt() { return Task.CompletedTask; }
 
         public ThreeFingerBehaviorActivator() : base(snoozeHandler: null)
         {

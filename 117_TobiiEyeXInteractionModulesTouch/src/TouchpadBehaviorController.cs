@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Modules.TouchPad.States;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
@@ -100,7 +101,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
             }
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             try
             {
@@ -140,9 +141,10 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
                 // Logged, then rethrown so the start failure still reaches the caller.
                 throw;
             }
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             this.LogDebug("TouchpadBehaviorController OnHalt");
 
@@ -150,6 +152,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
             // after it is handed back.
             _stateMachine.StateChanged -= StateMachineOnStateChanged;
             AcquireTouchPad = false;
+            return Task.CompletedTask;
         }
 
         /// <summary>
@@ -271,7 +274,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
             if (defer)
             {
                 this.LogDebug("Deferring behavior");
-                invoker.Trigger(action, TransitionToMoreFingersThresholdMs, TriggerMethod.LeastRecentlyCalled);
+                invoker.Trigger(action, TransitionToMoreFingersThresholdMs, TriggerMethod.IgnoreIfAlreadyTriggered);
             }
             else
             {

@@ -40,7 +40,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
             {
                 // Any failure here (COM class not registered, no device) falls to the catch and
                 // yields null, which means "no driver".
-                synAPICtrl = (SynAPICtrl)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("F418EBA0-6A10-4482-AC2B-2D10C807073A")));
+                synAPICtrl = new SynAPICtrl();
                 synAPICtrl.Initialize();
                 synAPICtrl.Activate();
                 var driverVersionLong = synAPICtrl.GetLongProperty(SynAPIProperty.SP_DriverVersion);

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -61,7 +62,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
 			var foundDevices = new List<int>();
 			try
 			{
-				var synAPICtrl = (SynAPICtrl)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("F418EBA0-6A10-4482-AC2B-2D10C807073A")));
+				var synAPICtrl = new SynAPICtrl();
 				synAPICtrl.Initialize();
 				synAPICtrl.Activate();
 
@@ -89,15 +90,17 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
 			return foundDevices;
 		}
 
-		protected override void OnRun()
+		protected override Task OnRun()
 		{
 			ConnectAny();
 			ForAllTouchpadsDo(x => x.Run());
+		    return Task.CompletedTask;
 		}
 
-		protected override void OnHalt()
+		protected override Task OnHalt()
 		{
 			ForAllTouchpadsDo(x => x.Halt());
+		    return Task.CompletedTask;
 		}
 
 		private void OnTouchpadAdded(object sender, EventArgs e)

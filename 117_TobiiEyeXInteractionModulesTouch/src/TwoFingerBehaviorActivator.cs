@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Input.Mouse;
 using Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors;
@@ -132,19 +133,21 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
         /// <summary>
         /// Subscribing before Run means no gesture raised at startup is missed.
         /// </summary>
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             _gestureDetector.OnNewGesture += HandleGesture;
             _gestureDetector.Run();
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             _gestureDetector.OnNewGesture -= HandleGesture;
             _gestureDetector.Halt();
             // The detector is halted first so that no new gesture can start a behaviour while the
             // running one is being stopped.
             HaltRunningBehavior();
+            return Task.CompletedTask;
         }
 
         public bool ConcealMouse

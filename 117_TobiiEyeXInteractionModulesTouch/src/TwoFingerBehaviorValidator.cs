@@ -1,4 +1,5 @@
 using System;
+using Tobii.EyeX.Common;
 using Tobii.EyeX.Interaction.Core.Gaze;
 using Tobii.EyeX.Interaction.Core.Input.Mouse;
 using Tobii.EyeX.Interaction.Core.Processes;

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Tobii.EyeX.Common.Interop;
 using Tobii.Tech.NETCommon.Interop;
 using Tobii.EyeX.Interaction.Core;
@@ -44,7 +45,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             _user32 = user32;
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             var touchpadDevice = _touchpadService.Device;
             if (touchpadDevice != null)
@@ -52,11 +53,13 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
                 _touchPadStateMachine.StateChanged += TouchPadStateChanged;
                 touchpadDevice.RegisterAcquirer(this);
             }
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             _touchPadStateMachine.StateChanged -= TouchPadStateChanged;
+            return Task.CompletedTask;
         }
 
         private void TouchPadStateChanged(object sender, TouchPadStateChangedEventArgs e)
@@ -250,9 +253,8 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             contact.TouchMasks = User32Facade.TouchMask.CONTACTAREA | User32Facade.TouchMask.ORIENTATION | User32Facade.TouchMask.PRESSURE;
             contact.PointerInfo.PixelLocation = new Win32Point(x, y);
             contact.PointerInfo.PointerId = id;
-            // The rectangle is passed as (x-r, x+r, y-r, y+r); keep this order in line with the
-            // field order of the Win32Rect constructor.
-            contact.ContactArea = new Win32Rect(x - radius, x + radius, y - radius, y + radius);
+            // The contact area is the square of the given radius around the contact point.
+            contact.ContactArea = new Win32Rect(x - radius, y - radius, x + radius, y + radius);
             return contact;
         }
     }

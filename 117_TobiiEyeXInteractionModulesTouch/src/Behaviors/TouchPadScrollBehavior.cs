@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Foundation;
@@ -21,14 +22,16 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             _scrollThrottle = scrollThrottle;
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             _touchPadStateMachine.StateChanged += TouchPadStateChanged;
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             _touchPadStateMachine.StateChanged -= TouchPadStateChanged;
+            return Task.CompletedTask;
         }
 
         private void TouchPadStateChanged(object sender, TouchPadStateChangedEventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Tobii.Tech.NETCommon.Mathematics;
@@ -59,16 +60,18 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             return gazeDistanceFromCursor > deadzoneRadius;
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             _touchPadStateMachine.StateChanged += OnTouchPadStateChanged;
             _dragAndDropManager.IsDraggingChanged += OnDraggingChanged;
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             _touchPadStateMachine.StateChanged -= OnTouchPadStateChanged;
             _dragAndDropManager.IsDraggingChanged -= OnDraggingChanged;
+            return Task.CompletedTask;
         }
 
         private void OnTouchPadStateChanged(object sender, TouchPadStateChangedEventArgs e)

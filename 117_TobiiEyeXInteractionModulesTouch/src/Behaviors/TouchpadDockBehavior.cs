@@ -56,7 +56,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             _smoothingFilter = new ExponentialSmoothingFilter(new ConstantAlphaAlgorithm(0.1));
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             _touchDragStateManager.DragStarted += OnDragStarted;
             _touchDragStateManager.DragEnding += OnDragEnding;
@@ -64,13 +64,15 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             // At start the threshold is 20% of the screen height, 216 px on a 1080-pixel screen;
             // after a bounds change it becomes 15%.
             _snapThresholdPx = (int) (_eyeTrackingScreenProvider.TrackedScreen.DeviceBounds.Height * 0.2);
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             _touchDragStateManager.DragEnding -= OnDragEnding;
             _touchDragStateManager.DragStarted -= OnDragStarted;
             _eyeTrackingScreenProvider.TrackedScreenBoundsChanged -= OnTrackedScreenBoundsChanged;
+            return Task.CompletedTask;
         }
 
         private async void OnDragStarted(object sender, EventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Reactive.Linq;
 using Microsoft.Win32;
 using Tobii.EyeX.Interaction.Core;
@@ -74,9 +75,17 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
 
         protected override string FeatureName => "Touchpad gaze scroll";
 
-        protected override void OnRun() => InitializeTouchDragScrolling();
+        protected override Task OnRun()
+        {
+            InitializeTouchDragScrolling();
+            return Task.CompletedTask;
+        }
 
-        protected override void OnHalt() => FinalizeTouchDragScrolling();
+        protected override Task OnHalt()
+        {
+            FinalizeTouchDragScrolling();
+            return Task.CompletedTask;
+        }
 
         public void Init(ITwoFingerBehaviorValidator behaviorValidator)
         {

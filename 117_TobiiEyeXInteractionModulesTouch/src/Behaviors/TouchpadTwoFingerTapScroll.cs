@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Tobii.EyeX.Common.Utils;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Foundation;
@@ -37,7 +38,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             }
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             var touchpadDevice = _touchpad.Device;
             if (touchpadDevice != null)
@@ -46,12 +47,14 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
                 _touchpad.Events.TwoFingerTapped += OnTwoFingerTapped;
                 touchpadDevice.RegisterAcquirer(this);
             }
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             _touchpad.Events.TwoFingerTapped -= OnTwoFingerTapped;
             _touchPadStateMachine.StateChanged -= TouchPadStateChanged;
+            return Task.CompletedTask;
         }
 
         private void TouchPadStateChanged(object sender, TouchPadStateChangedEventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Modules.Pointers.Behaviors;
 using Tobii.EyeX.Interaction.Settings.Configuration;
@@ -22,16 +23,18 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             _userSettings = userSettings;
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             _touchDragStateManager.DragStarted += OnDragStarted;
             _touchDragStateManager.DragEnding += OnDragEnding;
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             _touchDragStateManager.DragStarted -= OnDragStarted;
             _touchDragStateManager.DragEnding -= OnDragEnding;
+            return Task.CompletedTask;
         }
 
         private void OnDragStarted(object sender, EventArgs e)

@@ -7,7 +7,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Extensions
 		/// <summary>
 		/// A length of exactly 0.001 is not enough; it must be strictly greater.
 		/// </summary>
-		public static bool ContainsDistinguishableMovement(FingerData e)
+		public static bool ContainsDistinguishableMovement(this FingerData e)
 		{
 			var v = e.Delta;
 			return v.Length() > 0.001;

@@ -27,13 +27,13 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors.TouchClickInteractio
             // invoker.
             InputHelper.MouseButtonAction(MouseButton.Left, InputHelper.MouseAction.Press);
             _mouse.MouseDown += OnMouseDown;
-            // RestartTimer means a second click before the delay ends pushes the release back
+            // Delay means a second click before the delay ends pushes the release back
             // instead of queueing another one.
             _throttledInvoker.Trigger(() =>
             {
                 _mouse.MouseDown -= OnMouseDown;
                 InputHelper.MouseButtonAction(MouseButton.Left, InputHelper.MouseAction.Release);
-            }, mouseUpDelay, TriggerMethod.RestartTimer);
+            }, mouseUpDelay, TriggerMethod.Delay);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 using Tobii.Tech.NETCommon.Mathematics;
 using Size = System.Windows.Size;
@@ -84,7 +85,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors.WindowInteraction
             get { return CurrentWindowInteractionState is WindowSelectedForMoveState; }
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             _touchPadStateMachine.StateChanged += OnStateChanged;
             _eyeTrackingScreenProvider.TrackedScreenBoundsChanged += OnTrackedScreenBoundsChanged;
@@ -93,12 +94,14 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors.WindowInteraction
             CurrentWindowInteractionState = _windowInteractionStateFactory.Create<NoWindowSelectedState>();
 
             UpdateResizeInteractorSize();
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             _touchPadStateMachine.StateChanged -= OnStateChanged;
             _eyeTrackingScreenProvider.TrackedScreenBoundsChanged -= OnTrackedScreenBoundsChanged;
+            return Task.CompletedTask;
         }
 
         private void OnTrackedScreenBoundsChanged(object sender, ScreenBoundsChangedEventArgs e)

@@ -5,23 +5,23 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Caliburn.Micro;
-using Tobii.JalmeTro.Interaction.Core;
-using Tobii.JalmeTro.Interaction.Core.Extensions;
-using Tobii.JalmeTro.Interaction.Core.Gaze;
-using Tobii.JalmeTro.Interaction.Core.Input;
-using Tobii.JalmeTro.Interaction.Core.Input.Mouse;
-using Tobii.JalmeTro.Interaction.Core.Snapping;
-using Tobii.JalmeTro.Interaction.Core.Statistics;
-using Tobii.JalmeTro.Interaction.Core.Utils;
-using Tobii.JalmeTro.Interaction.Core.ViewModels;
-using Tobii.JalmeTro.Interaction.Core.Visualizers;
-using Tobii.JalmeTro.Interaction.Modules.TouchPad.Extensions;
-using Tobii.JalmeTro.Interaction.Modules.TouchPad.States;
-using Tobii.JalmeTro.Interaction.Settings.AvailabilityControl;
-using Tobii.JalmeTro.Interaction.Settings.Configuration;
-using Tobii.JalmeTro.Interaction.Settings.Configuration.Touchpad;
-using Tobii.JalmeTro.Interaction.Settings.Framework;
-using Tobii.JalmeTro.Interaction.TemporaryCommon;
+using Tobii.EyeX.Interaction.Core;
+using Tobii.EyeX.Interaction.Core.Extensions;
+using Tobii.EyeX.Interaction.Core.Gaze;
+using Tobii.EyeX.Interaction.Core.Input;
+using Tobii.EyeX.Interaction.Core.Input.Mouse;
+using Tobii.EyeX.Interaction.Core.Snapping;
+using Tobii.EyeX.Interaction.Core.Statistics;
+using Tobii.EyeX.Interaction.Core.Utils;
+using Tobii.EyeX.Interaction.Core.ViewModels;
+using Tobii.EyeX.Interaction.Core.Visualizers;
+using Tobii.EyeX.Interaction.Modules.TouchPad.Extensions;
+using Tobii.EyeX.Interaction.Modules.TouchPad.States;
+using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
+using Tobii.EyeX.Interaction.Settings.Configuration;
+using Tobii.EyeX.Interaction.Settings.Configuration.Touchpad;
+using Tobii.EyeX.Interaction.Settings.Framework;
+using Tobii.EyeX.Interaction.TemporaryCommon;
 using Tobii.Tech.NETCommon.Displays;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine.Analysis.InputTokens;
@@ -33,7 +33,7 @@ using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.Tech.NETCommon.TrackingDevice.API.FilteredCombinedAdvancedGaze;
 
-namespace Tobii.JalmeTro.Interaction.Modules.TouchPad.Behaviors.TouchClickInteraction
+namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors.TouchClickInteraction
 {
     public class TouchClickBehavior : RunnableBase, IAcquireTouchPad, IKnowIfRunning, IConcealMouse
     {
@@ -154,7 +154,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.TouchPad.Behaviors.TouchClickIntera
             _desktopManager = desktopManager;
             _windowManager = windowManager;
             _touchDragStateManager = touchDragStateManager;
-            _mouse = mouseFactory.Create(EventSourceType.Touch);
+            _mouse = mouseFactory.Create(EventSourceType.Raw);
             _screenshotProvider = screenshotProvider;
             _mouseButtonsStateProvider = mouseButtonsStateProvider;
             _touchVisualization = touchVisualization;
@@ -204,12 +204,12 @@ namespace Tobii.JalmeTro.Interaction.Modules.TouchPad.Behaviors.TouchClickIntera
             }
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             var device = _touchpadService.Device;
             if (device == null)
             {
-                return;
+                return Task.CompletedTask;
             }
             _mouse.Register();
             _cursorConcealManager.Register(this);
@@ -246,13 +246,14 @@ namespace Tobii.JalmeTro.Interaction.Modules.TouchPad.Behaviors.TouchClickIntera
                 _userSettings.SettingsUpdated += OnUserSettingsUpdated;
                 _touchPadStateMachine.StateChanged += OnTouchPadStateChanged;
             }));
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             if (_touchpadService.Device == null)
             {
-                return;
+                return Task.CompletedTask;
             }
             _touchClickThread.Invoke(() =>
             {
@@ -263,6 +264,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.TouchPad.Behaviors.TouchClickIntera
 
             _cursorConcealManager.Unregister(this);
             _mouse.Unregister();
+            return Task.CompletedTask;
         }
 
         private void OnInputHistoryUpdated(object sender, InputHistoryEventArgs inputHistoryEventArgs)
@@ -294,7 +296,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.TouchPad.Behaviors.TouchClickIntera
             });
         }
 
-        private void OnUserSettingsUpdated(object sender, SettingsUpdatedEventArgs settingsUpdatedEventArgs)
+        private Task OnUserSettingsUpdated(object sender, SettingsUpdatedEventArgs settingsUpdatedEventArgs)
         {
             _touchClickThread.InvokeAsync(() =>
             {
@@ -305,6 +307,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.TouchPad.Behaviors.TouchClickIntera
 
                 ReadSettings();
             });
+            return Task.CompletedTask;
         }
 
         private void OnTouchPadStateChanged(object sender, TouchPadStateChangedEventArgs e) => _touchClickThread.InvokeAsync(() =>
@@ -862,7 +865,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.TouchPad.Behaviors.TouchClickIntera
         {
             // Linear map from screen width in mm to circle size in mm; e.g. a 300 mm wide screen
             // gives 0.0177 * 300 + 2.60 ≈ 7.9, rounded to 8 mm.
-            return (0.017699115 * physicalWidth + 2.6017699128).RoundToInt();
+            return (int)Math.Round(0.017699115 * physicalWidth + 2.6017699128);
         }
 
         private bool IsGazeInsideDelayZone(Vector2 gaze)
