@@ -37,7 +37,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad
         {
             _concealer = concealer;
             _cursorPositionManager = cursorPositionManager;
-            _mouseHookDevice = mouseFactory.Create(EventSourceType.PointerDevice);
+            _mouseHookDevice = mouseFactory.Create(EventSourceType.Raw);
 
             // Created stopped; it fires once per Change call and runs on a thread-pool thread.
             _cursorRevealTimer = new Timer(o =>
@@ -82,7 +82,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad
         }
 
         // This method does not care about the colaesed mouse state.
-        public void MoveCursorTo(Vector2 position, CursorPositionRestore restore)
+        public void MoveCursorTo(Vector2 position, CursorPositionRestore restore = CursorPositionRestore.Clear)
         {
             _cursorPositionManager.MoveTo(position, restore);
         }

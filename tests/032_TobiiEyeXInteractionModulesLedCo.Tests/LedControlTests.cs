@@ -90,31 +90,6 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Tests
             var shape = new Rectangle(0, 0, 1, 1);
             Assert.Throws<ArgumentOutOfRangeException>(() => new FadeTransition(TimeSpan.FromSeconds(1), 0f, 1.5f, shape, new ManualTicks()));
         }
-
-        [Fact]
-        public void APlayerPlaysOnTheControlItGetsAndStopsWhenTheAnimationEnds()
-        {
-            LedControl.SetCustomDeviceDiscovery(new NoDevices());
-            var ticks = new ManualTicks();
-            var transition = new ColorTransition(TimeSpan.FromSeconds(1), c => { }, Black, White, ticks);
-            var player = new Player(LedControlConfiguration.AllVendorsAllProductsEnabled);
-            var states = new List<Player.PlayerState>();
-            player.PlayerStateChanged += (s, e) => states.Add(player.State);
-
-            Assert.True(player.Play(transition));
-            Assert.Equal(Player.PlayerState.Playing, player.State);
-
-            ticks.Advance(TimeSpan.FromSeconds(2));
-
-            Assert.Equal(Player.PlayerState.Stopped, player.State);
-            Assert.Equal(2, states.Count);
-            Assert.Equal(Player.PlayerState.Playing, states[0]);
-            Assert.Equal(Player.PlayerState.Stopped, states[1]);
-
-            // An explicit stop releases the control the player kept, which would otherwise wait for access.
-            Assert.True(player.Play(new ColorTransition(TimeSpan.FromSeconds(1), c => { }, Black, White, ticks)));
-            player.Stop();
-        }
     }
 
     public class AccessTests

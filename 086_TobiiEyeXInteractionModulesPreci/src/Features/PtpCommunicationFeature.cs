@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using JetBrains.Annotations;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Statistics;
@@ -48,8 +49,8 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
         {
             lock (_flushLock)
             {
-                // Without force, the driver is flushed only if a wheel gesture happened since the
-                // last button event or flush.
+                // Without force, the driver is flushed only if a two-finger move happened since the
+                // fingers last left the pad or the last flush.
                 if (_needsFlush || force)
                 {
                     _communicator.Flush();
@@ -59,7 +60,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             }
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             this.LogInfo("PTP communication OnHalt");
             // The cursor manager stops before the communicator is disposed; OnRun starts it only
@@ -73,18 +74,19 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
                 _communicator.Dispose();
                 _communicator = null;
             }
+            return Task.CompletedTask;
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             this.LogInfo("PTP communication OnRun");
 
             // If the driver is unavailable the cursor manager is not started and _communicator
             // stays null, so Flush and SetGestureRecognizerMode would then fail.
-            if (_factory.VerifyCanCreate() == CreateStatus.CanNotCreate)
+            if (_factory.VerifyCanCreate() == CreateStatus.DriverNotAvailable)
             {
                 this.LogWarning("PTP driver not available. NOTE: settings constraint should ensure that this never happens");
-                return;
+                return Task.CompletedTask;
             }
 
             try
@@ -105,6 +107,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             // Runs even if starting gesture detection threw, because the exception is logged and
             // swallowed above.
             _cursorManager.Start();
+            return Task.CompletedTask;
         }
 
         private void CommunicatorOnGestureDetected(object sender, GestureData gesture)
@@ -117,17 +120,16 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             {
                 switch (gesture.GestureType)
                 {
-                    // Track whether the state of needing a flush at the next button-up event
-                    case GestureType.GESTURE_2_FINGER_WHEEL:
+                    // Track whether the state of needing a flush at the next all-finger-end event
+                    case GestureType.TwoFingerMove:
                         // When scrolling is enabled, the flush is postponed until a caller asks
-                        // for it, and a button event drops it again.
+                        // for it, and the fingers' leaving drops it again.
                         lock (_flushLock)
                         {
                             _needsFlush = true;
                         }
                         break;
-                    case GestureType.GESTURE_BUTTON_UP:
-                    case GestureType.GESTURE_BUTTON_DOWN:
+                    case GestureType.AllFingerEnd:
                         lock (_flushLock)
                         {
                             _needsFlush = false;
@@ -138,22 +140,22 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
                 switch (gesture.GestureType)
                 {
                     // Gesture is working and the cursor should be hidden while it is used.
-                    case GestureType.GESTURE_2_FINGER_WHEEL:
+                    case GestureType.TwoFingerMove:
                         // Each wheel event restarts the timer so the cursor stays hidden for the
                         // whole scroll.
                         _cursorManager.ResetRevealAndRestoreCursorTimer();
                         break;
-                    case GestureType.GESTURE_1_FINGER_VALIDATE:
+                    case GestureType.OneFingerStart:
                         _cursorManager.StartRevealAndRestoreCursorTimer();
                         break;
                 }
             }
             else if (_settings.PrecisionTouchpad.Warp.Enabled || _settings.PrecisionTouchpad.TaskSwitching.Enabled)
             {
-                // Ensure that flush gets through on the last wheel event before GESTURE_BUTTON_UP.
+                // Ensure that flush gets through on the last two-finger move before AllFingerEnd.
                 switch (gesture.GestureType)
                 {
-                    case GestureType.GESTURE_2_FINGER_WHEEL:
+                    case GestureType.TwoFingerMove:
                         // Without scrolling, each wheel event is flushed at once, so nothing is
                         // left pending when the button comes up.
                         this.Flush(true);
@@ -168,8 +170,8 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
         public void SetGestureRecognizerMode(bool taskSwitcherIsVisible)
         {
             _communicator.SetMode(taskSwitcherIsVisible
-                                      ? GestureRecognizerMode.TASK
-                                      : GestureRecognizerMode.STANDARD);
+                                      ? GestureRecognizerMode.ThresholdSmallMovements
+                                      : GestureRecognizerMode.Normal);
         }
     }
 }

@@ -1,15 +1,20 @@
 using System;
+using System.Threading.Tasks;
 using Castle.Core;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Gaze;
 using Tobii.EyeX.Interaction.Core.Input.Mouse;
-using Tobii.EyeX.Interaction.Core.Misc;
 using Tobii.EyeX.Interaction.Core.Views;
 using Tobii.EyeX.Interaction.Core.Visualizers;
 using Tobii.EyeX.Interaction.Foundation.Device;
 using Tobii.EyeX.Interaction.Foundation.Filters;
 using Tobii.EyeX.Interaction.Foundation.Streams;
 using Tobii.EyeX.Interaction.Modules.Pointers.Behaviors;
+using Tobii.Experience.Streaming.Domain.Messaging;
+using Tobii.Experience.Streaming.Domain.Messaging.Execution;
+using Tobii.Experience.Streaming.Domain.Streams;
+using Tobii.Experience.Streaming.Domain.Streams.AggregatedHeadPose;
+using Tobii.Experience.Streaming.Domain.Streams.DisplayAttention;
 using Tobii.EyeX.Interaction.PtpDriverClient.DriverContract;
 using Tobii.EyeX.Interaction.Settings;
 using Tobii.EyeX.Interaction.Settings.AvailabilityControl;
@@ -38,7 +43,8 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
         private readonly IGazeManager _gazeManager;
         private readonly IEyeTrackingScreenProvider _screenProvider;
         private readonly ITrackingDeviceCapabilityProvider _deviceCapabilityProvider;
-        private readonly IHeadPoseAggregator _headPoseAggregator;
+        private readonly IAvailabilityStream<HeadRotationData> _headPoseAggregator;
+        private readonly InboundEndpoint<HeadRotationData> _headRotationEndpoint;
         private readonly SettingsUpdateHandler _settingsUpdateHandler;
         private readonly IAttentionModel _attentionModel;
         private readonly IEyeTouchVisualization _eyeTouchVisualization;
@@ -46,7 +52,8 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
         private readonly object _processLock = new object();
         private readonly IStatisticsRecorder _statisticsRecorder;
         private readonly ITimeProvider _timeProvider;
-        private readonly IDisplayAttentionStream _displayAttentionStream;
+        private readonly IAvailabilityStream<DisplayAttentionData> _displayAttentionStream;
+        private readonly InboundEndpoint<DisplayAttentionData> _displayAttentionStreamEndpoint;
 
         private MonotonicTimestamp _lastOneFingerStartTimestamp;
         private MonotonicTimestamp _lastGazePointTimestamp;
@@ -67,8 +74,8 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             IGazeManager gazeManager,
             IEyeTrackingScreenProvider screenProvider,
             ITrackingDeviceCapabilityProvider deviceCapabilityProvider,
-            IHeadPoseAggregator headPoseAggregator,
-            IDisplayAttentionStream displayAttentionStream,
+            IAvailabilityStream<HeadRotationData> headPoseAggregator,
+            IAvailabilityStream<DisplayAttentionData> displayAttentionStream,
             IAttentionModel attentionModel,
             IEyeTouchVisualization eyeTouchVisualization,
             IStatisticsRecorder statisticsRecorder,
@@ -88,6 +95,8 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             _statisticsRecorder = statisticsRecorder ?? throw new NullReferenceException(nameof(statisticsRecorder));
             _timeProvider = timeProvider ?? throw new NullReferenceException(nameof(timeProvider));
             _displayAttentionStream = displayAttentionStream ?? throw new NullReferenceException(nameof(displayAttentionStream));
+            _displayAttentionStreamEndpoint = new InboundEndpoint<DisplayAttentionData>(new DirectInvocationExecutor(), OnDisplayAttentionChanged);
+            _headRotationEndpoint = new InboundEndpoint<HeadRotationData>(new DirectInvocationExecutor(), OnAggregatedHeadRotation);
 
             // The handler calls UpdateSettings, which builds the smoothing filter; OnGazePointData
             // assumes the filter exists by the time gaze arrives.
@@ -95,7 +104,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             _visualizationLock = new object();
         }
 
-        private void UpdateSettings(IUserSettings obj)
+        private Task UpdateSettings(IUserSettings obj)
         {
             // A gaze gap longer than this restarts the smoothing filter, and Process only shows
             // the screen hint once gaze has been missing for longer than this.
@@ -118,6 +127,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             {
                 UpdateSmoothingFilter(newFilterParams);
             }
+            return Task.CompletedTask;
         }
 
         protected override string FeatureName => "PTP eye touch warp";
@@ -159,7 +169,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
         /// Visualization is initialized before subscribing to gestures, so the first hold cannot
         /// reach an uninitialized visualization.
         /// </summary>
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             this.LogInfo(FeatureName + ": OnRun");
 
@@ -169,13 +179,14 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             }
 
             _communication.GestureDetected += CommunicationOnGestureDetected;
+            return Task.CompletedTask;
         }
 
         /// <summary>
         /// Restores the cursor and drops the stream subscriptions even if a warp was in progress
         /// when halted.
         /// </summary>
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             this.LogInfo(FeatureName + ": OnHalt");
 
@@ -183,6 +194,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             _cursorManager.RevealCursorAndRestorePosition();
             DisposeCursorPreview();
             UnsubscribeToStreams();
+            return Task.CompletedTask;
         }
 
         private void CommunicationOnGestureDetected(object sender, GestureEventArgs args)
@@ -195,14 +207,14 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
                 {
                     // The hold start is stamped only after PrepareForWarp, so the double-click
                     // check compares against the previous hold, not this one.
-                    case GestureType.TwoFingerHoldStarts:
+                    case GestureType.TwoFingerStill:
                         Warping = PrepareForWarp();
                         OneFingerIsDown = true;
                         break;
 
                     // Finger movement during an armed hold performs the warp immediately and then
                     // ends it as finished; without an armed hold this is ignored.
-                    case GestureType.Navigation:
+                    case GestureType.OneFingerMove:
                         if (Warping)
                         {
                             OneFingerIsDown = false;
@@ -214,7 +226,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
 
                     // Ending the hold while still warping means no movement happened, so it counts
                     // as aborted.
-                    case GestureType.TwoFingerHoldEnds:
+                    case GestureType.AllFingerEnd:
                         EndWarp(Warping);
                         break;
                 }
@@ -340,14 +352,14 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
         {
             // Head pose and display attention are subscribed regardless, so screen hints still
             // work on devices without gaze.
-            if (_deviceCapabilityProvider.AvailableDeviceCapability.HasFlag(ConstraintAttributes.DeviceCapability.Gaze))
+            if (_deviceCapabilityProvider.AvailableDeviceCapability.HasFlag(Settings.AvailabilityControl.ConstraintAttributes.DeviceCapability.Gaze))
             {
                 _gazeManager.LightlyFilteredData += OnGazePointData;
                 _gazePointSubscribed = true;
             }
 
-            _headPoseAggregator.HeadRotation += OnAggregatedHeadRotation;
-            _displayAttentionStream.DisplayAttentionChanged += OnDisplayAttentionChanged;
+            _headPoseAggregator.Publisher.Attach(_headRotationEndpoint);
+            _displayAttentionStream.Publisher.Attach(_displayAttentionStreamEndpoint);
         }
 
         private void UnsubscribeToStreams()
@@ -357,8 +369,8 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             _gazePointSubscribed = false;
             _gazeManager.LightlyFilteredData -= OnGazePointData;
 
-            _displayAttentionStream.DisplayAttentionChanged -= OnDisplayAttentionChanged;
-            _headPoseAggregator.HeadRotation -= OnAggregatedHeadRotation;
+            _displayAttentionStream.Publisher.Detach(_displayAttentionStreamEndpoint);
+            _headPoseAggregator.Publisher.Detach(_headRotationEndpoint);
         }
 
         private void OnGazePointData(object sender, FilteredCombinedAdvancedGazeData streamData)
@@ -394,25 +406,27 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             _previousScreenRegion = null;
         }
 
-        private void OnDisplayAttentionChanged(object sender, DisplayAttentionChangeEvent e)
+        private Task OnDisplayAttentionChanged(DisplayAttentionData data)
         {
-            _attentionModel.AddAttention(e.Data.AttentionScreen?.DeviceName);
+            _attentionModel.AddAttention(data.AttentionScreen?.DeviceName);
+            return Task.CompletedTask;
         }
 
-        private void OnAggregatedHeadRotation(object sender, AggregatedHeadRotation rotation)
+        private Task OnAggregatedHeadRotation(HeadRotationData rotation)
         {
             _attentionModel.AddRotation(rotation);
             // Process runs on head-rotation events; SingleThreadInvoke keeps two runs from
             // overlapping.
             Concurrent.SingleThreadInvoke(_processLock, () => Process());
+            return Task.CompletedTask;
         }
 
         private void Process()
         {
             var status = _attentionModel.Process();
-            // Only a settled model (NoChange) may move the hint; any other status skips this
-            // sample.
-            if (status != AttentionModelStatus.NoChange)
+            // Only a model that processed its samples (Ok) may move the hint; any other status
+            // skips this sample.
+            if (status != AttentionModelStatus.AttentionModelStatusOk)
             {
                 return;
             }

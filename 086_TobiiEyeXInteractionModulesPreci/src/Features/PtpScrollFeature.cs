@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.Core;
 using Tobii.EyeX.Interaction.Core.Extensions;
 using Tobii.EyeX.Interaction.Core.Gaze;
@@ -65,7 +66,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
 
         protected override string FeatureName => "PTP scroll";
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             this.LogInfo("PTP scroll feature OnRun");
 
@@ -76,9 +77,10 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             // The threshold is measured in millimetres, so it is recomputed from the new screen's
             // pixel density whenever the tracked display changes.
             SetMinDistanceThreshold(ref trackedDisplay);
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             this.LogInfo("PTP scroll feature OnHalt");
 
@@ -88,23 +90,23 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             _communication.GestureDetected -= CommunicationOnGestureDetected;
 
             _screenProvider.TrackedDisplaySettingsChanged -= ScreenProviderOnTrackedScreenBoundsChanged;
+            return Task.CompletedTask;
         }
 
         private void CommunicationOnGestureDetected(object sender, GestureEventArgs args)
         {
             switch (args.Gesture)
             {
-                case GestureType.TwoFingerScrollStart:
+                case GestureType.TwoFingerStart:
                     PrepareScrollPosition();
                     break;
 
-                case GestureType.TwoFingerScrollUp:
-                case GestureType.TwoFingerScrollDown:
+                case GestureType.TwoFingerMove:
                     SetScrollPosition();
                     break;
 
-                case GestureType.Navigation:   // User attempts to navigate mouse via mouse gesture -> We want to restore mouse cursor position
-                case GestureType.TapAndHold:   // Taps and hold -> assume user continues with one finger move. Usually happening with mouse up/down, where mouse cursor is moving
+                case GestureType.OneFingerMove:   // User attempts to navigate mouse via mouse gesture -> We want to restore mouse cursor position
+                case GestureType.OneFingerStill:   // Taps and hold -> assume user continues with one finger move. Usually happening with mouse up/down, where mouse cursor is moving
                     CleanupScrollPosition();
                     break;
             }
@@ -184,7 +186,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
                 // The cursor is restored on the next navigation gesture, which
                 // CleanupScrollPosition follows by starting the quiet period.
                 _cursorManager.HideCursor();
-                _cursorManager.MoveCursorTo(gazeInScreenPixelSpace, CursorPositionRestore.OnNavigation);
+                _cursorManager.MoveCursorTo(gazeInScreenPixelSpace, CursorPositionRestore.TrySet);
 
                 _communication.Flush();
             }

@@ -113,7 +113,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             }
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             this.LogInfo("PTP warp feature OnRun");
             _extraDistanceBasedDelayMsSetting = _settings.PrecisionTouchpad.Warp.ExtraDistanceBasedDelayMs;
@@ -133,28 +133,30 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             // Thresholds must exist before the first warp, since WaitDistanceBasedDelay compares
             // against them.
             SetDelayDistance(ref trackedScreen);
+            return Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             this.LogInfo("PTP warp feature OnHalt");
             _communication.GestureDetected -= CommunicationOnGestureDetected;
             _screenProvider.TrackedDisplaySettingsChanged -= ScreenProviderOnTrackedScreenBoundsChanged;
+            return Task.CompletedTask;
         }
 
         private void CommunicationOnGestureDetected(object sender, GestureEventArgs args)
         {
             switch (args.Gesture)
             {
-                case GestureType.GESTURE_1_FINGER_VALIDATE:
+                case GestureType.OneFingerStart:
                     // Runs before the flag is set, so PrepareForWarp still sees the previous
                     // touch's timestamp.
                     PrepareForWarp();
                     OneFingerIsDown = true;
                     break;
-                case GestureType.GESTURE_1_FINGER_DRAG:
-                case GestureType.GESTURE_2_FINGER_WHEEL:
-                case GestureType.GESTURE_3_FINGER_VALIDATE:
+                case GestureType.OneFingerMove:
+                case GestureType.TwoFingerMove:
+                case GestureType.ThreeFingerStart:
                     if (OneFingerIsDown)
                     {
                         // Abort warp if we've seen one finger move (before two- or three-finger movement...)
@@ -163,9 +165,9 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
                         AbortWarp();
                     }
                     break;
-                // A press clears the flag first, so a warp already waiting sees the finger gone
-                // and stops.
-                case GestureType.GESTURE_BUTTON_DOWN:
+                // Lifting the fingers clears the flag first, so a warp already waiting sees the
+                // finger gone and stops.
+                case GestureType.AllFingerEnd:
                     OneFingerIsDown = false;
                     AbortWarp();
                     break;
@@ -254,7 +256,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
 
                 if (!_visualizationEnabledSetting)
                 {
-                    _cursorManager.MoveCursorToAndReveal(targetPosition, CursorPositionRestore.SaveCurrent);
+                    _cursorManager.MoveCursorToAndReveal(targetPosition, CursorPositionRestore.Set);
                 }
                 else
                 {
@@ -276,11 +278,11 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
         private void ShowCursorAndVisualizationAt(Vector2 targetPosition)
         {
             // The magic numbers are magic
-            _visualization.ShowAt(targetPosition);
+            _visualization.ShowAt(targetPosition, TouchVisualizationType.StartOfEvent);
             // Move cursor a bit after visual has appeared
             Task.Delay(80)
                 // Reveal and restore cursor after a bit longer delay
-                .ContinueWith(_ => _cursorManager.MoveCursorToAndReveal(targetPosition, CursorPositionRestore.SaveCurrent))
+                .ContinueWith(_ => _cursorManager.MoveCursorToAndReveal(targetPosition, CursorPositionRestore.Set))
                 // Hide visualization after a bit longer delay
                 .ContinueWith(_ => Task.Delay(70).ContinueWith(__ => _visualization.Hide()))
                 .Forget();

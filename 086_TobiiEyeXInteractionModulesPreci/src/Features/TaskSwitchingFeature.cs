@@ -1,8 +1,9 @@
 using System;
+using System.Threading.Tasks;
 using System.Reactive.Linq;
 using JetBrains.Annotations;
 using Tobii.EyeX.Interaction.Core;
-using Tobii.EyeX.Interaction.Core.InternalEvents;
+using Tobii.EyeX.Interaction.Foundation.InternalEvents;
 using Tobii.EyeX.Interaction.PtpDriverClient.DriverContract;
 using Tobii.Tech.NETCommon.Logging;
 using Tobii.Tech.NETCommon.Logging.Statistics;
@@ -24,12 +25,12 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
         private IDisposable _winTabSubscription;
 
         /// <summary>
-        /// Set by a three-finger validate and cleared by the first button or motion gesture after
+        /// Set by a three-finger start and cleared by the first three-finger or all-finger end after
         /// it; Alt-Tab visibility is ignored while it is false.
         /// </summary>
         private bool _isThreeFingerGesture;
         /// <summary>
-        /// Mirrors the last Win-Tab visibility event so a button-down can hide the cursor while
+        /// Mirrors the last Win-Tab visibility event so lifting the fingers can hide the cursor while
         /// that switcher is open.
         /// </summary>
         private bool _winTabTaskSwitcherIsVisible;
@@ -51,20 +52,21 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             get { return "Task switching"; }
         }
 
-        protected override void OnRun()
+        protected override Task OnRun()
         {
             // Only the IsVisible flag is kept; each subscription is stored so OnHalt can dispose
             // it.
             _altTabSubscription = _eventPublisher.ObservableFor<AltTabTaskSwitcherVisibility>().Select(v => v.IsVisible).Subscribe(AltTabTaskSwitcherVisibilityChanged);
             _winTabSubscription = _eventPublisher.ObservableFor<WinTabTaskSwitcherVisibility>().Select(v => v.IsVisible).Subscribe(WinTabTaskSwitcherVisibilityChanged);
             _communicationFeature.GestureDetected += CommunicationFeatureOnGestureDetected;
+            return Task.CompletedTask;
         }
 
         private void CommunicationFeatureOnGestureDetected(object sender, GestureEventArgs gestureEventArgs)
         {
             switch (gestureEventArgs.Gesture)
             {
-                case GestureType.GESTURE_3_FINGER_VALIDATE:
+                case GestureType.ThreeFingerStart:
                     this.LogDebug("Enter three finger mode!");
 
                     // Set before hiding the cursor, so a later Alt-Tab visibility change is
@@ -72,14 +74,13 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
                     _isThreeFingerGesture = true;
                     _cursorManager.HideCursor();
                     break;
-                case GestureType.GESTURE_3_FINGER_DRAG:
-                case GestureType.GESTURE_3_FINGER_CLICK:
+                case GestureType.ThreeFingerMoveHorizontal:
+                case GestureType.ThreeFingerMoveVertical:
                     _eventPublisher.Publish(TouchpadThreeFingerEvent.CreateMotion());
                     break;
                 // These are all invalidating the three finger gesture:
-                case GestureType.GESTURE_BUTTON_DOWN:
-                case GestureType.GESTURE_BUTTON_UP:
-                case GestureType.GESTURE_MOTION:
+                case GestureType.AllFingerEnd:
+                case GestureType.ThreeFingerEnd:
                     // The activation event is published once per three-finger gesture, on the
                     // first ending gesture; later ones see the flag cleared.
                     if (_isThreeFingerGesture)
@@ -89,29 +90,28 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
                         _eventPublisher.Publish(TouchpadThreeFingerEvent.CreateActivation());
                     }
 
-                    // Only button-down counts here; button-up and motion leave the cursor as it is
+                    // Only the all-finger end counts here; the three-finger end leaves the cursor as it is
                     // while the Win-Tab switcher is shown.
-                    if (gestureEventArgs.Gesture == GestureType.GESTURE_BUTTON_DOWN && _winTabTaskSwitcherIsVisible)
+                    if (gestureEventArgs.Gesture == GestureType.AllFingerEnd && _winTabTaskSwitcherIsVisible)
                     {
-                        // Hide the cursor when the touchpad is pressed in Win-Tab task switcher
+                        // Hide the cursor when the fingers leave the touchpad in Win-Tab task switcher
                         _cursorManager.HideCursor();
                     }
 
                     break;
                 // Ignore for these until we decide otherwise:
-                case GestureType.GESTURE_1_FINGER_VALIDATE:
-                case GestureType.GESTURE_1_FINGER_CLICK:
-                case GestureType.GESTURE_1_FINGER_DRAG:
-                case GestureType.GESTURE_2_FINGER_VALIDATE:
-                case GestureType.GESTURE_2_FINGER_DRAG:
-                case GestureType.GESTURE_2_FINGER_WHEEL:
-                case GestureType.GESTURE_2_FINGER_TAP:
-                case GestureType.GESTURE_2_FINGER_CLICK:
+                case GestureType.OneFingerStart:
+                case GestureType.OneFingerStill:
+                case GestureType.OneFingerMove:
+                case GestureType.TwoFingerStart:
+                case GestureType.TwoFingerStill:
+                case GestureType.TwoFingerMove:
+                case GestureType.TwoFingerEnd:
                     break;
             }
         }
 
-        protected override void OnHalt()
+        protected override Task OnHalt()
         {
             // Detached before the subscriptions are disposed, so no gesture can act on state from
             // a halted run.
@@ -123,6 +123,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
 
             _winTabSubscription?.Dispose();
             _winTabSubscription = null;
+            return Task.CompletedTask;
         }
 
         private void AltTabTaskSwitcherVisibilityChanged(bool isVisible)

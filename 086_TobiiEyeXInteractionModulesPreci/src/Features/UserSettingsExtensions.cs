@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq.Expressions;
-using Tobii.Common.Logging;
+using System.Threading.Tasks;
+using Tobii.Tech.NETCommon.Logging;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.EyeX.Interaction.Settings.Framework;
 
@@ -15,6 +18,27 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
         public static IDisposable SubscribeToSetting(this IUserSettings settings, Type type, string propertyName, Action<String> setLocalField)
         {
             return new Subscription(settings, setLocalField, type, propertyName);
+        }
+
+        /// <summary>
+        /// The setting's current value as text, read from the settings object of the containing
+        /// type, which is reached from the root along the settings structure's property names.
+        /// </summary>
+        internal static string GetSettingValue(this IUserSettings settings, Type containingType, string propertyName)
+        {
+            var names = new Stack<string>();
+            for (var node = settings.Structure.Settings[containingType]; node.Parent != null; node = node.Parent)
+            {
+                names.Push(node.Name);
+            }
+
+            object owner = settings;
+            foreach (var name in names)
+            {
+                owner = owner.GetType().GetProperty(name).GetValue(owner);
+            }
+
+            return Convert.ToString(containingType.GetProperty(propertyName).GetValue(owner), CultureInfo.InvariantCulture);
         }
 
         private class Subscription : IDisposable
@@ -36,9 +60,10 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
                 settings.SettingsUpdated += SettingsOnSettingsUpdated;
             }
 
-            private void SettingsOnSettingsUpdated(object sender, SettingsUpdatedEventArgs args)
+            private Task SettingsOnSettingsUpdated(object sender, SettingsUpdatedEventArgs args)
             {
                 UpdateLocalSetting();
+                return Task.CompletedTask;
             }
 
             private void UpdateLocalSetting()
