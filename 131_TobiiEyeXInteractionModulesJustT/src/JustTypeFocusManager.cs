@@ -141,7 +141,7 @@ namespace Tobii.EyeX.Interaction.Modules.JustType
 		{
 			// The default clicks the centre of the interactor bounds to give the field keyboard
 			// focus.
-			_inputEmulationProvider.Mouse.LeftClick(justTypeGazeAwareBehavior.Interactor.GetBounds().ToRectangle().Center, true, true);
+			_inputEmulationProvider.Mouse.LeftClick(justTypeGazeAwareBehavior.Interactor.GetBounds().Center, true, true);
 		}
 	}
 }

@@ -184,7 +184,7 @@ namespace Tobii.EyeX.Interaction.Modules.JustType
 					return;
 				}
 
-				// Each non-end fixation restarts the gaze-away timer, because Dynamic triggering
+				// Each non-end fixation restarts the gaze-away timer, because Delay triggering
 				// pushes the deadline back.
 				StartGazeAwayTimeoutInvoker();
 
@@ -201,10 +201,10 @@ namespace Tobii.EyeX.Interaction.Modules.JustType
 				// For example, 100×20 bounds with 10 px become 120×40.
 				Int32 sizeIncrease = _userSettings.JustType.SafeZoneInteractorInflateSizePx;
 
-				Rectangle inflated = GazedBehavior.Interactor.GetBounds().ToRectangle();
+				Rectangle inflated = GazedBehavior.Interactor.GetBounds();
 				inflated.Inflate(sizeIncrease, sizeIncrease);
 
-				if (inflated.Contains(streamData.Data.X, streamData.Data.Y))
+				if (inflated.Contains(new Vector2(streamData.Data.X, streamData.Data.Y)))
 				{
 					UpdateDwellInvokerState(GazedBehavior, true);
 					return;
@@ -218,7 +218,7 @@ namespace Tobii.EyeX.Interaction.Modules.JustType
 		// invoker, which is reset, when fixation start or continuation is received.
 		private void StartGazeAwayTimeoutInvoker()
 		{
-			_gazeAwayTimeoutInvoker.Trigger(OnGazeAwayTimeout, _userSettings.JustType.GazeAwayTimeoutMs, TriggerMethod.Dynamic);
+			_gazeAwayTimeoutInvoker.Trigger(OnGazeAwayTimeout, _userSettings.JustType.GazeAwayTimeoutMs, TriggerMethod.Delay);
 		}
 
 		private void OnGazeAwayTimeout()

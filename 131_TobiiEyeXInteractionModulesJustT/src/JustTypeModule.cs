@@ -40,7 +40,7 @@ namespace Tobii.EyeX.Interaction.Modules.JustType
 			_typingController = typingController;
 		}
 
-		protected override void OnRun()
+		protected override System.Threading.Tasks.Task OnRun()
 		{
 			// While not running, GetJustTypeBehavior returns null, so no new interactors get a
 			// hint.
@@ -49,13 +49,15 @@ namespace Tobii.EyeX.Interaction.Modules.JustType
 			// while the module runs.
 			_aggregatedAcquisitionProfile.AddAcquirer(this);
 			_typingController.Enable();
+			return System.Threading.Tasks.Task.CompletedTask;
 		}
 
-		protected override void OnHalt()
+		protected override System.Threading.Tasks.Task OnHalt()
 		{
 			_isEnabled = false;
 			_aggregatedAcquisitionProfile.RemoveAcquirer(this);
 			_typingController.Disable();
+			return System.Threading.Tasks.Task.CompletedTask;
 		}
 
 		public IInputAcquisitionProfile GetAcquisitionProfile()

@@ -65,7 +65,7 @@ namespace Tobii.EyeX.Interaction.Modules.JustType
 			IsTyping = true;
 			// Each keystroke pushes back the moment typing ends. Typing stays true until
 			// NoTriggerDelayAfterTypingMs pass with no key.
-			_typingInvoker.Trigger(OnStoppedTyping, _userSettings.JustType.NoTriggerDelayAfterTypingMs, TriggerMethod.Dynamic);
+			_typingInvoker.Trigger(OnStoppedTyping, _userSettings.JustType.NoTriggerDelayAfterTypingMs, TriggerMethod.Delay);
 		}
 
 		private void OnStoppedTyping()

@@ -17,7 +17,7 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
     /// Soft constraint: the feature is only allowed to run while the tracking device reports
     /// Available.
     /// </summary>
-    [TrackingDeviceStatusConstraint(RequiredDeviceStatus = DeviceStatus.Available, FalseValue = Settings.AvailabilityControl.ConstraintLevel.SoftConstraint)]
+    [TrackingDeviceStatusConstraint(RequiredDeviceStatus = DeviceStatus.Available, FalseValue = Settings.AvailabilityControl.ConstraintLevel.Disabled)]
     public class DistanceToScreenFeature : RunnableBase
     {
         /// <summary>
@@ -26,7 +26,7 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
         /// </summary>
         public const int InvalidValue = int.MaxValue;
 
-        private const InteractionScreentimeFeature FeatureIdentifier = InteractionScreentimeFeature.ScreentimeFeatureDistanceToScreen;
+        private const InteractionScreentimeFeature FeatureIdentifier = InteractionScreentimeFeature.DistanceToScreen;
 
         private readonly IScreentimeIpcServer _screenTimeIpcServer;
         private readonly IScreentimeCommandHandler _screentimeCommandHandler;
@@ -62,13 +62,13 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
             // Daily average starts empty (sum 0, count 0); its real period is set from settings
             // just below.
             _dailyAverageDistanceToScreenMillimeters = new Aggregation.PeriodicallyAggregatedValue(new Aggregation.Average(0.0, 0L), TimeSpan.FromDays(1.0), timeProvider);
-            _settingsUpdateHandler = new SettingsUpdateHandler(userSettings, new Action<IUserSettings>(UpdateSettings));
+            _settingsUpdateHandler = new SettingsUpdateHandler(userSettings, UpdateSettings);
             // Applies the configured periods right away, replacing the one-second and one-day
             // defaults above.
             UpdateSettings(userSettings);
         }
 
-        protected override void OnRun()
+        protected override System.Threading.Tasks.Task OnRun()
         {
             _screentimeCommandHandler.RegisterFeature(FeatureIdentifier, OnReportStatusChanged);
             bool flag = _screentimeCommandHandler.IsReporting(FeatureIdentifier);
@@ -76,15 +76,17 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
             // Call this directly because registering alone does not report the current status;
             // this subscribes the handler if reporting is already on.
             OnReportStatusChanged(flag);
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override System.Threading.Tasks.Task OnHalt()
         {
             // Cleared first so that SendReport stops sending even while the handler is still being
             // detached.
             _isReporting = false;
             UnsubscribeFromLowFrequencyHeadPose();
             _screentimeCommandHandler.UnregisterFeature(FeatureIdentifier);
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         private void SubscribeToLowFrequencyHeadPose()
@@ -170,9 +172,10 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
             }
         }
 
-        private void UpdateSettings(IUserSettings settings)
+        private System.Threading.Tasks.Task UpdateSettings(IUserSettings settings)
         {
             UpdateSettings(settings.Screentime.DistanceToScreen);
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         private void UpdateSettings(DistanceToScreenSettings settings)

@@ -19,7 +19,7 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
     /// Soft constraint: the feature is only allowed to run while the tracking device reports
     /// Available.
     /// </summary>
-    [TrackingDeviceStatusConstraint(RequiredDeviceStatus = DeviceStatus.Available, FalseValue = Settings.AvailabilityControl.ConstraintLevel.SoftConstraint)]
+    [TrackingDeviceStatusConstraint(RequiredDeviceStatus = DeviceStatus.Available, FalseValue = Settings.AvailabilityControl.ConstraintLevel.Disabled)]
     public class MovementFeature : RunnableBase
     {
         /// <summary>
@@ -27,7 +27,7 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
         /// </summary>
         public const int InvalidValue = int.MaxValue;
         
-        private const InteractionScreentimeFeature FeatureIdentifier = InteractionScreentimeFeature.ScreentimeFeatureMovement;
+        private const InteractionScreentimeFeature FeatureIdentifier = InteractionScreentimeFeature.Movement;
 
         private readonly IScreentimeIpcServer _screenTimeIpcServer;
         private readonly IScreentimeCommandHandler _screentimeCommandHandler;
@@ -61,11 +61,11 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
             _movementModel = new MovementModel(_timeProvider, userSettings.Screentime.Movement);
             _movement = new PeriodicallyAggregatedValue(new Last(double.NaN), TimeSpan.FromSeconds(1.0), timeProvider);
             _dailyAverageMovement = new PeriodicallyAggregatedValue(new Average(0.0, 0L), TimeSpan.FromDays(1.0), timeProvider);
-            _settingsUpdateHandler = new SettingsUpdateHandler(userSettings, new Action<IUserSettings>(UpdateSettings));
+            _settingsUpdateHandler = new SettingsUpdateHandler(userSettings, UpdateSettings);
             UpdateSettings(userSettings);
         }
 
-        protected override void OnRun()
+        protected override System.Threading.Tasks.Task OnRun()
         {
             _movement.Reset(); // reset before using, in case previous task has errors and is dropped
             _screentimeCommandHandler.RegisterFeature(FeatureIdentifier, OnReportStatusChanged);
@@ -75,13 +75,15 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
             // an earlier run.
             SendReport(true);
             OnReportStatusChanged(flag);
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override System.Threading.Tasks.Task OnHalt()
         {
             _isReporting = false;
             UnsubscribeFromStream();
             _screentimeCommandHandler.UnregisterFeature(FeatureIdentifier);
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         private void OnReportStatusChanged(bool report)
@@ -134,10 +136,11 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
             }
         }
 
-        private void UpdateSettings(IUserSettings settings)
+        private System.Threading.Tasks.Task UpdateSettings(IUserSettings settings)
         {
             UpdateSettings(settings.Screentime.Movement);
             _movementModel = new MovementModel(_timeProvider, settings.Screentime.Movement);
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         private void UpdateSettings(MovementSettings settings)

@@ -15,11 +15,10 @@ using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.EyeX.Interaction.Settings.Configuration.Screentime;
 using Tobii.EyeX.Interaction.Settings.Framework;
 using Tobii.EyeX.Interaction.Settings.IpcContract;
-using Tobii.Interaction.Model.EyeTracking.Filtering;
 using Tobii.Tech.NETCommon.Logging;
 using Tobii.Tech.NETCommon.Timing;
 namespace Tobii.EyeX.Interaction.Modules.ScreenTime;
-[TrackingDeviceStatusConstraint (RequiredDeviceStatus = DeviceStatus.TRACKING, FalseValue = ConstraintLevel.OFF)]
+[TrackingDeviceStatusConstraint (RequiredDeviceStatus = DeviceStatus.Tracking, FalseValue = ConstraintLevel.Disabled)]
 public sealed class ScreenBreaksFeature : RunnableBase
 {
     /// <summary>
@@ -31,8 +30,8 @@ public sealed class ScreenBreaksFeature : RunnableBase
     protected override string FeatureName => "Screen breaks";
     private readonly IScreentimeIpcServer _ipc;
     private readonly IScreentimeCommandHandler _screentimeCommandHandler;
-    private readonly Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods.ISessionWatcher _sessionWatcher;
-    private readonly Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods.IPowerModeWatcher _powerModeWatcher;
+    private readonly Tobii.Experience.Streaming.Domain.Windows.ISessionWatcher _sessionWatcher;
+    private readonly Tobii.EyeX.Interaction.Foundation.PowerManagementNativeMethods.IPowerModeWatcher _powerModeWatcher;
     private readonly ITimer _periodicReportsTimer;
     private readonly IUserSettings _userSettings;
     private bool _isReporting;
@@ -54,8 +53,8 @@ public sealed class ScreenBreaksFeature : RunnableBase
         IScreentimeCommandHandler screentimeCommandHandler,
         ITimeProvider timeProvider,
         ITimerFactory timerFactory,
-        Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods.ISessionWatcher sessionWatcher,
-        Tobii.EyeX.Interaction.Core.PowerManagementNativeMethods.IPowerModeWatcher powerModeWatcher,
+        Tobii.Experience.Streaming.Domain.Windows.ISessionWatcher sessionWatcher,
+        Tobii.EyeX.Interaction.Foundation.PowerManagementNativeMethods.IPowerModeWatcher powerModeWatcher,
         IEyeTrackingDeviceStatusObserver eyeTrackingDeviceStatusObserver,
         IDefaultPresenceStreamSelector presenceStreamSelector,
         IPresenceAggregatorFactory presenceAggregatorFactory)
@@ -78,7 +77,7 @@ public sealed class ScreenBreaksFeature : RunnableBase
         // Until the observer reports a valid status, the device is treated as still initializing.
         _deviceStatus = _eyeTrackingDeviceStatusObserver.CurrentValue?.IsValid == true
             ? _eyeTrackingDeviceStatusObserver.CurrentValue.Value
-            : Tobii.Interaction.Framework.EyeTrackingDeviceStatus.TRACKING_STATUS_INITIALIZING;
+            : Tobii.Interaction.Framework.EyeTrackingDeviceStatus.Initializing;
 
         var breakThreshold = TimeSpan.FromMilliseconds (userSettings.Screentime.ScreenBreaks.BreakThresholdMilliseconds);
         _model = new ScreenBreakModel (timeProvider, breakThreshold);
@@ -99,7 +98,7 @@ public sealed class ScreenBreaksFeature : RunnableBase
     private void OnSessionEnding (object? sender, EventArgs e)
     {
         var info = new AggregatedPresenceInfo {
-            Status = GenericPresenceInfo.PresenceStatus.Absent,
+            Status = GenericPresenceInfo.PresenceStatus.Away,
             Senders = new HashSet<PresenceProviderType>(),
             Error = false
         };
@@ -114,7 +113,7 @@ public sealed class ScreenBreaksFeature : RunnableBase
     private void OnSessionIsLockedChanged (object? sender, bool locked)
     {
         var info = new AggregatedPresenceInfo {
-            Status = locked ? GenericPresenceInfo.PresenceStatus.Absent : GenericPresenceInfo.PresenceStatus.Present,
+            Status = locked ? GenericPresenceInfo.PresenceStatus.Away : GenericPresenceInfo.PresenceStatus.Present,
             Senders = new HashSet<PresenceProviderType>(),
             Error = false
         };
@@ -134,7 +133,7 @@ public sealed class ScreenBreaksFeature : RunnableBase
         if (mode is Microsoft.Win32.PowerModes.Suspend)
         {
             var info = new AggregatedPresenceInfo {
-                Status = GenericPresenceInfo.PresenceStatus.Absent,
+                Status = GenericPresenceInfo.PresenceStatus.Away,
                 Senders = new HashSet<PresenceProviderType>(),
                 Error = false
             };
@@ -158,7 +157,7 @@ public sealed class ScreenBreaksFeature : RunnableBase
         _periodicReportsTimer.Change (Timeout.InfiniteTimeSpan,Timeout.InfiniteTimeSpan);
     }
 
-    protected override void OnRun ()
+    protected override System.Threading.Tasks.Task OnRun ()
     {
         lock (_lock)
         {
@@ -168,7 +167,7 @@ public sealed class ScreenBreaksFeature : RunnableBase
 
             _presenceAggregator = _presenceAggregatorFactory.Create (
                 _presenceStreamSelector.DefaultStreams,
-                new HidStatusProviderData {
+                new Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput.HidStatusStreamSettings {
                     InputPresentToAbsentTime = TimeSpan.FromMilliseconds (_userSettings.Presence.PresenceAggregator.InputPresentToAbsentMs),
                     CheckInputInterval = TimeSpan.FromMilliseconds (_userSettings.Presence.PresenceAggregator.CheckInputIntervalMs),
                 },
@@ -181,12 +180,13 @@ public sealed class ScreenBreaksFeature : RunnableBase
 
             // The callback can fire before _isReporting is read on the next line; its handler
             // takes the same lock and ignores a value equal to the current one.
-            _screentimeCommandHandler.RegisterFeature (InteractionScreentimeFeature.SCREEN_BREAKS, OnReportStatusChanged);
-            _isReporting = _screentimeCommandHandler.IsReporting (InteractionScreentimeFeature.SCREEN_BREAKS);
+            _screentimeCommandHandler.RegisterFeature (InteractionScreentimeFeature.ScreenBreaks, OnReportStatusChanged);
+            _isReporting = _screentimeCommandHandler.IsReporting (InteractionScreentimeFeature.ScreenBreaks);
         }
+        return System.Threading.Tasks.Task.CompletedTask;
     }
 
-    protected override void OnHalt ()
+    protected override System.Threading.Tasks.Task OnHalt ()
     {
         lock (_lock)
         {
@@ -194,7 +194,7 @@ public sealed class ScreenBreaksFeature : RunnableBase
             _presenceAggregator!.Stop ();
 
             // Setting presence to absent ends any session still open in the model.
-            _model.Presence = GenericPresenceInfo.PresenceStatus.Absent;
+            _model.Presence = GenericPresenceInfo.PresenceStatus.Away;
 
             if (_isReporting)
             {
@@ -210,8 +210,9 @@ public sealed class ScreenBreaksFeature : RunnableBase
             _sessionWatcher.SessionIsLockedChanged -= OnSessionIsLockedChanged;
             _powerModeWatcher.PowerModeChanged -= OnPowerModeChanged;
 
-            _screentimeCommandHandler.UnregisterFeature (InteractionScreentimeFeature.SCREEN_BREAKS);
+            _screentimeCommandHandler.UnregisterFeature (InteractionScreentimeFeature.ScreenBreaks);
         }
+        return System.Threading.Tasks.Task.CompletedTask;
     }
 
     private void OnReportStatusChanged (bool report)
@@ -275,7 +276,7 @@ public sealed class ScreenBreaksFeature : RunnableBase
             // While the model is present and the tracker reports no eyes, every update is ignored,
             // including absence and immediate updates.
             if (_model.Presence == GenericPresenceInfo.PresenceStatus.Present &&
-                _deviceStatus == Tobii.Interaction.Framework.EyeTrackingDeviceStatus.TRACKING_STATUS_NO_EYES_FOUND)
+                _deviceStatus == Tobii.Interaction.Framework.EyeTrackingDeviceStatus.TrackingUnavailable)
             {
                 // Do nothing here, Interaction engine says we both are and are not present...
                 return;
@@ -289,7 +290,7 @@ public sealed class ScreenBreaksFeature : RunnableBase
                 _presenceHysteresisInvoker.Trigger (
                             () => SetPresence (aggregatedPresenceInfo, true),
                             SetPresenceDelay,
-                            TriggerMethod.SetTimeout);
+                            TriggerMethod.IgnoreIfAlreadyTriggered);
             }
             else
             {
@@ -313,9 +314,10 @@ public sealed class ScreenBreaksFeature : RunnableBase
         _deviceStatus = engineStateValue.Value;
     }
 
-    private void UpdateSettings (IUserSettings settings)
+    private System.Threading.Tasks.Task UpdateSettings (IUserSettings settings)
     {
         UpdateSettings (settings.Screentime.ScreenBreaks);
+        return System.Threading.Tasks.Task.CompletedTask;
     }
 
     private void UpdateSettings (ScreenBreaksSettings settings)

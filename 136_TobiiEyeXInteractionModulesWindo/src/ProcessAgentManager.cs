@@ -43,22 +43,24 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore
         /// <summary>
         /// Enable before registering, since RegisterAgent returns early while disabled.
         /// </summary>
-        protected override void OnRun()
+        protected override System.Threading.Tasks.Task OnRun()
         {
             lock (_registrationLock)
             {
                 _isEnabled = true;
                 RegisterAgent();
             }
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
-        protected override void OnHalt()
+        protected override System.Threading.Tasks.Task OnHalt()
         {
             lock (_registrationLock)
             {
                 _isEnabled = false;
                 UnregisterAgent();
             }
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         private void RegisterAgent()

@@ -32,9 +32,9 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore
 
         public AutomationElementWrapper AutomationElement { get; set; }
 
-        public override Tobii.Interaction.Rectangle GetBounds()
+        public override Rectangle GetBounds()
         {
-            return Bounds.ToEyeXRect();
+            return Bounds;
         }
 
         public void SetParentId(string parentId)
@@ -47,7 +47,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore
             Mask = new Tobii.Interaction.Mask(columnCount, rowCount, data);
         }
 
-        public void SetMaskBounds(Tobii.Interaction.Rectangle? maskBounds)
+        public void SetMaskBounds(Rectangle? maskBounds)
         {
             MaskBounds = maskBounds;
         }

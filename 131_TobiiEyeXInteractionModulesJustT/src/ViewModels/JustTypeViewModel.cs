@@ -1,6 +1,5 @@
 using System.Windows;
 using Caliburn.Micro;
-using Tobii.EyeX.Interaction.Platform.Windows;
 using Tobii.EyeX.Interaction.Settings.Configuration.JustType;
 using Tobii.EyeX.Interaction.TemporaryCommon;
 
@@ -51,7 +50,7 @@ namespace Tobii.EyeX.Interaction.Modules.JustType.ViewModels
 
 		public VisualizationType VisualizationType
 		{
-			get => Execute.InDesignMode ? VisualizationType.TextOnLeft : _visualizationType;
+			get => Execute.InDesignMode ? VisualizationType.TextHighlight : _visualizationType;
 			set
 			{
 				if (_visualizationType == value)

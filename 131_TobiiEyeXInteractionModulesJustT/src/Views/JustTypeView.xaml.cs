@@ -4,13 +4,11 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Tobii.EyeX.Automation;
-using Tobii.EyeX.Interaction.Core.Base;
 using Tobii.EyeX.Interaction.Core.Extensions;
 using Tobii.EyeX.Interaction.Core.Input;
 using Tobii.EyeX.Interaction.Core.Processes;
 using Tobii.EyeX.Interaction.Core.Views;
 using Tobii.EyeX.Interaction.Modules.JustType.ViewModels;
-using Tobii.EyeX.Interaction.Platform.Windows;
 using Tobii.EyeX.Interaction.Settings.Configuration;
 using Tobii.EyeX.Interaction.TemporaryCommon;
 using Tobii.EyeX.Interaction.UI.Common.Controls;
@@ -116,7 +114,7 @@ namespace Tobii.EyeX.Interaction.Modules.JustType.Views
 			{
 				VisualizedBehavior = behavior;
 				_viewModel.ShowBehavior(VisualizedBehavior);
-				UpdatePosition(VisualizedBehavior.Interactor.GetBounds().ToRectangle());
+				UpdatePosition(VisualizedBehavior.Interactor.GetBounds());
 				MakeVisible();
 			});
 		}
@@ -140,7 +138,7 @@ namespace Tobii.EyeX.Interaction.Modules.JustType.Views
 				if (!focused.TryGetPattern<TextPattern>(TextPattern.Pattern, false, out var _))
 					return false;
 
-				var rectangle = gazeAwareBehavior.Interactor.GetBounds().ToRectangle();
+				var rectangle = gazeAwareBehavior.Interactor.GetBounds();
 				// The interactor bounds grow by the radius on every side, e.g. 100x20 with 10 px
 				// becomes 120x40.
 				rectangle.Inflate(pxRadius, pxRadius);

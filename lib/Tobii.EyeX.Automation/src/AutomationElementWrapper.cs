@@ -102,6 +102,24 @@ namespace Tobii.EyeX.Automation
             return patternObject != null;
         }
 
+        /// <summary>
+        /// The pattern's wrapper, read from the cached element (cached) or the live one.
+        /// </summary>
+        public bool TryGetPattern<T>(AutomationPattern pattern, bool cached, out T patternObject) where T : class
+        {
+            patternObject = null;
+            object nativePattern = null;
+            if (!Call(() => cached
+                    ? Element.TryGetCachedPattern(pattern.Native, out nativePattern)
+                    : Element.TryGetCurrentPattern(pattern.Native, out nativePattern)))
+            {
+                return false;
+            }
+
+            patternObject = pattern.Wrap(nativePattern) as T;
+            return patternObject != null;
+        }
+
         public override bool Equals(object obj) => obj is AutomationElementWrapper other && Element.Equals(other.Element);
 
         public override int GetHashCode() => Element.GetHashCode();

@@ -38,4 +38,17 @@ namespace Tobii.EyeX.Automation
 
         public void Invoke() => AutomationElementWrapper.Call(() => { _native.Invoke(); return true; });
     }
+
+    /// <summary>
+    /// Text content of an element; the searches only ask whether an element has it.
+    /// </summary>
+    public sealed class TextPattern
+    {
+        public static readonly AutomationPattern Pattern =
+            new AutomationPattern(Uia.TextPattern.Pattern, native => new TextPattern());
+
+        private TextPattern()
+        {
+        }
+    }
 }

@@ -43,6 +43,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings
             Screentime = new ScreentimeSettings(this);
             GuestCalibrationLauncherSettings = new GuestCalibrationLauncherSettings(this);
             NotificationArea = new NotificationAreaSettings(this);
+            JustType = new Tobii.EyeX.Interaction.Settings.Configuration.JustType.JustTypeSettings(this);
             VCam = new VCamSettings(this);
             BatterySaver = new BatterySaverSettings(this);
             BatterySaverNotification = new BatterySaverNotificationSettings(this);
@@ -100,6 +101,8 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings
         public GuestCalibrationLauncherSettings GuestCalibrationLauncherSettings { get; }
 
         public NotificationAreaSettings NotificationArea {get; }
+
+        public Tobii.EyeX.Interaction.Settings.Configuration.JustType.JustTypeSettings JustType { get; }
 
         public VCamSettings VCam { get; }
 

@@ -39,6 +39,7 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration
         TouchpadSettings Touchpad { get; }
         PrecisionTouchpadSettings PrecisionTouchpad { get; }
         NotificationAreaSettings NotificationArea { get; }
+        JustType.JustTypeSettings JustType { get; }
 
         [Setting("True", SecondaryKey = "_statistics_transmitusagedata")]
         bool TransmitUsageData { get; }

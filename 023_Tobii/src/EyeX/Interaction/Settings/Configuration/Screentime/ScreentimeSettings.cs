@@ -25,6 +25,7 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration.Screentime
             // Both features use the module's root so they share its store.
             DistanceToScreen = new DistanceToScreenSettings(root);
             ScreenBreaks = new ScreenBreaksSettings(root);
+            Movement = new MovementSettings(root);
         }
 
         /// <summary>
@@ -39,5 +40,7 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration.Screentime
         public virtual DistanceToScreenSettings DistanceToScreen { get; private set; }
 
         public virtual ScreenBreaksSettings ScreenBreaks { get; private set; }
+
+        public virtual MovementSettings Movement { get; private set; }
     }
 }
