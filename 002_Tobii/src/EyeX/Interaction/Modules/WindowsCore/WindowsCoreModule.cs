@@ -44,6 +44,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore
             // Each lambda picks the user setting that turns the feature on or off.
             featureToggler.RegisterRunnable(_altTabFeature, x => x.WindowsCore.AppSwitcher.AltTab);
             featureToggler.RegisterRunnable(_snapAssistFeature, x => x.WindowsCore.SnapAssist);
+            featureToggler.RegisterRunnable(_desktopFeature, x => x.WindowsCore.DesktopSettings);
 
             // The manager runs only while the predicate over the listed features is true: if
             // either the desktop or the snap assist feature is running it starts, and when both
