@@ -69,20 +69,24 @@ namespace Tobii.GazeSelection.Startup.Tests
     }
 
     /// <summary>
-    /// A user interface thread, and the kernel as the program makes it.
+    /// A user interface thread, and the kernel as the program makes it. Mono runs one dispatcher
+    /// loop a process at a time (the next Dispatcher.Run throws while one runs), so Dispose waits
+    /// for the thread to end.
     /// </summary>
     internal sealed class Program : IDisposable
     {
+        private readonly Thread _thread;
+
         public Program(IGazeDataProvider gazeDataProvider = null)
         {
             var ready = new ManualResetEventSlim();
-            var thread = new Thread(() =>
+            _thread = new Thread(() =>
             {
                 Dispatcher = Dispatcher.CurrentDispatcher;
                 ready.Set();
                 Dispatcher.Run();
             }) { IsBackground = true };
-            thread.Start();
+            _thread.Start();
             ready.Wait();
 
             var store = SettingsStore.Instance;
@@ -100,6 +104,7 @@ namespace Tobii.GazeSelection.Startup.Tests
         {
             Kernel.Dispose();
             Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(Dispatcher.ExitAllFrames));
+            _thread.Join();
         }
     }
 }
