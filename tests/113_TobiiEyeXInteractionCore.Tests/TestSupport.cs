@@ -29,9 +29,12 @@ namespace Tobii.EyeX.Interaction.Core.Tests
         }
 
         /// <summary>
-        /// A dispatcher pumping on a background thread of its own.
+        /// A dispatcher pumping on a background thread of its own, one for the whole test process: Mono runs
+        /// one dispatcher frame at a time, so a second Dispatcher.Run would fail on its thread.
         /// </summary>
-        public static Dispatcher StartDispatcher()
+        public static Dispatcher StartDispatcher() => Shared.Value;
+
+        private static readonly Lazy<Dispatcher> Shared = new Lazy<Dispatcher>(() =>
         {
             Dispatcher dispatcher = null;
             using (var ready = new ManualResetEventSlim())
@@ -47,7 +50,7 @@ namespace Tobii.EyeX.Interaction.Core.Tests
             }
 
             return dispatcher;
-        }
+        });
 
         /// <summary>
         /// Waits (up to 10 s) until the condition holds; false if it never did.
