@@ -11,8 +11,15 @@ namespace Tobii.Tech.NETCommon.Processes
     /// Decides whose SID to act for, in this order: the owner of a given session, then a test
     /// override stored in the registry, then the user running this process.
     /// </summary>
-    public class ProcessUserHelper
+    public class ProcessUserHelper : Tobii.Experience.Logging.Abstractions.Statistics.IStatisticsDatabasePath
     {
+        /// <summary>
+        /// The statistics folder in the acting user's local application data; null when that folder is unknown.
+        /// </summary>
+        public string DatabasePath => GetLocalAppDataFolder(out var localAppDataPath)
+            ? Path.Combine(localAppDataPath, TobiiFolderNameHelper.TobiiFolder, "Statistics")
+            : null;
+
         private const string TobiiTestKey = @"SOFTWARE\TobiiTest";
         private const string CustomUserValueKey = "CustomUserValueKey";
 

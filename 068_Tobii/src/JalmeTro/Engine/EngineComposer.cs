@@ -126,7 +126,7 @@ namespace Tobii.JalmeTro.Engine
 			
 			// Tobii.JalmeTro.Common.Statistics
 			var statisticsRecorderAndConsentController = new StatisticsRecorderAndConsentController(new UsageStatisticsFactory(new AssemblyVersionProvider()));
-			statisticsRecorderAndConsentController.Init("interaction.engine", null, "");
+			statisticsRecorderAndConsentController.Init("interaction.engine", new ProcessUserHelper(), "");
 			// The container did not construct this instance, so it will not dispose it. The
 			// forwarding registrations below expose this same object.
 			serviceCollection.AddSingleton(statisticsRecorderAndConsentController);
