@@ -3,7 +3,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using log4net;
-using Tobii.Common.Logging;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common;
 
 namespace Tobii.EyeX.Interaction

@@ -9,16 +9,16 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Castle.Windsor;
 using Tobii.EyeX.Interaction.Statistics;
-using Tobii.EyeX.Interaction.Core.Things;
+using Tobii.EyeX.Interaction.Core;
+using Tobii.EyeX.Interaction.Core.ExperienceAppCommunication;
 using Tobii.EyeX.Interaction.Core.Utils;
+using Tobii.EyeX.Interaction.Core.ViewModels;
 using Tobii.EyeX.Interaction.Core.Views;
 using Tobii.EyeX.Interaction.Foundation;
 using Tobii.EyeX.Interaction.Foundation.Bootstrapping;
 using Tobii.EyeX.Interaction.Foundation.Device;
 using Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication;
 using Tobii.EyeX.Interaction.Foundation.FeatureToggling;
-using Tobii.EyeX.Interaction.Foundation.Maintenance;
-using Tobii.EyeX.Interaction.Foundation.Report;
 using Tobii.EyeX.Interaction.Foundation.Settings;
 using Tobii.EyeX.Interaction.Core.Screentime;
 using Tobii.EyeX.Interaction.Settings;
@@ -30,7 +30,6 @@ using Tobii.Tech.NETCommon.Input.Mouse;
 using Tobii.Tech.NETCommon.Input.Threading;
 using Tobii.Tech.NETCommon.Processes;
 using TemporaryCommon = Tobii.EyeX.Interaction.TemporaryCommon;
-using Windows = System.Windows;
 
 namespace Tobii.EyeX.Interaction.Bootstrapping
 {
@@ -71,7 +70,7 @@ namespace Tobii.EyeX.Interaction.Bootstrapping
         /// Every step here depends on the ones before it, and any exception is only logged, leaving
         /// _isInitialized false so OnExit skips the shutdown steps.
         /// </summary>
-        protected override void OnStartup(object sender, Windows.StartupEventArgs e)
+        protected override void OnStartup(object sender, StartupEventArgs e)
         {
             try
             {
@@ -196,7 +195,7 @@ namespace Tobii.EyeX.Interaction.Bootstrapping
             });
 
             _highlightWindow = new HighlightWindow(highlightDisplay,
-                Container.Resolve<Tobii.Tech.NETCommon.Displays.IEyeTrackingScreenProvider>());
+                Container.Resolve<TemporaryCommon.IEyeTrackingScreenProvider>());
         }
 
         private void EnableEyeTracking()

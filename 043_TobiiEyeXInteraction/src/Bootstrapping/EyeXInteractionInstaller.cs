@@ -4,7 +4,6 @@ using Castle.Windsor;
 using Castle.Windsor.Installer;
 using Tobii.EyeX.Interaction.Core.Statistics;
 using Tobii.EyeX.Interaction.Foundation.Device;
-using Tobii.EyeX.Interaction.Foundation.Utils;
 using Tobii.EyeX.Interaction.Modules.AmbientLightLevelLogger;
 using Tobii.EyeX.Interaction.Modules.BatterySaver;
 using Tobii.EyeX.Interaction.Modules.FoveatedPrivacy;
@@ -16,7 +15,6 @@ using Tobii.EyeX.Interaction.Modules.ScreenTime;
 using Tobii.EyeX.Interaction.Modules.VCam;
 using Tobii.EyeX.Interaction.Modules.WindowsCore;
 using Tobii.Tech.NETCommon.Processes;
-using Tobii.EyeX.Interaction.Settings.IpcCommon.Service;
 
 namespace Tobii.EyeX.Interaction.Bootstrapping
 {

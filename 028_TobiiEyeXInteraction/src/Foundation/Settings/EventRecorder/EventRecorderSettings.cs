@@ -5,7 +5,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings.EventRecorder
     /// <summary>
     /// Configures settings for the event recorder.
     /// </summary>
-    public class EventRecorderSettings : SettingsBase
+    public class EventRecorderSettings : SettingsBase, IModuleSettings
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="EventRecorderSettings"/> class. 
