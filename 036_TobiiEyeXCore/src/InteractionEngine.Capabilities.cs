@@ -17,8 +17,8 @@ namespace Tobii.EyeX.Core
         /// </summary>
         private void EyeTrackingHostOnCapabilitiesChanged(object sender, IEnumerable<Capability> capabilities)
         {
-            var presence = (capabilities ?? Enumerable.Empty<Capability>()).Where(capability => capability.Id == StreamTypeBits.Presence).ToList();
-            var usePresenceStream = presence.Any(capability => capability.Availability == Availability.Available && capability.Enabled);
+            var usePresenceStream = (capabilities ?? Enumerable.Empty<Capability>()).Any(capability =>
+                capability.Id == StreamTypeBits.Presence && capability.Availability == Availability.Available && capability.Enabled);
             _stateManager.SetStateValueAsync("signal.presence.useDedicatedStream", usePresenceStream);
         }
     }

@@ -69,11 +69,7 @@ namespace Tobii.EyeX.Common
                 return;
             }
 
-            Vector2 dpi;
-            using (var graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
-            {
-                dpi = new Vector2(graphics.DpiX, graphics.DpiY);
-            }
+            var dpi = GetSystemDpi();
 
             _screens = System.Windows.Forms.Screen.AllScreens.Select(screen => new ScreenInformation
             {

@@ -240,8 +240,10 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
                 return;
             }
 
-            var left = ToEyeValidity(e.ValidityLeftEye) != EyeValidity.Invalid;
-            var right = ToEyeValidity(e.ValidityRightEye) != EyeValidity.Invalid;
+            var validityLeftEye = ToEyeValidity(e.ValidityLeftEye);
+            var validityRightEye = ToEyeValidity(e.ValidityRightEye);
+            var left = validityLeftEye != EyeValidity.Invalid;
+            var right = validityRightEye != EyeValidity.Invalid;
             var gazePoint = left && right
                 ? new Point((e.LeftEyeGazePosition.X + e.RightEyeGazePosition.X) / 2, (e.LeftEyeGazePosition.Y + e.RightEyeGazePosition.Y) / 2)
                 : left ? new Point(e.LeftEyeGazePosition.X, e.LeftEyeGazePosition.Y)
@@ -255,8 +257,8 @@ namespace Tobii.GazeSelection.TecSuiteInteraction
                 CameraRightEye = new Point(e.CameraRightEye.X, e.CameraRightEye.Y),
                 DistanceLeftEye = e.CameraLeftEye.Distance,
                 DistanceRightEye = e.CameraRightEye.Distance,
-                ValidityLeftEye = ToEyeValidity(e.ValidityLeftEye),
-                ValidityRightEye = ToEyeValidity(e.ValidityRightEye)
+                ValidityLeftEye = validityLeftEye,
+                ValidityRightEye = validityRightEye
             });
         }
 

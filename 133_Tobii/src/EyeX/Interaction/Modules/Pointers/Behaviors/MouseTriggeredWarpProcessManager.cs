@@ -56,7 +56,8 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
                     _mouse.MouseUp += OnMouseUp;
                     _mouse.Register();
                 }
-                _processes.Add(new KeyValuePair<int, Func<CursorWarpTarget>>(priority, callback));
+                // Kept in descending priority order (stable), so mouse moves need not sort.
+                _processes.Insert(_processes.FindLastIndex(p => p.Key >= priority) + 1, new KeyValuePair<int, Func<CursorWarpTarget>>(priority, callback));
             }
         }
 
@@ -118,7 +119,7 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
             List<Func<CursorWarpTarget>> processes;
             lock (_lock)
             {
-                processes = _processes.OrderByDescending(p => p.Key).Select(p => p.Value).ToList();
+                processes = _processes.Select(p => p.Value).ToList();
             }
 
             foreach (var process in processes)

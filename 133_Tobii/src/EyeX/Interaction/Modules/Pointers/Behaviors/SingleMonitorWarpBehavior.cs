@@ -56,9 +56,7 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
 
             var screen = _eyeTrackingScreenProvider.TrackedScreen();
             var bounds = screen.DeviceBounds;
-            var marginX = bounds.Width * _gazeScreenBoundsErrorMargin;
-            var marginY = bounds.Height * _gazeScreenBoundsErrorMargin;
-            var relaxedBounds = new Rectangle(bounds.X - marginX, bounds.Y - marginY, bounds.Width + 2 * marginX, bounds.Height + 2 * marginY);
+            var relaxedBounds = Rectangle.Inflate(bounds, bounds.Width * _gazeScreenBoundsErrorMargin, bounds.Height * _gazeScreenBoundsErrorMargin);
 
             var gazePoint = _gazeManager.GetSuggestedFixationPoint();
             if (!relaxedBounds.Contains(gazePoint))
