@@ -620,7 +620,7 @@ namespace Tobii.GazeSelection.Startup
             // causing this to fail when running on e.g. a German OS
             var sharedResourcesAssemblyFullName = Assembly.Load(string.Format(
                 CultureInfo.InvariantCulture,
-                "Tobii.GazeSelection.Common, Version={0}, Culture=neutral, PublicKeyToken=70326046dcdce6cb",
+                "Tobii.GazeSelection.Common, Version={0}, Culture=neutral, PublicKeyToken=null",
                 executingAssembly.GetName().Version));
             _resourceManager = new LocalizedResourceManager();
             _resourceManager.SetSourceAssembly(sharedResourcesAssemblyFullName);

@@ -141,6 +141,7 @@ namespace Tobii.EyeX.Core
 
         public void Start(bool enableDiagnostics)
         {
+            _windowManager.StartWindowsCache();
             _nodeGraph.Start(enableDiagnostics);
         }
 
@@ -153,6 +154,7 @@ namespace Tobii.EyeX.Core
                 _eyeTrackingHost.CapabilitiesChanged -= EyeTrackingHostOnCapabilitiesChanged;
             }
             _disposableResources.Dispose();
+            _windowManager.StopWindowsCache();
 
             base.DisposeManagedResources();
         }

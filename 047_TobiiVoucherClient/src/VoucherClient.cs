@@ -45,7 +45,7 @@ namespace Tobii.Voucher.Client
             {
                 webClient.Headers = new WebHeaderCollection { { "Content-Type", "application/json" } };
                 
-                string body = "{\"package\"=\"" + encryptedPacket + "\"}";
+                string body = "{\"package\":\"" + encryptedPacket + "\"}";
                 byte[] parameters = Encoding.UTF8.GetBytes(body);
                 webClient.Encoding = Encoding.UTF8;
 

@@ -452,9 +452,8 @@ namespace ZalreRia.WindowsControl.ConfigurationGuide
         {
             var coreAssembly = Assembly.GetExecutingAssembly();
             // Translations are loaded from the common assembly, pinned to this executable's own
-            // version and strong-name token. A version mismatch between the two assemblies makes
-            // Assembly.Load throw FileNotFoundException or FileLoadException at startup.
-            var fullAssemblyName = string.Format(CultureInfo.InvariantCulture, "ZalreRia.EyeAssist.Common, Version={0}, Culture=neutral, PublicKeyToken=70326046dcdce6cb", coreAssembly.GetName().Version);
+            // version.
+            var fullAssemblyName = string.Format(CultureInfo.InvariantCulture, "ZalreRia.EyeAssist.Common, Version={0}, Culture=neutral, PublicKeyToken=null", coreAssembly.GetName().Version);
             var translationAssembly = Assembly.Load(fullAssemblyName);
 
             _resourceManager = new LocalizedResourceManager();

@@ -545,7 +545,7 @@ namespace ZalreRia.WindowsControl.Settings
             var commonAssembly = Assembly.Load(
                 string.Format(
                     CultureInfo.InvariantCulture,
-                    "ZalreRia.EyeAssist.Common, Version={0}, Culture=neutral, PublicKeyToken=70326046dcdce6cb",
+                    "ZalreRia.EyeAssist.Common, Version={0}, Culture=neutral, PublicKeyToken=null",
                     executingAssembly.GetName().Version)
                 );
             _resourceManager = new LocalizedResourceManager();

@@ -188,11 +188,10 @@ namespace Tobii.EyeX.Brokering
                 asyncData = AsyncData.Create(null, ResultCode.UnknownError);
             }
 
-            // A null result, which includes a command the manager handled without throwing, is
-            // answered with RequestTypeNotSupported.
+            // A null result is a command the manager handled without throwing: answered with Ok.
             if (asyncData == null)
             {
-                asyncData = AsyncData.Create(null, ResultCode.RequestTypeNotSupported);
+                asyncData = AsyncData.Create(null, ResultCode.Ok);
             }
 
             return asyncData;

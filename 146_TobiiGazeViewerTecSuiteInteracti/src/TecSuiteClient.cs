@@ -212,7 +212,7 @@ namespace Tobii.GazeViewer.TecSuiteInteraction
             {
                 // Only FileLoadException is caught; any other load failure propagates out of the
                 // static constructor.
-                LoadedTecClientAssemblyVersion = AppDomain.CurrentDomain.Load("Tobii.QuavaRia.Client, Version=2.0.0.0, Culture=neutral, PublicKeyToken=70326046dcdce6cb").GetName().Version;
+                LoadedTecClientAssemblyVersion = AppDomain.CurrentDomain.Load("Tobii.QuavaRia.Client, Version=2.0.0.0, Culture=neutral, PublicKeyToken=null").GetName().Version;
             }
             catch (FileLoadException)
             {

@@ -112,14 +112,21 @@ namespace UnityEngine
 
         /// <summary>
         /// Copies the rectangle of the active render texture to (destX, destY), channel by
-        /// channel as far as both formats have channels.
+        /// channel as far as both formats have channels; a row at a time when the formats match.
         /// </summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
             var from = RenderTexture.active;
             var channels = Math.Min(bytesPerPixel, from.bytesPerPixel);
+            var columns = Math.Max(0, Math.Min((int)source.width, width - destX));
             for (var row = 0; row < (int)source.height && destY + row < height; row++)
             {
+                if (bytesPerPixel == from.bytesPerPixel)
+                {
+                    Array.Copy(from.Pixels, (((int)source.y + row) * from.width + (int)source.x) * bytesPerPixel,
+                        Pixels, ((destY + row) * width + destX) * bytesPerPixel, columns * bytesPerPixel);
+                    continue;
+                }
                 for (var col = 0; col < (int)source.width && destX + col < width; col++)
                 {
                     var src = (((int)source.y + row) * from.width + (int)source.x + col) * from.bytesPerPixel;

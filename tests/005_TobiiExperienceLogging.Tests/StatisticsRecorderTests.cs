@@ -6,6 +6,7 @@ using Tobii.Statistics.Client.Common.Infrastructure;
 using Tobii.Statistics.Client.Utils;
 using Tobii.Statistics.Client.Utils.IO.Filesystem;
 using Tobii.Statistics.Client.Utils.IO.Session;
+using Tobii.Tech.NETCommon.Logging.Tests;
 using Xunit;
 
 namespace Tobii.Experience.Logging.Tests
@@ -14,9 +15,11 @@ namespace Tobii.Experience.Logging.Tests
     {
         private const string App = "loggingtests";
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "statistics-" + Guid.NewGuid().ToString("N"));
+        private readonly MachineStatisticsConsent _consent = new MachineStatisticsConsent();
 
         public void Dispose()
         {
+            _consent.Dispose();
             // The client may still be closing its session file on its own thread.
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }

@@ -7,6 +7,7 @@ using Tobii.EyeX.Common.Statistics;
 using Tobii.EyeX.Framework.States;
 using Tobii.Experience.Logging;
 using Tobii.Experience.Logging.Statistics;
+using Tobii.Tech.NETCommon.Logging.Tests;
 using Xunit;
 
 namespace Tobii.EyeX.Common.Statistics.Tests
@@ -14,6 +15,7 @@ namespace Tobii.EyeX.Common.Statistics.Tests
     public class StatisticsConsentObserverTests : IDisposable
     {
         private const string ConsentPath = "signal.privacy.useracceptsstatistics";
+        private readonly MachineStatisticsConsent _consent = new MachineStatisticsConsent();
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "consent-" + Guid.NewGuid().ToString("N"));
         private readonly StatisticsRecorderAndConsentController _statistics;
         private readonly StateManager _stateManager = new StateManager(new NoInstrumentation());
@@ -28,6 +30,7 @@ namespace Tobii.EyeX.Common.Statistics.Tests
         {
             _statistics.Dispose();
             Directory.Delete(_dir, true);
+            _consent.Dispose();
         }
 
         private class NoInstrumentation : IInstrumentation

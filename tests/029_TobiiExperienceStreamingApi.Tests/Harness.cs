@@ -2,6 +2,8 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.VisualStudio.Threading;
+using Tobii.AvatarCommunication.Host;
+using Tobii.Experience.Streaming.Actions.ImageModifications;
 using Tobii.Experience.Streaming.Api;
 using Tobii.Experience.Streaming.DeviceAdapter;
 using Tobii.Experience.Streaming.DeviceAdapter.Caller;
@@ -10,9 +12,12 @@ using Tobii.Experience.Streaming.DeviceAdapter.OtherSensors;
 using Tobii.Experience.Streaming.DeviceAdapter.Util;
 using Tobii.Experience.Streaming.Domain.Actions;
 using Tobii.Experience.Streaming.Domain.Features;
+using Tobii.Experience.Streaming.Domain.Streams.VirtualCamera;
 using Tobii.Experience.Streaming.Domain.Windows;
+using Tobii.Experience.Streaming.WindowsAdapter;
 using Tobii.StreamEngine;
 using Tobii.StreamEngine.Simulation;
+using Tobii.Tech.NETCommon.IO;
 using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 using Tobii.Tech.NETCommon.Timing;
 
@@ -35,7 +40,8 @@ namespace Tobii.Experience.Streaming.Api.Tests
         public readonly FeatureApi Api;
         private readonly StreamEngineWrapperFactory _wrapperFactory;
 
-        public Harness(FeatureApiSettings settings = null)
+        public Harness(FeatureApiSettings settings = null, IEnvironmentHelper environment = null,
+            IVCamInterfaceManager vCamInterfaceManager = null, IAvatarHost avatarHost = null)
         {
             _wrapperFactory = new StreamEngineWrapperFactory(new ThreadCallerFactory());
             // No licence key: the device opens with only its unlicensed features, as without the
@@ -43,8 +49,9 @@ namespace Tobii.Experience.Streaming.Api.Tests
             Device = new StreamEngineApi(new NoLicence(), Timers, new UserNameProvider(), _wrapperFactory, false);
             Api = new FeatureApi(settings ?? new FeatureApiSettings(), Device.DeviceStreams, Device.CommandInterfaces,
                 new NullLowPowerSensor(), new FakeSession(), new FakePowerSettings(), LastInput, new FakeDisplayRequired(),
-                null, new FakeLockWindows(), new FakeDimmerFactory(Dimmer), BlurManager, Timers, null,
-                null, null, null, null, null);
+                environment, new FakeLockWindows(), new FakeDimmerFactory(Dimmer), BlurManager, Timers, null,
+                new VirtualStreamFactory(new CameraImageFactory(new FileSystem()), LastInput, Timers), new ImageModification(),
+                vCamInterfaceManager, null, avatarHost);
         }
 
         /// <summary>

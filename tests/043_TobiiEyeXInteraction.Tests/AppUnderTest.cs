@@ -54,7 +54,7 @@ namespace Tobii.EyeX.Interaction.Tests
         public AppUnderTest()
         {
             var settings = new UserSettings(new Providers(Store));
-            SkipClassesMonoCannotLoad();
+            SkipClassesMonoCannotLoad(Container);
             Container.Register(Component.For<ILazyComponentLoader>().Instance(new EmptyStandIns()));
             Container.Register(
                 // The streaming API's feature surface, internal part included (foveated privacy).
@@ -80,9 +80,9 @@ namespace Tobii.EyeX.Interaction.Tests
         /// Mono has no PresentationFramework: a class holding WPF types (Pointers' WindowMover)
         /// cannot be inspected; it is registered all the same, to be built only where WPF is.
         /// </summary>
-        private void SkipClassesMonoCannotLoad()
+        internal static void SkipClassesMonoCannotLoad(ApplicationContainer container)
         {
-            var builder = Container.Kernel.ComponentModelBuilder;
+            var builder = container.Kernel.ComponentModelBuilder;
             foreach (var contributor in builder.Contributors.ToList())
             {
                 builder.RemoveContributor(contributor);

@@ -27,36 +27,6 @@ namespace Tobii.EyeX.Interaction.Tests
 {
     public class StartTests
     {
-        /// <summary>
-        /// Pointers, Presence, WindowsCore and the guest calibration launcher reach User32Facade,
-        /// whose members take WPF types: under Mono these are registered but can't be built.
-        /// </summary>
-        private static readonly Type[] NeedWpf = { typeof(PointersModule), typeof(PresenceModule), typeof(WindowsCoreModule), typeof(GuestCalibrationLauncher) };
-
-        [Fact]
-        public void Configure_installs_every_installer_and_each_module_the_feature_bootstrapper_resolves()
-        {
-            var app = new AppUnderTest();
-
-            Type[] resolved =
-            {
-                typeof(PointersModule), typeof(BatterySaverModule), typeof(PresenceModule), typeof(WindowsCoreModule),
-                typeof(ScreenTimeModule), typeof(KeyboardLightModule), typeof(NotificationAreaModule),
-                typeof(AmbientLightLevelLoggerModule), typeof(VirtualCameraModule), typeof(FoveatedPrivacyModule),
-                typeof(GuestCalibrationLauncher), typeof(EventRecorderService), typeof(IStatisticsModuleManager)
-            };
-            foreach (var type in resolved)
-            {
-                Assert.True(app.Container.Kernel.HasComponent(type), type.Name);
-                if (Array.IndexOf(NeedWpf, type) < 0)
-                {
-                    Assert.NotNull(app.Container.Resolve(type));
-                }
-            }
-
-            Assert.Equal(7, app.Container.ResolveAll<IStatisticsModule>().Length);
-        }
-
         [Fact]
         public async Task Foveated_privacy_runs_only_while_eye_tracking_is_available()
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -22,10 +21,6 @@ namespace Tobii.AvatarCommunication.Host.Tests
         public RendererFixture()
         {
             Host = new AvatarHost(new CommunicationApiFactory(), new Locator(), new InProcessRunner());
-            // The renderer answers between test frames here, not from its own process: give a busy
-            // machine more than the host's 100 ms per command.
-            typeof(AvatarHost).GetField("CommandTimeout", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(Host, TimeSpan.FromSeconds(2));
             Started = Run(Host.Start());
         }
 

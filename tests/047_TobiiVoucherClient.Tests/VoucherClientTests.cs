@@ -3,8 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml;
+using System.Xml.Linq;
 using Tobii.Voucher.Client;
 using Tobii.Voucher.Client.Scramble;
 using Xunit;
@@ -50,7 +53,8 @@ namespace Tobii.Voucher.Client.Tests
 
                 Assert.Equal("POST", method);
                 Assert.Equal("application/json", contentType);
-                Assert.Equal("{\"package\"=\"" + token + "\"}", body);
+                var json = XElement.Load(JsonReaderWriterFactory.CreateJsonReader(Encoding.UTF8.GetBytes(body), XmlDictionaryReaderQuotas.Max));
+                Assert.Equal(token, (string)json.Element("package"));
                 // The listener understands the package as one of the code's own header/packet
                 // algorithm pairs, encrypted with the shared key.
                 var builder = new ScrambleStringBuilder();

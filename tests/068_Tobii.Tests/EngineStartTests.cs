@@ -17,6 +17,7 @@ using Tobii.EyeX.Common.Ioc;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Threading;
 using Tobii.EyeX.Common.Windows;
+using Tobii.EyeX.Components.Moonshot;
 using Tobii.EyeX.Core.Nodes;
 using Tobii.EyeX.Diagnostics.Framework;
 using Tobii.EyeX.Mediation;
@@ -39,7 +40,7 @@ namespace Tobii.EyeX.Engine.Tests
     /// engine created and started, and a client connected through the broker.
     /// </summary>
     [Collection("Composition")]
-    public class EngineStartTests : IDisposable
+    public partial class EngineStartTests : IDisposable
     {
         /// <summary>
         /// Hands the engine a client as the named pipe connector would, once the engine accepts connections.
@@ -129,6 +130,7 @@ namespace Tobii.EyeX.Engine.Tests
                 services.Replace(ServiceDescriptor.Singleton<ICachedWindowsLocator>(new NoWindows()));
                 services.Replace(ServiceDescriptor.Singleton<IShotgunInfoProvider>(new NoWindows()));
                 services.Remove(services.Single(s => s.ImplementationType == typeof(GenericMachineInfoStateComponent)));
+                services.Remove(services.Single(s => s.ImplementationType == typeof(MoonshotMachineInfoStateComponent)));
             });
             return _composer.CreateEngine();
         }

@@ -51,6 +51,7 @@ namespace Tobii.Tech.NETCommon.Logging.Tests
         [Fact]
         public void StatisticsAreRecordedOnlyWithConsentAndOncePerSessionKeysOnce()
         {
+            using var consent = new MachineStatisticsConsent();
             const string app = "interactions";
             var dir = Path.Combine(Path.GetTempPath(), "statistics-" + Guid.NewGuid().ToString("N"));
             using (var recorder = new StatisticsRecorderAndConsentController(new UsageStatisticsFactory(new AssemblyVersionProvider())))

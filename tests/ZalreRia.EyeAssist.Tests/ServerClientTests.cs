@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Threading;
 using Xunit;
@@ -49,9 +50,35 @@ namespace ZalreRia.EyeAssist.Tests
             }
         }
 
+        [Fact]
+        public void ClientStartedBeforeTheServerConnectsOnceTheServerIsUp()
+        {
+            File.WriteAllText(_settingsFile, "WindowsControlTaskbarSize=Small");
+            var log = new TestLog();
+            using (var manager = new ServerManager(log, "Windows Control", new SettingsCallback()))
+            {
+                Thread.Sleep(1500);
+                Assert.False(manager.IsConnected);
+                // The test host swallows what a timer thread leaves unhandled; a program would end there.
+                Assert.Contains(log.Debugs.ToArray(), message => message.StartsWith("No connection to the EyeAssist server yet"));
+
+                using (new EyeAssistServer(_settingsFile))
+                {
+                    WaitUntilConnected(manager);
+                    Assert.Equal(TaskbarSize.Small, new SettingsProvider(manager).WindowsControlTaskbarSize);
+                }
+            }
+        }
+
         private static ServerManager Connect(string name)
         {
             var manager = new ServerManager(new TestLog(), name, new SettingsCallback());
+            WaitUntilConnected(manager);
+            return manager;
+        }
+
+        private static void WaitUntilConnected(ServerManager manager)
+        {
             var deadline = DateTime.UtcNow.AddSeconds(10);
             while (!manager.IsConnected && DateTime.UtcNow < deadline)
             {
@@ -59,13 +86,15 @@ namespace ZalreRia.EyeAssist.Tests
             }
 
             Assert.True(manager.IsConnected);
-            return manager;
         }
 
         private sealed class TestLog : ILog
         {
+            public ConcurrentQueue<string> Debugs { get; } = new ConcurrentQueue<string>();
+
             public void Debug(string message)
             {
+                Debugs.Enqueue(message);
             }
 
             public void Info(string message)

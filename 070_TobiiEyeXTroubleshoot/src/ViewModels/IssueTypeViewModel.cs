@@ -26,7 +26,7 @@ namespace Tobii.EyeX.Troubleshoot.ViewModels
 
         public void ScanAndFixClick()
         {
-            // The main view model creates the screen from this type, passing the event aggregator.
+            // The main view model opens its scan page for this type.
             _eventAggregator.PublishOnUIThread(new ChangeScreenMessage(typeof(ScanAndFixViewModel)));
         }
     }

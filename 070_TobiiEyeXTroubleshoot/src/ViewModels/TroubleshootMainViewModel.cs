@@ -93,8 +93,13 @@ namespace Tobii.EyeX.Troubleshoot.ViewModels
 
         void IHandle<ChangeScreenMessage>.Handle(ChangeScreenMessage message)
         {
-            // The target type must have a public constructor taking only the event aggregator, or
-            // creation fails or returns null.
+            // The scan page is built with its analysers, as at start; any other target type must
+            // have a public constructor taking only the event aggregator.
+            if (message.ViewModelType == typeof(ScanAndFixViewModel))
+            {
+                OpenScanAndFixPage();
+                return;
+            }
             ActivateItem(Activator.CreateInstance(message.ViewModelType, _eventAggregator) as IScreen);
         }
 

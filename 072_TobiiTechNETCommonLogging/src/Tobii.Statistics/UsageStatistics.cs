@@ -51,8 +51,9 @@ namespace Tobii.Statistics
 
     /// <summary>
     /// Usage statistics over the statistics client. Session files go to the given path (else the
-    /// client's per-user folder), and the user's consent is kept there too: until the user allows
-    /// statistics nothing is recorded or transmitted.
+    /// client's per-user folder); the user's consent is one setting of the machine, kept in the
+    /// client's machine-wide folder for every application: until the user allows statistics
+    /// nothing is recorded or transmitted.
     /// </summary>
     public class UsageStatistics : IUsageStatistics
     {
@@ -75,7 +76,7 @@ namespace Tobii.Statistics
             _logger = new StatisticsClientLogger(logger);
             _encrypted = encrypted;
             _storage = string.IsNullOrEmpty(path) ? FolderStorage.CreateUserStorage(_logger) : new FolderStorage(path, _logger);
-            _guard = new ConsentGuard(_storage.File(ConsentFileName).FullName);
+            _guard = new ConsentGuard(FolderStorage.CreateSystemStorage(_logger).File(ConsentFileName).FullName);
             _statistics = CreateStatistics();
         }
 
@@ -160,7 +161,7 @@ namespace Tobii.Statistics
         }
 
         /// <summary>
-        /// The user's consent, kept in a file beside the sessions; no file means no consent.
+        /// The user's consent, kept in a file in the machine-wide folder; no file means no consent.
         /// </summary>
         private sealed class ConsentGuard : IStatisticsGuard
         {

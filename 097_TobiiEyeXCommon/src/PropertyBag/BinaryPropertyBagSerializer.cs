@@ -122,6 +122,11 @@ namespace Tobii.EyeX.Common.PropertyBag
                 {
                     value = objectAsPropertyBag.ToPropertyBag();
                 }
+                else if (value is Tech.NETCommon.Mathematics.Rectangle rectangle)
+                {
+                    // 092's rectangle cannot implement IPropertyBagConvertible (this assembly builds on it).
+                    value = rectangle.ConvertToPropertyBag();
+                }
 
                 // The payload is a full nested bag: its own property count and properties.
                 if (value is IPropertyBag)

@@ -12,6 +12,11 @@ namespace Tobii.EyeX.Common.PropertyBag
             return new Rectangle(self.GetValue<double>("X"), self.GetValue<double>("Y"), self.GetValue<double>("Width"), self.GetValue<double>("Height"));
         }
 
+        public static IPropertyBag ConvertToPropertyBag(this Rectangle self)
+        {
+            return new PropertyBagBuilder { { "X", self.X }, { "Y", self.Y }, { "Width", self.Width }, { "Height", self.Height } }.Build();
+        }
+
         public static Vector3 ToVector3(this IPropertyBag self)
         {
             return new Vector3(self.GetValue<double>("X"), self.GetValue<double>("Y"), self.GetValue<double>("Z"));

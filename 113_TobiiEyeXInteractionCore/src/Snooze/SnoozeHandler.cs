@@ -5,7 +5,7 @@ using Tobii.Interaction.Client;
 using Tobii.Interaction.Model;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Logging;
-using Tobii.Tech.NETCommon.Logging.Statistics;
+using Tobii.Experience.Logging.Abstractions.Statistics;
 using Tobii.Tech.NETCommon.Timing;
 
 namespace Tobii.EyeX.Interaction.Core.Snooze

@@ -11,8 +11,10 @@ namespace Tobii.GazeSelection.Taskbar
     using Tobii.GazeSelection.Core;
     using Tobii.GazeSelection.StateMachine;
     using Tobii.GazeSelection.Taskbar.Model;
+    using Tobii.GazeSelection.Taskbar.ViewModels;
     using Tobii.GazeSelection.Taskbar.Views;
     using Tobii.GazeSelection.Taskbar.Views.BarWindows;
+    using ZalreRia.SharedComponents.IO.Keyboard;
     using ZalreRia.SharedComponents.Localization;
 
     /// <summary>
@@ -86,7 +88,7 @@ namespace Tobii.GazeSelection.Taskbar
                         model.RunCurrentTask();
                     },
                     settingsStore.GetValueOrDefault(GazeSelectionSettings.KeyboardFirstActivationTimeout));
-                _shortcutsWindow = new ShortcutsWindow();
+                _shortcutsWindow = new ShortcutsWindow(new ShortcutsViewModel(new Keyboard()));
                 WorkflowPresentation.Instance.Changed += (sender, args) => _window.Dispatcher.BeginInvoke(new Action(UpdateWorkflowWindows));
             }
 

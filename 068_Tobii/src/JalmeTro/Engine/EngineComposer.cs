@@ -15,6 +15,7 @@ using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Ioc;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Statistics;
+using Tobii.EyeX.Components.Moonshot;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Config;
 using Tobii.EyeX.ConfigLauncher;
@@ -250,6 +251,8 @@ namespace Tobii.JalmeTro.Engine
 			serviceCollection.AddSingleton<ICompetingStateProvider, FallbackCapabilityValidationComponent>();
 			serviceCollection.AddSingleton<ICompetingStateProvider, GazeCapabilityValidationComponent>();
 			serviceCollection.AddSingleton<ICompetingStateProvider, FallbackMachineInfoStateComponent>();
+			serviceCollection.AddSingleton<ICompetingStateProvider, MoonshotMachineInfoStateComponent>();
+			serviceCollection.AddSingleton<ICompetingStateObserver, Cassini17PowerCycleStateComponent>();
 
 
 			serviceCollection.AddSingleton<IClientConnector, NamedPipeClientConnector>();

@@ -24,9 +24,8 @@ namespace Tobii.GazeViewer.Startup
 
             // Setup the localization for the Gaze Viewer base assembly.
             Assembly currentAssembly = Assembly.GetExecutingAssembly();
-            // The common assembly is loaded by strong name with this assembly's own version, so
-            // both must ship with the same version number or the load fails at startup.
-            Assembly commonAssembly = Assembly.Load(String.Format(CultureInfo.InvariantCulture, "Tobii.GazeViewer.Common, Version={0}, Culture=neutral, PublicKeyToken=70326046dcdce6cb", currentAssembly.GetName().Version));
+            // The common assembly is loaded by name with this assembly's own version.
+            Assembly commonAssembly = Assembly.Load(String.Format(CultureInfo.InvariantCulture, "Tobii.GazeViewer.Common, Version={0}, Culture=neutral, PublicKeyToken=null", currentAssembly.GetName().Version));
             LocalizedResourceManager baseLocalizer = new LocalizedResourceManager();
             baseLocalizer.SetSourceAssembly(commonAssembly);
             // Application.Current is set by constructing App above, so App must be created before

@@ -160,9 +160,10 @@ namespace ZalreRia.EyeAssist.Client.Server
                     }
                 }
 
-                var channel = _channelFactory.CreateChannel();
+                IEyeAssistService channel = null;
                 try
                 {
+                    channel = _channelFactory.CreateChannel();
                     ((ICommunicationObject)channel).Open();
                     channel.Register(_clientName);
                 }
