@@ -108,7 +108,10 @@ namespace Tobii.EyeX.Engine.Tests
             Directory.Delete(_folder, true);
         }
 
-        private EngineComponent StartEngine(IPropertyBag appSettings)
+        /// <summary>
+        /// The engine composed and started as Program does; the window manager over the given desktop (none by default).
+        /// </summary>
+        private EngineComponent StartEngine(IPropertyBag appSettings, Func<IStateManager, IWindowManager> windowManager = null)
         {
             Composition.Initialize(services =>
             {
@@ -121,11 +124,10 @@ namespace Tobii.EyeX.Engine.Tests
                 services.AddSingleton<IConfigApplicationLauncher, ConfigApplicationLauncher>();
                 // Not on Mono: the Win32 window layer (user32), WMI (machine info), the gaze graph's visualizer window
                 // (WPF), message-mode named pipes: clients come through an in-memory connector instead of the pipe one.
-                // The window cache gets no windows.
+                // The window cache gets the given desktop (none by default).
                 services.Replace(ServiceDescriptor.Singleton<IClientConnector, InMemoryConnector>());
                 services.Replace(ServiceDescriptor.Singleton<INodeGraph>(new NoGraph()));
-                services.Replace(ServiceDescriptor.Singleton<IWindowManager>(s => Win32CachedWindowManager.CreateForSystemTests(s.GetRequiredService<IStateManager>(),
-                    null, (x, y) => IntPtr.Zero, hwnd => new WindowInfoMgd2Extended(), hwnd => "", hwnd => new Rectangle(), null, null, null)));
+                services.Replace(ServiceDescriptor.Singleton(s => (windowManager ?? NoDesktop)(s.GetRequiredService<IStateManager>())));
                 services.Replace(ServiceDescriptor.Singleton<IProcessLocator>(new NoWindows()));
                 services.Replace(ServiceDescriptor.Singleton<ICachedWindowsLocator>(new NoWindows()));
                 services.Replace(ServiceDescriptor.Singleton<IShotgunInfoProvider>(new NoWindows()));
@@ -133,6 +135,22 @@ namespace Tobii.EyeX.Engine.Tests
                 services.Remove(services.Single(s => s.ImplementationType == typeof(MoonshotMachineInfoStateComponent)));
             });
             return _composer.CreateEngine();
+        }
+
+        private static IWindowManager NoDesktop(IStateManager stateManager) => Win32CachedWindowManager.CreateForSystemTests(stateManager,
+            null, (x, y) => IntPtr.Zero, hwnd => new WindowInfoMgd2Extended(), hwnd => "", hwnd => new Rectangle(), null, null, null);
+
+        /// <summary>
+        /// A client connected to the started engine through the in-memory connector.
+        /// </summary>
+        private static InMemoryConnection Connect()
+        {
+            var connector = Composition.Container.ResolveAll<IClientConnector>().OfType<InMemoryConnector>().Single();
+            Assert.True(connector.Accepting);
+            var connection = new InMemoryConnection(Guid.NewGuid().ToString());
+            connector.Connect(new ClientAgent(connection, new BinaryMessageSerializer(null, Composition.ResolveInstance<IInstrumentation>()),
+                Composition.ResolveInstance<ICommandManager>(), Composition.ResolveInstance<IStateManager>(), new Timestamper(), new PassThroughSpaceChanger()));
+            return connection;
         }
 
         [Fact]
@@ -144,11 +162,7 @@ namespace Tobii.EyeX.Engine.Tests
             // The engine's settings are strings, as the program's configuration file gives them.
             StartEngine(new PropertyBagBuilder { { "JalmeTro_EmulateEyeTrackerUsingMouse", "false" }, { "EyeX_WebSocketPort", "44050" } }.Build());
 
-            var connector = Composition.Container.ResolveAll<IClientConnector>().OfType<InMemoryConnector>().Single();
-            Assert.True(connector.Accepting);
-            var connection = new InMemoryConnection(Guid.NewGuid().ToString());
-            connector.Connect(new ClientAgent(connection, new BinaryMessageSerializer(null, Composition.ResolveInstance<IInstrumentation>()),
-                Composition.ResolveInstance<ICommandManager>(), Composition.ResolveInstance<IStateManager>(), new Timestamper(), new PassThroughSpaceChanger()));
+            var connection = Connect();
 
             var webSocketPort = GetState(connection, 1, "engineConfig.EyeX_WebSocketPort");
             var debugKey = GetState(connection, 2, "debug.debugKey");
@@ -160,8 +174,18 @@ namespace Tobii.EyeX.Engine.Tests
 
         private static IPropertyBag GetState(InMemoryConnection connection, int requestId, string statePath)
         {
+            var response = Send(connection, requestId, CommandType.GetState, "StatePath", statePath);
+            Assert.Equal(ResultCode.OK, response.GetValue<ResultCode>("Result"));
+            return response;
+        }
+
+        /// <summary>
+        /// Sends a command with one argument and returns the engine's answer to it.
+        /// </summary>
+        private static IPropertyBag Send(InMemoryConnection connection, int requestId, CommandType commandType, string key, string value)
+        {
             var metadata = new PropertyBagBuilder { { "RequestType", RequestType.CommandRequest }, { "RequestId", requestId } }.Build();
-            var request = Command.Create(CommandType.GetState, new PropertyBagBuilder { { "StatePath", statePath } }.Build());
+            var request = Command.Create(commandType, new PropertyBagBuilder { { key, value } }.Build());
             connection.Receive(new Message(MessageType.CallbackRequest, request, metadata).ConvertToPropertyBag());
 
             while (connection.Sent.TryTake(out var message, TimeSpan.FromSeconds(10)))
@@ -170,9 +194,7 @@ namespace Tobii.EyeX.Engine.Tests
                 if (header.GetValue<MessageType>("MessageType") == MessageType.CallbackResponse
                     && header.GetValue<IPropertyBag>("Metadata").GetValue<int>("RequestId") == requestId)
                 {
-                    var response = message.GetValue<IPropertyBag>("Body");
-                    Assert.Equal(ResultCode.OK, response.GetValue<ResultCode>("Result"));
-                    return response;
+                    return message.GetValue<IPropertyBag>("Body");
                 }
             }
 
