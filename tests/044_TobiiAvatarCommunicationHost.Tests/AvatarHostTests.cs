@@ -41,8 +41,15 @@ namespace Tobii.AvatarCommunication.Host.Tests
             task.Wait();
         }
 
+        /// <summary>
+        /// The renderer's main-thread context, which CreateScene gives the thread that creates the scene: frames run
+        /// under it on whichever test thread runs them, so the scripts' awaited continuations run between frames.
+        /// </summary>
+        private static SynchronizationContext rendererContext;
+
         public static void Frame()
         {
+            SynchronizationContext.SetSynchronizationContext(rendererContext);
             Program.RunFrame();
             Thread.Sleep(5);
         }
@@ -63,6 +70,7 @@ namespace Tobii.AvatarCommunication.Host.Tests
             public Task<IProcessInfo> Start(string fileName)
             {
                 Program.CreateScene();
+                rendererContext = SynchronizationContext.Current;
                 return Task.FromResult<IProcessInfo>(this);
             }
 
