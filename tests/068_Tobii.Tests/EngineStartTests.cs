@@ -17,7 +17,6 @@ using Tobii.EyeX.Common.Ioc;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Common.Threading;
 using Tobii.EyeX.Common.Windows;
-using Tobii.EyeX.Components.Moonshot;
 using Tobii.EyeX.Core.Nodes;
 using Tobii.EyeX.Diagnostics.Framework;
 using Tobii.EyeX.Mediation;
@@ -132,7 +131,6 @@ namespace Tobii.EyeX.Engine.Tests
                 services.Replace(ServiceDescriptor.Singleton<ICachedWindowsLocator>(new NoWindows()));
                 services.Replace(ServiceDescriptor.Singleton<IShotgunInfoProvider>(new NoWindows()));
                 services.Remove(services.Single(s => s.ImplementationType == typeof(GenericMachineInfoStateComponent)));
-                services.Remove(services.Single(s => s.ImplementationType == typeof(MoonshotMachineInfoStateComponent)));
             });
             return _composer.CreateEngine();
         }

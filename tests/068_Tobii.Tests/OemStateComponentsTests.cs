@@ -12,7 +12,6 @@ namespace Tobii.EyeX.Engine.Tests
         [Fact]
         public void The_started_engine_registers_the_OEM_power_cycle_observer()
         {
-            // StartEngine also takes the OEM machine info provider (083) out of the composed catalog: it reads WMI.
             StartEngine(new PropertyBagBuilder { { "JalmeTro_EmulateEyeTrackerUsingMouse", "false" } }.Build());
 
             // The state framework registers every state observer the container holds.

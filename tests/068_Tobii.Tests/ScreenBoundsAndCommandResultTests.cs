@@ -7,7 +7,7 @@ using Xunit;
 namespace Tobii.EyeX.Engine.Tests
 {
     /// <summary>
-    /// A client connected to the started engine reads the screen bounds and sends commands.
+    /// A client connected to the started engine reads the screen bounds, the display size and the eye-tracking state, and sends commands.
     /// </summary>
     public partial class EngineStartTests
     {
@@ -19,6 +19,20 @@ namespace Tobii.EyeX.Engine.Tests
 
             Assert.Equal(Composition.ResolveInstance<EyeTrackingConfigurationProvider>().ScreenBounds,
                 response.GetValue<IPropertyBag>("Data").GetValue<IPropertyBag>("Data").GetValue<IPropertyBag>("screenBounds").ToRectangle());
+        }
+
+        [Fact]
+        public void A_client_reads_the_display_size_and_the_whole_eye_tracking_state()
+        {
+            StartEngine(new PropertyBagBuilder { { "JalmeTro_EmulateEyeTrackerUsingMouse", "false" } }.Build());
+            var connection = Connect();
+            var displaySize = GetState(connection, 1, "eyeTracking.displaySize").GetValue<IPropertyBag>("Data").GetValue<IPropertyBag>("Data").GetValue<IPropertyBag>("displaySize");
+            var eyeTracking = GetState(connection, 2, "eyeTracking").GetValue<IPropertyBag>("Data").GetValue<IPropertyBag>("Data").GetValue<IPropertyBag>("eyeTracking");
+
+            // No tracker here: the size is the empty one, sent as its width and height.
+            Assert.Equal(new[] { 0.0, 0.0 }, new[] { displaySize.GetValue<double>("Width"), displaySize.GetValue<double>("Height") });
+            Assert.Equal(0.0, eyeTracking.GetValue<IPropertyBag>("displaySize").GetValue<double>("Width"));
+            Assert.Equal(Composition.ResolveInstance<EyeTrackingConfigurationProvider>().ScreenBounds, eyeTracking.GetValue<IPropertyBag>("screenBounds").ToRectangle());
         }
 
         [Fact]

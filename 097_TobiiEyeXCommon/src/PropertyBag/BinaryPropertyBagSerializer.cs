@@ -124,8 +124,12 @@ namespace Tobii.EyeX.Common.PropertyBag
                 }
                 else if (value is Tech.NETCommon.Mathematics.Rectangle rectangle)
                 {
-                    // 092's rectangle cannot implement IPropertyBagConvertible (this assembly builds on it).
+                    // 092's rectangle and size cannot implement IPropertyBagConvertible (this assembly builds on it).
                     value = rectangle.ConvertToPropertyBag();
+                }
+                else if (value is Tech.NETCommon.Mathematics.Size size)
+                {
+                    value = size.ConvertToPropertyBag();
                 }
 
                 // The payload is a full nested bag: its own property count and properties.

@@ -3,7 +3,7 @@ using Tobii.Tech.NETCommon.Mathematics;
 namespace Tobii.EyeX.Common.PropertyBag
 {
     /// <summary>
-    /// Geometry values as property bags: a rectangle as X, Y, Width, Height; a vector as X, Y, Z.
+    /// Geometry values as property bags: a rectangle as X, Y, Width, Height; a size as Width, Height; a vector as X, Y, Z.
     /// </summary>
     public static class MathematicsPropertyBagExtensions
     {
@@ -15,6 +15,11 @@ namespace Tobii.EyeX.Common.PropertyBag
         public static IPropertyBag ConvertToPropertyBag(this Rectangle self)
         {
             return new PropertyBagBuilder { { "X", self.X }, { "Y", self.Y }, { "Width", self.Width }, { "Height", self.Height } }.Build();
+        }
+
+        public static IPropertyBag ConvertToPropertyBag(this Size self)
+        {
+            return new PropertyBagBuilder { { "Width", self.Width }, { "Height", self.Height } }.Build();
         }
 
         public static Vector3 ToVector3(this IPropertyBag self)

@@ -251,7 +251,6 @@ namespace Tobii.JalmeTro.Engine
 			serviceCollection.AddSingleton<ICompetingStateProvider, FallbackCapabilityValidationComponent>();
 			serviceCollection.AddSingleton<ICompetingStateProvider, GazeCapabilityValidationComponent>();
 			serviceCollection.AddSingleton<ICompetingStateProvider, FallbackMachineInfoStateComponent>();
-			serviceCollection.AddSingleton<ICompetingStateProvider, MoonshotMachineInfoStateComponent>();
 			serviceCollection.AddSingleton<ICompetingStateObserver, Cassini17PowerCycleStateComponent>();
 
 
