@@ -28,9 +28,11 @@ namespace ConfigurationLauncher
             using (var eyeXHost = new EyeXHost())
             {
                 eyeXHost.Start();
-                // The wait result is ignored; if no connection comes, the profile loop below keeps
-                // polling with no time limit.
-                eyeXHost.WaitUntilConnected(TimeSpan.FromSeconds(5));
+                // If no connection comes within the wait, nothing is launched for this argument.
+                if (!eyeXHost.WaitUntilConnected(TimeSpan.FromSeconds(5)))
+                {
+                    return argument;
+                }
 
                 // Wait until user profile has been received
                 while (!eyeXHost.UserProfiles.IsValid)
