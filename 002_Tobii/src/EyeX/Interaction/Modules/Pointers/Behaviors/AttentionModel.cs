@@ -171,7 +171,10 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
                 this._referenceAngleInvalidated = false;
                 // Reset means the next sample is taken as is, so the filter does not blend in
                 // angles from before the reset.
-                this._filter.Reset();
+                lock (this._filterLock)
+                {
+                    this._filter.Reset();
+                }
                 status = AttentionModelStatus.AttentionModelStatusOk;
             }
             else
