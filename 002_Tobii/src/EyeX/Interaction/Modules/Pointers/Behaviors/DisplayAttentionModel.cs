@@ -126,7 +126,7 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
                 return false;
             }
 
-            if (_attentionScreenIndex == screenIndex)
+            if (_attentionScreenIndex == screenIndex && Data.AttentionScreen.HasValue)
             {
                 _lastSuccessfulEvaluationTimestamp = now;
                 return false;
