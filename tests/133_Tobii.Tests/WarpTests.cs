@@ -145,7 +145,11 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Tests
         public void LookToMoveRegionFollowsTheHeadAcrossTheTrackedScreenAndToTheAttendedScreen()
         {
             var regions = new ScreenRegionProvider(_screens.Object, ScreenRegionEnumHelper.ComputeRegions, _settings);
-            var model = new AttentionModel(regions, new DefaultTimeProvider());
+            // Head rotations arrive at 30 Hz: the filter sees the clock one frame on at each sample.
+            var now = MonotonicTimestamp.Now();
+            var time = new Mock<ITimeProvider>();
+            time.Setup(t => t.Timestamp).Returns(() => now += TimeSpan.FromMilliseconds(33));
+            var model = new AttentionModel(regions, time.Object);
 
             // The tracked screen is split in a left and a right half; the window starts on the left one.
             var origin = model.Begin(new Vector2(100, 100));

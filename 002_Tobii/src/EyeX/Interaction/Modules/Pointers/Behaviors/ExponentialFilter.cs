@@ -99,9 +99,9 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
             }
 
             // The scale is the elapsed fraction of the window; for example, 0.033 s against 0.067
-            // s gives 0.5. It is passed as the interpolation weight between the new and previous
+            // s gives 0.5. It is passed as the interpolation weight between the previous and new
             // values, in that argument order.
-            var result = Lerp(value, this._previousValue, scale);
+            var result = Lerp(this._previousValue, value, scale);
             this._previousValue = result;
             return result;
         }
