@@ -112,9 +112,9 @@ public sealed class WindowMover : IWindowMover
                 if (placement.showCmd == 3) //Maximized
                 {
                     targetLeft = screenInfo.XPixelToDiu(screenInfo.WorkArea.Left);
-                    targetTop = screenInfo.XPixelToDiu(screenInfo.WorkArea.Top);
+                    targetTop = screenInfo.YPixelToDiu(screenInfo.WorkArea.Top);
                     targetWidth = screenInfo.XPixelToDiu(screenInfo.WorkArea.Width);
-                    targetHeight = screenInfo.XPixelToDiu(screenInfo.WorkArea.Height);
+                    targetHeight = screenInfo.YPixelToDiu(screenInfo.WorkArea.Height);
                 }
                 else
                 {
