@@ -304,8 +304,11 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
             _mouse.MouseMove -= OnMouseMove;
             UnsubscribeToStreams();
             _inputEngine.InputHistoryUpdated -= InputEngineOnInputHistoryUpdated;
-            _windowMover.CancelPreview(_windowFinder.Window);
-            _windowFinder.Reset();
+            lock (_processLock)
+            {
+                _windowMover.CancelPreview(_windowFinder.Window);
+                _windowFinder.Reset();
+            }
             Suspendable?.Resume();
             // Replacing the attention data means the next session does not start from the previous
             // screen reading.
