@@ -125,7 +125,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
         {
             lock (_lock)
             {
-                _blurWindows.ForEach(x => x.SetBatterySaverStatus(status));
+                _blurWindows?.ForEach(x => x.SetBatterySaverStatus(status));
             }
         }
 
