@@ -287,6 +287,11 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
                 wasCanceled = true;
                 this.LogDebug("DimScreen was canceled and threw TaskCanceledException");
             }
+            catch (Exception ex)
+            {
+                wasCanceled = false;
+                this.LogError($@"DimScreen animation ended with an exception", ex);
+            }
 
             animationCancellationToken.Dispose();
             _animationCancellationToken = null;
@@ -330,7 +335,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
             var screenCount = 0;
             var displayDeviceCount = 0;
 
-            if (_dimmableScreens.Length > 0)
+            if (dimmables.Length > 0)
             {
                 this.LogDebug("start animation");
                 var result = Parallel.ForEach(dimmables,
