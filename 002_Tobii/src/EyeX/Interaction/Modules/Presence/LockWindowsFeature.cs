@@ -95,6 +95,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
         {
             this.LogDebug("Halted");
             _presenceAggregator.Stop();
+            _delayedLockInvoker.Reset();
             return Task.CompletedTask;
         }
 
