@@ -284,11 +284,12 @@ public class PeekerFeature : RunnableBase
     {
         _doBlurWhenPresent = userSettings.Security.Peeker.WhenPresent;
 
-        // The aggregator is rebuilt only while running and snoozed, so a changed BlurScreenTimeout
-        // takes effect without rebuilding a running, unsnoozed aggregator.
-        if (IsRunning && IsSnoozed)
+        // The aggregator is rebuilt and restarted while running, so a changed BlurScreenTimeout
+        // takes effect at once.
+        if (IsRunning)
         {
             SetupPresenceAggregator();
+            _presenceAggregator.Start();
         }
 
         _peekerPresenceMapEnabled = userSettings.Security.PeekerMap.Enabled;
