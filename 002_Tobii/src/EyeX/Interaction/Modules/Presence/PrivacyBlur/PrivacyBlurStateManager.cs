@@ -540,6 +540,9 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.PrivacyBlur {
             }
 
             private void GoToBlurState(BlurStateChangedReason reason) {
+                if (Manager.CurrentStateId != Id) {
+                    return;
+                }
 
                 // While the display-required flag is set, blurring is postponed by another full
                 // BlurTimeout and BlurDelayed is raised, repeating until the flag clears.
@@ -629,11 +632,13 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.PrivacyBlur {
             }
 
             /// <summary>
-            /// Always returns to Blurred, even when face id is running.
+            /// Returns to BlurredWithFaceId while face id is running, otherwise to Blurred.
             /// </summary>
             public override void DetectedAbsence(BlurStateChangedReason reason = BlurStateChangedReason.DetectedAbsence) {
                 this.LogInfo($"[{Manager.CurrentStateId}]: absence detected. Will cancel un-blur in");
-                Manager.GoToState(PrivacyBlurState.Blurred, BlurStateChangedReason.UnBlurCanceled);
+                Manager.GoToState(Manager.ShouldUseFaceId
+                    ? PrivacyBlurState.BlurredWithFaceId
+                    : PrivacyBlurState.Blurred, BlurStateChangedReason.UnBlurCanceled);
             }
 
             public override void FaceUnrecognized() {
