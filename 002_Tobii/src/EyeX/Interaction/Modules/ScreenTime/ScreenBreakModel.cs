@@ -52,12 +52,18 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
         /// </summary>
         public void Reset()
         {
-            MonotonicTimestamp now = _periodic.TimeProvider.Timestamp;
+            MonotonicTimestamp now = UpdateSession();
             if (_hasActiveSession)
             {
                 // A running session is closed at the current time so its duration is counted in
                 // the accumulated session time.
                 StopSession(now);
+            }
+            if (_presence == PresenceStatus.Present)
+            {
+                _accumulatedTimeBeingPresent += now - _lastPresentTimeSincePeriodicReset;
+                _lastPresentTime = now;
+                _lastPresentTimeSincePeriodicReset = now;
             }
             _presence = PresenceStatus.Unknown;
         }
