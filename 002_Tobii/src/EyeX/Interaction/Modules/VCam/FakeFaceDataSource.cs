@@ -16,7 +16,7 @@ namespace Tobii.EyeX.Interaction.Modules.VCam
     {
         private const int DefaultMillisecondsPerFrame = 33;
 
-        private Queue<FacialLandmarksData> _fakeFaceData;
+        private Queue<FacialLandmarksData> _fakeFaceData = new Queue<FacialLandmarksData>();
         /// <summary>
         /// Starts far in the past so the first call finds the frame interval already elapsed and
         /// does not wait.
