@@ -5,7 +5,7 @@ using Tobii.EyeX.Interaction.Settings.Configuration;
 namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Common
 {
     /// <summary>
-    /// Gate in front of the highlight display. Both calls check the user setting on every call, so
+    /// Gate in front of the highlight display. Highlight checks the user setting on every call, so
     /// turning highlights off takes effect at once without re-registering this class.
     /// </summary>
     internal class WindowsCoreHighlightDisplay : IWindowsCoreHighlightDisplay
@@ -21,9 +21,9 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Common
 
         public void Highlight(IEnumerable<IHighlightableInteractor> interactors)
         {
-            // When highlights are disabled, nothing is shown or removed. An interactor highlighted
-            // while enabled stays highlighted if the setting is turned off before it is
-            // unhighlighted.
+            // When highlights are disabled, nothing new is shown. An interactor highlighted
+            // while enabled is still removed by Unhighlight if the setting is turned off before
+            // it is unhighlighted.
             if (!_userSettings.WindowsCore.HighlightsEnabled)
             {
                 return;
@@ -33,10 +33,6 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Common
 
         public void Unhighlight(IHighlightableInteractor interactor)
         {
-            if (!_userSettings.WindowsCore.HighlightsEnabled)
-            {
-                return;
-            }
             _highlightDisplay.Unhighlight(interactor);
         }
     }
