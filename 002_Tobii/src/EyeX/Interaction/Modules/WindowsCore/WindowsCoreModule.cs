@@ -47,14 +47,15 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore
             featureToggler.RegisterRunnable(_desktopFeature, x => x.WindowsCore.DesktopSettings);
 
             // The manager runs only while the predicate over the listed features is true: if
-            // either the desktop or the snap assist feature is running it starts, and when both
-            // stop it stops too.
+            // the desktop, the snap assist or the alt-tab feature is running it starts, and when
+            // all stop it stops too.
             featureToggler.RegisterServicingRunnable(
                 _mainExplorerProcessAgentManager,
                 // Only keep this service alive if any of the other features need it.
                 sequence => sequence.Any(t => t.IsRunning),
                 _desktopFeature,
-                _snapAssistFeature);
+                _snapAssistFeature,
+                _altTabFeature);
         }
 	}
 }
