@@ -122,7 +122,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.ScreenTime.Aggregation
 		/// </summary>
 		/// <param name="value">value to include in the result.</param>
 		/// <returns>
-		/// True if the value was added, false if the value is NaN and was rejected or ignored.
+		/// True if this call started a new periodic block, whether or not the value was accepted.
 		/// </returns>
 		public bool Add(double value)
 		{
@@ -141,7 +141,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.ScreenTime.Aggregation
 		/// <param name="value">value to include in the aggregation</param>
 		/// <param name="time">time with which to aggregate the value for.</param>
 		/// <returns>
-		/// True if the value was added, false if the value is NaN and was rejected or ignored.
+		/// True if this call started a new periodic block, whether or not the value was accepted.
 		/// </returns>
 		public bool Add(double value, DateTime time)
 		{
@@ -208,7 +208,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.ScreenTime.Aggregation
 		/// </returns>
 		public double GetValue(DateTime time)
 		{
-			PeriodicReset(time, true);
+			PeriodicReset(time, false);
 
 			return _value;
 		}
