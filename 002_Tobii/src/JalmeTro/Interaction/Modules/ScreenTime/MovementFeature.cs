@@ -79,7 +79,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.ScreenTime
 			var isReporting = _screentimeCommandHandler.IsReporting(FeatureIdentifier);
 			this.LogInfo($"{nameof(OnRun)}() {nameof(isReporting)}={_isReporting}");
 
-			// Sends nothing unless reporting was already on from a previous run.
+			// Sends nothing, since reporting is off until OnReportStatusChanged below turns it on.
 			SendReport();
 			OnReportStatusChanged(isReporting);
 		}
@@ -87,6 +87,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.ScreenTime
 		protected override void OnHalt()
 		{
 			UnsubscribeFromStream();
+			_isReporting = false;
 
 			_screentimeCommandHandler.UnregisterFeature(FeatureIdentifier);
 		}
