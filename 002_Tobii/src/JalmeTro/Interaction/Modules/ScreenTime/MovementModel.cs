@@ -25,6 +25,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.ScreenTime
 		private readonly Queue<MovementData> _movements;
 
 		private Vector3 _lastHeadPosition;
+		private bool _hasLastHeadPosition;
 		private double _previousMovementPercentage;
 
 		public MovementModel(ITimeProvider timeProvider, MovementSettings movementSettings)
@@ -53,12 +54,13 @@ namespace Tobii.JalmeTro.Interaction.Modules.ScreenTime
 			{
 				// The first sample has no earlier position to compare with, so its distance stays
 				// zero.
-				if (_movements.Count > 0)
+				if (_hasLastHeadPosition)
 				{
 					movementData.Distance = Vector3.Distance(headPosition, _lastHeadPosition);
 				}
 
 				_lastHeadPosition = headPosition;
+				_hasLastHeadPosition = true;
 			}
 
 			// If MaximumNumberOfSamples is zero this test never matches and the queue grows
