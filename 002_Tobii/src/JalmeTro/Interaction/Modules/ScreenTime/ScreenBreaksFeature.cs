@@ -189,7 +189,8 @@ namespace Tobii.JalmeTro.Interaction.Modules.ScreenTime
 			{
 				// Stop accumulation of time when feature is halted
 				_presenceAggregator.Stop();
-				// Reset to not present
+				// Reset to not present, dropping any delayed Present still pending
+				_presenceHysteresisInvoker.Reset();
 				_model.Presence = GenericPresenceInfo.PresenceStatus.Absent;
 
 				// Stop reporting only if already reporting since sending a new report stops the already existing session
