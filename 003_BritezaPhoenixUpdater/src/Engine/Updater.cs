@@ -72,6 +72,8 @@ namespace Briteza.Phoenix.Updater.Engine
                 _log.DebugCallerData(ClassId);
 
                 IsUpdating = true;
+                try
+                {
                 _updateStatus.Reset();
 
                 // Reset the registry keys
@@ -87,8 +89,11 @@ namespace Briteza.Phoenix.Updater.Engine
                     DownloadResources();
                     ValidateMainApplication();
                 }
-
-                IsUpdating = false;
+                }
+                finally
+                {
+                    IsUpdating = false;
+                }
 
                 // Update registry keys
                 RegistryKeys.IsUpdateAvailable = _updateStatus.IsUpdateAvailable;
