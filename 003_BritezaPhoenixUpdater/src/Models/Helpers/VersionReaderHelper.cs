@@ -112,25 +112,26 @@ namespace Briteza.Phoenix.Updater.Models.Helpers
       {
          using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
          {
-            var uninstallKey = baseKey.OpenSubKey(UninstallRegistryPath);
-
-            if (uninstallKey == null)
+            using (var uninstallKey = baseKey.OpenSubKey(UninstallRegistryPath))
             {
-               return null;
-            }
-
-            foreach (var subKeyName in uninstallKey.GetSubKeyNames())
-            {
-               using (var subKey = uninstallKey.OpenSubKey(subKeyName))
+               if (uninstallKey == null)
                {
-                  if (subKey.ReadRegistryKey("DisplayName") == name)
+                  return null;
+               }
+
+               foreach (var subKeyName in uninstallKey.GetSubKeyNames())
+               {
+                  using (var subKey = uninstallKey.OpenSubKey(subKeyName))
                   {
-                     return subKey.ReadRegistryKey("DisplayVersion");
+                     if (subKey.ReadRegistryKey("DisplayName") == name)
+                     {
+                        return subKey.ReadRegistryKey("DisplayVersion");
+                     }
                   }
                }
-            }
 
-            return null;
+               return null;
+            }
          }
       }
    }
