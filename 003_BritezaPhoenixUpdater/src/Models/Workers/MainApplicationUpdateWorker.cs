@@ -55,6 +55,7 @@ namespace Briteza.Phoenix.Updater.Models.Workers
 
             return RegistryKeys.IsUpdateAvailable
                    && Directory.Exists(Paths.DownloadUpdatePackageFolderPath)
+                   && CheckServerVersion()
                    && CheckDownloadedVersion();
         }
 
@@ -216,6 +217,7 @@ namespace Briteza.Phoenix.Updater.Models.Workers
                 return false;
             }
 
+            var restoreFailed = false;
             try
             {
                 _log.DebugCallerData(ClassId, "Copying new files over the temporary copy.");
@@ -247,6 +249,7 @@ namespace Briteza.Phoenix.Updater.Models.Workers
 
                 if (!RestoreBackup())
                 {
+                    restoreFailed = true;
                     _log.ErrorCallerData(ClassId, $"Failed to restore backup, application might be corrupted!");
                 }
                 return false;
@@ -255,7 +258,10 @@ namespace Briteza.Phoenix.Updater.Models.Workers
             {
                 _log.DebugCallerData(ClassId, "Cleaning up.");
                 // Cleanup temporary folders
-                CleanupTemporaryFolders();
+                if (!restoreFailed)
+                {
+                    CleanupTemporaryFolders();
+                }
             }
 
             return true;
@@ -273,8 +279,10 @@ namespace Briteza.Phoenix.Updater.Models.Workers
             catch (Exception ex)
             {
                 _log.WarnCallerData(ClassId, $"Failed to backup current files!", ex);
-                RestoreBackup();
-                _backupDirectoryPath.DeleteDirectory();
+                if (RestoreBackup())
+                {
+                    _backupDirectoryPath.DeleteDirectory();
+                }
                 return false;
             }
         }
