@@ -48,7 +48,7 @@ namespace Briteza.Phoenix.Updater.Models.Workers
          if (CheckDownloadedVersion())
          {
             _log.DebugCallerData(ClassId, "Update files are already downloaded and ready.", method: nameof(DownloadAndPrepareFiles));
-            return true;
+            return CopyFiles();
          }
 
          return DownloadServerFiles()
