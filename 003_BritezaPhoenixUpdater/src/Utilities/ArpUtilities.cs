@@ -19,15 +19,19 @@ namespace Briteza.Phoenix.Updater.Utilities
 
             try
             {
-                var applicationRegistryKey = FindProductKey(log, applicationName);
+                var applicationRegistryKey = FindProductKey(log, applicationName, out var view);
                 if (string.IsNullOrWhiteSpace(applicationRegistryKey))
                 {
                     log.ErrorCallerData(ClassId);
                     return false;
                 }
 
-                Registry.SetValue(applicationRegistryKey, "DisplayVersion", newVersion.ToString(4), RegistryValueKind.String);
-                Registry.SetValue(applicationRegistryKey, "InstallDate", DateTime.Today.ToString("yyyyMMdd"), RegistryValueKind.String);
+                using (var hive = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view))
+                using (var product = hive.CreateSubKey(applicationRegistryKey.Substring(hive.Name.Length + 1)))
+                {
+                    product.SetValue("DisplayVersion", newVersion.ToString(4), RegistryValueKind.String);
+                    product.SetValue("InstallDate", DateTime.Today.ToString("yyyyMMdd"), RegistryValueKind.String);
+                }
 
                 return true;
             }
@@ -38,28 +42,32 @@ namespace Briteza.Phoenix.Updater.Utilities
             }
         }
 
-        private static string FindProductKey(ILog log, string name)
+        private static string FindProductKey(ILog log, string name, out RegistryView view)
         {
+            view = RegistryView.Default;
             var architectures = new[] { RegistryView.Registry64, RegistryView.Registry32 };
             foreach (var architecture in architectures)
             {
                 using (var hive = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, architecture))
                 {
                     var arpKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
-                    var key = hive.OpenSubKey(arpKey);
-                    if (key == null)
-                        return null;
-
-                    var subKeys = key.GetSubKeyNames();
-                    foreach (var subKey in subKeys)
+                    using (var key = hive.OpenSubKey(arpKey))
                     {
-                        using (var product = key.OpenSubKey(subKey))
+                        if (key == null)
+                            return null;
+
+                        var subKeys = key.GetSubKeyNames();
+                        foreach (var subKey in subKeys)
                         {
-                            var displayName = product.ReadRegistryKey("DisplayName");
-                            if (displayName == name)
+                            using (var product = key.OpenSubKey(subKey))
                             {
-                                log.DebugCallerData(ClassId, $"Found match in {subKey}!");
-                                return product?.Name;
+                                var displayName = product.ReadRegistryKey("DisplayName");
+                                if (displayName == name)
+                                {
+                                    log.DebugCallerData(ClassId, $"Found match in {subKey}!");
+                                    view = architecture;
+                                    return product?.Name;
+                                }
                             }
                         }
                     }
