@@ -49,8 +49,7 @@ namespace Briteza.Phoenix.Updater.Utilities.Extensions
 
         public static bool RecreateDirectory(this string path)
         {
-            DeleteDirectory(path);
-            return CreateDirectory(path);
+            return DeleteDirectory(path) && CreateDirectory(path);
         }
 
         public static bool IsDirectoryEmpty(this string path)
