@@ -41,8 +41,9 @@ namespace Briteza.Phoenix.Updater.Utilities
 
                     return msiexec.ExitCode;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    log?.ErrorCallerData(ClassId, $"Running [{msiexec.StartInfo.FileName}] failed!", ex);
                     return -1;
                 }
             }
