@@ -118,13 +118,13 @@ namespace Tobii.Experience.Logging.Statistics
                 if (Instance == null)
                 {
                     this.LogWarning(
-                        "Trying to record " + key + " with arguments: " + string.Join("::", arguments) +
+                        "Trying to record " + key + " with arguments: " + string.Join("::", arguments ?? Array.Empty<object>()) +
                         " before Init is called");
                     return;
                 }
 
                 // Only record statistics once if specified, and only record it once for the specified arguments.
-                if (logOncePerSession && _onceLoggedKeys.Contains(key + string.Join("::", arguments)))
+                if (logOncePerSession && _onceLoggedKeys.Contains(key + string.Join("::", arguments ?? Array.Empty<object>())))
                 {
                     return;
                 }
@@ -133,7 +133,7 @@ namespace Tobii.Experience.Logging.Statistics
                 {
                     // The entry is added before recording, so it stays marked even if recording
                     // then throws.
-                    _onceLoggedKeys.Add(key + string.Join("::", arguments));
+                    _onceLoggedKeys.Add(key + string.Join("::", arguments ?? Array.Empty<object>()));
                 }
 
                 // Null or empty arguments give an empty suffix in the debug line.
@@ -143,7 +143,7 @@ namespace Tobii.Experience.Logging.Statistics
                 this.LogDebug("Recording key: " + key + " " + argumentsText);
                 // Rect, Point and Size arguments are flattened to plain numbers before being
                 // passed on.
-                Instance.RecordEvent(key, StatisticsUtils.CreateArgumentArrayFrom(arguments));
+                Instance.RecordEvent(key, StatisticsUtils.CreateArgumentArrayFrom(arguments ?? Array.Empty<object>()));
             }
         }
     }
