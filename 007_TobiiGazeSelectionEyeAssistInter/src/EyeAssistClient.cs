@@ -749,7 +749,7 @@ namespace Tobii.GazeSelection.EyeAssistInteraction
 				                GazePointData = gazePointData,
 			                };
 
-			if (_eyePositionData != null && _settingsProvider != null && _settingsProvider.WindowsControlShowTrackStatusInTaskbar)
+			if (edp != null && _settingsProvider != null && _settingsProvider.WindowsControlShowTrackStatusInTaskbar)
 			{
 				eventArgs.CameraLeftEye     = new Point(edp.LeftEyeNormalized.X, edp.LeftEyeNormalized.Y);
 				eventArgs.CameraRightEye    = new Point(edp.RightEyeNormalized.X, edp.RightEyeNormalized.Y);
@@ -881,7 +881,7 @@ namespace Tobii.GazeSelection.EyeAssistInteraction
 		private void OnPauseStatusChanged(object sender, PausedStatusEventArgs args)
 		{
 			var isActive = !args.IsPaused;
-			SetGazeSelectionEnabled(isActive);
+			SetGazeSelectionEnabled(isActive && IsActiveInteractionClient);
 
 			// Override flags are applied on unpause so that interaction resumes in the right
 			// override state.
