@@ -17,12 +17,26 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine.Acquisition
         private bool _isMouseMoveAcquired;
         private bool _isMouseVerticalScrollAcquired;
         private bool _isMouseHorizontalScrollAcquired;
+        private bool _anyMouseButtonAcquired;
 
         /// <summary>
         /// Plain settable flag that does not consult children, unlike the mouse move and scroll
         /// properties.
         /// </summary>
-        public bool AnyMouseButtonAcquired { get; set; }
+        public bool AnyMouseButtonAcquired
+        {
+            get { return _anyMouseButtonAcquired; }
+            set
+            {
+                if (_anyMouseButtonAcquired == value)
+                {
+                    return;
+                }
+
+                _anyMouseButtonAcquired = value;
+                AnyMouseButtonAcquiredChanged(this, EventArgs.Empty);
+            }
+        }
 
         public bool IsMouseMoveAcquired
         {
