@@ -161,13 +161,13 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine.Acquisition
 
         /// <summary>
         /// Registers only acquires whose value is true. Mouse buttons in the virtual key map are
-        /// also passed to HandleHotKey here.
+        /// skipped, as they cannot be OS hot keys.
         /// </summary>
         private void RegisterHotkeys()
         {
             foreach (
                 var virtualKeyAcquire in
-                _acquiredKeys.Where(x => x.Value)
+                _acquiredKeys.Where(x => x.Value && !x.Key.VirtualKey.IsMouseButton())
                     .Select(x => x.Key))
             {
                 HandleHotKey(virtualKeyAcquire, true);
@@ -186,6 +186,7 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine.Acquisition
         {
             _acquiredKeys.Clear();
             _acquiredScanCodes.Clear();
+            HandleMouseButton(false);
 
             // Hot keys are unregistered too, so no OS registration outlives its acquire entry.
             UnRegisterHotkeys();
