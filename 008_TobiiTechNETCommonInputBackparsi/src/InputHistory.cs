@@ -141,7 +141,7 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine
         public InputToken GetPreviousInputToken()
         {
             // Returns null when the history has fewer than two tokens.
-            return this.AsEnumerable().Reverse().Skip(1).FirstOrDefault();
+            return ToArray().AsEnumerable().Reverse().Skip(1).FirstOrDefault();
         }
     }
 }
