@@ -98,7 +98,19 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine
                         }
                         else
                         {
-                            current = current.Next;
+                            while (current != _stops.Last && newStep >= current.Value - now)
+                            {
+                                current = current.Next;
+                            }
+
+                            if (newStep < current.Value - now)
+                            {
+                                _stops.AddBefore(current, new LinkedListNode<TimeSpan>(newStep));
+                            }
+                            else
+                            {
+                                _stops.AddLast(new LinkedListNode<TimeSpan>(newStep));
+                            }
                         }
                     }
                 }
@@ -147,6 +159,11 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine
                     int msToDelay;
                     lock (_threadLock)
                     {
+                        if (_stops.Count == 0)
+                        {
+                            continue;
+                        }
+
                         // Adds 5 ms so the wake-up lands just after the stop, not before it. A
                         // stop already past runs at once.
                         msToDelay = (int)(_stops.First.Value - _sinceLastResetStopwatch.Elapsed).TotalMilliseconds + 5;
