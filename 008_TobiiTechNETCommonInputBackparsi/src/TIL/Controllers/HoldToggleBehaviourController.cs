@@ -76,6 +76,7 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL.Controllers
         private void OnCancel(StatefulBehaviourBase targetBehaviour)
         {
             _triggerCanComplete = false;
+            _isToggle = false;
             foreach (var keyToAcquire in TypedSettings.KeysToAcquireWhenActive.Keys)
             {
                 InputAcquisitionProfile.UnacquireKey(keyToAcquire);
