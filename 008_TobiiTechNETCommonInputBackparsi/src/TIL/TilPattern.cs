@@ -93,7 +93,7 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL
 
                     var targetIndex = this.Items.Count - 1 - patternIterator;
                     var tilItem = Items[targetIndex];
-                    if (input.GetType().IsAssignableFrom((Type)tilItem.ExpectedInputTokenType))
+                    if (((Type)tilItem.ExpectedInputTokenType).IsAssignableFrom(input.GetType()))
                     {
                         break;
                     }
