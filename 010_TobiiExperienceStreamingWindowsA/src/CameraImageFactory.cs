@@ -35,9 +35,10 @@ namespace Tobii.Experience.Streaming.WindowsAdapter
 
         public bool CreateSpinnerImage(out SecondaryCameraImage.CameraData cameraData, int spinOffset)
         {
-            var bitmap = CreateSpinnerImage(spinOffset);
-
-            cameraData = new SecondaryCameraImage.CameraData { Data = ConvertToNv12(bitmap), Width = ImageWidth, Height = ImageHeight };
+            using (var bitmap = CreateSpinnerImage(spinOffset))
+            {
+                cameraData = new SecondaryCameraImage.CameraData { Data = ConvertToNv12(bitmap), Width = ImageWidth, Height = ImageHeight };
+            }
             return cameraData.Data != null;
         }
 
@@ -57,7 +58,10 @@ namespace Tobii.Experience.Streaming.WindowsAdapter
             {
                 try
                 {
-                    return new UnmanagedByteArray(ConvertToNv12(StretchImage(fileStream)));
+                    using (var stretched = StretchImage(fileStream))
+                    {
+                        return new UnmanagedByteArray(ConvertToNv12(stretched));
+                    }
                 }
                 catch (Exception e)
                 {
@@ -74,16 +78,18 @@ namespace Tobii.Experience.Streaming.WindowsAdapter
         /// </summary>
         private static Bitmap StretchImage(FileStream fileStream)
         {
-            var orgImage = new Bitmap(fileStream);
-            var newImage = new Bitmap(ImageWidth, ImageHeight);
-            var graphics = Graphics.FromImage(newImage);
+            using (var orgImage = new Bitmap(fileStream))
+            {
+                var newImage = new Bitmap(ImageWidth, ImageHeight);
+                using (var graphics = Graphics.FromImage(newImage))
+                using (var blackBrush = new SolidBrush(Color.Black))
+                {
+                    graphics.FillRectangle(blackBrush, new RectangleF(0f, 0f, 1280, 720));
+                    graphics.DrawImage(orgImage, 0, 0, ImageWidth, ImageHeight);
+                }
 
-            var blackBrush = new SolidBrush(Color.Black);
-
-            graphics.FillRectangle(blackBrush, new RectangleF(0f, 0f, 1280, 720));
-            graphics.DrawImage(orgImage, 0, 0, ImageWidth, ImageHeight);
-
-            return newImage;
+                return newImage;
+            }
         }
 
 
@@ -111,20 +117,31 @@ namespace Tobii.Experience.Streaming.WindowsAdapter
             // following dot is a step darker. Incrementing spinOffset moves the white dot back one
             // position. spinOffset is expected to be non-negative, because C# % keeps the sign and
             // a negative remainder would push the amount below 0.
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, (spinOffset % 12)*colorStep)), new RectangleF(leftStart, topStart + 10*unit, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 1) % 12) *colorStep)), new RectangleF(leftStart + 1.33975f*unit, topStart + 5*unit, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 2) %12) * colorStep)), new RectangleF(leftStart + 5 * unit, topStart + 1.4f*unit, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 3) %12)* colorStep)), new RectangleF(leftStart + 10*unit, topStart, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 4) %12)* colorStep)), new RectangleF(leftStart + 15 * unit, topStart + 1.4f * unit, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 5) %12)* colorStep)), new RectangleF(leftStart + 18.6603f*unit, topStart + 5*unit, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 6) % 12)* colorStep)), new RectangleF(leftStart + 20 *unit, topStart + 10*unit, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 7) % 12)* colorStep)), new RectangleF(leftStart + 18.7f *unit, topStart + 15 * unit, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 8) %12) * colorStep)), new RectangleF(leftStart + 15 * unit, topStart + 18.66025f * unit, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 9) % 12) * colorStep)), new RectangleF(leftStart + 10 * unit, topStart + 20 * unit, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 10) % 12) * colorStep)), new RectangleF(leftStart + 5 * unit, topStart + 18.66025f * unit, size, size));
-            graphics.FillEllipse(new SolidBrush(LerpColor(Color.White, Color.Black, ((spinOffset + 11) % 12) * colorStep)), new RectangleF(leftStart + 1.4f * unit, topStart + 15 * unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, (spinOffset % 12)*colorStep), new RectangleF(leftStart, topStart + 10*unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 1) % 12) *colorStep), new RectangleF(leftStart + 1.33975f*unit, topStart + 5*unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 2) %12) * colorStep), new RectangleF(leftStart + 5 * unit, topStart + 1.4f*unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 3) %12)* colorStep), new RectangleF(leftStart + 10*unit, topStart, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 4) %12)* colorStep), new RectangleF(leftStart + 15 * unit, topStart + 1.4f * unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 5) %12)* colorStep), new RectangleF(leftStart + 18.6603f*unit, topStart + 5*unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 6) % 12)* colorStep), new RectangleF(leftStart + 20 *unit, topStart + 10*unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 7) % 12)* colorStep), new RectangleF(leftStart + 18.7f *unit, topStart + 15 * unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 8) %12) * colorStep), new RectangleF(leftStart + 15 * unit, topStart + 18.66025f * unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 9) % 12) * colorStep), new RectangleF(leftStart + 10 * unit, topStart + 20 * unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 10) % 12) * colorStep), new RectangleF(leftStart + 5 * unit, topStart + 18.66025f * unit, size, size));
+            FillDot(graphics, LerpColor(Color.White, Color.Black, ((spinOffset + 11) % 12) * colorStep), new RectangleF(leftStart + 1.4f * unit, topStart + 15 * unit, size, size));
+
+            blackBrush.Dispose();
+            graphics.Dispose();
 
             return newImage;
+        }
+
+        private static void FillDot(Graphics graphics, Color color, RectangleF rect)
+        {
+            using (var brush = new SolidBrush(color))
+            {
+                graphics.FillEllipse(brush, rect);
+            }
         }
 
         /// <summary>
