@@ -90,6 +90,7 @@ namespace Tobii.Experience.Streaming.WindowsAdapter.VCamState
 
             _startEvent?.Dispose();
             _endEvent?.Dispose(); 
+            _initEvent?.Dispose();
             _waitForCameraTask?.Dispose();
             _vcamStopEvent?.Dispose();
             _cancellationTokenSource?.Dispose();
@@ -110,6 +111,9 @@ namespace Tobii.Experience.Streaming.WindowsAdapter.VCamState
                 return true;
             }
 
+            _startEvent?.Dispose();
+            _endEvent?.Dispose();
+            _initEvent?.Dispose();
             var success = OpenEvent(eventName, out _startEvent, out _endEvent, out _initEvent);
 
             // Opening is retried every 300 ms; this throttles the error to once per 10 s.
@@ -166,6 +170,9 @@ namespace Tobii.Experience.Streaming.WindowsAdapter.VCamState
                 default:
                     // Clearing these makes IsEventOpened false, so a later loop reopens the
                     // events.
+                    _startEvent?.Dispose();
+                    _endEvent?.Dispose();
+                    _initEvent?.Dispose();
                     _startEvent = null;
                     _endEvent = null;
                     _initEvent = null;
