@@ -279,8 +279,7 @@ public class AvatarAnimator : MonoBehaviour
         neckTransform = avatar.transform.Find(NeckTransformName());
         headTransform = avatar.transform.Find(NeckTransformName() + "Head");
 
-        // CreatePivot dereferences its argument, so a missing eye bone throws here rather than
-        // making the check below return false.
+        // CreatePivot returns null for a missing eye bone, so the check below returns false.
         rightEyeTransform = CreatePivot(avatar.transform.Find(NeckTransformName() + "Head/RightEye"));
         rightEyeRotationOriginal = rightEyeTransform?.rotation ?? Quaternion.identity;
         rightEyeRotation.ForceValue(rightEyeRotationOriginal);
@@ -298,6 +297,10 @@ public class AvatarAnimator : MonoBehaviour
     /// </summary>
     private Transform CreatePivot(Transform t)
     {
+        if (t == null)
+        {
+            return null;
+        }
         Transform pivot = (new GameObject(t.name + "Pivot")).transform;
         pivot.parent = t.parent;
         pivot.localPosition = t.localPosition;
