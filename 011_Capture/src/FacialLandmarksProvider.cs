@@ -72,8 +72,9 @@ public class FacialLandmarksProvider : MonoBehaviour
         // provider's first Update.
         if (selectedFacialLandmarksSource == -1) {
             SelectFacialLandmarksSource(0);
-        } else if (selectedFacialLandmarksSource >= facialLandmarksSourceAndNames.Count) {
-            // The index is still past the end when no source has registered yet, so the frame is
+        }
+        if (selectedFacialLandmarksSource < 0 || selectedFacialLandmarksSource >= facialLandmarksSourceAndNames.Count) {
+            // The index is still unset when no source has registered yet, so the frame is
             // skipped.
             return;
         }
@@ -154,7 +155,7 @@ public class FacialLandmarksProvider : MonoBehaviour
 
                 // An unchanged zero position and identity rotation are treated as having no avatar
                 // head, so the markers fall back to the tracked head pose.
-                if (headWorldPosition != Vector3.zero && headWorldRotation != Quaternion.identity)
+                if (headWorldPosition != Vector3.zero || headWorldRotation != Quaternion.identity)
                 {
                     // Fixed offset in metres, in head space, from the head transform to the face
                     // centre.
