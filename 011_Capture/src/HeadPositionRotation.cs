@@ -29,7 +29,7 @@ internal class HeadPositionRotation
     public HeadPositionRotation()
     {
         _neutralPositionOffset.Smoothing = NeutralOffsetTime;
-        _neutralPositionOffset.ForceValue(InputHeadPosOffsetFromRotationCenter);
+        _neutralPositionOffset.ForceValue(Vector3.zero);
         _neutralRotationOffset.Smoothing = NeutralOffsetTime;
     }
 
