@@ -26,6 +26,7 @@ internal class MouthWidthExpression : Expression
         if (!isMouthWidthDeltaInitialized)
         {
             mouthWidthDeltaXRange = settings.mouthWidthDeltaXRange;
+            mouthWidthNeutralFiltered.ForceValue(mouthWidthDeltaXRange.Center);
             isMouthWidthDeltaInitialized = true;
         }
 
@@ -34,11 +35,11 @@ internal class MouthWidthExpression : Expression
         if (rOut != null && rIn != null)
         {
             var mouthWidth = rOut.PositionInFaceSpace.x - rIn.PositionInFaceSpace.x;
-            mouthWidthNeutralFiltered.Update(mouthWidth);
+            mouthWidthNeutralFiltered.Update(mouthWidth * SettingUnitsScalingFactor);
             mouthWidthDeltaXRange.Center = mouthWidthNeutralFiltered.Value;
 
             // BAF-117 - Invert normalized range, so we get increasing expression value when mouth is opening
-            return 1f - settings.mouthWidthDeltaXRange.GetNormalized(mouthWidth * SettingUnitsScalingFactor);
+            return 1f - mouthWidthDeltaXRange.GetNormalized(mouthWidth * SettingUnitsScalingFactor);
         }
         else
         {
