@@ -147,7 +147,7 @@ public struct SmoothRotation
         // Starts at identity, so the first updates move away from identity towards the target.
         this.Value = Quaternion.identity;
         this.Smoothing = smoothing;
-        this.valueRateOfChange = Quaternion.identity;
+        this.valueRateOfChange = new Quaternion(0, 0, 0, 0);
     }
 
     public void Update(Quaternion targetValue)
