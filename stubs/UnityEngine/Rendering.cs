@@ -101,6 +101,14 @@ namespace UnityEngine
         {
             return Pixels != null;
         }
+
+        /// <summary>
+        /// Frees the pixel bytes; they are made again, blank, when the texture is next used.
+        /// </summary>
+        public void Release()
+        {
+            data = null;
+        }
     }
 
     public class Texture2D : Texture

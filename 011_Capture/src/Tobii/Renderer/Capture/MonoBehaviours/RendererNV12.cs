@@ -77,9 +77,17 @@ namespace Tobii.Renderer.Capture.MonoBehaviours
             chromaRenderTarget.Create();
         }
 
+        private void OnDestroy()
+        {
+            if (lumaRenderTarget != null) { lumaRenderTarget.Release(); Destroy(lumaRenderTarget); }
+            if (chromaRenderTarget != null) { chromaRenderTarget.Release(); Destroy(chromaRenderTarget); }
+            if (stagingTextureLuma != null) Destroy(stagingTextureLuma);
+            if (stagingTextureChroma != null) Destroy(stagingTextureChroma);
+        }
+
         /// <summary>
         /// Same fields as the base plus the three enum settings. Enum.Parse throws on an unknown
-        /// name; the exception is caught, but fields assigned before it keep their new values.
+        /// name; the exception is caught before any field is assigned.
         /// </summary>
         public override void Deserialise(string configFilePath)
         {
@@ -88,6 +96,10 @@ namespace Tobii.Renderer.Capture.MonoBehaviours
             {
                 var jsonText = System.IO.File.ReadAllText(configFilePath);
                 var rendererConfiguration = JsonUtility.FromJson<RendererConfiguration>(jsonText);
+
+                var gammaConversion = rendererConfiguration.GammaConversion;
+                var orientation = rendererConfiguration.Orientation;
+                var chromaSubsampleQuality = rendererConfiguration.ChromaSubsampleQuality;
 
                 Active = rendererConfiguration.active;
 
@@ -98,9 +110,9 @@ namespace Tobii.Renderer.Capture.MonoBehaviours
 
                 TimeLimitInFrames = rendererConfiguration.timeLimitInFrames;
 
-                GammaConversion = rendererConfiguration.GammaConversion;
-                Orientation = rendererConfiguration.Orientation;
-                ChromaSubsampleQuality = rendererConfiguration.ChromaSubsampleQuality;
+                GammaConversion = gammaConversion;
+                Orientation = orientation;
+                ChromaSubsampleQuality = chromaSubsampleQuality;
             }
             catch (System.Exception e)
             {
@@ -143,9 +155,9 @@ namespace Tobii.Renderer.Capture.MonoBehaviours
             uint x, y, z;
             computeShader.GetKernelThreadGroupSizes(computeKernel, out x, out y, out z);
 
-            // Integer division, so pixels beyond a whole thread group are not dispatched. Example:
+            // Rounded up, so a trailing partial thread group is dispatched too. Example:
             // 1280x720 with 8x8 groups gives 160x90 groups.
-            var dispatchSizeAligned = new Vector2Int((int)(dispatchSize.x / x), (int)(dispatchSize.y / y));
+            var dispatchSizeAligned = new Vector2Int((int)((dispatchSize.x + x - 1) / x), (int)((dispatchSize.y + y - 1) / y));
             computeShader.Dispatch(computeKernel, dispatchSizeAligned.x, dispatchSizeAligned.y, 1);
         }
 
