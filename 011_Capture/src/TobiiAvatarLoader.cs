@@ -14,6 +14,9 @@ public class TobiiAvatarLoader : AvatarObjectLoader
     private readonly bool avatarCachingEnabled;
     private Action<GameObject, AvatarMetadata> _onAvatarLoaded;
     private Action _onAvatarFailed;
+    private Action<GameObject, AvatarMetadata> _onUpdateLoaded;
+    private Action _onUpdateFailed;
+    private bool updateHandlersAdded;
     /// <summary>
     /// Evaluated in the field initializer before the constructor body runs.
     /// </summary>
@@ -35,10 +38,15 @@ public class TobiiAvatarLoader : AvatarObjectLoader
     {
         if (checkForUpdate)
         {
-            // Handlers are added on every call and never removed, so repeated calls on one loader
-            // invoke every earlier callback too.
-            OnFailed += (sender, arg) => onAvatarFailed?.Invoke();
-            OnCompleted += (sender, arg) => onAvatarLoaded?.Invoke(arg.Avatar, arg.Metadata);
+            // Handlers are added once; each call replaces the callbacks they invoke.
+            _onUpdateLoaded = onAvatarLoaded;
+            _onUpdateFailed = onAvatarFailed;
+            if (!updateHandlersAdded)
+            {
+                OnFailed += (sender, arg) => _onUpdateFailed?.Invoke();
+                OnCompleted += (sender, arg) => _onUpdateLoaded?.Invoke(arg.Avatar, arg.Metadata);
+                updateHandlersAdded = true;
+            }
             LoadAvatar(url);
         }
         else
