@@ -108,19 +108,22 @@ namespace Tobii.EyeX.Extension2.Common.Tobii.EyeX.ConfigLauncher
                 return false;
             }
 
-            path = key.GetValue("Path") as string;
-            // A key with no string "Path" value counts as no override, so the defaults are used.
-            if (path == null)
+            using (key)
             {
-                return false;
+                path = key.GetValue("Path") as string;
+                // A key with no string "Path" value counts as no override, so the defaults are used.
+                if (path == null)
+                {
+                    return false;
+                }
+
+                // A missing arguments value becomes empty, so callers never get null arguments from an
+                // override.
+                commandArguments = key.GetValue("CommandLineArguments") as string ?? string.Empty;
+                key.Close();
+
+                return true;
             }
-
-            // A missing arguments value becomes empty, so callers never get null arguments from an
-            // override.
-            commandArguments = key.GetValue("CommandLineArguments") as string ?? string.Empty;
-            key.Close();
-
-            return true;
         }
     }
 }
