@@ -150,12 +150,31 @@ namespace Tobii.EyeX.Extension2.Common.Tobii.EyeX.ConfigLauncher
 
         protected override void Dispose(bool isDisposingManagedResources)
         {
-            foreach (var process in _activeProcesses)
+            List<Process> processes;
+            lock (_activeProcesses)
             {
-                process.Kill();
+                processes = new List<Process>(_activeProcesses);
+                _activeProcesses.Clear();
+            }
+
+            // Outside the lock: disposing a process waits for its running Exited handler, which
+            // takes the lock.
+            foreach (var process in processes)
+            {
+                try
+                {
+                    process.Kill();
+                }
+                catch (InvalidOperationException)
+                {
+                    // The process has already exited.
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    // The process is already terminating.
+                }
                 process.Dispose();
             }
-            _activeProcesses.Clear();
         }
 
         private bool RunProcessAsync(ConfigApplicationId applicationId, string path, string args = "")
@@ -177,7 +196,10 @@ namespace Tobii.EyeX.Extension2.Common.Tobii.EyeX.ConfigLauncher
             try
             {
                 process.Start();
-                _activeProcesses.Add(process);
+                lock (_activeProcesses)
+                {
+                    _activeProcesses.Add(process);
+                }
                 // Raised only after Start succeeds; a failed start disposes the process and raises
                 // nothing.
                 RaiseProcessLaunched(applicationId);
@@ -205,9 +227,12 @@ namespace Tobii.EyeX.Extension2.Common.Tobii.EyeX.ConfigLauncher
             // ExitCode is still readable then.
             RaiseProcessExit(applicationId, process.ExitCode);
 
-            if (_activeProcesses.Contains(process))
+            lock (_activeProcesses)
             {
-                _activeProcesses.Remove(process);
+                if (_activeProcesses.Contains(process))
+                {
+                    _activeProcesses.Remove(process);
+                }
             }
             process.Dispose();
         }
