@@ -85,9 +85,8 @@ namespace Tobii.EyeX.Extension2.StateProviders
                 if (!_activeConfigurationTools.Contains(configurationTool))
                 {
                     _activeConfigurationTools.Add(configurationTool);
-                    // The live list is passed, not a copy, so readers of the state see later
-                    // changes made under the lock.
-                    _stateManager.SetState(StateBag.CreateForValue(Path, _activeConfigurationTools));
+                    // A copy is passed, so readers of the state are not changed by later Add or Remove.
+                    _stateManager.SetState(StateBag.CreateForValue(Path, new List<ConfigurationTool>(_activeConfigurationTools)));
                 }
             }
         }
@@ -113,7 +112,7 @@ namespace Tobii.EyeX.Extension2.StateProviders
                 if (_activeConfigurationTools.Contains(configurationTool))
                 {
                     _activeConfigurationTools.Remove(configurationTool);
-                    _stateManager.SetState(StateBag.CreateForValue(Path, _activeConfigurationTools));
+                    _stateManager.SetState(StateBag.CreateForValue(Path, new List<ConfigurationTool>(_activeConfigurationTools)));
                 }
             }
         }
@@ -122,9 +121,13 @@ namespace Tobii.EyeX.Extension2.StateProviders
         {
             if (pathToState.Equals(Path))
             {
-                // Reads the list without taking the lock, so it can race with Add or Remove
+                // Copies the list under the lock, so the result is not changed by Add or Remove
                 // running on a pool thread.
-                return Task.FromResult<IStateBag>(StateBag.CreateForValue(pathToState, _activeConfigurationTools));
+                lock (_lockObject)
+                {
+                    IList<ConfigurationTool> snapshot = new List<ConfigurationTool>(_activeConfigurationTools);
+                    return Task.FromResult<IStateBag>(StateBag.CreateForValue(pathToState, snapshot));
+                }
             }
             // Any other path gets a completed task with a null bag rather than an exception.
             return Task.FromResult<IStateBag>(null);
