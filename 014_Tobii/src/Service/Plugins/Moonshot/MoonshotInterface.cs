@@ -29,23 +29,33 @@ namespace Tobii.Service.Plugins.Moonshot
       }
     }
 
+    private static int InvokeAndGetStatus(ManagementObject m, ManagementBaseObject inParams)
+    {
+      using (ManagementBaseObject outParams = m.InvokeMethod("DoBFn", inParams, null))
+      using (ManagementBaseObject data = (ManagementBaseObject)outParams["Data"])
+      {
+        return GetIntFromByteArray((byte[])data["Bytes"], 20);
+      }
+    }
+
     public static void RestartTracker()
     {
       byte[] arg1 = new byte[4096];
       arg1.Initialize();
       arg1[0] = 32;
 
-      ManagementObject m = new ManagementObject("root\\WMI", "BFn.InstanceName='ACPI\\PNP0C14\\0_0'", null);
-      ManagementBaseObject inParams = m.GetMethodParameters("DoBFn");
-      ManagementClass c = new ManagementClass("root\\WMI", "BDat", null);
-      ManagementObject o = c.CreateInstance();
+      using (ManagementObject m = new ManagementObject("root\\WMI", "BFn.InstanceName='ACPI\\PNP0C14\\0_0'", null))
+      using (ManagementBaseObject inParams = m.GetMethodParameters("DoBFn"))
+      using (ManagementClass c = new ManagementClass("root\\WMI", "BDat", null))
+      using (ManagementObject o = c.CreateInstance())
+      {
       arg1[4] = 32;
       o["Bytes"] = arg1;
       inParams["Data"]=o;
       
       // The status code is at byte offset 20 of the returned Bytes. Any non-zero status throws
       // before the later calls run.
-      int intVal = GetIntFromByteArray((byte[])((ManagementBaseObject)m.InvokeMethod("DoBFn", inParams, null)["Data"])["Bytes"], 20);
+      int intVal = InvokeAndGetStatus(m, inParams);
       if (intVal != 0)
         throw new Exception("Failed WMI call: " + ResultToString(intVal));
         
@@ -55,7 +65,7 @@ namespace Tobii.Service.Plugins.Moonshot
       o["Bytes"] = arg1;
       inParams["Data"]=o;
 
-      intVal = GetIntFromByteArray((byte[])((ManagementBaseObject)m.InvokeMethod("DoBFn", inParams, null)["Data"])["Bytes"], 20);
+      intVal = InvokeAndGetStatus(m, inParams);
       if (intVal != 0)
         throw new Exception("Failed WMI call: " + ResultToString(intVal));
 
@@ -65,9 +75,10 @@ namespace Tobii.Service.Plugins.Moonshot
       o["Bytes"] = arg1;
       inParams["Data"]=o;
 
-      intVal = GetIntFromByteArray((byte[])((ManagementBaseObject)m.InvokeMethod("DoBFn", inParams, null)["Data"])["Bytes"], 20);
+      intVal = InvokeAndGetStatus(m, inParams);
       if (intVal != 0)
         throw new Exception("Failed WMI call: " + ResultToString(intVal));
+      }
     }
   }
 }
