@@ -651,6 +651,12 @@ namespace Tobii.GazeSelection.Startup
             // depend on the earlier steps.
             InitializeClientAndProviders(context);
 
+            if (_shutdownInitiated)
+            {
+                splash.Close();
+                return;
+            }
+
             // The font size and DPI providers follow the eye-tracked screen, both now and whenever
             // that screen changes.
             ResolutionBasedFontSizeProvider.Instance.ScreenName = _eyeTrackedScreenProvider.EyeTrackedScreen.DeviceName;
@@ -683,7 +689,7 @@ namespace Tobii.GazeSelection.Startup
             else if (LaunchDetails.ShowShortcuts)
             {
                 // The shortcuts are shown one second after startup rather than at once.
-                Task.Delay(1000).ContinueWith(t => ShowShortcuts());
+                Task.Delay(1000).ContinueWith(t => ShowShortcuts(), UserInterfaceScheduler);
             }
             else if (LaunchDetails.DoNotShowTaskbar)
             {
@@ -850,6 +856,8 @@ namespace Tobii.GazeSelection.Startup
 
                     ShutdownWithErrorMessage(errorMessage);
                 }
+
+                return;
             }
 
             Log.Info(string.Format(CultureInfo.InvariantCulture, "Using {0} as gaze data source.", context));
