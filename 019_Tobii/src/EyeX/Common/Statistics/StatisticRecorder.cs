@@ -119,6 +119,10 @@ namespace Tobii.EyeX.Common.Statistics
 				{
 					this.LogInfo(string.Format("Failed to handle keyvalue {0}", e.Message));
 				}
+				finally
+				{
+					root.Close();
+				}
 			}
 			return false;
 		}
