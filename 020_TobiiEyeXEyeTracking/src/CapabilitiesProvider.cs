@@ -66,6 +66,7 @@ namespace Tobii.EyeX.EyeTracking
             lock (_hostlock)
             {
                 _eyeTrackingHost = eyeTrackingHostManager.CurrentActiveHost;
+                _configurationStatus = _eyeTrackingHost.ConfigurationStatus;
                 _eyeTrackingHost.CapabilitiesChanged += OnHostCapabilitiesChanged;
                 _eyeTrackingHost.ConfigurationStatusChanged += OnHostConfigurationStatusChanged;
                 UpdateCachedCapabilities(_eyeTrackingHost.Capabilities);
@@ -83,23 +84,30 @@ namespace Tobii.EyeX.EyeTracking
                 _eyeTrackingHost.ConfigurationStatusChanged -= OnHostConfigurationStatusChanged;
 
                 _eyeTrackingHost = ((IEyeTrackingHostManager)sender).CurrentActiveHost;
+                // Reads the new host's status before recomputing, so the gaze check below sees it
+                // rather than the old host's status. It is read before subscribing: the host raises
+                // its status event under its own lock, and the handlers take _hostlock.
+                _configurationStatus = _eyeTrackingHost.ConfigurationStatus;
                 _eyeTrackingHost.CapabilitiesChanged += OnHostCapabilitiesChanged;
                 _eyeTrackingHost.ConfigurationStatusChanged += OnHostConfigurationStatusChanged;
-                // Reads the new host's status before recomputing, so the gaze check below sees it
-                // rather than the old host's status.
-                _configurationStatus = _eyeTrackingHost.ConfigurationStatus;
                 UpdateCachedCapabilities(_eyeTrackingHost.Capabilities);
             }
         }
 
         private void OnHostCapabilitiesChanged(object sender, IEnumerable<Capability> caps)
         {
-            UpdateCachedCapabilities(caps);
+            lock (_hostlock)
+            {
+                UpdateCachedCapabilities(caps);
+            }
         }
 
         private void OnHostConfigurationStatusChanged(object sender, GenericEventArgs<ConfigurationStatus> e)
         {
-            UpdateCachedCapabilities(e.Value);
+            lock (_hostlock)
+            {
+                UpdateCachedCapabilities(e.Value);
+            }
         }
 
         // React to configuration status changing: when not locked & completed, it means we have a working configuration, must adjust capabilities
@@ -179,7 +187,7 @@ namespace Tobii.EyeX.EyeTracking
         /// </summary>
         private bool AdjustCapabilitiesForConfigurationStatus()
         {
-            // This is called from different locks, but concurrent updates are not a problem, probably ignore, but copy values here to check
+            // Every caller holds _hostlock.
             var gazeContainer = _capabilityContainerMap
                 .Where(kvp => kvp.Key == StreamTypeBits.Gaze)
                 .Select(kvp => kvp.Value)
