@@ -816,6 +816,7 @@ namespace Tobii.EyeX.EyeTracking
             if (disposeManaged)
             {
                 DisposeEyeTracker();
+                _messagePumpRunning.Dispose();
             }
         }
 
