@@ -90,9 +90,8 @@ namespace Tobii.EyeX.EyeTracking
         private void OnTrackerRemoved(object sender, EventArgs e)
         {
             this.LogDebug("ENUMERATOR OnTrackerRemoved!");
-            // Raised with the current set unchanged; the removed device stays listed until the
-            // next UpdateDeviceList drops it.
-            DeviceInfosChanged.Raise(this, new DeviceDescriptorsEventArgs(_connectedDeviceUriInfos));
+            // The list is re-enumerated so the removed device is dropped before the change is raised.
+            UpdateDeviceList();
         }
 
         /// <summary>
@@ -103,7 +102,17 @@ namespace Tobii.EyeX.EyeTracking
         {
             // Enumeration runs off the calling thread; the set is touched only after it completes,
             // under the lock.
-            var connectedDevices = await Task.Run(() => _eyeTrackerCoreLibrary.GetConnectedEyeTrackers());
+            var enumeration = Task.Run(() => _eyeTrackerCoreLibrary.GetConnectedEyeTrackers());
+            try
+            {
+                await enumeration;
+            }
+            catch (Exception ex)
+            {
+                this.LogError("ENUMERATOR Failed to enumerate connected devices: " + ex.Message);
+                return;
+            }
+            var connectedDevices = enumeration.Result;
             lock (_lock)
             {
                 // Lazy query over the set being modified below, so it is materialized with ToArray
