@@ -27,8 +27,8 @@ namespace Tobii.EyeX.EyeTracking
         public DeviceSelector(IDeviceEnumerator deviceEnumerator)
         {
             _deviceEnumerator = deviceEnumerator;
-            // The constructor subscribes but never unsubscribes, and Dispose is empty. The
-            // enumerator therefore keeps this selector reachable for as long as it lives.
+            // The constructor subscribes and Dispose unsubscribes. Until then the
+            // enumerator keeps this selector reachable.
             _deviceEnumerator.DeviceInfosChanged += OnDeviceInfosChanged;
         }
 
@@ -56,7 +56,7 @@ namespace Tobii.EyeX.EyeTracking
         /// </summary>
         private string DeviceInfoToPlatform(DeviceInfo info)
         {
-            var generationString = info.Generation.ToLower();
+            var generationString = info.Generation.ToLowerInvariant();
 
             if (generationString.StartsWith(LoveLandModelId))
             {
@@ -191,6 +191,7 @@ namespace Tobii.EyeX.EyeTracking
 
         public void Dispose()
         {
+            _deviceEnumerator.DeviceInfosChanged -= OnDeviceInfosChanged;
         }
     }
 
