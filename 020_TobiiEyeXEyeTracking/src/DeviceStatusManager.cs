@@ -56,11 +56,16 @@ namespace Tobii.EyeX.EyeTracking
 
         private void OnProviderDeviceStateChanged(object sender, DeviceState e)
         {
-            // The setter already raises DeviceStateChanged on a real change, so listeners may be
-            // notified twice for one provider event.
-            DeviceState = e;
+            // The state comes from the provider, so it is stored here and raised once, only on a
+            // real change.
+            bool changed;
+            lock (_lockObject)
+            {
+                changed = _deviceState != e;
+                _deviceState = e;
+            }
             var handler = DeviceStateChanged;
-            if (handler != null)
+            if (changed && handler != null)
             {
                 handler.Raise(this, e);
             }
