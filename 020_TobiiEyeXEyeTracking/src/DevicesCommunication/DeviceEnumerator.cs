@@ -584,17 +584,18 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                 {
                     EyeXInternalErrorCode connectError = tracker.Connect();
                     bool isConnected = connectError == EyeXInternalErrorCode.NoError;
+                    bool wasInBootloader = string.Equals(trackerContext.TrackerDeviceStateComponent.FirmwareVersion, Bootloader);
                     success = TryUpdateDeviceStateFromTracker(trackerContext.TrackerDeviceStateComponent, tracker, isConnected, out hasChange);
                     if (!success)
                     {
                         throw new EyeXInternalException("ENUMERATOR Connection to device failed with error code: " + connectError, connectError);
                     }
 
-                    // A resolved tracker whose stored firmware version is the bootloader marker is
-                    // unresolved and re-resolved. Its AvailabilityUpdated handler is detached
+                    // A resolved tracker whose stored firmware version was the bootloader marker and
+                    // now is not is unresolved and re-resolved. Its AvailabilityUpdated handler is detached
                     // first and reattached below, so it is never subscribed twice.
-                    bool repair = trackerContext.TrackerComponent.IsResolved &&
-                                  trackerContext.TrackerDeviceStateComponent.FirmwareVersion.Equals(Bootloader);
+                    bool repair = trackerContext.TrackerComponent.IsResolved && wasInBootloader &&
+                                  !string.Equals(trackerContext.TrackerDeviceStateComponent.FirmwareVersion, Bootloader);
 
                     if (repair)
                     {
