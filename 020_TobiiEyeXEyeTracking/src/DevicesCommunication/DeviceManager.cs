@@ -48,7 +48,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
         /// </summary>
         private readonly Dictionary<string, TrackerContext> _trackers = new Dictionary<string, TrackerContext>();
         /// <summary>
-        /// Only Added events write here. Any true value makes UpdateFirmwareUpgradeState signal
+        /// Added events set entries here and Removed events clear them. Any true value makes UpdateFirmwareUpgradeState signal
         /// "updating".
         /// </summary>
         private readonly Dictionary<Uri, bool> _trackerDeviceIsInFimrwareUpdate = new Dictionary<Uri, bool>();
@@ -323,6 +323,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                         deviceContext.TrackerDeviceStateComponent.IsTrackerPluggedIn = false;
                         hasChanges = true;
                     }
+                    _trackerDeviceIsInFimrwareUpdate.Remove(deviceListUri);
                     break;
 
                 default:
