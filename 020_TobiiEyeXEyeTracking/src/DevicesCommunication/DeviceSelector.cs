@@ -56,16 +56,15 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
         }
 
         /// <summary>
-        /// Returns false when Model is null, but the test itself reads Generation, so a null
-        /// Generation with a non-null Model throws.
+        /// Returns false when Model or Generation is null; the test itself reads Generation.
         /// </summary>
         public static bool IsLovelandDevice(DeviceInfo info)
         {
-            if (info.Model == null)
+            if (info.Model == null || info.Generation == null)
                 return false;
 
             // Lower-cased so a generation such as "EyeXLite..." also matches the prefix.
-            var model = info.Generation.ToLower();
+            var model = info.Generation.ToLowerInvariant();
 
             return model.StartsWith("eyexlite");
         }
@@ -190,6 +189,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
 
         public void Dispose()
         {
+            _deviceEnumerator.DeviceInfosChanged -= this.OnDeviceInfosChanged;
         }
 
         #endregion
