@@ -51,8 +51,8 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                     if (tracker.IsPluggedIn)
                     {
                         // It should be sufficient to refresh the set just once, so use the Or option
-                        needToRefreshDeviceSet = needToRefreshDeviceSet ||
-                                                 CreateToggleAndDisposeDevice(tracker.Uri, eyeTrackingEnabled);
+                        needToRefreshDeviceSet = CreateToggleAndDisposeDevice(tracker.Uri, eyeTrackingEnabled) ||
+                                                 needToRefreshDeviceSet;
                     }
                 }
             }
