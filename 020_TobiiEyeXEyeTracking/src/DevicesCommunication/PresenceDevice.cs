@@ -271,6 +271,11 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                 _presenceDevice.Dispose();
 				_presenceDevice = null;
 			}
+			if (disposeManaged && _messagePumpRunning != null)
+			{
+				_messagePumpRunning.Dispose();
+				_messagePumpRunning = null;
+			}
 		}
     }
 }
