@@ -61,11 +61,11 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                         var isALastConnectedTracker = a.Uri.Equals(lastConnectedTrackerUri);
                         var isBLastConnectedTracker = b.Uri.Equals(lastConnectedTrackerUri);
 
-                        if (isALastConnectedTracker)
+                        if (isALastConnectedTracker && !isBLastConnectedTracker)
                         {
                             return -1;
                         }
-                        else if (isBLastConnectedTracker)
+                        else if (!isALastConnectedTracker && isBLastConnectedTracker)
                         {
                             return 1;
                         }
