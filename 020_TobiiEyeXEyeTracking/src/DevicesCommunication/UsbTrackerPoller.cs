@@ -104,11 +104,14 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
             }
             finally
             {
-                if (!_disposed)
-                {
-                    _timer.Start();
-                }
                 _deviceStateEvent.Set();
+                lock (_timerLock)
+                {
+                    if (!_disposed && _timer != null)
+                    {
+                        _timer.Start();
+                    }
+                }
             }
         }
 
