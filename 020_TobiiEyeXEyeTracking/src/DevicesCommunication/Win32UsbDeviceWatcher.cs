@@ -41,9 +41,9 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                 {
                     return;
                 }
-                // The reset event is not signalled while the watcher runs a handler, so Stop can
-                // wait for one in progress.
-                _watcherResetEvent.Reset();
+                // The reset event starts signalled and is unsignalled only while the watcher runs
+                // a handler, so Stop can wait for one in progress.
+                _watcherResetEvent.Set();
                 _lastKnownDevices = new HashSet<string>();
                 // Builds the baseline before watching and raises UsbDevicesChanged if any device
                 // is present, since the empty set differs.
@@ -98,7 +98,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                 }
                 _watcher.Stop();
                 // Waits at most 1 s for a running handler. A handler blocked on the same lock
-                // cannot run meanwhile, so the wait may time out.
+                // has not reset the event yet, so the wait returns at once.
                 _watcherResetEvent.WaitOne(1000);
                 _watcher.Dispose();
                 _watcher = null;
