@@ -21,6 +21,7 @@ namespace Tobii.EyeX.EyeTracking
         private readonly IConfigurationProvider _configurationProvider;
         private readonly object _lock = new object();
         private bool _isInPowerSuspendedMode;
+        private bool _disposed;
         private Timer _timer;
         private Action _action;
         private Action _errorAction;
@@ -38,8 +39,17 @@ namespace Tobii.EyeX.EyeTracking
 
         public void Dispose()
         {
+            lock (_lock)
+            {
+                if (_disposed)
+                {
+                    return;
+                }
+                _disposed = true;
+            }
             StopTimer();
             SystemEvents.PowerModeChanged -= SystemEventsOnPowerModeChanged;
+            _resumed.Set();
             _resumed.Dispose();
         }
 
@@ -116,8 +126,21 @@ namespace Tobii.EyeX.EyeTracking
         {
             // Blocks a thread-pool thread until Resume sets the event, then restarts the timer
             // with the short initial delay.
-            _resumed.WaitOne();
-            CreateReconnectTimer();
+            try
+            {
+                _resumed.WaitOne();
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
+            lock (_lock)
+            {
+                if (!_disposed)
+                {
+                    CreateReconnectTimer();
+                }
+            }
         }
 
         /// <summary>
