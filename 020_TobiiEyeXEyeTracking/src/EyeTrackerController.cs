@@ -88,7 +88,8 @@ namespace Tobii.EyeX.EyeTracking
             {
                 this.LogDebug("DisposeEyeTracker.Start");
 
-                this.Tracker.NotificationData -= this.NotificationReceived;
+                this.Tracker.NotificationData -= this.Tracker_NotificationData;
+                this.Tracker.DisplayIdData -= this.TrackerOnDisplayIdData;
                 this.Tracker.PresenceData -= this.Tracker_PresenceData;
                 this.Tracker.GazeData -= this.Tracker_GazeData;
                 this.Tracker.HeadPoseData -= this.Tracker_HeadPose;
@@ -96,10 +97,13 @@ namespace Tobii.EyeX.EyeTracking
                 if (this._eventLoopRunning && this._eventLoopThread != null)
                 {
                     // The loop must be broken before Join, otherwise Join waits on a RunEventLoop
-                    // call that does not return.
-                    this.Tracker.BreakEventLoop();
-
-                    this._eventLoopThread.Join();
+                    // call that does not return. The break is repeated while waiting, because a
+                    // thread that has only just started clears it when it enters RunEventLoop.
+                    do
+                    {
+                        this.Tracker.BreakEventLoop();
+                    }
+                    while (!this._eventLoopThread.Join(100));
                     this._eventLoopThread = null;
                 }
 
@@ -249,10 +253,6 @@ namespace Tobii.EyeX.EyeTracking
         {
             this._eventLoopThread = new Thread(() =>
             {
-                // Set inside the thread, so it becomes true only once the thread has started
-                // running.
-                this._eventLoopRunning = true;
-
                 try
                 {
                     this.LogInfo("Eye tracking engine event loop started");
@@ -279,6 +279,9 @@ namespace Tobii.EyeX.EyeTracking
             this._eventLoopThread.Name =
                 $"[{this._eventLoopThread.ManagedThreadId}]Eye tracker event loop ({this.Tracker.Uri.OriginalString})";
             this._eventLoopThread.IsBackground = true;
+            // Set before the thread starts, so Dispose called right after this still breaks the
+            // loop and joins the thread.
+            this._eventLoopRunning = true;
             this._eventLoopThread.Start();
         }
 
