@@ -73,15 +73,13 @@ namespace Tobii.EyeX.EyeTracking
 
         public IDeviceEnumerator CreateDeviceEnumerator(IStateManager stateManager, IUsbTrackerFinder usbTrackerFinder)
         {
-            // The usbTrackerFinder argument is not used here; a new finder is always created
-            // instead.
-            return new DeviceEnumerator(stateManager, this.CreateUsbTrackerFinder(), _configurationProvider);
+            // The enumerator uses the finder supplied by the caller.
+            return new DeviceEnumerator(stateManager, usbTrackerFinder, _configurationProvider);
         }
 
         public IDeviceSelector CreateDeviceSelector(IStateManager stateManager)
         {
-            // This builds an extra finder for the unused argument, and CreateDeviceEnumerator then
-            // builds its own.
+            // This builds the finder that CreateDeviceEnumerator passes to the enumerator.
             return new DeviceSelector(this.CreateDeviceEnumerator(stateManager, this.CreateUsbTrackerFinder()), stateManager);
         }
 
