@@ -87,7 +87,7 @@ namespace Tobii.EyeX.EyeTracking
                 {
                     // Unsubscribe from the old host before swapping, otherwise its capability
                     // events would keep calling in after it is replaced.
-                    _eyeTrackingHost.CapabilitiesChanged -= EyeTrackingHostOnCapabilitiesChanged;
+                    if (_eyeTrackingHost != null) _eyeTrackingHost.CapabilitiesChanged -= EyeTrackingHostOnCapabilitiesChanged;
                     _eyeTrackingHost =  ((IEyeTrackingHostManager)sender).CurrentActiveHost;
                     _eyeTrackingHost.CapabilitiesChanged += EyeTrackingHostOnCapabilitiesChanged;
 
