@@ -283,6 +283,7 @@ namespace Tobii.EyeX.EyeTracking
             _isEyeTrackingSuspended = false;
             _trackerComponent.PrimaryTrackingSpaceChanged += TrackerComponentOnPrimaryTrackingSpaceChanged; 
             _trackerComponent.UserProfileMappingDataChanged += TrackerComponentOnUserProfileMappingDataChanged;
+            SubscribeToScreenPlaneChanges();
             ResetCapabilities();
             // Restart skips Initialize, which is only allowed from NotInitialized, and goes
             // straight to reconnecting.
@@ -355,9 +356,12 @@ namespace Tobii.EyeX.EyeTracking
         {
             // The flag is stored even outside Tracking, so the stream starts the next time the
             // engine enters Tracking.
-            _streamCanBeStarted.AddOrUpdate(streamType,
-                true,
-                (bits, b) => true);
+            foreach (var single in HandledCapabilities.Where(s => (streamType & s) != 0))
+            {
+                _streamCanBeStarted.AddOrUpdate(single,
+                    true,
+                    (bits, b) => true);
+            }
 
             if (CurrentEngineState != EngineState.Tracking)
             {
@@ -385,9 +389,12 @@ namespace Tobii.EyeX.EyeTracking
         {
             // Clearing the flag keeps OnEnterTracking from restarting this stream on the next
             // entry to Tracking.
-            _streamCanBeStarted.AddOrUpdate(streamType,
-                false,
-                (bits, b) => false);
+            foreach (var single in HandledCapabilities.Where(s => (streamType & s) != 0))
+            {
+                _streamCanBeStarted.AddOrUpdate(single,
+                    false,
+                    (bits, b) => false);
+            }
 
             if (CurrentEngineState != EngineState.Tracking)
             {
@@ -1097,10 +1104,10 @@ namespace Tobii.EyeX.EyeTracking
                     return;
                 }
 
-                _capabilities[newCap.Id] = newCap;
-                // The live value collection is passed, not a copy, so handlers see the dictionary
-                // as it is when they read it, and a later reset replaces the dictionary without
-                // updating this view.
+                _capabilities = new Dictionary<StreamTypeBits, Capability>(_capabilities) { [newCap.Id] = newCap };
+                // The dictionary is replaced rather than changed in place, so a value collection
+                // already handed to handlers is never modified, and a later reset replaces the
+                // dictionary without updating this view.
                 valueCollection = _capabilities.Values;
             }
 
