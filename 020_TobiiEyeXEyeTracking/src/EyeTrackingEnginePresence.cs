@@ -153,6 +153,7 @@ namespace Tobii.EyeX.EyeTracking
             // Note that this engine doesn't store its tracker component in a state, since it doesn't do any discovery, 
             // and the entry point (StartEngine) gets a tracker component passed in directly
 
+            _trackingspacesChangedNotifier?.Dispose();
             _trackingspacesChangedNotifier = _stateManager.CreateSimpleStateChangedNotifier<bool>("signal.component.trackingSpace.allScreens.changed", _ => ConfigProviderOnDisplaySettingsChanged(null, null));
 
             if (_trackerComponent != null) // If any caller has given us a predefined Uri, we shouldn't need to search for a connected device
@@ -172,8 +173,7 @@ namespace Tobii.EyeX.EyeTracking
 
         void OnEnterConnectToEyeTracker()
         {
-            // Releases the previous device, its event loop thread and the display notifier before
-            // connecting again.
+            // Releases the previous device and its event loop thread before connecting again.
             DisposeDevice();
 
             if (_trackerComponent == null)
@@ -428,15 +428,16 @@ namespace Tobii.EyeX.EyeTracking
             // is not disposed while the loop still uses it.
             if (_eventLoopRunning && _eventLoopThread != null)
             {
-                _presenceDevice.BreakEventLoop();
-                _eventLoopThread.Join();
+                // The break is repeated while waiting, because a thread that has only just
+                // started clears it when it enters RunEventLoop.
+                do
+                {
+                    _presenceDevice.BreakEventLoop();
+                }
+                while (!_eventLoopThread.Join(100));
                 _eventLoopThread = null;
             }
             
-            // This is disposed together with the device, and OnEnterInitialize creates it again on
-            // the next pass.
-            _trackingspacesChangedNotifier.Dispose();
-
             _presenceDevice.Dispose();
             _presenceDevice = null;
 
@@ -454,6 +455,10 @@ namespace Tobii.EyeX.EyeTracking
                 _disposed = true;
 
                 DisposeDevice();
+
+                // The display notifier lives until the engine is disposed; OnEnterInitialize
+                // replaces it on each pass.
+                _trackingspacesChangedNotifier?.Dispose();
 
                 base.Dispose(true);
             }
@@ -623,9 +628,9 @@ namespace Tobii.EyeX.EyeTracking
 
         void CreateAndRunEventLoopThread()
         {
+            _eventLoopRunning = true;
             _eventLoopThread = new Thread(() =>
             {
-                _eventLoopRunning = true;
                 try
                 {
                     // Blocks until BreakEventLoop is called or an error occurs. An exception sends
