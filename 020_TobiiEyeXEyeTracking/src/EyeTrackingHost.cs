@@ -47,7 +47,7 @@ namespace Tobii.EyeX.EyeTracking
             _deviceStatusManager = deviceStatusManager;
             _eyeTrackingEngineFactory = eyeTrackingEngineFactory;
             // Forwards every change of the device generation to the status manager. Stop and
-            // Dispose unregister this observer.
+            // Dispose unregister this observer, and Start registers it again.
             _deviceInfoGenerationChangedNotifier = new StateChangedNotifier(_stateManager, new PropertyPath[] { (PropertyPath)"eyeTracking.info.generation" });
             _deviceInfoGenerationChangedNotifier.ObservedStateChanged += (sender, args) => 
             {
@@ -69,15 +69,16 @@ namespace Tobii.EyeX.EyeTracking
         {
             // Reads _engine without a lock, so it can see an engine that is being disposed on
             // another thread.
-            get { return _engine != null && _engine.IsConfiguring; }
+            get { var engine = _engine; return engine != null && engine.IsConfiguring; }
             set
             {
-                if (_engine == null)
+                var engine = _engine;
+                if (engine == null)
                 {
                     return;
                 }
 
-                _engine.IsConfiguring = value;
+                engine.IsConfiguring = value;
             }
         }
 
@@ -205,6 +206,8 @@ namespace Tobii.EyeX.EyeTracking
                     return;
                 }
                 _isRunning = true;
+                _stateManager.RemoveObserver(_deviceInfoGenerationChangedNotifier);
+                _stateManager.AddObserver(_deviceInfoGenerationChangedNotifier);
                 CreateEngine();
                 engineStarter(_engine);
                 // Runs inside _lock and takes _engineLock through SetFrameRate, which keeps the
@@ -221,8 +224,8 @@ namespace Tobii.EyeX.EyeTracking
             {
                 // The generation observer is removed even when the stop request is ignored.
                 _stateManager.RemoveObserver(_deviceInfoGenerationChangedNotifier);
-                // Acts only from Running, so a host left in RunningWithoutUri ignores Stop.
-                if (_currentHostState != HostState.Running)
+                // Acts from Running and RunningWithoutUri; an Idle host ignores Stop.
+                if (_currentHostState == HostState.Idle)
                 {
                     this.LogInfo(string.Format("Stop request ignored ({0}).", _currentHostState));
                     return;
@@ -242,7 +245,8 @@ namespace Tobii.EyeX.EyeTracking
             {
                 lock (_lock)
                 {
-                    MakeStateTransitionInsideLock(HostState.Running);
+                    if (_currentHostState != HostState.Idle)
+                        MakeStateTransitionInsideLock(HostState.Running);
                 }
                 return;
             }
@@ -259,7 +263,8 @@ namespace Tobii.EyeX.EyeTracking
             {
                 // Set directly instead of through MakeStateTransitionInsideLock, so no
                 // StateChanged event or statistic is produced here.
-                _currentHostState = HostState.Running;
+                if (_currentHostState != HostState.Idle)
+                    _currentHostState = HostState.Running;
             }
         }
 
@@ -436,7 +441,7 @@ namespace Tobii.EyeX.EyeTracking
         private void OnStateChanged()
         {
             // The reentrant Monitor lets this take _lock again when called from a transition. From
-            // the engine thread it takes _lock itself.
+            // the engine thread, Engine_StateChanged takes _lock first.
             var currentEyeTrackingHostState = State;
             // Deduplicates on the mapped state, so different host or engine states that map to the
             // same value raise one event. For example, Idle and RunningWithoutUri both map to
@@ -448,7 +453,7 @@ namespace Tobii.EyeX.EyeTracking
             _previousEyeTrackingHostState = currentEyeTrackingHostState;
             // The delegate is copied to a local before the null check, so an unsubscribe between
             // the check and the call cannot cause a null call. The handlers run synchronously,
-            // inside _lock when reached through a transition.
+            // inside _lock.
             var eyeTrackingHostState = StateChanged;
             if (eyeTrackingHostState != null)
             {
@@ -463,7 +468,8 @@ namespace Tobii.EyeX.EyeTracking
 
         private void Engine_StateChanged(object sender, EventArgs e)
         {
-            OnStateChanged();
+            lock (_lock)
+                OnStateChanged();
         }
 
         private void Engine_GazeData(object sender, EyeDataEventArgs e)
