@@ -61,6 +61,7 @@ namespace Tobii.EyeX.EyeTracking
         /// </summary>
         private readonly Dictionary<Int32, IEyeTrackingHost> _trackerHosts = new Dictionary<Int32, IEyeTrackingHost>();
         private IEyeTrackingHost _host;
+        private IEyeTrackingHost _reportedHost;
         private ITrackerComponent _lastTrackerComponent;
 
         private Boolean _stateManagerStarted;
@@ -93,9 +94,10 @@ namespace Tobii.EyeX.EyeTracking
             get { return _host; }
             private set
             {
-                var previous = _host;
+                var previous = _reportedHost;
 
                 _host = value;
+                _reportedHost = value;
 
                 HostChanged.Raise(this, new EyeTrackingHostChangedEventArgs(previous, _host));
             }
@@ -205,6 +207,7 @@ namespace Tobii.EyeX.EyeTracking
             {
                 this.LogInfo(@"Using mouse emulator!");
 
+                if (_lastTrackerComponent != null) { _trackerHosts.Remove(_lastTrackerComponent.Id); }
                 DisposeHost();
                 _host = Composition.ResolveInstance<IEyeTrackingHost>();
                 _host.Start();
@@ -362,6 +365,13 @@ namespace Tobii.EyeX.EyeTracking
             // The device manager is stopped before the host is disposed, so no device change
             // arrives while the host is torn down.
             if (_deviceManager != null) { _deviceManager.Stop(); _deviceManager.Dispose(); }
+            foreach (var trackerHost in _trackerHosts.Values)
+            {
+                if (trackerHost == _host) { continue; }
+                trackerHost.TrackerError -= OnTrackerError;
+                trackerHost.Dispose();
+            }
+            _trackerHosts.Clear();
             DisposeHost();
         }
     }
