@@ -54,6 +54,7 @@ namespace Tobii.EyeX.EyeTracking
 
         private readonly StateChangedNotifier _deviceInfoGenerationChangedNotifier;
         private readonly IDeviceStatusManager _deviceStatusManager;
+        private bool _isObserverAdded = true;
 
         internal EyeTrackingHostPresence(IEyeTrackingComponentFactory componentFactory, IStateManager stateManager, IDeviceStatusManager deviceStatusManager, IEyeTrackingEnginePresenceFactory eyeTrackingEngineFactory)
         {
@@ -213,6 +214,12 @@ namespace Tobii.EyeX.EyeTracking
                     return;
                 }
 
+                if (!_isObserverAdded)
+                {
+                    _stateManager.AddObserver(_deviceInfoGenerationChangedNotifier);
+                    _isObserverAdded = true;
+                }
+
                 _isRunning = true;
 
                 // The engine must exist and be started before the state becomes Running, because
@@ -276,12 +283,15 @@ namespace Tobii.EyeX.EyeTracking
         }
 
         /// <summary>
-        /// Raised from the engine, possibly on its own thread, and calls OnStateChanged without
-        /// taking _lock here.
+        /// Raised from the engine, possibly on its own thread, and calls OnStateChanged under
+        /// _lock.
         /// </summary>
         private void Engine_StateChanged(object sender, EventArgs e)
         {
-            OnStateChanged();
+            lock (_lock)
+            {
+                OnStateChanged();
+            }
         }
 
         /// <summary>
@@ -317,6 +327,7 @@ namespace Tobii.EyeX.EyeTracking
             lock (_lock)
             {
                 _stateManager.RemoveObserver(_deviceInfoGenerationChangedNotifier);
+                _isObserverAdded = false;
 
                 if (_currentHostState != HostState.Running)
                 {
@@ -332,8 +343,9 @@ namespace Tobii.EyeX.EyeTracking
         }
 
         /// <summary>
-        /// A null uri only marks the host Running again. Any other uri restarts the engine if one
-        /// exists, then sets Running directly, so no StateChanged is raised on that path.
+        /// A null uri only marks the host Running again, and only while an engine exists. Any other
+        /// uri restarts the engine if one exists, then sets Running directly, so no StateChanged is
+        /// raised on that path; without an engine it starts the host instead.
         /// </summary>
         public void Restart(Uri uri)
         {
@@ -341,17 +353,28 @@ namespace Tobii.EyeX.EyeTracking
             {
                 lock (_lock)
                 {
-                    MakeStateTransitionInsideLock(HostState.Running);
+                    if (_isEngineInitialized)
+                    {
+                        MakeStateTransitionInsideLock(HostState.Running);
+                    }
                 }
                 return;
             }
 
+            bool isEngineInitialized;
             lock (_engineLock)
             {
+                isEngineInitialized = _isEngineInitialized;
                 if (_isEngineInitialized)
                 {
                     _engine.RestartEngine(uri);
                 }
+            }
+
+            if (!isEngineInitialized)
+            {
+                Start(uri);
+                return;
             }
 
             lock (_lock)
