@@ -165,6 +165,10 @@ namespace Tobii.EyeX.EyeTracking
 
         protected override void Dispose(bool disposeManaged)
         {
+            if (disposeManaged)
+            {
+                StopStream();
+            }
         }
 
         /// <summary>
