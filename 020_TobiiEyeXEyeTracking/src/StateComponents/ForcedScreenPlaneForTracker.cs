@@ -18,8 +18,8 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         // This will contain the definition of a X display layout, if one is provided for this tracker.
         protected XConfiguration XConfig;
         /// <summary>
-        /// Keyed by the tracker param. TryAdd keeps the first screen made for a param, so later
-        /// evaluations build a new screen that Activate never registers.
+        /// Keyed by the tracker param. Each evaluation replaces the screen stored for a param,
+        /// so Activate registers the screen from the latest evaluation.
         /// </summary>
         private readonly ConcurrentDictionary<string, ScreenInformationComponent> _fakeScreens = new ConcurrentDictionary<string, ScreenInformationComponent>();
 
@@ -87,7 +87,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                 1000 + int.Parse(param),
                     _stateManager);
 
-            _fakeScreens.TryAdd(param, forcedSuitableScreen);
+            _fakeScreens[param] = forcedSuitableScreen;
 
 		    suitableScreen = forcedSuitableScreen;
 		    // This also replaces XConfig, so GetAngleDegrees reads the configuration from the
