@@ -99,7 +99,9 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                     // Tracking space is checked first; the profile status is only consulted when
                     // the tracking space is ConfigurationValid.
                     var validationStatus = ValidateConfiguration(param);
-                    _validationStatusPerParam[param] = ConfigurationStatusToGazeCapabilityValidationStatus(validationStatus);
+                    _validationStatusPerParam[param] = validationStatus == ConfigurationStatus.Unknown && ValidateTrackingSpace(param) == ConfigurationStatus.ConfigurationValid
+                        ? GazeCapabilityValidationStatus.UnknownUserProfile
+                        : ConfigurationStatusToGazeCapabilityValidationStatus(validationStatus);
                     _valueGetter.SetValue(param, validationStatus);
                 }
                 return true;
@@ -115,8 +117,8 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                 // for this param, since it only acts when a previous status exists.
                 _validationStatusPerParam.TryRemove(param, out _);
                 _isActiveForPaths.TryRemove(param, out bool _);
-                // Both observe methods write to the same key with AddOrUpdate, so only the last
-                // stored CompositeDisposable is found and disposed here.
+                // Both observe methods write to the same key with AddOrUpdate, combining their
+                // disposables, so disposing the stored one releases both subscriptions.
                 if (_disposablesPerParam.TryRemove(param, out var disposable))
                 {
                     disposable.Dispose();
@@ -215,7 +217,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                 }
             });
             var disposable = new CompositeDisposable(validationStatusObservable, subscriber);
-            _disposablesPerParam.AddOrUpdate(param, disposable, (_, __) => disposable);
+            _disposablesPerParam.AddOrUpdate(param, disposable, (_, existing) => new CompositeDisposable(existing, disposable));
         }
 
         private ConfigurationStatus ValidateConfiguration(string param)
