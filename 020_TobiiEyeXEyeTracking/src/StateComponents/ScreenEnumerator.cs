@@ -341,7 +341,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         {
             get
             {
-                // The lock is held while returning, but the live list is returned, not a copy.
+                // The lock is held while copying, so callers get a snapshot of the list.
                 lock (_screenListLock)
                 {
                     if (!_screensInitialized)
@@ -350,7 +350,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                         UpdateScreens();
                     }
 
-                    return _screens;
+                    return _screens.ToList();
                 }
             }
         }
