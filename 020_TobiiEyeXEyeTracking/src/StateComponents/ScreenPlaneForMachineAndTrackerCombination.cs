@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -30,7 +31,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 		{
 		}
 
-		private readonly SerialDisposable _mountingCradleUpdateSubscription = new SerialDisposable();
+		private readonly ConcurrentDictionary<string, SerialDisposable> _mountingCradleUpdateSubscriptions = new ConcurrentDictionary<string, SerialDisposable>();
 
 		/// <summary>
 		/// Protected so subclasses can supply their own rank and angle.
@@ -74,7 +75,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 			// If RequiresInternal is absent, the plane is treated as belonging to the internal
 			// screen.
 			bool requiresInternalScreen = match.ScreenDependent.GetValueOrFallback("RequiresInternal", true);
-			var screens = _stateComponentManager.GetStateValueOrDefault<object[]>("component.trackingSpace.allScreens").Cast<ScreenInformationComponent>();
+			var screens = (_stateComponentManager.GetStateValueOrDefault<object[]>("component.trackingSpace.allScreens") ?? new object[0]).Cast<ScreenInformationComponent>();
 			// Throws if more than one internal, plugged-in screen exists.
 			suitableScreen = screens.SingleOrDefault(s => s.ScreenInformation.IsMachineInternal && s.ScreenInformation.IsPluggedIn);
 			if (suitableScreen == null)
@@ -106,10 +107,10 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 				return false;
 			}
 			
-			// Assigning to the SerialDisposable disposes the previous subscription, so activating
-			// again never leaves two listeners. A cradle value with no match publishes
+			// Assigning to the tracker's SerialDisposable disposes its previous subscription, so
+			// activating again never leaves two listeners. A cradle value with no match publishes
 			// Parallelogram3.Empty instead of keeping the old area.
-			_mountingCradleUpdateSubscription.Disposable = _stateManager.CreateSimpleStateChangedObservable<string>(
+			_mountingCradleUpdateSubscriptions.GetOrAdd(param, _ => new SerialDisposable()).Disposable = _stateManager.CreateSimpleStateChangedObservable<string>(
 				"global.trackingSpaces.internalScreen.mountingCradle")
 				.Select(mountingCradle => FindMatchingScreenPlaneForMachine(param, mountingCradle))
 				.Select(CreateDisplayAreaFromScreenPlaneConfiguration)
@@ -127,8 +128,12 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 				return false;
 			}
 			
-			// Setting it to null disposes the current subscription and stops cradle updates.
-			_mountingCradleUpdateSubscription.Disposable = null;
+			// Disposing the tracker's subscription stops its cradle updates.
+			SerialDisposable subscription;
+			if (_mountingCradleUpdateSubscriptions.TryRemove(param, out subscription))
+			{
+				subscription.Dispose();
+			}
 
 			return true;
 		}
