@@ -261,6 +261,8 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                 return Parallelogram3.Empty;
             }
 
+            mountingCradle = mountingCradle ?? _stateManager.GetStateValueOrDefault<string>("global.trackingSpaces.internalScreen.mountingCradle");
+
             // The error is dropped here. Re-evaluation goes through EvaluateForScreenPlane, which
             // reports it.
             if (!TryFindScreenPlane(param, uri, trackingSpace, mountingCradle, out _, out var screenPlaneParallelogram, out _ /* This error is handled by re-evaluation */))
@@ -398,7 +400,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             string selectedTrackingSpace, string mountingCradle, bool machineInternalMonitor)
         {
             var queryBase =
-                $"trackerDependent.Url == \"{uri.OriginalString}\" && screenDependent.PhysicalMonitorInstanceId == \"{selectedTrackingSpace}\" && ";
+                $"trackerDependent.Url == \"{uri.OriginalString}\" && screenDependent.PhysicalMonitorInstanceId == \"{selectedTrackingSpace}\" && screenDependent.MountingCradle == \"{(machineInternalMonitor && !mountingCradle.IsNullOrEmpty() ? mountingCradle : string.Empty)}\"";
 
             // Find specific screen plane with both screen and tracker instanceId
             var query = (queryBase).Replace(".", "__");
