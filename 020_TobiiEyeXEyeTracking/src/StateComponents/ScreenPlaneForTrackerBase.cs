@@ -38,6 +38,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents {
             // Only reached on success, so suitableScreen is non-null here.
             _screenIds.AddOrUpdate(param, suitableScreen.Id, (_, __) => suitableScreen.Id);
             _screenPlanes.AddOrUpdate(param, screenPlaneParallelogram, (_, __) => screenPlaneParallelogram);
+            _needReEvaluationForTracker.TryRemove(int.Parse(param), out bool _);
             return true;
         }
 
