@@ -49,7 +49,8 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             _autoSyncToStateOnWrite = autoSyncToStateOnWrite;
 
             // When nothing can be read from the path yet, the store is initialized with an empty
-            // dictionary so later reads and writes have data to work with.
+            // dictionary so later reads and writes have data to work with. Data that is stored but
+            // cannot be read is left in place.
             try
             {
                 SyncFromState();
@@ -57,9 +58,13 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             catch (Exception)
             {
                 _dictionary = new Dictionary<string, TValue>(0);
-                // This write can throw a TimeoutException out of the constructor if the store does
-                // not answer within the default timeout.
-                SyncToState();
+                _invalidated = false;
+                if (!_getter.TryGetStateValue(out IPropertyBag _, Path))
+                {
+                    // This write can throw a TimeoutException out of the constructor if the store
+                    // does not answer within the default timeout.
+                    SyncToState();
+                }
             }
         }
 
@@ -116,6 +121,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             }
             set
             {
+                SyncFromStateIfInvalidated();
                 _dictionary[key] = value;
                 if (_autoSyncToStateOnWrite)
                 {
@@ -157,6 +163,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
         public void Add(KeyValuePair<string, TValue> item)
         {
+            SyncFromStateIfInvalidated();
             _dictionary.Add(item);
             if (_autoSyncToStateOnWrite)
             {
@@ -166,6 +173,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
         public void Add(string key, TValue value)
         {
+            SyncFromStateIfInvalidated();
             _dictionary.Add(key, value);
             if (_autoSyncToStateOnWrite)
             {
@@ -175,6 +183,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
         public void Clear()
         {
+            SyncFromStateIfInvalidated();
             _dictionary.Clear();
             if (_autoSyncToStateOnWrite)
             {
@@ -208,6 +217,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
         public bool Remove(KeyValuePair<string, TValue> item)
         {
+            SyncFromStateIfInvalidated();
             var removed = _dictionary.Remove(item);
             if (_autoSyncToStateOnWrite)
             {
@@ -218,6 +228,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
         public bool Remove(string key)
         {
+            SyncFromStateIfInvalidated();
             var removed = _dictionary.Remove(key);
             if (_autoSyncToStateOnWrite)
             {
