@@ -236,10 +236,9 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         }
 
         /// <summary>
-        /// Returns how many digits start the string, but only when they are followed by '.' or
-        /// '\0'. A '-' returns the count so far at once, even zero. A run that reaches the end of
-        /// the string, or is followed by any other character, gives 0. So the last part "0" of
-        /// "1.9.0" gives 0 and is compared ordinally.
+        /// Returns how many digits start the string, but only when they are followed by '.',
+        /// '\0' or the end of the string. A '-' returns the count so far at once, even zero. A run
+        /// followed by any other character gives 0.
         /// </summary>
         private static int GetNumberOfDigitsAtStart(string buf)
         {
@@ -256,11 +255,10 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                 }
                 nDigits++;
             }
-            // A digit run with nothing after it counts as 0 here. The caller then falls back to an
-            // ordinal string compare for final parts, so "9" against "10" as final parts compares
-            // as text, not as numbers.
-            if (nDigits >= buf.Length
-                || (buf[nDigits] != 0 && buf[nDigits] != '.'))
+            // A digit run followed by any character other than '.' or '\0' counts as 0 here. The
+            // caller then falls back to an ordinal string compare for that part.
+            if (nDigits < buf.Length
+                && (buf[nDigits] != 0 && buf[nDigits] != '.'))
             {
                 return 0;
             };
@@ -301,7 +299,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         protected override bool HardwareIsProperType(string generation, string model)
         {
             // Only the generation prefix decides eligibility. The model is ignored.
-            return generation.ToLower().StartsWith(Generation.EyeXLite);
+            return generation.ToLowerInvariant().StartsWith(Generation.EyeXLite);
         }        
     }
 }
@@ -492,7 +490,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                 {
                     int screenPlaneCounter = 0;
                     var screenPlaneData = screenPlanes.GetConvertedValue<IEnumerable>();
-                    foreach (IPropertyBag screenPlaneBag in screenPlaneData)
+                    foreach (IPropertyBag screenPlaneBag in screenPlaneData.OfType<IPropertyBag>())
                     {
                         screenPlaneResources.Add(new ScreenPlaneResource(path, path + "[" + screenPlaneCounter++ + "]", screenPlaneBag));
                     }
