@@ -47,6 +47,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 				((PropertyPath) ("{" + id.ToString() + "}.component.tracker.lowlevel.integrationType")),
 				((PropertyPath) ("{" + id.ToString() + "}.component.tracker.lowlevel.platformType")),
 				((PropertyPath) ("{" + id.ToString() + "}.component.tracker.lowlevel.eyeTrackerInfo")),
+				((PropertyPath) ("{" + id.ToString() + "}.component.tracker.lowlevel.isXConfigWritable")),
 				((PropertyPath) ("{" + id.ToString() + "}.component.tracker.platform.hardwareType")),
 				((PropertyPath) ("{" + id.ToString() + "}.component.tracker.physical.isBuiltIn")),
 				((PropertyPath) ("{" + id.ToString() + "}.component.tracker.physical.isPluggedIn")),
