@@ -112,12 +112,17 @@ namespace Tobii.EyeX.EyeTracking
                 };
 
                 // If ConnectAsync completes synchronously it returns false and Completed is never
-                // raised, so the wait below depends on the asynchronous path being taken.
-                socket.ConnectAsync(args);
-
-                // Waits with no timeout until the Completed handler records the result and
-                // signals.
-                _connectedEvent.WaitOne();
+                // raised, so the result is read from args directly in that case.
+                if (socket.ConnectAsync(args))
+                {
+                    // Waits with no timeout until the Completed handler records the result and
+                    // signals.
+                    _connectedEvent.WaitOne();
+                }
+                else
+                {
+                    _connectionSuccess = args.SocketError == SocketError.Success;
+                }
                 args.Dispose();
 
                 if (_connectionSuccess)
