@@ -13,6 +13,7 @@ namespace Tobii.EyeX.EyeTracking
         readonly Action _timerCallback;
         readonly int _timeout;
         DateTime _endTime;
+        volatile bool _stopped;
 
         public TimerWithTimeout(Action timerCallback, int periodInMs, int timeoutInMs)
         {
@@ -22,9 +23,9 @@ namespace Tobii.EyeX.EyeTracking
             _timer.Elapsed += (sender, args) =>
             {
                 _timerCallback();
-                // Re-arms only while the deadline is still ahead, so no further callback runs
-                // after the timeout expires.
-                if(DateTime.Now.CompareTo(_endTime) < 0) 
+                // Re-arms only while not stopped and the deadline is still ahead, so no further
+                // callback runs after the timeout expires.
+                if(!_stopped && DateTime.Now.CompareTo(_endTime) < 0) 
                     _timer.Start();
             };
             _timer.AutoReset = false;
@@ -35,6 +36,7 @@ namespace Tobii.EyeX.EyeTracking
         {
             // int.MaxValue means the timer never times out. A plain AddMilliseconds is used
             // otherwise. Calling Start while the timer is running only extends the deadline.
+            _stopped = false;
             _endTime = _timeout == int.MaxValue ? DateTime.MaxValue : DateTime.Now.AddMilliseconds(_timeout);
             if (!_timer.Enabled)
             {
@@ -46,6 +48,7 @@ namespace Tobii.EyeX.EyeTracking
         }
         public void Stop()
         {
+            _stopped = true;
             _timer.Stop();
         }
     }
