@@ -42,9 +42,15 @@ namespace Tobii.EyeX.EyeTracking
                     _eyeTrackingHost.ConfigurationStatusChanged += EyeTrackingHostOnConfigurationStatusChanged;
                     _eyeTrackingHost.StateChanged += EyeTrackingHostOnStateChanged;
 			        _eyeTrackingHost.Configuring = configuring;
-			        // Get new state
-			        _state = _eyeTrackingHost.State;
-			        _configurationStatus = _eyeTrackingHost.ConfigurationStatus;
+			        // Get new state. The host raises its events under its own lock, so it is read
+			        // before _lock is taken.
+			        var state = _eyeTrackingHost.State;
+			        var configurationStatus = _eyeTrackingHost.ConfigurationStatus;
+			        lock (_lock)
+			        {
+			            _state = state;
+			            _configurationStatus = configurationStatus;
+			        }
 			    }
 			};
 
