@@ -311,7 +311,7 @@ namespace Tobii.EyeX.EyeTracking.Toolkit
                             {
                                 speed = data.Data.Item1,
                                 speedStdDev = data.Data.Item2,
-                                timeDiff = data.Data.Item3,
+                                timeDiff = MathHelper.Min(data.Data.Item3, 33.0), // limit time difference accepted to at most 33ms
                                 data.Timestamp
                             };
                         })
