@@ -258,8 +258,8 @@ namespace Tobii.EyeX.EyeTracking.Toolkit
             if (index > 1)
             {
                 newItem.ComputeSpeed2(_history[index - 2]);
-                // The modifier only ever drops to 0.5 and is never restored to 1, even if Speed2
-                // is recomputed later.
+                // The modifier drops to 0.5 on an abrupt change and returns to 1 when Speed2 is
+                // recomputed as steady.
                 newItem.CalculateSpeed2WeightModifier();
             }
 
@@ -323,6 +323,10 @@ namespace Tobii.EyeX.EyeTracking.Toolkit
                 if (Speed2 * Speed2WeightModifierThreshold < Speed)
                 {
                     Speed2WeightModifier = 0.5;
+                }
+                else
+                {
+                    Speed2WeightModifier = 1;
                 }
             }
 
