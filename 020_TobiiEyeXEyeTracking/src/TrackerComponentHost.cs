@@ -175,6 +175,13 @@ namespace Tobii.EyeX.EyeTracking
         {
             this.LogInfo("Starting the eye tracking host with TrackerComponent: " + trackerComponent?.Id);
 
+            // A stopped host still holds its suspended engine. It is released here, outside the
+            // host lock, before a new engine is created.
+            if (!IsRunning())
+            {
+                DisposeEngine();
+            }
+
             lock (_hostStatelock)
             {
                 if (_currentHostState != HostState.Idle)
@@ -188,12 +195,17 @@ namespace Tobii.EyeX.EyeTracking
                 CreateAndStartEngine(eyeTrackingEngineFactory);
                 MakeStateTransitionInsideLock(finalState);
 
-                _trackerComponent.PrimaryTrackingSpaceChanged += () => TrackingSpaceChanged?.Invoke();
-                // The validation handler is attached only for components with gaze, so the gaze
-                // stream is switched on and off only for them.
-                if (_trackerComponent.HasGaze)
+                // Handlers are attached once per component, so a later start does not attach them again.
+                if (!ReferenceEquals(_trackerComponent, _subscribedTrackerComponent))
                 {
-                    SetupGazeValidationChangedHandler();
+                    _subscribedTrackerComponent = _trackerComponent;
+                    _trackerComponent.PrimaryTrackingSpaceChanged += () => TrackingSpaceChanged?.Invoke();
+                    // The validation handler is attached only for components with gaze, so the gaze
+                    // stream is switched on and off only for them.
+                    if (_trackerComponent.HasGaze)
+                    {
+                        SetupGazeValidationChangedHandler();
+                    }
                 }
                 // This passes the component's info directly. The EyeTrackerInfo property would
                 // return default while the host is waiting for a device.
@@ -308,31 +320,34 @@ namespace Tobii.EyeX.EyeTracking
         /// <summary>
         /// Raises StateChanged only when the mapped state differs from the last one raised. For
         /// example, a host state change that still maps to Tracking raises nothing. This can also
-        /// run from engine events without the host lock held; State takes the lock itself.
+        /// run from engine events without the host lock held, so it takes that lock itself.
         /// </summary>
         private void OnStateChanged()
         {
-            this.LogInfo($"State changed. New state: {State}, previousState: {_previousEyeTrackingHostState}, host state: {_currentHostState}, engine state: {_engine?.CurrentEngineState}");
-
-            var newState = State;
-            if (newState == _previousEyeTrackingHostState)
+            lock (_hostStatelock)
             {
-                return;
+                this.LogInfo($"State changed. New state: {State}, previousState: {_previousEyeTrackingHostState}, host state: {_currentHostState}, engine state: {_engine?.CurrentEngineState}");
+
+                var newState = State;
+                if (newState == _previousEyeTrackingHostState)
+                {
+                    return;
+                }
+
+                _previousEyeTrackingHostState = newState;
+
+                this.LogInfo($"Setting state to: {newState}");
+                StateChanged?.Invoke(this, new EyeTrackingHostStateChangedEventArgs(newState));
+
+                if (newState == EyeTrackingHostState.WaitingForDevice)
+                {
+                    // In WaitingForDevice the EyeTrackerInfo property returns default, so listeners
+                    // receive an empty info.
+                    EyeTrackerInfoChanged?.Invoke(this, EyeTrackerInfo);
+                }
+
+                HandleStatistics(newState);
             }
-
-            _previousEyeTrackingHostState = newState;
-
-            this.LogInfo($"Setting state to: {newState}");
-            StateChanged?.Invoke(this, new EyeTrackingHostStateChangedEventArgs(newState));
-
-            if (newState == EyeTrackingHostState.WaitingForDevice)
-            {
-                // In WaitingForDevice the EyeTrackerInfo property returns default, so listeners
-                // receive an empty info.
-                EyeTrackerInfoChanged?.Invoke(this, EyeTrackerInfo);
-            }
-
-            HandleStatistics(newState);
         }
 
         public void Dispose()
@@ -683,6 +698,7 @@ namespace Tobii.EyeX.EyeTracking
         private readonly IStateComponentManager _stateComponentManager;
         private readonly IMonitorInfoProvider _monitorInfoProvider;
         private StateComponents.ITrackerComponent _trackerComponent;
+        private StateComponents.ITrackerComponent _subscribedTrackerComponent;
         private IEyeTrackingEngine _engine;
         private bool _isEngineInitialized;
         private Thread _engineThread;
