@@ -18,7 +18,7 @@ namespace Tobii.EyeX.EyeTracking
         {
             Id = id;
             _descriptor = descriptor;
-            IsXConfigWritable = isXConfigWritable;
+            _isXConfigWritable = isXConfigWritable;
             _isTrackerPluggedIn = isPluggedIn;
 
             _providesForPaths.Add("{" + id + "}.component.tracker.lowlevel.deviceDescriptor");
@@ -69,7 +69,25 @@ namespace Tobii.EyeX.EyeTracking
         }
 
 
-        public bool IsXConfigWritable { get; set; }
+        private bool _isXConfigWritable;
+
+        public bool IsXConfigWritable
+        {
+            get
+            {
+                return _isXConfigWritable;
+            }
+            set
+            {
+                if (_isXConfigWritable == value)
+                {
+                    return;
+                }
+
+                _isXConfigWritable = value;
+                _stateSetter.SetStateValue("{" + Id + "}.component.tracker.lowlevel.isXConfigWritable", _isXConfigWritable);
+            }
+        }
 
         public Task<IStateBag> GetState(PropertyPath pathToState)
         {
