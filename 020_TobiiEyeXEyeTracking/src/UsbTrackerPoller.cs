@@ -34,7 +34,7 @@ namespace Tobii.EyeX.EyeTracking
         public event EventHandler TrackerRemoved;
 
         /// <summary>
-        /// Reading this runs a full USB scan under the lock and raises no events, even if the state
+        /// Reading this runs a full USB scan and raises TrackerFound or TrackerRemoved if the state
         /// changed.
         /// </summary>
         public bool TrackerConnected
@@ -42,9 +42,9 @@ namespace Tobii.EyeX.EyeTracking
             get
             {
 
+                TrackerConnected = PollDevices();
                 lock (_lock)
                 {
-                    Refresh();
                     return _connected;
                 }
             }
@@ -123,6 +123,10 @@ namespace Tobii.EyeX.EyeTracking
             {
                 var simulators = Process.GetProcessesByName("ETSimulator");
                 detected = simulators.Length > 0;
+                foreach (var simulator in simulators)
+                {
+                    simulator.Dispose();
+                }
             }            
 
             return detected;
