@@ -21,10 +21,10 @@ namespace Tobii.EyeX.EyeTracking
         /// </summary>
         public static readonly List<string> SupportedDevices = new List<string> { "VID_2104", "VID_0525", "VID_1038&PID_1501", "VID_1038&PID_1502", "VID_1038&PID_1503", "VID_0BDA&PID_58C2"};
         /// <summary>
-        /// This event is static and shared by all instances. Stop waits on it so that a Refresh
+        /// Each instance has its own event. Stop waits on it so that a Refresh
         /// already in progress can finish before the watcher is disposed.
         /// </summary>
-        private static readonly AutoResetEvent _watcherResetEvent = new AutoResetEvent(true);
+        private readonly AutoResetEvent _watcherResetEvent = new AutoResetEvent(true);
         private volatile bool _connected;
         private readonly object _watcherLock = new object();
         private ManagementEventWatcher _watcher;
@@ -101,7 +101,10 @@ namespace Tobii.EyeX.EyeTracking
                     _watcher.Stop();
                     // The wait is capped at one second, so Stop cannot hang on a stuck handler. If
                     // the handler outlasts the cap, disposal proceeds anyway.
-                    _watcherResetEvent.WaitOne(1000);
+                    if (_watcherResetEvent.WaitOne(1000))
+                    {
+                        _watcherResetEvent.Set();
+                    }
                     _watcher.Dispose();
                     _watcher = null;
                 }
@@ -141,6 +144,10 @@ namespace Tobii.EyeX.EyeTracking
             {
                 Process[] processlist = Process.GetProcessesByName("ETSimulator");
                 connected = processlist.Length > 0;
+                foreach (var process in processlist)
+                {
+                    process.Dispose();
+                }
             }
 
             return connected;
