@@ -339,6 +339,7 @@ namespace Tobii.EyeX.EyeTracking.WCFService
 
         public void Dispose()
         {
+            EndDeviceEventLoop();
             if (_eyeTracker != null)
             {
                 // Unsubscribes before disposing so no callback reaches a disposed tracker.
@@ -372,10 +373,8 @@ namespace Tobii.EyeX.EyeTracking.WCFService
             {
                 try
                 {
-                    // The flag is set inside the thread, so a BreakEventLoop call made before the
-                    // thread starts gets overwritten.
-                    _processCallbacks = true;
-                    
+                    // The flag is set before the thread starts, so a BreakEventLoop call made
+                    // before the thread runs is kept.
                     while (_processCallbacks)
                     {
                         var result = tobii_error_t.TOBII_ERROR_NO_ERROR;
@@ -393,7 +392,7 @@ namespace Tobii.EyeX.EyeTracking.WCFService
                         }
                     }
                 }
-                catch (TobiiApiException ex)
+                catch (Exception ex)
                 {
                     Console.WriteLine("An error occurred in the eye tracker event loop: " + ex.Message);
                 }
@@ -401,6 +400,7 @@ namespace Tobii.EyeX.EyeTracking.WCFService
                 Console.WriteLine("Leaving the event loop.");
             });
 
+            _processCallbacks = true;
             thread.Start();
 
             return thread;
