@@ -49,6 +49,7 @@ namespace Tobii.EyeX.EyeTracking
 
         private IRemoteEyeTracker _tracker;
         private RemoteEyeTrackerCallbackHandler _callbackHandler;
+        private DuplexChannelFactory<IRemoteEyeTracker> _channelFactory;
 
         #endregion IEyeTrackingEngine Members
 
@@ -151,16 +152,23 @@ namespace Tobii.EyeX.EyeTracking
         {
             StatisticRecorder.Record("eyetracking.enabled");
             _isEyeTrackingEnabled = true;
-            // Goes to Tracking right away, whatever the current connection or configuration state.
-            GotoState(EngineState.Tracking);
+            // Goes to Tracking right away only when the engine is prepared and idle; otherwise
+            // PreparingForTracking picks Tracking later.
+            if (CurrentState == EngineState.Idle)
+            {
+                GotoState(EngineState.Tracking);
+            }
         }
 
         public void DisableEyeTracking()
         {
             StatisticRecorder.Record("eyetracking.disabled");
-            // Only clears the flag; a running Tracking state continues until the next state
-            // change.
+            // Clears the flag and leaves a running Tracking state for Idle.
             _isEyeTrackingEnabled = false;
+            if (CurrentState == EngineState.Tracking)
+            {
+                GotoState(EngineState.Idle);
+            }
         }
 
         public void SuspendEyeTracking() {}
@@ -216,8 +224,7 @@ namespace Tobii.EyeX.EyeTracking
         {
             // Tracker disappeared, clean up the previous one
             DisposeEyeTracker();
-            // Immediately retries the connection, so WaitingForDevice, WaitingForConnection and
-            // ConnectToEyeTracker loop for as long as no default tracker URL is configured.
+            // Immediately retries the connection.
             OnTrackerFound();
         }
 
@@ -236,7 +243,7 @@ namespace Tobii.EyeX.EyeTracking
             // Check so that there is a connection url in the configuration
             if (_configProvider.GetDefaultEyeTrackerUrl() == null)
             {
-                GotoState(EngineState.WaitingForDevice);
+                GotoState(EngineState.ConnectionError);
                 return;
             }
 
@@ -262,6 +269,7 @@ namespace Tobii.EyeX.EyeTracking
             var endpoint = new EndpointAddress(string.Format("{0}:{1}/RemoteEyeTrackerDeviceService", _host, _port));
 
             var channel = new DuplexChannelFactory<IRemoteEyeTracker>(context, netTcpBinding, endpoint);
+            _channelFactory = channel;
 
             _tracker = channel.CreateChannel();
 
@@ -295,7 +303,7 @@ namespace Tobii.EyeX.EyeTracking
             var newConfigurationStatus = _configProvider.Validate();
 
             // If on a built in tracker system, run setup display app if display is not set up correctly
-            if (!_eyeTrackerInfo.IsXConfigWritable
+            if (!EyeTrackerInfo.IsXConfigWritable
                 && (newConfigurationStatus == ConfigurationStatus.DisplayAreaSizeAndPositionNullOrZero || newConfigurationStatus == ConfigurationStatus.InvalidMonitorConfiguration))
             {
                 // Don't restart it repeatedly
@@ -453,6 +461,11 @@ namespace Tobii.EyeX.EyeTracking
                 _tracker.EndDeviceEventLoop();
                 _tracker.Dispose();
                 _tracker = null;
+            }
+            if (_channelFactory != null)
+            {
+                _channelFactory.Abort();
+                _channelFactory = null;
             }
         }
 
