@@ -52,9 +52,8 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration
             {
                 lock (_lock)
                 {
-                    // Returns the live list, not a copy; the lock covers only fetching the
-                    // reference.
-                    return _aplications;
+                    // Returns a snapshot copy of the list taken under the lock.
+                    return _aplications.ToList();
                 }
             }
         }
@@ -88,8 +87,8 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration
                     {
                         // An update keeps the stored Enabled state; the enabled argument applies
                         // only to new entries.
-                        existingAcceleratedApplication.Name = name;
-                        existingAcceleratedApplication.Icon = icon;
+                        existingAcceleratedApplication.Name = name ?? string.Empty;
+                        existingAcceleratedApplication.Icon = icon ?? string.Empty;
                     }
 
                     _userSettings.SetSetting(GetNameSettingKey(id), existingAcceleratedApplication.Name);
