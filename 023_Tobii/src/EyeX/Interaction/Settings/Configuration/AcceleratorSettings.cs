@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Caliburn.Micro;
 using Tobii.EyeX.Interaction.Settings.Framework;
 
@@ -164,12 +165,12 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration
         [Setting("0.5")]
         public double TentativeBorderWhiteOpacity
         {
-            get { return Convert.ToDouble(_userSettings.GetSetting<double>(x => x.Accelerator.TentativeBorderWhiteOpacity)); }
+            get { return Convert.ToDouble(_userSettings.GetSetting<double>(x => x.Accelerator.TentativeBorderWhiteOpacity), CultureInfo.InvariantCulture); }
             set
             {
-                // value.ToString() uses the current culture, so the stored decimal separator
-                // follows the user's locale while the default is "0.5".
-                _userSettings.SetSetting<double>(x => x.Accelerator.TentativeBorderWhiteOpacity, value.ToString());
+                // Stored with the invariant culture, so the decimal separator is always a dot,
+                // matching the default "0.5".
+                _userSettings.SetSetting<double>(x => x.Accelerator.TentativeBorderWhiteOpacity, value.ToString(CultureInfo.InvariantCulture));
                 NotifyOfPropertyChange("TentativeBorderWhiteOpacity");
             }
         }
