@@ -55,13 +55,13 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration.PrecisionTouchpad
         }
 
         /// <summary>
-        /// The value is declared uint but read back through Convert.ToUInt16. A stored value above
-        /// 65535 therefore throws on read, even though the setter accepts it.
+        /// The value is declared uint and read back through Convert.ToUInt32, so any value the
+        /// setter accepts reads back without throwing.
         /// </summary>
         [Setting("150")]
         public uint SmoothingFilterCutDistanceInPixels
         {
-            get { return Convert.ToUInt16(GetPropertyValue("SmoothingFilterCutDistanceInPixels")); }
+            get { return Convert.ToUInt32(GetPropertyValue("SmoothingFilterCutDistanceInPixels")); }
             set { SetPropertyValue(value.ToString(CultureInfo.InvariantCulture), "SmoothingFilterCutDistanceInPixels"); }
         }
     }
