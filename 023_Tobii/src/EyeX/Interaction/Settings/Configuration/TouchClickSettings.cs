@@ -54,10 +54,9 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration
         {
             get
             {
-                // Uses the current culture while the setter writes invariant text, so under a
-                // comma-decimal culture a stored "20.5" does not read back as 20.5. Whole numbers
-                // read the same either way.
-                return Convert.ToDouble(_userSettings.GetSetting<double>(x => x.Touchpad.TouchClick.AnalogAdjustRadiusInMm));
+                // Invariant parsing here, matching the invariant text the setter writes, so a
+                // stored "20.5" reads back as 20.5 in any culture.
+                return Convert.ToDouble(_userSettings.GetSetting<double>(x => x.Touchpad.TouchClick.AnalogAdjustRadiusInMm), CultureInfo.InvariantCulture);
             }
             set
             {
