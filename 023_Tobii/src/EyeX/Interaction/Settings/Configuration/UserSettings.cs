@@ -229,31 +229,35 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration
         /// </summary>
         public string GetSetting<T, TResult>(string key, Expression<Func<T, TResult>> property)
         {
-            if (_cache.ContainsKey(key))
+            string cached;
+            if (_cache.TryGetValue(key, out cached))
             {
-                return _cache[key];
+                return cached;
             }
 
-            string val = GetSetting(key);
+            lock (_lock)
+            {
+                string val = GetSetting(key);
 
-            if (val != null)
-            {
-                _cache[key] = val;
-                return val;
-            }
-            else
-            {
-                var attribute = property.GetMemberInfo().GetCustomAttribute<SettingAttribute>();
-                if (attribute == null)
+                if (val != null)
                 {
-                    // A member without a SettingAttribute and no stored value yields null, and the
-                    // null is not cached, so every call reads the store again.
-                    return null;
+                    _cache[key] = val;
+                    return val;
                 }
+                else
+                {
+                    var attribute = property.GetMemberInfo().GetCustomAttribute<SettingAttribute>();
+                    if (attribute == null)
+                    {
+                        // A member without a SettingAttribute and no stored value yields null, and the
+                        // null is not cached, so every call reads the store again.
+                        return null;
+                    }
 
-                _cache[key] = attribute.DefaultValue;
+                    _cache[key] = attribute.DefaultValue;
 
-                return attribute.DefaultValue;
+                    return attribute.DefaultValue;
+                }
             }
         }
 
