@@ -33,6 +33,7 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
         /// </summary>
         public void Reset(string key)
         {
+            lock (_cachedSettings)
             if (_cachedSettings.ContainsKey(key))
             {
                 _cachedSettings[key] = ConfigurationManager.AppSettings[key];
@@ -101,6 +102,7 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
         {
             var updatedSettings = new Dictionary<string, string>();
 
+            lock (_cachedSettings)
             foreach (var key in ConfigurationManager.AppSettings.AllKeys)
             {
                 var value = ConfigurationManager.AppSettings[key];
@@ -116,7 +118,7 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
 
                 if (_cachedSettings[key] == null)
                 {
-                    _cachedSettings.Add(key, value);
+                    _cachedSettings[key] = value;
                     continue;
                 }
 
@@ -137,18 +139,22 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
 
         public string Get(string key)
         {
-            if (!_cachedSettings.ContainsKey(key))
+            lock (_cachedSettings)
             {
-                // Unknown keys give an empty string rather than null or an exception.
-                return string.Empty;
-            }
+                if (!_cachedSettings.ContainsKey(key))
+                {
+                    // Unknown keys give an empty string rather than null or an exception.
+                    return string.Empty;
+                }
 
-            return _cachedSettings[key];
+                return _cachedSettings[key];
+            }
         }
 
         public IDictionary<string, string> GetByRoot(string rootKey)
         {
             var values = new Dictionary<string, string>();
+            lock (_cachedSettings)
             foreach (var setting in _cachedSettings)
             {
                 // Prefix match is case sensitive; an empty rootKey returns every cached setting.
