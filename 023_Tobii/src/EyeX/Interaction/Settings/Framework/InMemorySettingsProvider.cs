@@ -63,9 +63,12 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
 
         private async Task OnSettingsUpdated(string key, string value)
         {
-            // With no subscribers, the null-conditional call yields null and awaiting it throws
-            // NullReferenceException inside the returned task.
-            await SettingsUpdated?.Invoke(this, new SettingsUpdatedEventArgs(new Dictionary<string, string> {{key, value}}));
+            // With no subscribers, no notification is raised.
+            var handler = SettingsUpdated;
+            if (handler != null)
+            {
+                await handler(this, new SettingsUpdatedEventArgs(new Dictionary<string, string> {{key, value}}));
+            }
         }
     }
 }
