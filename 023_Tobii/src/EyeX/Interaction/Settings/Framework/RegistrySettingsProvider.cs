@@ -93,7 +93,13 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
         {
             var folderAndKey = GetKeyFrom(key);
             // A missing path yields null rather than throwing, which KeyExists relies on.
-            return (string) folderAndKey.Folder?.GetValue(folderAndKey.Key);
+            var value = (string) folderAndKey.Folder?.GetValue(folderAndKey.Key);
+            if (folderAndKey.Folder != _rootKey)
+            {
+                folderAndKey.Folder?.Dispose();
+            }
+
+            return value;
         }
 
         public IDictionary<string, string> GetByRoot(string rootKey)
@@ -124,6 +130,10 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
             // succeeds.
             var folderAndKey = GetKeyFrom(key, createIfNotExists: true);
             folderAndKey.Folder.SetValue(folderAndKey.Key, value);
+            if (folderAndKey.Folder != _rootKey)
+            {
+                folderAndKey.Folder.Dispose();
+            }
         }
 
         public void Reset(string key)
@@ -194,8 +204,9 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
                         _rootKey.DeleteSubKey(deletingKey);
                     }
 
-                    folder.Dispose();
                 }
+
+                folder.Dispose();
             }
         }
 
@@ -326,7 +337,10 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
                 return newKey;
             }
 
-            return OpenSubKeyRecursive(newKey, subKeys, createNew);
+            using (newKey)
+            {
+                return OpenSubKeyRecursive(newKey, subKeys, createNew);
+            }
         }
 
         private void StartRegistryMonitor()
