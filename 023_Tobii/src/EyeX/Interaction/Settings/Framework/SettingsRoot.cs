@@ -163,9 +163,9 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
             var key = settingInfo.Key;
             // Defaults are cached too, so a missing value is looked up in the providers only once
             // until the cache is cleared.
-            if (_cache.ContainsKey(key))
+            if (_cache.TryGetValue(key, out var cachedValue))
             {
-                return _cache[key];
+                return cachedValue;
             }
             var firstNonNullValue = GetSettingValueFromProvidersList(settingInfo);
             if (firstNonNullValue != null)
@@ -351,7 +351,12 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
                 var newValue = GetSettingValue(callbackList.SettingInfo.ContainingType, callbackList.SettingInfo.PropertyName);
                 if (callbackList.OldValue != newValue)
                 {
-                    foreach (var callback in callbackList.Callbacks)
+                    ListenerCallbackInfo[] callbacks;
+                    lock (_listenersLock)
+                    {
+                        callbacks = callbackList.Callbacks.ToArray();
+                    }
+                    foreach (var callback in callbacks)
                     {
                         InvokeListenerDispatcher(callback.Dispatcher, callback.Callback);
                     }
@@ -360,7 +365,7 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
             }
             if (updateListeners != null)
             {
-                await updateListeners(this, args); // Let subscribers know about SettingsUpdated.
+                await updateListeners.InvokeAsync(this, args); // Let subscribers know about SettingsUpdated.
             }
         }
 
