@@ -66,7 +66,7 @@ namespace Tobii.EyeX.Interaction.Settings.Structure
             var key = Tuple.Create(containingType, propertyName);
             SettingInfo info;
             // The cache lookup is not atomic with the insert. Two threads may both build an info,
-            // but AddOrUpdate keeps the existing one, so callers see one consistent object per
+            // but GetOrAdd keeps and returns the existing one, so callers see one consistent object per
             // key.
             if (_settingInfoCache.TryGetValue(key, out info))
             {
@@ -79,7 +79,7 @@ namespace Tobii.EyeX.Interaction.Settings.Structure
             var attribute = GetSettingAttribute(containingType, propertyName);
 
             info = new SettingInfo(containingType, propertyName, settingKey, attribute);
-            _settingInfoCache.AddOrUpdate(key, info, (tuple, settingInfo) => settingInfo);
+            info = _settingInfoCache.GetOrAdd(key, info);
             return info;
         }
 
