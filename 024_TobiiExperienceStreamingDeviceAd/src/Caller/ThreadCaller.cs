@@ -68,7 +68,13 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Caller
 
       // Returns true once every call queued before the marker has run, and false on timeout (five
       // seconds by default). A thread that never started always times out.
-      return flushedEvent.WaitOne(timeout ?? TimeSpan.FromSeconds(5));
+      var signaled = flushedEvent.WaitOne(timeout ?? TimeSpan.FromSeconds(5));
+      if (signaled)
+      {
+        flushedEvent.Dispose();
+      }
+
+      return signaled;
     }
 
     private static void SetSignal(EventWaitHandle flushedEvent)
@@ -96,7 +102,14 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Caller
 
             foreach (var call in calls)
             {
-              call.Perform();
+              try
+              {
+                call.Perform();
+              }
+              catch (Exception ex) when (!(ex is ThreadAbortException))
+              {
+                this.LogWarning("Caller exception: ", ex);
+              }
             }
           }
         }
@@ -107,7 +120,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Caller
       }
       catch (Exception ex)
       {
-        // Any exception from a call ends the loop and the thread, and later calls are never run.
+        // An exception outside the calls ends the loop and the thread, and later calls are never run.
         this.LogWarning("Caller exception: ", ex);
       }
     }
