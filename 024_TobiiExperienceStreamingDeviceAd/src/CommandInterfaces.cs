@@ -24,18 +24,23 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
 
         private ICommandInterfaces _currentCommandInterfaces;
 
+        private readonly object _swapLock = new object();
+
         public CommandInterfaces(IDevices devices)
         {
-            // Subscribed before the current device is read, so a change raised during construction
-            // is not missed; a change arriving before the handlers exist would hit null fields.
-            devices.Changed += OnDevicesChanged;
-            _currentCommandInterfaces = devices.Device;
+            lock (_swapLock)
+            {
+                // Subscribed before the current device is read, so a change raised during construction
+                // is not missed; it waits on the lock until the handlers exist.
+                devices.Changed += OnDevicesChanged;
+                _currentCommandInterfaces = devices.Device;
 
-            // Each wrapper starts pointed at the current device's handler and is only retargeted
-            // later, never replaced, so references handed out stay valid.
-            _faceIdEnrollmentHandler = new SwapFaceIdEnrollmentHandler(_currentCommandInterfaces.FaceIdEnrollmentHandler);
-            _cameraSelectionHandler = new SwapCameraSelectionHandler(_currentCommandInterfaces.CameraSelectionHandler);
-            _pauseResumeDeviceHandler = new SwapPauseResumeDeviceHandler(_currentCommandInterfaces.PauseResumeDeviceHandler);
+                // Each wrapper starts pointed at the current device's handler and is only retargeted
+                // later, never replaced, so references handed out stay valid.
+                _faceIdEnrollmentHandler = new SwapFaceIdEnrollmentHandler(_currentCommandInterfaces.FaceIdEnrollmentHandler);
+                _cameraSelectionHandler = new SwapCameraSelectionHandler(_currentCommandInterfaces.CameraSelectionHandler);
+                _pauseResumeDeviceHandler = new SwapPauseResumeDeviceHandler(_currentCommandInterfaces.PauseResumeDeviceHandler);
+            }
         }
 
         private void OnDevicesChanged(object sender, IInternalDevice device)
@@ -45,14 +50,17 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
 
         private void SwapDevice(ICommandInterfaces commandInterfaces)
         {
-            this.LogDebug("Swapping CommandInterfaces");
-            _currentCommandInterfaces = commandInterfaces;
+            lock (_swapLock)
+            {
+                this.LogDebug("Swapping CommandInterfaces");
+                _currentCommandInterfaces = commandInterfaces;
 
-            // The three handlers are retargeted one after another without a lock, so a caller can
-            // briefly see handlers from two different devices.
-            _faceIdEnrollmentHandler.Swap(_currentCommandInterfaces.FaceIdEnrollmentHandler);
-            _cameraSelectionHandler.Swap(_currentCommandInterfaces.CameraSelectionHandler);
-            _pauseResumeDeviceHandler.Swap(_currentCommandInterfaces.PauseResumeDeviceHandler);
+                // The three handlers are retargeted one after another, and callers take no lock, so a
+                // caller can briefly see handlers from two different devices.
+                _faceIdEnrollmentHandler.Swap(_currentCommandInterfaces.FaceIdEnrollmentHandler);
+                _cameraSelectionHandler.Swap(_currentCommandInterfaces.CameraSelectionHandler);
+                _pauseResumeDeviceHandler.Swap(_currentCommandInterfaces.PauseResumeDeviceHandler);
+            }
         }
     }
 }
