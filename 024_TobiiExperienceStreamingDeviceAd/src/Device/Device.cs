@@ -171,8 +171,8 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Device
             Timestamp = _timeProvider.Timestamp;
 
             _userNameProvider = userNameProvider;
-            // Subscribes to user name changes and never unsubscribes, including in Dispose, so the
-            // provider keeps a reference to this device.
+            // Subscribes to user name changes; Dispose unsubscribes, so the provider releases its
+            // reference to this device.
             _userNameProvider.Changed += UserNameChanged;
 
             _lock = new object();
@@ -268,6 +268,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Device
             // disposed wrapper. Only the FaceId state stream is disposed here; the other streams
             // are not.
             Stop();
+            _userNameProvider.Changed -= UserNameChanged;
             _streamEngineWrapper?.Dispose();
             _faceIdStateStream?.Dispose();
         }
