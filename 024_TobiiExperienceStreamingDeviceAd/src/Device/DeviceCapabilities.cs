@@ -255,7 +255,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Device
                 // Only values not listed above reach this branch. It logs and then returns false
                 // like the known ones.
                 default:
-                    this.LogInfo("Unsupported capability: deviceCapability");
+                    this.LogInfo($"Unsupported capability: {deviceCapability}");
                     break;
             }
 
