@@ -627,9 +627,9 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Device
         // this wrapper without running inside the lock held here.
         ConnectionFailed?.BeginInvoke(this, EventArgs.Empty, null, null);
         this.LogInfo($"Reconnect failed, reason: {resultCode}");
-        // This returns the reconnect result, not the call's result. When the reconnect itself
-        // succeeded but the retry failed, that is Success.
-        return reconnectResultCode;
+        // This returns the reconnect result when the reconnect failed, and the retry's result when
+        // the reconnect succeeded but the retry failed.
+        return reconnectResultCode == ResultCode.Success ? resultCode : reconnectResultCode;
       }
 
       return resultCode;
