@@ -54,15 +54,18 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
         public IAvailabilityStream<byte[]> CustomStream(uint customStreamId)
         {
             SwapStream<byte[]> customStream;
-            // The dictionary is not guarded by the semaphore, so a call here can race with the
-            // enumeration in SwapDevice.
-            if (!_customStreams.TryGetValue(customStreamId, out customStream))
+            // The dictionary is not guarded by the semaphore; it is locked on itself because a call
+            // here can run alongside SwapDevice.
+            lock (_customStreams)
             {
-                IAvailabilityStream<byte[]> newCustomStream = _currentDeviceStreams.CustomStream(customStreamId);
-                _customStreams[customStreamId] = new SwapStream<byte[]>(newCustomStream);
-            }
+                if (!_customStreams.TryGetValue(customStreamId, out customStream))
+                {
+                    IAvailabilityStream<byte[]> newCustomStream = _currentDeviceStreams.CustomStream(customStreamId);
+                    _customStreams[customStreamId] = new SwapStream<byte[]>(newCustomStream);
+                }
 
-            return _customStreams[customStreamId];
+                return _customStreams[customStreamId];
+            }
         }
 
         private readonly SwapStream<AmbientLightLevelData> _ambientLightLevelStream;
@@ -85,9 +88,11 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
         private readonly Dictionary<uint, SwapStream<byte[]>> _customStreams = new Dictionary<uint, SwapStream<byte[]>>();
 
         private IDeviceStreams _currentDeviceStreams;
+        private readonly IDevices _devices;
 
         public DeviceStreams(IDevices devices)
         {
+            _devices = devices;
             devices.Changed += OnDevicesChanged;
             _currentDeviceStreams = devices.Device;
             // The second argument true is passed for some streams and not others; it is given only
@@ -153,7 +158,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
         private async Task SwapDevice(IDeviceStreams deviceStreams)
         {
             this.LogDebug("Swapping streams");
-            _currentDeviceStreams = deviceStreams;
+            List<KeyValuePair<uint, SwapStream<byte[]>>> customStreams;
+            lock (_customStreams)
+            {
+                _currentDeviceStreams = deviceStreams;
+                customStreams = new List<KeyValuePair<uint, SwapStream<byte[]>>>(_customStreams);
+            }
             await _ambientLightLevelStream.Swap(_currentDeviceStreams.AmbientLightLevel);
             await _gazeStream.Swap(_currentDeviceStreams.Gaze);
             await _presenceStream.Swap(_currentDeviceStreams.Presence);
@@ -171,7 +181,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
             await _cameraSetChangedStream.Swap(_currentDeviceStreams.CameraSetChanged);
             // Custom streams follow the fixed ones, using the id stored as the dictionary key to
             // fetch the matching stream from the new device.
-            foreach (var customStream in _customStreams)
+            foreach (var customStream in customStreams)
             {
                 await customStream.Value.Swap(deviceStreams.CustomStream(customStream.Key));
             }
@@ -193,7 +203,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
             await _displayIdStream.SwapAvailability();
             await _facialLandmarks3dStream.SwapAvailability();
             await _cameraSetChangedStream.SwapAvailability();
-            foreach (var customStream in _customStreams)
+            foreach (var customStream in customStreams)
             {
                 await customStream.Value.SwapAvailability();
             }
@@ -201,6 +211,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
 
         public void Dispose()
         {
+            _devices.Changed -= OnDevicesChanged;
         }
     }
 }
