@@ -67,6 +67,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Devices
     /// <inheritdoc />
     public void Dispose()
     {
+      _deviceDiscovery.Changed -= DeviceDiscoveryOnChanged;
     }
   }
 }
