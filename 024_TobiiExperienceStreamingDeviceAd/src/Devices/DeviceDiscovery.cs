@@ -102,7 +102,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Devices
         return;
       }
 
-      var devices = Devices;
+      var devices = new List<DiscoveredDevice>(Devices);
       // Known and reported devices are matched on OriginalString, so the same device under a
       // differently written URL counts as new.
       var newDevices = deviceUrls
