@@ -25,6 +25,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Devices
     private class DeviceSelectionFilter : IDeviceSelection
     {
       private readonly IDeviceSelection _deviceSelection;
+      private readonly IDeviceConnectionFailed _deviceConnectionFailed;
       private readonly ITimerFactory _timerFactory;
       private static readonly TimeSpan ResetInterval = TimeSpan.FromSeconds(5);
 
@@ -56,6 +57,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Devices
         ITimerFactory timerFactory)
       {
         _deviceSelection = deviceSelection;
+        _deviceConnectionFailed = deviceConnectionFailed;
         _timerFactory = timerFactory;
 
         Device = deviceSelection.Device;
@@ -107,6 +109,8 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Devices
 
       public void Dispose()
       {
+        _deviceSelection.Changed -= OnDeviceSelectionChanged;
+        _deviceConnectionFailed.Failed -= OnDeviceConnectionFailed;
         lock (_lock)
         {
           ResetTimer();
@@ -172,6 +176,8 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Devices
 
     public void Dispose()
     {
+      _deviceSelection.Changed -= OnDeviceSelection;
+      (_deviceSelection as IDisposable)?.Dispose();
       _device.Stop();
       _device.Dispose();
       _device = null;
