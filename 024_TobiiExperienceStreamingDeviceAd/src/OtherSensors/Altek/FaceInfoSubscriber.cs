@@ -76,9 +76,15 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.OtherSensors.Altek
                 content = strmReader.ReadToEnd();
             }
 
-            // Only the most recent object in the file is published. Last throws if the file holds
-            // no object.
-            var faceInfo = _faceInfoParser.Parse(content).Last();
+            // Only the most recent object in the file is published. Nothing is published if the file
+            // holds no object.
+            var faceInfos = _faceInfoParser.Parse(content).ToList();
+            if (faceInfos.Count == 0)
+            {
+                return;
+            }
+
+            var faceInfo = faceInfos.Last();
 
             callback(faceInfo);
         }
