@@ -86,8 +86,14 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.OtherSensors.Altek
                         d.DeviceInstanceId.Equals(trackedScreenId.MonitorInstanceId,
                             StringComparison.OrdinalIgnoreCase)));
 
-            // Physical screen size scales the normalized face centre. IndexOfFirst returning no
-            // match is not handled here.
+            // Physical screen size scales the normalized face centre. When IndexOfFirst finds no
+            // match, the previous screen dimensions stay in place.
+            if (trackedScreenIndex < 0)
+            {
+                this.LogError("Tracked screen could not be found among enumerated screens");
+                return Task.CompletedTask;
+            }
+
             _trackedScreenDimensions = enumeratedScreens[trackedScreenIndex].PhysicalDimensions;
 
             return Task.CompletedTask;
