@@ -40,6 +40,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
         private readonly SwapStream<CameraData> _secondaryCameraImageStream;
         private readonly SwapStream<Domain.Streams.Device.DisplayArea.DisplayArea> _displayAreaStream;
         private IStreams _currentStreams;
+        private readonly IDevices _devices;
 
         /// <summary>
         /// Each property returns the same SwapStream for the life of this object, so references
@@ -68,6 +69,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
         {
             // The handler is attached before the device is read. A Changed event raised after this
             // point is therefore handled and not lost.
+            _devices = devices;
             devices.Changed += OnDevicesChanged;
             _currentStreams = devices.Device;
             // Every stream starts on the device present at construction. The second argument is
@@ -143,7 +145,12 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
 
             // Only custom streams already requested through CustomStream are switched. Each keeps
             // its id and takes the new device's stream with that same id.
-            foreach (var customStream in _customStreams)
+            List<KeyValuePair<uint, SwapStream<byte[]>>> customStreams;
+            lock (_customStreams)
+            {
+                customStreams = new List<KeyValuePair<uint, SwapStream<byte[]>>>(_customStreams);
+            }
+            foreach (var customStream in customStreams)
             {
                 await customStream.Value.Swap(streams.CustomStream(customStream.Key));
             }
@@ -164,7 +171,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
             await _secondaryCameraImageStream.SwapAvailability();
             await _displayAreaStream.SwapAvailability();
 			
-			foreach (var customStream in _customStreams)
+			foreach (var customStream in customStreams)
 			{
 				await customStream.Value.SwapAvailability();
 			}
@@ -172,6 +179,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
 
         public void Dispose()
         {
+            _devices.Changed -= OnDevicesChanged;
         }
 
         /// <summary>
@@ -181,15 +189,18 @@ namespace Tobii.Experience.Streaming.DeviceAdapter
         /// </summary>
         public IAvailabilityStream<byte[]> CustomStream(uint customStreamId)
         {
-            if (_customStreams.TryGetValue(customStreamId, out var swapStream))
+            lock (_customStreams)
             {
-                return swapStream;
+                if (_customStreams.TryGetValue(customStreamId, out var swapStream))
+                {
+                    return swapStream;
+                }
+
+                var customStream = _currentStreams.CustomStream(customStreamId);
+                _customStreams[customStreamId] = new SwapStream<byte[]>(customStream, false);
+
+                return _customStreams[customStreamId];
             }
-
-            var customStream = _currentStreams.CustomStream(customStreamId);
-            _customStreams[customStreamId] = new SwapStream<byte[]>(customStream, false);
-
-            return _customStreams[customStreamId];
         }
     }
 }
