@@ -89,6 +89,8 @@ namespace Tobii.AvatarCommunication.CommunicationApis
                     // offset that points into the header.
                     offset = Math.Max(item.offset + item.length, ItemsDataAreaStartOffset);
                 }
+                if (buffer.Length > MaxBufferSize - offset)
+                    return false;
                 _file.WriteArray(offset, buffer, 0, buffer.Length);
                 WriteItemData(count, new ItemInfo { offset = offset, length = buffer.Length });
                 ItemCount = count + 1;
