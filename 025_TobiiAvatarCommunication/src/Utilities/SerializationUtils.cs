@@ -81,14 +81,21 @@ namespace Tobii.AvatarCommunication.Utilities
         }
 
         /// <summary>
-        /// Returns whatever is in the buffer even if fewer than four bytes were read; a short read
-        /// yields zero-filled bytes.
+        /// Reads until all four bytes have arrived; the end of the stream before that throws
+        /// EndOfStreamException.
         /// </summary>
         public static float ReadFloat(this Stream stream)
         {
             var size = sizeof(float);
             var buffer = new byte[size];
-            stream.Read(buffer, 0, size);
+            var read = 0;
+            while (read < size)
+            {
+                var n = stream.Read(buffer, read, size - read);
+                if (n <= 0)
+                    throw new EndOfStreamException();
+                read += n;
+            }
             return BitConverter.ToSingle(buffer, 0);
         }
 
@@ -96,7 +103,14 @@ namespace Tobii.AvatarCommunication.Utilities
         {
             var size = sizeof(int);
             var buffer = new byte[size];
-            stream.Read(buffer, 0, size);
+            var read = 0;
+            while (read < size)
+            {
+                var n = stream.Read(buffer, read, size - read);
+                if (n <= 0)
+                    throw new EndOfStreamException();
+                read += n;
+            }
             return BitConverter.ToInt32(buffer, 0);
         }
     }
