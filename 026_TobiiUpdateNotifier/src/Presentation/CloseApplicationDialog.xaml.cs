@@ -107,7 +107,12 @@ namespace Tobii.UpdateNotifier.Presentation
             var openedApplications = new List<CloseApplication>();
             foreach (var application in _applications)
             {
-                if (Process.GetProcessesByName(application.ProcessName).Length == 0)
+                var processes = Process.GetProcessesByName(application.ProcessName);
+                foreach (var process in processes)
+                {
+                    process.Dispose();
+                }
+                if (processes.Length == 0)
                 {
                     closedApplications.Add(application);
                 }
