@@ -211,7 +211,7 @@ namespace Tobii.UpdateNotifier.Presentation
                 cancelEventArgs.Cancel = true; // this cancel should only have a result if CancelActivated did actually not close the control. So we cancel it in any case.
             }
 
-            if (!EyeTrackedWindowUtility.MarkAsEyeTracked(this, false))
+            if (!cancelEventArgs.Cancel && !EyeTrackedWindowUtility.MarkAsEyeTracked(this, false))
             {
                 Log.Warn("Failed to unmark MainWindow as eye tracked for external desktop control applications.");
             }
