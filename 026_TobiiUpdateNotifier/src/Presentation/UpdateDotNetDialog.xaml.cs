@@ -27,6 +27,7 @@ namespace Tobii.UpdateNotifier.Presentation
         private readonly Semaphore _netDialogClose;
         private readonly System.Timers.Timer _dotNetUpdatedTimer;
         private readonly DotNetVersionInfoRange _recommendedVersionRange;
+        private bool _released;
 
         /// <summary>
         /// Closes on Continue or when a version in the given range is found by polling every five
@@ -122,8 +123,8 @@ namespace Tobii.UpdateNotifier.Presentation
 
         /// <summary>
         /// Can be reached from the timer thread, so it re-queues itself on the UI dispatcher before
-        /// touching the window. A click and a tick close together can both arrive here, and each
-        /// would release the semaphore again.
+        /// touching the window. A click and a tick close together can both arrive here; only the
+        /// first releases the semaphore and closes the window.
         /// </summary>
         private void ReleaseAndClose()
         {
@@ -133,6 +134,10 @@ namespace Tobii.UpdateNotifier.Presentation
                 uiThreadDispatcher.BeginInvoke(new Action(ReleaseAndClose));
                 return;
             }
+
+            if (_released)
+                return;
+            _released = true;
 
             DialogResult = true;
             if (_dotNetUpdatedTimer != null)
