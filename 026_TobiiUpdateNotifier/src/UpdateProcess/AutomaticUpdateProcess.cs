@@ -87,6 +87,11 @@ namespace Tobii.UpdateNotifier.UpdateProcess
 				_downloadManager.AllDownloadsComplete -= OnDownloadManagerAllDownloadsComplete;
 				_downloadManager.Close();
 			}
+
+			if (_inhibitSleepTimer != null)
+			{
+				_inhibitSleepTimer.Dispose();
+			}
 		}
 
 	    private void AddDownloadedSoftware(Software software)
@@ -1092,7 +1097,7 @@ namespace Tobii.UpdateNotifier.UpdateProcess
 		{
 			// Remove the app data folder if everything was successful.
 			// Also see QR83781 - "Check corrupt version, remove when d/l fails".
-			if (!ConnectionError && InstalledSoftwareFailureReinstall == null || InstalledSoftwareFailureReinstall.Count == 0)
+			if (!ConnectionError && (InstalledSoftwareFailureReinstall == null || InstalledSoftwareFailureReinstall.Count == 0))
 			{
 				ClearAndSaveState();
 				DeleteOldInstallers();
