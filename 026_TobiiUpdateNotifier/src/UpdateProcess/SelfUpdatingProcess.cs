@@ -56,6 +56,8 @@ namespace Tobii.UpdateNotifier.UpdateProcess
                 }
                 else
                 {
+                    HasError = true;
+                    ErrorMessage = string.Format("The specified file ({0}) does not exist.", AssemblyFile);
                     LogInternal("The specified file ({0}) does not exist.", AssemblyFile);
                 }
             }
