@@ -292,8 +292,8 @@ namespace Tobii.UpdateNotifier.UpdateProcess
                 process.ProcessFinished += delegate
                 {
                     HasErrors |= process.HasError;
-                    // Plain assignment, so only the last step's restart flag is kept.
-                    RequiresRestart = process.RequiresRestart;
+                    // Combined across steps, so a restart needed by any step is kept.
+                    RequiresRestart |= process.RequiresRestart;
                     LogInternal(process.LogMessage);
                     // An abort from any step makes the next call clear the queue and end the
                     // install.
