@@ -18,8 +18,14 @@ namespace Tobii.UpdateNotifier.UpdateProcess
 				return typeof(State);
 			}
 
-			// The XML namespace is used where an assembly name would go, so types other than State
-			// resolve only if that string names a loadable assembly.
+			// Names written by TryResolveType are looked up as namespace plus type name in this
+			// assembly or mscorlib; otherwise the XML namespace is used where an assembly name would go.
+			Type resolved = Type.GetType(typeNamespace + "." + typeName);
+			if (resolved != null)
+			{
+				return resolved;
+			}
+
 			return Type.GetType(typeName + ", " + typeNamespace);
 		}
 
