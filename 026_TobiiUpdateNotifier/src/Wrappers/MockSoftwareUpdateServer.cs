@@ -76,7 +76,7 @@ namespace Tobii.UpdateNotifier.Wrappers
               version.InstallCommand = replaceToolPath;
               // The quoted item line becomes %1 and the uninstall list file path becomes %2 of the
               // script.
-              version.InstallArgument = item + " " + MockWindowsInstallSoftwareInfoUtils.uninstallList.UninstallListFile;
+              version.InstallArgument = item + " \"" + MockWindowsInstallSoftwareInfoUtils.uninstallList.UninstallListFile + "\"";
 
             version.FileLocation = "Mockfjärd";
 
