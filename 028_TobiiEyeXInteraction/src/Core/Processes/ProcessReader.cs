@@ -108,7 +108,7 @@ namespace Tobii.EyeX.Interaction.Core.Processes
             [In] ulong baseAddress,
             ref ulong buffer,
             [In] long bufferSize,
-            [Out] out IntPtr returnLength);
+            [Out] out long returnLength);
 
         /// <summary>
         /// <para>This API is only available to WoW64 processes.</para>
@@ -216,12 +216,12 @@ namespace Tobii.EyeX.Interaction.Core.Processes
         /// </summary>
         public int ReadIntoBufferWow64(ulong baseAddress, ref ulong buffer, int length)
         {
-            IntPtr bytesRead;
+            long bytesRead;
             var ret = NtWow64ReadVirtualMemory64(_processHandle, baseAddress, ref buffer, length, out bytesRead);
             if (ret != 0)
                 throw new System.ComponentModel.Win32Exception(ret);
 
-            return bytesRead.ToInt32();
+            return (int)bytesRead;
         }
 
         /// <summary>
@@ -229,15 +229,20 @@ namespace Tobii.EyeX.Interaction.Core.Processes
         /// </summary>
         public IntPtr ReadPtr(IntPtr baseAddress)
         {
-            // If the read throws, the unmanaged buffer is not freed.
+            // The unmanaged buffer is freed even if the read throws.
             IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(IntPtr.Size);
-            this.ReadIntoBuffer(baseAddress, buffer, IntPtr.Size);
+            try
+            {
+                this.ReadIntoBuffer(baseAddress, buffer, IntPtr.Size);
 
-            IntPtr value = System.Runtime.InteropServices.Marshal.ReadIntPtr(buffer);
+                IntPtr value = System.Runtime.InteropServices.Marshal.ReadIntPtr(buffer);
 
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
-
-            return value;
+                return value;
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
+            }
         }
 
         /// <summary>
@@ -263,12 +268,17 @@ namespace Tobii.EyeX.Interaction.Core.Processes
         public string ReadString(IntPtr baseAddress, int lengthInBytes)
         {
             IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(lengthInBytes);
+            try
+            {
+                this.ReadIntoBuffer(baseAddress, buffer, lengthInBytes);
+                string result = System.Runtime.InteropServices.Marshal.PtrToStringUni(buffer, lengthInBytes / 2);
 
-            this.ReadIntoBuffer(baseAddress, buffer, lengthInBytes);
-            string result = System.Runtime.InteropServices.Marshal.PtrToStringUni(buffer, lengthInBytes / 2);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
-
-            return result;
+                return result;
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
+            }
         }
 
         public string ReadStringWow64(UnicodeStringBuffer64 unicodeStringBuffer)
@@ -298,13 +308,18 @@ namespace Tobii.EyeX.Interaction.Core.Processes
             int size = Marshal.SizeOf(typeof(T));
 
             IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
+            try
+            {
+                ReadIntoBuffer(baseAddress, buffer, size);
 
-            ReadIntoBuffer(baseAddress, buffer, size);
+                T result = (T)System.Runtime.InteropServices.Marshal.PtrToStructure(buffer, typeof(T));
 
-            T result = (T)System.Runtime.InteropServices.Marshal.PtrToStructure(buffer, typeof(T));
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
-
-            return result;
+                return result;
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
+            }
         }
 
         /// <summary>
