@@ -72,12 +72,12 @@ namespace Tobii.EyeX.Interaction.Core.Processes
                 result = $".{Private}" + result;
             }
 
-            if (Build > 0)
+            if (Build > 0 || result.Length > 0)
             {
                 result = $".{Build}" + result;
             }
 
-            if (Minor > 0)
+            if (Minor > 0 || result.Length > 0)
             {
                 result = $".{Minor}" + result;
             }
@@ -86,11 +86,11 @@ namespace Tobii.EyeX.Interaction.Core.Processes
         }
 
         /// <summary>
-        /// Throws InvalidCastException for null or another type instead of returning false.
+        /// Returns false for null or another type.
         /// </summary>
         public override bool Equals(object obj)
         {
-            return Equals((ProcessVersionToken)obj);
+            return obj is ProcessVersionToken other && Equals(other);
         }
 
         public override int GetHashCode()
