@@ -120,6 +120,11 @@ namespace Tobii.EyeX.Interaction.Core.Utils
     {
       lock (_lock)
       {
+        if (!_running)
+        {
+          return;
+        }
+
         // Get interaction engine subscriptions from this process
         _registryHelper.Subkey = InteractionDiagnosticsSubKey;
         var subscriptions = _streamManager.StreamsSubscribed();
