@@ -107,9 +107,12 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
 
       if (viewModel != null)
       {
-        // Added back because the clear above removes it unless its focus type is ActivationFocus.
+        // Added back if the clear above removed it, and only then, so no duplicate frame appears.
         // Without this the animation would have no frame to run on.
-        _interactors.Add(viewModel);
+        if (!_interactors.Contains(viewModel))
+        {
+          _interactors.Add(viewModel);
+        }
         viewModel.Activate(() =>
         {
             // The id must be reset before ClearAllHighlights so the visibility check sees that no
@@ -125,9 +128,11 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
       else
       {
         // Without a matching highlight there is nothing to animate, so the caller is answered at
-        // once. The activating id stays set until the next activation completes.
+        // once. The activating id is reset at once as well.
+        _activatingInteractorId = string.Empty;
         activationCallback?.Invoke();
         ClearAllHighlights();
+        NotifyOfPropertyChange(() => WindowVisibility);
       }
     }
 
