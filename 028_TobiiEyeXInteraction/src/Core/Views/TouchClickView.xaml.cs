@@ -66,31 +66,25 @@ namespace Tobii.EyeX.Interaction.Core.Views
         private void OnSecondActivate(object sender, System.EventArgs e)
         {
             var board = GetStoryboard("SecondaryActivateAnimation");
-            // A handler is added to a shared resource storyboard each time this method runs, so
-            // handlers pile up across activations.
-            board.Completed += (o, args) =>
-            {
-                this.HideDirectly();
-            };
+            // The storyboard is a shared resource, so the handler is removed before it is added
+            // to keep a single subscription across activations.
+            board.Completed -= OnHideBoardCompleted;
+            board.Completed += OnHideBoardCompleted;
             board.Begin(this.Target);
         }
 
         private void OnActivate(object sender, System.EventArgs e)
         {
             var board = GetStoryboard("ActivateAnimation");
-            board.Completed += (o, args) =>
-            {
-                this.HideDirectly();
-            };
+            board.Completed -= OnHideBoardCompleted;
+            board.Completed += OnHideBoardCompleted;
             board.Begin(this.Target);
         }
         private void OnCancel(object sender, System.EventArgs e)
         {
             var board = GetStoryboard("CancelAnimation");
-            board.Completed += (o, args) =>
-            {
-                this.HideDirectly();
-            };
+            board.Completed -= OnHideBoardCompleted;
+            board.Completed += OnHideBoardCompleted;
             board.Begin(this.Target);
         }
 
@@ -104,6 +98,11 @@ namespace Tobii.EyeX.Interaction.Core.Views
         private Storyboard GetStoryboard(string name)
         {
             return (Storyboard) FindResource(name);
+        }
+
+        private void OnHideBoardCompleted(object sender, System.EventArgs e)
+        {
+            this.HideDirectly();
         }
     }
 }
