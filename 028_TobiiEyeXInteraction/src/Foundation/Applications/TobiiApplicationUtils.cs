@@ -63,7 +63,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Applications
             {
                 case TobiiApplication.InteractionEngine:
                     // When the App Paths entry is absent the folder is null and Path.Combine
-                    // throws, so the null check in the launcher is never reached for these cases.
+                    // throws ArgumentNullException, which the launcher turns into false.
                     return Path.Combine(GetInstalledAppPath(InteractionEngineInstallKey), $"{processName}.exe");
                 case TobiiApplication.EyeXInteraction:
                 case TobiiApplication.TestEyeTracking:
@@ -110,7 +110,15 @@ namespace Tobii.EyeX.Interaction.Foundation.Applications
         {
             return Task.Run(() =>
             {
-                var executionFile = GetExecutionFilePathForTobiiApplication(tobiiApplication);
+                string executionFile;
+                try
+                {
+                    executionFile = GetExecutionFilePathForTobiiApplication(tobiiApplication);
+                }
+                catch (ArgumentNullException)
+                {
+                    return false;
+                }
                 if (executionFile == null)
                 {
                     return false;
@@ -147,6 +155,10 @@ namespace Tobii.EyeX.Interaction.Foundation.Applications
                 catch (Exception)
                 {
                     return false;
+                }
+                finally
+                {
+                    process.Dispose();
                 }
             });
         }
