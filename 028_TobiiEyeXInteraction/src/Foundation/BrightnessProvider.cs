@@ -80,6 +80,8 @@ namespace Tobii.EyeX.Interaction.Foundation
             int widthInBytes = data.Width * depth;
             // Rows are stepped by stride, not by width, because each row may be padded.
             int stride = data.Stride;
+            try
+            {
             unsafe
             {
                 var origin = (byte*)data.Scan0;
@@ -93,7 +95,12 @@ namespace Tobii.EyeX.Interaction.Foundation
                     }
                 }
             }
-            // The bitmap is not unlocked after LockBits.
+            }
+            finally
+            {
+                bm1.UnlockBits(data);
+            }
+            // The bitmap is unlocked after its bits are read.
             return (result / (w*h))/ 255;
         }
     }
