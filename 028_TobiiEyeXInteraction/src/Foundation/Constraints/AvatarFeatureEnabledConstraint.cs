@@ -74,10 +74,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Constraints
         /// </summary>
         private System.Threading.Tasks.Task OnUserSettingsUpdated(object sender, SettingsUpdatedEventArgs args)
         {
-            if (_userSettings.VCam.Avatar.DisableAttentionHighlight)
-            {
-                UpdateConstraint(_userSettings.VCam.Avatar.Enabled);
-            }
+            UpdateConstraint(_userSettings.VCam.Avatar.DisableAttentionHighlight && _userSettings.VCam.Avatar.Enabled);
 
             return System.Threading.Tasks.Task.CompletedTask;
         }
