@@ -161,7 +161,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Constraints
             }
             // The list is rebuilt from scratch, so a DuoScreens id deleted from the registry stops
             // matching.
-            _duoScreensHarwareIds.Clear();
+            var hardwareIds = new List<string>();
             foreach (var key in subKeys)
             {
                 if (!PlatformSubKeyExists(key))
@@ -175,17 +175,27 @@ namespace Tobii.EyeX.Interaction.Foundation.Constraints
                     {
                         // DuoScreens holds space-separated hardware ids. Repeated spaces yield
                         // empty entries, which line 161 skips.
-                        _duoScreensHarwareIds.AddRange(entry.Value.Split(' '));
+                        hardwareIds.AddRange(entry.Value.Split(' '));
                     }
                 }
+            }
+            lock (_duoScreensHarwareIds)
+            {
+                _duoScreensHarwareIds.Clear();
+                _duoScreensHarwareIds.AddRange(hardwareIds);
             }
         }
 
         private string GetCompatibleMonitor()
         {
             var activeScreens = _getDisplayConfigurationStrategy.GetActiveMonitors();
+            List<string> duoScreensHardwareIds;
+            lock (_duoScreensHarwareIds)
+            {
+                duoScreensHardwareIds = _duoScreensHarwareIds.ToList();
+            }
 
-            foreach (var displayId in _duoScreensHarwareIds)
+            foreach (var displayId in duoScreensHardwareIds)
             {
                 // Hardware ids are turned into instance-id prefixes, e.g. "MONITOR\\TSB8888"
                 // becomes "DISPLAY\\TSB8888".
