@@ -45,6 +45,10 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
             {
                 this.LogWarning("Failed to get system configuration.", e);
             }
+            catch (UriFormatException e)
+            {
+                this.LogWarning("Failed to read last connected device.", e);
+            }
         }
 
         private void LastConnectedDeviceManagerOnChanged(object sender, Uri uri)
