@@ -50,11 +50,11 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
                 matchContains = _trackingDeviceCapabilityProvider.AvailableDeviceCapability == _constraintAttribute.DeviceCapability;
             }
 
-            ConstraintLevel = matchContains
+            _constraintLevel = matchContains
                 ? _constraintAttribute.TrueValue
                 : _constraintAttribute.FalseValue;
-            // The setter already raises ConstraintLevelChanged on a change, so a change here
-            // raises the event twice.
+            // The field is set directly so that ConstraintLevelChanged is raised only once
+            // below on a change.
             if (ConstraintLevel != old)
             {
                 ConstraintLevelChanged?.Invoke(this, EventArgs.Empty);
