@@ -60,11 +60,12 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
             bool matchContains = (_trackingDeviceCapabilityProvider.EnabledDeviceCapability & _constraintAttribute.DeviceCapability) !=
                                  DeviceCapability.None;
 
-            // When MatchContains is set, the test instead requires equality, so the same A no
-            // longer matches A|B, and A|B|C would not match A|B either.
+            // When MatchContains is set, the test instead requires every requested bit to be enabled,
+            // so the same A no longer matches A|B, while A|B|C does match A|B.
             if (_constraintAttribute.MatchContains)
             {
-                matchContains = _trackingDeviceCapabilityProvider.EnabledDeviceCapability == _constraintAttribute.DeviceCapability;
+                matchContains = (_trackingDeviceCapabilityProvider.EnabledDeviceCapability & _constraintAttribute.DeviceCapability) ==
+                                _constraintAttribute.DeviceCapability;
             }
             ConstraintLevel = matchContains
                 ? _constraintAttribute.TrueValue

@@ -23,7 +23,7 @@ namespace Tobii.EyeX.Interaction.Settings.AvailabilityControl.ConstraintAttribut
     }
 
     /// <summary>
-    /// Holds while the device has the capabilities enabled (MatchContains: exactly these).
+    /// Holds while the device has the capabilities enabled (MatchContains: all of these).
     /// </summary>
     public sealed class TrackingDeviceCapabilityEnablabilityConstraintAttribute : ConstraintAttribute
     {
