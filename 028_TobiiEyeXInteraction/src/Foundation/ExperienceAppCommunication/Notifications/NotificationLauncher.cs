@@ -134,13 +134,15 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Notificat
                 FileName = TobiiPortalNotificationsProtocol + notificationProtocolArgument
             };
             
-            var process = new Process
+            using (var process = new Process
             {
                 StartInfo = startInfo
-            };
-            // The Process object is not disposed or waited on. The result only reports whether
-            // Start succeeded.
-            return process.Start();
+            })
+            {
+                // The Process object is disposed once Start returns and is not waited on. The result
+                // only reports whether Start succeeded.
+                return process.Start();
+            }
         }
     }
 }
