@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace Tobii.EyeX.Interaction.Foundation.Extensions
@@ -38,11 +39,25 @@ namespace Tobii.EyeX.Interaction.Foundation.Extensions
 
             // EndInvoke rethrows any handler exception, but only after every handler has
             // completed.
+            Exception firstError = null;
             foreach (var t in tupleList)
-                t.Item1?.EndInvoke(t.Item2);
+            {
+                try
+                {
+                    t.Item1?.EndInvoke(t.Item2);
+                }
+                catch (Exception e)
+                {
+                    if (firstError == null)
+                        firstError = e;
+                }
+            }
 
             foreach (var handle in waiters)
                 handle.Close();
+
+            if (firstError != null)
+                ExceptionDispatchInfo.Capture(firstError).Throw();
         }
     }
 }
