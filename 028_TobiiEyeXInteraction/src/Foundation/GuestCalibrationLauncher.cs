@@ -67,11 +67,11 @@ namespace Tobii.EyeX.Interaction.Foundation
                 if (_trigger != null)
                 {
                     _inputAcquisitionProfile.UnacquireKeyFrom(_trigger);
+                    _trigger = null;
                 }
                 var shortcut = _userSettings.GuestCalibrationLauncherSettings.Shortcut ?? "";
 
-                // An empty shortcut keeps the old trigger object in _trigger even though its key
-                // was released.
+                // An empty shortcut leaves _trigger cleared, so no trigger is active.
                 if (string.IsNullOrEmpty(shortcut)) return;
 
                 this.LogInfo($"Bind guest calibration to shortcut {shortcut}");
