@@ -286,6 +286,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Input.Mouse
 
     protected override void DisposeManagedResources()
     {
+      _eyeTrackingScreenProvider.TrackedDisplaySettingsChanged -= EyeTrackingScreenProviderOnTrackedDisplaySettingsChanged;
       _settingsUpdateHandler.Dispose();
     }
   }
