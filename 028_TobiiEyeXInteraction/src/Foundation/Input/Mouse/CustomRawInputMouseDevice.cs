@@ -22,6 +22,8 @@ namespace Tobii.EyeX.Interaction.Foundation.Input.Mouse
     private readonly EventSourceType _eventSources;
     private double _lastMouseMove;
     private double _lastMouseUp;
+    private MouseButton _lastMouseUpButton;
+    private bool _doubleClicked;
 
     public CustomRawInputMouseDevice(EventSourceType eventSourceType, IMouseLowLevelInputProvider mouseLowLevelInputProvider, Tobii.Tech.NETCommon.Timing.ITimestamper timestamper, ICursorPositionManager cursorPositionManager)
     {
@@ -162,15 +164,21 @@ namespace Tobii.EyeX.Interaction.Foundation.Input.Mouse
         MouseDown?.Invoke(this, args);
         // A press within 500 ms of the last release also raises MouseDoubleClick, after MouseDown.
         // _lastMouseUp starts at 0, so the first press is not a double click.
-        if (_timestamper.GetTimestampMs() - _lastMouseUp <= 500)
+        if (button == _lastMouseUpButton && _timestamper.GetTimestampMs() - _lastMouseUp <= 500)
         {
+          _lastMouseUp = 0;
+          _doubleClicked = true;
           MouseDoubleClick?.Invoke(this, args);
         }
       }
       else
       {
         MouseUp?.Invoke(this, args);
-        _lastMouseUp = _timestamper.GetTimestampMs();
+        // The release that ends a double click starts no new one, so a third quick press is a
+        // single click.
+        _lastMouseUp = _doubleClicked ? 0 : _timestamper.GetTimestampMs();
+        _doubleClicked = false;
+        _lastMouseUpButton = button;
       }
 
       // A button event still falls through to move handling.
