@@ -204,6 +204,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Input.Mouse
         public void ResetSpeed()
         {
             SystemParametersHelper.MouseSpeed = DefaultMouseSpeed;
+            LastMouseSpeed = DefaultMouseSpeed;
             SystemParametersHelper.MouseAcceleration = _defaultMouseAcceleration;
         }
 
@@ -217,9 +218,10 @@ namespace Tobii.EyeX.Interaction.Foundation.Input.Mouse
 
             if (readyForTeleport && isOldGazePoint)
             {
-                // Written directly rather than through SetMouseSpeedIfChanged, so LastMouseSpeed
-                // is not updated here.
+                // Written directly rather than through SetMouseSpeedIfChanged, with LastMouseSpeed
+                // kept in step.
                 SystemParametersHelper.MouseSpeed = DefaultMouseSpeed;
+                LastMouseSpeed = DefaultMouseSpeed;
                 return;
             }
 
