@@ -34,9 +34,8 @@ namespace Tobii.EyeX.Interaction.Foundation.Input.Mouse
             var movementAngle = Direction.Angle();
             var epsilonRadians = epsilonDegrees * (System.Math.PI / 180);
             var testAngle = (target - End).Angle();
-            // The result is negated, so this returns true when the target lies outside the epsilon
-            // cone around the movement direction.
-            return !MatchingMovement(movementAngle, testAngle, epsilonRadians);
+            // Returns true when the target lies inside the epsilon cone around the movement direction.
+            return MatchingMovement(movementAngle, testAngle, epsilonRadians);
         }
 
         private static bool MatchingMovement(double movementAngle, double testAngle, double rightDirectionAngle)
