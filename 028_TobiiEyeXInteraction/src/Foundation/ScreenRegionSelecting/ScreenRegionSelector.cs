@@ -36,13 +36,16 @@ namespace Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting
         }
 
         /// <summary>
-        /// Each call replaces _currentTask, so a task that is still pending from an earlier call
-        /// never completes. Calling this again before activation also subscribes the activation
-        /// handler twice.
+        /// A call made while an earlier selection is still pending shares that selection's task.
+        /// The activation handler is subscribed at most once.
         /// </summary>
         public Task<ScreenRegion> SelectAsync()
         {
-            _currentTask = new TaskCompletionSource<ScreenRegion>();
+            if (_currentTask == null || _currentTask.Task.IsCompleted)
+            {
+                _currentTask = new TaskCompletionSource<ScreenRegion>();
+            }
+            _screenRegionSelectorViewModel.ScreenRegionActivated -= OnScreenScreenRegionActivated;
             _screenRegionSelectorViewModel.ScreenRegionActivated += OnScreenScreenRegionActivated;
             ShowWindow();
             return _currentTask.Task;
@@ -99,10 +102,11 @@ namespace Tobii.EyeX.Interaction.Foundation.ScreenRegionSelecting
             settings.MinHeight = _eyeTrackingScreenProvider.TrackedScreen().GetDiuScreenHeight() + _eyeTrackingScreenProvider.TrackedScreen().XPixelToDiu(overlayMargin * 2);
             settings.MinWidth = _eyeTrackingScreenProvider.TrackedScreen().GetDiuScreenWidth() + _eyeTrackingScreenProvider.TrackedScreen().XPixelToDiu(overlayMargin * 2);
 
-            // Subscribing and showing happen on the UI thread. Each ShowWindow adds another
-            // highlight subscription, and Close removes only one of them.
+            // Subscribing and showing happen on the UI thread. At most one highlight
+            // subscription is kept, so Close removes it.
             _dispatcher.Invoke(() =>
             {
+                _screenRegionSelectorViewModel.ScreenRegionHighlightChanged -= OnScreenRegionHighlightChanged;
                 _screenRegionSelectorViewModel.ScreenRegionHighlightChanged += OnScreenRegionHighlightChanged;
                 _windowManager.ShowWindow(_screenRegionSelectorViewModel, null, settings);
             });
