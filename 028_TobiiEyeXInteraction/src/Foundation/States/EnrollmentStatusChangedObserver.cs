@@ -21,7 +21,10 @@ namespace Tobii.EyeX.Interaction.Foundation.States
 			_context = context;
 			_ticket = _context.RegisterStateChangedHandler("signal.faceid.enrollmentstatuschanged", (IAsyncData a) =>
 			{
-				EnrollmentStatusUpdated?.Invoke(this, EventArgs.Empty);
+				using (a)
+				{
+					EnrollmentStatusUpdated?.Invoke(this, EventArgs.Empty);
+				}
 			});
 		}
 
