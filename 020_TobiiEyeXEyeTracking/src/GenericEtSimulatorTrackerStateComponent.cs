@@ -19,7 +19,7 @@ namespace Tobii.EyeX.EyeTracking
 
         protected override bool HardwareIsProperType(DeviceDescriptor descriptor)
         {
-            return descriptor.DeviceInfo.Model.ToLower().Contains("etsimulator");
+            return descriptor.DeviceInfo.Model.ToLowerInvariant().Contains("etsimulator");
         }
     }
 }

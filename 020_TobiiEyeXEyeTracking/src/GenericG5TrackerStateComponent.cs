@@ -19,7 +19,7 @@ namespace Tobii.EyeX.EyeTracking
 
         protected override bool HardwareIsProperType(DeviceDescriptor descriptor)
         {
-            return descriptor.DeviceInfo.Generation.ToLower().StartsWith("is2");
+            return descriptor.DeviceInfo.Generation.ToLowerInvariant().StartsWith("is2");
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Tobii.EyeX.EyeTracking
 
         protected override bool HardwareIsProperType(DeviceDescriptor descriptor)
         {
-            return descriptor.DeviceInfo.Generation.ToLower().StartsWith("is4");
+            return descriptor.DeviceInfo.Generation.ToLowerInvariant().StartsWith("is4");
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Tobii.EyeX.EyeTracking
 
         protected override bool HardwareIsProperType(DeviceDescriptor descriptor)
         {
-            return descriptor.DeviceInfo.Generation.ToLower().StartsWith("is3");
+            return descriptor.DeviceInfo.Generation.ToLowerInvariant().StartsWith("is3");
         }
     }
 }

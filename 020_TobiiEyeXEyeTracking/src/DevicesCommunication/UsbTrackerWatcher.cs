@@ -19,10 +19,9 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
         readonly object _watcherLock = new object();
 
         /// <summary>
-        /// Static and initially set, shared across instances, so Stop waits only while an event
-        /// handler is running.
+        /// Initially set, one per instance, so Stop waits only while an event handler is running.
         /// </summary>
-        static readonly threading.AutoResetEvent _watcherResetEvent = new threading.AutoResetEvent(true);
+        readonly threading.AutoResetEvent _watcherResetEvent = new threading.AutoResetEvent(true);
 
         private volatile bool _connected;
         private ManagementEventWatcher _watcher;
@@ -104,7 +103,10 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
                 if (_watcher != null)
                 {
                     _watcher.Stop();
-                    _watcherResetEvent.WaitOne(1000);
+                    if (_watcherResetEvent.WaitOne(1000))
+                    {
+                        _watcherResetEvent.Set();
+                    }
                     _watcher.Dispose();
                     _watcher = null;
                 }

@@ -22,7 +22,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         {
             // Matches on the model, not the generation, ignoring case. A null model is never
             // eligible.
-            return model?.ToLower().Contains(Generation.EtSimulator) ?? false;
+            return model?.ToLowerInvariant().Contains(Generation.EtSimulator) ?? false;
         }
     }
 }

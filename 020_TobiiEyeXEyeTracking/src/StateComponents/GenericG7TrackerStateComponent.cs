@@ -20,6 +20,6 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         /// Eligibility requires a generation starting with "is5", ignoring case. A null generation
         /// is never eligible.
         /// </summary>
-        protected override bool HardwareIsProperType(string generation, string model) => generation?.ToLower().StartsWith(Generation.Is5) ?? false;
+        protected override bool HardwareIsProperType(string generation, string model) => generation?.ToLowerInvariant().StartsWith(Generation.Is5) ?? false;
     }
 }

@@ -14,7 +14,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         {
             // Uses Contains rather than StartsWith, so the marker may appear anywhere in the
             // generation string.
-            return generation?.ToLower().Contains(Generation.PrSimulator) ?? false;
+            return generation?.ToLowerInvariant().Contains(Generation.PrSimulator) ?? false;
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         {
             // A null generation is never eligible. The comparison ignores case because the input
             // is lowercased.
-            return generation?.ToLower().StartsWith(Generation.EyeXLite) ?? false;
+            return generation?.ToLowerInvariant().StartsWith(Generation.EyeXLite) ?? false;
         }
     }
 }

@@ -64,7 +64,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents {
             string generation = _stateComponentManager.GetStateValueOrDefault<string>($"{{{param}}}.component.tracker.lowlevel.generation");
             // A null generation counts as no match. The comparison lowercases the generation
             // before the prefix check.
-            if (!(generation?.ToLower().StartsWith(Generation.EyeXLite) ?? false)) {
+            if (!(generation?.ToLowerInvariant().StartsWith(Generation.EyeXLite) ?? false)) {
                 return false;
             }
 

@@ -275,7 +275,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                         && screenPlanesProperty.ValueType == typeof(IEnumerable))
                     {
                         var counter = 0;
-                        foreach (IPropertyBag screenPlanePropertyBag in screenPlanesProperty.GetConvertedValue<IEnumerable>())
+                        foreach (IPropertyBag screenPlanePropertyBag in screenPlanesProperty.GetConvertedValue<IEnumerable>().OfType<IPropertyBag>())
                         {
                             result.Add(new ScreenPlaneResource(file, file + "[" + counter++ + "]", screenPlanePropertyBag));
                         }
