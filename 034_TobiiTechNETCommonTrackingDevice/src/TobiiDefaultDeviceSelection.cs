@@ -99,6 +99,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice
 
         public void Dispose()
         {
+            _deviceDiscovery.Changed -= DeviceDiscoveryOnChanged;
         }
 
         private Uri _device;

@@ -70,7 +70,7 @@ namespace Tobii.EyeX.Core
                     _activeConfigurationTools.Add(configurationTool);
                     // State is published inside the lock, so updates reach the state manager in
                     // the same order the list changed.
-                    _stateManager.SetState(StateBag.CreateForValue(Path, _activeConfigurationTools));
+                    _stateManager.SetState(StateBag.CreateForValue(Path, new List<ConfigurationTool>(_activeConfigurationTools)));
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace Tobii.EyeX.Core
                 if (_activeConfigurationTools.Contains(configurationTool))
                 {
                     _activeConfigurationTools.Remove(configurationTool);
-                    _stateManager.SetState(StateBag.CreateForValue(Path, _activeConfigurationTools));
+                    _stateManager.SetState(StateBag.CreateForValue(Path, new List<ConfigurationTool>(_activeConfigurationTools)));
                 }
             }
         }
@@ -104,9 +104,12 @@ namespace Tobii.EyeX.Core
         {
             if (pathToState.Equals(Path))
             {
-                // This reads the live list outside the lock, so the value can change after it is
-                // returned.
-                return Task.FromResult((IStateBag)StateBag.CreateForValue(pathToState, _activeConfigurationTools));
+                // Copies the list under the lock, so the result is not changed by a later launch or
+                // exit.
+                lock (_lockObject)
+                {
+                    return Task.FromResult((IStateBag)StateBag.CreateForValue(pathToState, new List<ConfigurationTool>(_activeConfigurationTools)));
+                }
             }
             return Task.FromResult((IStateBag)null);
         }

@@ -17,7 +17,7 @@ namespace Tobii.EyeX.Common
         private static extern int NtReadVirtualMemory([In] IntPtr processHandle, [In, Optional] IntPtr baseAddress, [In] IntPtr buffer, [In] IntPtr bufferSize, [Out, Optional] out IntPtr returnLength);
 
         [DllImport("ntdll.dll")]
-        private static extern int NtWow64ReadVirtualMemory64(IntPtr processHandle, ulong baseAddress, ref ulong buffer, long bufferSize, out IntPtr returnLength);
+        private static extern int NtWow64ReadVirtualMemory64(IntPtr processHandle, ulong baseAddress, ref ulong buffer, long bufferSize, out long returnLength);
 
         [DllImport("ntdll.dll")]
         private static extern int NtWow64ReadVirtualMemory64(IntPtr processHandle, ulong baseAddress, ref UserProcessParametersWow64 buffer, long bufferSize, IntPtr returnLength);
@@ -42,22 +42,24 @@ namespace Tobii.EyeX.Common
             if (status != 0)
                 throw new Win32Exception(status);
 
-            return bytesRead.ToInt32();
+            return (int)bytesRead;
         }
 
         /// <summary>
-        /// The unmanaged buffer is freed only after a successful read. If ReadIntoBuffer throws,
-        /// the allocation is not released.
+        /// The unmanaged buffer is freed even if ReadIntoBuffer throws.
         /// </summary>
         public IntPtr ReadPtr(IntPtr baseAddress)
         {
             var h = Marshal.AllocHGlobal(IntPtr.Size);
-            
-            ReadIntoBuffer(baseAddress, h, IntPtr.Size);
-            var r = Marshal.ReadIntPtr(h);
-            Marshal.FreeHGlobal(h);
-            
-            return r;
+            try
+            {
+                ReadIntoBuffer(baseAddress, h, IntPtr.Size);
+                return Marshal.ReadIntPtr(h);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(h);
+            }
         }
 
         public ulong ReadPtrWow64(ulong baseAddress)
@@ -80,13 +82,16 @@ namespace Tobii.EyeX.Common
         public string ReadString(IntPtr baseAddress, int lengthInBytes)
         {
             var h = Marshal.AllocHGlobal(lengthInBytes);
-
-            ReadIntoBuffer(baseAddress, h, lengthInBytes);
-            // UTF-16 uses two bytes per char; for example, 24 bytes yield 12 characters.
-            var result = Marshal.PtrToStringUni(h, lengthInBytes / 2);
-            Marshal.FreeHGlobal(h);
-
-            return result;
+            try
+            {
+                ReadIntoBuffer(baseAddress, h, lengthInBytes);
+                // UTF-16 uses two bytes per char; for example, 24 bytes yield 12 characters.
+                return Marshal.PtrToStringUni(h, lengthInBytes / 2);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(h);
+            }
         }
 
         public string ReadStringWow64(UnicodeStringBuffer64 unicodeStringBuffer)
@@ -114,12 +119,15 @@ namespace Tobii.EyeX.Common
         {
             int size = Marshal.SizeOf(typeof(T));
             var h = Marshal.AllocHGlobal(size);
-
-            ReadIntoBuffer(baseAddress, h, size);
-            var result = Marshal.PtrToStructure(h, typeof(T));
-            Marshal.FreeHGlobal(h);
-
-            return (T)result;
+            try
+            {
+                ReadIntoBuffer(baseAddress, h, size);
+                return (T)Marshal.PtrToStructure(h, typeof(T));
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(h);
+            }
         }
 
         public UserProcessParametersWow64 ReadProcessParameterWow64(ulong baseAddress)

@@ -31,6 +31,7 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
         private readonly TimeSpan _maxAge;
         private readonly Queue<MovementData> _movements;
         private Vector3 _lastHeadPosition;
+        private bool _hasLastHeadPosition;
         private double _previousMovementPercentage;
 
         public MovementModel(ITimeProvider timeProvider, MovementSettings movementSettings)
@@ -56,13 +57,14 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
             {
                 // With no earlier sample there is nothing to measure against, so the first
                 // movement stays 0.
-                if(_movements.Count > 0)
+                if(_hasLastHeadPosition)
                 {
                     item.Distance = Vector3.Distance(newPosition, _lastHeadPosition);
                 }
                 // Only valid positions become the reference, so the next distance is measured from
                 // the last valid position.
                 _lastHeadPosition = newPosition;
+                _hasLastHeadPosition = true;
             }
             if (_movements.Count == _maxNumberOfsamples)
             {

@@ -38,10 +38,16 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
 
         public void Reset()
         {
-            var now = _periodic.TimeProvider.Timestamp;
+            var now = UpdateSession();
             if (_hasActiveSession)
             {
                 StopSession(now);
+            }
+            if (_presence == GenericPresenceInfo.PresenceStatus.Present)
+            {
+                _accumulatedTimeBeingPresent += now - _lastPresentTimeSincePeriodicReset;
+                _lastPresentTime = now;
+                _lastPresentTimeSincePeriodicReset = now;
             }
             _presence = GenericPresenceInfo.PresenceStatus.Unknown;
         }

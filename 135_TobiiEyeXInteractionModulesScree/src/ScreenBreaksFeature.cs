@@ -193,7 +193,9 @@ public sealed class ScreenBreaksFeature : RunnableBase
             // OnHalt assumes OnRun has already created the aggregator.
             _presenceAggregator!.Stop ();
 
-            // Setting presence to absent ends any session still open in the model.
+            // Setting presence to absent ends any session still open in the model; a delayed
+            // present still pending is dropped.
+            _presenceHysteresisInvoker.Reset ();
             _model.Presence = GenericPresenceInfo.PresenceStatus.Away;
 
             if (_isReporting)

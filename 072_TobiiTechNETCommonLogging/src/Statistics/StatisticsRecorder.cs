@@ -1,5 +1,6 @@
 namespace Tobii.Tech.NETCommon.Logging.Statistics
 {
+  using System;
   using System.Collections.Generic;
   using System.Linq;
   using Tobii.Statistics;
@@ -145,27 +146,27 @@ namespace Tobii.Tech.NETCommon.Logging.Statistics
         // so a dropped event does not use up its once-per-session slot.
         if (Instance == null)
         {
-          this.LogWarning("Trying to record " + key + " with arguments: " + string.Join("::", arguments) +
+          this.LogWarning("Trying to record " + key + " with arguments: " + string.Join("::", arguments ?? Array.Empty<object>()) +
                      " before Init is called");
           return;
         }
 
         // The dedup key is the key joined with its arguments. For example, "Open" with ("x", 2)
         // stores "Openx::2", so each distinct argument set is recorded once.
-        if (logOncePerSession && _onceLoggedKeys.Contains(key + string.Join("::", arguments)))
+        if (logOncePerSession && _onceLoggedKeys.Contains(key + string.Join("::", arguments ?? Array.Empty<object>())))
         {
           return;
         }
 
         if (logOncePerSession)
         {
-          _onceLoggedKeys.Add(key + string.Join("::", arguments));
+          _onceLoggedKeys.Add(key + string.Join("::", arguments ?? Array.Empty<object>()));
         }
 
 
         var argumentsString = arguments == null || arguments.Length == 0 ? string.Empty : "with arguments: " + string.Join("::", arguments);
         this.LogDebug("Recording key: " + key + " " + argumentsString);
-        Instance.RecordEvent(key, StatisticsUtils.CreateArgumentArrayFrom(arguments));
+        Instance.RecordEvent(key, StatisticsUtils.CreateArgumentArrayFrom(arguments ?? Array.Empty<object>()));
       }
     }
   }

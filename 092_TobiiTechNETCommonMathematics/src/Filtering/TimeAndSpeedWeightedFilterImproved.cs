@@ -76,6 +76,10 @@ namespace Tobii.Tech.NETCommon.Mathematics.Filtering
                 {
                     Speed2WeightModifier = 0.5f;
                 }
+                else
+                {
+                    Speed2WeightModifier = 1;
+                }
             }
 
             public int CompareTo(Item other)
@@ -390,7 +394,8 @@ namespace Tobii.Tech.NETCommon.Mathematics.Filtering
             if (index + 2 < _history.Count)
             {
                 _history[index + 2].ComputeSpeed2(newItem);
-                // This can only lower the modifier to 0.5, never reset it to 1.
+                // The modifier drops to 0.5 on an abrupt change and returns to 1 when Speed2 is
+                // recomputed as steady.
                 _history[index + 2].CalculateSpeed2WeightModifier();
             }
         }

@@ -67,7 +67,7 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime.Aggregation
 
         public double GetValue (DateTime time)
         {
-            PeriodicReset (time, true);
+            PeriodicReset (time, false);
             return _value;
         }
 

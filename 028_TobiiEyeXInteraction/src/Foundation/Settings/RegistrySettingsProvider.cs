@@ -84,7 +84,13 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings
             }
 
             RegistryFolderAndKey folder = GetKeyFrom(key);
-            return (string) folder.Folder?.GetValue(folder.Key);
+            var value = (string) folder.Folder?.GetValue(folder.Key);
+            if (folder.Folder != _rootKey)
+            {
+                folder.Folder?.Dispose();
+            }
+
+            return value;
         }
 
         public void Set(string key, string value)
@@ -96,6 +102,10 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings
 
             RegistryFolderAndKey folder = GetKeyFrom(key, true);
             folder.Folder.SetValue(folder.Key, value);
+            if (folder.Folder != _rootKey)
+            {
+                folder.Folder.Dispose();
+            }
         }
 
         public void Reset(string key)
@@ -155,6 +165,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings
                     string folderKeyName = poppedKey.Item2;
                     if (GetValueNames(folderKey).Any() || GetSubKeyNames(folderKey).Any()) // If the folder has something in it don't delete it
                     {
+                        folderKey.Dispose();
                         continue;
                     }
 
@@ -327,7 +338,15 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings
                 return null;
             }
 
-            return subKeys.Count == 0 ? folder : OpenSubKeyRecursive(folder, subKeys, createNew);
+            if (subKeys.Count == 0)
+            {
+                return folder;
+            }
+
+            using (folder)
+            {
+                return OpenSubKeyRecursive(folder, subKeys, createNew);
+            }
         }
 
         private void StartRegistryMonitor()
@@ -373,7 +392,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings
             await _lock.WaitAsync();
             try
             {
-                await this.SettingsUpdated?.Invoke(this,
+                await this.SettingsUpdated.InvokeAsync(this,
                     new SettingsUpdatedEventArgs(new Dictionary<string, string>()));
             } 
             finally

@@ -16,6 +16,11 @@ namespace Tobii.Renderer.Capture.MonoBehaviours
             stagingTexture = new Texture2D(source.targetTexture.width, source.targetTexture.height, TextureFormat.RGB24, false);
         }
 
+        private void OnDestroy()
+        {
+            if (stagingTexture != null) Destroy(stagingTexture);
+        }
+
         // Called from the capture loop after the camera has rendered a frame
         protected override void OnCapture()
         {

@@ -90,6 +90,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
         {
             this.LogDebug("Halted");
             _presenceAggregator.Stop();
+            _delayedLockInvoker.Reset();
         }
 
         private void LockWindows()

@@ -129,7 +129,7 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
                 _lastSuccessfulEvaluationTimestamp = now;
                 return false;
             }
-            if (_attentionScreenIndex == index)
+            if (_attentionScreenIndex == index && Data.AttentionScreen != null)
             {
                 _lastSuccessfulEvaluationTimestamp = now;
                 return false;

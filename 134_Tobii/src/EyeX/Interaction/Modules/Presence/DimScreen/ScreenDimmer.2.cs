@@ -264,6 +264,11 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
                 canceled = true;
                 this.LogDebug("DimScreen was canceled and threw TaskCanceledException");
             }
+            catch (Exception ex)
+            {
+                canceled = false;
+                this.LogError("DimScreen animation ended with an exception", ex);
+            }
 
             _animationCancellationToken.Dispose();
             _animationCancellationToken = null;
@@ -306,9 +311,8 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
             var screenCount = 0;
             var displayDeviceCount = 0;
 
-            // Checks the field rather than the parameter; with no screens the finish event still
-            // fires with zero counts.
-            if (_dimmableScreens.Length > 0)
+            // With no screens the finish event still fires with zero counts.
+            if (dimmables.Length > 0)
             {
                 // Do the fades on different screens in parallel
                 var cancellationResult = Parallel.ForEach(

@@ -263,6 +263,11 @@
                   isCanceled = true;
                   this.LogDebug("DimScreen was canceled and threw TaskCanceledException");
               }
+              catch (Exception e)
+              {
+                  isCanceled = false;
+                  this.LogError("DimScreen animation ended with an exception", e);
+              }
               _animationCancellationToken.Dispose();
               _animationCancellationToken = null;
               _animation.Dispose();
@@ -300,7 +305,7 @@
               var brightnessChangeCancelled = false;
               int screenCount = 0;
               int displayDeviceCount = 0;
-              if (_dimmableScreens.Length > 0)
+              if (dimmables.Length > 0)
               {
                   this.LogDebug("start animation");
                   // The index is the first position in the array with the same DeviceName. Screens

@@ -701,7 +701,8 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.PrivacyBlur
             public override void DetectedAbsence(BlurStateChangedReason reason = BlurStateChangedReason.DetectedAbsence)
             {
                 this.LogInfo($"[{Manager.CurrentStateId}]: absence detected. Will cancel un-blur in");
-                Manager.GoToState(PrivacyBlurState.Blurred, BlurStateChangedReason.UnBlurCanceled);
+                Manager.GoToState(Manager.ShouldUseFaceId ? PrivacyBlurState.BlurredWithFaceId : PrivacyBlurState.Blurred,
+                    BlurStateChangedReason.UnBlurCanceled);
             }
 
             public override void FaceUnrecognized()
