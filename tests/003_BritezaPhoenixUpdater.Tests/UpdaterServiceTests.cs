@@ -146,6 +146,29 @@ namespace Briteza.Phoenix.Updater.Tests
             Assert.Equal("data 1.0.0.0", File.ReadAllText(Path.Combine(ApplicationFolder, "data.txt")));
         }
 
+        [Fact]
+        public void Check_WithClassifiersUnpackedByAnEarlierCheckButNotCopied_InstallsThem()
+        {
+            Install("1.0.0.0");
+            var offer = Path.Combine(ServerFolder, "neural_classifiers", "yolov3-tiny");
+            var classifiers = Path.Combine(Root, "Classifiers");
+            Directory.CreateDirectory(classifiers);
+            File.WriteAllText(Path.Combine(classifiers, "version.json"), "{\"Version\": \"2.0.0.0\"}");
+            Directory.CreateDirectory(offer);
+            ZipFile.CreateFromDirectory(classifiers, Path.Combine(offer, "NeuralClassifiers.zip"));
+            File.WriteAllText(Path.Combine(offer, "version.txt"), "2.0.0.0");
+            // An earlier check downloaded and unpacked them; copying them into the content folder failed.
+            var unpacked = Path.Combine(Paths.DownloadContentFolderPath, "Neural Classifiers");
+            Directory.CreateDirectory(unpacked);
+            File.Copy(Path.Combine(classifiers, "version.json"), Path.Combine(unpacked, "version.json"));
+
+            StartService();
+            WaitForLog("New update available");
+
+            Assert.Equal("{\"Version\": \"2.0.0.0\"}", File.ReadAllText(Path.Combine(Paths.ContentNeuralClassifiersFolderPath, "version.json")));
+            WaitForLog("Launcher application update");
+        }
+
         private static void Install(string version)
         {
             WriteApplication(ApplicationFolder, version);

@@ -86,5 +86,18 @@ namespace Tobii.Experience.Logging.Tests
 
             Assert.Equal(new[] { "display.count", "display.count", "app.start", "app.start" }, RecordedKeys());
         }
+
+        [Fact]
+        public void OncePerSessionWithANullArgumentArrayIsRecordedOnce()
+        {
+            using (var recorder = CreateRecorder())
+            {
+                recorder.SetAllowStatistics(true);
+                recorder.RecordOncePerSession("app.start", null);
+                recorder.RecordOncePerSession("app.start", null);
+            }
+
+            Assert.Equal(new[] { "app.start" }, RecordedKeys());
+        }
     }
 }

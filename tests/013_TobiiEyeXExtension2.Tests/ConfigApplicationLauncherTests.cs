@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 using Tobii.EyeX.ConfigLauncher;
 using Tobii.EyeX.Extension2.Common.Tobii.EyeX.ConfigLauncher;
@@ -54,6 +56,25 @@ namespace Tobii.EyeX.Extension2.Tests
                 Assert.Equal(ConfigApplicationExitCode.Failure, exit.ApplicationExitCode);
                 Assert.Equal("-X 3", File.ReadAllText(Path.Combine(_folder, "args")).Trim());
             }
+        }
+
+        [Fact]
+        public void DisposingWhileAnExitedToolIsStillBeingReported_DoesNotThrow()
+        {
+            var exited = new ManualResetEventSlim();
+            var reported = new ManualResetEventSlim();
+            var launcher = new ConfigApplicationLauncher(null);
+            launcher.ApplicationExit += (sender, e) =>
+            {
+                exited.Set();
+                reported.Wait(5000);
+            };
+
+            Assert.True(launcher.TryLaunch(ConfigApplicationId.ConfigurationPage, "0"));
+            Assert.True(exited.Wait(20000));
+            Task.Delay(500).ContinueWith(t => reported.Set());
+
+            launcher.Dispose();
         }
 
         [Fact]

@@ -64,6 +64,16 @@ namespace Tobii.EyeX.EyeTracking.Tests
             }
         }
 
+        [Fact]
+        public void StreamsEnabledTogetherAreEachStarted()
+        {
+            using (var layer = StartTracking())
+            {
+                layer.HostManager.CurrentActiveHost.EnableStream(StreamTypeBits.Presence | StreamTypeBits.HeadPose);
+                Assert.True(WaitFor(() => layer.StreamState.HeadPose.SubscriptionCount == 1));
+            }
+        }
+
         private static void AssertPresentSampleArrives(BlockingCollection<RawPresenceData> samples)
         {
             var deadline = DateTime.UtcNow.AddSeconds(15);

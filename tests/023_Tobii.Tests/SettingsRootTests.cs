@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Tobii.EyeX.Interaction.Settings.Configuration.Pointers;
+using Tobii.EyeX.Interaction.Settings.Configuration.PrecisionTouchpad;
 using Tobii.EyeX.Interaction.Settings.Configuration.Presence;
 using Tobii.EyeX.Interaction.Settings.Framework;
 using Xunit;
@@ -15,10 +16,12 @@ namespace Tobii.EyeX.Interaction.Settings.Tests
             {
                 Pointers = new PointersSettings(this);
                 Presence = new PresenceSettings(this);
+                PrecisionTouchpad = new PrecisionTouchpadSettings(this);
             }
 
             public PointersSettings Pointers { get; }
             public PresenceSettings Presence { get; }
+            public PrecisionTouchpadSettings PrecisionTouchpad { get; }
         }
 
         private sealed class Providers : ISettingsProvidersFactory
@@ -44,6 +47,16 @@ namespace Tobii.EyeX.Interaction.Settings.Tests
             store.Set("GX.Pointers.AccelerationEnabled", "False");
             Assert.Equal("False", updated.ChangedSettings["GX.Pointers.AccelerationEnabled"]);
             Assert.False(settings.Pointers.AccelerationEnabled);
+        }
+
+        [Fact]
+        public void UnsignedSettingAbove65535ReadsBackAsSet()
+        {
+            var settings = new TestSettings(new Providers(new InMemorySettingsProvider()));
+
+            settings.PrecisionTouchpad.EyeTouchWarp.SmoothingFilterCutDistanceInPixels = 70000;
+
+            Assert.Equal(70000u, settings.PrecisionTouchpad.EyeTouchWarp.SmoothingFilterCutDistanceInPixels);
         }
 
         [Fact]

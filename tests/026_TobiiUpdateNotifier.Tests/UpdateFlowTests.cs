@@ -188,5 +188,35 @@ namespace Tobii.UpdateNotifier.Tests
             Assert.Equal(new Version(5, 1, 0, 0), queued.RecommendedVersion.FullVersion);
             Assert.Equal(_fixture.Installer, queued.TempFilePath);
         }
+
+        [Fact]
+        public void DoneAfterAConnectionError_KeepsTheQueuedInstalls()
+        {
+            var communicator = _process.RetrieveAvailableSoftware()["Communicator"];
+            communicator.TempFilePath = _fixture.Installer;
+            var state = new State { QueuedInstallSteps = new StateList<Software> { communicator } };
+            new StateManager().Save(Path.Combine(PathsAndConstants.GetAppDataFolder(_nameProvider.UpdateNotifierProductName), PathsAndConstants.UpdateNotifierStateFile), state);
+
+            // The search could not reach the server, and found nothing to offer.
+            _process.ConnectionError = true;
+            _process.Done();
+
+            Assert.Equal(UpdateProcessState.Done, _process.State);
+            Software queued = _process.LoadStateFile().QueuedInstallSteps.Single();
+            Assert.Equal("Communicator", queued.Name);
+        }
+
+        [Fact]
+        public void ASelfUpdateFromAMissingFile_EndsWithAnError()
+        {
+            var update = new SelfUpdatingProcess(Path.Combine(UpdateServerFixture.Root, "missing.dll"), null, UpdateServerFixture.Root);
+            var finished = new ManualResetEventSlim();
+            update.ProcessFinished += (s, e) => finished.Set();
+
+            update.Start();
+
+            Assert.True(finished.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(update.HasError);
+        }
     }
 }

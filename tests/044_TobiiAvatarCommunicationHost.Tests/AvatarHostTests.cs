@@ -142,6 +142,17 @@ namespace Tobii.AvatarCommunication.Host.Tests
         }
 
         [Fact]
+        public void LoadAvatar_WithoutEyeBones_FailsAndLeavesNoAvatar()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "avatar-host-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+
+            Assert.False(RendererFixture.Run(host.LoadAvatar(WriteAvatar(folder, "halfbody", withEyes: false))));
+            Assert.Equal(UnityEngine.Vector3.zero, AvatarAnimator.Instance.GetAvatarHeadWorldPosition());
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void FaceData_SetByTheHost_IsReadBySharedMemFacialLandmarksSource()
         {
             var face = new FacialLandmarksData();
@@ -172,15 +183,18 @@ namespace Tobii.AvatarCommunication.Host.Tests
         /// A binary glTF model holding only the node tree of a half-body rig, with its metadata
         /// beside it; returns the model's file address.
         /// </summary>
-        private static string WriteAvatar(string folder, string bodyType)
+        private static string WriteAvatar(string folder, string bodyType, bool withEyes = true)
         {
             var json = "{\"asset\":{\"version\":\"2.0\"},\"scene\":0,\"scenes\":[{\"nodes\":[0]}],\"nodes\":["
                 + "{\"name\":\"Armature\",\"children\":[1]},{\"name\":\"Hips\",\"children\":[2]},"
                 + "{\"name\":\"Spine\",\"children\":[3]},{\"name\":\"Neck\",\"translation\":[0,1.5,0],\"children\":[4]},"
-                + "{\"name\":\"Head\",\"translation\":[0,0.1,0],\"children\":[5,6]},"
-                + "{\"name\":\"LeftEye\",\"translation\":[0.03,0.06,0.08]},{\"name\":\"RightEye\",\"translation\":[-0.03,0.06,0.08]}]}";
+                + (withEyes
+                    ? "{\"name\":\"Head\",\"translation\":[0,0.1,0],\"children\":[5,6]},"
+                      + "{\"name\":\"LeftEye\",\"translation\":[0.03,0.06,0.08]},{\"name\":\"RightEye\",\"translation\":[-0.03,0.06,0.08]}]}"
+                    : "{\"name\":\"Head\",\"translation\":[0,0.1,0]}]}");
             var jsonBytes = Encoding.UTF8.GetBytes(json.PadRight((json.Length + 3) / 4 * 4));
-            var model = Path.Combine(folder, "avatar.glb");
+            var name = withEyes ? "avatar" : "avatar-without-eyes";
+            var model = Path.Combine(folder, name + ".glb");
             using (var writer = new BinaryWriter(File.Create(model)))
             {
                 writer.Write(0x46546C67u);
@@ -190,7 +204,7 @@ namespace Tobii.AvatarCommunication.Host.Tests
                 writer.Write(0x4E4F534Au);
                 writer.Write(jsonBytes);
             }
-            File.WriteAllText(Path.Combine(folder, "avatar.json"), "{\"bodyType\":\"" + bodyType + "\"}");
+            File.WriteAllText(Path.Combine(folder, name + ".json"), "{\"bodyType\":\"" + bodyType + "\"}");
             return new Uri(model).AbsoluteUri;
         }
     }

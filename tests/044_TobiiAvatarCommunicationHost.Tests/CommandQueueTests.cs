@@ -27,5 +27,18 @@ namespace Tobii.AvatarCommunication.Host.Tests
                 Assert.Null(queue.Dequeue(Timeout));
             }
         }
+
+        [Fact]
+        public void Enqueue_ReturnsFalse_WhenTheCommandDoesNotFitTheDataArea()
+        {
+            using (var queue = new CommunicationApiFactory().CreateCommandQueue("command size test"))
+            {
+                Assert.True(queue.Enqueue(new Command(CommandIndex.Acknowledge), Timeout));
+                Assert.False(queue.Enqueue(new Command(CommandIndex.LoadAvatar, new byte[30000]), Timeout));
+
+                Assert.Equal(CommandIndex.Ack, queue.Dequeue(Timeout).Index);
+                Assert.Null(queue.Dequeue(Timeout));
+            }
+        }
     }
 }

@@ -16,7 +16,9 @@ using Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput;
 using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.Processes.PowerManagementNativeMethods;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
+using Tobii.Tech.NETCommon.TrackingDevice.API.FaceId;
 using Tobii.Tech.NETCommon.TrackingDevice.API.Peeker;
+using Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState;
 using StreamType = Tobii.Tech.NETCommon.TrackingDevice.API.StreamType;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -196,6 +198,13 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Tests
         public bool IsReEnrollmentNeeded => false;
     }
 
+    internal sealed class RunningFaceId : IFaceIdFeature
+    {
+        public event EventHandler IsRunningChanged { add { } remove { } }
+        public bool IsRunning => true;
+        public bool IsReEnrollmentNeeded => false;
+    }
+
     /// <summary>
     /// Hands each feature's aggregated presence callback to the test.
     /// </summary>
@@ -236,7 +245,8 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Tests
     {
         public event EventHandler<PeekerData> Data;
         public StreamType StreamType => StreamType.Peeker;
-        public IStreamSubscription Subscribe(StreamType streamType, IInvoker invoker = null, IStreamSettings streamSettings = null) => streamType == StreamType.Peeker ? this : null;
+        public IStreamSubscription Subscribe(StreamType streamType, IInvoker invoker = null, IStreamSettings streamSettings = null) =>
+            streamType == StreamType.Peeker ? this : streamType == StreamType.FaceIdState ? _faceId : (IStreamSubscription)null;
         public IStreamCapability GetCapability(StreamType streamType) => null;
         public Dictionary<StreamType, int> StreamsSubscribed() => new Dictionary<StreamType, int>();
         public void Dispose() { }
@@ -246,15 +256,40 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Tests
             var peeker = new FaceData { X = 0.7f, Width = 0.1f, Attention = FaceAttention.Toward };
             Data?.Invoke(this, new PeekerData { HasFaces = true, UserTurnedAroundAndFaceSwitchedToPeeker = true, Peekers = new[] { peeker }, Users = new FaceData[0] });
         }
+
+        public void SendUserLookedAwayWithAPeeker()
+        {
+            var peeker = new FaceData { X = 0.7f, Width = 0.1f, Attention = FaceAttention.Toward };
+            Data?.Invoke(this, new PeekerData { HasFaces = true, UserLookedAwayButStillTracking = true, Peekers = new[] { peeker }, Users = new FaceData[0] });
+        }
+
+        public void SendUserAlone()
+        {
+            Data?.Invoke(this, new PeekerData { HasFaces = true, UserIsPresent = true, Peekers = new FaceData[0], Users = new[] { new FaceData() } });
+        }
+
+        public void SendFaceId(Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState.FaceIdStatus status) => _faceId.Send(status);
+
+        private readonly FaceIdStream _faceId = new FaceIdStream();
+
+        private sealed class FaceIdStream : IFaceIdStateSubscription
+        {
+            public event EventHandler<FaceIdStateData> Data;
+            public StreamType StreamType => StreamType.FaceIdState;
+            public void Dispose() { }
+            public void Send(Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState.FaceIdStatus status) => Data?.Invoke(this, new FaceIdStateData { Status = status });
+        }
     }
 
     internal sealed class PeekerBlur : IPeekerBlurManager
     {
         private int _blurs;
+        private int _unblurs;
         public int Blurs => Volatile.Read(ref _blurs);
+        public int Unblurs => Volatile.Read(ref _unblurs);
         public event EventHandler<BlurChangeEventArgs> BlurChanged { add { } remove { } }
         public void RequestPeekerBlurScreen() => Interlocked.Increment(ref _blurs);
-        public void RequestPeekerUnblurScreen() { }
+        public void RequestPeekerUnblurScreen() => Interlocked.Increment(ref _unblurs);
         public void SetPresenceMapVisible(bool visible) { }
         public void SetPeekerFacesVisible(bool visible) { }
         public void SetFaceData(FaceData[] faces) { }

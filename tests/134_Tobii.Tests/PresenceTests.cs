@@ -101,6 +101,56 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Tests
         }
     }
 
+    public class PeekerFaceIdTests : IDisposable
+    {
+        private readonly VirtualTimerFactory _timers = new VirtualTimerFactory();
+        private readonly PeekerStream _stream = new PeekerStream();
+        private readonly PeekerBlur _blur = new PeekerBlur();
+        private readonly ActionQueue _queue = new ActionQueue();
+        private readonly PeekerFeature _feature;
+
+        public PeekerFaceIdTests()
+        {
+            var settings = Settings.Create();
+            settings.Security.Peeker.GotoPresenceTimeout = 5;
+            _feature = new PeekerFeature(_stream, settings, new Session(), new DisplayRequired(), new MonitorPower(), new RunningFaceId(),
+                new Statistics().Recorder, _blur, _timers, _queue, null, _timers.TimeProvider, new Aggregators(), new Capabilities());
+            _feature.Run().GetAwaiter().GetResult();
+        }
+
+        public void Dispose() => _feature.Halt().GetAwaiter().GetResult();
+
+        private void Drain()
+        {
+            using (var done = new ManualResetEventSlim())
+            {
+                _queue.Add(done.Set);
+                Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+            }
+        }
+
+        [Fact]
+        public void AnAbsenceDuringTheUnblurWaitKeepsTheFaceIdCheck()
+        {
+            _stream.SendPeekerBehindTheUser();
+            Drain();
+            Assert.Equal(1, _blur.Blurs);
+
+            // The face is recognised (the unblur waits five seconds), then the user looks away before it unblurs.
+            _stream.SendFaceId(Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState.FaceIdStatus.Recognized);
+            Drain();
+            _stream.SendUserLookedAwayWithAPeeker();
+            Drain();
+
+            // Someone at the screen again: without a recognised face the screen stays blurred.
+            _stream.SendUserAlone();
+            Drain();
+            _timers.VirtualTimeProvider.TickSeconds(10);
+            Drain();
+            Assert.Equal(0, _blur.Unblurs);
+        }
+    }
+
     public class PrivacyTests : IDisposable
     {
         private readonly VirtualTimerFactory _timers = new VirtualTimerFactory();
@@ -273,6 +323,17 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Tests
             _aggregators.Report(GenericPresenceInfo.PresenceStatus.Away);
             Pass(5);
             _aggregators.Report(GenericPresenceInfo.PresenceStatus.Away, error: true);
+            Pass(10);
+            Thread.Sleep(100);
+            Assert.Equal(0, _power.Locks);
+        }
+
+        [Fact]
+        public void HaltingTheFeatureCancelsThePendingLock()
+        {
+            _aggregators.Report(GenericPresenceInfo.PresenceStatus.Away);
+            Pass(5);
+            _feature.Halt().GetAwaiter().GetResult();
             Pass(10);
             Thread.Sleep(100);
             Assert.Equal(0, _power.Locks);

@@ -97,6 +97,19 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime.Tests
             Assert.Equal(int.MaxValue, _fakes.Last.TimeSinceLastBreak);
             _feature.Run().GetAwaiter().GetResult();
         }
+
+        [Fact]
+        public void APresenceStillHeldBackWhenTheFeatureHaltsDoesNotCountTheTimeItIsHalted()
+        {
+            Report(Status.Present);
+            _feature.Halt().GetAwaiter().GetResult();
+            _timers.VirtualTimeProvider.TickSeconds(2);
+            _timers.VirtualTimeProvider.TickMinutes(30);
+            _feature.Run().GetAwaiter().GetResult();
+            Present(2);
+
+            Assert.Equal(1, _fakes.Last.AccumulatedScreenTime);
+        }
     }
 
     internal static class Settings

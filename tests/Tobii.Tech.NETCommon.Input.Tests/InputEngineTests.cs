@@ -53,6 +53,25 @@ namespace Tobii.Tech.NETCommon.Input.Tests
         }
 
         [Fact]
+        public void ShortPressAfterACancelledToggleTogglesTheBehaviourOnAgain()
+        {
+            var behaviour = AddBehaviour(new HoldToggleBehaviourControllerFactory().CreateHoldToggleBehaviourControllerSettings(
+                new CompositeVirtualKey(VirtualKey.F8), new CompositeVirtualKey(VirtualKey.Escape), TimeSpan.FromSeconds(1)));
+
+            Key(VirtualKey.F8, ButtonState.Down);
+            Key(VirtualKey.F8, ButtonState.Up);
+            Assert.True(behaviour.IsActive);
+
+            Key(VirtualKey.Escape, ButtonState.Down);
+            Key(VirtualKey.Escape, ButtonState.Up);
+            Assert.False(behaviour.IsActive);
+
+            Key(VirtualKey.F8, ButtonState.Down);
+            Key(VirtualKey.F8, ButtonState.Up);
+            Assert.True(behaviour.IsActive);
+        }
+
+        [Fact]
         public void SequenceTriggerFiresOnlyOnTheWholeSequence()
         {
             var sequence = new SequenceTrigger(new List<InputTriggerBase>
