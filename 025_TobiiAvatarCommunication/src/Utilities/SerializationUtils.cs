@@ -81,12 +81,11 @@ namespace Tobii.AvatarCommunication.Utilities
         }
 
         /// <summary>
-        /// Reads until all four bytes have arrived; the end of the stream before that throws
+        /// Reads until all size bytes have arrived; the end of the stream before that throws
         /// EndOfStreamException.
         /// </summary>
-        public static float ReadFloat(this Stream stream)
+        private static byte[] ReadBytes(Stream stream, int size)
         {
-            var size = sizeof(float);
             var buffer = new byte[size];
             var read = 0;
             while (read < size)
@@ -96,22 +95,17 @@ namespace Tobii.AvatarCommunication.Utilities
                     throw new EndOfStreamException();
                 read += n;
             }
-            return BitConverter.ToSingle(buffer, 0);
+            return buffer;
+        }
+
+        public static float ReadFloat(this Stream stream)
+        {
+            return BitConverter.ToSingle(ReadBytes(stream, sizeof(float)), 0);
         }
 
         public static int ReadInt32(this Stream stream)
         {
-            var size = sizeof(int);
-            var buffer = new byte[size];
-            var read = 0;
-            while (read < size)
-            {
-                var n = stream.Read(buffer, read, size - read);
-                if (n <= 0)
-                    throw new EndOfStreamException();
-                read += n;
-            }
-            return BitConverter.ToInt32(buffer, 0);
+            return BitConverter.ToInt32(ReadBytes(stream, sizeof(int)), 0);
         }
     }
 }
