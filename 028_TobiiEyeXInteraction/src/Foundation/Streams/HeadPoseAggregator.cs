@@ -25,6 +25,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
 
         private readonly object _aggregatorLock = new object();
         private readonly object _headPoseDataLock = new object();
+        private readonly object _lowFrequencyUpdateLock = new object();
 
         public HeadPoseType HeadPoseType { get; private set; }
 
@@ -165,10 +166,13 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
         private void RemoveSubscriber<T>(ref EventHandler<T> eventHandler, EventHandler<T> unsubscriber)
         {
             // Returns early when nothing has been started, which includes the case where no
-            // supported stream was found. The handler is then not removed from the event, so it
-            // stays attached.
+            // supported stream was found. The handler is still removed from the event first.
             if (HeadPoseType == HeadPoseType.None)
             {
+                lock (_aggregatorLock)
+                {
+                    eventHandler -= unsubscriber;
+                }
                 return;
             }
 
@@ -194,6 +198,18 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
                                 _headPoseSubscription.Data -= OnHeadPosition;
                                 _headPoseSubscription.Dispose();
                                 _headPoseSubscription = null;
+                            }
+                            if (_lowFrequencyHeadPositionSubscription != null)
+                            {
+                                _lowFrequencyHeadPositionSubscription.Data -= OnLowFrequencyHeadPosition;
+                                _lowFrequencyHeadPositionSubscription.Dispose();
+                                _lowFrequencyHeadPositionSubscription = null;
+                            }
+                            if (_lowFrequencyHeadRotationSubscription != null)
+                            {
+                                _lowFrequencyHeadRotationSubscription.Data -= OnLowFrequencyHeadRotation;
+                                _lowFrequencyHeadRotationSubscription.Dispose();
+                                _lowFrequencyHeadRotationSubscription = null;
                             }
                             HeadPoseType = HeadPoseType.None;
                             this.LogDebug("Stopped head pose aggregator.");
@@ -341,20 +357,23 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
         private void OnLowFrequencyHeadPosition(object sender, LowFreqHeadPositionData lowFreqHeadPositionData)
         {
             // Takes a snapshot of the current pose so the rotation half is kept while only the
-            // position half is replaced. Read and write are two separate locks, so a rotation
-            // update landing in between can be overwritten by this one.
-            var headPoseData = HeadPoseData;
-            
-            HeadPoseData = new HeadPoseData()
+            // position half is replaced. Read and write happen under one update lock, so a
+            // rotation update cannot land in between.
+            lock (_lowFrequencyUpdateLock)
             {
-                PositionValidity = lowFreqHeadPositionData.Validity,
-                Position = lowFreqHeadPositionData.Position,
+                var headPoseData = HeadPoseData;
+            
+                HeadPoseData = new HeadPoseData()
+                {
+                    PositionValidity = lowFreqHeadPositionData.Validity,
+                    Position = lowFreqHeadPositionData.Position,
 
-                RotationValidity = headPoseData.RotationValidity,
-                Rotation = headPoseData.Rotation,
+                    RotationValidity = headPoseData.RotationValidity,
+                    Rotation = headPoseData.Rotation,
 
-                Timestamp = lowFreqHeadPositionData.Timestamp
-            };
+                    Timestamp = lowFreqHeadPositionData.Timestamp
+                };
+            }
         }
 
         private void OnLowFrequencyHeadRotation(object sender, LowFreqHeadRotationData lowFreqHeadRotationData)
@@ -367,20 +386,23 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
                 lowFreqHeadRotationData.Validity == Validity.Valid && !double.IsNaN(lowFreqHeadRotationData.Rotation.Y) ? Validity.Valid : Validity.Invalid,
                 lowFreqHeadRotationData.Validity == Validity.Valid && !double.IsNaN(lowFreqHeadRotationData.Rotation.Z) ? Validity.Valid : Validity.Invalid);
 
-            var headPoseData = HeadPoseData;
-
-            // The stored timestamp is always that of the most recent sample from either stream, so
-            // it can move between position and rotation times.
-            HeadPoseData = new HeadPoseData()
+            lock (_lowFrequencyUpdateLock)
             {
-                PositionValidity = headPoseData.PositionValidity,
-                Position = headPoseData.Position,
+                var headPoseData = HeadPoseData;
 
-                RotationValidity = headRotationValidity,
-                Rotation = lowFreqHeadRotationData.Rotation,
+                // The stored timestamp is always that of the most recent sample from either stream, so
+                // it can move between position and rotation times.
+                HeadPoseData = new HeadPoseData()
+                {
+                    PositionValidity = headPoseData.PositionValidity,
+                    Position = headPoseData.Position,
 
-                Timestamp = lowFreqHeadRotationData.Timestamp
-            };
+                    RotationValidity = headRotationValidity,
+                    Rotation = lowFreqHeadRotationData.Rotation,
+
+                    Timestamp = lowFreqHeadRotationData.Timestamp
+                };
+            }
         }
 
         /// <summary>
