@@ -61,6 +61,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams {
             }
 
             _currentPresence = new Dictionary<int, GenericPresenceInfo>();
+            _errorMode.CompareAndSet(true, false);
             _cancellationTokenSource = new CancellationTokenSource();
             _providersStarted = new ManualResetEventSlim(false);
             _processDataThread = new Thread(ProcessData);
@@ -84,7 +85,10 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams {
             this.LogDebug("Stopping");
             _cancellationTokenSource.Cancel();
             _processDataThread.Join();
-            _collection.TakeWhile(item => true);
+            GenericPresenceInfo discarded;
+            while (_collection.TryTake(out discarded))
+            {
+            }
             this.LogDebug("Stopped");
         }
 
