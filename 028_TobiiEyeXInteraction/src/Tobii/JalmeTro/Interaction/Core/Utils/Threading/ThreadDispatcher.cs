@@ -112,7 +112,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils.Threading
                     {
                         task = _tasks.Dequeue();
                     }
-                    else
+                    else if (!IsDisposed)
                     {
                         // The loop re-checks the queue and IsDisposed after each wakeup instead of
                         // assuming an item is there.
