@@ -30,6 +30,8 @@ namespace Tobii.EyeX.Interaction.Foundation
 
 		private ConfigurationTool _launchedConfigurationTool;
 
+		private readonly SemaphoreSlim _launchSemaphore = new SemaphoreSlim(1, 1);
+
 		public ConfigurationFlowLauncher(IContext context, ActiveConfigurationToolsStateObserver activeConfigurationToolsStateObserver)
 		{
 			_context = context;
@@ -63,8 +65,8 @@ namespace Tobii.EyeX.Interaction.Foundation
 			TaskCompletionSource<ResultCode> deferred = new TaskCompletionSource<ResultCode>();
 			Task.Run(delegate
 			{
-				// The field holds one tool at a time, so overlapping launches share it and the
-				// single event.
+				// The field holds one tool at a time, so launches run one after another.
+				_launchSemaphore.Wait();
 				_launchedConfigurationTool = configurationTool;
 				// Clears any signal left from an earlier launch so the wait below reflects only
 				// this one.
@@ -73,20 +75,31 @@ namespace Tobii.EyeX.Interaction.Foundation
 				// not missed.
 				_activeConfigurationToolsStateObserver.Changed +=
 					ActiveConfigurationToolsStateObserverOnChanged;
-				_context.LaunchConfigurationTool(configurationTool, delegate(IAsyncData data)
+				try
 				{
-					ResultCode tmp = HandleAsyncData(data);
-					if (configurationTool != ConfigurationTool.StatusMessages)
+					_context.LaunchConfigurationTool(configurationTool, delegate(IAsyncData data)
 					{
-						// Blocks the callback thread until the tool is seen active or the timeout
-						// passes; StatusMessages is never waited for.
-						_autoResetEvent.WaitOne(WaitForConfigurationToolTimeout);
-					}
-					// Unsubscribes after the wait so each launch leaves no handler attached.
+						ResultCode tmp = HandleAsyncData(data);
+						if (configurationTool != ConfigurationTool.StatusMessages)
+						{
+							// Blocks the callback thread until the tool is seen active or the timeout
+							// passes; StatusMessages is never waited for.
+							_autoResetEvent.WaitOne(WaitForConfigurationToolTimeout);
+						}
+						// Unsubscribes after the wait so each launch leaves no handler attached.
+						_activeConfigurationToolsStateObserver.Changed -=
+							ActiveConfigurationToolsStateObserverOnChanged;
+						_launchSemaphore.Release();
+						deferred.TrySetResult(tmp);
+					});
+				}
+				catch
+				{
 					_activeConfigurationToolsStateObserver.Changed -=
 						ActiveConfigurationToolsStateObserverOnChanged;
-					deferred.TrySetResult(tmp);
-				});
+					_launchSemaphore.Release();
+					throw;
+				}
 			});
 			return deferred.Task;
 		}
