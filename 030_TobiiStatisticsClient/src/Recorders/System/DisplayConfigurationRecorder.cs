@@ -24,9 +24,11 @@ namespace Tobii.Statistics.Client.Recorders.System
         {
             var screens = Screen.AllScreens;
             // A null window handle gives a Graphics for the whole screen, used only for its DPI.
-            var g = Graphics.FromHwnd(IntPtr.Zero);
-            Record("count", Level.GENERAL, screens.Length);
-            Record("dpi", Level.GENERAL, g.DpiX, g.DpiY);
+            using (var g = Graphics.FromHwnd(IntPtr.Zero))
+            {
+                Record("count", Level.GENERAL, screens.Length);
+                Record("dpi", Level.GENERAL, g.DpiX, g.DpiY);
+            }
             for (var i = 0; i < screens.Length; i++)
             {
                 var s = screens[i];
