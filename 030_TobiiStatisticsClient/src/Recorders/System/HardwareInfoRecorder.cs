@@ -25,7 +25,7 @@ namespace Tobii.Statistics.Client.Recorders.System
             foreach (var key in Enum.GetValues(typeof(HardwareInformationKey)).Cast<HardwareInformationKey>())
             {
                 var info = _hardwareInformation.Detect(key);
-                var keyName = key.ToString().ToLower();
+                var keyName = key.ToString().ToLowerInvariant();
                 Record(keyName, Level.GENERAL, info);
             }
         }
