@@ -44,12 +44,18 @@ namespace Tobii.Statistics.Client.Utils.Hardware.Win32
                     // Invariant culture keeps numeric values free of locale digit grouping.
                     return Environment.ProcessorCount.ToString(CultureInfo.InvariantCulture);
                 case HardwareInformationKey.Frequency:
-                    var searcher = new ManagementObjectSearcher("select MaxClockSpeed from Win32_Processor");
-                    // Only the first processor returned is reported; with none, the result is
-                    // null.
-                    foreach (var item in searcher.Get())
+                    using (var searcher = new ManagementObjectSearcher("select MaxClockSpeed from Win32_Processor"))
+                    using (var results = searcher.Get())
                     {
-                        return item["MaxClockSpeed"].ToString();
+                        // Only the first processor returned is reported; with none, the result is
+                        // null.
+                        foreach (var item in results)
+                        {
+                            using (item)
+                            {
+                                return item["MaxClockSpeed"].ToString();
+                            }
+                        }
                     }
                     return null;
                 case HardwareInformationKey.Runtime:
