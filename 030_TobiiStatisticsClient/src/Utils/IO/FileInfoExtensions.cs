@@ -13,6 +13,10 @@ namespace Tobii.Statistics.Client.Utils.IO
                     stream.Equals(null);
                 }
             }
+            catch (FileNotFoundException)
+            {
+                return false;
+            }
             catch (IOException)
             {
                 return true;
