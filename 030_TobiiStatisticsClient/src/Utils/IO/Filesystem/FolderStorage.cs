@@ -54,7 +54,7 @@ namespace Tobii.Statistics.Client.Utils.IO.Filesystem
             _root = root;
             _logger = logger;
 
-            // A failure here is only logged, so _directory stays null and Name would then throw.
+            // A failure here is only logged; _directory still wraps the path so Name stays available.
             try
             {
                 if (Directory.Exists(_root))
@@ -73,6 +73,10 @@ namespace Tobii.Statistics.Client.Utils.IO.Filesystem
             catch (Exception e)
             {
                 logger.Warning($"Unable to create directory {_root}. Reason {e.Message}.");
+                if (_directory == null)
+                {
+                    _directory = new DirectoryInfo(_root);
+                }
             }
         }
 
