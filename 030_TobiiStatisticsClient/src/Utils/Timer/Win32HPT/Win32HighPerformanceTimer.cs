@@ -19,7 +19,7 @@ namespace Tobii.Statistics.Client.Utils.Timer.Win32HPT
         public DateTime UTCTimeNow()
         {
             var delta = _win32clock.GetTimestampMs() - _startTimeStamp;
-            return _startDateTime + new TimeSpan((long) delta*10000);
+            return _startDateTime + new TimeSpan((long) (delta*10000));
         }
 
         public TimeZoneInfo TimeZoneInfo => TimeZoneInfo.Local;
