@@ -114,8 +114,8 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
                 throw new AnimationStateException("Cannot play an animation that is embedded into another animation");
             }
 
-            JumpTo(duration);
             Play();
+            JumpTo(duration);
         }
 
         /// <summary>
@@ -653,10 +653,15 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
 
                 // The child's own timer is disposed and the parent's is borrowed. Setting the
                 // parent to null leaves the child with no timer at all.
+                bool ownsTickProvider = _parent == null;
                 _parent = value;
                 if (_tickProvider != null)
                 {
-                    _tickProvider.Dispose();
+                    if (ownsTickProvider)
+                    {
+                        _tickProvider.Dispose();
+                    }
+
                     _tickProvider = null;
                 }
 
