@@ -138,8 +138,14 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
 
             try
             {
+                var pulse = _pulse;
+                if (pulse == null)
+                {
+                    return;
+                }
+
                 var elapsed = _stopwatch.Elapsed;
-                _pulse(elapsed, elapsed.Subtract(_last));
+                pulse(elapsed, elapsed.Subtract(_last));
 
                 _last = elapsed;
             }
