@@ -15,9 +15,9 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
         {
             get
             {
-                // The reversed weighting is used, then rounded to the nearest value. For example,
-                // from 0, to 10, t 0.25 gives 7.5, which rounds to 8 by banker's rounding.
-                return (from, to, t) => (int)Math.Round(from * t + to * (1.0 - t));
+                // The linear weighting is used, then rounded to the nearest value. For example,
+                // from 0, to 10, t 0.25 gives 2.5, which rounds to 2 by banker's rounding.
+                return (from, to, t) => (int)Math.Round(from * (1.0 - t) + to * t);
             }
         }
     }
