@@ -97,9 +97,9 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
         /// <returns>Some value in range [<paramref name="min"/>, <paramref name="max"/>]</returns>
         public static uint Lerp(uint min, uint max, double fraction)
         {
-            // When max < min, the unsigned subtraction wraps around to a huge value, so only
-            // increasing ranges interpolate as expected.
-            return min + (uint)Math.Round((max - min) * fraction);
+            // The difference is computed as long, so decreasing ranges interpolate as expected
+            // as well.
+            return (uint)(min + (long)Math.Round(((long)max - min) * fraction));
         }
 
         /// <summary>
@@ -123,8 +123,8 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
         /// <returns>Some value in range [<paramref name="min"/>, <paramref name="max"/>]</returns>
         public static ulong Lerp(ulong min, ulong max, double fraction)
         {
-            // When max < min, the unsigned subtraction wraps around, as with the uint version.
-            return min + (ulong)Math.Round((max - min) * fraction);
+            // The smaller value is subtracted from the larger, so decreasing ranges work as well.
+            return max >= min ? min + (ulong)Math.Round((max - min) * fraction) : min - (ulong)Math.Round((min - max) * fraction);
         }
 
         /// <summary>
