@@ -49,9 +49,9 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
             params KeyFrame<T>[] frameValues) : base(targetFrameRate, tickProvider)
         {
 
-            // Only the first argument is checked, before sorting; a zero-time frame placed later
-            // leaves the sorted first frame nonzero.
-            if (frameValues.Length > 0 && frameValues[0].Duration.Ticks > 0)
+            // The earliest frame, wherever it is placed in the arguments, must be at time zero,
+            // since it becomes the first frame after sorting.
+            if (frameValues.Length > 0 && frameValues.Min(f => f.Duration.Ticks) > 0)
             {
                 throw new ArgumentException("First key value must be at time zero (could be improved with synthesized initial value in the future)");
             }
