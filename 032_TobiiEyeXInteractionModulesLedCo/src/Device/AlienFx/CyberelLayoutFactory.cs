@@ -53,7 +53,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Device.AlienFx
             // The 15 R3 and 15 R4 share one table; only the 17 R4 has its own geometry.
             var coordinateBasis = variety == CassiniVariety.Cassini17R4 ? cassiniLights17R4 : cassiniLights15R34;
             var list = new LedListBuilder(105);
-            // Each tuple holds a zone's id, its minimum corner (x, y, z) and its extent along each
+            // Each tuple holds a zone's id, its centre (x, y, z) and its extent along each
             // axis. A zero extent makes the zone a flat panel.
             foreach (var (id, x, y, z, sx, sy, sz, mask) in coordinateBasis)
             {
@@ -62,7 +62,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Device.AlienFx
                 // calls.
                 var led = new LedBuilder3D()
                     .Id((LedId)(0x1000 + id))
-                    .Bounds(x, y, z, x + sx, y + sy, z + sz)
+                    .Bounds(x - sx / 2f, y - sy / 2f, z - sz / 2f, x + sx / 2f, y + sy / 2f, z + sz / 2f)
                     .Properties(mask)
                     .VendorApiId(id)
                     .DeviceId(deviceId)
