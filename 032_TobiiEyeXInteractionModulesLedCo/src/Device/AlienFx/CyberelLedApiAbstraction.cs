@@ -18,7 +18,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Device.AlienFx
         private static readonly TimeSpan MinimumUpdateIntervalHintMilliseconds = TimeSpan.FromMilliseconds(70);
         /// <summary>
         /// Each mask selects the LFX_Position bits of a whole left, right, lower or upper plane. A
-        /// position counts as being on a side only if it sets every bit of that mask.
+        /// position counts as being on a side if it sets any bit of that mask.
         /// </summary>
         private const int LeftPositionsMask = 0x1249249;
         private const int RightPositionsMask = 0x4924924;
@@ -356,11 +356,11 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Device.AlienFx
 
             // Left is tested before right and lower before upper. A position that matches both
             // masks of a pair takes the first, and one that matches neither is centre.
-            if (((int)position & LeftPositionsMask) == LeftPositionsMask)
+            if (((int)position & LeftPositionsMask) != 0)
             {
                 result |= LedProperty.HorizontalPositionLeft;
             }
-            else if (((int)position & RightPositionsMask) == RightPositionsMask)
+            else if (((int)position & RightPositionsMask) != 0)
             {
                 result |= LedProperty.HorizontalPositionRight;
             }
@@ -369,11 +369,11 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Device.AlienFx
                 result |= LedProperty.HorizontalPositionCenter;
             }
 
-            if (((int)position & LowerPositionsMask) == LowerPositionsMask)
+            if (((int)position & LowerPositionsMask) != 0)
             {
                 result |= LedProperty.VerticalPositionLow;
             }
-            else if (((int)position & UpperPositionsMask) == UpperPositionsMask)
+            else if (((int)position & UpperPositionsMask) != 0)
             {
                 result |= LedProperty.VerticalPositionHigh;
             }
