@@ -55,14 +55,18 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Device
         private static void FindDevices(string managementObjectKey, string property, ISet<DeviceIdentifier> result)
         {
             using (var searcher = new ManagementObjectSearcher($"select {property} from {managementObjectKey}"))
+            using (var collection = searcher.Get())
             {
-                foreach (var o in searcher.Get())
+                foreach (var o in collection)
                 {
-                    var deviceIdentifier = (string) o[property];
-                    // Entries without both a VID_ and a PID_ field are skipped.
-                    if (TryParseDeviceIdentifier(deviceIdentifier, out var device) && !result.Contains(device))
+                    using (o)
                     {
-                        result.Add(device);
+                        var deviceIdentifier = (string) o[property];
+                        // Entries without both a VID_ and a PID_ field are skipped.
+                        if (TryParseDeviceIdentifier(deviceIdentifier, out var device) && !result.Contains(device))
+                        {
+                            result.Add(device);
+                        }
                     }
                 }
             }
@@ -99,7 +103,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Device
             if (index >= 0)
             {
                 index += prefix.Length;
-                if (index < source.Length)
+                if (index + numberCharLength <= source.Length)
                 {
                     var hex = source.Substring(index, numberCharLength);
                     try
