@@ -107,17 +107,17 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Device.GSdk
                     continue;
                 }
 
-                // Every LED of an invalidated device counts toward the total, but only the
-                // invalidated ones are sent. The method therefore returns true only if all of the
-                // device's LEDs were written in this pass.
-                ledsTotal += device.Leds.Count;
-
+                // Only the invalidated LEDs of an invalidated device are sent and counted toward
+                // the total. The method therefore returns true only if every LED sent in this
+                // pass was written.
                 foreach (var led in device.Leds)
                 {
                     if (!led.Invalidated)
                     {
                         continue;
                     }
+
+                    ledsTotal++;
 
                     // The LED id is passed as the HID key code. Each channel is scaled from 0–255
                     // to the SDK's 0–100 percent range and truncated; for example, 128 becomes 50.
