@@ -79,9 +79,9 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
         {
             // Equal neighbours are allowed and give a hard colour step. Proportional positions
             // must lie in [0, 1]; otherwise they only need to be at least 0.
-            for (int i = 1; i < positions.Length; ++i)
+            for (int i = 0; i < positions.Length; ++i)
             {
-                if (positions[i] < positions[i - 1])
+                if (i > 0 && positions[i] < positions[i - 1])
                 {
                     throw new ArgumentException("Positions must be in ascending order");
                 }
