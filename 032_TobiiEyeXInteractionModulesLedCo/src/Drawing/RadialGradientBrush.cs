@@ -13,7 +13,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
         public RadialGradientBrush(float radius, Vector2 center, bool proportional, Color[] colors, float[] positions)
             : base(proportional, colors, positions)
         {
-            if (_radius < 0f)
+            if (radius < 0f)
             {
                 throw new ArgumentException("radius must be greater or equal to zero");
             }
