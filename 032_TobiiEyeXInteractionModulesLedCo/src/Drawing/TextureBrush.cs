@@ -46,8 +46,8 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
                 }
                 // Example: a point halfway across the shape with a bitmap 100 wide gives pixel
                 // column 50, rounded.
-                var x = NormalizedToAbsolute(normalizedX, 0d, _bitmap.Width);
-                var y = NormalizedToAbsolute(normalizedY, 0d, _bitmap.Height);
+                var x = NormalizedToAbsolute(normalizedX, 0d, _bitmap.Width - 1);
+                var y = NormalizedToAbsolute(normalizedY, 0d, _bitmap.Height - 1);
                 return _bitmap.GetPixel((int)Math.Round(x), (int)Math.Round(y));
             }
             else
