@@ -73,6 +73,10 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Internal
                 {
                     _func?.Invoke();
                 }
+                catch (Exception)
+                {
+                    // An exception from func must not escape the thread-pool callback.
+                }
                 finally
                 {
                     // This runs in finally, so the event is reset and the timer re-armed even if
