@@ -43,6 +43,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl
         private static LogitechLedApiAbstraction _logitech;
         private static readonly object SharedLock = new object();
         private static List<ILedApiAbstraction> _vendorApiInstances;
+        private static readonly HashSet<ILedApiAbstraction> UsedApiInstances = new HashSet<ILedApiAbstraction>();
         /// <summary>
         /// Incremented once per instance, so a lower ticket always means an older request;
         /// TransferAccessControl relies on this ordering.
@@ -124,6 +125,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl
 
                 // Create new instance
                 instance = new LedControl(_ticket++, usedApis);
+                UsedApiInstances.UnionWith(usedApis);
                 // The instance is registered before it becomes the holder so that
                 // TransferAccessControl can always find it as a successor candidate.
                 InstanceThatHaveRequestedControl.Add(instance);
@@ -283,10 +285,10 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl
                 foreach(var api in _apis)
                 {
                     // Every vendor is checked before any is changed, so a rejected value leaves
-                    // all intervals as they were. The message uses the Milliseconds component,
-                    // which is not the total for hints of one second or more.
+                    // all intervals as they were. The message reports the hint in total
+                    // milliseconds.
                     if(api.UpdateIntervalHint > value)
-                        throw new VendorSpecificDeviceException("At least one device do not support an update interval shorter than " + api.UpdateIntervalHint.Milliseconds + " milliseconds");
+                        throw new VendorSpecificDeviceException("At least one device do not support an update interval shorter than " + api.UpdateIntervalHint.TotalMilliseconds + " milliseconds");
                 }
 
                 foreach(var api in _apis)
@@ -536,12 +538,15 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl
         }
 
         /// <summary>
-        /// Unlike the other SetColor overloads, this one does not check HasAccess. Invalid indices
-        /// are skipped while valid ones are still applied, and the result is false if any index was
+        /// Like the other SetColor overloads, this one checks HasAccess. Invalid indices are
+        /// skipped while valid ones are still applied, and the result is false if any index was
         /// skipped.
         /// </summary>
         public bool SetColor(ColorAssignment[] colorAssignments)
         {
+            if(!HasAccess())
+                return false;
+
             if(colorAssignments == null)
                 return false;
 
@@ -565,6 +570,9 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl
 
         public bool SetColor(IEnumerable<int> destination, IEnumerable<Color> color)
         {
+            if(!HasAccess())
+                return false;
+
             if (destination == null || color == null)
                 return false;
 
@@ -622,8 +630,8 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl
             QueryComparisonMethod comparisonMethod = QueryComparisonMethod.Match,
             AntiAliasingFilter antiAliasingFilter = DefaultPixelFilter)
         {
-            // The comparisonMethod argument is not used here; the LED selection always uses Match.
-            var leds = _enumerator.QueryLeds(deviceMask, ledMask, QueryComparisonMethod.Match)
+            // The LED selection uses the given comparisonMethod.
+            var leds = _enumerator.QueryLeds(deviceMask, ledMask, comparisonMethod)
                 .Select(i => _enumerator.Leds[i])
                 .ToList();
 
@@ -840,10 +848,11 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl
                     return;
                 }
 
-                foreach(var api in _apis)
+                foreach(var api in UsedApiInstances)
                 {
                     api.Release();
                 }
+                UsedApiInstances.Clear();
             }
         }
 
