@@ -15,8 +15,8 @@ namespace Tobii.JalmeTro.Interaction.Modules.LedControl
         public BoundingBox(float minX, float minY, float minZ, float maxX, float maxY, float maxZ)
         {
             if (minX > maxX) throw new ArgumentException("minX must be less or equal to maxX");
-            if (minX > maxX) throw new ArgumentException("minY must be less or equal to maxY");
-            if (minX > maxX) throw new ArgumentException("minZ must be less or equal to maxZ");
+            if (minY > maxY) throw new ArgumentException("minY must be less or equal to maxY");
+            if (minZ > maxZ) throw new ArgumentException("minZ must be less or equal to maxZ");
 
             MinX = minX;
             MinY = minY;
