@@ -22,7 +22,7 @@ namespace Tobii.JalmeTro.Interaction.Modules.LedControl
 
         public Bounds(Vector2 min, Vector2 max)
         {
-            if (Max.X < Min.X || Max.Y < Min.Y)
+            if (max.X < min.X || max.Y < min.Y)
                 throw new ArgumentException("Invalid min/max, max bust be greater or equal to min");
 
             Min = min;
