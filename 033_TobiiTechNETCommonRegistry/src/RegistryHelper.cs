@@ -420,7 +420,7 @@ namespace Tobii.Tech.NETCommon.Registry
                 if (!HasSubKey(key))
                 {
                     pathExits = false;
-                    CreateSubKey(key);
+                    CreateSubKey(string.IsNullOrEmpty(Subkey) ? key : Subkey + "\\" + key);
                 }
             }
             // True only if every prefix already existed.
