@@ -83,7 +83,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.CommandInterfaceHandling
                 // Marks the interface unsubscribed first so that TrySubscribe calls
                 // StartSubscription again for the new device.
                 IsSubscribed = false;
-                if (Devices.Device != null)
+                if (Devices.Device != null && _subscribers.Any())
                 {
                     TrySubscribe(null);
                 }
@@ -96,6 +96,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.CommandInterfaceHandling
             {
                 if (!IsSubscribed)
                 {
+                    _subscribers.Remove(subscription);
                     return;
                 }
 
@@ -119,6 +120,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.CommandInterfaceHandling
         {
             lock (_lock)
             {
+                Devices.Changed -= DeviceHandlerOnChanged;
                 if (!_subscribers.Any())
                 {
                     return;
