@@ -571,6 +571,8 @@ namespace Tobii.Tech.NETCommon.TrackingDevice
         public void Dispose()
         {
             Stop();
+            FaceIdContext?.Dispose();
+            FaceIdContext = null;
         }
     }
 }
