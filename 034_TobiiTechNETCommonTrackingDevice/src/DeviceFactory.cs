@@ -41,6 +41,11 @@ namespace Tobii.Tech.NETCommon.TrackingDevice
             {
                 _logFunction = new tobii_custom_log_t { log_func = _logCallback };
                 var resultApi = Interop.tobii_api_create(out nint apiContext, _logFunction);
+                if (resultApi != tobii_error_t.TOBII_ERROR_NO_ERROR)
+                {
+                    this.LogWarning($"Stream Engine native: tobii_api_create failed with {resultApi}");
+                    apiContext = IntPtr.Zero;
+                }
                 Context = apiContext;
             }
         }
