@@ -13,7 +13,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.DisplayRotation
     /// Finds the monitor the tracker is mapped to in the registry and raises RotationChanged only
     /// when the monitor ID, its rotation or the validity flag changes.
     /// </summary>
-    public class DisplayRotationDetector : IDisplayRotationDetector
+    public class DisplayRotationDetector : IDisplayRotationDetector, IDisposable
     {
         private const string TetConfigRegistryBaseKey = @"EyeXConfig";
         private const string TetConfigRegistryBasePath = @"Software\Tobii\EyeXConfig";
@@ -47,6 +47,12 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.DisplayRotation
             // through these handlers.
             _devices.Changed += OnDevicesChanged;
             SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
+        }
+
+        public void Dispose()
+        {
+            SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
+            _devices.Changed -= OnDevicesChanged;
         }
 
         private string GetMonitorInstanceId(string eyeTrackerUri)
