@@ -32,8 +32,8 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.FaceId
             _deviceStreams = deviceStreams;
             _userNameProvider = userNameProvider;
 
-            // Subscribed before the first check so a user name change is never missed; only the
-            // user name handler is removed in Dispose.
+            // Subscribed before the first check so a user name change is never missed; both
+            // handlers are removed in Dispose.
             _userNameProvider.Changed += UserNameChanged;
             _devices.Changed += OnDevicesChanged;
             // Sets the initial Enrolled value; with no capable device this forces Enrolled and
@@ -212,6 +212,8 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.FaceId
         public void Dispose()
         {
             _userNameProvider.Changed -= UserNameChanged;
+            _devices.Changed -= OnDevicesChanged;
+            _deviceStreams.FaceIdState.Publisher.Detach(this);
         }
 
         private void OnFaceIdState(FaceIdStateData state)
