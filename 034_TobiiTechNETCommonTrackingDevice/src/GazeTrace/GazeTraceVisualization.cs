@@ -27,10 +27,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.GazeTrace
             _screenManager = screenManager;
             _configManager = configManager;
 
-            _screenManager.DisplaySettingsChanged += (sender, args) =>
-            {
-                UpdateTrackedScreenBounds();
-            };
+            _screenManager.DisplaySettingsChanged += OnDisplaySettingsChanged;
 
             // Set only when native initialization does not throw; without it no update loop is
             // started and the overlay stays idle.
@@ -50,6 +47,8 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.GazeTrace
 
             if (nativeErrorState)
             {
+                _isRunning = true;
+
                 //updater thread
                 Task.Run(async () =>
                 {
@@ -64,8 +63,6 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.GazeTrace
                     ForegroundColor = Color.Silver;
 
                     UpdateTrackedScreenBounds();
-
-                    _isRunning = true;
 
                     while (_isRunning)
                     {
@@ -130,6 +127,8 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.GazeTrace
             IsEnabled = false;
 
             _isRunning = false;
+
+            _screenManager.DisplaySettingsChanged -= OnDisplaySettingsChanged;
 
             _gazeSubscription?.Dispose();
             _gazeSubscription = null;
@@ -290,6 +289,11 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.GazeTrace
 
                 GazeNativeInterop.AddGazePoint(realx, realy);
             }
+        }
+
+        private void OnDisplaySettingsChanged(object sender, EventArgs args)
+        {
+            UpdateTrackedScreenBounds();
         }
 
         private void UpdateTrackedScreenBounds()
