@@ -90,12 +90,11 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
         private void GazeData(object sender, GazeData gazeData)
         {
             Timestamp timestamp = gazeData.Timestamp;
-            // The new value is the sample's own time plus the offset, not the last timestamp plus
-            // it. Example: last 1000, sample 980 gives 1080, but last 1200, sample 1000 gives
-            // 1100, still not increasing.
+            // The new value is the last published timestamp plus the offset, so published
+            // timestamps keep increasing.
             if (timestamp <= _latestGazeDataTimestamp)
             {
-                timestamp = gazeData.Timestamp + MinimumGazeDataTimestampOffsetMicroSecs;
+                timestamp = _latestGazeDataTimestamp + MinimumGazeDataTimestampOffsetMicroSecs;
             }
 
             _latestGazeDataTimestamp = timestamp;
@@ -115,10 +114,9 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
                     GetEyesConfiguration(gazeData.Left.EyeballCenterValidity,
                         gazeData.Right.EyeballCenterValidity);
 
-                // The eye is transformed when the configuration is None or names this eye. With
-                // Both, neither matches, so both eyes get zero vectors; with Right, the left eye
-                // gets zeros.
-                if (availableEyePositionConfiguration == EyeGazeConfiguration.None ||
+                // The eye is transformed when the configuration is Both or names this eye;
+                // otherwise it gets zero vectors, e.g. with Right, the left eye gets zeros.
+                if (availableEyePositionConfiguration == EyeGazeConfiguration.Both ||
                     availableEyePositionConfiguration == EyeGazeConfiguration.Left)
                 {
                     leftEyeGazeInfo =
@@ -133,7 +131,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
                             TransfromVectorToZero );
                 }
 
-                if (availableEyePositionConfiguration == EyeGazeConfiguration.None ||
+                if (availableEyePositionConfiguration == EyeGazeConfiguration.Both ||
                     availableEyePositionConfiguration == EyeGazeConfiguration.Right)
                 {
                     rightEyeGazeInfo =
@@ -153,7 +151,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
                     GetEyesConfiguration(gazeData.Left.GazeOriginValidity,
                         gazeData.Right.GazeOriginValidity);
 
-                if (availableEyePositionConfiguration == EyeGazeConfiguration.None ||
+                if (availableEyePositionConfiguration == EyeGazeConfiguration.Both ||
                     availableEyePositionConfiguration == EyeGazeConfiguration.Left)
                 {
                     leftEyeGazeInfo =
@@ -168,7 +166,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
                             TransfromVectorToZero);
                 }
 
-                if (availableEyePositionConfiguration == EyeGazeConfiguration.None ||
+                if (availableEyePositionConfiguration == EyeGazeConfiguration.Both ||
                     availableEyePositionConfiguration == EyeGazeConfiguration.Right)
                 {
                     rightEyeGazeInfo =
