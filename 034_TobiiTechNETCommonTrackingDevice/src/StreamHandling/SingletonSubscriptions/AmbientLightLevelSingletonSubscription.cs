@@ -18,6 +18,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
         #region Variables
 
         private readonly ILowPowerSensorStreams _lowPowerSensorStreams;
+        private bool _lowPowerAttached;
 
         #endregion
 
@@ -41,10 +42,12 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
             {
                 // Only one source is attached per start, chosen by availability at that moment.
                 _lowPowerSensorStreams.LowPowerAmbientLightLevel.Publisher.Attach(this).GetAwaiter().GetResult();
+                _lowPowerAttached = true;
             }
             else
             {
                 DeviceStreams.AmbientLightLevel.Publisher.Attach(this).GetAwaiter().GetResult();
+                _lowPowerAttached = false;
             }
 
             return ResultCode.Success;
@@ -53,9 +56,16 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
         protected override ResultCode EndSubscription()
         {
             this.LogInfo("End ambient light level stream");
-            // Only the device stream is detached, even when the low-power stream was attached at
-            // start.
-            DeviceStreams.AmbientLightLevel.Publisher.Detach(this);
+            // The stream that was attached at start is the one detached.
+            if (_lowPowerAttached)
+            {
+                _lowPowerSensorStreams.LowPowerAmbientLightLevel.Publisher.Detach(this);
+                _lowPowerAttached = false;
+            }
+            else
+            {
+                DeviceStreams.AmbientLightLevel.Publisher.Detach(this);
+            }
             return ResultCode.Success;
         }
 
