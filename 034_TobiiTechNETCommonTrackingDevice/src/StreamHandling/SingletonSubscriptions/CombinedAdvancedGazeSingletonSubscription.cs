@@ -65,9 +65,9 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
             Vector3 eyePositionInTrackBoxNormalized;
             Vector3 eyePositionFromScreenCenterMM;
 
-            // Averaging happens only when DetectedEyes is None; a Both value falls to the else
-            // branch and takes the right eye.
-            if (gazeData.DetectedEyes == EyeGazeConfiguration.None)
+            // Averaging happens only when DetectedEyes is Both; any other value falls to the else
+            // branch and takes a single eye.
+            if (gazeData.DetectedEyes == EyeGazeConfiguration.Both)
             {
                 // Take the average of both eyes
                 gazePointOnDisplayNormalized = (gazeData.Left.GazePointOnDisplayNormalized +
@@ -81,7 +81,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
             }
             else
             {
-                // Any value other than Left, including Both, selects the right eye.
+                // Any value other than Left, including None, selects the right eye.
                 gazePointOnDisplayNormalized = gazeData.DetectedEyes == EyeGazeConfiguration.Left
                     ? gazeData.Left.GazePointOnDisplayNormalized
                     : gazeData.Right.GazePointOnDisplayNormalized;
