@@ -15,6 +15,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
     internal sealed class UserPresenceSingletonSubscription : SingletonStreamSubscriptionBase<UserPresenceData>, IReceiver<UserPresenceData>
     {
         private readonly ILowPowerSensorStreams _lowPowerSensorStreams;
+        private bool _attachedToLowPower;
 
         public UserPresenceSingletonSubscription(IDeviceStreams deviceStreams, ILowPowerSensorStreams lowPowerSensorStreams)
                                                 : base(deviceStreams, new BlockingQueueDataHandler<UserPresenceData>(int.MaxValue))
@@ -30,7 +31,8 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
             this.LogInfo("Start user presence stream");
             // The low-power presence source is preferred when it is available, otherwise the
             // regular device stream is used.
-            if (_lowPowerSensorStreams.LowPowerUserPresence.Availability.Available)
+            _attachedToLowPower = _lowPowerSensorStreams.LowPowerUserPresence.Availability.Available;
+            if (_attachedToLowPower)
                 _lowPowerSensorStreams.LowPowerUserPresence.Publisher.Attach(this).GetAwaiter().GetResult();
             else
                 DeviceStreams.UserPresence.Publisher.Attach(this).GetAwaiter().GetResult();
@@ -40,9 +42,11 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
         protected override ResultCode EndSubscription()
         {
             this.LogInfo("End user presence stream");
-            // Only the regular presence publisher is detached here, whichever source was attached
-            // at start.
-            DeviceStreams.UserPresence.Publisher.Detach(this);
+            // Detaches from whichever source was attached at start.
+            if (_attachedToLowPower)
+                _lowPowerSensorStreams.LowPowerUserPresence.Publisher.Detach(this);
+            else
+                DeviceStreams.UserPresence.Publisher.Detach(this);
             return ResultCode.ESupportedStreams_Ok;
         }
 
