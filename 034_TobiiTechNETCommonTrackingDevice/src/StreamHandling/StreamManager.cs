@@ -262,6 +262,7 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling
                 _combinedAdvancedGazeSingletonSubscription?.Dispose();
                 _filteredCombinedAdvancedGazeSingletonSubscription?.Dispose();
                 _userPositionGuideSingletonSubscription?.Dispose();
+                _secondaryCameraImageSingletonSubscription?.Dispose();
             }
         }
 
@@ -345,6 +346,11 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling
                 if (_userPositionGuideSingletonSubscription != null)
                 {
                     streamsSubscribed[StreamType.UserPositionGuide] = _userPositionGuideSingletonSubscription.Count;
+                }
+
+                if (_secondaryCameraImageSingletonSubscription != null)
+                {
+                    streamsSubscribed[StreamType.SecondaryCameraImage] = _secondaryCameraImageSingletonSubscription.Count;
                 }
 
                 return streamsSubscribed;
