@@ -30,10 +30,11 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.Subscriptions
                 _latestData = default(TData);
                 _dataAvailableEvent.Reset();
             }
-            _isRunning.Set(true);
+            var isRunning = new AtomicBool(true);
+            _isRunning = isRunning;
             // LongRunning gives the loop its own thread, so it does not hold a pool thread while
             // it blocks on the event.
-            _dataProcessingTask = Task.Factory.StartNew(DataProcessing, TaskCreationOptions.LongRunning);
+            _dataProcessingTask = Task.Factory.StartNew(() => DataProcessing(isRunning), TaskCreationOptions.LongRunning);
         }
 
         /// <summary>
@@ -63,9 +64,9 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.Subscriptions
             }
         }
 
-        private void DataProcessing()
+        private void DataProcessing(AtomicBool isRunning)
         {
-            while (_isRunning.Get())
+            while (isRunning.Get())
             {
                 // The two-second timeout lets the loop recheck the running flag even when no data
                 // arrives, so it stops within about 2 s of Reset.
