@@ -37,16 +37,16 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.Utility
         private Vector3 parseDisplayAreaPointString(string data, string id)
         {
             // "UL: [1.5, 2, -3" splits into "UL", "1.5", "2", "-3" after trimming.
-            var dataSplit = data.Split(":[,".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).ToArray();
+            var dataSplit = data.Split(": [,".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).ToArray();
 
             if (dataSplit.Length != 4 || dataSplit[0] != id)
                 return new Vector3();
 
-            // AllowDecimalPoint without AllowLeadingSign rejects negative values, so any corner
-            // with a minus sign parses as a zero vector.
-            if (double.TryParse(dataSplit[1], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var x) &&
-                double.TryParse(dataSplit[2], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var y) &&
-                double.TryParse(dataSplit[3], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var z))
+            // AllowDecimalPoint with AllowLeadingSign accepts negative values, so corners
+            // with a minus sign parse as written.
+            if (double.TryParse(dataSplit[1], NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var x) &&
+                double.TryParse(dataSplit[2], NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var y) &&
+                double.TryParse(dataSplit[3], NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out var z))
             {
                 return new Vector3(x, y, z);
             }
