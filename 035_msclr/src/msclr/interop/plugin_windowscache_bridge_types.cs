@@ -61,7 +61,10 @@ namespace msclr.interop
       {
          // A zero handle is never freed, so a marshaler that did not allocate is skipped.
          if (_ip != IntPtr.Zero)
+         {
             Marshal.FreeHGlobal(_ip);
+            _ip = IntPtr.Zero;
+         }
       }
 
       [HandleProcessCorruptedStateExceptions]
