@@ -101,7 +101,7 @@ namespace Tobii.EyeX.Core
 
             // Zero marks an empty slot, so leading empty slots take the first real index.
             var firstNonzeroIndex = table.ToList().FindIndex(0, _indexTableSize, x => x != 0);
-            var firstNonzeroValue = table[firstNonzeroIndex];
+            var firstNonzeroValue = firstNonzeroIndex < 0 ? 0 : table[firstNonzeroIndex];
             for (int i = 0; i < firstNonzeroIndex; i++)
             {
                 table[i] = firstNonzeroValue;
@@ -135,7 +135,7 @@ namespace Tobii.EyeX.Core
 
             if (index < 0 || index >= _indexTableSize)
             {
-                return 256;
+                return _valueToIndexTable[_indexTableSize / 2];
             }
 
             return _valueToIndexTable[index];
