@@ -135,7 +135,7 @@ namespace Tobii.EyeX.Core
                 catch (ArgumentNullException ex)
                 {
                     var errorMessage = new PropertyBagBuilder();
-                    errorMessage.Add("ErrorMessage", "Could not set calibration: Argument " + ex.Message + " cannot be null");
+                    errorMessage.Add("ErrorMessage", "Could not set calibration: Argument " + ex.ParamName + " cannot be null");
                     throw new CommandException(errorMessage.Build(), ResultCode.UnknownError);
                 }
                 catch (TobiiConfigurationException ex)
