@@ -52,7 +52,7 @@ namespace Tobii.EyeX.Core
 
             // The handler re-selects the host on every switch, so the capabilities subscription
             // always follows the active host.
-            eyeTrackingHostManager.HostChanged += (sender, args) => { UpdateCurrentEyeTrackingHost(); };
+            eyeTrackingHostManager.HostChanged += EyeTrackingHostManagerOnHostChanged;
 
             // This has to run before the next line, which reads _eyeTrackingHost.Capabilities.
             // CurrentActiveHost must be non-null here, because the subscription in
@@ -76,6 +76,11 @@ namespace Tobii.EyeX.Core
             stateManager.CreateSimpleStateChangedNotifier<object>("signal.mode.deactivateWakeOnGaze", DeactivateWakeOnGaze);
         }
 
+
+        private void EyeTrackingHostManagerOnHostChanged(object sender, EventArgs args)
+        {
+            UpdateCurrentEyeTrackingHost();
+        }
 
         /// <summary>
         /// The swap happens under _hostlock so the wake-on-gaze handlers never see a half-replaced
@@ -147,6 +152,7 @@ namespace Tobii.EyeX.Core
 
         protected override void DisposeManagedResources()
         {
+            _eyeTrackingHostManager.HostChanged -= EyeTrackingHostManagerOnHostChanged;
             // Only the current host is detached here; earlier hosts were detached as each one was
             // swapped out.
             if (_eyeTrackingHost != null)
