@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading;
 using Tobii.EyeX.Common;
@@ -37,6 +38,7 @@ namespace Tobii.EyeX.Core
         private bool _isGazePointPinned;
         private ITimestamper _timeStamper;
         private IStateManager _stateManager;
+        private readonly SingleAssignmentDisposable _subscription = new SingleAssignmentDisposable();
 
 
         public MouseEyeTrackerEmulator(IMonitorInfoProvider monitorInfoProvider, ITimestamper timeStamper, IStateManager stateManager)
@@ -67,7 +69,7 @@ namespace Tobii.EyeX.Core
             ThreadPool.QueueUserWorkItem(_ =>
             {
                 Thread.Sleep(1000);
-                Observable.Interval(TimeSpan.FromMilliseconds(30))
+                _subscription.Disposable = Observable.Interval(TimeSpan.FromMilliseconds(30))
                     .Select(p => Enumerable.Repeat(p, 1))
                     .SelectMany(p => p)
                     .Select(x =>
@@ -137,9 +139,14 @@ namespace Tobii.EyeX.Core
         {
             // This converts the pixel cursor position to millimetres. The same EyeInfo is used for
             // both eyes, with depth 0 and default vectors for everything else.
-            EnsureSpaceChanger();
+            ISpaceChanger spaceChanger;
+            lock (_spaceChangerLock)
+            {
+                EnsureSpaceChanger();
+                spaceChanger = _spaceChanger;
+            }
 
-            var gazeMmPosition = _spaceChanger.ToMmSpace(new Vector2(position.X, position.Y));
+            var gazeMmPosition = spaceChanger.ToMmSpace(new Vector2(position.X, position.Y));
 
             var gazePoint = new Vector3(gazeMmPosition, 0.0);
 
@@ -264,6 +271,7 @@ namespace Tobii.EyeX.Core
 
         public void Dispose()
         {
+            _subscription.Dispose();
         }
 
         private void RaiseStateChanged(EyeTrackingHostState state)
