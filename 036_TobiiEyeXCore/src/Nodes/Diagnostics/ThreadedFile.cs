@@ -21,6 +21,8 @@ namespace Tobii.EyeX.Core.Nodes.Diagnostics {
         /// thread.
         /// </summary>
         private bool _isWriting;
+        private int _generation;
+        private readonly object _writerLock = new object();
 
         /// <summary>
         /// Creates a NewThreadedFileWriter writing to a specified file.
@@ -47,21 +49,23 @@ namespace Tobii.EyeX.Core.Nodes.Diagnostics {
                 _isWriting = value;
                 // Turning writing off wakes the writer so the loop sees the false flag and exits
                 // instead of staying blocked in WaitOne.
-                if (value) Run();
+                if (value) { Interlocked.Increment(ref _generation); Run(); }
                 else _waitHandle.Set();
             }
         }
 
         /// <summary>
         /// Async void: the caller cannot await it. Any exception from the writer, such as an IO
-        /// failure, is swallowed here and ends the loop while IsWriting stays true.
+        /// failure, is swallowed here, ends the loop and sets IsWriting back to false.
         /// </summary>
         public async void Run() {
+            var generation = _generation;
             this.LogInfo("Starting to read/write from file");
             try {
-                await Task.Run(() => RunWriter());
+                await Task.Run(() => RunWriter(generation));
             } catch (Exception) {
-                // ignored
+                // writing stops so that it can be started again
+                if (generation == _generation) _isWriting = false;
             }
         }
 
@@ -91,21 +95,23 @@ namespace Tobii.EyeX.Core.Nodes.Diagnostics {
         /// <summary>
         /// Implements the write behavior of the file writer.
         /// </summary>
-        private void RunWriter() {
+        private void RunWriter(int generation) {
             // Each pass drains everything queued so far and appends it in one call. It then blocks
             // until Write or IsWriting wakes it.
-            while (IsWriting) {
-                var dataToWrite = new List<string>();
-                string peekResult;
-                while (_writeQueue.TryDequeue(out peekResult)) {
-                    dataToWrite.Add(peekResult);
-                }
+            lock (_writerLock) {
+                while (IsWriting && generation == _generation) {
+                    var dataToWrite = new List<string>();
+                    string peekResult;
+                    while (_writeQueue.TryDequeue(out peekResult)) {
+                        dataToWrite.Add(peekResult);
+                    }
 
-                // Skips the file call when woken with an empty queue, for example by IsWriting
-                // being set to false.
-                if (dataToWrite.Count > 0)
-                    File.AppendAllLines(_fileName, dataToWrite);
-                _waitHandle.WaitOne();
+                    // Skips the file call when woken with an empty queue, for example by IsWriting
+                    // being set to false.
+                    if (dataToWrite.Count > 0)
+                        File.AppendAllLines(_fileName, dataToWrite);
+                    _waitHandle.WaitOne();
+                }
             }
         }
     }
