@@ -111,7 +111,7 @@ namespace Tobii.EyeX.Core.Nodes
 					// tracked.
 					if (!info.Update(interactor, now))
 					{
-						if (!info.IsAware)
+						if (info.IsAware)
 						{
 							wasAwareInteractors.Add(interactor);
 						}
