@@ -105,15 +105,15 @@ namespace Tobii.EyeX.Core.Nodes.InteractorSelection {
 
         /// <inheritdoc />
         public bool MoveNext() {
-            // The first MoveNext steps past the node from GetFirst, so enumeration starts at the
-            // second included item.
-            _currentNode = _currentNode.Next;
+            // The first MoveNext moves to the node from GetFirst, so enumeration starts at the
+            // first included item.
+            _currentNode = _currentNode == null ? _list.GetFirst() : _currentNode.Next;
             return _currentNode.IsIncluded;
         }
 
         /// <inheritdoc />
         public void Reset() {
-            _currentNode = _list.GetFirst();
+            _currentNode = null;
         }
 
         /// <inheritdoc />
