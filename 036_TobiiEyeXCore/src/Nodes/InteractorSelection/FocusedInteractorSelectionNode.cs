@@ -177,7 +177,7 @@ namespace Tobii.EyeX.Core.Nodes.InteractorSelection
 			// Until the first valid sample arrives, 0.4 is used. This matches the default
 			// interactor's score.
 			var dynamicThreshold = new ValueSubject<double>(0.4);
-			calculatedDynamicThresholdFraction.Subscribe(dynamicThreshold);
+			calculatedDynamicThresholdFraction.Subscribe(dynamicThreshold).AddToDisposable(_disposableResources);
 
 			// Create empty full screen snapshots when valid gaze data is lost
 			Input4Observable.IsValid()
