@@ -32,6 +32,7 @@ namespace Tobii.EyeX.Core.Nodes
         private Vector2 _lastOutputPosition;
         private readonly double _minimumIntervalTime;
         private int _wantsDataCount;
+        private readonly object _wantsDataLock = new object();
 
         /// <summary>
         /// A stored position younger than this is returned at once without waiting.
@@ -80,8 +81,11 @@ namespace Tobii.EyeX.Core.Nodes
 
             // The counter lets overlapping requests keep AlwaysProcessData on until the last one
             // finishes.
-            Interlocked.Increment(ref _wantsDataCount);
-            AlwaysProcessData = true;
+            lock (_wantsDataLock)
+            {
+                Interlocked.Increment(ref _wantsDataCount);
+                AlwaysProcessData = true;
+            }
             // Blocks the caller for at most 95 ms; whichever comes first, the next forwarded
             // sample or the timer, supplies the answer.
             var newPosition = _outputUpdated
@@ -92,10 +96,13 @@ namespace Tobii.EyeX.Core.Nodes
                 .FirstAsync()
                 .Wait();
 
-            Interlocked.Decrement(ref _wantsDataCount);
-            // Read without Interlocked, so a concurrent increment between the decrement and this
-            // read may be missed.
-            AlwaysProcessData = _wantsDataCount > 0;
+            lock (_wantsDataLock)
+            {
+                Interlocked.Decrement(ref _wantsDataCount);
+                // Counter and flag change together under the lock, so a concurrent increment
+                // cannot be overwritten.
+                AlwaysProcessData = _wantsDataCount > 0;
+            }
 
             return newPosition;
         }
