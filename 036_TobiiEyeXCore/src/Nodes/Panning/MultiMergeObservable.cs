@@ -95,7 +95,8 @@ namespace Tobii.EyeX.Core.Nodes.Panning
                     }
                 })
                 .Subscribe(
-                   next => { _outputSubject.OnNext(Tuple.Create(key, next)); }
+                   next => { _outputSubject.OnNext(Tuple.Create(key, next)); },
+                   error => { _outputSubject.OnError(error); }
                 );
         }
 
