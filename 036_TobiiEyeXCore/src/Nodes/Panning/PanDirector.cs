@@ -45,7 +45,7 @@ namespace Tobii.EyeX.Core.Nodes.Panning
       // AutoPanToggle flag produce an event.
       _dataReceivedObservable2
             .SelectMany(messages => messages.ToObservable())
-            .Where(message => message.Data.Modes.HasFlag(EngineInteractionModes.AutoPanToggle))
+            .Where(message => message.Data != null && message.Data.Modes.HasFlag(EngineInteractionModes.AutoPanToggle))
             .Select(CreateAutoPanToggleEvent)
             .Where(@event => @event != null)
             .Subscribe(SendInteractionEvent)
