@@ -83,7 +83,7 @@ internal class PanningObservable : IObservable<TimestampedPanInfo>
             selectedPannable.Select(
                 pannable =>
                     GetPanRegions(isContinuousMode, isHandsFree, pannable, panningState)).StartWith(
-                new[] { StillPanRegion.Default }).Buffer(2, 1);
+                new[] { StillPanRegion.Default }).Buffer(2, 1).Where(pair => pair.Count == 2);
 
         // A negative-infinity timestamp means "not yet captured". Consumers filter it out, so the
         // repeated-gaze path stays silent until a real point arrives.
@@ -349,6 +349,7 @@ internal class PanningObservable : IObservable<TimestampedPanInfo>
                     _cleanupOnPanCompleted(dictionary);
                     // runLoop is disposed last, after the feeding pipes have stopped.
                     dictionary[nameof(runLoop)].Dispose();
+                    dictionary[nameof(_outputObservable)].Dispose();
                 };
         }
     }
