@@ -61,16 +61,20 @@ namespace Tobii.EyeX.Core.Nodes
                 {
                     // Handlers are attached to the current host directly; the set records them for
                     // moving on the next host change.
-                    this._eyetracker.EyeData += value;
-                    this._eventHandlers.Add(value);
+                    if (this._eventHandlers.Add(value))
+                    {
+                        this._eyetracker.EyeData += value;
+                    }
                 }
             }
             remove
             {
                 lock (this._hostlock)
                 {
-                    this._eyetracker.EyeData -= value;
-                    this._eventHandlers.Remove(value);
+                    if (this._eventHandlers.Remove(value))
+                    {
+                        this._eyetracker.EyeData -= value;
+                    }
                 }
             }
         }
