@@ -63,8 +63,7 @@ namespace Tobii.EyeX.Core.Nodes
 
         /// <summary>
         /// Handlers are recorded in a set so that a host switch can reattach them. Because it is a
-        /// set, adding the same delegate twice records it only once, even though the host receives
-        /// it twice.
+        /// set, adding the same delegate twice records it, and attaches it to the host, only once.
         /// </summary>
         public event EventHandler<HeadDataEventArgs> RawHeadPoseData
         {
@@ -72,16 +71,20 @@ namespace Tobii.EyeX.Core.Nodes
             {
                 lock (_lock)
                 {
-                    _eyeTrackingHost.HeadPoseData += value;
-                    _eventHandlers.Add(value);
+                    if (_eventHandlers.Add(value) && _eyeTrackingHost != null)
+                    {
+                        _eyeTrackingHost.HeadPoseData += value;
+                    }
                 }
             }
             remove
             {
                 lock (_lock)
                 {
-                    _eyeTrackingHost.HeadPoseData -= value;
-                    _eventHandlers.Remove(value);
+                    if (_eventHandlers.Remove(value) && _eyeTrackingHost != null)
+                    {
+                        _eyeTrackingHost.HeadPoseData -= value;
+                    }
                 }
             }
         }
@@ -91,14 +94,20 @@ namespace Tobii.EyeX.Core.Nodes
         /// </summary>
         public void Start()
         {
-            _headPoseStreamEnabled = true;
-            _eyeTrackingHost.EnableStream(StreamTypeBits.HeadPose);
+            lock (_lock)
+            {
+                _headPoseStreamEnabled = true;
+                _eyeTrackingHost.EnableStream(StreamTypeBits.HeadPose);
+            }
         }
 
         public void Stop()
         {
-            _headPoseStreamEnabled = false;
-            _eyeTrackingHost.DisableStream(StreamTypeBits.HeadPose);
+            lock (_lock)
+            {
+                _headPoseStreamEnabled = false;
+                _eyeTrackingHost.DisableStream(StreamTypeBits.HeadPose);
+            }
         }
     }
 }
