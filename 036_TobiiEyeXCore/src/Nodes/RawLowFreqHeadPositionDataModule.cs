@@ -91,14 +91,20 @@ namespace Tobii.EyeX.Core.Nodes
         /// </summary>
         public void Start()
         {
-            _lowFreqHeadPositionStreamEnabled = true;
-            _eyeTrackingHost.EnableStream(StreamTypeBits.LowFreqHeadPosition);
+            lock (_lock)
+            {
+                _lowFreqHeadPositionStreamEnabled = true;
+                _eyeTrackingHost.EnableStream(StreamTypeBits.LowFreqHeadPosition);
+            }
         }
 
         public void Stop()
         {
-            _lowFreqHeadPositionStreamEnabled = false;
-            _eyeTrackingHost.DisableStream(StreamTypeBits.LowFreqHeadPosition);
+            lock (_lock)
+            {
+                _lowFreqHeadPositionStreamEnabled = false;
+                _eyeTrackingHost.DisableStream(StreamTypeBits.LowFreqHeadPosition);
+            }
         }
     }
 }
