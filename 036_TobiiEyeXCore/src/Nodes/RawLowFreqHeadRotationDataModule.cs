@@ -91,14 +91,20 @@ namespace Tobii.EyeX.Core.Nodes
         /// </summary>
         public void Start()
         {
-            _lowFreqHeadRotationStreamEnabled = true;
-            _eyeTrackingHost.EnableStream(StreamTypeBits.LowFreqHeadRotation);
+            lock (_lock)
+            {
+                _lowFreqHeadRotationStreamEnabled = true;
+                _eyeTrackingHost.EnableStream(StreamTypeBits.LowFreqHeadRotation);
+            }
         }
 
         public void Stop()
         {
-            _lowFreqHeadRotationStreamEnabled = false;
-            _eyeTrackingHost.DisableStream(StreamTypeBits.LowFreqHeadRotation);
+            lock (_lock)
+            {
+                _lowFreqHeadRotationStreamEnabled = false;
+                _eyeTrackingHost.DisableStream(StreamTypeBits.LowFreqHeadRotation);
+            }
         }
     }
 }
