@@ -91,14 +91,20 @@ namespace Tobii.EyeX.Core.Nodes
         /// </summary>
         public void Start()
         {
-            _multipleFacesStreamEnabled = true;
-            _eyeTrackingHost.EnableStream(StreamTypeBits.MultipleFaces);
+            lock (_lock)
+            {
+                _multipleFacesStreamEnabled = true;
+                _eyeTrackingHost.EnableStream(StreamTypeBits.MultipleFaces);
+            }
         }
 
         public void Stop()
         {
-            _multipleFacesStreamEnabled = false;
-            _eyeTrackingHost.DisableStream(StreamTypeBits.MultipleFaces);
+            lock (_lock)
+            {
+                _multipleFacesStreamEnabled = false;
+                _eyeTrackingHost.DisableStream(StreamTypeBits.MultipleFaces);
+            }
         }
     }
 }
