@@ -51,7 +51,7 @@ namespace Tobii.EyeX.Core.Nodes
 
         /// <summary>
         /// Handlers are recorded in a set so that they can be reattached after a host switch. A
-        /// duplicate delegate is recorded once but attached to the host twice.
+        /// duplicate delegate is recorded and attached to the host once.
         /// </summary>
         public event EventHandler<RawPresenceDataEventArgs> RawPresenceData
         {
@@ -59,16 +59,20 @@ namespace Tobii.EyeX.Core.Nodes
             {
                 lock (_hostlock)
                 {
-                    _eyetracker.RawPresenceData += value;
-                    _eventHandlers.Add(value);
+                    if (_eventHandlers.Add(value) && _eyetracker != null)
+                    {
+                        _eyetracker.RawPresenceData += value;
+                    }
                 }
             }
             remove
             {
                 lock (_hostlock)
                 {
-                    _eyetracker.RawPresenceData -= value;
-                    _eventHandlers.Remove(value);
+                    if (_eventHandlers.Remove(value) && _eyetracker != null)
+                    {
+                        _eyetracker.RawPresenceData -= value;
+                    }
                 }
             }
         }
