@@ -36,10 +36,15 @@ namespace Tobii.EyeX.Core.Nodes
             var currentEngineVersion = new Version(_stateManager.GetStateValueOrFallback("engine.info.version", "1.0"));
             // The done flag keeps the day count from being zeroed again on every start within the
             // same version.
-            if (!resetDone && loggerResetVersion.Major == currentEngineVersion.Major && loggerResetVersion.Minor == currentEngineVersion.Minor)
+            bool resetVersionMatches = loggerResetVersion.Major == currentEngineVersion.Major && loggerResetVersion.Minor == currentEngineVersion.Minor;
+            if (!resetDone && resetVersionMatches)
             {
                 _stateManager.SetStateValue("user.statistics.resetDoneForVersion", true);
                 _stateManager.SetStateValue("user.statistics.eyedata.loggedDays", 0);
+            }
+            else if (resetDone && !resetVersionMatches)
+            {
+                _stateManager.SetStateValue("user.statistics.resetDoneForVersion", false);
             }
 
             var loggerWantsData = new BehaviorSubject<bool>(false);
