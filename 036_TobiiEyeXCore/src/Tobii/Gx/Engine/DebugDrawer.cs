@@ -52,9 +52,11 @@ namespace Tobii.Gx.Engine
             // drawn over everything.
             using (Graphics g = Graphics.FromHwnd(System.IntPtr.Zero))
             {
-                Pen p = new Pen(_colors[_nextColor], 5.0f);
-                p.DashStyle = DashStyle.Dot;
-                g.DrawRectangle(p, (float)r.X, (float)r.Y, (float)r.Width, (float)r.Height);
+                using (Pen p = new Pen(_colors[_nextColor], 5.0f))
+                {
+                    p.DashStyle = DashStyle.Dot;
+                    g.DrawRectangle(p, (float)r.X, (float)r.Y, (float)r.Width, (float)r.Height);
+                }
             }
 
             // The input rectangle is returned unchanged, so a call can wrap an expression without
