@@ -8,8 +8,11 @@ namespace Tobii.EyeX.Core.Views
 {
     public partial class EyeDataVisualizerWindow
     {
+        private readonly IEyeDataVisualizer _eyeDataVisualizer;
+
         public EyeDataVisualizerWindow(IEyeDataVisualizer eyeDataVisualizer)
         {
+            _eyeDataVisualizer = eyeDataVisualizer;
             eyeDataVisualizer.ScreenBoundsChanged += OnScreenBoundsChanged;
             DataContext = eyeDataVisualizer;
             InitializeComponent();
@@ -36,6 +39,7 @@ namespace Tobii.EyeX.Core.Views
             base.OnClosed(e);
 
             CompositionTarget.Rendering -= CompositionTargetOnRendering;
+            _eyeDataVisualizer.ScreenBoundsChanged -= OnScreenBoundsChanged;
         }
     }
 }
