@@ -24,8 +24,8 @@ namespace Tobii.Service
         }
 
         /// <summary>
-        /// The handler is subscribed before the first check so a later unlock still re-reads the
-        /// flag even if no user is logged on yet.
+        /// The handler is subscribed before the first check so a later logon or unlock still
+        /// re-reads the flag even if no user is logged on yet.
         /// </summary>
         public void Start()
         {
@@ -41,9 +41,10 @@ namespace Tobii.Service
         private void OnSystemEventsSessionSwitched(object sender, SessionSwitchEventArgs args)
         {
             this.LogInfo($"Received session switched event {args.Reason}");
-            // Logon and lock events are ignored; the level is re-evaluated only when a session is
-            // unlocked.
-            if (args.Reason != SessionSwitchReason.SessionUnlock)
+            // Lock events are ignored; the level is re-evaluated only when a session is logged on
+            // or unlocked.
+            if (args.Reason != SessionSwitchReason.SessionUnlock &&
+                args.Reason != SessionSwitchReason.SessionLogon)
             {
                 // Only update logging level when current user is changed/switched/unlocked
                 return;
