@@ -86,6 +86,8 @@ namespace Tobii.Service.NotificationStarter
             _checkIfExperienceAppIsInstalledTimer = null;
             _silentBackgroundCheckTimer?.Dispose();
             _silentBackgroundCheckTimer = null;
+            _systemEvents.PowerModeChanged -= OnSystemEventsPowerModeChanged;
+            _systemEvents.SessionSwitch -= OnSystemEventsSessionSwitched;
         }
 
         /// <summary>
@@ -112,7 +114,7 @@ namespace Tobii.Service.NotificationStarter
                 this.LogInfo($"App is not installed or fail to start, scheduling another check withing {_settings.InitialPollingInterval} minutes");
                 // With the default settings this retries every 30 minutes while the app is missing
                 // or fails to start.
-                _checkIfExperienceAppIsInstalledTimer.Change(_settings.InitialPollingInterval, Timeout.InfiniteTimeSpan);
+                _checkIfExperienceAppIsInstalledTimer?.Change(_settings.InitialPollingInterval, Timeout.InfiniteTimeSpan);
             }
         }
 
