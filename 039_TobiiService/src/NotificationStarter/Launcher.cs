@@ -67,6 +67,7 @@ namespace Tobii.Service.NotificationStarter
                 if (res == 0)
                 {
                     _ = _kernel32.GetExitCodeProcess(hProcess, out lpExitCode);
+                    _ = _kernel32.CloseHandle(hProcess);
                     this.LogInfo($"Exit code is {lpExitCode}");
                     // Exit code 1 is logged as not installed; any non-zero code counts as failure.
                     if (lpExitCode == 1)
@@ -77,6 +78,7 @@ namespace Tobii.Service.NotificationStarter
                     return lpExitCode == 0;
                 }
 
+                _ = _kernel32.CloseHandle(hProcess);
                 this.LogInfo($"Wait for process finished, returns {res}");
             }
 
@@ -113,6 +115,7 @@ namespace Tobii.Service.NotificationStarter
                     if (ProcessHelper.LaunchProcessAsCurrentUser(launchProcessArgs, out var process, m => this.LogInfo(m)))
                     {
                         hProcess = process.Handle;
+                        process.SafeHandle.SetHandleAsInvalid();
                         this.LogInfo($"Start process as current user: {commandLine}: Has been launched with id: {process.Id} for session {activeSessionId}");
                         res = true;
                     }
@@ -122,6 +125,7 @@ namespace Tobii.Service.NotificationStarter
                     if (ProcessHelper.LaunchProcessAsActiveLoggedOnUser(launchProcessArgs, out var piProcInfo, m => this.LogInfo(m)))
                     {
                         hProcess = piProcInfo.hProcess;
+                        _ = _kernel32.CloseHandle(piProcInfo.hThread);
                         this.LogInfo($"Start process as active logon user: {commandLine}: Has been launched with id: {piProcInfo.dwProcessId} for session {activeSessionId}");
                         res = true;
                     }
