@@ -187,9 +187,9 @@ namespace Tobii.Service
 	            .OfType<IServiceModuleHandler>()
 	            .Any(service => service.Running == false);
 
-            // Delay only while the exit guard is set and at least one service handler reports not
+            // Delay only while the exit guard is removed and at least one service handler reports not
             // running. Handlers that are not service handlers never cause a delay.
-            if (_exitWatcher.Exit && processNotStarted)
+            if (!_exitWatcher.Exit && processNotStarted)
 	        {
 	            return true;
 	        }
