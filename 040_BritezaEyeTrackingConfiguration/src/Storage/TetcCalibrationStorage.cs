@@ -43,8 +43,9 @@ namespace Briteza.EyeTracking.Configuration.Storage
 
             try
             {
-                using (var host = _host ?? new TetcHost(_log))
+                using (var ownedHost = _host == null ? new TetcHost(_log) : null)
                 {
+                    var host = _host ?? ownedHost;
                     Task.Delay(500).Wait(); // It seems like we need a little throttling here.
 
                     // Checked after the first delay, so Store spends at least half a second even
