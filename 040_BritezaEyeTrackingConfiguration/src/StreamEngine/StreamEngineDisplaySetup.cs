@@ -354,7 +354,7 @@ namespace Briteza.EyeTracking.Configuration.StreamEngine
                                 // Width is the x distance between the top corners: a right x of
                                 // 255 and a left x of -255 give 510.
                                 width = displayArea.top_right_mm_xyz.x - displayArea.top_left_mm_xyz.x;
-                                height = displayArea.top_left_mm_xyz.y + displayArea.bottom_left_mm_xyz.y;
+                                height = displayArea.top_left_mm_xyz.y - displayArea.bottom_left_mm_xyz.y;
                             }
                             else
                             {
