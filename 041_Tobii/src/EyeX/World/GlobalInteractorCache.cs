@@ -201,10 +201,13 @@ namespace Tobii.EyeX.World
                 // changes to the dictionary.
                 var interactors = _cachedInteractors.Values.ToList();
 
-                if (deletedInteractors != null)
+                if (deletedInteractors != null && deletedInteractors.Any())
+                {
                     interactors.AddRange(deletedInteractors);
+                    return CreateSnapshot(interactors);
+                }
 
-                // The snapshot that is cached includes the deleted interactors. It stays cached
+                // The snapshot that is cached holds only the live interactors. It stays cached
                 // until the next UpdateGlobalInteractors clears it.
                 _cachedSnapshot = CreateSnapshot(interactors);
                 return _cachedSnapshot;
