@@ -312,7 +312,7 @@ namespace Tobii.EyeX.World
 
             // With fewer than two timestamps there is no interval to measure, so the suppression
             // time is used as the period.
-            if (_incomingQueryTimestamps.Count < 2)
+            if (timestamps.Length < 2)
             {
                 // Reasonable guess but not verified
                 return _maxSuppressionTimeForIdenticalQueries;
