@@ -41,9 +41,9 @@ namespace Tobii.Interaction
             if (ReferenceEquals(this, other))
                 return true;
 
-            // Only the bounds are compared, so two deleted interactors with different ids but
-            // equal bounds count as equal.
-            return _bounds.Equals(other._bounds);
+            // Id, parent, window and bounds are all compared.
+            return object.Equals(Id, other.Id) && object.Equals(ParentId, other.ParentId)
+                   && object.Equals(WindowId, other.WindowId) && _bounds.Equals(other._bounds);
         }
 
         public override bool Equals(object obj)
@@ -60,8 +60,8 @@ namespace Tobii.Interaction
         public override int GetHashCode()
         {
             // A null ParentId or WindowId is hashed as the empty string.
-            return ((((((Id.GetHashCode()*397) ^ ParentId?.GetHashCode()) ?? string.Empty.GetHashCode())*397)
-                    ^ WindowId?.GetHashCode()) ?? string.Empty.GetHashCode())*397 ^ _bounds.GetHashCode();
+            return ((((Id.GetHashCode()*397) ^ (ParentId?.GetHashCode() ?? string.Empty.GetHashCode()))*397)
+                    ^ (WindowId?.GetHashCode() ?? string.Empty.GetHashCode()))*397 ^ _bounds.GetHashCode();
         }
     }
 }
