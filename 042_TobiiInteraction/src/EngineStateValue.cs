@@ -112,7 +112,7 @@ namespace Tobii.Interaction
 				return "INVALID";
 			}
 
-			return Value.ToString();
+			return Value == null ? string.Empty : Value.ToString();
 		}
 	}
 }
