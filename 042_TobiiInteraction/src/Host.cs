@@ -113,18 +113,18 @@ namespace Tobii.Interaction
 						if (processId == null || tuple.Key.Equals(processId))
 						{
 							tuple.Value.Item2.Remove(agentId);
+							tuplesToRemove++;
 
 							// If the ticket no longer holds any agents, remove it.
 							if (tuple.Value.Item2.Count == 0)
 							{
-								tuplesToRemove++;
 								_context.UnregisterMessageHandler(tuple.Value.Item1);
 								_queryHandlerTickets.Remove(tuple.Key);
 							}
 						}
 					}
 
-					// If we removed all tickets containing the agent, the agent is globally removed.
+					// If we removed the agent from all tickets containing it, the agent is globally removed.
 					if (tuplesToRemove == toEliminate.Count)
 					{
 						IInteractorAgent tmp;
@@ -232,22 +232,28 @@ namespace Tobii.Interaction
 				_populateSnapshotCancellationTokenSource = new CancellationTokenSource();
 			}
 
-			await System.Threading.Tasks.Task.WhenAll(
-				_agents.Values.Select(agent => agent.PreviewHandleQueryAsync(query, _handleQueryCancellationTokenSource.Token)))
-					.ConfigureAwait(false);
-
-			var agentsToPopulateSnapshotWith =
-				_agents.Values.Where(agent => !agent.SnapshotsSuspended).ToList();
-
-			if (agentsToPopulateSnapshotWith.Any())
+			try
 			{
-				var bounds = query.GetBoundsRect();
-				if (bounds != null)
+				await System.Threading.Tasks.Task.WhenAll(
+					_agents.Values.Select(agent => agent.PreviewHandleQueryAsync(query, _handleQueryCancellationTokenSource.Token)))
+						.ConfigureAwait(false);
+
+				var agentsToPopulateSnapshotWith =
+					_agents.Values.Where(agent => !agent.SnapshotsSuspended).ToList();
+
+				if (agentsToPopulateSnapshotWith.Any())
 				{
-					var snapshot = CreateSnapshotFor(bounds.Value);
-					await PopulateSnapshot(snapshot, query, agentsToPopulateSnapshotWith).ConfigureAwait(false);
-					await CommitAndDisposeSnapshot(snapshot).ConfigureAwait(false);
+					var bounds = query.GetBoundsRect();
+					if (bounds != null)
+					{
+						var snapshot = CreateSnapshotFor(bounds.Value);
+						await PopulateSnapshot(snapshot, query, agentsToPopulateSnapshotWith).ConfigureAwait(false);
+						await CommitAndDisposeSnapshot(snapshot).ConfigureAwait(false);
+					}
 				}
+			}
+			catch (Exception)
+			{
 			}
 
 			query.Dispose();
@@ -333,8 +339,7 @@ namespace Tobii.Interaction
 					Snapshot pendingSnapshot;
 					while (_pendingSnapshots.TryDequeue(out pendingSnapshot))
 					{
-						await pendingSnapshot.CommitAsync().ConfigureAwait(false);
-						pendingSnapshot.Dispose();
+						await CommitAndDisposeSnapshot(pendingSnapshot).ConfigureAwait(false);
 					}
 				})
 				.ConfigureAwait(false);
@@ -351,11 +356,12 @@ namespace Tobii.Interaction
 			IInteractorAgent agent;
 			if (!TryGetInteractorAgent(out agent, agentId))
 			{
+				interactionEvent.Dispose();
 				return;
 			}
 
 			agent.HandleEvent(interactionEvent);
-			// Events with no matching agent are returned from early and are not disposed here.
+			// Events with no matching agent are disposed before the early return.
 			interactionEvent.Dispose();
 		}
 		
