@@ -19,6 +19,7 @@ namespace Tobii.Interaction
         private bool _isDeleted;
         private bool _isEnabled = true;
         private IMask _mask;
+        private Rectangle? _maskBounds;
 
         //Checksum handling
         private bool _hasCachedChecksum;
@@ -165,7 +166,15 @@ namespace Tobii.Interaction
                 _hasCachedChecksum = false;
             }
         }
-        public Rectangle? MaskBounds { get; protected set; }
+        public Rectangle? MaskBounds
+        {
+            get { return _maskBounds; }
+            protected set
+            {
+                _maskBounds = value;
+                _hasCachedChecksum = false;
+            }
+        }
 
         /// <summary>
         /// Get the interactor bounds, required.
