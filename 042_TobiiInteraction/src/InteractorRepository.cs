@@ -113,9 +113,11 @@ namespace Tobii.Interaction
         /// </summary>
         public void Clear()
         {
-            // Clear does not mark or queue the removed interactors, and it leaves their change
-            // handlers attached.
-            Interactors.Clear();
+            // Each interactor is removed as by Remove, so it is marked, queued and detached.
+            foreach (var interactorId in Interactors.Keys)
+            {
+                Remove(interactorId);
+            }
         }
 
         /// <summary>
