@@ -22,8 +22,8 @@ namespace Tobii.Interaction
 
         private readonly ConcurrentDictionary<string, CachedInteractorInfo> _cachedInteractorInfos = new ConcurrentDictionary<string, CachedInteractorInfo>();
         /// <summary>
-        /// 4,000,000 ticks is 0.4 s when read as TimeSpan ticks. The cache ages, however, are
-        /// measured in Stopwatch ticks, whose length depends on Stopwatch.Frequency.
+        /// 4,000,000 TimeSpan ticks is 0.4 s. The cache ages are measured in Stopwatch ticks, so the
+        /// timeout is converted to those in the constructor.
         /// </summary>
         private const long DefaultCacheInvalidationTicks = 4000000;
         private const long InvalidatedCacheCollectionTicks = 3 * 100000000;
@@ -42,9 +42,9 @@ namespace Tobii.Interaction
             : base(agentId)
         {
             Provider = provider;
-            // A null timeout uses the default. The result is compared with Stopwatch tick
-            // differences, not with TimeSpan time.
-            _cacheInvalidationTicks = (cacheTimeout ?? TimeSpan.FromTicks(DefaultCacheInvalidationTicks)).Ticks;
+            // A null timeout uses the default. The result is converted to Stopwatch ticks, since it
+            // is compared with Stopwatch tick differences, not with TimeSpan time.
+            _cacheInvalidationTicks = (long)((cacheTimeout ?? TimeSpan.FromTicks(DefaultCacheInvalidationTicks)).Ticks * (double)Stopwatch.Frequency / TimeSpan.TicksPerSecond);
             _stopwatch = new Stopwatch();
             _stopwatch.Start();
         }
