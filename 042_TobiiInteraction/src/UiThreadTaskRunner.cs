@@ -17,17 +17,24 @@ namespace Tobii.Interaction {
 		}
 
 		/// <summary>
-		/// Exceptions thrown by the action itself are not forwarded to the returned task; only a
-		/// failure to start the task is.
+		/// Exceptions thrown by the action itself are forwarded to the returned task, as is a
+		/// failure to start the task.
 		/// </summary>
 		public Task Run(Action action, CancellationToken cancellationToken) {
 			var completionSource = new TaskCompletionSource<object>();
 			try {
 				var task = new Task(() => {
-					action();
-					completionSource.SetResult(null);
+					try {
+						action();
+						completionSource.SetResult(null);
+					} catch (Exception actionException) {
+						completionSource.SetException(actionException);
+					}
 				}, cancellationToken);
 				task.Start(_uiThreadTaskScheduler.Value);
+				task.ContinueWith(
+					t => completionSource.TrySetCanceled(),
+					TaskContinuationOptions.OnlyOnCanceled | TaskContinuationOptions.ExecuteSynchronously);
 			} catch (Exception exception) {
 				completionSource.SetException(exception);
 			}
