@@ -101,7 +101,10 @@ namespace Tobii.Interaction
 
             Repository.Add(virtualWindow);
 
-            await _internalHost.ForceSendSnapshot(virtualWindow.GetBounds(), this).ConfigureAwait(false);
+            if (_internalHost != null)
+            {
+                await _internalHost.ForceSendSnapshot(virtualWindow.GetBounds(), this).ConfigureAwait(false);
+            }
 
             return virtualWindow;
         }
@@ -122,7 +125,10 @@ namespace Tobii.Interaction
 
             // Rectangle.Empty is sent because the deleted window's bounds are no longer available
             // here.
-            await _internalHost.ForceSendSnapshot(Rectangle.Empty, this).ConfigureAwait(false);
+            if (_internalHost != null)
+            {
+                await _internalHost.ForceSendSnapshot(Rectangle.Empty, this).ConfigureAwait(false);
+            }
         }
     }
 }
