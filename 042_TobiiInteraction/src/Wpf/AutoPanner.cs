@@ -143,10 +143,13 @@ namespace Tobii.Interaction.Wpf
                 }
 
                 _disposed = true;
+            }
 
-                // Dispatcher.Invoke runs synchronously on the UI thread, while the lock stays held
-                // by the calling thread.
-                Dispatcher.Invoke(() =>
+            // Dispatcher.Invoke runs synchronously on the UI thread, after the calling thread has
+            // released the lock.
+            Dispatcher.Invoke(() =>
+            {
+                lock (_lock)
                 {
                     // Stop any animations, but keep current position.
                     // If this method has been called, we probably want to reset these values once again, 
@@ -154,8 +157,8 @@ namespace Tobii.Interaction.Wpf
                     StopPanningInsideLockWithClock();
 
                     Client.ScrollChanged -= Client_ScrollChanged;
-                });
-            }
+                }
+            });
         }
 
         /// <summary>
@@ -238,6 +241,7 @@ namespace Tobii.Interaction.Wpf
                         // Pan horizontally by creating an animation.
                         var animationH = new DoubleAnimation();
                         {
+                            animationH.From = Client.HorizontalOffset;
                             animationH.By = deltaDiu.X;
                             // A duration of zero makes the step complete immediately.
                             animationH.Duration = TimeSpan.FromMilliseconds(durationMilliseconds);
@@ -251,6 +255,7 @@ namespace Tobii.Interaction.Wpf
                         // Pan vertically by creating an animation.
                         var animationV = new DoubleAnimation();
                         {
+                            animationV.From = Client.VerticalOffset;
                             animationV.By = deltaDiu.Y;
                             animationV.Duration = TimeSpan.FromMilliseconds(durationMilliseconds);
                             animationV.EasingFunction = new QuadraticEase { EasingMode = EasingMode.EaseOut };
