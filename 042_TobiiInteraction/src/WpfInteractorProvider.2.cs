@@ -68,9 +68,11 @@ namespace Tobii.Interaction
 
         public bool TryGet(string id, out IInteractor interactor)
         {
-            // The non-generic IDictionary view lets TryGetValue fill an IInteractor out parameter
-            // directly from a dictionary typed on TWpfInteractor.
-            return ((System.Collections.IDictionary)_wpfInteractors).TryGetValue(id, out interactor);
+            // The typed lookup result is assigned to the IInteractor out parameter.
+            TWpfInteractor wpfInteractor;
+            bool found = _wpfInteractors.TryGetValue(id, out wpfInteractor);
+            interactor = wpfInteractor;
+            return found;
         }
 
         private IEnumerable<FrameworkElement> GetAllTopLevelElements()
@@ -189,7 +191,8 @@ namespace Tobii.Interaction
             // lazily, on the next query that reaches it.
             if (windowRefCounter.Count == 0)
             {
-                _topLevelElementRefCounters.Remove(topLevelElement);
+                WindowRefCounter removedCounter;
+                _topLevelElementRefCounters.TryRemove(topLevelElement, out removedCounter);
                 return false;
             }
 
@@ -535,9 +538,9 @@ namespace Tobii.Interaction
         {
             _wpfInteractors.Clear();
             
-            // This locks on the set itself, not on _interactorDeletionLock, which the other
-            // accesses to _deletedInteractors use.
-            lock (_deletedInteractors)
+            // This locks on _interactorDeletionLock, which the other accesses to
+            // _deletedInteractors use.
+            lock (_interactorDeletionLock)
             {
                 _deletedInteractors.Clear();
             }
