@@ -80,6 +80,7 @@ namespace Tobii.EyeX.Interaction.Features
         protected override void OnHalt()
         {
             _touchPadStateMachine.StateChanged -= OnTouchPadStateChanged;
+            _appSwitcherModule.AppSwitcherCloseEvent -= AppSwitcherClosed;
             // Reset also unhooks the Moved and Tapped handlers, so no touchpad events arrive after
             // halt.
             Reset();
@@ -118,6 +119,8 @@ namespace Tobii.EyeX.Interaction.Features
                             // every three-finger start. The switcher opens invisible, with gaze
                             // disabled, until the drag reveals it.
                             _onGestureBegin = e.Timestamp;
+                            _touchpad.Moved -= OnTouchpadMoved;
+                            _touchpad.Tapped -= OnTouchpadTapped;
                             _touchpad.Moved += OnTouchpadMoved;
                             _touchpad.Tapped += OnTouchpadTapped;
                             _appSwitcherModule.Open();
