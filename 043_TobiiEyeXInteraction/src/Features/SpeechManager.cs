@@ -64,12 +64,14 @@ namespace Tobii.EyeX.Interaction.Features
             }
 
             _presenceManager.Changed += OnIsPresentChanged;
+            _sre.RecognizeCompleted += SRE_RecognizeCompleted;
             UpdateRunningState();
         }
 
         protected override void OnHalt()
         {
             _presenceManager.Changed -= OnIsPresentChanged;
+            _sre.RecognizeCompleted -= SRE_RecognizeCompleted;
             _sre.RecognizeAsyncCancel();
         }
 
@@ -79,7 +81,14 @@ namespace Tobii.EyeX.Interaction.Features
             // invalid presence value stops it.
             if (IsRunning && _presenceManager.CurrentValue.IsValid && _presenceManager.CurrentValue.Value == UserPresence.Present)
             {
-                _sre.RecognizeAsync(RecognizeMode.Multiple);
+                try
+                {
+                    _sre.RecognizeAsync(RecognizeMode.Multiple);
+                }
+                catch (InvalidOperationException)
+                {
+                    // Already recognizing, or a cancel is pending; RecognizeCompleted re-evaluates.
+                }
             }
             else
             {
@@ -90,6 +99,14 @@ namespace Tobii.EyeX.Interaction.Features
         private void OnIsPresentChanged(object sender, EngineStateValue<UserPresence> engineStateValue)
         {
             UpdateRunningState();
+        }
+
+        private void SRE_RecognizeCompleted(object sender, RecognizeCompletedEventArgs e)
+        {
+            if (e.Cancelled)
+            {
+                UpdateRunningState();
+            }
         }
 
         private string[] ToWordArray(string words)
