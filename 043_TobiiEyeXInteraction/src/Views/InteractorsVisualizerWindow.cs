@@ -146,6 +146,8 @@ namespace Tobii.EyeX.Interaction.Views
             // await and a later tick can start before this one has finished drawing.
             Dispatcher.Invoke(async () =>
             {
+                try
+                {
                 var foregroundWindow = _user32.GetForegroundWindow();
                 uint processId;
                 _user32.GetWindowThreadProcessId(foregroundWindow, out processId);
@@ -177,9 +179,8 @@ namespace Tobii.EyeX.Interaction.Views
                     _drawnPoints.Remove(ellipse);
                 }
 
-                // Rectangles, labels and ellipses are rebuilt from scratch on every tick. This
-                // pass also removes any search-point ellipses that are still fresh, which leaves
-                // their entries in the dictionary until they age out.
+                // Rectangles, labels and ellipses are rebuilt from scratch on every tick. Search-point
+                // ellipses that are still tracked in the dictionary are kept until they age out.
                 foreach (System.Windows.Shapes.Rectangle rectangle in Main.Children.OfType<System.Windows.Shapes.Rectangle>().ToList())
                 {
                     Main.Children.Remove(rectangle);
@@ -190,7 +191,7 @@ namespace Tobii.EyeX.Interaction.Views
                     Main.Children.Remove(textBlock);
                 }
 
-                foreach (var ellipse in Main.Children.OfType<Ellipse>().ToList())
+                foreach (var ellipse in Main.Children.OfType<Ellipse>().Where(e => !_drawnPoints.ContainsKey(e)).ToList())
                 {
                     Main.Children.Remove(ellipse);
                 }
@@ -213,8 +214,8 @@ namespace Tobii.EyeX.Interaction.Views
                     var rectangle = interactor.Bounds.ToRectangle();
                     // The screen corners are mapped into canvas coordinates before drawing.
                     // PointFromScreen throws InvalidOperationException when the visual is not
-                    // connected to a presentation source, and unlike OnSearchPointAdded this call
-                    // is not guarded.
+                    // connected to a presentation source; unlike OnSearchPointAdded, only the catch
+                    // around the whole redraw logs it.
                     rectangle = new Rectangle(Main.PointFromScreen(rectangle.TopLeft),
                         Main.PointFromScreen(rectangle.BottomRight));
 
@@ -265,6 +266,11 @@ namespace Tobii.EyeX.Interaction.Views
                 }
 
                 AddHeavyFilteredGazePoint();
+                }
+                catch (Exception ex)
+                {
+                    this.LogError(ex);
+                }
             });
         }
 
@@ -368,8 +374,8 @@ namespace Tobii.EyeX.Interaction.Views
         /// </summary>
         public void Dispose()
         {
-            // Only the timer is released here. The search-point subscription is removed solely by
-            // Disable.
+            // The timer and the search-point subscription are both released here.
+            _interactorVisualizerViewModel.SearchPointAdded -= OnSearchPointAdded;
             _redrawTimer.Dispose();
         }
     }
