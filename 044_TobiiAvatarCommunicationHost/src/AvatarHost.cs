@@ -203,12 +203,12 @@ namespace Tobii.AvatarCommunication.Host
                 throw new InvalidOperationException();
             }
 
-            // GetBuffer returns the whole backing array, which can be longer than the data
-            // written, so the buffer gets the written bytes followed by unused capacity.
+            // ToArray copies only the bytes written, so the buffer gets exactly the serialized
+            // data.
             using (var memoryStream = new MemoryStream())
             {
                 faceData.WriteTo(memoryStream);
-                _landmarksDataBuffer.Put(memoryStream.GetBuffer(), DataTimeout);
+                _landmarksDataBuffer.Put(memoryStream.ToArray(), DataTimeout);
             }
         }
 
