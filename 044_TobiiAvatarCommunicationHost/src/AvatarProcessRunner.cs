@@ -67,7 +67,7 @@ namespace Tobii.AvatarCommunication.Host
                         var allFilePaths = Directory.GetFiles(directory, "*.*", SearchOption.AllDirectories);
                         foreach (var currentFile in allFilePaths)
                         {
-                            using (BinaryReader reader = new BinaryReader(File.Open(currentFile, FileMode.Open, FileAccess.Read)))
+                            using (BinaryReader reader = new BinaryReader(File.Open(currentFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
                             {
                                 var buffer = new Byte[4096];
                                 while (reader.Read(buffer, 0, buffer.Length) != 0) ;
