@@ -144,7 +144,10 @@ namespace Tobii.EyeTracking.Integration.Framework.TestModule
         {
             // Runs on the observer's thread. The command thread picks the command up after the
             // event is set.
-            _commands.Enqueue(command);
+            lock (_lockObject)
+            {
+                _commands.Enqueue(command);
+            }
             _signalNewCommand.Set();
         }
 
