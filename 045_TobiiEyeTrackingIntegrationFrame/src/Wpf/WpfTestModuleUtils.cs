@@ -342,7 +342,7 @@ namespace Tobii.EyeTracking.Integration.Framework.Wpf
 
             if (typeof(T).GetProperty("IsChecked") != null)
             {
-                if (item.IsChecked == isButtonChecked && isButtonChecked)
+                if (item.IsChecked == isButtonChecked && isButtonChecked && !(item is RadioButton))
                 {
                     item.IsChecked = false;
                 }
