@@ -45,7 +45,16 @@ namespace Tobii.EyeX.Interaction.Statistics.Modules
         /// </summary>
         public override async void OnStartup()
         {
-            var installedDrivers = await _windowsDriverHelper.RetrieveInstalledActiveTobiiDrivers();
+            IEnumerable<WindowsDriverInfo> installedDrivers;
+            try
+            {
+                installedDrivers = await _windowsDriverHelper.RetrieveInstalledActiveTobiiDrivers();
+            }
+            catch (Exception)
+            {
+                // Driver enumeration can fail on some machines; nothing is recorded or saved on that run.
+                return;
+            }
 
             // A null result is treated as no drivers; SaveData still runs.
             foreach (var tobiiDriver in installedDrivers ?? Enumerable.Empty<WindowsDriverInfo>())
