@@ -57,8 +57,9 @@ namespace Tobii.Tech.NETCommon.UWP
                     FileName = $"{UriTobiiEyeTracking}{OpenSilentArgument}",
                 };
 
-                var process = new Process() {StartInfo = startInfo};
-                return process.Start();
+                using (var process = new Process() {StartInfo = startInfo}) {
+                    return process.Start();
+                }
             }
             catch (Exception e) {
                 this.LogError($"Failed to launch Experience app silent background processing", e);
