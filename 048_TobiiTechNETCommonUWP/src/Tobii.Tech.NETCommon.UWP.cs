@@ -55,6 +55,7 @@ namespace Tobii.Tech.NETCommon.UWP
         private ConcurrentDictionary<string, object> _dictionary = new ConcurrentDictionary<string, object>();
         private string _cacheFolderPath;
         private string _logFilePath;
+        private readonly object _storeLock = new object();
 
 
         public ApplicationPackagingStandaloneExe()
@@ -73,7 +74,7 @@ namespace Tobii.Tech.NETCommon.UWP
                 if (File.Exists(_dictionaryPath)) {
                     _dictionary = JsonConvert
                         .DeserializeObject<ConcurrentDictionary<string, object>>(
-                            File.ReadAllText(_dictionaryPath));
+                            File.ReadAllText(_dictionaryPath)) ?? new ConcurrentDictionary<string, object>();
                 }
             }
             catch (Exception e) {
@@ -82,16 +83,23 @@ namespace Tobii.Tech.NETCommon.UWP
         }
 
         /// <summary>
-        /// Set and Remove change only the in-memory dictionary. The JSON file is written here, when
+        /// Set and Remove write the JSON file after each change. It is written once more here, when
         /// the object is finalized.
         /// </summary>
         ~ApplicationPackagingStandaloneExe()
         {
-            try {
-                File.WriteAllText(_dictionaryPath, JsonConvert.SerializeObject(_dictionary));
-            }
-            catch (Exception e) {
-                this.LogError("Failed to store data", e);
+            Store();
+        }
+
+        private void Store()
+        {
+            lock (_storeLock) {
+                try {
+                    File.WriteAllText(_dictionaryPath, JsonConvert.SerializeObject(_dictionary));
+                }
+                catch (Exception e) {
+                    this.LogError("Failed to store data", e);
+                }
             }
         }
 
@@ -107,10 +115,9 @@ namespace Tobii.Tech.NETCommon.UWP
         public string GetPublisherCacheFolderPath(string folderName)
         {
             try {
-                // EndsWith compares only the end of the path. For example, a cached ".../MyLogs"
-                // is also returned when "Logs" is requested.
+                // EndsWith compares the end of the path, including the separator before the name.
                 if (!string.IsNullOrEmpty(_cacheFolderPath) &&
-                    Path.GetFullPath(_cacheFolderPath).EndsWith(folderName)) {
+                    Path.GetFullPath(_cacheFolderPath).EndsWith(Path.DirectorySeparatorChar + folderName)) {
                     return _cacheFolderPath;
                 }
 
@@ -130,21 +137,23 @@ namespace Tobii.Tech.NETCommon.UWP
         {
             object value;
             _dictionary.TryRemove(key, out value);
+            Store();
         }
 
         public void Set<T>(string key, T value)
         {
             // Both the add and the update path store the same value, so the last writer wins.
             _dictionary.AddOrUpdate(key, k => value, (k, old_value) => value);
+            Store();
         }
 
         public bool TryGet<T>(string key, out T value)
         {
-            // Values loaded from JSON come back as Json.NET types such as long or JObject, so this
-            // cast can fail even for keys that were stored correctly.
+            // Values loaded from JSON come back as Json.NET types such as long or JObject. Simple
+            // values are converted to T, but a JObject can still fail for keys stored correctly.
             if (_dictionary.TryGetValue(key, out var result)) {
                 try {
-                    value = (T)result;
+                    value = result is T || result == null ? (T)result : (T)Convert.ChangeType(result, typeof(T));
                     return true;
                 }
                 catch {
@@ -225,7 +234,7 @@ namespace Tobii.Tech.NETCommon.UWP
         {
             try {
                 if (!string.IsNullOrEmpty(_cacheFolderPath) &&
-                    Path.GetFullPath(_cacheFolderPath).EndsWith(folderName)) {
+                    Path.GetFullPath(_cacheFolderPath).EndsWith(Path.DirectorySeparatorChar + folderName)) {
                     return _cacheFolderPath;
                 }
 
