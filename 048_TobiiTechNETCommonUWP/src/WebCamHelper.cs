@@ -17,26 +17,37 @@ namespace Tobii.Tech.NETCommon.UWP
         public async Task PokeCameraFeed()
         {
             _mediaCapture = new MediaCapture();
-            // Returns null when no camera name matches, and an empty device id lets MediaCapture
-            // choose the default camera.
-            DeviceInformation settings = await GetTobiiAwareCamera();
-
-            var mediaCaptureInitializationSettings = new MediaCaptureInitializationSettings()
+            try
             {
-                VideoDeviceId = settings?.Id
-            };
+                // Returns null when no camera name matches, and an empty device id lets MediaCapture
+                // choose the default camera.
+                DeviceInformation settings = await GetTobiiAwareCamera();
 
-            await _mediaCapture.InitializeAsync(mediaCaptureInitializationSettings);
+                var mediaCaptureInitializationSettings = new MediaCaptureInitializationSettings()
+                {
+                    VideoDeviceId = settings?.Id
+                };
 
-            // Uncompressed NV12 is requested, which avoids an encoding step for a frame that is
-            // discarded.
-            LowLagPhotoCapture lowLagPhotoCapture = await _mediaCapture.PrepareLowLagPhotoCaptureAsync(ImageEncodingProperties.CreateUncompressed(MediaPixelFormat.Nv12));
+                await _mediaCapture.InitializeAsync(mediaCaptureInitializationSettings);
 
-            await lowLagPhotoCapture.CaptureAsync();
-            // FinishAsync releases the low-lag capture before the MediaCapture object is disposed.
-            await lowLagPhotoCapture.FinishAsync();
+                // Uncompressed NV12 is requested, which avoids an encoding step for a frame that is
+                // discarded.
+                LowLagPhotoCapture lowLagPhotoCapture = await _mediaCapture.PrepareLowLagPhotoCaptureAsync(ImageEncodingProperties.CreateUncompressed(MediaPixelFormat.Nv12));
 
-            _mediaCapture.Dispose();
+                try
+                {
+                    await lowLagPhotoCapture.CaptureAsync();
+                }
+                finally
+                {
+                    // FinishAsync releases the low-lag capture before the MediaCapture object is disposed.
+                    await lowLagPhotoCapture.FinishAsync();
+                }
+            }
+            finally
+            {
+                _mediaCapture.Dispose();
+            }
         }
 
         async Task<DeviceInformation> GetTobiiAwareCamera()
