@@ -32,8 +32,8 @@ namespace Tobii.Experience.Streaming.Actions.PrivacyBlur.UI
 
         public bool IsBlurred => _isBlurred;
         /// <summary>
-        /// Read and written on the UI thread; SetBatterySaverStatus compares it from the caller's
-        /// thread before queuing the switch.
+        /// Read and written on the UI thread; SetBatterySaverStatus compares it inside the queued
+        /// switch.
         /// </summary>
         private bool _useCheapBlurMethod = false;
         /// <summary>
@@ -101,22 +101,22 @@ namespace Tobii.Experience.Streaming.Actions.PrivacyBlur.UI
 
         /// <summary>
         /// Switching is needed only when the requested method differs from the current one; a
-        /// repeated call with the same value returns without queuing any UI work.
+        /// repeated call with the same value returns from the queued UI work without changes.
         /// </summary>
         public void SetBatterySaverStatus(bool batterySaverOn)
         {
-            // If we're already using the blur method that corresponds with the power setting, just return.
-            if (_useCheapBlurMethod == batterySaverOn)
-            {
-                return;
-            }
-
-            // Captured on the calling thread, so the queued switch restores the blur state that
-            // held at the time of the call.
-            bool wasBlurred = _isBlurred;
-
             _window.UIActionAsync(() =>
             {
+                // If we're already using the blur method that corresponds with the power setting, just return.
+                if (_useCheapBlurMethod == batterySaverOn)
+                {
+                    return;
+                }
+
+                // Captured on the UI thread, so the switch restores the blur state that holds
+                // when it runs.
+                bool wasBlurred = _isBlurred;
+
                 // We need to unblur first if we want to change the method, otherwise things will not work as expected
                 if (wasBlurred)
                 {
@@ -131,9 +131,9 @@ namespace Tobii.Experience.Streaming.Actions.PrivacyBlur.UI
                 {
                     DoBlur();
                 }
-            });
 
-            this.LogDebug("Changed to " + (batterySaverOn ? "low" : "high") + " power blur");
+                this.LogDebug("Changed to " + (batterySaverOn ? "low" : "high") + " power blur");
+            });
         }
 
         public void Show()
@@ -146,7 +146,7 @@ namespace Tobii.Experience.Streaming.Actions.PrivacyBlur.UI
             // Try not to use hiding window due to the fact that you will need to expose the window and hide it again, which will
             // slow down the capturing of the stealth mode.
             // Use an offsetting approach instead
-            _window.UIActionAsync(() => MoveWindowTo(new Rectangle(_diuBounds.Top, _diuBounds.Left, 1, 1)));
+            _window.UIActionAsync(() => MoveWindowTo(new Rectangle(_diuBounds.Left, _diuBounds.Top, 1, 1)));
         }
 
         /// <summary>
