@@ -45,21 +45,27 @@ public class BlurManager : IPrivacyBlurManager
 
         public void Dispose()
         {
-            if (_isDisposed)
+            List<IBlurScreen> windowsToDismiss;
+            lock (_lock)
             {
-                return;
+                if (_isDisposed)
+                {
+                    return;
+                }
+
+                windowsToDismiss = _blurWindows;
+                // After this, UpdateBlurWindows returns at once because _isDisposed is set.
+                _blurWindows = new List<IBlurScreen>();
+                _isDisposed = true;
             }
 
             _powerSettingsWatcher.BatterySaverStateChanged -= BatterySaverStateChanged;
             _screenManager.DisplaySettingsChanged -= ScreenManager_DisplaySettingsChanged;
             
-            foreach (var window in _blurWindows)
+            foreach (var window in windowsToDismiss)
             {
                 window.Dismiss();
             }
-            // After this, UpdateBlurWindows returns at once because _isDisposed is set.
-            _blurWindows = null;
-            _isDisposed = true;
         }
 
         private void ScreenManager_DisplaySettingsChanged(object sender, ScreenAndDisplayConfigurationEventArgs e)
