@@ -24,16 +24,18 @@ using Tobii.Tech.NETCommon.Displays;
             var hBitmap = IntPtr.Zero;
             try
             {
-                var bitmap = new Bitmap((int)width, (int)height);
-                using (var graphics = Graphics.FromImage(bitmap))
+                using (var bitmap = new Bitmap((int)width, (int)height))
                 {
-                    graphics.CopyFromScreen((int)left, (int)top, 0, 0, bitmap.Size);
-                }
+                    using (var graphics = Graphics.FromImage(bitmap))
+                    {
+                        graphics.CopyFromScreen((int)left, (int)top, 0, 0, bitmap.Size);
+                    }
 
-                // The GDI handle is freed in the finally block once the BitmapSource has been
-                // built from it.
-                hBitmap = bitmap.GetHbitmap();
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    // The GDI handle is freed in the finally block once the BitmapSource has been
+                    // built from it.
+                    hBitmap = bitmap.GetHbitmap();
+                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
             }
             catch (Exception)
             {
