@@ -90,9 +90,8 @@ public struct MonotonicTimestamp :
 	{
 		if (obj == null)
 			return false;
-		// Because this goes through CompareTo, a non-timestamp argument throws ArgumentException
-		// instead of returning false.
-		return CompareTo(obj) == 0;
+		// A non-timestamp argument is never equal.
+		return obj is MonotonicTimestamp && Equals((MonotonicTimestamp)obj);
 	}
 
 	/// <inheritdoc />
