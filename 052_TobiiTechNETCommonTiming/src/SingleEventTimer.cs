@@ -33,7 +33,8 @@ DisposeTimerInsideLock();
 _elapsedCallback = elapsedCallback;
 _canceled = false;
 // An infinite period means the timer fires at most once.
-_timer = new Timer(Timer_Callback, null, duration, Timeout.InfiniteTimeSpan);
+_timerToken = new object();
+_timer = new Timer(Timer_Callback, _timerToken, duration, Timeout.InfiniteTimeSpan);
 }
 }
 
@@ -67,7 +68,7 @@ Action elapsedCallback;
 lock (_lock)
 {
 elapsedCallback = _elapsedCallback;
-if (_disposed || _canceled)
+if (_disposed || _canceled || state != _timerToken)
 return;
 DisposeTimerInsideLock();
 }
@@ -78,6 +79,7 @@ elapsedCallback();
 }
 
 private Timer _timer;
+private object _timerToken;
 private readonly object _lock = new object();
 private Action _elapsedCallback;
 private bool _disposed;
