@@ -14,6 +14,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
 	{
 		private Action _toExecute;
 		private System.Threading.Timer _timer;
+		private object _timerToken;
 
 		public ThrottledDispatcherInvoker(Dispatcher dispatcher)
 		{
@@ -47,16 +48,15 @@ namespace Tobii.EyeX.Interaction.Core.Utils
 			_toExecute = toExecute;
 			// While a timer is pending, Delay pushes its due time back. IgnoreIfAlreadyTriggered
 			// keeps the original due time, but the action is still replaced.
-			if (_timer != null)
+			if (_timer != null && method != TriggerMethod.Delay)
 			{
-				if (method == TriggerMethod.Delay)
-				{
-					_timer.Change(delay, System.Threading.Timeout.InfiniteTimeSpan);
-				}
 				return;
 			}
+			DisposeTimer();
+			var token = new object();
+			_timerToken = token;
 			var callback = new System.Threading.TimerCallback(OnTrigger);
-			_timer = new System.Threading.Timer(callback, null, delay, System.Threading.Timeout.InfiniteTimeSpan);
+			_timer = new System.Threading.Timer(callback, token, delay, System.Threading.Timeout.InfiniteTimeSpan);
 		}
 
 		public void Reset()
@@ -91,7 +91,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
 				{
 					// Reset or TryStop may run between the timer firing and this delegate being
 					// dispatched; in that case nothing is executed.
-					if (_timer == null)
+					if (_timer == null || !ReferenceEquals(_timerToken, arg))
 					{
 						return;
 					}
