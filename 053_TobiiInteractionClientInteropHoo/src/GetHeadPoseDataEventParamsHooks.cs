@@ -8,7 +8,7 @@ public partial class GetHeadPoseDataEventParamsHookNative
     /// handler must read or write that memory in the layout the native side expects.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    public delegate int HookHandler(SafeHandle behaviorHandle, IntPtr eventParams);
+    public delegate int HookHandler(IntPtr behaviorHandle, IntPtr eventParams);
 }
 
 namespace Tobii.Interaction.Client.Interop.Hooks
