@@ -44,10 +44,10 @@ namespace Briteza.Bundle
         /// </summary>
         public void Dispose()
         {
-            _logger.Information("Disposing.");
+            _logger?.Information("Disposing.");
             _installationProcess?.Dispose();
             _localizedResourceManager?.Dispose();
-            _logger.Information("Finished disposing.");
+            _logger?.Information("Finished disposing.");
         }
 
         #endregion
@@ -123,13 +123,13 @@ namespace Briteza.Bundle
         /// </summary>
         private void HandleShutdown(int exitCode)
         {
-            _logger.Information("Shutdown invoked.");
+            _logger?.Information("Shutdown invoked.");
 
             Dispose();
             CleanupResources();
             TearDownErrorHandling();
 
-            _logger.Information($"Shutting down, exit code: {exitCode}");
+            _logger?.Information($"Shutting down, exit code: {exitCode}");
             _logger?.Dispose();
         }
 
@@ -143,19 +143,19 @@ namespace Briteza.Bundle
 
             try
             {
-                _logger.Information("Deleting folder: " + folderPath);
+                _logger?.Information("Deleting folder: " + folderPath);
 
                 if (folderPath.DeleteDirectory(true))
-                    _logger.Information("Done.");
+                    _logger?.Information("Done.");
 
                 else
                 {
-                    _logger.Error("Failed to delete the folder!");
+                    _logger?.Error("Failed to delete the folder!");
                 }
             }
             catch (Exception e)
             {
-                _logger.Error("Failed to delete the folder!", e);
+                _logger?.Error("Failed to delete the folder!", e);
             }
         }
 
