@@ -42,7 +42,7 @@ namespace Briteza.Bundle.Models.Installation.Steps.FileExecution
                     if (isExited)
                     {
                         _logger.Information(string.Format("Exe has exited, ran for: {0} milliseconds.", watch.ElapsedMilliseconds));
-                        return 0;
+                        return process.ExitCode;
                     }
                     else
                     {
