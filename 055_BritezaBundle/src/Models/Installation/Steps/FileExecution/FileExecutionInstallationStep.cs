@@ -173,10 +173,11 @@ namespace Briteza.Bundle.Models.Installation.Steps.FileExecution
 
             foreach (var executableFile in _filesToRun)
             {
-                // Entries that already carry a path are skipped here and so are never run.
+                // Entries that already carry a path are used as given, without a search.
                 if (!string.IsNullOrWhiteSpace(executableFile.FilePath))
                 {
-                    Logger.Information("File with hardcoded path, skipping. [File = " + executableFile.FilePath + "]");
+                    Logger.Information("File with hardcoded path, skipping search. [File = " + executableFile.FilePath + "]");
+                    files.Add(executableFile);
                     continue;
                 }
 
@@ -189,7 +190,7 @@ namespace Briteza.Bundle.Models.Installation.Steps.FileExecution
                 {
                     Logger.Information("Looking in directory: " + searchDir);
 
-                    var foundFiles = Directory.GetFiles(searchDir, executableFile.FileNameSearchPattern,
+                    var foundFiles = Directory.GetFiles(searchDir, Path.GetFileName(executableFile.FileNameSearchPattern),
                                                         SearchOption.TopDirectoryOnly);
 
                     if (foundFiles.Length > 0)
