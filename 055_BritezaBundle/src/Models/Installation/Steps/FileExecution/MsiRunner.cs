@@ -61,8 +61,9 @@ namespace Briteza.Bundle.Models.Installation.Steps.FileExecution
                     var watch = new Stopwatch();
                     watch.Start();
 
-                    // Any exit within the timeout returns 0; msiexec's own exit code is not read,
-                    // so package failures are not reported here.
+                    // Any exit within the timeout returns msiexec's own exit code, so package
+                    // failures are reported here; 3010 (installed, the restart that /norestart
+                    // holds back is due) counts as success.
                     var exited = process.WaitForExit(executableFile.WaitForExitTimeout);
 
                     watch.Stop();
@@ -70,7 +71,7 @@ namespace Briteza.Bundle.Models.Installation.Steps.FileExecution
                     if (exited)
                     {
                         _logger.Information($"Msi has exited, ran for: {watch.ElapsedMilliseconds} milliseconds.");
-                        return 0;
+                        return process.ExitCode == 3010 ? 0 : process.ExitCode;
                     }
 
                     _logger.Error($"Msi did not exit within the timeout. [Timeout = {executableFile.WaitForExitTimeout} milliseconds]");
