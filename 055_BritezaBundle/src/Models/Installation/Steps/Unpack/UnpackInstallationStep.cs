@@ -44,7 +44,7 @@ namespace Briteza.Bundle.Models.Installation.Steps.Unpack
             }
 
             Logger.Information("Looking in directory: " + unpackPath);
-            _packages = Directory.GetFiles(unpackPath, _packageNameSearchPattern, SearchOption.TopDirectoryOnly);
+            _packages = Directory.GetFiles(unpackPath, Path.GetFileName(_packageNameSearchPattern), SearchOption.TopDirectoryOnly);
             if (_packages.Length == 0)
             {
                 Logger.Error("No package(s) found! [Directory = " + unpackPath + ", PackageNameSearchPattern = " + _packageNameSearchPattern + "]");
@@ -119,7 +119,7 @@ namespace Briteza.Bundle.Models.Installation.Steps.Unpack
                         if (_skipRootDirectories)
                         {
                             var parts = entryFullName.Split('/');
-                            if (parts.Length > 0)
+                            if (parts.Length > 1)
                             {
                                 entryFullName = entryFullName.Substring((parts[0] + "/").Length);
                             }
@@ -171,7 +171,22 @@ namespace Briteza.Bundle.Models.Installation.Steps.Unpack
                 {
                     foreach (var entry in archive.Entries)
                     {
-                        var path = Path.GetFullPath(Path.Combine(rootDirectoryPath, entry.FullName));
+                        var entryFullName = entry.FullName;
+                        if (_skipRootDirectories)
+                        {
+                            var parts = entryFullName.Split('/');
+                            if (parts.Length > 1)
+                            {
+                                entryFullName = entryFullName.Substring((parts[0] + "/").Length);
+                            }
+                        }
+
+                        if (string.IsNullOrWhiteSpace(entryFullName))
+                        {
+                            continue;
+                        }
+
+                        var path = Path.GetFullPath(Path.Combine(rootDirectoryPath, entryFullName));
                         try
                         {
                             Logger.Information("Deleting: " + path);
