@@ -105,9 +105,12 @@ namespace Briteza.Bundle.Models.Localization
                 loadedResources.Push(invariantResources);
             }
 
-            // There is no null check here, unlike the pushes above. If the default culture has no
-            // resources, a null is pushed and then added to MergedDictionaries.
-            loadedResources.Push(GetResourceDictionary(_defaultCultureInfo));
+            // As with the pushes above, the default culture is only pushed when it has resources.
+            var defaultResources = GetResourceDictionary(_defaultCultureInfo);
+            if (defaultResources != null)
+            {
+                loadedResources.Push(defaultResources);
+            }
 
             // Only dictionaries this manager added earlier are removed; other merged dictionaries
             // in the target stay in place.
@@ -131,21 +134,22 @@ namespace Briteza.Bundle.Models.Localization
         /// </summary>
         public ResourceDictionary GetResourceDictionary(CultureInfo culture)
         {
-            if (_loadedDictionaries.ContainsKey(culture))
-            {
-                return _loadedDictionaries[culture];
-            }
-
-            if (!_availableResources.ContainsKey(culture) || _availableResources[culture] == null)
-            {
-                return null;
-            }
-
             // Parsing moves the shared stream positions, so reading is serialized. The cache check
-            // above runs outside the lock.
+            // runs inside the lock as well.
             _streamLock.EnterWriteLock();
             try
             {
+                if (_loadedDictionaries.ContainsKey(culture))
+                {
+                    return _loadedDictionaries[culture];
+                }
+
+                if (!_availableResources.ContainsKey(culture) || _availableResources[culture] == null)
+                {
+                    return null;
+                }
+
+                ResourceDictionary merged = null;
                 foreach (var s in _availableResources[culture])
                 {
                     // A stream that cannot seek can only be read once; a second parse would start
@@ -187,11 +191,11 @@ namespace Briteza.Bundle.Models.Localization
                         throw;
                     }
 
-                    // The first stream's dictionary becomes the cache entry, and later streams are
-                    // added into it.
-                    if (!_loadedDictionaries.ContainsKey(culture))
+                    // The first stream's dictionary becomes the merged result, and later streams are
+                    // added into it. It is cached only after every stream has loaded.
+                    if (merged == null)
                     {
-                        _loadedDictionaries[culture] = dict;
+                        merged = dict;
                     }
                     else
                     {
@@ -201,7 +205,7 @@ namespace Briteza.Bundle.Models.Localization
                             {
                                 // Add throws on a key that already exists, so the same key in two
                                 // files for one culture stops the whole load.
-                                _loadedDictionaries[culture].Add(key, dict[key]);
+                                merged.Add(key, dict[key]);
                             }
                             catch (Exception e)
                             {
@@ -211,7 +215,8 @@ namespace Briteza.Bundle.Models.Localization
                         }
                     }
                 }
-                return _loadedDictionaries[culture];
+                _loadedDictionaries[culture] = merged;
+                return merged;
             }
             finally
             {
@@ -232,9 +237,9 @@ namespace Briteza.Bundle.Models.Localization
         {
             var result = new Dictionary<CultureInfo, List<Stream>>();
             // Applied to lowercased file names such as "resources.de-at.xaml", group 1 captures
-            // the culture name. The second alternative, bare "xaml", matches with group 1 empty,
-            // which gives the invariant culture.
-            var regex = new Regex(@"resources\.(?:(.*)\.xaml)|(?:xaml)");
+            // the culture name. The second alternative, "resources.xaml", matches with group 1
+            // empty, which gives the invariant culture.
+            var regex = new Regex(@"^resources\.(?:(.*)\.xaml|xaml)$");
             string fileName = null;
             foreach (var resource in assembly.GetManifestResourceNames())
             {
