@@ -19,14 +19,14 @@ public class FileLogger : LoggerBase
     }
 
     /// <summary>
-    /// Without the caller attributes here, calls made through FileLogger directly get null file and
-    /// member names; calls through ILogger keep them.
+    /// With the caller attributes here, calls made through FileLogger directly get file and
+    /// member names, as calls through ILogger do.
     /// </summary>
     public override void Information(
         string message,
         Exception? exception = null,
-        string? callerFilePath = null,
-        string? caller = null)
+        [CallerFilePath] string? callerFilePath = null,
+        [CallerMemberName] string? caller = null)
     {
         Write(FormatInformationLog(message, exception, callerFilePath, caller));
     }
@@ -34,8 +34,8 @@ public class FileLogger : LoggerBase
     public override void Warning(
         string message,
         Exception? exception = null,
-        string? callerFilePath = null,
-        string? caller = null)
+        [CallerFilePath] string? callerFilePath = null,
+        [CallerMemberName] string? caller = null)
     {
         Write(FormatWarningLog(message, exception, callerFilePath, caller));
     }
@@ -76,10 +76,9 @@ public class FileLogger : LoggerBase
                 directory.CreateDirectory();
             }
 
-            // OpenOrCreate does not truncate, so new entries overwrite an older file from its
-            // start and leave any longer tail in place. FileShare.Read lets other readers open the
-            // log.
-            _fileStream ??= File.Open(_logFilePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read);
+            // Append adds new entries after any content of an older file. FileShare.Read lets
+            // other readers open the log.
+            _fileStream ??= File.Open(_logFilePath, FileMode.Append, FileAccess.Write, FileShare.Read);
         }
         catch (Exception exception)
         {
