@@ -71,7 +71,7 @@ namespace Briteza.Bundle.ViewModels
 
 		private void Close(object parameter)
 		{
-			string stateName = _navigator.CurrentState.Name;
+			string stateName = _navigator.CurrentState?.Name;
 			bool shouldShowConfirmation = !_statesExemptFromExitConfirmation
 				.Contains(stateName, StringComparer.OrdinalIgnoreCase);
 
