@@ -104,9 +104,7 @@ namespace Briteza.Bundle.ViewModels.Navigation
             }
 
             _logger.Error($"Could not find view: {name}");
-            // An unknown name clears the current state instead of keeping the old one.
-            CurrentState = null;
-
+            // An unknown name keeps the current state, which the window goes on showing.
             return null;
         }
     }
