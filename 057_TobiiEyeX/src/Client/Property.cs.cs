@@ -193,8 +193,11 @@ namespace Tobii.EyeX.Client
                 return;
             }
 
-            // Only double is stored as Real; float or decimal fall through and end up in
-            // CreatePropertyBagFromObject.
+            // float, uint, long, ulong and decimal are widened to double and stored as Real.
+            if (value is float || value is uint || value is long || value is ulong || value is decimal)
+            {
+                value = Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            }
             if (value is double)
             {
                 EyeX.SetPropertyValueAsReal(this, (double)value).Validate();
@@ -218,6 +221,11 @@ namespace Tobii.EyeX.Client
             if (value is bool)
             {
                 value = new EyeXBoolean((bool)value).integerValue;
+            }
+
+            if (value is sbyte || value is byte || value is short || value is ushort)
+            {
+                value = Convert.ToInt32(value, CultureInfo.InvariantCulture);
             }
 
             // An enum with a non-int underlying type makes the unboxing cast throw
