@@ -49,6 +49,7 @@ namespace Tobii.EyeX.Client
 
             foreach (var prop in type.GetProperties(flags))
             {
+                if (!prop.CanRead || prop.GetIndexParameters().Length > 0) continue;
                 this.SetPropertyValue(prop.Name, prop.GetValue(source, null));
             }
         }
