@@ -131,19 +131,31 @@ namespace Tobii.EyeX.Client
             {
                 context.SafeInvokeClientCode(() =>
                 {
-                    AsyncData asyncData = new AsyncData(context, hAsyncData);
-                    if (completionHandler != null)
-                        completionHandler(asyncData);
-
-                    // Released from inside SafeInvokeClientCode, after the handler, so an
-                    // exception in the handler may skip the release.
-                    context.DontKeepAlive(completionCallback);
+                    try
+                    {
+                        AsyncData asyncData = new AsyncData(context, hAsyncData);
+                        if (completionHandler != null)
+                            completionHandler(asyncData);
+                    }
+                    finally
+                    {
+                        // Released from inside SafeInvokeClientCode, after the handler, even when
+                        // the handler throws.
+                        context.DontKeepAlive(completionCallback);
+                    }
                 });
             };
             Context.KeepAlive(completionCallback);
-            // A ReadOnlyInteractionObject result is not thrown; the callback then may never run
-            // and the delegate stays kept alive.
-            EyeX.CommitSnapshotAsync(this, completionCallback, System.IntPtr.Zero).Validate(ResultCode.ReadOnlyInteractionObject);
+            // Any error result is thrown; the callback then never runs, so the delegate is released here.
+            try
+            {
+                EyeX.CommitSnapshotAsync(this, completionCallback, System.IntPtr.Zero).Validate();
+            }
+            catch
+            {
+                Context.DontKeepAlive(completionCallback);
+                throw;
+            }
         }
 
         public static string GenerateVirtualWindowId(string virtualWindowName)
