@@ -133,11 +133,14 @@ namespace Tobii.EyeX.Framework.States.Components
             
             try
             {
-                var managementObjectSearcher = new ManagementClass("Win32_ComputerSystem");
-                return managementObjectSearcher.GetInstances()
-                    .OfType<ManagementBaseObject>()
-                    .Select(o => o[key]?.ToString())
-                    .FirstOrDefault();
+                using (var managementObjectSearcher = new ManagementClass("Win32_ComputerSystem"))
+                using (var instances = managementObjectSearcher.GetInstances())
+                {
+                    return instances
+                        .OfType<ManagementBaseObject>()
+                        .Select(o => o[key]?.ToString())
+                        .FirstOrDefault();
+                }
             }
             catch (ManagementException)
             {
