@@ -149,7 +149,7 @@ namespace Tobii.EyeX.Framework.States.Components
 	            IStateBag constructingState;
 	            // The root bag is copied so the merges below do not change the provider's own bag.
 	            if (stateBag != null) constructingState = stateBag.Copy();
-				else if (providersForPath.Count > 1)
+				else if (providersForPath.Count > (hasRootProvider ? 1 : 0))
 				{
 					// Without a root bag but with other providers, an empty bag at the requested
 					// path collects their parts. Otherwise there is nothing to merge.
@@ -167,7 +167,7 @@ namespace Tobii.EyeX.Framework.States.Components
                         .Select(providerForPath => new
                         {
                             providerForPath.provider,
-                            path = attemptToSearchClientOnly ? providerForPath.path.AddRoot(clientRoot.Path) : providerForPath.path
+                            path = attemptToSearchClientOnly && providerForPath.addToRank == 0.0 ? providerForPath.path.AddRoot(clientRoot.Path) : providerForPath.path
                         }).Select(providerForPath => new
                         {
                             providerForPath.provider,
@@ -212,7 +212,7 @@ namespace Tobii.EyeX.Framework.States.Components
                     }
 
                     // Each observer is matched on the smallest overlap of its paths with the
-                    // written path. Full-path matches count one segment less and get a 0.5 bonus,
+                    // written path. Full-path matches get a 0.5 bonus and, on client-rooted writes, count one segment less,
                     // so at equal depth they win over client-only matches. A length of 0 means no
                     // overlap, and that observer is dropped.
                     var matchingObservers = _resolvedObservers.Select(kvp => kvp.Value)
@@ -227,7 +227,7 @@ namespace Tobii.EyeX.Framework.States.Components
                                 {
                                     observer,
                                     path = smallestOverlap,
-                                    length = smallestOverlap != null ? smallestOverlap.Length() - 1 : 0,
+                                    length = smallestOverlap != null ? smallestOverlap.Length() - (attemptToSearchClientOnly ? 1 : 0) : 0,
                                     addToRank = 0.5,
                                 };
                             })
@@ -274,7 +274,7 @@ namespace Tobii.EyeX.Framework.States.Components
                             // state used by the UP-server, since we are sending out child path the IStateBags
                             // returned by GetNode will also be updated for all other active providers on the
                             // stateBag
-                            observerForPath.observer.StateChanged(childStateBag.Copy());
+                            if (childStateBag != null) observerForPath.observer.StateChanged(childStateBag.Copy());
                         }
                         else
                         {
@@ -547,7 +547,7 @@ namespace Tobii.EyeX.Framework.States.Components
                     {
                         if (group.Count() <= 1) return group.First();
                         return group.OrderByDescending(comp => comp.Paths.Where(path => !path.HasParameterRoot())
-                            .Select(path => path.Length()).OrderByDescending(length => length).First()).First();
+                            .Select(path => path.Length()).OrderByDescending(length => length).FirstOrDefault()).First();
                     }).First();
 
                 mostRankedEligibleComponent.Component.Activate(rootParam);
