@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Subjects;
+using System.Threading;
 
 namespace Tobii.EyeX.Framework.States.Helpers
 {
@@ -68,12 +69,21 @@ namespace Tobii.EyeX.Framework.States.Helpers
     public partial class SimpleStateChangedObservable<T> : SimpleStateChangedNotifier<T>, IObservable<T>
     {
         private readonly Subject<T> _stateObservable;
+        private int _subscriberCount;
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
-            // Disposing the subscription also disposes this notifier, which detaches it from the
-            // messenger. After that, no other subscriber gets values.
-            return new CompositeDisposable(_stateObservable.Subscribe(observer), this);
+            // Disposing the last remaining subscription also disposes this notifier, which detaches it
+            // from the messenger.
+            var subscription = _stateObservable.Subscribe(observer);
+            Interlocked.Increment(ref _subscriberCount);
+            return new CompositeDisposable(subscription, Disposable.Create(() =>
+            {
+                if (Interlocked.Decrement(ref _subscriberCount) == 0)
+                {
+                    Dispose();
+                }
+            }));
         }
     }
 
