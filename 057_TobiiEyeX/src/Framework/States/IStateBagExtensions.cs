@@ -37,9 +37,11 @@ namespace Tobii.EyeX.Framework.States
                 return bag;
             }
             IProperty property;
-            // The result of TryGetProperty is ignored. If the root leaf is missing, property is
-            // null and the next line throws.
-            bag.Data.TryGetProperty(bag.RepresentsNode.Leaf().Path, out property);
+            // If the root leaf is missing, there is no subtree to search and null is returned.
+            if (!bag.Data.TryGetProperty(bag.RepresentsNode.Leaf().Path, out property) || property == null)
+            {
+                return null;
+            }
             var propertyBag = property.Value as IPropertyBag;
             if (propertyBag == null)
             {
@@ -48,7 +50,7 @@ namespace Tobii.EyeX.Framework.States
             var propertyToRetrieve = path.Leaf().Path;
             // Removes the root path and its dot, then splits the rest. For example, root "a.b" and
             // path "a.b.c.d" give ["c","d"].
-            var pathParts = path.Path.Remove(0, bag.RepresentsNode.Path.Length + 1).Split(new[] { '.' }, int.MaxValue);
+            var pathParts = (bag.RepresentsNode.IsEmpty() ? path.Path : path.Path.Remove(0, bag.RepresentsNode.Path.Length + 1)).Split(new[] { '.' }, int.MaxValue);
             for (var i = 0; i < pathParts.Length; i++)
             {
                 var pathPart = pathParts[i];
