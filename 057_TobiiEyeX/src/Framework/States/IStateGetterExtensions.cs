@@ -103,9 +103,20 @@ namespace Tobii.EyeX.Framework.States
         /// <returns></returns>
         public static T GetStateValue<T>(this IStateGetter getter, PropertyPath pathToStateValue)
         {
-            // This blocks, and a missing value arrives wrapped in AggregateException rather than
-            // as a plain StateNotFoundException.
-            return getter.GetStateValueAsync<T>(pathToStateValue).Result;
+            // This blocks, and a missing value is thrown as a plain StateNotFoundException.
+            try
+            {
+                return getter.GetStateValueAsync<T>(pathToStateValue).Result;
+            }
+            catch (System.AggregateException ex)
+            {
+                var notFound = ex.Flatten().InnerException as StateNotFoundException;
+                if (notFound != null)
+                {
+                    throw notFound;
+                }
+                throw;
+            }
         }
     }
 
