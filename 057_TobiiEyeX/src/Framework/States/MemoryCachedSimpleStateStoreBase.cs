@@ -219,12 +219,19 @@ namespace Tobii.EyeX.Framework.States
 
     protected bool ResetForPath(PropertyPath path)
     {
+      if (!_hasDefaults)
+        return false;
+
       // An empty fallback path has length 0, which reports "no defaults registered".
       var defaultsPath = DefaultStore.Keys.FirstOrFallback(key => key.RepresentsSupersetOf(path), string.Empty);
       if (defaultsPath.Length() < 1)
         return false;
 
-      var defaultState = new StateBag(path.Leaf(), DefaultStore[defaultsPath].GetNode(path).Data.CreateDeepCopy());
+      var defaultNode = DefaultStore[defaultsPath].GetNode(path);
+      if (defaultNode == null)
+        return false;
+
+      var defaultState = new StateBag(path.Leaf(), defaultNode.Data.CreateDeepCopy());
       Store[defaultsPath].SetNodeAtPath(path, defaultState);
 
       OnStoreChanged();
