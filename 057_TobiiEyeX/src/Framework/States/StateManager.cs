@@ -111,9 +111,9 @@ namespace Tobii.EyeX.Framework.States
                     // Make a deep copy of the shared superset so we don't modify it using the set operation.
                     stateBag = superset.Copy();
                 }
-                else if (providersForPath.Count > 1)
+                else if (!hasRootProvider || providersForPath.Count > 1)
                 {
-                    // With no root bag but several providers, the narrower results are merged into
+                    // With no root bag, the narrower results are merged into
                     // an empty bag. rootIsNull marks it so that an all-null result still comes
                     // back as null.
                     stateBag = StateBag.CreateEmpty(pathToState);
@@ -121,7 +121,7 @@ namespace Tobii.EyeX.Framework.States
                 }
                 else
                 {
-                    // There is exactly one provider, it is not a root, and it gave nothing, so
+                    // There is exactly one provider, it is the root, and it gave nothing, so
                     // there is nothing to return.
                     return null;
                 }
@@ -221,6 +221,10 @@ namespace Tobii.EyeX.Framework.States
                 using (_pathLocks.AquireReadLock(pathToState))
                 {
                     IStateBag stateBag = await GetState(pathToState).ConfigureAwait(false);
+                    if (stateBag == null)
+                    {
+                        return;
+                    }
 
                     relevantObservers =
                         _observers.Select(kvp => kvp.Value)
@@ -285,8 +289,11 @@ namespace Tobii.EyeX.Framework.States
 
                 IStateBag data = clientAdjusted ? stateBag.GetNode(overlappingPath.AddRoot(clientRoot.Path)) : stateBag.GetNode(overlappingPath);
 
-                // Copy the data so observers wont interfere with each other by modifying the same bag.
-                observer.StateChanged(data.Copy());
+                if (data != null)
+                {
+                    // Copy the data so observers wont interfere with each other by modifying the same bag.
+                    observer.StateChanged(data.Copy());
+                }
             }
         }
 
@@ -300,7 +307,14 @@ namespace Tobii.EyeX.Framework.States
             NotifyObserversAsyncTask = Task.WhenAll(relevantObservers.Select(o => Task.Run(() => NotifyObserver(stateBag, o))));
 
             // Awaiting all observers to be notified.
-            await NotifyObserversAsyncTask.ConfigureAwait(false);
+            try
+            {
+                await NotifyObserversAsyncTask.ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                // Observer failures are not passed back to the caller.
+            }
         }
 
         /// <summary>
