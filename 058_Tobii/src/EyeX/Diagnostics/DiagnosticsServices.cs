@@ -174,16 +174,18 @@ namespace Tobii.EyeX.Diagnostics
         /// </summary>
         private async Task<DiagnosticsData2> ExecuteAction(DiagnosticsDataType dataType, object content)
         {
-            var cmd = _context.CreateCommand(CommandType.Action);
+            using (var cmd = _context.CreateCommand(CommandType.Action))
             {
                 var data = DiagnosticsData2.Create(dataType, content);
-                var in_data = _context.CreateInteractionObject(data);
-                cmd.Data = in_data;
-            }
+                using (var in_data = _context.CreateInteractionObject(data))
+                {
+                    cmd.Data = in_data;
 
-            {
-                var result = await cmd.ExecuteAsync();
-                return DiagnosticsData2.Create(result);
+                    using (var result = await cmd.ExecuteAsync())
+                    {
+                        return DiagnosticsData2.Create(result);
+                    }
+                }
             }
         }
 
