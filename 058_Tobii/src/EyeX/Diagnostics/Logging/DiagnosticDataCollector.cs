@@ -98,11 +98,12 @@ namespace Tobii.EyeX.Diagnostics.Logging
                 catch (Exception e)
                 {
                     reporter.Log(e.Message);
+                    throw;
                 }
                 finally
                 {
-                    // The footer is written even if zipping failed, but the report is then added
-                    // to a zip that may not exist.
+                    // The footer is written even if zipping failed; the failure then reaches
+                    // the caller and the collected files are kept.
                     reporter.LogFooter();
                 }
             }
