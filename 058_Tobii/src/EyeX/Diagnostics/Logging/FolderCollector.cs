@@ -114,11 +114,10 @@ namespace Tobii.EyeX.Diagnostics.Logging
         {
             get
             {
-                // With a count limit, names sort in descending ordinal order so that Take keeps
-                // the highest names. For example, with a limit of 2 over log_1, log_2 and log_3,
-                // it keeps log_3 and log_2. This treats name order as age order. Without a limit,
-                // names sort ascending. A new comparer is built on every get.
-                return _maxCount > 0 ? Comparer<FileInfo>.Create((x, y) => string.CompareOrdinal(y.Name, x.Name))
+                // With a count limit, files sort by last write time, newest first, so that Take
+                // keeps the newest files. Without a limit, names sort ascending. A new comparer is
+                // built on every get.
+                return _maxCount > 0 ? Comparer<FileInfo>.Create((x, y) => y.LastWriteTimeUtc.CompareTo(x.LastWriteTimeUtc))
                     : Comparer<FileInfo>.Create((x, y) => string.CompareOrdinal(x.Name, y.Name));
             } 
         }
