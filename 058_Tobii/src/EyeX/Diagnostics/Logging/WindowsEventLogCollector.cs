@@ -49,24 +49,26 @@ namespace Tobii.EyeX.Diagnostics.Logging
         /// <param name="logger"></param>
         public void Harvest(string outputFolder, DataCollectorReporter logger)
         {
-            var eventLog = new EventLog(Log, LocalMachine);
-            var entries = eventLog.Entries;
-            var sb = new StringBuilder();
-            var now = DateTime.Now;
-
-            // Entries are walked from the last index backwards. Collection stops at the first
-            // entry outside the window, which relies on entries being in write-time order.
-            int index = entries.Count - 1;
-
-            while (index >= 0 && now.Subtract(entries[index].TimeWritten).Days <= HarvestDays)
+            using (var eventLog = new EventLog(Log, LocalMachine))
             {
-                sb.AppendLine(LogEntryToString(entries[index]));
-                index--;
-            }
+                var entries = eventLog.Entries;
+                var sb = new StringBuilder();
+                var now = DateTime.Now;
 
-            // Any existing WindowsLog.txt is overwritten. If no entries fall within the window, an
-            // empty file is written.
-            File.WriteAllText(Path.Combine(outputFolder, String.Format(CultureInfo.InvariantCulture, WindowsLogFileName)), sb.ToString());
+                // Entries are walked from the last index backwards. Collection stops at the first
+                // entry outside the window, which relies on entries being in write-time order.
+                int index = entries.Count - 1;
+
+                while (index >= 0 && now.Subtract(entries[index].TimeWritten).Days <= HarvestDays)
+                {
+                    sb.AppendLine(LogEntryToString(entries[index]));
+                    index--;
+                }
+
+                // Any existing WindowsLog.txt is overwritten. If no entries fall within the window, an
+                // empty file is written.
+                File.WriteAllText(Path.Combine(outputFolder, String.Format(CultureInfo.InvariantCulture, WindowsLogFileName)), sb.ToString());
+            }
         }
 
         /// <summary>
