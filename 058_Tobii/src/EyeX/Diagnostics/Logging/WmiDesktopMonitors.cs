@@ -36,7 +36,7 @@ namespace Tobii.EyeX.Diagnostics.Logging
                 {
                     foreach (ManagementObject queryObj in wmi.Get())
                     {
-                        Log(String.Format(CultureInfo.InvariantCulture, @"Collecting monitor information ""{0}""", queryObj.ClassPath.Path));
+                        Log(String.Format(CultureInfo.InvariantCulture, @"Collecting monitor information ""{0}""", queryObj.Path.Path));
 
                         writer.WriteLine("-----------------------------------");
                         writer.WriteLine("Win32_DesktopMonitor instance");
