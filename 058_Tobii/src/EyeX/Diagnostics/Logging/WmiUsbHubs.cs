@@ -31,7 +31,7 @@ namespace Tobii.EyeX.Diagnostics.Logging
                 // The file is created before the query, so it ends up empty when no hubs are
                 // returned.
                 using (ManagementObjectSearcher wmi = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_USBHub"))
-                using (StreamWriter writer = File.CreateText(Path.Combine(outputFolder, "usbControllers.txt")))
+                using (StreamWriter writer = File.CreateText(Path.Combine(outputFolder, "usbHubs.txt")))
                 {
                     foreach (ManagementObject queryObj in wmi.Get())
                     {
