@@ -54,7 +54,7 @@ namespace Tobii.EyeX.Diagnostics.ViewModels
                     this.LogInfo(string.Format(CultureInfo.InvariantCulture, "DataCollectionViewModel: OpenFolder {0}", folder));
                     // Starting a directory path opens it in the shell's file browser rather than
                     // running anything.
-                    Process.Start(folder);
+                    Process.Start(folder)?.Dispose();
                 }
                 catch (Exception e)
                 {
@@ -84,9 +84,14 @@ namespace Tobii.EyeX.Diagnostics.ViewModels
             }).ContinueWith((task) =>
             {
                 this.LogInfo("DataCollectionViewModel: EndCreatingPackage");
-                // ContinueWith runs whether CreatePackage succeeded or threw, so IsFinished
-                // becomes true even on failure; OutputFilename then keeps its previous value, null
-                // if no package was ever built.
+                // ContinueWith runs whether CreatePackage succeeded or threw; on failure the
+                // exception is logged and the view is not marked finished.
+                if (task.IsFaulted)
+                {
+                    this.LogWarning($"Error when creating data collection package: {task.Exception}");
+                    IsFinished = false;
+                    return;
+                }
                 IsFinished = true;
             });
         }
