@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Windows;
 using Tobii.Configuration.Common.Utils;
 
@@ -6,8 +7,10 @@ namespace Tobii.EyeX.Diagnostics.ViewModels
     /// <summary>
     /// Holds a help text; assigning the value it already has leaves the field untouched.
     /// </summary>
-    public class FirstScreenViewModel : DependencyObject
+    public class FirstScreenViewModel : DependencyObject, INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         private string _myHelp;
         public string MyHelp
         {
@@ -17,6 +20,11 @@ namespace Tobii.EyeX.Diagnostics.ViewModels
                 if (_myHelp != value)
                 {
                     _myHelp = value;
+                    var handler = PropertyChanged;
+                    if (handler != null)
+                    {
+                        handler(this, new PropertyChangedEventArgs("MyHelp"));
+                    }
                 }
             }
         }
