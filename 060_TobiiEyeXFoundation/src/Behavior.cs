@@ -46,7 +46,7 @@ namespace Tobii.EyeX.Foundation
             var allProps = sourceBag.GetProperties();
 
             // Keys other than "BehaviorType" and "Data" are kept as extra properties.
-            if (allProps.Length > 2)
+            if (allProps.Length > 1)
             {
                 var extraProperties = allProps.Where(prop => prop.Name != "BehaviorType" && prop.Name != "Data");
 
@@ -78,13 +78,13 @@ namespace Tobii.EyeX.Foundation
 
         /// <summary>
         /// Data is copied through the bag's CreateDeepCopy. A behavior from Create(BehaviorType)
-        /// has no data yet, so this call fails on it.
+        /// has no data yet, and its copy has none either.
         /// </summary>
         public Behavior CreateDeepCopy()
         {            
             var result = new Behavior(_behaviorType)
             {
-                _payload = _payload.CreateDeepCopy()
+                _payload = _payload != null ? _payload.CreateDeepCopy() : null
             };
 
             if (ExtraProperties != null)
