@@ -101,7 +101,7 @@ namespace Tobii.EyeX.Foundation
 
             var allProps = sourceBag.GetProperties();
 
-            if (allProps.Length > 2)
+            if (allProps.Any(prop => prop.Name != "BoundsType" && prop.Name != "Data"))
             {
                 var extraProperties = allProps.Where(prop => prop.Name != "BoundsType" && prop.Name != "Data");
 
@@ -135,14 +135,14 @@ namespace Tobii.EyeX.Foundation
         }
 
         /// <summary>
-        /// Fails on None bounds, since the null payload is copied without a check.
+        /// A null payload, as on None bounds, stays null in the copy.
         /// </summary>
         public Bounds CreateDeepCopy()
         {
             var result = new Bounds
             {
                 BoundsType = BoundsType,
-                _payload = _payload.CreateDeepCopy()
+                _payload = _payload != null ? _payload.CreateDeepCopy() : null
             };
 
             if (ExtraProperties != null)
