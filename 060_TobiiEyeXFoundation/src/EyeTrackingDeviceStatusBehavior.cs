@@ -28,8 +28,8 @@ namespace Tobii.EyeX.Foundation
                     {
                         X = defaultEyeTrackerScreenBounds.Left,
                         Y = defaultEyeTrackerScreenBounds.Top,
-                        Width = defaultEyeTrackerScreenBounds.Right,
-                        Height = defaultEyeTrackerScreenBounds.Bottom
+                        Width = defaultEyeTrackerScreenBounds.Right - defaultEyeTrackerScreenBounds.Left,
+                        Height = defaultEyeTrackerScreenBounds.Bottom - defaultEyeTrackerScreenBounds.Top
                     },
                 }
             });
