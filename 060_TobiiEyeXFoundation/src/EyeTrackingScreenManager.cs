@@ -85,9 +85,10 @@ namespace Tobii.EyeX.Foundation
             // Screens are refreshed first so the checks below see the current monitor layout.
             Initialize(true);
 
-            // If the tracked monitor is no longer connected, the tracked screen is left unchanged.
+            // If the tracked monitor is no longer connected, the tracked screen is moved to the new bounds.
             if (!Screens.Any(x => x.DeviceName == TrackedScreen.DeviceName))
             {
+                UpdateTrackedScreenBounds(args.ScreenBounds);
                 return;
             }
 
