@@ -68,15 +68,16 @@ namespace Tobii.EyeX.Foundation
         }
 
         /// <summary>
-        /// The copy leaves _wasConverted false, so calling ConvertToClientCoordinates on a copy of
-        /// an already converted event converts its point again.
+        /// The copy keeps _wasConverted, so calling ConvertToClientCoordinates on a copy of
+        /// an already converted event leaves its point as it is.
         /// </summary>
         public FixationDataEventBehavior CreateDeepCopy()
         {
             var other = new FixationDataEventBehavior
             {
                 _timestamp = _timestamp,
-                _payload = _payload.CreateDeepCopy()
+                _payload = _payload.CreateDeepCopy(),
+                _wasConverted = _wasConverted
             };
             if (ExtraProperties != null)
             {
