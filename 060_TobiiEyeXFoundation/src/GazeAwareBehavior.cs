@@ -29,9 +29,9 @@ namespace Tobii.EyeX.Foundation
             GazeAwareBehavior behavior = new GazeAwareBehavior() { _payload = GazeAwareBehaviorPayload.Create(dataBag) };
             IProperty[] propertyBagProperties = sourceBag
                                                     .GetProperties();
-            // The count of two assumes BehaviorType and Data are both present; any further
-            // property is copied as extra.
-            if (propertyBagProperties.Length > 2)
+            // Any property other than BehaviorType and Data is copied as extra, whether or not
+            // those two are present.
+            if (propertyBagProperties.Any(prop => prop.Name != "BehaviorType" && prop.Name != "Data"))
             {
                 // BehaviorType and Data are skipped because the class already supplies the type
                 // and holds Data as its typed payload.
