@@ -31,7 +31,8 @@ namespace Tobii.EyeX.Foundation
         public static GazeAwareBehaviorPayload Create(IPropertyBag sourceBag)
         {
             GazeAwareMode mode;
-            if (!sourceBag.TryGetValue("GazeAwareMode", out mode))
+            bool hasMode = sourceBag.TryGetValue("GazeAwareMode", out mode);
+            if (!hasMode)
             {
                 mode = GazeAwareMode.Normal;
             }
@@ -43,9 +44,9 @@ namespace Tobii.EyeX.Foundation
             GazeAwareBehaviorPayload behavior = new GazeAwareBehaviorPayload {GazeAwareMode = mode, DelayTime = delay};
             IProperty[] propertyBagProperties = sourceBag
                                                     .GetProperties();
-            // The threshold counts GazeAwareMode as always present: with DelayTime it is two, else
-            // one. If GazeAwareMode is absent while one extra exists, that extra is not copied.
-            if (propertyBagProperties.Length > (hasDelayTime ? 2 : 1))
+            // The threshold counts the known properties found in the bag: GazeAwareMode and
+            // DelayTime each add one when present.
+            if (propertyBagProperties.Length > (hasMode ? 1 : 0) + (hasDelayTime ? 1 : 0))
             {
                 // Known keys are filtered out so they are kept only in the typed fields, not
                 // duplicated as extras.
