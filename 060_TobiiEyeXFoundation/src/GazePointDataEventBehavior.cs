@@ -48,9 +48,8 @@ namespace Tobii.EyeX.Foundation
 
         public GazePointDataEventBehavior CreateDeepCopy()
         {
-            // _wasConverted is not copied, so the copy starts unconverted even when the source
-            // point is already in pixels.
-            var copy = new GazePointDataEventBehavior() { _timestamp = _timestamp, _payload = _payload.CreateDeepCopy() };
+            // _wasConverted is copied, so a copy of a point already in pixels is not converted again.
+            var copy = new GazePointDataEventBehavior() { _timestamp = _timestamp, _payload = _payload.CreateDeepCopy(), _wasConverted = _wasConverted };
             if(ExtraProperties != null)
             {
                 InteractionObjectBase copyBase = copy;
