@@ -133,10 +133,9 @@ namespace Tobii.EyeX.Foundation
         public LowFreqHeadRotationDataPayload CreateDeepCopy()
         {
 
-            // The assignment inside the argument also replaces this instance's HeadInfoData with
-            // the rebuilt value before it is passed on.
+            // The sample is rebuilt from this instance's values before it is passed on.
             var newElement = new LowFreqHeadRotationDataPayload(
-                    HeadInfoData = new LowFreqHeadRotationInfoData(this.Timestamp, this.HeadInfoData.HeadRotation, this.HeadInfoData.HasHeadRotation)
+                    new LowFreqHeadRotationInfoData(this.Timestamp, this.HeadInfoData.HeadRotation, this.HeadInfoData.HasHeadRotation)
                 );
 
             if (this.ExtraProperties != null)
