@@ -47,9 +47,9 @@ namespace Tobii.EyeX.Foundation
         {
             var tmpHeadInfoData = new HeadInfoData(Timestamp, HeadInfoData.HeadPosition, HeadInfoData.HeadRotation, HeadInfoData.HasHeadPosition,
                 HeadInfoData.HasHeadRotation.HasHeadRotationX, HeadInfoData.HasHeadRotation.HasHeadRotationY, HeadInfoData.HasHeadRotation.HasHeadRotationZ);
-            // The assignment inside the argument also replaces this object's _headInfoData with
-            // the rebuilt value. The source changes as a side effect of the copy.
-            var result = new HeadPoseDataPayload(_headInfoData = tmpHeadInfoData);
+            // The rebuilt value goes only to the copy; this object's _headInfoData is left
+            // as it is.
+            var result = new HeadPoseDataPayload(tmpHeadInfoData);
 
             if (ExtraProperties != null)
             {
