@@ -42,7 +42,11 @@ namespace Tobii.EyeX.Foundation
         {
             // The action type is read from the ActionType property inside the command's Data bag.
             IProperty actionTypeProp;
-            ((IPropertyBag)commandBag).GetValueOrDefault<IPropertyBag>("Data").TryGetProperty("ActionType", out actionTypeProp);
+            var dataBag = ((IPropertyBag)commandBag).GetValueOrDefault<IPropertyBag>("Data");
+            if (dataBag == null || !dataBag.TryGetProperty("ActionType", out actionTypeProp))
+            {
+                throw new ArgumentOutOfRangeException("sourceBag", "Invalid action type");
+            }
             var actionTypeValue = actionTypeProp.Value;
             // Enum.IsDefined rejects values that are not declared members of ActionType, so an
             // out-of-range integer is not silently cast. It also throws if the value's type is
