@@ -218,15 +218,15 @@ namespace Tobii.EyeX.Foundation
                 System.Array.Copy(valueArray, valueClone, valueArray.Length);
                 return valueClone;
             }
-            // Lists come back as object arrays, not their original list type. A null element would
-            // throw when its type is read.
+            // Lists come back as object arrays, not their original list type. A null element is
+            // copied as null.
             if (value is System.Collections.IList) // Covers lists
             {
                 var list = (System.Collections.IList)value;
                 var listCopy = new object[list.Count];
                 for (int ix = 0, count = list.Count; ix < count; ix++)
                 {
-                    listCopy[ix] = CopyPropertyValue(list[ix], list[ix].GetType());
+                    listCopy[ix] = list[ix] == null ? null : CopyPropertyValue(list[ix], list[ix].GetType());
                 }
                 return listCopy;
             }
@@ -235,7 +235,7 @@ namespace Tobii.EyeX.Foundation
                 var enumerable = (System.Collections.IEnumerable)value;
                 // Other enumerables are also turned into object arrays, and each element is copied
                 // by its runtime type.
-                return enumerable.Cast<object>().Select(obj => CopyPropertyValue(obj, obj.GetType())).ToArray();
+                return enumerable.Cast<object>().Select(obj => obj == null ? null : CopyPropertyValue(obj, obj.GetType())).ToArray();
             }
             return value; // Other types are returned as is
         }
