@@ -259,11 +259,15 @@ namespace Tobii.EyeX.Foundation
                         // place; names unknown here become new BasicProperty entries.
                         if (TryGetPropertyInternal(sourceProperty.Name, out property))
                         {
-                            // We know that this particular implementation is always using these types
-                            var clrMemberProperty = (ClrMemberPropertyBase)property;
+                            // Reflected members use ClrMemberPropertyBase; loose properties do not
+                            var clrMemberProperty = property as ClrMemberPropertyBase;
                             // Manually cloned members are left alone here and are expected to be
                             // filled by ApplyManualCloning afterwards.
-                            if (!IsClonedManually(clrMemberProperty))
+                            if (clrMemberProperty == null)
+                            {
+                                property.Value = sourceProperty.Value;
+                            }
+                            else if (!IsClonedManually(clrMemberProperty))
                             {
                                 clrMemberProperty.InitializeValue(sourceProperty.Value);
                             }
