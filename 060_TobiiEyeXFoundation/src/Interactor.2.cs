@@ -83,8 +83,13 @@ namespace Tobii.EyeX.Foundation {
         }
 
         private static void CheckParents(IInteractor interactor, IEnumerable<IInteractor> interactors, String unAllowedInteractorId) {
+            var visited = new HashSet<string>();
             while (true) {
                 if (interactor == null) {
+                    return;
+                }
+                // A loop that does not pass the starting interactor is reported when its own members are checked.
+                if (!visited.Add(interactor.Id)) {
                     return;
                 }
                 if (interactor.Id.Equals("_RootId")) {
