@@ -62,10 +62,10 @@ namespace Tobii.EyeX.Foundation
                 Parent.RemoveChild(Id);
             }
 
-            // "_RootId" marks a top-level node; it keeps its previous Parent reference even though
-            // it was removed from that parent's children.
+            // "_RootId" marks a top-level node; it has no Parent.
             if (parentId == "_RootId")
             {
+                Parent = null;
                 return true;
             }
 
