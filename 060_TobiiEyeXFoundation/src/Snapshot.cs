@@ -143,8 +143,8 @@ namespace Tobii.EyeX.Foundation
 
             var sourceProperties = sourceBag.GetProperties();
 
-            //number of all obligatory properties for snapshot class is 4 : Timestamp, WindowIds, Interactors, and Bounds
-            if (sourceProperties.Length <= 4)
+            //Timestamp, WindowIds, Interactors and Bounds may each be absent, so extras are looked for by name
+            if (sourceProperties.All(prop => prop.Name == "WindowIds" || prop.Name == "Interactors" || prop.Name == "Bounds" || prop.Name == "Timestamp"))
             {
                 return snapshot;
             }
@@ -331,11 +331,15 @@ namespace Tobii.EyeX.Foundation
                 copy.Bounds = Bounds.CreateDeepCopy();
             }
 
-            // With no interactors, _interactors is left null on the copy, so its Interactors
-            // property returns null, not an empty sequence.
+            // With no interactors, the copy gets an empty list, so its Interactors
+            // property returns an empty sequence.
             if (Interactors.Any())
             {
                 copy._interactors = _interactors.Select(interactor => interactor.CreateDeepCopy()).ToList();
+            }
+            else
+            {
+                copy._interactors = new List<Interactor>();
             }
 
             if (ExtraProperties != null)
