@@ -122,20 +122,22 @@ namespace Tobii.Configuration.Common.Calibration.Behaviors
 
             // Old Tick handlers are not removed, but the old timer is stopped and replaced, so it
             // no longer fires.
-            _activityTimer = new DispatcherTimer { IsEnabled = true };
+            _activityTimer = new DispatcherTimer { IsEnabled = true, Tag = element };
             _activityTimer.Tick += (s, e1) => HideCursor(element);
             element.MouseMove += ElementMouseMove;
             _activityTimer.Interval = GetInterval(element);
         }
 
         /// <summary>
-        /// Assumes the behavior was enabled first, because _activityTimer is dereferenced without a
-        /// check.
+        /// The shared timer is only stopped and released when it belongs to this element.
         /// </summary>
         private static void OnDetaching(FrameworkElement element)
         {
-            _activityTimer.Stop();
-            _activityTimer = null;
+            if (_activityTimer != null && _activityTimer.Tag == element)
+            {
+                _activityTimer.Stop();
+                _activityTimer = null;
+            }
             element.MouseMove -= ElementMouseMove;
             ShowCursor(element);
         }
@@ -143,6 +145,12 @@ namespace Tobii.Configuration.Common.Calibration.Behaviors
         private static void ElementMouseMove(object sender, MouseEventArgs e)
         {
             ShowCursor((FrameworkElement)sender);
+            if (_activityTimer == null)
+            {
+                var element = (FrameworkElement)sender;
+                _activityTimer = new DispatcherTimer { Interval = GetInterval(element), Tag = element };
+                _activityTimer.Tick += (s, e1) => HideCursor(element);
+            }
             // Stop then Start restarts the idle countdown from zero on every move.
             _activityTimer.Stop();
             _activityTimer.Start();
