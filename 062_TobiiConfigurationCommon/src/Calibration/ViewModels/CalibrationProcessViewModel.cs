@@ -993,6 +993,7 @@ namespace Tobii.Configuration.Common.Calibration.ViewModels
 
                 if (!_calibrationStateManager.VerifyHashCode(hash))
                 {
+                    _computing = false;
                     return;
                 }
 
@@ -1009,6 +1010,7 @@ namespace Tobii.Configuration.Common.Calibration.ViewModels
 
                     if (!_calibrationStateManager.VerifyHashCode(hash))
                     {
+                        _computing = false;
                         return;
                     }
                 }
