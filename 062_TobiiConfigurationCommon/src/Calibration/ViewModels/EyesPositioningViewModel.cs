@@ -325,6 +325,7 @@ namespace Tobii.Configuration.Common.Calibration.ViewModels
         {
             _countOfInvalidGazeData = 0;
             _prevEyesPositionStatus = EyesPositionStatus.CannotTrackEyes;
+            _cannotTrackBothEyesTextIsRun = false;
         }
         
         private void DisposeEyeTracker()
@@ -569,12 +570,15 @@ namespace Tobii.Configuration.Common.Calibration.ViewModels
                         _cannotTrackBothEyesTextCancellationToken = _cannotTrackBothEyesTextCancellationTokeSource.Token;
                         Task.Delay(3000, _cannotTrackBothEyesTextCancellationToken).ContinueWith(_ =>
                         {
-                            if (_cannotTrackBothEyesTextCancellationToken.IsCancellationRequested)
+                            _invoker.BeginInvoke(() =>
                             {
-                                return;
-                            }
+                                if (_cannotTrackBothEyesTextCancellationToken.IsCancellationRequested)
+                                {
+                                    return;
+                                }
 
-                            MessageHint = EyesPositionStatusToString(eyesPositionStatus);
+                                MessageHint = EyesPositionStatusToString(eyesPositionStatus);
+                            });
                         });
                     }
 
