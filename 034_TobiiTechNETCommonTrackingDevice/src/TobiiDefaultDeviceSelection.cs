@@ -92,8 +92,8 @@ namespace Tobii.Tech.NETCommon.TrackingDevice
                 return string.CompareOrdinal(lhs.Uri.OriginalString, rhs.Uri?.OriginalString);
             });
 
-            // An empty device list makes FirstOrDefault return null and the Uri access throws;
-            // callers rely on discovery holding at least one device here.
+            // An empty device list gives the default device, whose Uri is null: the selection is
+            // cleared.
             Device = deviceListCopy.FirstOrDefault().Uri;
         }
 
