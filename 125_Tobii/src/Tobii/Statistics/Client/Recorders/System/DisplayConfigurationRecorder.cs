@@ -29,10 +29,11 @@ namespace Tobii.Statistics.Client.Recorders.System
             var screens = Screen.AllScreens;
             // A null window handle gives the desktop's Graphics object, so the DPI is that of the
             // primary screen.
-            var graphics = Graphics.FromHwnd(IntPtr.Zero);
-            
-            Record("count", Level.GeneralStats, screens.Length);
-            Record("dpi", Level.GeneralStats, graphics.DpiX, graphics.DpiY);
+            using (var graphics = Graphics.FromHwnd(IntPtr.Zero))
+            {
+                Record("count", Level.GeneralStats, screens.Length);
+                Record("dpi", Level.GeneralStats, graphics.DpiX, graphics.DpiY);
+            }
 
             for (int i = 0; i < screens.Length; ++i)
             {

@@ -27,7 +27,7 @@ namespace Tobii.Statistics.Client.Recorders.System
             foreach (var key in HardwareInformationKey.GetValues(typeof(HardwareInformationKey)).Cast<HardwareInformationKey>())
             {
                 var value = _hardwareInformation.Detect(key);
-                var name = key.ToString().ToLower();
+                var name = key.ToString().ToLowerInvariant();
                 Record(name, Level.GeneralStats, value);
             }
         }

@@ -46,10 +46,16 @@ namespace Tobii.Statistics.Client.Utils.Hardware.Win32
                 case HardwareInformationKey.CPUSpeedMHz:
                     // Returns the first processor's MaxClockSpeed only. If the query finds no
                     // processors the loop is skipped, and the break leads to null.
-                    var mosProcessor = new ManagementObjectSearcher("select MaxClockSpeed from Win32_Processor");
-                    foreach (ManagementBaseObject info in mosProcessor.Get())
+                    using (var mosProcessor = new ManagementObjectSearcher("select MaxClockSpeed from Win32_Processor"))
+                    using (var results = mosProcessor.Get())
                     {
-                        return info["MaxClockSpeed"].ToString();
+                        foreach (ManagementBaseObject info in results)
+                        {
+                            using (info)
+                            {
+                                return info["MaxClockSpeed"].ToString();
+                            }
+                        }
                     }
                     break;
 

@@ -57,8 +57,8 @@ namespace Tobii.Statistics.Client.Utils.IO.Filesystem
         }
 
         /// <summary>
-        /// If creation or granting access fails, the error is only logged and _directory stays
-        /// null, so Name then throws. SubFolders and Files touch the disk again and throw if the
+        /// If creation or granting access fails, the error is only logged; _directory still wraps
+        /// the path so Name stays available. SubFolders and Files touch the disk again and throw if the
         /// folder is absent.
         /// </summary>
         public FolderStorage(string root, ILogger logger)
@@ -83,6 +83,10 @@ namespace Tobii.Statistics.Client.Utils.IO.Filesystem
             catch (Exception e)
             {
                 logger.Warning(String.Format("Unable to create directory {0}. Reason {1}.", _root, e.Message));
+                if (_directory == null)
+                {
+                    _directory = new DirectoryInfo(_root);
+                }
             }
         }
 
