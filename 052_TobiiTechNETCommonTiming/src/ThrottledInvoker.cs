@@ -16,6 +16,7 @@ public class ThrottledInvoker :
 	private System.Action _toExecute;
 	private readonly ITimerFactory _timerFactory;
 	private volatile ITimer _timer;
+	private object _timerToken;
 	private readonly object _timerLock = new object();
 
 	/// <remarks>
@@ -45,16 +46,16 @@ public class ThrottledInvoker :
 			// The latest action always wins, even under IgnoreIfAlreadyTriggered, where only the
 			// due time is kept.
 			_toExecute = toExecute;
-			if (_timer != null)
-			{
-				if (method == TriggerMethod.Delay)
-					_timer.Change(delay, Timeout.InfiniteTimeSpan);
+			// Delay replaces a pending timer, so a callback of the old one that already fired is
+			// told apart by its token and dropped.
+			if (_timer != null && method != TriggerMethod.Delay)
 				return;
-			}
+			DisposeTimer();
 			TimerCallback callback = OnTrigger;
+			_timerToken = new object();
 			// A one-shot timer. OnTrigger clears it, so IsRunning turns false once the action has
 			// been handed off.
-			_timer = _timerFactory.Create(callback, null, delay, Timeout.InfiniteTimeSpan);
+			_timer = _timerFactory.Create(callback, _timerToken, delay, Timeout.InfiniteTimeSpan);
 		}
 	}
 
@@ -99,9 +100,9 @@ public class ThrottledInvoker :
 		Action toExecute;
 		lock (_timerLock)
 		{
-			// Returns here when Reset, TryStop or Dispose cleared the timer before this callback
-			// took the lock.
-			if (_timer == null)
+			// Returns here when Reset, TryStop or Dispose cleared the timer, or Trigger replaced
+			// it, before this callback took the lock.
+			if (_timer == null || arg != _timerToken)
 				return;
 			if (_toExecute == null)
 				return;

@@ -126,6 +126,7 @@ namespace Tobii.EyeX.Common.Utils
         readonly Dispatcher _dispatcher;
         readonly int _delay;
         Timer _timer;
+        object _timerToken;
         readonly object _timerLock = new object();
 
         /// <summary>
@@ -140,12 +141,15 @@ namespace Tobii.EyeX.Common.Utils
         }
 
         /// <summary>
-        /// A callback can arrive after the timer was replaced or disposed; the null check drops it.
+        /// A callback can arrive after the timer was replaced or disposed; the token check drops it.
         /// </summary>
         void OnTrigger(object arg)
         {
-            if(_timer == null) return;
-            DisposeTimer(); //a call to "OnTrigger" can occur a second time. This is probably because when the Change method is invoked on the timer, it can happen that the callback is made while the change method call returned, or that the call gets queued and happens before the Change method effectively "Changes" the tiemr (usually with the '_timer.Change(int, Timeout.Infinite)' when throttling). In that case, the IsRunning becomes false, even if an invocation gets queued and cannot be discarded. To prevent this reset issue, we need to dispose of the timer after a trigger occured.
+            lock(_timerLock)
+            {
+                if(_timer == null || arg != _timerToken) return;
+                DisposeTimer(); //a call to "OnTrigger" can occur a second time. This is probably because when the Change method is invoked on the timer, it can happen that the callback is made while the change method call returned, or that the call gets queued and happens before the Change method effectively "Changes" the tiemr (usually with the '_timer.Change(int, Timeout.Infinite)' when throttling). In that case, the IsRunning becomes false, even if an invocation gets queued and cannot be discarded. To prevent this reset issue, we need to dispose of the timer after a trigger occured.
+            }
             if(_toExecute == null) return;
             // Dispatcher.Invoke blocks this pool thread until the action finishes on the
             // dispatcher thread.
@@ -168,16 +172,13 @@ namespace Tobii.EyeX.Common.Utils
                 // The latest action always wins, even when the pending deadline is kept; the timer
                 // runs whatever action is stored when it fires.
                 _toExecute = toExecute;
-                if(_timer != null)
-                {
-                    // Immediate leaves the running timer unchanged, so the call happens at most
-                    // once per pending period.
-                    if(method == TriggerMethod.Delay) _timer.Change(delay.Value, Timeout.Infinite);
-                    return;
-                }
+                // Immediate leaves the running timer unchanged, so the call happens at most once per
+                // pending period; Delay replaces it, so a callback of the old one is dropped.
+                if(_timer != null && method != TriggerMethod.Delay) return;
+                DisposeTimer();
 
-                
-                 _timer = new Timer(OnTrigger, null, delay.Value, Timeout.Infinite);
+                _timerToken = new object();
+                 _timer = new Timer(OnTrigger, _timerToken, delay.Value, Timeout.Infinite);
             }
         }
 
