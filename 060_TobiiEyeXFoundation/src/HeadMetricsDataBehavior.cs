@@ -133,10 +133,9 @@ namespace Tobii.EyeX.Foundation
         public LowFreqHeadPositionDataPayload CreateDeepCopy()
         {
 
-            // The assignment inside the argument also replaces this instance's HeadInfoData with
-            // the rebuilt value before it is passed on.
+            // The sample is rebuilt from this instance's values before it is passed on.
             var newElement = new LowFreqHeadPositionDataPayload(
-                    HeadInfoData = new LowFreqHeadPositionInfoData(this.Timestamp, this.HeadInfoData.HeadPosition, this.HeadInfoData.HasHeadPosition)
+                    new LowFreqHeadPositionInfoData(this.Timestamp, this.HeadInfoData.HeadPosition, this.HeadInfoData.HasHeadPosition)
                 );
 
             if (this.ExtraProperties != null)

@@ -32,14 +32,15 @@ namespace Tobii.EyeX.Foundation
         }
 
         /// <summary>
-        /// Copies the velocity and any extra properties, but not the conversion flag, so a copy of
-        /// a converted payload can be converted again.
+        /// Copies the velocity, the conversion flag and any extra properties, so a copy of a
+        /// converted payload is not converted again.
         /// </summary>
         private PannablePanEventPayload DeepCopy()
         {
             var target = new PannablePanEventPayload
             {
-                PanVelocity = PanVelocity
+                PanVelocity = PanVelocity,
+                _wasConverted = _wasConverted
             };
 
             if (ExtraProperties != null)

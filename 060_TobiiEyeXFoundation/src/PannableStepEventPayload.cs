@@ -32,8 +32,8 @@ namespace Tobii.EyeX.Foundation
         }
 
         /// <summary>
-        /// The conversion flag is not copied, so converting a copy of an already converted step
-        /// scales it again.
+        /// The conversion flag is copied, so converting a copy of an already converted step
+        /// leaves it as it is.
         /// </summary>
         private PannableStepEventPayload DeepCopy()
         {
@@ -41,6 +41,7 @@ namespace Tobii.EyeX.Foundation
             {
                 Step = Step,
                 Duration = Duration,
+                _wasConverted = _wasConverted,
             };
 
             if (ExtraProperties != null)

@@ -64,7 +64,7 @@ namespace Tobii.EyeX.Foundation
         public ZoomableEventPayload Data { get { return _payload; } }
 
         /// <summary>
-        /// The copy does not carry the converted flag, so ConvertToClientCoordinates will convert
+        /// The copy carries the converted flag, so ConvertToClientCoordinates does not convert
         /// it again. ExtraProperties are copied only when present.
         /// </summary>
         public ZoomableEventBehavior CreateDeepCopy()
@@ -72,7 +72,8 @@ namespace Tobii.EyeX.Foundation
             var copy = new ZoomableEventBehavior
                      {
                          _timestamp = _timestamp,
-                         _payload = _payload.CreateDeepCopy()
+                         _payload = _payload.CreateDeepCopy(),
+                         _wasConverted = _wasConverted
                      };
 
             if (ExtraProperties != null)
