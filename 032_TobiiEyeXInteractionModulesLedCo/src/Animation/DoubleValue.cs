@@ -13,9 +13,9 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
         {
             get
             {
-                // Weights are reversed compared with Interpolation.Lerp: t = 1 yields from and t =
-                // 0 yields to. For example, from 10, to 20, t 0.25 gives 17.5.
-                return (from, to, t) => (from * t + to * (1.0 - t));
+                // The same weighting as Interpolation.Lerp: t = 0 yields from and t = 1 yields to.
+                // For example, from 10, to 20, t 0.25 gives 12.5.
+                return (from, to, t) => (from * (1.0 - t) + to * t);
             }
         }
     }

@@ -15,8 +15,8 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
         {
             get
             {
-                // The same reversed weighting as DoubleValue applies: t = 1 returns from.
-                return (from, to, t) => (float)(from * t + to * (1.0 - t));
+                // The same weighting as DoubleValue applies: t = 0 returns from.
+                return (from, to, t) => (float)(from * (1.0 - t) + to * t);
             }
         }
     }

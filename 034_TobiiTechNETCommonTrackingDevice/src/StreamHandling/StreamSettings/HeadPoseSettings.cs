@@ -7,6 +7,6 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.StreamSettings
     /// </summary>
     internal class HeadPoseSettings : StreamSettingsBase
     {
-        private double UpdateFrequency { get; }
+        public double UpdateFrequency { get; set; }
     }
 }
