@@ -113,6 +113,7 @@ namespace Tobii.Interaction
             // here.
             if (Id != InteractorAgentHelper.GetAgentIdForEvent(interactionEvent))
             {
+                interactionEvent.Dispose();
                 return;
             }
 
@@ -129,6 +130,8 @@ namespace Tobii.Interaction
                     }
                 }
             }
+
+            interactionEvent.Dispose();
         }
 
         /// <summary>

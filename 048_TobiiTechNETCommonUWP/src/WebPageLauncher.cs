@@ -178,7 +178,7 @@ namespace Tobii.Tech.NETCommon.UWP
             {
                 try
                 {
-                    Process.Start(url);
+                    Process.Start(url)?.Dispose();
                 }
                 catch (Exception e)
                 {

@@ -210,14 +210,16 @@ namespace Tobii.EyeX.Diagnostics.Application
         /// </summary>
         private async Task<DiagnosticsData2> ExecuteAction(DiagnosticsDataType dataType, object content)
         {
-            var command = _context.CreateCommand(CommandType.Diagnostics);
-            var data = DiagnosticsData2.Create(dataType, content);
-            var interactionObject = _context.CreateInteractionObject(data);
-            command.Data = interactionObject;
+            using (var command = _context.CreateCommand(CommandType.Diagnostics))
+            using (var interactionObject = _context.CreateInteractionObject(DiagnosticsData2.Create(dataType, content)))
+            {
+                command.Data = interactionObject;
 
-            var result = await command.ExecuteAsync();
-            var resultData = DiagnosticsData2.Create(result);
-            return resultData;
+                using (var result = await command.ExecuteAsync())
+                {
+                    return DiagnosticsData2.Create(result);
+                }
+            }
         }
 
         private async Task<ISnapshot> ExecuteActionSnapshot(DiagnosticsDataType dataType, object content)

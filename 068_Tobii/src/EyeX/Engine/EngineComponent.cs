@@ -38,14 +38,7 @@ namespace Tobii.EyeX.Engine
         {
             // Subscribes before reading the current host, so a host change during startup is not
             // missed; the handler re-reads the host and reapplies the frame rate.
-            _eyeTrackingHostManager.HostChanged += (sender, args) =>
-            {
-                lock (_hostLock)
-                {
-                    _eyeTrackingHost = ((IEyeTrackingHostManager)sender).CurrentActiveHost;
-                }
-                ApplyConfiguredEyeTrackerFrameRate();
-            };
+            _eyeTrackingHostManager.HostChanged += EyeTrackingHostManagerOnHostChanged;
 
             // Both writes to the host field go through this lock because the handler may run on
             // another thread.
@@ -65,6 +58,20 @@ namespace Tobii.EyeX.Engine
             this.LogInfo("Starting to accept connections");
             // Connections are accepted only after the engine has started.
             _clientManager.StartAcceptConnections();
+        }
+
+        private void EyeTrackingHostManagerOnHostChanged(object sender, EyeTrackingHostChangedEventArgs args)
+        {
+            lock (_hostLock)
+            {
+                _eyeTrackingHost = ((IEyeTrackingHostManager)sender).CurrentActiveHost;
+            }
+            ApplyConfiguredEyeTrackerFrameRate();
+        }
+
+        protected override void DisposeManagedResources()
+        {
+            _eyeTrackingHostManager.HostChanged -= EyeTrackingHostManagerOnHostChanged;
         }
 
         /// <summary>

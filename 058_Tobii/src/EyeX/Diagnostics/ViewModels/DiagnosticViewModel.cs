@@ -341,7 +341,7 @@ namespace Tobii.EyeX.Diagnostics.ViewModels
             _statisticRecorder.Record("troubleshooter.gotofaq");
             var linkFormat = SupportLinkHelper.GetFaqLink();
             this.LogInfo(string.Format(CultureInfo.InvariantCulture, "DiagnosticViewModel: GeneratedFaqLink {0}", linkFormat));
-            Process.Start(linkFormat);
+            Process.Start(linkFormat)?.Dispose();
         }
 
         private DiagnosticDataCollector CreateDataCollector()
@@ -404,7 +404,7 @@ namespace Tobii.EyeX.Diagnostics.ViewModels
         {
             var linkFormat = SupportLinkHelper.GetSupportLink();
             this.LogInfo(string.Format(CultureInfo.InvariantCulture, "DiagnosticViewModel: GeneratedSupportLink {0}", linkFormat));
-            Process.Start(linkFormat);
+            Process.Start(linkFormat)?.Dispose();
         }
 
         /// <summary>
