@@ -68,7 +68,7 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Logging
                         foreach (ManagementObject monitor in objectSearcher.Get())
                         {
                          
-                            reporter.AppendLogLine(string.Format(CultureInfo.InvariantCulture, @"Collecting monitor information ""{0}""", monitor.ClassPath.Path));
+                            reporter.AppendLogLine(string.Format(CultureInfo.InvariantCulture, @"Collecting monitor information ""{0}""", monitor.Path.Path));
                            
                             monitorsDataFile.WriteLine(@"-----------------------------------");
                             monitorsDataFile.WriteLine(@"Win32_DesktopMonitor instance");

@@ -80,18 +80,18 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
 
         public void SetBatterySaverStatus(bool batterySaverOn)
         {
-            // Same mode requested again: skip so an active blur is not torn down and redone.
-            if (_useCheapBlurMethod == batterySaverOn)
-            {
-                return;
-            }
-
-            // Captured now because the queued action runs later; comparing against the live flag
-            // there would see the unblurred state after DoUnblur.
-            var wasBlurred = _isBlurred;
-
             _window.UIActionAsync(() =>
             {
+                // Same mode requested again: skip so an active blur is not torn down and redone.
+                if (_useCheapBlurMethod == batterySaverOn)
+                {
+                    return;
+                }
+
+                // Captured before DoUnblur, which clears the live flag; compared on the UI thread,
+                // so a switch still queued is seen.
+                var wasBlurred = _isBlurred;
+
                 // Switching methods needs the old method undone first, so the matching unblur
                 // (hide image or _onUnblur) runs before the flag flips.
                 if (wasBlurred)
@@ -105,9 +105,9 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
                 {
                     DoBlur();
                 }
-            });
 
-            this.LogDebug($"Changed to {(batterySaverOn ? "low" : "high")} power blur");
+                this.LogDebug($"Changed to {(batterySaverOn ? "low" : "high")} power blur");
+            });
         }
 
         public void Show()
