@@ -85,6 +85,40 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Tests
         }
 
         [Fact]
+        public void PlayingFromTheMiddleStartsThereAndFinishesTheRest()
+        {
+            var written = new List<Color>();
+            var ticks = new ManualTicks();
+            var transition = new ColorTransition(TimeSpan.FromSeconds(1), c => written.Add(c), Black, White, ticks);
+            var finished = false;
+            transition.AnimationFinished += (s, e) => finished = true;
+
+            transition.PlayFrom(TimeSpan.FromMilliseconds(500));
+            Assert.Equal(new Color(128, 128, 128, 255), written[written.Count - 1]);
+
+            ticks.Advance(TimeSpan.FromMilliseconds(600));
+            Assert.Equal(White, written[written.Count - 1]);
+            Assert.True(finished);
+        }
+
+        [Fact]
+        public void AnIntegerKeyFrameAnimationAQuarterInHoldsAQuarterOfTheWay()
+        {
+            var value = new IntegerValue(0);
+            var written = new List<int>();
+            var animation = new KeyFrameAnimation<int>(value.Readable, v => { value.Value = v; lock (written) { written.Add(v); } }, value.Lerp,
+                new KeyFrame<int>(TimeSpan.Zero, 0), new KeyFrame<int>(TimeSpan.FromSeconds(1000), 100));
+
+            animation.Play();
+            animation.JumpTo(TimeSpan.FromSeconds(250));
+            animation.Stop();
+            animation.Dispose();
+
+            Assert.Contains(25, written);
+            Assert.DoesNotContain(75, written);
+        }
+
+        [Fact]
         public void AFadeOutsideZeroToOneIsRefused()
         {
             var shape = new Rectangle(0, 0, 1, 1);
@@ -122,6 +156,35 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Tests
 
     public class PaintingTests
     {
+        /// <summary>
+        /// A picture of one row of pixels.
+        /// </summary>
+        private sealed class Row : IBitmap
+        {
+            private readonly Color[] _pixels;
+
+            public Row(params Color[] pixels)
+            {
+                _pixels = pixels;
+            }
+
+            public int Width => _pixels.Length;
+            public int Height => 1;
+            public Color GetPixel(int x, int y) => _pixels[y * Width + x];
+        }
+
+        [Fact]
+        public void AProportionalTextureShowsItsLastPixelAtTheShapesFarEdge()
+        {
+            var red = Color.FromRgb(1, 0, 0);
+            var blue = Color.FromRgb(0, 0, 1);
+            var brush = new TextureBrush(new Tobii.JalmeTro.Interaction.Modules.LedControl.Bounds(0, 0, 1, 1), true, new Row(red, blue));
+            var shape = new Tobii.JalmeTro.Interaction.Modules.LedControl.Bounds(0, 0, 10, 10);
+
+            Assert.Equal(red, brush.GetColor(shape, new Vector2(0, 0)));
+            Assert.Equal(blue, brush.GetColor(shape, new Vector2(10, 10)));
+        }
+
         [Fact]
         public void HalfTransparentPaintOverAnOpaqueColourMixesAndStaysOpaque()
         {

@@ -35,6 +35,26 @@ namespace Tobii.Tech.NETCommon.Registry.Tests
         }
 
         [Fact]
+        public void EnsureSubkeysCreatesTheMissingKeysBelowTheSubkey()
+        {
+            var subkey = @"SOFTWARE\TobiiRegistryTests" + Guid.NewGuid().ToString("N");
+            var helper = new RegistryHelper(RegistryHive.CurrentUser, subkey);
+            try
+            {
+                Assert.True(helper.WriteKey("Name", "value"));
+                Assert.False(helper.EnsureSubkeys(@"A\B", "C"));
+
+                Assert.True(helper.HasSubKey(@"A\B\C"));
+                Assert.True(helper.EnsureSubkeys(@"A\B", "C"));
+            }
+            finally
+            {
+                helper.DeleteSubkeyTree();
+                helper.Dispose();
+            }
+        }
+
+        [Fact]
         public void ReadAllStringKeysTakesOnlyStringsAndLetsTheOuterKeyWin()
         {
             var root = @"SOFTWARE\TobiiRegistryTests" + Guid.NewGuid().ToString("N");

@@ -9,6 +9,7 @@ using Tobii.EyeX.Common;
 using Tobii.EyeX.Common.Ioc;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.EyeX.Core.Nodes;
+using Tobii.EyeX.Core.Nodes.InteractorSelection;
 using Tobii.EyeX.EyeTracking;
 using Tobii.EyeX.Foundation;
 using Tobii.EyeX.Framework;
@@ -112,6 +113,29 @@ namespace Tobii.EyeX.Core.Tests
             focused.Target.Post(new TimestampedSnapshotWithGazeFocus(snapshot, "app/window", _timestamper.GetTimestampMs(), null));
             Assert.True(WaitFor(() => GazeAwareEvents("app/button").SequenceEqual(new[] { true, false })), "no gaze-aware leave");
             Assert.Empty(GazeAwareEvents("app/window"));
+        }
+
+        /// <summary>
+        /// The areas of the selection's normal scoring pattern, in the list the selection scores
+        /// interactors with: every area counts, the centre circle first, and an area an interactor
+        /// claims is left out until the list is reset for the next scoring.
+        /// </summary>
+        [Fact]
+        public void The_interactor_selection_scores_every_pattern_area_from_the_centre_on()
+        {
+            var pattern = new CircularScoringPattern();
+            pattern.Generate(1.0583333333333331, 1.3229166666666665, FocusedInteractorSelectionNode.NormalPatternRadius, r => 1.0);
+            var areas = new ExcludingLinkedList<WeightedArea>(pattern.WeightedAreas);
+
+            Assert.Equal(pattern.WeightedAreas, areas);
+
+            var enumerator = (ExcludingLinkedListEnumerator<WeightedArea>)areas.GetEnumerator();
+            Assert.True(enumerator.MoveNext());
+            enumerator.ExcludeCurrentFromFutureEnumerations();
+            Assert.Equal(pattern.WeightedAreas.Skip(1), areas);
+
+            areas.Reset();
+            Assert.Equal(pattern.WeightedAreas, areas);
         }
 
         [Fact]

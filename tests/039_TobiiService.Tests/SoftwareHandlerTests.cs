@@ -82,11 +82,27 @@ namespace Tobii.Service.Tests
             handler.Stop(StopReason.Termination);
         }
 
-        private sealed class RecordingModule : IModuleHandler
+        [Fact]
+        public void AServiceNotYetRunningDelaysTheStartOfTheModules()
+        {
+            // As after hibernation: the exit flag is clear, but the service has not come up yet.
+            _module.Running = false;
+            var handler = Start(waitForEula: false);
+
+            Assert.Equal("nothing", _module.Next(TimeSpan.FromSeconds(5)));
+            Assert.Equal("Start Enabled", _module.Next());
+            handler.Stop(StopReason.Termination);
+        }
+
+        private sealed class RecordingModule : IModuleHandler, IServiceModuleHandler
         {
             private readonly BlockingCollection<string> _calls = new BlockingCollection<string>();
 
-            public string Next() => _calls.TryTake(out var call, TimeSpan.FromSeconds(20)) ? call : "nothing";
+            public bool Running { get; set; } = true;
+
+            public string Next() => Next(TimeSpan.FromSeconds(20));
+
+            public string Next(TimeSpan timeout) => _calls.TryTake(out var call, timeout) ? call : "nothing";
 
             public void Start(StartReason reason, StartCondition startCondition) => _calls.Add($"Start {startCondition}");
 

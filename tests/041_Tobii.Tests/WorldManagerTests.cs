@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -40,6 +41,7 @@ namespace Tobii.EyeX.World.Tests
             public event EventHandler<InteractorsUpdatedEventArgs> InteractorsUpdated;
             public void HandleQuery(IQuery query) => Queries.Add(query);
             public void HandleEvent(IInteractionEvent @event) { }
+            public void Update(ISnapshot snapshot) => InteractorsUpdated?.Invoke(this, new InteractorsUpdatedEventArgs(snapshot));
         }
 
         /// <summary>
@@ -116,6 +118,32 @@ namespace Tobii.EyeX.World.Tests
             Assert.Equal(new[] { LeftWindow.ToString() }, clients.Queries[0].WindowIds);
             Assert.Equal("22", clients.Queries[1].ProcessId);
             Assert.Equal(new[] { RightWindow.ToString() }, clients.Queries[1].WindowIds);
+        }
+
+        [Fact]
+        public void A_deleted_global_interactor_is_sent_once_and_not_again_with_later_queries()
+        {
+            var clients = new ClientAgents();
+            var globalInteractorCache = new GlobalInteractorCache(type => clients, new Timestamper());
+            var pushed = new BlockingCollection<ISnapshot>();
+            globalInteractorCache.InteractorsUpdated += (sender, args) => pushed.Add(args.Snapshot);
+            const string GlobalWindow = "GlobalInteractorWindowId";
+
+            // A client's global interactors, then the deletion of one of them.
+            clients.Update(Snapshot.Create(0, Bounds.Empty, new[]
+            {
+                Interactor.Create("kept", string.Empty, GlobalWindow),
+                Interactor.Create("closed", string.Empty, GlobalWindow)
+            }, new[] { GlobalWindow }));
+            Assert.True(pushed.TryTake(out _, 5000));
+            clients.Update(Snapshot.Create(0, Bounds.Empty, new[] { Interactor.Create("closed", string.Empty, GlobalWindow, isDeleted: true) }, new[] { GlobalWindow }));
+            Assert.True(pushed.TryTake(out var deletion, 5000));
+            Assert.Equal(new[] { "kept", "closed" }, deletion.Interactors.Select(interactor => interactor.Id));
+
+            globalInteractorCache.HandleQuery(Query.Create(new Rectangle(-195, 55, 10, 10)));
+
+            Assert.True(pushed.TryTake(out var afterQuery, 5000));
+            Assert.Equal(new[] { "kept" }, afterQuery.Interactors.Select(interactor => interactor.Id));
         }
     }
 }

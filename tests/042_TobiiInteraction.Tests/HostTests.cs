@@ -68,6 +68,50 @@ namespace Tobii.Interaction.Tests
         }
 
         [Fact]
+        public void An_agent_removed_while_another_agent_of_its_process_stays_can_be_added_again()
+        {
+            using (var host = new Host())
+            {
+                host.InitializeVirtualInteractorAgent("4711", "toolbar");
+                var panel = host.InitializeVirtualInteractorAgent("4711", "panel");
+
+                host.RemoveInteractorAgent(panel);
+
+                Assert.Null(Record.Exception(() => host.AddInteractorAgent(panel)));
+            }
+        }
+
+        [Fact]
+        public void A_cleared_agents_interactors_are_deleted_from_the_engine_by_the_next_query()
+        {
+            using (var host = new Host())
+            {
+                var agent = host.InitializeVirtualInteractorAgent("4711", "menu");
+                var item = agent.AddInteractorFor(new Rectangle(100, 100, 200, 50));
+                item.WithGazeAware();
+
+                Assert.Equal(1, Engine.SendQuery(new Rect { X = 0, Y = 0, Width = 1000, Height = 1000 }, new[] { "4711" }));
+                var deadline = DateTime.UtcNow.AddSeconds(10);
+                while (Engine.RaiseEvent(BehaviorType.GazeAware, "menu/" + item.Id, new GazeAwareEventParams { HasGaze = 1 }) == 0 && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(20);
+                }
+                Assert.NotEqual(0, Engine.RaiseEvent(BehaviorType.GazeAware, "menu/" + item.Id, new GazeAwareEventParams { HasGaze = 1 }));
+
+                agent.Clear();
+
+                Assert.Equal(1, Engine.SendQuery(new Rect { X = 0, Y = 0, Width = 1000, Height = 1000 }, new[] { "4711" }));
+                deadline = DateTime.UtcNow.AddSeconds(10);
+                while (Engine.RaiseEvent(BehaviorType.GazeAware, "menu/" + item.Id, new GazeAwareEventParams { HasGaze = 1 }) != 0 && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(20);
+                }
+
+                Assert.Equal(0, Engine.RaiseEvent(BehaviorType.GazeAware, "menu/" + item.Id, new GazeAwareEventParams { HasGaze = 1 }));
+            }
+        }
+
+        [Fact]
         public async Task A_device_status_observer_sees_the_status_change_the_engine_makes()
         {
             Engine.SetState(StatePaths.EyeTrackingState, EyeTrackingDeviceStatus.Configuring);

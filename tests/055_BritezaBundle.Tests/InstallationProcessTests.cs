@@ -1,4 +1,5 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -10,6 +11,7 @@ using Briteza.Bundle.Models.Installation;
 using Briteza.Bundle.Models.Installation.EventArgs;
 using Briteza.Bundle.Models.Installation.Steps;
 using Briteza.Bundle.Models.Installation.Steps.Dummy;
+using Briteza.Bundle.Models.Installation.Steps.FileExecution;
 using Briteza.Bundle.Models.Installation.Steps.Unpack;
 using Briteza.Bundle.Models.Logging;
 using Xunit;
@@ -89,6 +91,38 @@ namespace Briteza.Bundle.Tests
             Assert.False(File.Exists(Path.Combine(_root, "escaped.txt")));
         }
 
+        [Fact]
+        public void InstallerExitingWithAnError_FailsTheInstallation()
+        {
+            WriteInstaller(Path.Combine(Config.Paths.BundleResourcesFolderPath, "setup.exe"), 1603);
+            var process = new InstallationProcess(CommandLineArgumentsParser.Parse(new[] { "/silent" }), _logger);
+            process.AddStep(new FileExecutionInstallationStep(_logger));
+
+            var failed = Assert.IsType<InstallationProcessFailedEventArgs>(Run(process));
+
+            Assert.Equal(ErrorCode.FileExecutionFailed, failed.ErrorCode);
+        }
+
+        [Theory]
+        [InlineData("tools/setup*.exe", null)]
+        [InlineData(null, "tools/setup.exe")]
+        public void ConfiguredInstaller_IsRun(string searchPattern, string path)
+        {
+            var installer = Path.Combine(Config.Paths.BundleResourcesFolderPath, "tools", "setup.exe");
+            var ran = Path.Combine(_root, "ran.txt");
+            WriteInstaller(installer, 0);
+            var process = new InstallationProcess(CommandLineArgumentsParser.Parse(new[] { "/silent" }), _logger);
+            process.AddStep(new FileExecutionInstallationStep(_logger, InstallationPhase.Installing, true, new ExecutableFile
+            {
+                FileNameSearchPattern = searchPattern,
+                FilePath = path == null ? null : Path.Combine(Config.Paths.BundleResourcesFolderPath, path),
+                Arguments = "\"" + ran + "\""
+            }));
+
+            Assert.IsType<InstallationProcessCompletedEventArgs>(Run(process));
+            Assert.True(File.Exists(ran));
+        }
+
         private UnpackInstallationStep Unpack()
         {
             return new UnpackInstallationStep(_logger, InstallationPhase.Installing, "*.zip", _destination, false);
@@ -100,6 +134,21 @@ namespace Briteza.Bundle.Tests
             using (var writer = new StreamWriter(archive.CreateEntry(entryName).Open()))
             {
                 writer.Write("payload");
+            }
+        }
+
+        /// <summary>
+        /// Builds an installer that writes the file named by its argument, if any, and exits with
+        /// the given code.
+        /// </summary>
+        private static void WriteInstaller(string path, int exitCode)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            var source = "class Setup { static int Main(string[] args) { if (args.Length > 0) System.IO.File.WriteAllText(args[0], \"ran\"); return " + exitCode + "; } }";
+            using (var compiler = CodeDomProvider.CreateProvider("CSharp"))
+            {
+                var results = compiler.CompileAssemblyFromSource(new CompilerParameters { GenerateExecutable = true, OutputAssembly = path }, source);
+                Assert.False(results.Errors.HasErrors);
             }
         }
 

@@ -50,6 +50,20 @@ namespace Tobii.EyeX.Client.Tests
         }
 
         [Fact]
+        public async Task A_fractional_state_value_is_kept_as_a_number()
+        {
+            using (Environment.Initialize())
+            using (var context = new Context(false))
+            {
+                context.EnableConnection();
+
+                await context.SetStateAsync("eyeTracking.displaySize.width", 509.5f);
+
+                Assert.Equal(509.5, context.GetState("eyeTracking.displaySize.width").GetStateValueOrDefault<double>("eyeTracking.displaySize.width"));
+            }
+        }
+
+        [Fact]
         public async Task A_query_is_answered_with_a_snapshot_whose_interactor_then_gets_the_engine_events()
         {
             using (Environment.Initialize())

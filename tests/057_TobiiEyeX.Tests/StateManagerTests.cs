@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Tobii.EyeX.Common;
 using Tobii.EyeX.Framework.States;
 using Tobii.EyeX.Framework.States.Components;
+using Tobii.EyeX.Framework.States.Helpers;
 using Xunit;
 
 namespace Tobii.EyeX.Framework.Tests
@@ -70,6 +71,38 @@ namespace Tobii.EyeX.Framework.Tests
             Assert.Same(observer.Changed.Task, await Task.WhenAny(observer.Changed.Task, Task.Delay(5000)));
             Assert.Equal(5, observer.Changed.Task.Result.GetValue<int>("eyeTracking.state"));
             Assert.False(other.Changed.Task.IsCompleted);
+        }
+
+        [Fact]
+        public async Task A_path_whose_only_provider_serves_a_part_of_it_gives_that_part()
+        {
+            var manager = new StateManager(new NoInstrumentation());
+            var store = new SimpleInMemoryStateStore(manager, false);
+            store.AddPath("eyeTracking.state");
+            manager.AddProvider(store);
+            manager.AddObserver(store);
+
+            await manager.SetState(StateBag.CreateForValue("eyeTracking.state", 5));
+
+            Assert.Equal(5, (await manager.GetState("eyeTracking")).GetValue<int>("eyeTracking.state"));
+        }
+
+        [Fact]
+        public async Task A_subscriber_keeps_getting_values_after_another_subscriber_of_the_same_observable_leaves()
+        {
+            var manager = new StateManager(new NoInstrumentation());
+            var observable = manager.CreateSimpleStateChangedObservable<int>("eyeTracking.state");
+            var received = new TaskCompletionSource<int>();
+            var leaving = observable.Subscribe(_ => { });
+            using (observable.Subscribe(value => received.TrySetResult(value)))
+            {
+                leaving.Dispose();
+
+                await manager.SetState(StateBag.CreateForValue("eyeTracking.state", 5));
+
+                Assert.Same(received.Task, await Task.WhenAny(received.Task, Task.Delay(5000)));
+                Assert.Equal(5, received.Task.Result);
+            }
         }
 
         [Theory]

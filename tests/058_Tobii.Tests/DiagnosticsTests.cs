@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading;
 using Tobii.EyeX.Client;
 using Tobii.EyeX.Client.Interop;
 using Tobii.EyeX.Diagnostics.Logging;
@@ -53,6 +54,35 @@ namespace Tobii.EyeX.Diagnostics.Tests
             }
             // Only the package stays in the output folder.
             Assert.Equal(new[] { package }, Directory.GetFileSystemEntries(Path.Combine(_root, "out")));
+        }
+
+        [Fact]
+        public void A_package_that_cannot_be_zipped_fails_and_keeps_the_collected_files()
+        {
+            WriteFile("tetserver/server.log", "server log");
+            var collector = new DiagnosticDataCollector(Path.Combine(_root, "out"), new List<IDataCollector>
+            {
+                new FolderCollector("Tetserver", Path.Combine(_root, "tetserver"), false, new[] { "*.log" }),
+            });
+            // A package is named by the second it is made in: a second one made in that second
+            // finds its zip taken.
+            while (DateTime.Now.Millisecond > 500) Thread.Sleep(10);
+            var package = collector.CreatePackage();
+
+            Assert.Throws<IOException>(() => collector.CreatePackage());
+            Assert.True(File.Exists(Path.Combine(Path.ChangeExtension(package, null), "Tetserver", "server.log")));
+        }
+
+        [Fact]
+        public void A_count_limited_folder_collector_keeps_the_newest_files()
+        {
+            WriteFile("gamehub/a.log", "new");
+            File.SetLastWriteTimeUtc(WriteFile("gamehub/b.log", "old"), DateTime.UtcNow.AddDays(-1));
+            var output = Path.Combine(_root, "out");
+
+            new FolderCollector("Tobii GameHub", Path.Combine(_root, "gamehub"), false, new[] { "*.*" }, 1).Harvest(output);
+
+            Assert.Equal(new[] { Path.Combine(output, "a.log") }, Directory.GetFiles(output));
         }
 
         private class NoStatistics : IStatisticsRecorder

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Tobii.EyeX.Framework;
+using Tobii.Interaction.Framework;
 using Tobii.Tech.NETCommon.Mathematics;
 using Xunit;
 
@@ -55,6 +57,46 @@ namespace Tobii.EyeX.Foundation.Tests
             Assert.True(tree.UpdateTreeWithInteractors(new List<IInteractor> { Region("window", "_RootId", 0, 0, 0, 1000) }, ref reported, 2.0));
 
             Assert.Equal(new[] { "window", "far" }, Ordered(tree, all));
+        }
+
+        [Fact]
+        public void A_parent_loop_that_does_not_reach_the_checked_region_is_reported()
+        {
+            var snapshot = Snapshot.Create(1.0, Bounds.CreateRectangular(new Rectangle(0, 0, 100, 100)), new[]
+            {
+                Region("window", "_RootId", 0, 0, 0, 100),
+                Region("button", "first", 1, 10, 10, 10),
+                Region("first", "second", 1, 10, 10, 20),
+                Region("second", "first", 1, 10, 10, 30)
+            }, new[] { Window });
+
+            var validation = Task.Run(() => Assert.Throws<InvalidSnapshotException>(() => snapshot.Validate()));
+
+            Assert.True(validation.Wait(10000));
+            Assert.Contains("Cyclic reference", validation.Result.Message);
+        }
+
+        [Fact]
+        public void A_copy_of_a_snapshot_without_interactors_has_an_empty_interactor_list()
+        {
+            var snapshot = Snapshot.Create(1.0, Bounds.CreateRectangular(new Rectangle(0, 0, 100, 100)), new[] { Window });
+
+            Assert.Empty(snapshot.CreateDeepCopy().Interactors);
+        }
+
+        [Fact]
+        public void A_snapshot_with_no_bounds_and_a_region_without_data_can_be_copied()
+        {
+            var snapshot = Snapshot.Create(double.NegativeInfinity, Bounds.CreateNone(), new[] { Window });
+            snapshot.AddInteractor(Interactor.Create("virtual", "_VWId", Window, 0, null,
+                new List<IBehavior> { Behavior.Create(BehaviorType.ActivatableOnlyWhenEngaged) }, true, true));
+
+            var copy = snapshot.CreateDeepCopy();
+
+            Assert.Equal(BoundsType.None, copy.Bounds.BoundsType);
+            var region = Assert.Single(copy.Interactors);
+            Assert.Equal(BoundsType.None, region.Bounds.BoundsType);
+            Assert.Equal(BehaviorType.ActivatableOnlyWhenEngaged, Assert.Single(region.Behaviors).BehaviorType);
         }
     }
 }

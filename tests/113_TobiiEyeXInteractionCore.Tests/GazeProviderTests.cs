@@ -1,13 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Tobii.EyeX.Interaction.Foundation.Streams;
 using Tobii.EyeX.Interaction.TemporaryCommon;
+using Tobii.Experience.Streaming.DeviceAdapter;
+using Tobii.Experience.Streaming.DeviceAdapter.Caller;
+using Tobii.Experience.Streaming.DeviceAdapter.Device;
+using Tobii.Experience.Streaming.DeviceAdapter.OtherSensors;
+using Tobii.Experience.Streaming.DeviceAdapter.Util;
 using Tobii.Experience.Streaming.Domain;
 using Tobii.Experience.Streaming.Domain.Streams.Device;
+using Tobii.StreamEngine;
+using Tobii.StreamEngine.Simulation;
 using Tobii.Tech.NETCommon.Displays;
 using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Tech.NETCommon.Timing;
+using Tobii.Tech.NETCommon.TrackingDevice;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
 using Tobii.Tech.NETCommon.TrackingDevice.API.FilteredCombinedAdvancedGaze;
 using Xunit;
@@ -60,6 +69,11 @@ namespace Tobii.EyeX.Interaction.Core.Tests
             }
         }
 
+        private sealed class NoLicence : Tobii.Experience.Streaming.Definitions.ILicenseProvider
+        {
+            public string Key => string.Empty;
+        }
+
         [Fact]
         public void A_fed_sample_is_reported_on_the_tracked_screen_and_is_valid_while_fresh()
         {
@@ -91,6 +105,65 @@ namespace Tobii.EyeX.Interaction.Core.Tests
                 streams.Gaze.Feed(invalid);
                 Assert.True(gaze.IsOld);
             }
+        }
+
+        [Fact]
+        public void With_both_eyes_tracked_the_gaze_point_lies_between_the_two_eyes()
+        {
+            // The tracker's streams as the app opens them (the simulated tracker, no licence key)
+            // and the tracking device library's stream manager over them.
+            using (var wrapperFactory = new StreamEngineWrapperFactory(new ThreadCallerFactory()))
+            using (var devicesAndStreams = new StreamEngineApi(new NoLicence(), new DefaultTimerFactory(), new UserNameProvider(), wrapperFactory, false))
+            using (var streamManager = new TrackingDeviceContext(devicesAndStreams, new NullLowPowerSensor(), new DefaultTimerFactory()))
+            {
+                var deadline = DateTime.UtcNow.AddSeconds(10);
+                while (devicesAndStreams.Devices.Device == null)
+                {
+                    Assert.True(DateTime.UtcNow < deadline, "The simulated eye tracker did not connect");
+                    Thread.Sleep(50);
+                }
+
+                using (var gaze = new GazeProvider(streamManager, new Timestamper(), new TwoScreens()))
+                {
+                    var validSamples = 0;
+                    gaze.LightlyFilteredData += (sender, sample) =>
+                    {
+                        if (sample.Validity == Validity.Valid) Interlocked.Increment(ref validSamples);
+                    };
+
+                    // The left eye looks at a quarter of the display's width, the right eye at three
+                    // quarters, both at half its height.
+                    while (Volatile.Read(ref validSamples) < 3)
+                    {
+                        Assert.True(DateTime.UtcNow < deadline, "No gaze sample arrived");
+                        var now = DateTime.UtcNow.Ticks / 10;
+                        SimulatedEyeTracker.Feed(new tobii_gaze_data_t
+                        {
+                            timestamp_tracker_us = now,
+                            timestamp_system_us = now,
+                            left = Eye(0.25f),
+                            right = Eye(0.75f)
+                        });
+                        Thread.Sleep(30);
+                    }
+
+                    Assert.Equal(new Vector2(1920 + 960, 540), gaze.GetSuggestedFixationPoint());
+                }
+            }
+        }
+
+        private static tobii_gaze_data_eye_t Eye(float x)
+        {
+            var valid = tobii_validity_t.TOBII_VALIDITY_VALID;
+            return new tobii_gaze_data_eye_t
+            {
+                gaze_origin_validity = valid,
+                gaze_origin_from_eye_tracker_mm_xyz = new TobiiVector3 { x = x * 100 - 50, y = 0, z = 600 },
+                eye_position_validity = valid,
+                eye_position_in_track_box_normalized_xyz = new TobiiVector3 { x = x, y = 0.5f, z = 0.5f },
+                gaze_point_validity = valid,
+                gaze_point_on_display_normalized_xy = new TobiiVector2 { x = x, y = 0.5f }
+            };
         }
     }
 }
