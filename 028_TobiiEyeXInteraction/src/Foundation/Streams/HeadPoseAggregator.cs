@@ -199,18 +199,8 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
                                 _headPoseSubscription.Dispose();
                                 _headPoseSubscription = null;
                             }
-                            if (_lowFrequencyHeadPositionSubscription != null)
-                            {
-                                _lowFrequencyHeadPositionSubscription.Data -= OnLowFrequencyHeadPosition;
-                                _lowFrequencyHeadPositionSubscription.Dispose();
-                                _lowFrequencyHeadPositionSubscription = null;
-                            }
-                            if (_lowFrequencyHeadRotationSubscription != null)
-                            {
-                                _lowFrequencyHeadRotationSubscription.Data -= OnLowFrequencyHeadRotation;
-                                _lowFrequencyHeadRotationSubscription.Dispose();
-                                _lowFrequencyHeadRotationSubscription = null;
-                            }
+                            StopLowFrequencyHeadPositionUnsafe();
+                            StopLowFrequencyHeadRotationUnsafe();
                             HeadPoseType = HeadPoseType.None;
                             this.LogDebug("Stopped head pose aggregator.");
                         }
@@ -220,23 +210,13 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
                         // independently, each when its own event has no listeners.
                         if (HeadPositionInternalEvent == null)
                         {
-                            if (_lowFrequencyHeadPositionSubscription != null)
-                            {
-                                _lowFrequencyHeadPositionSubscription.Data -= OnLowFrequencyHeadPosition;
-                                _lowFrequencyHeadPositionSubscription?.Dispose();
-                                _lowFrequencyHeadPositionSubscription = null;
-                            }
+                            StopLowFrequencyHeadPositionUnsafe();
                             this.LogDebug("Stopped head position aggregator.");
                         }
                         
                         if (HeadRotationInternalEvent == null)
                         {
-                            if (_lowFrequencyHeadRotationSubscription != null)
-                            {
-                                _lowFrequencyHeadRotationSubscription.Data -= OnLowFrequencyHeadRotation;
-                                _lowFrequencyHeadRotationSubscription?.Dispose();
-                                _lowFrequencyHeadRotationSubscription = null;
-                            }
+                            StopLowFrequencyHeadRotationUnsafe();
                             this.LogDebug("Stopped head rotation aggregator.");
                         }
                         break;
@@ -250,6 +230,26 @@ namespace Tobii.EyeX.Interaction.Foundation.Streams
                 {
                     HeadPoseType = HeadPoseType.None;
                 }
+            }
+        }
+
+        private void StopLowFrequencyHeadPositionUnsafe()
+        {
+            if (_lowFrequencyHeadPositionSubscription != null)
+            {
+                _lowFrequencyHeadPositionSubscription.Data -= OnLowFrequencyHeadPosition;
+                _lowFrequencyHeadPositionSubscription.Dispose();
+                _lowFrequencyHeadPositionSubscription = null;
+            }
+        }
+
+        private void StopLowFrequencyHeadRotationUnsafe()
+        {
+            if (_lowFrequencyHeadRotationSubscription != null)
+            {
+                _lowFrequencyHeadRotationSubscription.Data -= OnLowFrequencyHeadRotation;
+                _lowFrequencyHeadRotationSubscription.Dispose();
+                _lowFrequencyHeadRotationSubscription = null;
             }
         }
 

@@ -38,16 +38,15 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
         {
             this.LogInfo("Start ambient light level stream");
 
-            if (_lowPowerSensorStreams.LowPowerAmbientLightLevel.Availability.Available)
+            _lowPowerAttached = _lowPowerSensorStreams.LowPowerAmbientLightLevel.Availability.Available;
+            if (_lowPowerAttached)
             {
                 // Only one source is attached per start, chosen by availability at that moment.
                 _lowPowerSensorStreams.LowPowerAmbientLightLevel.Publisher.Attach(this).GetAwaiter().GetResult();
-                _lowPowerAttached = true;
             }
             else
             {
                 DeviceStreams.AmbientLightLevel.Publisher.Attach(this).GetAwaiter().GetResult();
-                _lowPowerAttached = false;
             }
 
             return ResultCode.Success;
@@ -60,7 +59,6 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.StreamHandling.SingletonSubscripti
             if (_lowPowerAttached)
             {
                 _lowPowerSensorStreams.LowPowerAmbientLightLevel.Publisher.Detach(this);
-                _lowPowerAttached = false;
             }
             else
             {

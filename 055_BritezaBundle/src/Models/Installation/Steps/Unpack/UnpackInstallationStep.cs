@@ -114,16 +114,7 @@ namespace Briteza.Bundle.Models.Installation.Steps.Unpack
                 {
                     foreach (var entry in archive.Entries)
                     {
-                        var entryFullName = entry.FullName;
-
-                        if (_skipRootDirectories)
-                        {
-                            var parts = entryFullName.Split('/');
-                            if (parts.Length > 1)
-                            {
-                                entryFullName = entryFullName.Substring((parts[0] + "/").Length);
-                            }
-                        }
+                        var entryFullName = GetUnpackedName(entry);
 
                         if (!string.IsNullOrWhiteSpace(entryFullName))
                         {
@@ -161,6 +152,25 @@ namespace Briteza.Bundle.Models.Installation.Steps.Unpack
             return unpackedPaths;
         }
 
+        /// <summary>
+        /// The entry's path below the unpack folder: without its root directory when root
+        /// directories are skipped.
+        /// </summary>
+        private string GetUnpackedName(ZipArchiveEntry entry)
+        {
+            var entryFullName = entry.FullName;
+            if (_skipRootDirectories)
+            {
+                var parts = entryFullName.Split('/');
+                if (parts.Length > 1)
+                {
+                    entryFullName = entryFullName.Substring((parts[0] + "/").Length);
+                }
+            }
+
+            return entryFullName;
+        }
+
         private void DeleteUnpackedContent(IEnumerable<string> packagePaths, string rootDirectoryPath)
         {
             Logger.Information("Deleting unpacked content in: " + rootDirectoryPath);
@@ -171,16 +181,7 @@ namespace Briteza.Bundle.Models.Installation.Steps.Unpack
                 {
                     foreach (var entry in archive.Entries)
                     {
-                        var entryFullName = entry.FullName;
-                        if (_skipRootDirectories)
-                        {
-                            var parts = entryFullName.Split('/');
-                            if (parts.Length > 1)
-                            {
-                                entryFullName = entryFullName.Substring((parts[0] + "/").Length);
-                            }
-                        }
-
+                        var entryFullName = GetUnpackedName(entry);
                         if (string.IsNullOrWhiteSpace(entryFullName))
                         {
                             continue;
