@@ -169,7 +169,7 @@ namespace Tobii.Configuration.Common.Calibration.Views
             {
                 i.CurrentStoryboard = CalibrationProcessStoryboardFactory.CreateParticleCalibratedAnimation(i);
                 await i.StartAnimationAsync();
-                RenderArea.Children.Remove(i.Particle);
+                (i.Particle.Parent as Panel)?.Children.Remove(i.Particle);
                 if (!completedOnce)
                 {
                     completedOnce = true;
