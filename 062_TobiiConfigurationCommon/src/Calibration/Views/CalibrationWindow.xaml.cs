@@ -23,8 +23,9 @@ namespace Tobii.Configuration.Common.Calibration.Views
                     ((CalibrationViewModel)args.NewValue).CloseWindow += OnCloseWindow;
                 }
             };
-            // The handler is attached to a static event and is never detached in this class.
+            // The handler is attached to a static event and is detached when the window closes.
             SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
+            Closed += (sender, args) => SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
         }
 
         private void SystemEvents_SessionSwitch(object sender, SessionSwitchEventArgs e)
