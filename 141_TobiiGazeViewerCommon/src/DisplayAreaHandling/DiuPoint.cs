@@ -43,9 +43,9 @@ namespace Tobii.GazeViewer.Common.DisplayAreaHandling
         /// <param name="point2">The second DIUPoint object</param>
         public static bool operator ==(DiuPoint point1, DiuPoint point2)
         {
-            // A null left operand is never equal, even to null, so null == null is false here and
-            // null != null is true.
-            return !ReferenceEquals(point1, null) && point1.Equals(point2);
+            // A null left operand is equal only to null, so null == null is true here and
+            // null != null is false.
+            return ReferenceEquals(point1, null) ? ReferenceEquals(point2, null) : point1.Equals(point2);
         }
 
         /// <summary>
