@@ -57,11 +57,11 @@ namespace Tobii.Configuration.Common.DisplayUtils
         {
             get
             {
-                // The lock covers only the handoff of the list reference; callers get the live
-                // list, which a later Refresh can clear and refill while they enumerate it.
+                // Callers get a snapshot copied under the lock, so a later Refresh cannot change
+                // what they enumerate.
                 lock (_lockObject)
                 {
-                    return _allSystemDisplayDevices;
+                    return _allSystemDisplayDevices.ToList();
                 }
             }
         }
@@ -276,6 +276,7 @@ namespace Tobii.Configuration.Common.DisplayUtils
 
         protected override void Dispose(bool disposeManaged)
         {
+            SystemEvents.DisplaySettingsChanged -= SystemEventsOnDisplaySettingsChanged;
         }
 
         private void InitializeScreens(IEnumerable<IDisplayDevice> displayDeviceList)
