@@ -29,7 +29,14 @@ namespace Tobii.Configuration.Common.Extensions
         public static bool IsEmpty(this IEnumerable self)
         {
             var enumerator = self.GetEnumerator();
-            return !enumerator.MoveNext();
+            try
+            {
+                return !enumerator.MoveNext();
+            }
+            finally
+            {
+                (enumerator as IDisposable)?.Dispose();
+            }
         }
 
         /// <summary>
@@ -86,7 +93,13 @@ namespace Tobii.Configuration.Common.Extensions
         public static IEnumerable<TSource> DistinctBy<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
         {
             var seenKeys = new HashSet<TKey>();
-            return source.Where(element => seenKeys.Add(keySelector(element)));
+            foreach (var element in source)
+            {
+                if (seenKeys.Add(keySelector(element)))
+                {
+                    yield return element;
+                }
+            }
         }
 
         public static void ForEach<TValue>(this IEnumerable<TValue> self, Action<TValue> action)
