@@ -247,10 +247,10 @@ namespace Tobii.Configuration.Common.EyePositioning
 
             var p1 = pointsWithValues.Last();
             var p2 = pointsWithValues.ElementAt(pointsWithValues.Count - 2);
-            // Points are located by value, so FindIndex returns the first occurrence of p2's
-            // coordinates.
+            // Points are located by value, so p2 is searched backward from just before p1 to find
+            // its nearest occurrence.
             var indexOfP1 = latestPoints.FindLastIndex(p => p != null && p.Value.X.Equals(p1.X) && p.Value.Y.Equals(p1.Y));
-            var indexOfP2 = latestPoints.FindIndex(p => p != null && p.Value.X.Equals(p2.X) && p.Value.Y.Equals(p2.Y));
+            var indexOfP2 = latestPoints.FindLastIndex(indexOfP1 - 1, p => p != null && p.Value.X.Equals(p2.X) && p.Value.Y.Equals(p2.Y));
             // y is the number of missing frames since p1, and k is the frame gap between p2 and
             // p1. For example, p2 = 0.4 at index 7, p1 = 0.5 at index 8, and two nulls after it
             // give 0.5 + 0.1 × 2 / 1 = 0.7.
