@@ -11,7 +11,7 @@ namespace Tobii.Configuration.Common.Presentation
         /// The first argument is the display text, the second the command name. Bindings match on
         /// this instance, not on the name.
         /// </summary>
-        private static readonly RoutedUICommand CalibrateCommand = new("Refresh", "Refresh", typeof(Commands));
+        private static readonly RoutedUICommand CalibrateCommand = new("Calibrate", "Calibrate", typeof(Commands));
         private static readonly RoutedUICommand IdentifyMonitorCommand = new("IdentifyMonitor", "IdentifyMonitor", typeof(Commands));
         private static readonly RoutedUICommand MapToScreenCommand = new("StartStandardMapping", "StartStandardMapping", typeof(Commands));
         private static readonly RoutedUICommand RefreshCommand = new("Refresh", "Refresh", typeof(Commands));
@@ -19,7 +19,7 @@ namespace Tobii.Configuration.Common.Presentation
         private static readonly RoutedUICommand NextCommand = new("Next", "Next", typeof(Commands));
         private static readonly RoutedUICommand ActivateCommand = new("Activate", "Activate", typeof(Commands));
         private static readonly RoutedUICommand RetryCommand = new("Retry", "Retry", typeof(Commands));
-        private static readonly RoutedUICommand DoneCommand = new("Retry", "Retry", typeof(Commands));
+        private static readonly RoutedUICommand DoneCommand = new("Done", "Done", typeof(Commands));
         private static readonly RoutedUICommand DuplicatedMonitorSelectedCommand = new("DuplicatedMonitorSelected", "DuplicatedMonitorSelected", typeof(Commands));
 
         /// <summary>
