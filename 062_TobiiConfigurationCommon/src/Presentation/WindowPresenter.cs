@@ -121,10 +121,13 @@ namespace Tobii.Configuration.Common.Presentation
             // Refits to the screen that now holds the window, which may differ from the bounds
             // first passed in.
             var currentScreen = Screen.FromHandle(interop.Handle);
-            window.Left = currentScreen.Bounds.Left;
-            window.Top = currentScreen.Bounds.Top;
-            window.Width = currentScreen.Bounds.Width;
-            window.Height = currentScreen.Bounds.Height;
+            var fromDevice = PresentationSource.FromVisual(window).CompositionTarget.TransformFromDevice;
+            var topLeft = fromDevice.Transform(new System.Windows.Point(currentScreen.Bounds.Left, currentScreen.Bounds.Top));
+            var size = fromDevice.Transform(new System.Windows.Vector(currentScreen.Bounds.Width, currentScreen.Bounds.Height));
+            window.Left = topLeft.X;
+            window.Top = topLeft.Y;
+            window.Width = size.X;
+            window.Height = size.Y;
         }
     }
 }
