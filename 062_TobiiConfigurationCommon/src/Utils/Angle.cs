@@ -77,7 +77,7 @@ namespace Tobii.Configuration.Common.Utils
 
         public override bool Equals(object obj)
         {
-            var angle = (Angle) obj;
+            var angle = obj as Angle;
             if (angle is null)
             {
                 return false;
@@ -90,7 +90,8 @@ namespace Tobii.Configuration.Common.Utils
 
         public override int GetHashCode()
         {
-            return _radians.GetHashCode();
+            // Equals matches within Epsilon, so all instances share one hash code.
+            return 0;
         }
 
         public override string ToString()
