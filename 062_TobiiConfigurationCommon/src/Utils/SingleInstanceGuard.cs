@@ -94,6 +94,10 @@ namespace Tobii.Configuration.Common.Utils
             {
                 // Waits with no timeout; only a Set from either process ends the wait.
                 _singleInstanceEventHandler.Wait(-1);
+                if (_stopListeningForInterProcessSignals)
+                {
+                    break;
+                }
                 OnExistingInstanceWasSignaledFromAnotherProcess();
             }
         }
