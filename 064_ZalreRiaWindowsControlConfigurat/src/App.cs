@@ -342,8 +342,8 @@ namespace ZalreRia.WindowsControl.ConfigurationGuide
 
             InitializeLicensing();
             InitializeMenu();
-            // Notifications are muted from here until PrepareForShutdown unmutes them. Any exit
-            // path that skips PrepareForShutdown leaves notifications muted.
+            // Notifications are muted from here until PrepareForShutdown, or the failed connection
+            // check below, unmutes them. Any other exit path leaves notifications muted.
             SuppressAllNotifications(true);
 
             _mainWindowViewModel.ShowMenu(FirstPage);
@@ -368,6 +368,7 @@ namespace ZalreRia.WindowsControl.ConfigurationGuide
                         {
                             Log.Error("Failed to start the EyeAssist server! Cannot run the Configuration Guide without it. Shutting down...");
                             _smorgasbordApplication.ShowCouldNotConnectToEngineNotification();
+                            SuppressAllNotifications(false);
                             Shutdown();
                         }
                         else
