@@ -229,6 +229,7 @@ namespace ZalreRia.WindowsControl.ConfigurationGuide.ViewModels
     private void LocalizedResourcesOnCultureChanged(object sender, CultureChangedEventArgs cultureChangedEventArgs)
     {
       NotifyPropertyChanged(() => TutorialStepLabels);
+      NotifyPropertyChanged(() => CurrentMenuItemTitle);
     }
   }
 }
