@@ -201,9 +201,9 @@ namespace Tobii.QuavaRia.Client
             {
                 int hashCode = IsOneEyed.GetHashCode();
                 hashCode = (hashCode * 397) ^ DetectedEye.GetHashCode();
-                hashCode = (hashCode * 397) ^ (CalibrationPoints != null ? CalibrationPoints.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (DataLeftEye != null ? DataLeftEye.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (DataRightEye != null ? DataRightEye.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (CalibrationPoints != null ? CalibrationPoints.Count : 0);
+                hashCode = (hashCode * 397) ^ (DataLeftEye != null ? DataLeftEye.Count : 0);
+                hashCode = (hashCode * 397) ^ (DataRightEye != null ? DataRightEye.Count : 0);
                 hashCode = (hashCode * 397) ^ Grade;
                 return hashCode;
             }
