@@ -81,7 +81,7 @@ namespace Tobii.QuavaRia.Client.Interaction
             // If there is an inner bounds rect specified this must be shifted to the same native coordinates as the window (it is specified relatively the window's top left corner)
             if (hasGotWindowRect)
             {
-                if (RegionIdentifier.InnerBounds.HasValue)
+                if (RegionIdentifier.InnerBounds.HasValue && !RegionIdentifier.InnerBounds.Value.IsEmpty)
                 {
                     var zeroShiftedInnerBounds = RegionIdentifier.InnerBounds.Value;
                     // This converts window-relative bounds to screen coordinates. For example, a
