@@ -81,7 +81,7 @@ namespace Tobii.QuavaRia.Client.Interaction.Wpf
             // Routed commands need a target to route through; plain ICommand ignores
             // CommandTarget.
             return routedCommand != null
-                ? routedCommand.CanExecute(CommandParameter, CommandTarget)
+                ? routedCommand.CanExecute(CommandParameter, CommandTarget ?? RegionIdentifier.Visual as IInputElement)
                 : command.CanExecute(CommandParameter);
         }
 
