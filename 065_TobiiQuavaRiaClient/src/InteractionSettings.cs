@@ -144,14 +144,17 @@ namespace Tobii.QuavaRia.Client
             }
             if( other.SwitchSettings != null )
             {
+                if( SwitchSettings == null ) SwitchSettings = new SwitchSettings( );
                 SwitchSettings.OverrideBy( ( SwitchSettings ) other.SwitchSettings.Clone( ) );
             }
             if( other.FeedbackSettings != null )
             {
+                if( FeedbackSettings == null ) FeedbackSettings = new FeedbackSettings( );
                 FeedbackSettings.OverrideBy( ( FeedbackSettings ) other.FeedbackSettings.Clone( ) );
             }
             if( other.BlinkSettings != null )
             {
+                if( BlinkSettings == null ) BlinkSettings = new BlinkSettings( );
                 BlinkSettings.OverrideBy( ( BlinkSettings ) other.BlinkSettings.Clone( ) );
             }
         }
