@@ -63,8 +63,14 @@ namespace Tobii.QuavaRia.Client.Services
 
         internal void Close()
         {
-            // Only the references are dropped; the event subscriptions on the interaction manager
-            // remain.
+            // The event subscriptions on the interaction manager are removed and the references
+            // are dropped.
+            if (_interactionManager != null)
+            {
+                _interactionManager.RegisteredClientsChanged -= OnRegisteredClientsChanged;
+                _interactionManager.ClientSettingsChanged -= OnClientSettingsChanged;
+            }
+
             _interactionManager = null;
             _eyeControlService = null;
         }
