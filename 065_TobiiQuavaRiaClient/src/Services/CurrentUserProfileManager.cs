@@ -401,7 +401,7 @@ namespace Tobii.QuavaRia.Client.Services
             // the call cannot cause a NullReferenceException.
             EventHandler<UserProfileSwitchedEventArgs> handler = UserProfileSwitched;
             if (handler != null)
-                handler(null, new UserProfileSwitchedEventArgs(Name));
+                handler(this, new UserProfileSwitchedEventArgs(Name));
         }
 
         private void OnProfileChanged(UserProfileChangedEventArgs e)
