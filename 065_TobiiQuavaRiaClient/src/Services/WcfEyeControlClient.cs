@@ -647,8 +647,7 @@ namespace Tobii.QuavaRia.Client.Services
         }
 
         /// <summary>
-        /// The getter wraps connection failures but the setter does not, so an unreachable service
-        /// on set surfaces as a raw EndpointNotFoundException.
+        /// Both the getter and the setter wrap connection failures in a QuavaRiaException.
         /// </summary>
         public string CurrentUserProfileName
         {
@@ -665,7 +664,14 @@ namespace Tobii.QuavaRia.Client.Services
             }
             set
             {
-                ((IUserProfileService)Channel).CurrentUserProfileName = value;
+                try
+                {
+                    ((IUserProfileService)Channel).CurrentUserProfileName = value;
+                }
+                catch (EndpointNotFoundException timeoutEx)
+                {
+                    throw new QuavaRiaException("There was a problem trying to communicate with the server.", timeoutEx);
+                }
             }
         }
 
