@@ -99,14 +99,14 @@ namespace Tobii.QuavaRia.Client
         }
 
         /// <summary>
-        /// serverSettings must not be null. AlwaysVisible is not read from it.
+        /// serverSettings must not be null.
         /// </summary>
         internal SystemUserPositionGuideSettings(Common.Settings.SystemUserPositionGuideSettings serverSettings)
         {
             IsEnabled = serverSettings.IsEnabled;
             Location = serverSettings.Location;
-            // AlwaysVisible always starts false here, whatever the server value is.
-            AlwaysVisible = false;
+            // AlwaysVisible is taken from the server value.
+            AlwaysVisible = serverSettings.AlwaysVisible;
             OptimalBoxLeftPaddingPercentage =   serverSettings.OptimalBoxLeftPaddingPercentage;
             OptimalBoxRightPaddingPercentage =  serverSettings.OptimalBoxRightPaddingPercentage;
             OptimalBoxTopPaddingPercentage =    serverSettings.OptimalBoxTopPaddingPercentage;
