@@ -320,6 +320,9 @@ namespace Tobii.QuavaRia.Client
                 // The last thing we do - don't use the server after this
                 CloseServerConnection();
 
+                _mainDispatcher.UnhandledException -= MainDispatcherOnUnhandledException;
+                AppDomain.CurrentDomain.UnhandledException -= CurrentDomainOnUnhandledException;
+
                 ((IDisposable)_errorReportingService).Dispose();
                 _interactionManager = null;
             }
@@ -438,6 +441,7 @@ namespace Tobii.QuavaRia.Client
                 return;
             }
 
+            _isServerShuttingDown = false;
             _errorReportingService = errorReportingService;
             _interactionManager = interactionManager;
             _mainDispatcher = _interactionManager.MainDispatcher;
