@@ -301,6 +301,7 @@ namespace Tobii.QuavaRia.Client
             // so an unparsable key name is not rejected at this point.
             KeyboardSwitchTriggerKey = serverType.KeyboardSwitchTriggerKey;
             EnableCalibrationKeyboardShortcut = serverType.EnableCalibrationKeyboardShortcut;
+            EnableDockSideSwitchingShortcut = serverType.EnableDockSideSwitchingShortcut;
             EnableVisibilityShortcut = serverType.EnableVisibilityShortcut;
             // Scaling velocities and zoom durations come in standard and high-precision pairs.
             // Each member of a pair is copied on its own and no ordering between them is enforced.
@@ -347,6 +348,7 @@ namespace Tobii.QuavaRia.Client
                             KeyboardSwitchTriggerEnabled = KeyboardSwitchTriggerEnabled,
                             KeyboardSwitchTriggerKey = KeyboardSwitchTriggerKey,
                             EnableCalibrationKeyboardShortcut = EnableCalibrationKeyboardShortcut,
+                            EnableDockSideSwitchingShortcut = EnableDockSideSwitchingShortcut,
                             EnableVisibilityShortcut = EnableVisibilityShortcut,
                             StandardScalingVelocity = StandardScalingVelocity,
                             HighPrecisionScalingVelocity = HighPrecisionScalingVelocity,

@@ -16,6 +16,7 @@ namespace Tobii.QuavaRia.Common.Settings
         [DataMember] public bool KeyboardSwitchTriggerEnabled { get; set; }
         [DataMember] public string KeyboardSwitchTriggerKey { get; set; }
         [DataMember] public bool EnableCalibrationKeyboardShortcut { get; set; }
+        [DataMember] public bool EnableDockSideSwitchingShortcut { get; set; }
         [DataMember] public bool EnableVisibilityShortcut { get; set; }
         [DataMember] public double StandardScalingVelocity { get; set; }
         [DataMember] public double HighPrecisionScalingVelocity { get; set; }
