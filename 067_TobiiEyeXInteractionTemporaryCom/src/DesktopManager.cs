@@ -26,6 +26,10 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
             // The input desktop is opened here only to log its name at startup.
             var windowHandleForCurrentInputDestkop = _user32.OpenInputDesktop(0, false, 0);
             var currentInputDesktopName = GetDesktopNameFrom(windowHandleForCurrentInputDestkop);
+            if (windowHandleForCurrentInputDestkop != IntPtr.Zero)
+            {
+                _user32.CloseDesktop(windowHandleForCurrentInputDestkop);
+            }
 
             this.LogDebug($"Started on desktop name: <{currentInputDesktopName}>");
         }
