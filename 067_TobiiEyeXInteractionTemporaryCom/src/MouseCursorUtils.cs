@@ -73,7 +73,14 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
             // Disposing the wrapper is fine because SetCursor passes copies of the handle.
             using (var cursor = new System.Windows.Forms.Cursor(User32.LoadCursorFromFile(filename)))
             {
-                SetCursor(cursor, cursorId);
+                try
+                {
+                    SetCursor(cursor, cursorId);
+                }
+                finally
+                {
+                    DestroyCursor(cursor.Handle);
+                }
             }
         }
 
@@ -97,7 +104,14 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
         {
             using (var cursor = new System.Windows.Forms.Cursor(User32.LoadCursorFromFile(filename)))
             {
-                SetAllCursors(cursor);
+                try
+                {
+                    SetAllCursors(cursor);
+                }
+                finally
+                {
+                    DestroyCursor(cursor.Handle);
+                }
             }
         }
 
@@ -126,6 +140,13 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
                 typeof(MouseCursorUtils).LogWarning("Failed to reset mouse cursor", new Win32Exception());
             }
         }
+
+        /// <summary>
+        /// Destroys a cursor handle loaded from a file.
+        /// </summary>
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DestroyCursor(IntPtr hCursor);
 
         /// <summary>
         /// One interop instance is shared by all the static methods.
