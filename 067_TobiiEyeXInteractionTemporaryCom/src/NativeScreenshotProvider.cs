@@ -105,8 +105,8 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
                 bitmap = Image.FromHbitmap(bitmapHandle);
 
                 // Cleanup
+                _gdi32.SelectObject(memoryDc, prevBitmap);
                 _gdi32.DeleteObject(bitmapHandle);
-                _gdi32.DeleteObject(prevBitmap);
 
                 // Release screen DC
                 _gdi32.DeleteDC(memoryDc);
