@@ -232,7 +232,7 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
             }
 
             var error = _user32.SetWindowLong(windowHandle, User32Facade.GwlExstyle, hWndExtendedStyle);
-            if (error == 0)
+            if (error == 0 && _user32.GetWindowLong(windowHandle, User32Facade.GwlExstyle) != hWndExtendedStyle)
             {
                 throw new Win32Exception("Interop call to SetWindowLong failed");
             }
@@ -297,8 +297,8 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
                 // FindWindowEx with a zero parent walks top-level windows in Z order from the top.
                 // The index is incremented before each lookup, so the first window found gets 1
                 // and the next gets 2. A pass stops after 1000 windows or at the end of the list.
-                // At the end of the list currentWindow is zero, so the next pass starts again from
-                // the top.
+                // At the end of the list currentWindow is zero and every top-level window has been
+                // visited, so the search stops.
                 while (currentZIndex++ < 1000 && (currentWindow = _user32.FindWindowEx(IntPtr.Zero, currentWindow, null, null)) != IntPtr.Zero)
                 {
                     // Remove both tests for the handle and consumes it, so each handle is recorded
@@ -307,6 +307,11 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
                     {
                         windowHandlesToZIndexes.Add(currentWindow, currentZIndex);
                     }
+                }
+
+                if (currentWindow == IntPtr.Zero)
+                {
+                    break;
                 }
             }
 
