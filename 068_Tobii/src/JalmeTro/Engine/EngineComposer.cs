@@ -225,10 +225,11 @@ namespace Tobii.JalmeTro.Engine
 			// EyeTracking state services
 			serviceCollection.AddSingleton<ICompetingStateProvider, FallbackMappingDataComponent>();
 			// Each AddSingleton<I, T> line builds its own instance. The provider and observer
-			// registrations of FallbackTrackerStateComponent are therefore two distinct objects,
-			// not one.
-			serviceCollection.AddSingleton<ICompetingStateProvider, FallbackTrackerStateComponent>();
-			serviceCollection.AddSingleton<ICompetingStateObserver, FallbackTrackerStateComponent>();
+			// registrations of FallbackTrackerStateComponent therefore forward to one concrete
+			// singleton.
+			serviceCollection.AddSingleton<FallbackTrackerStateComponent>();
+			serviceCollection.AddSingleton<ICompetingStateProvider>(s => s.GetRequiredService<FallbackTrackerStateComponent>());
+			serviceCollection.AddSingleton<ICompetingStateObserver>(s => s.GetRequiredService<FallbackTrackerStateComponent>());
 			serviceCollection.AddSingleton<ICompetingStateProvider, FallbackTrackerToScreenAngleComponent>();
 			serviceCollection.AddSingleton<ICompetingStateProvider, ForcedScreenPlaneForTracker>();
 			serviceCollection.AddSingleton<ICompetingStateProvider, GenericEtSimulatorTrackerStateComponent>();
@@ -325,8 +326,11 @@ namespace Tobii.JalmeTro.Engine
 			DisposeHelper.DisposeAndReset(ref _stateFrameworkHandler);
 			// Unsubscribing stops the container-owned provider from keeping this composer
 			// reachable and from calling into it after disposal.
-			_configurationProvider.ConfigurationLogMessage -= ConfigurationProviderOnConfigurationLogMessage;
-			_configurationProvider.ConfigurationChangedError -= ConfigurationProviderOnConfigurationChangedError;
+			if (_configurationProvider != null)
+			{
+				_configurationProvider.ConfigurationLogMessage -= ConfigurationProviderOnConfigurationLogMessage;
+				_configurationProvider.ConfigurationChangedError -= ConfigurationProviderOnConfigurationChangedError;
+			}
 			// Of the resolved services, only the consent observer is disposed here. The registry
 			// providers are left to the container.
 			_statisticsConsentObserver?.Dispose();
