@@ -56,7 +56,10 @@ namespace ZalreRia.SharedComponents.Shortcuts.Executers.File
                 }
                 
                 // Arguments come from the link and are null when it has none.
-                Process.Start(path, file.Arguments);
+                using (Process.Start(path, file.Arguments))
+                {
+                }
+
                 return true;
             }
             catch (Exception)
