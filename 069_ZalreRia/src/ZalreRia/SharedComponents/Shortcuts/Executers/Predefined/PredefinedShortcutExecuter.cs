@@ -88,7 +88,9 @@ namespace ZalreRia.SharedComponents.Shortcuts.Executers.Predefined
                     // A bare address goes through the shell's default handler, so it opens in the
                     // user's default browser. A missing handler surfaces as a Win32Exception,
                     // which is caught below.
-                    Process.Start("www.google.com");
+                    using (Process.Start("www.google.com"))
+                    {
+                    }
                 }
                 else if (action.Equals(PredefinedAction.ShowDesktop))
                 {
@@ -196,7 +198,9 @@ namespace ZalreRia.SharedComponents.Shortcuts.Executers.Predefined
                 {
                     // Starts the speech recognizer from the Windows folder. If the executable is
                     // absent, the start fails and is reported as false.
-                    Process.Start(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), @"Speech\Common\sapisvr.exe"), "-SpeechUX");
+                    using (Process.Start(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), @"Speech\Common\sapisvr.exe"), "-SpeechUX"))
+                    {
+                    }
                 }
                 else if (action.Equals(PredefinedAction.Cortana))
                 {
