@@ -68,7 +68,7 @@ namespace ZalreRia.SharedComponents.Shortcuts.Key
 
         public override int GetHashCode()
         {
-            return Id.GetHashCode() + (Keys != null ? Keys.GetHashCode() : 0);
+            return Id.GetHashCode() + (Keys != null ? Keys.Aggregate(0, (hash, key) => unchecked(hash * 31 + key.GetHashCode())) : 0);
         }
     }
 }
