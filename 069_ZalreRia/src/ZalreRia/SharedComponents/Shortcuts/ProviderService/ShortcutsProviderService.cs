@@ -109,6 +109,11 @@ namespace ZalreRia.SharedComponents.Shortcuts.ProviderService
             }
 
             var oldIndex = Shortcuts.IndexOf(shortcut);
+            if (oldIndex < 0)
+            {
+                return;
+            }
+
             Shortcuts.Remove(shortcut);
 
             // If the shortcut is moved _down_ the listing, we have to compensate 
