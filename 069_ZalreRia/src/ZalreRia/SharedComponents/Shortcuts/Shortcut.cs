@@ -150,7 +150,7 @@ namespace ZalreRia.SharedComponents.Shortcuts
                 }
 
                 // Fix for Id change due to void constructor.
-                target.Id = Guid.Empty;
+                target.Id = this.Id;
 
                 // Fix for Applications read-only property.
                 target.AddApplications(this.Applications);
