@@ -67,8 +67,8 @@ namespace ZalreRia.SharedComponents.Shortcuts.Utilities.File
                 return false;
             }
 
-            // The comparison is ordinal and case-sensitive after both paths are expanded.
-            return Path.GetFullPath(pathA).Equals(Path.GetFullPath(pathB));
+            // The comparison is ordinal and case-insensitive after both paths are expanded.
+            return Path.GetFullPath(pathA).Equals(Path.GetFullPath(pathB), StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -95,7 +95,10 @@ namespace ZalreRia.SharedComponents.Shortcuts.Utilities.File
                 {
                     // If the path points directly to a file, use Icon.ExtractAssociatedIcon to get the associated icon of the file.
                     // This does not work for .dll's for example.
-                    return ToBitmapSource(Icon.ExtractAssociatedIcon(filePath));
+                    using (var associatedIcon = Icon.ExtractAssociatedIcon(filePath))
+                    {
+                        return ToBitmapSource(associatedIcon);
+                    }
                 }
 
                 // If it's not a file, try to split the path and the index of the an icon (e.g. "%Path%\explorer.exe,1")
@@ -233,10 +236,12 @@ namespace ZalreRia.SharedComponents.Shortcuts.Utilities.File
                 // Files and System32 folders.
                 NativeMethods.Wow64DisableWow64FsRedirection(ref oldValue);
                 
-                // Gets icon index from path.
-                var pathAndIndex = path.Split(IconPathAndIndexDelimiter);
-                // Only the first comma-separated part after the path is kept as the index; any
-                // further parts are dropped.
+                // Gets icon index from path. A path that is itself an existing file keeps its commas.
+                var delimiterIndex = Exists(path, PathType.File).GetValueOrDefault() ? -1 : path.LastIndexOf(IconPathAndIndexDelimiter);
+                var pathAndIndex = delimiterIndex < 0
+                    ? new[] { path }
+                    : new[] { path.Substring(0, delimiterIndex), path.Substring(delimiterIndex + 1) };
+                // Only the part after the last comma is kept as the index.
                 if (pathAndIndex.Length == 0 || string.IsNullOrWhiteSpace(pathAndIndex[0]))
                 {
                     return null;
