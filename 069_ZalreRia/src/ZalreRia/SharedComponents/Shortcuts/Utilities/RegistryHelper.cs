@@ -40,9 +40,10 @@ namespace ZalreRia.SharedComponents.Shortcuts.Utilities
                 return null;
             }
 
-            var currentVersionSubkey = handleToRegistryKey.OpenSubKey(subkey, false);
-
-            return currentVersionSubkey?.GetValue(name);
+            using (var currentVersionSubkey = handleToRegistryKey.OpenSubKey(subkey, false))
+            {
+                return currentVersionSubkey?.GetValue(name);
+            }
         }
         #endregion
     }
