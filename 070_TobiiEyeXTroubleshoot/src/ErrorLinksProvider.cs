@@ -31,11 +31,14 @@ namespace Tobii.EyeX.Troubleshoot
 		{
 			// Falls back to the generic help link when the backend has not answered yet or has no
 			// entry for this step.
-			if (!ErrorLinks.ContainsKey(scanningStep.ToString()))
+			lock (ErrorLinks)
 			{
-				return DefaultGenericHelpLink;
+				if (!ErrorLinks.ContainsKey(scanningStep.ToString()))
+				{
+					return DefaultGenericHelpLink;
+				}
+				return ErrorLinks[scanningStep.ToString()];
 			}
-			return ErrorLinks[scanningStep.ToString()];
 		}
 
 		public static void Initialize()
@@ -73,7 +76,10 @@ namespace Tobii.EyeX.Troubleshoot
 					{
 						// Add throws on a duplicate title, which ends the loop and keeps the
 						// entries added so far.
-						ErrorLinks.Add(troubleshootItem.title, troubleshootItem.value);
+						lock (ErrorLinks)
+						{
+							ErrorLinks.Add(troubleshootItem.title, troubleshootItem.value);
+						}
 					}
 				}
 			}
@@ -87,11 +93,14 @@ namespace Tobii.EyeX.Troubleshoot
 		{
 			get
 			{
-				if (!ErrorLinks.ContainsKey("GetStarted"))
+				lock (ErrorLinks)
 				{
-					return DefaultGetStartedLink;
+					if (!ErrorLinks.ContainsKey("GetStarted"))
+					{
+						return DefaultGetStartedLink;
+					}
+					return ErrorLinks["GetStarted"];
 				}
-				return ErrorLinks["GetStarted"];
 			}
 		}
 	}
