@@ -93,8 +93,11 @@ namespace Tobii.EyeX.Troubleshoot.Monitor
                     Passed = false;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ReportProgress(new ProgressInfo(ScanningStep, ProgressInfoType.Error, string.Format("Hawk monitor analysis could not be completed: {0}", ex.Message), null));
+                Passed = false;
+                return;
             }
             // The early returns above skip this Done report.
             ReportProgress(new ProgressInfo(ScanningStep, ProgressInfoType.Done, "Result of Hawk monitor analysis finished", null));
