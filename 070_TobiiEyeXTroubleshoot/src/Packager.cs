@@ -55,9 +55,9 @@ namespace Tobii.EyeX.Troubleshoot
 						outputFolder.Create();
 					}
 					var outputFile = Path.Combine(outputFolder.FullName, folder.OutputZipFileName);
-					ZipFile.CreateFromDirectory(folder.FolderPath, outputFile, CompressionLevel.Optimal, false);
+					ZipFile.CreateFromDirectory(folder.FolderPath, outputFile, CompressionLevel.Optimal, folder.IncludeBaseDirectory);
 				}
-				catch (DirectoryNotFoundException)
+				catch (IOException)
 				{
 				}
 			}
@@ -110,12 +110,11 @@ namespace Tobii.EyeX.Troubleshoot
 						// The working folder was deleted above, so CopyFolder recreates it holding
 						// only the eye data.
 						CopyFolder(folder, tobiiOutputFolder);
-						// The source eye data folder is deleted once copied, so a later run will
-						// not collect it again.
-						DeleteFolder(new DirectoryInfo(folder.FolderPath));
-
 						zipFilePathWithED = AddSuffix(zipFilePath, "_EyeData");
 						ZipFile.CreateFromDirectory(tobiiOutputFolder.FullName, zipFilePathWithED, CompressionLevel.Optimal, false);
+						// The source eye data folder is deleted once packaged, so a later run will
+						// not collect it again.
+						DeleteFolder(new DirectoryInfo(folder.FolderPath));
 						// Only the first EyeData folder goes into the eye data package.
 						break;
 					}
