@@ -91,8 +91,9 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
             }
             finally
             {
-                _eyeXHost.DisableConnection();
-                _eyeXHost.Dispose();
+                _eyeXHost?.DisableConnection();
+                _eyeXHost?.Dispose();
+                _eyeXHost = null;
             }
 
             // Checked after cleanup. The checks only ever set Passed to false, and only the line
