@@ -186,10 +186,10 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
 
         private void BreakEventLoopAndDisposeEyeTracker()
         {
-            // Cancel first so the loop exits at its next check, then wait up to 200 ms before
+            // Cancel first so the loop exits at its next check, then wait for it to end before
             // disposing the tracker whose Context the loop uses.
             _eventLoopCts?.Cancel();
-            _eyeTrackerEventLoop?.Wait(200);
+            _eyeTrackerEventLoop?.Wait();
             _eyeTracker?.Dispose();
             // Cleared so a later call, such as Dispose after the loop, does not dispose the same
             // tracker twice.
@@ -238,7 +238,7 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
         {
             _eventLoopCts = new CancellationTokenSource();
             // LongRunning gives the blocking wait loop its own thread instead of a pool thread.
-            _eyeTrackerEventLoop = Task.Factory.StartNew(_ => RunEventLoop(), TaskCreationOptions.LongRunning, _eventLoopCts.Token);
+            _eyeTrackerEventLoop = Task.Factory.StartNew(RunEventLoop, _eventLoopCts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
 
         private void ReadDeviceInfo()
