@@ -288,6 +288,10 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
                 // returns false.
                 Passed = false;
             }
+            finally
+            {
+                tobiiServiceController.Dispose();
+            }
             return false;
         }
 
@@ -358,8 +362,8 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
 
                 // Update the found applications' dependents
                 var placedDependents = ScanRegistryForInstalledApplicationDependencies();
-                // ScanRegistry may return the same id more than once when a component has several
-                // known dependents, so duplicates can end up in the list.
+                // ScanRegistry returns each new component id at most once, even when it has
+                // several known dependents.
                 _installedTobiiApplications.AddRange(placedDependents);
             }
 
@@ -638,6 +642,7 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Analysers
                                             {
                                                 // Create dependent
                                                 placedDependents.Add(new TobiiApplication(thisComponentId, "", "", ""));
+                                                break;
                                             }
                                         }
                                     }
