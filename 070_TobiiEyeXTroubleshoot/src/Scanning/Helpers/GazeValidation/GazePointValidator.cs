@@ -87,13 +87,12 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Helpers.GazeValidation
 
         public Task<GazePointValidationResult> Validate(CancellationToken cancellationToken)
         {
-            _cancellationToken = cancellationToken;
-            _tcs = new TaskCompletionSource<GazePointValidationResult>();
-
             try
             {
                 lock (_lockObject)
                 {
+                    _cancellationToken = cancellationToken;
+                    _tcs = new TaskCompletionSource<GazePointValidationResult>();
                     DisposeTimer();
                     ResetCounters();
                     // The timer ticks once per second. Each tick either advances to the next
@@ -191,6 +190,7 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Helpers.GazeValidation
         /// </summary>
         private void ResetCounters()
         {
+            _currentIndex = 0;
             for (var i = 0; i < ValidationTimeoutSeconds; i++)
             {
                 _numberOfValidGazeDataPointsPerSecond[i] = 0;
