@@ -39,6 +39,8 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Helpers.NativeUSB
             {
                 // An index past the last present controller ends here, so enumerating by
                 // increasing index stops with this exception.
+                Marshal.FreeHGlobal(tempBuffer);
+                WinApi.SetupDiDestroyDeviceInfoList(deviceInfo);
                 throw new Exception("No usb controller found!");
             }
             var deviceData = new WinApi.SP_DEVINFO_DATA
