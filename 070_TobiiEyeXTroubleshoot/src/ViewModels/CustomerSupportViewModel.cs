@@ -196,6 +196,7 @@ namespace Tobii.EyeX.Troubleshoot.ViewModels
         {
             if (close)
             {
+                _cancelSource.Cancel();
                 _cancelSource.Dispose();
                 _host.Dispose();
             }
@@ -243,9 +244,9 @@ namespace Tobii.EyeX.Troubleshoot.ViewModels
             {
                 this.LogInfo(exception.Message);
                 message = LanguageResources.CustomerSupport_Body_RequestCancelled;
-                // Cancellation counts as success, so the success message replaces the cancelled
-                // text and the close timer still starts.
-                result = true;
+                // Cancellation counts as failure, so the cancelled text is shown and the close
+                // timer does not start.
+                result = false;
             }
             catch (Exception exception)
             {
