@@ -34,7 +34,7 @@ namespace Tobii.EyeX.Troubleshoot.ViewModels
 
         public bool IsBreakingStep => _breakingSteps.Contains(ScanningStep);
 
-        public string DisplayedValue => Description;
+        public string DisplayedValue => StatusText.IsNullOrEmpty() ? Description : StatusText;
 
         /// <summary>
         /// Failures of these steps stop further errors from being listed.
