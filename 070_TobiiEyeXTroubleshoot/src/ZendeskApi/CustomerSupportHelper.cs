@@ -116,9 +116,12 @@ namespace Tobii.EyeX.Troubleshoot.ZendeskApi
 
         private bool IsWindows10()
         {
-            var productName = (string)Microsoft.Win32.Registry.LocalMachine
-                                            .OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion").GetValue("ProductName");
-            return productName.StartsWith("Windows 10");
+            using (var currentVersionKey = Microsoft.Win32.Registry.LocalMachine
+                                            .OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion"))
+            {
+                var productName = (string)currentVersionKey.GetValue("ProductName");
+                return productName.StartsWith("Windows 10");
+            }
         }
 
         private string GetBundleVersion()
