@@ -236,11 +236,16 @@ namespace Tobii.EyeX.Troubleshoot.ZendeskApi
                             }
                         };
                         this.LogInfo($"Email:{email}  Url:{_uploadFileRequestUrl} Upload file: {fileName}");
-                        var uploaded = zenClient.Upload.Post(request);
-                        // The stream is closed only on success. If the post throws, the file
-                        // handle stays open until it is finalized.
-                        request.Item.InputStream.Close();
-                        uploadTokens.Add(uploaded.Item.Token);
+                        // The stream is closed whether or not the post succeeds.
+                        try
+                        {
+                            var uploaded = zenClient.Upload.Post(request);
+                            uploadTokens.Add(uploaded.Item.Token);
+                        }
+                        finally
+                        {
+                            request.Item.InputStream.Close();
+                        }
                     }
                     catch (Exception ex)
                     {
