@@ -35,7 +35,7 @@ namespace Tobii.Tech.NETCommon.Logging
         var directoryPath = Path.GetDirectoryName(fileNameWithPath);
         if (string.IsNullOrEmpty(directoryPath))
         {
-          throw new ArgumentNullException(string.Format(CultureInfo.InvariantCulture, "Directory path could not be parsed from full path={0}", directoryPath));
+          throw new ArgumentNullException(string.Format(CultureInfo.InvariantCulture, "Directory path could not be parsed from full path={0}", fileNameWithPath));
         }
 
         if (!Directory.Exists(directoryPath))
@@ -176,6 +176,18 @@ namespace Tobii.Tech.NETCommon.Logging
         // process exits.
         file.Flush();
       }
+
+      lock (_queue)
+      {
+        foreach (var logMessage in _queue)
+        {
+          file.WriteLine(logMessage);
+        }
+
+        _queue.Clear();
+      }
+
+      file.Dispose();
     }
     public void Dispose()
     {
