@@ -17,10 +17,10 @@ namespace Tobii.Tech.NETCommon.Displays
 
         public MonitorInfo[] GetMonitorInformation()
         {
-            // Only monitors currently present are listed; a zero handle means the device list
+            // Only monitors currently present are listed; an invalid handle means the device list
             // could not be built, and the caller gets null rather than an empty array.
             var hDevInfo = WinApi.SetupDiGetClassDevs(ref WinApi.GUID_DEVCLASS_MONITOR, 0, IntPtr.Zero, WinApi.DIGCF_PRESENT);
-            if (hDevInfo == IntPtr.Zero)
+            if (hDevInfo == IntPtr.Zero || hDevInfo == new IntPtr(-1))
                 return null;
 
             try
