@@ -138,6 +138,11 @@ namespace Tobii.Tech.NETCommon.Displays
 
             lock (_callbackUpdateLock)
             {
+                if (_ticketCounter.Get() != ticket)
+                {
+                    return;
+                }
+
                 IScreenAndDisplayConfiguration previous;
                 lock (_lock)
                 {
