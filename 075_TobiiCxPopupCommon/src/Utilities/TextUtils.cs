@@ -49,6 +49,7 @@ namespace Tobii.Cx.Popup.Common.Utilities
             TextBlock title = null;
             if (input != null)
             {
+                input = input.Replace("&", "&amp;").Replace("<", "&lt;");
                 if (input.IndexOf("{0}") > -1 && input.IndexOf("{1}") > -1)
                     input = String.Format(input, "<Bold>", "</Bold>");
 
