@@ -102,7 +102,7 @@ namespace Tobii.Cx.Popup.Common.Utilities
         /// <returns>The new fully qualified name.</returns>
         public static string ReplaceAssemblyName(string typeName, string newAssemblyName)
         {
-            return typeName.Replace(GetAssemblyName(typeName), newAssemblyName);
+            return string.Format("{0}, {1}", GetTypeName(typeName), newAssemblyName);
         }
     }
 }
