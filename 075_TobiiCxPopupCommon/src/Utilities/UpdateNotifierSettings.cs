@@ -13,7 +13,7 @@ namespace Tobii.Cx.Popup.Common.Utilities
         private const string DummySerialNumberValueName = "DummySerialNumber";
         private const string ExecutableLocationValueName = "ExecutableLocation";
 
-        private static RegistryHelper _registryUpdateNotifier;
+        private RegistryHelper _registryUpdateNotifier;
 
         public UpdateNotifierSettings(string registrySubKeyUpdateNotifier)
         {
