@@ -14,10 +14,10 @@ namespace Tobii.Cx.Popup.Common.Utilities
         private readonly INameProvider _nameProvider;
 
         /// <summary>
-        /// Static, so one helper is shared by every instance and a replacement set on one instance
-        /// affects all of them.
+        /// Per instance, so each instance reads its own name provider's key and a replacement set
+        /// on one instance affects only that one.
         /// </summary>
-        private static IRegistryHelper _registryWelcomeGuide;
+        private IRegistryHelper _registryWelcomeGuide;
 
         public WelcomeGuideSettings(INameProvider nameProvider)
         {
@@ -47,7 +47,7 @@ namespace Tobii.Cx.Popup.Common.Utilities
             {
                 // Process.Start may return null when no new process is started, hence the check
                 // before waiting.
-                var p = Process.Start(ExecutableLocation);
+                using (var p = Process.Start(ExecutableLocation))
                 if (waitForExit && p != null)
                 {
                     // Blocks the caller until the guide exits; pass false to avoid this.
