@@ -99,7 +99,7 @@ namespace ZalreRia.SharedComponents.WordPrediction.Models.LanguagePacks
 
         public void SetCurrentLanguagePack(int index)
         {
-            // The list holds English names, but the lookup below matches them against DisplayName.
+            // The list holds English names, and the lookup below matches them against EnglishName.
             var languagePackName = this.GetLanguageAt(index);
 
             if (string.IsNullOrEmpty(languagePackName))
@@ -109,7 +109,7 @@ namespace ZalreRia.SharedComponents.WordPrediction.Models.LanguagePacks
 
             try
             {
-                string language = CultureInfo.GetCultures(CultureTypes.AllCultures).First(c => c.DisplayName == languagePackName).Name;
+                string language = CultureInfo.GetCultures(CultureTypes.AllCultures).First(c => c.EnglishName == languagePackName).Name;
 
                 this._predictionOptions.CurrentLanguagePack = language.GetLanguagePackFromLanguage();
                 // The pack counts as the application's own only when the culture name equals the
