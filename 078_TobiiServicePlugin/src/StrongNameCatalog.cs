@@ -5,6 +5,7 @@ using System.ComponentModel.Composition.Primitives;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 
 namespace Tobii.Service.Plugin
 {
@@ -55,11 +56,26 @@ namespace Tobii.Service.Plugin
                     }
                 }
 
-                if (trusted)
+                if (trusted && IsSignatureValid(dllPath))
                 {
                     _aggregateCatalog.Catalogs.Add(new AssemblyCatalog(dllPath));
                 }
             }
+        }
+
+        [DllImport("mscoree.dll", CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        private static extern bool StrongNameSignatureVerificationEx(
+            string wszFilePath,
+            [MarshalAs(UnmanagedType.U1)] bool fForceVerification,
+            [MarshalAs(UnmanagedType.U1)] ref bool pfWasVerified);
+
+        // Checks that the file's strong-name signature was made with the key it declares,
+        // ignoring any machine-wide verification skip entries.
+        private static bool IsSignatureValid(string filePath)
+        {
+            bool wasVerified = false;
+            return StrongNameSignatureVerificationEx(filePath, true, ref wasVerified) && wasVerified;
         }
 
         public override IQueryable<ComposablePartDefinition> Parts => _aggregateCatalog.Parts;
