@@ -16,10 +16,10 @@ namespace Tobii.Service.Plugin
         private readonly ITobiiExtensionsProvider _tobiiExtensionsProvider;
         private List<ITobiiServicePlugin> _availablePlugins;
         /// <summary>
-        /// Static, so every instance records through whichever recorder was passed to the most
-        /// recently constructed manager.
+        /// Per instance, so every manager records through the recorder passed to its own
+        /// constructor.
         /// </summary>
-        private static IRecordStatistics _statisticsRecorder;
+        private IRecordStatistics _statisticsRecorder;
         private IntPtr _serviceHandle;
         private readonly ConcurrentBag<ITobiiServicePlugin> _plugins;
 
