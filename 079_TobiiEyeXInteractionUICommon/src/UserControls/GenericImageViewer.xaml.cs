@@ -74,7 +74,7 @@ namespace Tobii.EyeX.Interaction.UI.Common.UserControls
                     default:
                         // Decoding errors thrown here are caught below, logged, and replaced by
                         // the default icon.
-                        TheImage.Source = new BitmapImage(new System.Uri(ImagePath, System.UriKind.RelativeOrAbsolute));
+                        TheImage.Source = new BitmapImage(new System.Uri(file.FullName, System.UriKind.Absolute));
                         break;
                 }
             }
