@@ -41,7 +41,7 @@ namespace Tobii.EyeX.Interaction.UI.Common.Utils
 
         public bool IsOslanguageRightToLeft()
         {
-            return CultureInfo.DefaultThreadCurrentUICulture.TextInfo.IsRightToLeft;
+            return (CultureInfo.DefaultThreadCurrentUICulture ?? CultureInfo.InstalledUICulture).TextInfo.IsRightToLeft;
         }
     }
 }
