@@ -115,7 +115,16 @@ namespace Tobii.EyeX.Client
             var flags = _threadingModelWrapper.Flags | _loggingModelWrapper.Flags | _schedulingModelWrapper.Flags;
             // The models are passed by reference to the wrappers' own fields, which outlive this
             // call.
-            InteropHelper.Validate(EyeX.InitializeEyeX(flags, ref _loggingModelWrapper.Model, ref _threadingModelWrapper.Model, ref _schedulingModelWrapper.Model, IntPtr.Zero), ResultCode.EyeXAlreadyInitialized);
+            try
+            {
+                InteropHelper.Validate(EyeX.InitializeEyeX(flags, ref _loggingModelWrapper.Model, ref _threadingModelWrapper.Model, ref _schedulingModelWrapper.Model, IntPtr.Zero), ResultCode.EyeXAlreadyInitialized);
+            }
+            catch
+            {
+                // This instance never owned the engine, so its finalizer must not uninitialize it.
+                GC.SuppressFinalize(this);
+                throw;
+            }
         }
 
         /// <summary>
