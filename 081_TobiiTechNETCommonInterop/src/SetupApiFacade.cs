@@ -232,7 +232,7 @@ namespace Tobii.Tech.NETCommon.Interop
             /// <summary>
             /// Reserved field: set to zero and do not alter or otherwise use.
             /// </summary>
-            public uint Reserved;
+            public IntPtr Reserved;
         }
 
         /// <summary>
