@@ -165,10 +165,12 @@ namespace Briteza.ElementDetection.Utils
                         // Cancel the delay task so that the delay task will not run anymore
                         timeoutCancellationTokenSource.Cancel();
 
-                        // If the timeout won, this line still waits for the action to end, so the
-                        // call can take longer than the timeout before the TimeoutException is
-                        // raised.
-                        result = await task.ConfigureAwait(false);
+                        // The result is only read when the action finished before the timeout, so
+                        // the call does not wait for an action that outlived the timeout.
+                        if (taskFinished)
+                        {
+                            result = await task.ConfigureAwait(false);
+                        }
                     }
                     else
                     {
