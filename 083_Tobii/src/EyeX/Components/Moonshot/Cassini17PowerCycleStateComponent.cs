@@ -142,8 +142,9 @@ namespace Tobii.EyeX.Components.Moonshot {
             if (relativeModuleState.Equals((PropertyPath)"component.tracker.signal.power.cycle")) {
                 this.LogInfo("Restarting built-in device");
                 // Throws if no service with this name is installed or it is not running.
-                var controller = new ServiceController("Tobii Service");
-                controller.ExecuteCommand(RestartTrackerCommand);
+                using (var controller = new ServiceController("Tobii Service")) {
+                    controller.ExecuteCommand(RestartTrackerCommand);
+                }
             }
         }
     }
