@@ -41,13 +41,16 @@ namespace Tobii.EyeX.ConfigLauncher.ConfigurationRequest
 
         public Task<ConfigurationRequestResult> RunConfigurationFlow(FlowType flowType)
         {
-            // The flag is not locked, so two near-simultaneous calls can both pass this check.
-            if (_isConfiguring)
+            // The flag is checked and set under the lock, so only one call can start a flow.
+            lock (_lockObject)
             {
-                return Task.FromResult(ConfigurationRequestResult.AlreadyRunning);
-            }
+                if (_isConfiguring)
+                {
+                    return Task.FromResult(ConfigurationRequestResult.AlreadyRunning);
+                }
 
-            _isConfiguring = true;
+                _isConfiguring = true;
+            }
             this.LogInfo($"Handle launch configuration flow {flowType} in configuration launcher");
             this.LogDebug($"Handle launch configuration flow {flowType} in configuration launcher in {Assembly.GetExecutingAssembly().Location}");
             var tcs = new TaskCompletionSource<ConfigurationRequestResult>();
@@ -67,7 +70,10 @@ namespace Tobii.EyeX.ConfigLauncher.ConfigurationRequest
                 if (!TryWaitForProcessToLaunch(_cancellationTokenSource.Token))
                 {
                     this.LogInfo("Failed to launch config");
-                    _result = ConfigurationRequestResult.LaunchError;
+                    if (_result == ConfigurationRequestResult.Success)
+                    {
+                        _result = ConfigurationRequestResult.LaunchError;
+                    }
                     return;
                 }
 
@@ -77,6 +83,12 @@ namespace Tobii.EyeX.ConfigLauncher.ConfigurationRequest
             }).ContinueWith((t) =>
             {
                 _isConfiguring = false;
+                if (t.IsFaulted)
+                {
+                    this.LogInfo("Configuration flow failed", t.Exception);
+                    tcs.TrySetResult(ConfigurationRequestResult.LaunchError);
+                    return;
+                }
                 tcs.TrySetResult(_result);
             });
 
@@ -89,6 +101,11 @@ namespace Tobii.EyeX.ConfigLauncher.ConfigurationRequest
             // Gives the background loop up to 200 ms to notice cancellation; each loop checks the
             // token every 100 ms.
             _startConfigurationFlowAndWaitForExitTask?.Wait(200);
+            lock (_lockObject)
+            {
+                _activeProcess?.Dispose();
+                _activeProcess = null;
+            }
             _cancellationTokenSource?.Dispose();
         }
 
