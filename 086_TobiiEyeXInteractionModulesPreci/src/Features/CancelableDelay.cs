@@ -14,6 +14,8 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
 
         bool _disposed;
 
+        readonly object _sync = new object();
+
         public CancelableDelay(Action execute, int delayTimeMs, int cancelResolutionMs = 100)
         {
             _execute = execute;
@@ -25,16 +27,19 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
 
         public void Dispose()
         {
-            // Repeat calls do nothing, so Callback may dispose after firing and the owner may
+            // Repeat calls do nothing, so Callback may dispose before firing and the owner may
             // still call Dispose later.
-            if (_disposed)
+            lock (_sync)
             {
-                return;
-            }
+                if (_disposed)
+                {
+                    return;
+                }
 
-            _timer.Change(Timeout.Infinite, Timeout.Infinite);
-            _timer.Dispose();
-            _disposed = true;
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
+                _timer.Dispose();
+                _disposed = true;
+            }
         }
 
         public void Begin()
@@ -49,8 +54,17 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             // interval late: a 250 ms delay at 100 ms resolution fires at about 300 ms.
             if ((DateTimeOffset.UtcNow - _start).TotalMilliseconds > _delayTimeMs)
             {
+                lock (_sync)
+                {
+                    if (_disposed)
+                    {
+                        return;
+                    }
+
+                    Dispose();
+                }
+
                 _execute();
-                Dispose();
             }
         }
     }
