@@ -191,6 +191,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
             this.LogInfo(FeatureName + ": OnHalt");
 
             _communication.GestureDetected -= CommunicationOnGestureDetected;
+            Warping = false;
             _cursorManager.RevealCursorAndRestorePosition();
             DisposeCursorPreview();
             UnsubscribeToStreams();
