@@ -15,6 +15,8 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Utils
         private readonly int _delayIntervalMs;
         private readonly int _retryIntervalMs;
         private readonly Timer _timer;
+        private readonly object _timerLock = new object();
+        private bool _disposed;
         private DateTimeOffset _start;
 
         public CancellableDelayedInvoker(Action execute, int delayIntervalMs, int retryIntervalMs = 100)
@@ -40,8 +42,12 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Utils
 
         protected override void DisposeManagedResources()
         {
-            Cancel();
-            _timer.Dispose();
+            lock (_timerLock)
+            {
+                _disposed = true;
+                Cancel();
+                _timer.Dispose();
+            }
         }
 
         /// <summary>
@@ -50,9 +56,14 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Utils
         /// </summary>
         private void Callback(object state = null)
         {
-            if ((DateTimeOffset.UtcNow - _start).TotalMilliseconds <= _delayIntervalMs)
-                return;
-            Cancel();
+            lock (_timerLock)
+            {
+                if (_disposed)
+                    return;
+                if ((DateTimeOffset.UtcNow - _start).TotalMilliseconds <= _delayIntervalMs)
+                    return;
+                Cancel();
+            }
             _execute();
         }
     }
