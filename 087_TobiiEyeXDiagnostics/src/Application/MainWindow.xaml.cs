@@ -161,6 +161,9 @@ namespace Tobii.EyeX.Diagnostics.Application
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern IntPtr OpenProcess(ProcessAccessFlags processAccess, bool bInheritHandle, int processId);
 
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool CloseHandle(IntPtr hObject);
+
         [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         private static extern int GetWindowText(IntPtr hWnd,
             System.Text.StringBuilder lpString, int nMaxCount);
@@ -195,9 +198,10 @@ namespace Tobii.EyeX.Diagnostics.Application
             var sb = new System.Text.StringBuilder(2000);
             if (processId != 0)
             {
-                IntPtr hProc = OpenProcess(ProcessAccessFlags.All, true, processId);
+                IntPtr hProc = OpenProcess(ProcessAccessFlags.QueryLimitedInformation, true, processId);
                 if (hProc != IntPtr.Zero) {
                     GetProcessImageFileName(hProc, sb, sb.Capacity);
+                    CloseHandle(hProc);
                 }
             }
             filename = sb.ToString();
