@@ -82,17 +82,17 @@ namespace ZalreRia.WindowsControl.Settings.Utilities
                 }
 
                 // Fixes for zh-CN, zh-TW, zh-HK languages.
-                if (language.Equals("zh-CN"))
+                if (language.Replace('_', '-').Equals("zh-CN"))
                 {
                     name = "简体中文(拼音输入法)";
                 }
 
-                if (language.Equals("zh-TW"))
+                if (language.Replace('_', '-').Equals("zh-TW"))
                 {
                     name = "繁體中文(注音輸入法)";
                 }
 
-                if (language.Equals("zh-HK"))
+                if (language.Replace('_', '-').Equals("zh-HK"))
                 {
                     name = "繁體中文(倉頡輸入法)";
                 }
