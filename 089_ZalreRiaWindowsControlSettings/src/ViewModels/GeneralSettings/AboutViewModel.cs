@@ -88,14 +88,14 @@ namespace ZalreRia.WindowsControl.Settings.ViewModels.GeneralSettings
         }
 
         /// <summary>
-        /// Windows Control's own assembly version is listed first, ahead of the base entries.
+        /// Windows Control's own product version is listed first, ahead of the base entries.
         /// </summary>
         protected override IEnumerable<ComponentInformation> GenerateSystemInformation()
         {
             var componentInformationList = new List<ComponentInformation>
             {
                 new ComponentInformation(LocalizedResources.GetTranslation("Settings.GeneralSettings.About.WindowsControl"), 
-                                         Assembly.GetExecutingAssembly().GetName().Version.ToString())
+                                         WindowsControlVersion)
             };
             componentInformationList.AddRange(base.GenerateSystemInformation());
             return componentInformationList;
