@@ -42,7 +42,7 @@ namespace ZalreRia.WindowsControl.Settings.ViewModels.Keyboard
 
             // Each setting may change outside this page, so the matching property is re-announced
             // to keep the bound view current.
-            SettingsProvider.WindowsControlKeyboardLanguageFilePathChanged += (sender, args) => NotifyPropertyChanged(() => KeyboardLayouts);
+            SettingsProvider.WindowsControlKeyboardLanguageFilePathChanged += (sender, args) => KeyboardLayouts = KeyboardLayouts;
             SettingsProvider.WindowsControlKeyboardSizeChanged += (sender, args) => NotifyPropertyChanged(() => KeyboardSize);
             SettingsProvider.WindowsControlUseWordPredictionChanged += (sender, args) => NotifyPropertyChanged(() => IsWordPredictionEnabled);
             SettingsProvider.WindowsControlKeyboardSoundChanged += (sender, args) => NotifyPropertyChanged(() => IsSoundFeedbackEnabled);
