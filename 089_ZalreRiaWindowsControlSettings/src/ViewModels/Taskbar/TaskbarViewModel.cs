@@ -247,7 +247,7 @@ namespace ZalreRia.WindowsControl.Settings.ViewModels.Taskbar
 
         private void WindowsControlShowTrackStatusInTaskbarChanged(object sender, SettingsChangedEventArgs<Boolean> e)
         {
-            Application.Current.Dispatcher.Invoke(() => ShowTrackStatusInTaskbar = e.NewValue);
+            Application.Current.Dispatcher.Invoke(() => NotifyPropertyChanged(() => ShowTrackStatusInTaskbar));
         }
 
         private void OnGlobalActivationMethodChanged(object sender, SettingsChangedEventArgs<ActivationMethod> e)
