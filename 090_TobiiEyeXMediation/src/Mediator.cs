@@ -254,6 +254,9 @@ namespace Tobii.EyeX.Mediation
 
         protected override void DisposeManagedResources()
         {
+            _discardMetroSnapshotsTimer.Stop();
+            _discardMetroSnapshotsTimer.Elapsed -= OnMetroDiscardTimerElapsed;
+            _discardMetroSnapshotsTimer.Dispose();
         }
 
         #endregion
