@@ -49,13 +49,13 @@ namespace Tobii.EyeX.Mediation
         /// </summary>
         public bool CreateTopLevelInteractors(Bounds bounds, List<string> snapshotWindowIds)
         {
-            if (!GetWindowsCoveredBySnapshotBounds(bounds)) { return false; }
+            var retVal = GetWindowsCoveredBySnapshotBounds(bounds);
 
             UnionWindowIds(snapshotWindowIds);
 
             if (!CreateTopLevelInteractorsForWindows()) { return false; }
 
-            return true;
+            return retVal;
         }
 
         private bool GetWindowsCoveredBySnapshotBounds(IBounds bounds)
