@@ -36,6 +36,7 @@ namespace Tobii.EyeX.Mediation
         private readonly object _locker = new object();
         private readonly User32Facade _usr32;
         private WindowsCacheInterface _windowsCacheBridge;
+        private IDisposable _boundsSubscription;
         /// <summary>
         /// Counter behind CreateVWShotgunId. Only its low 32 bits end up in an id.
         /// </summary>
@@ -120,8 +121,8 @@ namespace Tobii.EyeX.Mediation
 
             // The first combined value only repeats what the constructor already applied. Skip(1)
             // drops it, so only real changes reach UpdateBounds, each shrunk by the margin again.
-            // The subscription is never disposed.
-            screenBoundsSource
+            // The subscription is disposed together with this object.
+            _boundsSubscription = screenBoundsSource
                 .CombineLatest(
                     monitorSizeSource,
                     marginSource,
@@ -191,6 +192,12 @@ namespace Tobii.EyeX.Mediation
         {
             this.LogDebug("Disposing windows cache");
 
+            if (_boundsSubscription != null)
+            {
+                _boundsSubscription.Dispose();
+                _boundsSubscription = null;
+            }
+
             // Setting the field to null turns every later call on this object into a no-op.
             if (_windowsCacheBridge != null)
             {
@@ -221,9 +228,9 @@ namespace Tobii.EyeX.Mediation
         {
             if (_windowsCacheBridge != null)
             {
-                // Convert.ToInt64 throws OverflowException when a handle value is above
-                // long.MaxValue.
-                _windowsCacheBridge.PushWindowsEvent(eventCode, new IntPtr(Convert.ToInt64(hwnd)));
+                // The handle bits are reinterpreted as a signed value, so values above
+                // long.MaxValue keep their bit pattern.
+                _windowsCacheBridge.PushWindowsEvent(eventCode, new IntPtr(unchecked((long)hwnd)));
             }
         }
 
