@@ -75,9 +75,9 @@ namespace Tobii.EyeX.Mediation
 
 			//check what monitor the window is using
 			_user32.LogicalToPhysicalPointForPerMonitorDpi(hwnd, ref topLeft);
+			_user32.LogicalToPhysicalPointForPerMonitorDpi(hwnd, ref bottomRight);
 
-			// Only the top-left corner is converted, so width and height stay in the units
-			// GetWindowInfo returned.
+			// Both corners are converted, so width and height are in physical pixels.
 			return new Rectangle(topLeft.X, topLeft.Y, bottomRight.X - topLeft.X, bottomRight.Y - topLeft.Y);
 		}
 
