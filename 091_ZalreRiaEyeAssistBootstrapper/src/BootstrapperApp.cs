@@ -96,8 +96,7 @@ namespace ZalreRia.EyeAssist.Bootstrapper
 
             var options = new CommandLineOptions();
             // On a parse failure the callback reports the error on the console, skips the exit
-            // prompt and shuts down, but the constructor keeps running with default options and an
-            // interactive dialog service.
+            // prompt and shuts down, and the constructor then returns without building the window.
             var argumentParseSuccess = parser.ParseArgumentsStrict(args, options, () =>
             {
                 var error = "Could not parse arguments: " + string.Join(" ", args);
@@ -106,6 +105,11 @@ namespace ZalreRia.EyeAssist.Bootstrapper
                 _showDialogBeforeExit = false;
                 Dispatcher.Invoke(Shutdown);
             });
+
+            if (!argumentParseSuccess)
+            {
+                return;
+            }
 
             // -1 means no console id was given; the ConsoleService constructor has already tried
             // the parent console.
@@ -322,12 +326,16 @@ namespace ZalreRia.EyeAssist.Bootstrapper
             try
             {
                 // ServiceController.Start throws InvalidOperationException when the service does
-                // not exist or cannot be started; that is written to the console only.
-                new ServiceController("Tobii Service").Start();
+                // not exist or cannot be started; that is written to the console and the log.
+                using (var serviceController = new ServiceController("Tobii Service"))
+                {
+                    serviceController.Start();
+                }
             }
             catch (InvalidOperationException e)
             {
                 Console.WriteLine(e);
+                _logService.Error("Failed to start Tobii Service", e);
             }
         }
 
