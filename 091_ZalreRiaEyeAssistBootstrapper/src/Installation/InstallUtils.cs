@@ -60,18 +60,20 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Installation
 			try
 			{
 				// Open mutex object that is used to serialize access to Windows Installer service
-				var mutex = Mutex.OpenExisting(msiexecKeyName, MutexRights.Synchronize);
-				_logService.Info("Windows Installer might be busy, wait...");
-				bool success = mutex.WaitOne(maxWaitTime, false); // Wait if any other install is working
-
-				if (success)
+				using (var mutex = Mutex.OpenExisting(msiexecKeyName, MutexRights.Synchronize | MutexRights.Modify))
 				{
-					// The mutex is released at once, because the aim is only to wait for it to be
-					// free, not to keep it.
-					mutex.ReleaseMutex();
-					_logService.Info("The Windows Installer is ready to install");
+					_logService.Info("Windows Installer might be busy, wait...");
+					bool success = mutex.WaitOne(maxWaitTime, false); // Wait if any other install is working
+
+					if (success)
+					{
+						// The mutex is released at once, because the aim is only to wait for it to be
+						// free, not to keep it.
+						mutex.ReleaseMutex();
+						_logService.Info("The Windows Installer is ready to install");
+					}
+					return success;
 				}
-				return success;
 			}
 			catch (WaitHandleCannotBeOpenedException)
 			{
