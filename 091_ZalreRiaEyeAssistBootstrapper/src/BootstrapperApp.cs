@@ -222,6 +222,10 @@ namespace ZalreRia.EyeAssist.Bootstrapper
             }
             else
             {
+                // A silent install that ends incomplete or times out waiting for Windows Installer
+                // shuts down too, as no window is there to close.
+                _installationRunner.InstallationIncomplete += (sender, args) => Dispatcher.Invoke(Shutdown);
+                _installationRunner.CancelInstallationWindowsInstallerServiceBusyTimeout += (sender, args) => Dispatcher.Invoke(Shutdown);
                 licenseViewModel.InstallCommand.Execute(null);
             }
         }

@@ -107,8 +107,7 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Installation
 			try
 			{
 				_installProcessesCollector.InstallerFileNotFound += OnInstallerFileNotFound;
-				// A PrerequisitesException is caught below, and StartNextProcess still runs on the
-				// list cleared by the previous run.
+				// A PrerequisitesException is caught below, and the installers are then not started.
 				_installProcessesCollector.GenerateProcesses(CreateProcess);
 
 				_totalInstallSize = _installProcessesCollector.TotalInstallSize;
@@ -119,6 +118,7 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Installation
 			catch (PrerequisitesException )
 			{
 				InvokeEventHandler(InstallationIncomplete, this, EventArgs.Empty);
+				return;
 			}
 			finally
 			{
@@ -134,14 +134,14 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Installation
 
 			try
 			{
-				// Killing the process fires Exited, which queues StartNextProcess again, so later
-				// entries in the queue may still start.
+				// Killing the process fires Exited, which queues StartNextProcess again; it starts
+				// nothing once IsInstalling is cleared.
+				IsInstalling = false;
 				if (_currentInstallProcess != null && !_currentInstallProcess.HasExited)
 				{
 					_currentInstallProcess.Kill();
 				}
 				_isCancellationPending = true;
-				IsInstalling = false;
 				InvokeEventHandler(InstallCancelled, this, new InstallEventArgs(IsInstalling));
 			}
 			catch (Exception ex)
@@ -186,6 +186,10 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Installation
 		{
 			try
 			{
+				if (!IsInstalling)
+				{
+					return;
+				}
 				if (_installProcessList.Count == 0)
 				{
 					SetProgressDone();
@@ -205,9 +209,9 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Installation
 					{
 						_logService.Warn("Windows installer did not become available during the timeout, closing program...");
 						InvokeEventHandler(CancelInstallationWindowsInstallerServiceBusyTimeout, this, EventArgs.Empty);
-						// Cancellation does not return here, so execution falls through to start
-						// the next process.
+						// After cancellation no further process is started.
 						CancelInstallationProcess();
+						return;
 					}
 				}
 				// Begin with the first file in the process queue
@@ -215,8 +219,8 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Installation
 				Process installProcess = currentInstallElement.Value;
 				FileElement fileElement = currentInstallElement.Key;
 				
-				// When the required process is running, this calls itself again straight away with
-				// no delay, repeating until that process exits; the event is raised on every
+				// When the required process is running, this checks again on the thread pool after
+				// a second, repeating until that process exits; the event is raised on every
 				// attempt.
 				if (!string.IsNullOrEmpty(fileElement.RequireProcessClosed) && Process.GetProcessesByName(fileElement.RequireProcessClosed).Length != 0)
 				{
@@ -225,7 +229,11 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Installation
 						fileElement.RequireProcessClosed,
 						fileElement.DisplayName));
 					InvokeEventHandler(WaitingForProcessToExit, this, new WaitingForProcessToExitEventArgs(fileElement));
-					StartNextProcess();
+					ThreadPool.QueueUserWorkItem(o =>
+						{
+							Thread.Sleep(new TimeSpan(0, 0, 1));
+							StartNextProcessInBackground();
+						});
 					return;
 				}
 
@@ -339,7 +347,20 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Installation
 			}
 			// Runs on the thread pool so that the next installer is not started from inside the
 			// Exited callback.
-			ThreadPool.QueueUserWorkItem(o => StartNextProcess());
+			ThreadPool.QueueUserWorkItem(o => StartNextProcessInBackground());
+		}
+
+		private void StartNextProcessInBackground()
+		{
+			try
+			{
+				StartNextProcess();
+			}
+			catch (Exception)
+			{
+				IsInstalling = false;
+				InvokeEventHandler(InstallationIncomplete, this, EventArgs.Empty);
+			}
 		}
 
 		private string GetProcessInformation(Process process)
