@@ -71,11 +71,11 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Presentation.ViewModels.GuideViewModel
                 return;
             }
 
-            // Called off the UI thread, this re-invokes itself on the dispatcher and then still
-            // falls through to the assignment below.
+            // Called off the UI thread, this re-invokes itself on the dispatcher and returns.
             if (!Application.Current.CheckAccess())
             {
                 Application.Current.Dispatcher.Invoke(() => OnProgressChanged(sender, e));
+                return;
             }
 
             CurrentProgress = _installationRunner.CurrentProgress;
