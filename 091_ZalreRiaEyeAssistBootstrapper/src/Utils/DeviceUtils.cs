@@ -23,9 +23,15 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Utils
             // there is none.
             using (var winMgmtsSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_ComputerSystemProduct")))
             {
-                foreach (var winMgmtsQuery in winMgmtsSearcher.Get())
+                using (var winMgmtsResults = winMgmtsSearcher.Get())
                 {
-                    return winMgmtsQuery["IdentifyingNumber"] as string;
+                    foreach (var winMgmtsQuery in winMgmtsResults)
+                    {
+                        using (winMgmtsQuery)
+                        {
+                            return winMgmtsQuery["IdentifyingNumber"] as string;
+                        }
+                    }
                 }
             }
             return null;
