@@ -389,6 +389,11 @@ namespace Tobii.Tech.NETCommon.Mathematics.Filtering
             if (index + 1 < _history.Count)
             {
                 _history[index + 1].ComputeSpeed(newItem);
+                if (index > 0)
+                {
+                    _history[index + 1].ComputeSpeed2(_history[index - 1]);
+                    _history[index + 1].CalculateSpeed2WeightModifier();
+                }
             }
 
             if (index + 2 < _history.Count)
@@ -410,9 +415,9 @@ namespace Tobii.Tech.NETCommon.Mathematics.Filtering
                 return;
             }
 
-            // Each RemoveAt shifts the list down, so stepping by 2 removes every second original
+            // Each RemoveAt shifts the list down, so stepping by 1 removes every second original
             // item while keeping the newest; 201 items shrink to 101.
-            for (int i = 0; i < _history.Count() - 1; i += 2)
+            for (int i = 0; i < _history.Count() - 1; ++i)
             {
                 _history.RemoveAt(i);
             }
