@@ -150,9 +150,8 @@ namespace Tobii.Configuration.ConfigurationFlows
                 if (!TryWaitForConfigurationStatusToChangeFromInvalidMonitorConfiguration(cts.Token, out status))
                 {
                     this.LogWarning("resolve flow can not continue as we are still in configuration status Invalid Monitor Configuration");
-                    // Passes on the setup result, which is Success here, even though the resolve
-                    // flow cannot continue.
-                    HandleDone(eventArgs.ConfigurationResult);
+                    // Reports an error, since the resolve flow cannot continue.
+                    HandleDone(ConfigurationResult.Error);
                     return;
                 }
             }
