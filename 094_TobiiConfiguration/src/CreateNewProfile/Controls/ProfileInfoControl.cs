@@ -26,6 +26,13 @@ namespace Tobii.Configuration.CreateNewProfile.Controls
             DataObject.AddPastingHandler(ProfileName, PasteHandler);
 
             Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock))
+                .RemoveValueChanged(ErrorMessage, OnErrorMessageChanged);
         }
 
         protected override AutomationPeer OnCreateAutomationPeer()
@@ -47,8 +54,9 @@ namespace Tobii.Configuration.CreateNewProfile.Controls
 
             // Focus the input if the text box gets an error message that a user needs to correct
             var errorMessageTextBox = DependencyPropertyDescriptor.FromProperty(TextBlock.TextProperty, typeof(TextBlock));
-            // The handler is added on every Loaded, so a control that is unloaded and loaded again
-            // adds it once more.
+            // The handler is added on every Loaded and removed on Unloaded, so it is attached
+            // only once at a time.
+            errorMessageTextBox.RemoveValueChanged(ErrorMessage, OnErrorMessageChanged);
             errorMessageTextBox.AddValueChanged(ErrorMessage, OnErrorMessageChanged);
         }
 
