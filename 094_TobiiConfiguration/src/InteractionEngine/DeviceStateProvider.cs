@@ -98,9 +98,8 @@ namespace Tobii.Configuration.InteractionEngine
                 this.LogError("Failed to get the eye tracker url");
             }
 
-            // A Uri built from an empty string throws, so a null device Uri can throw here instead
-            // of returning false.
-            eyeTrackerUrl = new EyeTrackerUrl(url ?? new Uri(""));
+            // A null device Uri gives an empty relative Uri and a false result.
+            eyeTrackerUrl = new EyeTrackerUrl(url ?? new Uri("", UriKind.Relative));
             return url != null;
         }
 
@@ -148,9 +147,15 @@ namespace Tobii.Configuration.InteractionEngine
                 // data then stays null and the result is NoCalibration.
                 var calibrationSubscription = _commandInterfaceManager.Subscribe(CommandInterfaceType.Calibration) as ICalibrationSubscription;
                 byte[] data = null;
-                calibrationSubscription?.GetCalibration(out data);
-                // The subscription is disposed right after the single read and is not kept.
-                calibrationSubscription?.Dispose();
+                try
+                {
+                    calibrationSubscription?.GetCalibration(out data);
+                }
+                finally
+                {
+                    // The subscription is disposed right after the single read and is not kept.
+                    calibrationSubscription?.Dispose();
+                }
 
                 // Null and zero-length calibration data are both treated as no calibration.
                 if (data == null || data.Length == 0)
