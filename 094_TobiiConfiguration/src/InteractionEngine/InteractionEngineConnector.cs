@@ -17,7 +17,7 @@ namespace Tobii.Configuration.InteractionEngine
     {
         private readonly IContext _context;
         private readonly int _timeoutMS;
-        private readonly CancellationTokenSource _waitForEngineConnectionCts;
+        private CancellationTokenSource _waitForEngineConnectionCts;
         private CancellationTokenRegistration? _cancellationTokenRegistration = null;
 
         /// <summary>
@@ -47,8 +47,15 @@ namespace Tobii.Configuration.InteractionEngine
                 return Task.FromResult(true);
             }
 
+            if (_waitForEngineConnectionCts.IsCancellationRequested)
+            {
+                _waitForEngineConnectionCts.Dispose();
+                _waitForEngineConnectionCts = new CancellationTokenSource();
+            }
+
             // A caller token cancels the shared source; ObjectDisposedException is ignored because
             // the source may already be disposed by the time the token fires.
+            _cancellationTokenRegistration?.Dispose();
             _cancellationTokenRegistration = token?.Register(() =>
             {
                 try
@@ -65,8 +72,8 @@ namespace Tobii.Configuration.InteractionEngine
             // the task with false.
             _waitForEngineConnectionCts?.CancelAfter(_timeoutMS);
 
-            // The source is shared by every call, so after one cancellation or timeout later calls
-            // complete with false at once.
+            // The source is shared by calls until it is cancelled or times out; the next call then
+            // starts with a fresh source.
             var tcs = new TaskCompletionSource<bool>(false);
 
             _waitForEngineConnectionCts.Token.Register(() =>
