@@ -134,6 +134,7 @@ namespace Tobii.Configuration.MonitorMapping.ViewModels
             
             // Data cached from an earlier load is passed in, so a restart can skip the Loading
             // state.
+            _monitorMappingDevice?.Dispose();
             _monitorMappingDevice = _monitorMappingDeviceFactory.Create(ScreenPlaneSetupViewModel, EyeTrackerUrl,
                 PhysicalMonitorInstanceId, _cachedEyeTrackerData);
 
@@ -240,8 +241,9 @@ namespace Tobii.Configuration.MonitorMapping.ViewModels
                     }
                     break;
                 case MonitorMappingState.TrackboxVisualization:
-                    // Subscribed on every entry into this state and removed only when it
-                    // completes.
+                    // Unsubscribing first keeps repeated entries into this state from attaching
+                    // the handler twice; it is removed when it completes.
+                    TrackboxVisualizationViewModel.Completed -= TrackboxVisualizationCompleted;
                     TrackboxVisualizationViewModel.Completed += TrackboxVisualizationCompleted;
                     break;
                 case MonitorMappingState.Idle:
