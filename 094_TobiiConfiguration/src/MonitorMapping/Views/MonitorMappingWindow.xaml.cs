@@ -19,6 +19,7 @@ namespace Tobii.Configuration.MonitorMapping.Views
             // SystemEvents is static and holds this handler, so the window stays reachable for as
             // long as the subscription lasts.
             SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
+            Closed += (s, e) => SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
         }
         
         private void SystemEvents_SessionSwitch(object sender, SessionSwitchEventArgs e)
