@@ -41,7 +41,10 @@ namespace Tobii.EyeX.Common
 
             if (wokenUpEyeX)
             {
-                wake.Set();
+                using (wake)
+                {
+                    wake.Set();
+                }
                 return true;
             }
 
