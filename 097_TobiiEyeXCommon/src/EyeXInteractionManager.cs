@@ -29,7 +29,7 @@ namespace Tobii.EyeX.Common
             }
             set
             {
-                Registry.SetValue(RegistryKeys.CurrentUserSettingsRoot, "InteractionEnabled", value.ToString());
+                Registry.SetValue(RegistryKeys.CommonSettingsRoot, "InteractionEnabled", value.ToString());
             }
 
         }
@@ -116,6 +116,7 @@ namespace Tobii.EyeX.Common
                         _eyeXInteractionProcess = null;
                         
                         stopEvent.Reset();
+                        stopEvent.Dispose();
 
                         RunningStateChanged(this, new EventArgs());
 
