@@ -24,7 +24,10 @@ namespace Tobii.EyeX.Common
                 
             if (wokenUpEyeX)
             {
-                wake.Set();
+                using (wake)
+                {
+                    wake.Set();
+                }
                 return true;
             }
 
