@@ -33,7 +33,7 @@ namespace Tobii.EyeX.Common.Logging
 
         public virtual void LogError(string message, Exception e, Type logWrapperType = null)
         {
-            Log(string.Format(CultureInfo.InvariantCulture, "ERROR: {0}", message));
+            Log(string.Format(CultureInfo.InvariantCulture, "ERROR: {0}{1}{2}", message, Environment.NewLine, e));
         }
     }
 }
