@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Configuration;
 using System.Linq;
 
@@ -22,14 +23,14 @@ namespace Tobii.EyeX.Common.PropertyBag
         public static AppSettingsPropertyBag Shared { get; private set; }
 
         /// <summary>
-        /// The key list is taken once per instance, so keys added to the settings later are
-        /// missing. Values are read through the delegates on each access.
+        /// The settings are copied once per instance, so keys added to the settings later are
+        /// missing, and a value set through this bag stays in this bag.
         /// </summary>
         private static IEnumerable<IProperty> CreateProperties()
         {
-            var appSettings = ConfigurationManager.AppSettings;
+            var appSettings = new NameValueCollection(ConfigurationManager.AppSettings);
             return appSettings.AllKeys.Select(key =>
-                new DelegateProperty(key, () => appSettings[key], value => appSettings[key] = value.ToString()));
+                new DelegateProperty(key, () => appSettings[key], value => appSettings[key] = value?.ToString()));
         }
     }
 }
