@@ -218,8 +218,17 @@ namespace Tobii.EyeX.Common.PropertyBag
         public static IPropertyBag Deserialize(Stream sourceStream, string[] literalList)
         {
             // Reading Length requires a seekable stream.
-            var byteArray = new byte[sourceStream.Length];
-            sourceStream.Read(byteArray, 0, byteArray.Length);
+            var byteArray = new byte[sourceStream.Length - sourceStream.Position];
+            var offset = 0;
+            while (offset < byteArray.Length)
+            {
+                var read = sourceStream.Read(byteArray, offset, byteArray.Length - offset);
+                if (read <= 0)
+                {
+                    throw new EndOfStreamException("Unexpected end of serialized data.");
+                }
+                offset += read;
+            }
             return Deserialize(byteArray, literalList);
         }
 
