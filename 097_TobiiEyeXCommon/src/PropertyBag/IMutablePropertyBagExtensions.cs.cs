@@ -15,7 +15,7 @@ namespace Tobii.EyeX.Common.PropertyBag
         public static IProperty CreateProperty(this IMutablePropertyBag self, string name, object value, Type valueType, object[] attributes = null)
         {
             Type valueTypeInUse = value.SafeGetType();
-            if (!valueType.Is(valueType))
+            if (!valueTypeInUse.Is(valueType))
             {
                 throw new InvalidPropertyTypeException(valueType, valueTypeInUse);
             }
