@@ -21,11 +21,10 @@ namespace Tobii.EyeX.Common.PropertyBag
                 return Enum.Parse(targetType, (string) value, true);
             }
 
-            // An int is returned as it is rather than turned into the enum, so a caller casting to
-            // the enum type gets an invalid cast.
+            // An int is turned into the enum member with that underlying value.
             if (targetType.IsEnum && value is int)
             {
-                return value;
+                return Enum.ToObject(targetType, (int) value);
             }
 
             // Other pairs go through Convert.ChangeType, which throws when no conversion exists.
