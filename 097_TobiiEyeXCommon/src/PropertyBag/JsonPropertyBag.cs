@@ -19,7 +19,7 @@ namespace Tobii.EyeX.Common.PropertyBag
 		/// <param name="json">The JSON string.</param>
 		/// <param name="translationTable">(Optional, may be null) A dictionary to translate raw property names to developer friendly names.</param>
 		public JsonPropertyBag(string json, IReadOnlyDictionary<string, string> translationTable = null)
-			: this(JObject.Parse(json), translationTable)
+			: this(JObject.Load(new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None }), translationTable)
 		{
 		}
 
@@ -171,10 +171,10 @@ namespace Tobii.EyeX.Common.PropertyBag
 				if (property.Name == MaskLiterals.Data)
 				{
 					// The Data entry is read as a byte array, which the serializer fills from a
-					// base64 string or an array of numbers, while its type is recorded as
-					// IPropertyBag.
+					// base64 string or an array of numbers, and its type is recorded as
+					// a byte array.
 					value = property.Value.ToObject<byte[]>();
-					type = typeof(IPropertyBag);
+					type = typeof(byte[]);
                 }
 				else
 				{
@@ -249,7 +249,7 @@ namespace Tobii.EyeX.Common.PropertyBag
 		private static string TranslateName(string propertyName, IReadOnlyDictionary<string, string> translationTable)
 		{
 			string translatedPropertyName;
-			if (!translationTable.TryGetValue(propertyName, out translatedPropertyName))
+			if (translationTable == null || !translationTable.TryGetValue(propertyName, out translatedPropertyName))
 			{
 				return propertyName;
 			}
