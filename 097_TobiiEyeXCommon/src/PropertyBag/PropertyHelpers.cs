@@ -113,15 +113,22 @@ namespace Tobii.EyeX.Common.PropertyBag
 		protected void EnsureProperties()
         {
 			// lock free fast path for the common case when we already have created all properties
-			if (Interlocked.Exchange(ref _propertiesCreated, 1) != 0)
+			if (Interlocked.CompareExchange(ref _propertiesCreated, 0, 0) != 0)
 			{
-				// A second thread arriving while the first is still building returns at once and
-				// may see an empty or partial property list.
 				return;
 			}
 
-			// only the first call gets here, since Exchange marks the properties as created
-			CreateProperties(SourceValue, _reflectionModel);
+			lock (PropertiesLock)
+			{
+				// only the first caller under the lock builds the properties; the flag is set once they are complete
+				if (_propertiesCreated != 0)
+				{
+					return;
+				}
+
+				CreateProperties(SourceValue, _reflectionModel);
+				Interlocked.Exchange(ref _propertiesCreated, 1);
+			}
         }
 
         private void CreateProperties(object sourceValue, Reflection.IReflectionModel model)
@@ -298,10 +305,8 @@ namespace Tobii.EyeX.Common.PropertyBag
 
 			protected sealed override bool SetValue(object value)
 			{
-				// The comparison uses the value as GetValue returns it, so for members that get
-				// bagified a fresh bag or copy never equals the new value and the setter always
-				// runs.
-				var originalValue = GetValue();
+				// The comparison uses the raw member value, not the bagified form GetValue returns.
+				var originalValue = MemberInfo.Getter(SourceValue);
 
 				if (value.SafeEquals(originalValue))
 					return false;
