@@ -196,7 +196,7 @@ namespace Tobii.EyeX.Common.Reflection
             Type currentType = SourceType;
             while (currentType != null)
             {
-                var fields = currentType.GetFields(BindingFlags);
+                var fields = currentType.GetFields(BindingFlags | BindingFlags.DeclaredOnly);
                 allFields.AddRange(fields);
                 currentType = currentType.BaseType;
             }
