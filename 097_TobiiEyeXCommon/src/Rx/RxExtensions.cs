@@ -93,13 +93,12 @@ namespace Tobii.EyeX.Common.Rx
         {
             return Observable.Create<TSource>(observer =>
             {
-                // The condition is sampled once here; SkipWhile only tests this captured value, so
-                // later changes to condition() do not affect the filter.
-                var conditionValue = condition();
-                var subscription = source.SkipWhile(_ => conditionValue == false).Subscribe(observer);
+                // The condition is tested for every item; the sequence completes as soon as it is
+                // false.
+                var subscription = source.TakeWhile(_ => condition()).Subscribe(observer);
 
-                // condition() is called a second time, so a value that changed since the capture
-                // above decides whether completion is sent.
+                // condition() is also checked at subscription, so completion is sent at once if it
+                // is already false.
                 if (condition() == false)
                 {
                     // Completion goes to the observer directly while the source subscription stays
@@ -129,6 +128,8 @@ namespace Tobii.EyeX.Common.Rx
                 // The serial disposable swaps the finished source subscription for the follow-up
                 // one, so disposing the result always ends whichever is active.
                 var compositeDisposable = new SerialDisposable();
+                var sourceSubscription = new SingleAssignmentDisposable();
+                compositeDisposable.Disposable = sourceSubscription;
                 var subscription = source.Subscribe(next =>
                     {
                         lastItem = next;
@@ -142,10 +143,9 @@ namespace Tobii.EyeX.Common.Rx
                         compositeDisposable.Disposable = newObservable.Subscribe(observer);
                     });
 
-                // Assigned after Subscribe returns; if the source completes synchronously, this
-                // overwrites and disposes the follow-up subscription set in the completion
-                // handler.
-                compositeDisposable.Disposable = subscription;
+                // Assigned after Subscribe returns; if the source completed synchronously, the
+                // holder was already replaced, so this only releases the finished subscription.
+                sourceSubscription.Disposable = subscription;
 
                 return compositeDisposable;
             });
@@ -455,11 +455,11 @@ namespace Tobii.EyeX.Common.Rx
 
                 var mergedSubscription = output.Subscribe(observer);
 
-                // Only the created element is sent; the source element itself is never forwarded,
-                // so the output holds one created element per source element.
+                // The created element is sent first, then the source element itself.
                 Action<TSource> nextAction = data =>
                 {
                     output.OnNext(createElementToBePrepended(data));
+                    output.OnNext(data);
                 };
 
                 var serialDisposable = new SerialDisposable();
@@ -495,14 +495,16 @@ namespace Tobii.EyeX.Common.Rx
 
                 var mergedSubscription = output.Subscribe(observer);
 
-                // Source elements are not forwarded; only created elements for matching items
-                // reach the observer.
+                // Every source element is forwarded; matching items are preceded by a created
+                // element.
                 Action<TSource> nextAction = data =>
                 {
                     if (predicate(data))
                     {
                         output.OnNext(createElementToBePrepended(data));
                     }
+
+                    output.OnNext(data);
                 };
 
                 var serialDisposable = new SerialDisposable();
