@@ -21,7 +21,7 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
             // Sub-millisecond parts of the period are dropped. A zero period makes the loop run
             // without ever sleeping.
             long periodMilliseconds = (long)period.TotalMilliseconds;
-            _next = periodMilliseconds;
+            _next = 0;
             _running = true;
 
             // Initial wait
