@@ -159,15 +159,19 @@ namespace Tobii.EyeX.Windows.Core
 
             // Allocate space in our process to receive len bytes from the target process
             IntPtr buffer = Marshal.AllocHGlobal(IntPtr.Size);
+            try
+            {
+                ReadIntoBuffer(baseAddress, buffer, IntPtr.Size);
 
-            ReadIntoBuffer(baseAddress, buffer, IntPtr.Size);
+                // Read the received value
+                IntPtr ret = Marshal.ReadIntPtr(buffer);
 
-            // Read the received value
-            IntPtr ret = Marshal.ReadIntPtr(buffer);
-
-            Marshal.FreeHGlobal(buffer);
-
-            return ret;
+                return ret;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
         }
 
         public UInt64 ReadPtrWow64(UInt64 baseAddress)
@@ -194,16 +198,20 @@ namespace Tobii.EyeX.Windows.Core
         {
             // Allocate space in our process to receive len bytes from the target process
             IntPtr buffer = Marshal.AllocHGlobal(lengthInBytes);
+            try
+            {
+                ReadIntoBuffer(baseAddress, buffer, lengthInBytes);
 
-            ReadIntoBuffer(baseAddress, buffer, lengthInBytes);
+                // Get a .NET friendly version of the data
+                // *Unicode var and method used, depends on if strings will be ANSI or not
+                string s = Marshal.PtrToStringUni(buffer, lengthInBytes / sizeof(char));
 
-            // Get a .NET friendly version of the data
-            // *Unicode var and method used, depends on if strings will be ANSI or not
-            string s = Marshal.PtrToStringUni(buffer, lengthInBytes / sizeof(char));
-
-            Marshal.FreeHGlobal(buffer);
-
-            return s;
+                return s;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
         }
 
         public string ReadStringWow64(UnicodeStringBuffer64 unicodeStringBuffer)
@@ -242,14 +250,18 @@ namespace Tobii.EyeX.Windows.Core
 
             // Allocate space in our process to receive the structure from the target process
             IntPtr buffer = Marshal.AllocHGlobal(len);
+            try
+            {
+                ReadIntoBuffer(baseAddress, buffer, len);
 
-            ReadIntoBuffer(baseAddress, buffer, len);
+                T ret = (T) Marshal.PtrToStructure(buffer, typeof (T));
 
-            T ret = (T) Marshal.PtrToStructure(buffer, typeof (T));
-
-            Marshal.FreeHGlobal(buffer);
-
-            return ret;
+                return ret;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
         }
 
         /// <summary>
