@@ -36,8 +36,8 @@ namespace Tobii.EyeX.Common
             RegistryKey key = Registry.LocalMachine.OpenSubKey($@"{CustomizedConfigAppRegistryKey}\Settings");
             if (key == null) return false;
             path = key.GetValue("Path") as string;
-            if (path == null) return false;
             key.Close();
+            if (path == null) return false;
             return true;
         }
         public static void LaunchSettingsPanelIfRequired()
@@ -50,7 +50,8 @@ namespace Tobii.EyeX.Common
                     EyeXSettingsExeName);
             // The flag is cleared only after Start returns, so a failed launch leaves it set for
             // the next call.
-            new Process() { StartInfo = { FileName =  settingsPath } }.Start();
+            using (Process process = new Process() { StartInfo = { FileName =  settingsPath } })
+                process.Start();
 
             SetRestartProcess(EyeXSettingsProcessName, false);
         }
