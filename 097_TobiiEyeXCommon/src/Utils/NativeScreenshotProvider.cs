@@ -82,8 +82,8 @@ namespace Tobii.EyeX.Common.Utils
 				// FromHbitmap copies the pixels, so the GDI bitmap can be deleted right after.
 				bitmap = System.Drawing.Image.FromHbitmap(hBitmap);
 
+				_gdi32.SelectObject(hMemoryDc, hOld);
 				_gdi32.DeleteObject(hBitmap);
-				_gdi32.DeleteObject(hOld);
 				_gdi32.DeleteDC(hMemoryDc);
 
 				if (!_user32.ReleaseDC(srcWindowHandle, hWindowDc))
