@@ -188,14 +188,16 @@ namespace Tobii.EyeX.Common.Utils
 
             var windowZIndices = new Dictionary<IntPtr, uint>();
             var ptr = IntPtr.Zero;
+            uint zIndex = 0;
             while (windowZIndices.Count != totalNumberOfWindows)
             {
-                uint zIndex = 0;
+                var passEnd = zIndex + 1000;
                 // Each pass scans at most 1000 windows and resumes after the last one seen. The
                 // outer loop stops at the end of the list, so unknown handles cannot make it loop
                 // forever.
-                while ((zIndex++ < 1000) && ((ptr = User32.FindWindowEx(IntPtr.Zero, ptr, null, null)) != IntPtr.Zero))
+                while ((zIndex < passEnd) && ((ptr = User32.FindWindowEx(IntPtr.Zero, ptr, null, null)) != IntPtr.Zero))
                 {
+                    zIndex++;
                     if (remainingWindowHandles.Remove(ptr))
                         windowZIndices.Add(ptr, zIndex);
                 }
