@@ -27,6 +27,7 @@ public sealed class DesktopManager : Tobii.Tech.NETCommon.ClrExtensions.Disposab
         _desktopSwitchCallback = DesktopSwitchCallback;
         var activeDesktopHandle = _user32.OpenInputDesktop(0, false, 0);
         var desktopName = GetDesktopNameFrom(activeDesktopHandle);
+        _user32.CloseDesktop(activeDesktopHandle);
         this.LogDebug($"Started on desktop name: <{desktopName}>");
     }
 
