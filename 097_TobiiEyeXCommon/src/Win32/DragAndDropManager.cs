@@ -29,9 +29,9 @@ public class DragAndDropManager : DisposableBase
         // Capacity 100 limits the class name read. Longer names are cut off and will not match.
         _classNameStringBuilder = new StringBuilder(100);
         _dragAndDropCallback = OnDragAndDrop;
-        // Events 0x8000 to 0x8001 are object show and object hide. They are raised for every
+        // Events 0x8002 to 0x8003 are object show and object hide. They are raised for every
         // window, so the callback filters them by class name.
-        _dragAndDropEventHandle = _user32.SetWinEventHook(0x8000, 0x8001, IntPtr.Zero, _dragAndDropCallback, 0, 0, 0);
+        _dragAndDropEventHandle = _user32.SetWinEventHook(0x8002, 0x8003, IntPtr.Zero, _dragAndDropCallback, 0, 0, 0);
     }
 
     private void OnDragAndDrop(IntPtr hwineventhook, uint eventtype, IntPtr hwnd, int idobject, int idchild, uint dweventthread, uint dwmseventtime)
@@ -47,18 +47,18 @@ public class DragAndDropManager : DisposableBase
 
         switch (eventtype)
         {
-            case 0x8000:
+            case 0x8002:
                 this.LogDebug($"Started drag and drop for {hwnd.ToString()}");
                 IsDragging = true;
                 IsDraggingChanged.Invoke(this, null);
                 break;
-            case 0x8001:
+            case 0x8003:
                 this.LogDebug($"Stopped drag and drop for {hwnd.ToString()}");
                 IsDragging = false;
                 IsDraggingChanged.Invoke(this, null);
                 break;
             default:
-                // Cannot fire while the hook covers only 0x8000 and 0x8001. Widening that range
+                // Cannot fire while the hook covers only 0x8002 and 0x8003. Widening that range
                 // makes this throw inside the callback.
                 throw new ArgumentException(@"Unhandled event type: " + eventtype.ToString());
         }
