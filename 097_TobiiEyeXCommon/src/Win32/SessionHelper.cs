@@ -32,14 +32,21 @@ public static class SessionHelper
         string? username = "SYSTEM";
         // A byte count of 1 or less means an empty, null-terminated string, so it is handled as no
         // user.
-        if (WTSQuerySessionInformation(IntPtr.Zero, sessionId, WtsInfoClass.WTSUserName, out var userPointer, out var bytes) && bytes > 1)
+        if (WTSQuerySessionInformation(IntPtr.Zero, sessionId, WtsInfoClass.WTSUserName, out var userPointer, out var bytes))
         {
-            username = Marshal.PtrToStringAnsi(userPointer);
+            var hasUser = bytes > 1;
+            if (hasUser)
+            {
+                username = Marshal.PtrToStringAnsi(userPointer);
+            }
             WTSFreeMemory(userPointer);
 
-            if (WTSQuerySessionInformation(IntPtr.Zero, sessionId, WtsInfoClass.WTSDomainName, out var domainPointer, out bytes) && bytes > 1)
+            if (hasUser && WTSQuerySessionInformation(IntPtr.Zero, sessionId, WtsInfoClass.WTSDomainName, out var domainPointer, out bytes))
             {
-                username = Marshal.PtrToStringAnsi(domainPointer) + "\\" + username;
+                if (bytes > 1)
+                {
+                    username = Marshal.PtrToStringAnsi(domainPointer) + "\\" + username;
+                }
                 WTSFreeMemory(domainPointer);
             }
         }
