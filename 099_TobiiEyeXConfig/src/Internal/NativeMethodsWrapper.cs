@@ -597,9 +597,8 @@ namespace Tobii.EyeX.Config.Internal
         public static int LaunchCalibration(string optionalArguments)
         {
             uint exitCode = 0;
-            // The returned status is not checked; the exit code stays 0 if native code does not
-            // set it.
-            NativeMethods.tet_config_launch_calibration(optionalArguments, out exitCode);
+            // A failed launch status is turned into an exception instead of an exit code.
+            ThrowOnError(NativeMethods.tet_config_launch_calibration(optionalArguments, out exitCode));
             return (int)exitCode;
         }
 
