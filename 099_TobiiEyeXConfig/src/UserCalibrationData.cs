@@ -33,10 +33,14 @@ namespace Tobii.EyeX.Config
 
 		public override int GetHashCode()
 		{
-			// The hash is taken from the array reference while Equals compares contents, so two
-			// equal instances can hash differently. Instances should not be used as hash keys on
-			// that basis.
-			return Data.GetHashCode();
+			// The hash is taken from the array contents, matching the comparison in Equals.
+			unchecked
+			{
+				int hash = 17;
+				foreach( var b in Data )
+					hash = hash * 31 + b;
+				return hash;
+			}
 		}
 
 		public override bool Equals( object obj )
