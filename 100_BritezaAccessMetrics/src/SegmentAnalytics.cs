@@ -199,7 +199,7 @@ namespace Briteza.Access.Metrics
                 _client?.Flush();
                 _client?.Dispose();
                 // Task.Dispose throws if the lookup is still running.
-                _updateIpTask?.Dispose();
+                if (_updateIpTask != null && _updateIpTask.IsCompleted) _updateIpTask.Dispose();
             }
         }
         #endregion
