@@ -28,7 +28,7 @@ namespace Tobii.Experience.Streaming.Domain.Features
     public class VirtualCameraFeature : IVirtualCameraFeature
     {
         /// <summary>
-        /// Serializes Start and Stop. The _started check at the top of Start runs outside this
+        /// Serializes Start and Stop. The _started check at the top of Start runs inside this
         /// lock.
         /// </summary>
         private readonly SemaphoreSlim _startStopLock = new(1, 1);
@@ -77,7 +77,7 @@ namespace Tobii.Experience.Streaming.Domain.Features
             IAvatarHost avatarHost,
             IEnvironmentHelper environmentHelper)
         {
-            _virtualCameraSettings = virtualCameraSettings;
+            _virtualCameraSettings = new VirtualCameraSettings(virtualCameraSettings);
             _secondaryCameraStream = secondaryCameraStream;
             _userPresenceStream = userPresenceStream;
             _presenceStream = presenceStream;
@@ -264,21 +264,21 @@ namespace Tobii.Experience.Streaming.Domain.Features
 
         public async Task Start()
         {
-            if (_started)
-            {
-                return;
-            }
-
-            // The virtual camera device is created only on Windows 11 or later. This happens
-            // before the lock is taken.
-            if (_environmentHelper.IsWindowsVersionOrHigher(WindowsVersionEnum.Windows11))
-            {
-                await _vCamInterfaceManager.CreateVirtualCamera();
-            }
-
             await _startStopLock.WaitAsync();
             try
             {
+                if (_started)
+                {
+                    return;
+                }
+
+                // The virtual camera device is created only on Windows 11 or later. This happens
+                // after the lock is taken.
+                if (_environmentHelper.IsWindowsVersionOrHigher(WindowsVersionEnum.Windows11))
+                {
+                    await _vCamInterfaceManager.CreateVirtualCamera();
+                }
+
                 // The handler is hooked before Subscribe, so a state change during startup is not
                 // lost. It is ignored, though, until _started becomes true.
                 _vCamInterfaceManager.VCamStateChanged += OnVCamStateChanged;
@@ -373,6 +373,8 @@ namespace Tobii.Experience.Streaming.Domain.Features
         public void Dispose()
         {
             Unsubscribe();
+            _vCamInterfaceManager.VCamStateChanged -= OnVCamStateChanged;
+            _resizeStream.AvailabilityPublisher.Detach(_availabilityEndpoint);
         }
     }
 }
