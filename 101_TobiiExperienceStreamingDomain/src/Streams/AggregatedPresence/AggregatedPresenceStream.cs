@@ -109,14 +109,20 @@ namespace Tobii.Experience.Streaming.Domain.Streams.AggregatedPresence
             {
                 return;
             }
-            _currentPresence[PresenceProviderType.Presence] = genericPresenceData;
+            lock (_presenceLock)
+            {
+                _currentPresence[PresenceProviderType.Presence] = genericPresenceData;
+            }
             await ProcessPresenceMessage();
         }
 
         private async Task HandleMessage(HidData hidData)
         {
             this.LogDebug($"Hid presence: {hidData.Status}");
-            _currentPresence[PresenceProviderType.Hid] = hidData;
+            lock (_presenceLock)
+            {
+                _currentPresence[PresenceProviderType.Hid] = hidData;
+            }
             await ProcessPresenceMessage();
         }
 
@@ -138,9 +144,12 @@ namespace Tobii.Experience.Streaming.Domain.Streams.AggregatedPresence
                 // ToList copies the keys first because removing from a dictionary while
                 // enumerating its keys throws. HID is kept, so keyboard or mouse activity can
                 // still report Present.
-                foreach (PresenceProviderType presence in _currentPresence.Keys.Where(key => key != PresenceProviderType.Hid).ToList())
+                lock (_presenceLock)
                 {
-                    _currentPresence.Remove(presence);
+                    foreach (PresenceProviderType presence in _currentPresence.Keys.Where(key => key != PresenceProviderType.Hid).ToList())
+                    {
+                        _currentPresence.Remove(presence);
+                    }
                 }
                 _ambientLightLevelTooLowMode = true;
                 await ProcessPresenceMessage();
@@ -159,45 +168,48 @@ namespace Tobii.Experience.Streaming.Domain.Streams.AggregatedPresence
         /// </summary>
         private async Task ProcessPresenceMessage()
         {
-            this.LogDebug("AggregatedPresence current status:");
-            foreach (IGenericPresenceData presenceProvider in _currentPresence.Values)
-            {
-                this.LogDebug($"{presenceProvider.GetType().Name}, {presenceProvider.GenericStatus}");
-            }
-            bool anyPresent = _currentPresence.Values.Any(value =>
-                value.GenericStatus == GenericStatus.Present
-            );
-
-            bool anyAway = _currentPresence.Values.Any(value =>
-                value.GenericStatus == GenericStatus.Away
-            );
-
             var outData = new AggregatedPresenceData
             {
                 Providers = new HashSet<PresenceProviderType>()
             };
 
-            if (anyPresent)
+            lock (_presenceLock)
             {
-                outData.GenericStatus = GenericStatus.Present;
-                foreach (var presenceProvider in _currentPresence.Where(presenceProvider =>
-                    presenceProvider.Value.GenericStatus == GenericStatus.Present))
+                this.LogDebug("AggregatedPresence current status:");
+                foreach (IGenericPresenceData presenceProvider in _currentPresence.Values)
                 {
-                    outData.Providers.Add(presenceProvider.Key);
+                    this.LogDebug($"{presenceProvider.GetType().Name}, {presenceProvider.GenericStatus}");
                 }
-            }
-            else if (anyAway)
-            {
-                outData.GenericStatus = GenericStatus.Away;
-                foreach (var presenceProvider in _currentPresence.Where(presenceProvider =>
-                    presenceProvider.Value.GenericStatus == GenericStatus.Away))
+                bool anyPresent = _currentPresence.Values.Any(value =>
+                    value.GenericStatus == GenericStatus.Present
+                );
+
+                bool anyAway = _currentPresence.Values.Any(value =>
+                    value.GenericStatus == GenericStatus.Away
+                );
+
+                if (anyPresent)
                 {
-                    outData.Providers.Add(presenceProvider.Key);
+                    outData.GenericStatus = GenericStatus.Present;
+                    foreach (var presenceProvider in _currentPresence.Where(presenceProvider =>
+                        presenceProvider.Value.GenericStatus == GenericStatus.Present))
+                    {
+                        outData.Providers.Add(presenceProvider.Key);
+                    }
                 }
-            }
-            else
-            {
-                outData.GenericStatus = GenericStatus.Unknown;
+                else if (anyAway)
+                {
+                    outData.GenericStatus = GenericStatus.Away;
+                    foreach (var presenceProvider in _currentPresence.Where(presenceProvider =>
+                        presenceProvider.Value.GenericStatus == GenericStatus.Away))
+                    {
+                        outData.Providers.Add(presenceProvider.Key);
+                    }
+                }
+                else
+                {
+                    outData.GenericStatus = GenericStatus.Unknown;
+                }
             }
 
             // The status is computed but dropped while unavailable, so receivers see nothing
@@ -220,6 +232,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.AggregatedPresence
         private readonly InboundEndpoint<HidData> _hidEndpoint;
         private readonly InboundEndpoint<Availability> _availabilityEndpoint;
         private Dictionary<PresenceProviderType, IGenericPresenceData> _currentPresence;
+        private readonly object _presenceLock = new object();
         private AmbientLightLevelData _lastAmbientLightLevelData;
         private bool _ambientLightLevelTooLowMode;
     }
