@@ -198,6 +198,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Blur
             if(snoozed)
             {
                 this.LogDebug("Snooze started");
+                _throttledInvoker.Reset();
                 // Snoozing unblurs at once and gives HidInput as the reason.
                 await SendStatus(new BlurData(BlurStatus.UnBlurred, BlurStateChangedReason.HidInput));
             }
