@@ -42,8 +42,9 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Device.DisplayArea
         public static DisplayAreaGeometry DecomposeDisplayArea(DisplayArea area, DisplayAreaGeometry deviceGeometry, out Vector2 physicalDisplaySizeMillimeters)
         {
             // Tilt is taken from the left edge against +Y. AngleBetween gives no sign, so the
-            // result is the same for forward and backward tilts of equal size.
+            // sign is taken from the z component of the edge, matching the rotation direction.
             var angle = Vector3.AngleBetween(area.TopLeft - area.BottomLeft, Vector3.UnitY);
+            if ((area.TopLeft - area.BottomLeft).Z < 0) angle = -angle;
             // Undo the compose steps in reverse order: internal offset, then rotation, then
             // external offset.
             var reverseArea = Translate(area, -deviceGeometry.InternalOffsetMillimeters);
