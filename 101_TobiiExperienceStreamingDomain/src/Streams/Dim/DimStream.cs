@@ -154,6 +154,7 @@ internal sealed class DimStream : IAvailabilityStream<DimCommand>, IDisposable
     {
         if (_availability == null || !_availability.Available)
         {
+            _throttledInvoker.Reset();
             await SetDimCommand(new DimCommand(DimStatus.Reset));
             return;
         }
