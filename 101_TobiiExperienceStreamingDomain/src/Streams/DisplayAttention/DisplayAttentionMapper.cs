@@ -186,7 +186,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.DisplayAttention
 
         private int[] TopCandidates()
         {
-            return IndexArray().Where(i => _screenBounds[i].Center.Y <= _screenBounds[_referenceIndex].Top && _screenBounds[i].Bottom <= _screenBounds[_referenceIndex].Top + _screenBounds[i].Height / 2).OrderByDescending(i => _screenBounds[i].Bottom).ToArray();
+            return IndexArray().Where(i => _screenBounds[i].Center.Y <= _screenBounds[_referenceIndex].Top && _screenBounds[i].Bottom >= _screenBounds[_referenceIndex].Top - _screenBounds[i].Height / 2).OrderByDescending(i => _screenBounds[i].Bottom).ToArray();
         }
 
         private int[] BottomCandidates()
