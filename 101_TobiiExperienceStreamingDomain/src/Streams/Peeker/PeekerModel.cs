@@ -97,6 +97,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Peeker
             }
 
             _userLookedAwayButStillTracking = _previousUserWasPresent
+                                              && !peekerData.UserIsPresent
                                               && peekerData.HasUsers
                                               && _faces[0].Attention != Facing.TurnedAway;
         }
