@@ -138,7 +138,12 @@ namespace Tobii.Experience.Streaming.Domain.Streams.VirtualCamera
         private bool SetAvailability()
         {
             bool availability;
-            if (_attentionHighlightSettings.Enabled)
+            if (_attentionHighlightSettings == null)
+            {
+                // Until the first settings arrive, the stream stays unavailable.
+                availability = false;
+            }
+            else if (_attentionHighlightSettings.Enabled)
             {
                 // The peeker stream's availability counts only when smart framing is enabled.
                 // Plain zoom and dimming need just the camera and user presence.
