@@ -176,10 +176,11 @@ namespace Tobii.Experience.Streaming.Domain.Streams.VirtualCamera
             // forever.
             new TaskFactory()
                 .StartNew(() => CameraFeed(cancellationToken), cancellationToken, TaskCreationOptions.LongRunning, TaskScheduler.Default)
+                .Unwrap()
                 .ContinueWith(CameraFeedTaskFault, CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.Default);
         }
 
-        private void CameraFeedTaskFault(Task<Task> task)
+        private void CameraFeedTaskFault(Task task)
         {
             this.LogError("Something went wrong in avatar renderer", task.Exception);
         }
