@@ -276,7 +276,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.VirtualCamera
 
         private void ActivatePrivacyMode()
         {
-            if (_privacyMode)
+            if (_privacyMode || _privacyScreenSettings == null)
             {
                 return;
             }
