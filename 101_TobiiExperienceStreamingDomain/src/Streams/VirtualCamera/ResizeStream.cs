@@ -27,6 +27,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.VirtualCamera
 
         private readonly OutboundEndpoint<VirtualCameraData> _outbound;
         private UnmanagedByteArray _resizeUnmanagedByteArray;
+        private readonly object _resizeLock = new object();
 
         public IPublisher<VirtualCameraData> Publisher => _outbound;
 
@@ -74,21 +75,26 @@ namespace Tobii.Experience.Streaming.Domain.Streams.VirtualCamera
 
             // Created on the first frame that needs scaling and kept until Stop, so steady streams
             // do not allocate per frame.
-            if (_resizeUnmanagedByteArray == null)
+            UnmanagedByteArray resizeData;
+            lock (_resizeLock)
             {
-                _resizeUnmanagedByteArray = new UnmanagedByteArray(new byte[ExpectedDataSize]);
-            }
+                if (_resizeUnmanagedByteArray == null)
+                {
+                    _resizeUnmanagedByteArray = new UnmanagedByteArray(new byte[ExpectedDataSize]);
+                }
 
-            cameraData.Data.Invoke(data =>
-            {
-                ScaleImage(data, cameraData.ImageWidth, cameraData.ImageHeight);
-            });
+                cameraData.Data.Invoke(data =>
+                {
+                    ScaleImage(data, cameraData.ImageWidth, cameraData.ImageHeight);
+                });
+                resizeData = _resizeUnmanagedByteArray;
+            }
 
             // Every scaled frame shares the same buffer, so the next frame overwrites the data of
             // the one sent before it.
             await _outbound.Send(new VirtualCameraData
             {
-                Data = _resizeUnmanagedByteArray,
+                Data = resizeData,
                 ImageHeight = ImageHeight,
                 ImageWidth = ImageWidth
             });
@@ -137,8 +143,11 @@ namespace Tobii.Experience.Streaming.Domain.Streams.VirtualCamera
             _virtualCameraStream.Publisher.Detach(_virtualCameraStreamEndpoint);
             // Frees the scaling buffer on stop; the next frame needing scaling after restart
             // allocates a new one.
-            _resizeUnmanagedByteArray?.Dispose();
-            _resizeUnmanagedByteArray = null;
+            lock (_resizeLock)
+            {
+                _resizeUnmanagedByteArray?.Dispose();
+                _resizeUnmanagedByteArray = null;
+            }
         }
     }
 }
