@@ -109,7 +109,8 @@ namespace Tobii.Experience.Streaming.Domain.Streams.VirtualCamera
 
             if (Connected)
             {
-                Disconnect();
+                Connected = false;
+                _vCamInterface.Free();
                 await Connect();
             }
         }
