@@ -20,6 +20,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput
         private readonly ISettingsStream<HidStatusStreamSettings> _hidStatusStreamSettingsStream;
         private HidStatusStreamSettings _hidStatusStreamSettings;
         private readonly HidStatusProvider _hidStatusProvider;
+        private volatile bool _isRunning;
 
         public IPublisher<HidData> Publisher => _outbound;
 
@@ -53,13 +54,15 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput
             }
 
             _hidStatusStreamSettings = settings;
-            UpdateHidStatusProviderSettings();
+            if (_isRunning)
+                UpdateHidStatusProviderSettings();
             return Task.CompletedTask;
         }
 
         private void Start()
         {
             this.LogDebug("Starting hid stream");
+            _isRunning = true;
             // This starts the timer. Change runs a check, so a flip to active is reported by the
             // provider itself.
             UpdateHidStatusProviderSettings();
@@ -77,6 +80,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput
         private void Stop()
         {
             this.LogDebug("Stopping hid stream");
+            _isRunning = false;
             // Halt passes an infinite interval, which disposes the timer.
             _hidStatusProvider.Halt();
         }
