@@ -31,8 +31,8 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.MonitorDisplayState
             _outbound.OnLastReceiverDetached += (sender, args) => Stop();
             _outbound.OnSubsequentReceiverAttached += async (sender, receiver) =>
             {
-                // A late receiver gets the state read at Start, not the latest event, because the
-                // change handler does not update _lastMonitorDisplayState.
+                // A late receiver gets the latest known state, since the change handler updates
+                // _lastMonitorDisplayState.
                 await receiver.Send(new MonitorDisplayStateData { Status = _lastMonitorDisplayState });
             };
         }
@@ -54,6 +54,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.MonitorDisplayState
 
         private async void PowerSettingsWatcherOnMonitorDisplayStateChanged(Domain.Windows.MonitorDisplayState monitorDisplayState)
         {
+            _lastMonitorDisplayState = monitorDisplayState;
             try
             {
                 // async void handler: the catch keeps a failed send from being raised on the
