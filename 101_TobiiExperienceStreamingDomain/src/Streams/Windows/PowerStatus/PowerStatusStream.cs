@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Microsoft.VisualStudio.Threading;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.Domain.Messaging;
 using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.Tech.NETCommon.Timing;
@@ -63,13 +64,13 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.PowerStatus
                 {
                     // Polling continues only off mains power, so battery level changes still get
                     // published when no source-change event fires.
-                    _throttledInvoker.Trigger(() => { Update(); },
+                    _throttledInvoker.Trigger(() => { UpdateAndReport().Forget(); },
                                               TimeSpan.FromSeconds(60));
                 }
             }
             else
             {
-                _throttledInvoker.Trigger(() => { Update(); },
+                _throttledInvoker.Trigger(() => { UpdateAndReport().Forget(); },
                                           TimeSpan.FromSeconds(60));
             }
 
@@ -86,7 +87,19 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.PowerStatus
             if (status)
                 _throttledInvoker.Reset();
 
-            await Update();
+            await UpdateAndReport();
+        }
+
+        private async Task UpdateAndReport()
+        {
+            try
+            {
+                await Update();
+            }
+            catch (Exception e)
+            {
+                this.LogError("Power status update failed", e);
+            }
         }
     }
 }
