@@ -94,19 +94,24 @@ namespace Tobii.EyeX.Branding.Framework
             }
             LogDebug("Found branding assembly candidate: " + assemblyFileName);
 
-            var currentAssemblyName = Assembly.GetExecutingAssembly().GetName();
-            var brandingAssemblyName = AssemblyName.GetAssemblyName(assemblyFileName);
+            // The file is kept open with read-only sharing from the checks until the bytes are read,
+            // so it cannot be written, deleted or replaced in between.
+            using (var assemblyStream = new FileStream(assemblyFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                var currentAssemblyName = Assembly.GetExecutingAssembly().GetName();
+                var brandingAssemblyName = AssemblyName.GetAssemblyName(assemblyFileName);
 
-            // Both checks must pass before the file is loaded, and either one throws
-            // VerificationException. The key comparison alone can be matched by any assembly that
-            // copies the public key, so the signature check is what proves the file was signed.
-            VerifyAssemblyKey(currentAssemblyName, brandingAssemblyName);
-            VerifyAssemblySignature(assemblyFileName);
-            LogDebug("Branding assembly validated");
+                // Both checks must pass before the file is loaded, and either one throws
+                // VerificationException. The key comparison alone can be matched by any assembly that
+                // copies the public key, so the signature check is what proves the file was signed.
+                VerifyAssemblyKey(currentAssemblyName, brandingAssemblyName);
+                VerifyAssemblySignature(assemblyFileName);
+                LogDebug("Branding assembly validated");
 
-            // The assembly is loaded from bytes, so it has no file location and the file is not
-            // held open after loading.
-            BrandingAssembly = Assembly.Load(File.ReadAllBytes(assemblyFileName));
+                // The assembly is loaded from bytes, so it has no file location and the file is not
+                // held open after loading.
+                BrandingAssembly = Assembly.Load(new BinaryReader(assemblyStream).ReadBytes((int)assemblyStream.Length));
+            }
             LogDebug("Branding assembly loaded successfully");
 
             ExtractBrandingCodeName(assemblyFileName);
