@@ -13,11 +13,11 @@ namespace Tobii.EyeX.Branding.Utils
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (!(value is double))
-                return 0;
+                return 0.0;
 
             var val = (double) value;
             if (double.IsNaN(val))
-                return 0;
+                return 0.0;
 
             return val/2;
         }
