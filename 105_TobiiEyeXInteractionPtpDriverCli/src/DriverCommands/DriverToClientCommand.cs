@@ -27,6 +27,15 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient.DriverCommands
 
             IOCompletionCallback callback = (uint code, uint bytes, NativeOverlapped* overlap) =>
             {
+                if (code != 0 || bytes != _bufferSize)
+                {
+                    Overlapped.Unpack(overlap);
+                    Overlapped.Free(overlap);
+                    Marshal.FreeHGlobal(buffer);
+                    promise.SetException(new Exception("failed to execute DeviceIoControl using overlapped I/O ..."));
+                    return;
+                }
+
                 InputCompleted(promise, buffer, overlap);
             };
 
@@ -38,13 +47,9 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient.DriverCommands
                 uint copiedBytes;
                 var success = DriverCommandBase.Native.DeviceIoControl(Handle, FunctionControlCode, IntPtr.Zero, 0, buffer, (uint)_bufferSize, out copiedBytes, pOvl);
                 
-                // The same rule as the two-way command: the full size of T must come back for an
-                // immediate success.
-                if (success && copiedBytes == _bufferSize)
-                {
-                    InputCompleted(promise, buffer, pOvl);
-                }
-                else
+                // An immediate success is still posted to the completion port, so the callback
+                // checks that the full size of T came back and completes the task.
+                if (!success)
                 {
                     var errorText = Marshal.GetLastWin32Error();
                     // Any error other than pending releases everything and faults the returned
