@@ -18,8 +18,8 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient.DriverCommands
 
         public DriverTwoWayCommand(SafeHandle handle, FunctionCode code) : base(handle, code)
         {
-            // The output size is fixed from TResult, and a short reply is not accepted as an
-            // immediate success.
+            // The output size is fixed from TResult, and a short reply is reported as a failure
+            // when the request completes.
             _bufferResultSize = Marshal.SizeOf(typeof(TResult));
         }
 
@@ -32,6 +32,14 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient.DriverCommands
 
             IOCompletionCallback callback = (code, bytes, overlap) =>
             {
+                if (code != 0 || bytes < (uint)_bufferResultSize)
+                {
+                    Overlapped.Unpack(overlap);
+                    Overlapped.Free(overlap);
+                    Marshal.FreeHGlobal(bufferResult);
+                    promise.SetException(new Exception("DeviceIoControl completed with error " + code + " and " + bytes + " bytes"));
+                    return;
+                }
                 InputCompleted(promise, bufferResult, overlap);
             };
 
@@ -48,10 +56,9 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient.DriverCommands
                     bufferResult, (uint) _bufferResultSize, out copiedBytes, pOvl);
                 
                 // A synchronous success on an overlapped handle still queues a completion to the
-                // port, so the callback can also run.
-                if (success && copiedBytes == _bufferResultSize)
+                // port, so the callback completes the task in that case too.
+                if (success)
                 {
-                    InputCompleted(promise, bufferResult, pOvl);
                 }
                 else
                 {
