@@ -45,8 +45,16 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient
 
             // The handle must be open before the commands are built, because each command captures
             // the handle it is given.
-            _driverHandle = new PtpDriverHandle(deviceName);
-            _driverHandle.Open();
+            try
+            {
+                _driverHandle = new PtpDriverHandle(deviceName);
+                _driverHandle.Open();
+            }
+            catch
+            {
+                SingltonMutex.ReleaseMutex();
+                throw;
+            }
 
             _readGestureCommand = new ReadGestureCommand(_driverHandle.DriverHandle);
             _startStopCommand = new StartStopCommand(_driverHandle.DriverHandle);
@@ -83,7 +91,14 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient
                         System.Console.WriteLine(ex);
                         
                         // Flush and wait 100ms
-                        _flushCommand.Execute();
+                        try
+                        {
+                            _flushCommand.Execute();
+                        }
+                        catch (Exception flushEx)
+                        {
+                            System.Console.WriteLine(flushEx);
+                        }
                         // If cancellation comes during the delay, it throws and ends the loop.
                         await Task.Delay(100, taskToken);
                         continue;
@@ -124,8 +139,15 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient
         /// </summary>
         public async void StartGestureDetection(int currentUserDoubleClickTimedMs, int oneFingerHeldThresholdMs, double twoFingerDragDistanceThresholdMm, double twoFingerDragVelocityThresholdMmPerSecond)
         {
-            var result = await _startStopCommand.StartAsync(currentUserDoubleClickTimedMs, oneFingerHeldThresholdMs, twoFingerDragDistanceThresholdMm, twoFingerDragVelocityThresholdMmPerSecond);
-            System.Console.WriteLine($"Digitizer size: {result.DigitizerWidth} x {result.DigitizerHeight}");
+            try
+            {
+                var result = await _startStopCommand.StartAsync(currentUserDoubleClickTimedMs, oneFingerHeldThresholdMs, twoFingerDragDistanceThresholdMm, twoFingerDragVelocityThresholdMmPerSecond);
+                System.Console.WriteLine($"Digitizer size: {result.DigitizerWidth} x {result.DigitizerHeight}");
+            }
+            catch (Exception ex)
+            {
+                System.Console.WriteLine(ex);
+            }
         }
 
         public void StopGestureDetection()
