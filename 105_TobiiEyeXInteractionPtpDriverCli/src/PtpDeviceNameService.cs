@@ -88,10 +88,10 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient
             var result = Native.CM_Get_Device_Interface_List_Size(out bufferSize, ref interfaceGuid, null, DeviceInterfaceListType.Present);
 
             // A CONFIGRET result of 0 means success. Any other value is turned into a
-            // Win32Exception using the last Win32 error.
+            // Win32Exception carrying the CONFIGRET code.
             if (result != 0)
             {
-                throw new Win32Exception(Marshal.GetLastWin32Error());
+                throw new Win32Exception((int)result, "Configuration Manager call failed with CONFIGRET " + result);
             }
 
             return bufferSize;
@@ -107,7 +107,7 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient
 
             if (result != 0)
             {
-                throw new Win32Exception(Marshal.GetLastWin32Error());
+                throw new Win32Exception((int)result, "Configuration Manager call failed with CONFIGRET " + result);
             }
 
             // The buffer holds null-separated strings ending in a double null. Empty entries are
