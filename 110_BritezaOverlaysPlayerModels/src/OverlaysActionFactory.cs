@@ -59,6 +59,10 @@ namespace Briteza.Overlays.Player.Models
         /// loop moves the cursor to the gaze point on each pass.
         /// </summary>
         private readonly HashSet<MouseButton> _pressedMouse = [];
+        /// <summary>
+        /// Screen-position hold buttons, other than scroll buttons, that are currently pressed.
+        /// </summary>
+        private readonly HashSet<MouseButton> _heldScreenButtons = [];
 
         /// <summary>
         /// Runs BackgroundWorkerPress from construction until Dispose cancels it.
@@ -217,10 +221,14 @@ namespace Briteza.Overlays.Player.Models
                 _keyboard.Release(key);
             foreach (MouseButton button in _pressedMouse)
                 _mouse.Release(button);
+            foreach (MouseButton button in _heldScreenButtons)
+                _mouse.Release(button);
 
             _pressedKeys.Clear();
             _pressedMouse.Clear();
+            _heldScreenButtons.Clear();
             ListAccess.ReleaseMutex();
+            _continuousScroll.Stop();
         }
 
         /// <inheritdoc />
@@ -280,6 +288,12 @@ namespace Briteza.Overlays.Player.Models
                 _pressedMouse.Add(mouseInput.Button);
                 ListAccess.ReleaseMutex();
             }
+            else if (mouseInput.Button is not (MouseButton.ScrollUp or MouseButton.ScrollDown))
+            {
+                ListAccess.WaitOne();
+                _heldScreenButtons.Add(mouseInput.Button);
+                ListAccess.ReleaseMutex();
+            }
 
             _mouse.CursorLocation = cursorLocation;
 
@@ -307,6 +321,7 @@ namespace Briteza.Overlays.Player.Models
             // _pressedMouse is a set, so one release stops cursor tracking even if two regions
             // hold the same button.
             _pressedMouse.Remove(mouseInput.Button);
+            _heldScreenButtons.Remove(mouseInput.Button);
             ListAccess.ReleaseMutex();
 
             switch (mouseInput.Button)
