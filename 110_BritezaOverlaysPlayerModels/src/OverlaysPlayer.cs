@@ -89,7 +89,7 @@ namespace Briteza.Overlays.Player.Models
             _log.DebugCallerData(ClassId, $"FilePath=[{filePath}]");
             _currentOverlay = _overlayProvider.Load(filePath);
             // The first page of a newly loaded overlay becomes the current page.
-            _currentOverlayPage = _currentOverlay.Pages.FirstOrDefault();
+            _currentOverlayPage = _currentOverlay?.Pages.FirstOrDefault();
             if (_currentOverlay != null)
                 CurrentOverlayFilePath = filePath;
         }
@@ -129,7 +129,7 @@ namespace Briteza.Overlays.Player.Models
             Stop();
 
             //Nothing to play.
-            if (!_currentOverlayPage.Regions.Any())
+            if (_currentOverlayPage == null || !_currentOverlayPage.Regions.Any())
                 return;
 
             foreach (global::Briteza.Overlays.Core.Models.Overlays.Regions.Region region in _currentOverlayPage.Regions)
