@@ -18,6 +18,7 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Facade
         private readonly ITimer _timer;
         private int _clearCacheCount;
         private int _cacheCount;
+        private bool _isReleased;
         
         /// <summary>
         /// Keyed by zone ID so only the latest request per zone survives until the next tick.
@@ -82,7 +83,7 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Facade
                 _result = result?.FirstOrDefault(z=> !z.Success) ?? result?.FirstOrDefault();
             }
 
-            _zones.Clear();
+            zones.Clear();
 
             // Every ApiClearCacheCount + 1 ticks the cache is cleared so all zones get resent,
             // e.g. count 10 forces a full resend on the 11th tick.
@@ -91,7 +92,13 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Facade
                 _zoneBrightnessCache.ResetCache();
                 _cacheCount = 0;
             }
-            _timer.IsEnabled = true;
+            lock (_lockObject)
+            {
+                if (!_isReleased)
+                {
+                    _timer.IsEnabled = true;
+                }
+            }
         }
 
         public int GlobalMaxBrightness => _api.GlobalMaxBrightness;
@@ -110,6 +117,10 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Facade
             // frequency.
             _timer.Interval = TimeSpan.FromMilliseconds(_userSettings.Moonshot.ApiUpdateFrequencyMs);
             _api.Initialize();
+            lock (_lockObject)
+            {
+                _isReleased = false;
+            }
             _timer.StartTimer();
             _timer.IsEnabled = true;
         }
@@ -119,8 +130,12 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Facade
         /// </summary>
         public void Release()
         {
-            _timer.StopTimer();
-            _timer.IsEnabled = false;
+            lock (_lockObject)
+            {
+                _isReleased = true;
+                _timer.StopTimer();
+                _timer.IsEnabled = false;
+            }
             _api.Release();
         }
 
