@@ -49,14 +49,16 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
         /// <param name="brightness">Brightness value to set to all of the zones</param>
         public void SetBrightnessForAllZones(int brightness)
         {
-            // Writes the hardware directly without updating the cached zone values, so later fades
-            // step from the old cached brightness.
+            // Writes the hardware and updates the cached zone values on success, so later fades
+            // step from the new brightness.
             foreach (var zone in _brightnessControlApi.Zones)
             {
                 var result = _brightnessControlApi.SetBrightnessToZone(new ZoneBrightness { BrightnessLevel = brightness, ZoneID = zone.ZoneID });
                 // A null result counts as success; only an explicit failure is logged.
                 if (result != null && result.Success == false)
                     this.LogError("SetBrightnessForAllZones - failed with error code: " + result.ErrorCode);
+                else if (_brightnessContainers != null && _brightnessContainers.TryGetValue(zone.ZoneID, out var container))
+                    container.Brightness = brightness;
             }
         }
 
@@ -283,6 +285,7 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
             if (region.Brightness == GlobalMaxBrightness)
                 return BrightnessState.Max;
 
+            var previousBrightness = region.Brightness;
             var newBrightnessValue = region.Brightness + deltaValue;
 
             // Overshoot is clamped to the maximum, e.g. 95 + 10 with max 100 sets 100 and reports
@@ -297,11 +300,12 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
                 region.Brightness = newBrightnessValue;
             }
 
-            // The cache is updated before the write, so on failure it keeps the new value the
-            // hardware may not have.
+            // The cache is updated before the write and restored to its previous value if the
+            // write fails.
             var result = _brightnessControlApi.SetBrightnessToZone(new ZoneBrightness { BrightnessLevel = region.Brightness, ZoneID = keyboardRegion });
             if (result != null && result.Success == false)
             {
+                region.Brightness = previousBrightness;
                 this.LogError("AddBrightnessForKeyboardRegion - failed with error code: " + result.ErrorCode);
                 return BrightnessState.Error;
             }
