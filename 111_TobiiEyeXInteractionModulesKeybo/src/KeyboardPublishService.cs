@@ -127,8 +127,18 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
             subscriber.Run();
 
             var reply = Encoding.UTF8.GetBytes(identification);
-            await subscribePipe.WriteAsync(reply, 0, reply.Length, _cancel).ConfigureAwait(false);
-            await subscribePipe.FlushAsync(_cancel);
+            try
+            {
+                await subscribePipe.WriteAsync(reply, 0, reply.Length, _cancel).ConfigureAwait(false);
+                await subscribePipe.FlushAsync(_cancel);
+            }
+            catch
+            {
+                if (Subscribers.Remove(subscriber))
+                {
+                    subscriber.Dispose();
+                }
+            }
         }
     }
 }
