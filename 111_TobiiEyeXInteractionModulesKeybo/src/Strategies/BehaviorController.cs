@@ -305,7 +305,7 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Strategies
         }
 
         /// <summary>
-        /// Sets all zones to full brightness before stopping, so the keyboard is left fully lit
+        /// Sets all zones to full brightness once the loop has stopped, so the keyboard is left fully lit
         /// rather than partly dimmed. The lights are released last, after the strategies and
         /// presence checking have stopped.
         /// </summary>
@@ -318,9 +318,11 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Strategies
                     _trackingDeviceCapabilityProvider.CurrentCapabilityChanged -= TrackingDeviceCapabilityChanged;
                 }
 
-                _keyboardLightManager.SetBrightnessForAllZones(_keyboardLightManager.GlobalMaxBrightness);
+                _keyboardLightManager.GoDarkEnabledChanged -= KeyboardLightManagerOnGoDarkEnabledChanged;
 
                 StopUpdateLoop();
+
+                _keyboardLightManager.SetBrightnessForAllZones(_keyboardLightManager.GlobalMaxBrightness);
 
                 _strategyFactory?.Release();
                 _userSettings.SettingsUpdated -= SettingsUpdated;
