@@ -96,9 +96,12 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
 
         private void ResetConnection()
         {
-            if (_pipe.IsConnected)
+            try
             {
                 _pipe.Disconnect();
+            }
+            catch (InvalidOperationException)
+            {
             }
 
             _waitHandle.Set();
@@ -106,6 +109,8 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight
 
         protected override void DisposeManagedResources()
         {
+            _cancellationTokenSource.Cancel();
+            _waitHandle.Set();
             if (_pipe.IsConnected)
             {
                 _pipe.Disconnect();
