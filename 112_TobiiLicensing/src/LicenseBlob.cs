@@ -30,7 +30,7 @@ namespace Tobii.Licensing
         {
             if (File.Exists(templateFilePath))
             {
-                using (XmlReader reader = XmlReader.Create(new StreamReader(templateFilePath)))
+                using (XmlReader reader = XmlReader.Create(new StreamReader(templateFilePath), new XmlReaderSettings { CloseInput = true }))
                 {
                     XmlSerializer ser = new XmlSerializer(typeof(LicenseBlob));
                     if (ser.CanDeserialize(reader))
