@@ -32,12 +32,12 @@ namespace Tobii.EyeX.Interaction.Core.Bootstrapping
             // same constructors twice.
             lock (_loadedTypes)
             {
-                if (!_loadedTypes.Contains(context.RequestedType))
+                if (!_loadedTypes.Contains(Model.Implementation))
                 {
-                    // Marking the type before adding constructors means each requested type is
+                    // Marking the type before adding constructors means each implementation type is
                     // scanned at most once per activator.
-                    _loadedTypes.Add(context.RequestedType);
-                    foreach (var constructor in context.RequestedType.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+                    _loadedTypes.Add(Model.Implementation);
+                    foreach (var constructor in Model.Implementation.GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
                     {
                         Model.AddConstructor(new ConstructorCandidate(constructor, constructor.GetParameters().Select(pi => new ConstructorDependencyModel(pi)).ToArray()));
                     }
