@@ -89,7 +89,8 @@ namespace Tobii.EyeX.Interaction.Core.Capabilities
 
 				if (_highestEverConnectedDeviceCapability == DeviceCapability.None ||
 					(_highestEverConnectedDeviceCapability.HasFlag(DeviceCapability.Presence) &&
-					 value.HasFlag(DeviceCapability.Gaze)))
+					 value.HasFlag(DeviceCapability.Gaze) &&
+					 value.HasFlag(_highestEverConnectedDeviceCapability)))
 				{
 					// We only allow updates to the upper left region in the state chart including filling in gaps.
 					// e.g. while presence cap, only allow Gaze|Presence.
