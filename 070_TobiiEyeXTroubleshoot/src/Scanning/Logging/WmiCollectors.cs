@@ -108,6 +108,7 @@ namespace Tobii.EyeX.Troubleshoot.Scanning.Logging
                     // enumerated after the searcher has been disposed.
                     drivers = objectSearcher.Get();
                 }
+                using (drivers)
                 using (var hidFile = new StreamWriter(Path.Combine(outputFolder, "hidDevices.txt")))
                 {
                     {
