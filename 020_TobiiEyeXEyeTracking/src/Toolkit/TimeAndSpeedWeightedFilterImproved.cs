@@ -266,6 +266,11 @@ namespace Tobii.EyeX.EyeTracking.Toolkit
             if (index + 1 < _history.Count)
             {
                 _history[index + 1].ComputeSpeed(newItem);
+                if (index > 0)
+                {
+                    _history[index + 1].ComputeSpeed2(_history[index - 1]);
+                    _history[index + 1].CalculateSpeed2WeightModifier();
+                }
             }
 
             if (index + 2 < _history.Count)
@@ -281,7 +286,7 @@ namespace Tobii.EyeX.EyeTracking.Toolkit
         {
             if (_history.Count() > MaxHistoryLength)
             {
-                for (int i = 0; i < _history.Count() - 1; i += 2)
+                for (int i = 0; i < _history.Count() - 1; ++i)
                 {
                     _history.RemoveAt(i);
                 }
