@@ -151,16 +151,17 @@ namespace Tobii.Tech.NETCommon.Logging.Statistics
           return;
         }
 
-        // The dedup key is the key joined with its arguments. For example, "Open" with ("x", 2)
-        // stores "Openx::2", so each distinct argument set is recorded once.
-        if (logOncePerSession && _onceLoggedKeys.Contains(key + string.Join("::", arguments ?? Array.Empty<object>())))
+        // The dedup key is the key, prefixed with its length, joined with its arguments. For example,
+        // "Open" with ("x", 2) stores "4:Openx::2", so each distinct argument set is recorded once.
+        var onceKey = key?.Length + ":" + key + string.Join("::", arguments ?? Array.Empty<object>());
+        if (logOncePerSession && _onceLoggedKeys.Contains(onceKey))
         {
           return;
         }
 
         if (logOncePerSession)
         {
-          _onceLoggedKeys.Add(key + string.Join("::", arguments ?? Array.Empty<object>()));
+          _onceLoggedKeys.Add(onceKey);
         }
 
 
