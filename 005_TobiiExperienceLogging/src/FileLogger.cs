@@ -39,7 +39,7 @@ namespace Tobii.Experience.Logging
                 if (string.IsNullOrEmpty(directory))
                 {
                     throw new ArgumentNullException(
-                        string.Format(CultureInfo.InvariantCulture, "Directory path could not be parsed from full path={0}", directory));
+                        string.Format(CultureInfo.InvariantCulture, "Directory path could not be parsed from full path={0}", fileNameWithPath));
                 }
 
                 if (Directory.Exists(directory) == false)
@@ -200,8 +200,8 @@ namespace Tobii.Experience.Logging
         // file = the file where we are supposed to put the text messages into.
         private void DoBackgroundWork(StreamWriter file)
         {
-            // After Dispose clears the flag the loop still drains the queue once more, because the
-            // wake-up from Dispose runs one full pass before the check.
+            // After Dispose clears the flag the loop ends after its current pass; lines queued
+            // meanwhile are written after the loop, before the file is closed.
             while (_isRunning)
             {
                 // Wait until we are told to do a work.
@@ -225,11 +225,22 @@ namespace Tobii.Experience.Logging
                 // The messages are now in the file stream, flush it so that they get written to disk.
                 file.Flush();
             }
+
+            lock (_queue)
+            {
+                foreach (string message in _queue)
+                {
+                    file.WriteLine(message);
+                }
+
+                _queue.Clear();
+            }
+
+            file.Dispose();
         }
 
         /// <summary>
-        /// The StreamWriter is never closed here; the flush at the end of each pass is what gets
-        /// data to disk.
+        /// The worker writes what is still queued and closes the StreamWriter before Join returns.
         /// </summary>
         public void Dispose()
         {

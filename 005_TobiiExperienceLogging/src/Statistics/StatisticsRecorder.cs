@@ -124,7 +124,9 @@ namespace Tobii.Experience.Logging.Statistics
                 }
 
                 // Only record statistics once if specified, and only record it once for the specified arguments.
-                if (logOncePerSession && _onceLoggedKeys.Contains(key + string.Join("::", arguments ?? Array.Empty<object>())))
+                // The key's length leads, so a longer key cannot match a shorter key plus arguments.
+                var onceKey = key?.Length + ":" + key + string.Join("::", arguments ?? Array.Empty<object>());
+                if (logOncePerSession && _onceLoggedKeys.Contains(onceKey))
                 {
                     return;
                 }
@@ -133,7 +135,7 @@ namespace Tobii.Experience.Logging.Statistics
                 {
                     // The entry is added before recording, so it stays marked even if recording
                     // then throws.
-                    _onceLoggedKeys.Add(key + string.Join("::", arguments ?? Array.Empty<object>()));
+                    _onceLoggedKeys.Add(onceKey);
                 }
 
                 // Null or empty arguments give an empty suffix in the debug line.

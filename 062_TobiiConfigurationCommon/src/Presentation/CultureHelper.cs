@@ -43,8 +43,8 @@ namespace Tobii.Configuration.Common.Presentation
         }
 
         /// <summary>
-        /// Reads the process-wide default UI culture, not the current thread's culture.
+        /// Reads the process-wide default UI culture, else the installed one; not the thread's culture.
         /// </summary>
-        public bool IsOSLanguageRightToLeft => CultureInfo.DefaultThreadCurrentUICulture.TextInfo.IsRightToLeft;
+        public bool IsOSLanguageRightToLeft => (CultureInfo.DefaultThreadCurrentUICulture ?? CultureInfo.InstalledUICulture).TextInfo.IsRightToLeft;
     }
 }
