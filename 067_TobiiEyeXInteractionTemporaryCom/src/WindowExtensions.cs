@@ -115,9 +115,10 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
 
             var exStyle = User32.GetWindowLong(wndHelper.Handle, (int)WindowLongIndexFlags.GWL_EXSTYLE);
 
-            // A zero result counts as failure, which also fires when the previous extended style
-            // was zero.
-            if (User32.SetWindowLong(wndHelper.Handle, (int)WindowLongIndexFlags.GWL_EXSTYLE, exStyle | styles) == 0)
+            // A zero result counts as failure only when the style did not change, since zero is
+            // also the previous extended style a window may have had.
+            if (User32.SetWindowLong(wndHelper.Handle, (int)WindowLongIndexFlags.GWL_EXSTYLE, exStyle | styles) == 0
+                && User32.GetWindowLong(wndHelper.Handle, (int)WindowLongIndexFlags.GWL_EXSTYLE) != (exStyle | styles))
             {
                 throw new System.ComponentModel.Win32Exception("Interop call to SetWindowLong failed");
             }
