@@ -31,22 +31,21 @@ namespace Tobii.EyeX.Common.Utils
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. The action runs before the key is removed, so a Trigger
-        /// for the same key during the action only reschedules the existing timer and is not a new
-        /// invocation.
+        /// Runs on a thread-pool thread. The key is removed before the action runs, so a Trigger
+        /// for the same key during the action creates a new timer and a new invocation.
         /// </summary>
         void OnTrigger(object arg)
         {
             var typedArg = ((T)arg);
-            _toExecute(typedArg);
             lock(_timers)
             {
-                // Reset, ResetAll or Dispose may have removed or stopped the entry already.
+                // Reset, ResetAll or Dispose may have removed the entry already.
                 if(!_timers.ContainsKey(typedArg)) return;
                 var timer = _timers[typedArg];
                 _timers.Remove(typedArg);
                 timer.Dispose();
             }
+            _toExecute(typedArg);
         }
 
         /// <summary>
@@ -84,9 +83,9 @@ namespace Tobii.EyeX.Common.Utils
         {
             lock(_timers)
             {
-                // Stops the timer but keeps the entry, so later Trigger calls for this key only
-                // reschedule it and never create a new timer.
-                if(_timers.ContainsKey(arg)) _timers[arg].Change(Timeout.Infinite, Timeout.Infinite);
+                // Disposes the timer and removes the entry, so a later Trigger for this key
+                // creates a new timer.
+                if(_timers.ContainsKey(arg)) { _timers[arg].Dispose(); _timers.Remove(arg); }
             }
         }
 
@@ -97,7 +96,8 @@ namespace Tobii.EyeX.Common.Utils
         {
             lock(_timers)
             {
-                foreach(var timer in _timers.Values) timer.Change(Timeout.Infinite, Timeout.Infinite);
+                foreach(var timer in _timers.Values) timer.Dispose();
+                _timers.Clear();
             }
         }
 
@@ -108,10 +108,11 @@ namespace Tobii.EyeX.Common.Utils
         protected override void DisposeManagedResources()
 #pragma warning restore 1591
         {
-            // Runs without the lock, so a callback firing concurrently may still modify the
-            // dictionary.
-            foreach(var timer in _timers.Values.Where(timer => timer != null)) timer.Dispose();
-            _timers.Clear();
+            lock(_timers)
+            {
+                foreach(var timer in _timers.Values.Where(timer => timer != null)) timer.Dispose();
+                _timers.Clear();
+            }
         }
     }
 
