@@ -66,7 +66,16 @@ namespace Tobii.EyeX.Common.Utils
         public static void SetCursor(string filename, params SystemCursorId[] cursorId)
         {
             using (var cursor = new System.Windows.Forms.Cursor(User32.LoadCursorFromFile(filename)))
-                SetCursor(cursor, cursorId);
+            {
+                try
+                {
+                    SetCursor(cursor, cursorId);
+                }
+                finally
+                {
+                    DestroyCursor(cursor.Handle);
+                }
+            }
         }
 
         public static void SetCursor(System.Windows.Forms.Cursor cursor, params SystemCursorId[] cursorId)
@@ -80,7 +89,16 @@ namespace Tobii.EyeX.Common.Utils
         public static void SetAllCursors(string filename)
         {
             using (var cursor = new System.Windows.Forms.Cursor(User32.LoadCursorFromFile(filename)))
-                SetAllCursors(cursor);
+            {
+                try
+                {
+                    SetAllCursors(cursor);
+                }
+                finally
+                {
+                    DestroyCursor(cursor.Handle);
+                }
+            }
         }
 
         public static void SetAllCursors(System.Windows.Forms.Cursor cursor)
@@ -98,5 +116,13 @@ namespace Tobii.EyeX.Common.Utils
             if (!User32.SystemParametersInfo(SPI_SETCURSORS, 0, (System.Text.StringBuilder)null, 0))
                 typeof(MouseCursorUtils).LogWarning("Failed to reset mouse cursor", new Win32Exception());
         }
+
+        /// <summary>
+        /// A cursor built from a raw handle does not own it, so the handle loaded from a file is
+        /// destroyed here.
+        /// </summary>
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DestroyCursor(IntPtr hCursor);
     }
 }

@@ -150,9 +150,9 @@ namespace Tobii.EyeX.Common.Utils
                 extendedStyle |= WS_EX_TRANSPARENT;
             else
                 extendedStyle &= ~WS_EX_TRANSPARENT;
-            // A zero result is treated as failure, even though zero can also be a valid previous
-            // style.
-            if (User32.SetWindowLong(windowHandle, GWL_EXSTYLE, extendedStyle) == 0)
+            // A zero result is treated as failure only when the style did not change, since zero
+            // can also be a valid previous style.
+            if (User32.SetWindowLong(windowHandle, GWL_EXSTYLE, extendedStyle) == 0 && User32.GetWindowLong(windowHandle, GWL_EXSTYLE) != extendedStyle)
                 throw new System.ComponentModel.Win32Exception("Interop call to SetWindowLong failed");
         }
 
