@@ -9,7 +9,13 @@ namespace Tobii.EyeX.Core
         public static IEnumerable<T> DistinctBy<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
         {
             var seenKeys = new HashSet<TKey>();
-            return source.Where(item => seenKeys.Add(keySelector(item)));
+            foreach (var item in source)
+            {
+                if (seenKeys.Add(keySelector(item)))
+                {
+                    yield return item;
+                }
+            }
         }
 
         public static T LastOrFallback<T>(this IEnumerable<T> source, T fallback)

@@ -337,10 +337,10 @@ namespace Tobii.EyeX.Interaction.Core.EyePositioning
                 // Use indexes instead
                 var prevIndex = latestPoints.FindLastIndex(p => p.HasValue && p.Value.X.Equals(prevPoint.X) && p.Value.Y.Equals(prevPoint.Y));
                 // Indexes come from coordinate matches: the last match for the newer point and the
-                // first for the older, so the gap is at least 1. With X 0.4 at index 6, 0.5 at
-                // index 7 and the newest index 9, X = 0.5 + 0.1 * 2 / 1 = 0.7. The result is not
-                // clamped to 0..1.
-                var beforeIndex = latestPoints.FindIndex(p => p.HasValue && p.Value.X.Equals(beforePoint.X) && p.Value.Y.Equals(beforePoint.Y));
+                // nearest earlier one for the older, so the gap is at least 1. With X 0.4 at index 6,
+                // 0.5 at index 7 and the newest index 9, X = 0.5 + 0.1 * 2 / 1 = 0.7. The result is
+                // not clamped to 0..1.
+                var beforeIndex = latestPoints.FindLastIndex(prevIndex - 1, p => p.HasValue && p.Value.X.Equals(beforePoint.X) && p.Value.Y.Equals(beforePoint.Y));
 
                 // Calculate current frame compared to previous frame
                 var timeDifference = latestPoints.Count - 1 - prevIndex;

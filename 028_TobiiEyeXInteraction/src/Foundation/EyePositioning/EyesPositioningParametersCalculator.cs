@@ -199,7 +199,7 @@ namespace Tobii.EyeX.Interaction.Foundation.EyePositioning
             var indexOfLast = latestPoints.FindLastIndex(p => p != null && p.Value.X.Equals(last.X) && p.Value.Y.Equals(last.Y));
 
             // index of second to last valid point
-            var indexOfSecondToLast = latestPoints.FindIndex(p => p != null && p.Value.X.Equals(secondToLast.X) && p.Value.Y.Equals(secondToLast.Y));
+            var indexOfSecondToLast = latestPoints.FindLastIndex(indexOfLast - 1, p => p != null && p.Value.X.Equals(secondToLast.X) && p.Value.Y.Equals(secondToLast.Y));
 
             // Continues the line through the last two valid points; for example (0.4 at index 5,
             // 0.5 at index 7, count 10) gives 0.5 + 0.1 × 2/2 = 0.6.
