@@ -54,6 +54,31 @@ namespace Tobii.Experience.Streaming.Api.Tests
         }
 
         [Fact]
+        public void ASnoozeThatStartsWhileTheBlurCountsDownHoldsTheBlurOff()
+        {
+            var settings = new FeatureApiSettings();
+            settings.PrivacyFeatureSettings.BlurStreamSettings.BlurTimeout = TimeSpan.FromSeconds(10);
+            using (var harness = new Harness(settings))
+            {
+                var privacy = harness.Api.PrivacyFeature;
+                privacy.Start().GetAwaiter().GetResult();
+
+                // Away for half the blur timeout: the countdown runs, nothing is blurred yet.
+                var snoozeAt = harness.Timers.TimeProvider.UtcNow.AddSeconds(5);
+                harness.FeedUntil(tobii_user_presence_status_t.TOBII_USER_PRESENCE_STATUS_AWAY, Tick, () => harness.Timers.TimeProvider.UtcNow >= snoozeAt);
+                Assert.Equal(0, harness.BlurManager.Blurs);
+
+                privacy.Snooze(TimeSpan.FromMinutes(1)).GetAwaiter().GetResult();
+
+                // Still away well past the blur timeout, within the snooze: no blur.
+                var end = harness.Timers.TimeProvider.UtcNow.AddSeconds(30);
+                harness.FeedUntil(tobii_user_presence_status_t.TOBII_USER_PRESENCE_STATUS_AWAY, Tick, () => harness.Timers.TimeProvider.UtcNow >= end);
+                Assert.Equal(0, harness.BlurManager.Blurs);
+                privacy.Stop().GetAwaiter().GetResult();
+            }
+        }
+
+        [Fact]
         public void FaceIdEnrolmentIsRefusedAndItsStateStreamNotReadyWithoutAFaceIdLicence()
         {
             using (var harness = new Harness())

@@ -170,6 +170,16 @@ namespace Tobii.EyeX.Engine.Tests
             Assert.True(debugKey.GetValue<IPropertyBag>("Data").GetValue<IPropertyBag>("Data").GetValue<bool>("debugKey"));
         }
 
+        [Fact]
+        public void A_composer_whose_engine_was_never_created_is_disposed_without_error()
+        {
+            _composer = new EngineComposer(new PropertyBagBuilder().Build(), new CurrentEngineFilePaths());
+
+            _composer.Dispose();
+
+            Assert.True(_composer.IsDisposed);
+        }
+
         private static IPropertyBag GetState(InMemoryConnection connection, int requestId, string statePath)
         {
             var response = Send(connection, requestId, CommandType.GetState, "StatePath", statePath);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Input;
 using Xunit;
 using ZalreRia.SharedComponents.IO.Keyboard;
@@ -7,6 +8,7 @@ using ZalreRia.SharedComponents.Shortcuts.Executers.File;
 using ZalreRia.SharedComponents.Shortcuts.Executers.Key;
 using ZalreRia.SharedComponents.Shortcuts.Executers.Predefined;
 using ZalreRia.SharedComponents.Shortcuts.Key;
+using ZalreRia.SharedComponents.Shortcuts.ProviderService;
 
 namespace ZalreRia.SharedComponents.ShortcutsTests
 {
@@ -24,6 +26,42 @@ namespace ZalreRia.SharedComponents.ShortcutsTests
             Assert.Equal(
                 new[] { "press LeftCtrl", "press LeftShift", "click Escape", "release LeftCtrl", "release LeftShift", "press LeftAlt", "release LeftAlt" },
                 keyboard.Strokes);
+        }
+
+        [Fact]
+        public void DisablingAShortcutReportsTheOldVersionWithTheShortcutsId()
+        {
+            var shortcut = new KeyShortcut(new List<Key> { Key.LeftCtrl, Key.C }) { IsEnabled = true };
+            var provider = new ShortcutsProviderService();
+            IEnumerable<IUpdated<IShortcut>> updated = null;
+            provider.AddShortcut(shortcut);
+            provider.Changed += (sender, e) => updated = e.Updated;
+            try
+            {
+                Assert.True(provider.DisableShortcut(shortcut));
+
+                var oldShortcut = updated.Single().OldShortcut;
+                Assert.Equal(shortcut.Id, oldShortcut.Id);
+                Assert.True(oldShortcut.IsEnabled);
+            }
+            finally
+            {
+                provider.RemoveShortcut(shortcut);
+            }
+        }
+
+        [Fact]
+        public void MovingAShortcutThatIsNotListedLeavesTheListUnchanged()
+        {
+            var provider = new ShortcutsProviderService();
+            var count = provider.TotalAmountOfShortcuts;
+            var moved = false;
+            provider.Changed += (sender, e) => moved = true;
+
+            provider.MoveShortcut(new KeyShortcut(new List<Key> { Key.A }), 0);
+
+            Assert.Equal(count, provider.TotalAmountOfShortcuts);
+            Assert.False(moved);
         }
 
         private sealed class RecordingKeyboard : IKeyboard

@@ -2,8 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Tobii.EyeX.Client.Interop;
+using Tobii.EyeX.Troubleshoot.Monitor;
 using Tobii.EyeX.Troubleshoot.Scanning.Analysers;
 using Tobii.EyeX.Troubleshoot.Scanning.Helpers;
+using Tobii.EyeX.Troubleshoot.Scanning.Helpers.GazeValidation;
+using Tobii.Tech.NETCommon.Mathematics;
 using Tobii.Interaction.Framework;
 using Tobii.StreamEngine.Simulation;
 using Xunit;
@@ -57,6 +60,35 @@ namespace Tobii.EyeX.Troubleshoot.Tests
                 Assert.Contains(progress, p => p.ScanningStep == ScanningSteps.ConnectToInteractionEngine && p.Type == ProgressInfoType.Done);
                 Assert.Contains(progress, p => p.ScanningStep == ScanningSteps.CheckDeviceStatus && p.Type == ProgressInfoType.Error
                                                && p.Message == "Device status is not Tracking, it is DeviceNotConnected");
+            }
+        }
+
+        [Fact]
+        public void A_hawk_monitor_scan_with_a_malformed_serial_number_fails()
+        {
+            using (var analyser = new HawkMonitorAnalyser("IS4LA-17X2000345"))
+            {
+                var progress = Run(analyser, out var passed);
+
+                Assert.False(passed);
+                Assert.Contains(progress, p => p.ScanningStep == ScanningSteps.PerformHawkMonitorAnalysis && p.Type == ProgressInfoType.Error);
+            }
+        }
+
+        [Fact]
+        public void A_second_gaze_validation_gets_its_full_time()
+        {
+            using (var validator = new GazePointValidator(requiredSamples: 1, sampleTimeSeconds: 1, validationTimeoutSeconds: 3))
+            {
+                // The first run sees no gaze and fails after its last second.
+                Assert.False(validator.Validate(CancellationToken.None).Result.Passed);
+
+                // The second run's gaze arrives only in its second second.
+                var second = validator.Validate(CancellationToken.None);
+                Thread.Sleep(1500);
+                validator.HandleGazePoint(new Vector2(0.5, 0.5));
+
+                Assert.True(second.Result.Passed);
             }
         }
     }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Briteza.ElementDetection.Models;
 using Briteza.ElementDetection.Models.UIAutomation.Conditions;
 using Briteza.ElementDetection.Models.UIAutomation.Element;
@@ -102,6 +104,27 @@ namespace Briteza.ElementDetection.Tests
             new Element(new AutomationElement(comboBox.Native.Object)).Activate();
             expandCollapse.Verify(p => p.Expand(), Times.Once);
             expandCollapse.Verify(p => p.Collapse(), Times.Never);
+        }
+
+        [Fact]
+        public void FindAllAsync_WithATimeout_GivesUpOnAHangingSearch()
+        {
+            var window = Window(out _);
+            var release = new ManualResetEventSlim();
+            window.Native.Setup(e => e.FindAll(It.IsAny<Interop.UIAutomationClient.TreeScope>(), It.IsAny<IUIAutomationCondition>()))
+                .Returns(() => { release.Wait(); return new FakeArray(new IUIAutomationElement[0]); });
+            var buttons = new Condition(new FakeCondition { Matches = e => e.Type == ControlType.Button });
+            try
+            {
+                var search = new AutomationElement(window.Native.Object).FindAllAsync(TreeScope.Descendants, TimeSpan.FromMilliseconds(100), buttons);
+
+                Assert.Same(search, Task.WhenAny(search, Task.Delay(5000)).Result);
+                Assert.IsType<TimeoutException>(search.Exception.InnerException);
+            }
+            finally
+            {
+                release.Set();
+            }
         }
     }
 }

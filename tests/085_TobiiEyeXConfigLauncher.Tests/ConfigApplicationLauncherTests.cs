@@ -59,5 +59,18 @@ namespace Tobii.EyeX.ConfigLauncher.Tests
             Assert.Equal(ConfigApplicationExitCode.Aborted, exit.ApplicationExitCode);
             Assert.Equal("-C", File.ReadAllText(Path.Combine(_folder, "args")).Trim());
         }
+
+        [Fact]
+        public void WithoutTheProgramInstalledTheLaunchFailsWithALaunchError()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(AppPathKey);
+            var exits = new BlockingCollection<ConfigApplicationExitEventArgs>();
+            var launcher = new ConfigApplicationLauncher();
+            launcher.ApplicationExit += (sender, e) => exits.Add(e);
+
+            Assert.False(launcher.TryLaunch(ConfigApplicationId.Calibrate));
+            Assert.True(exits.TryTake(out var exit, 5000));
+            Assert.Equal(ConfigApplicationExitCode.LaunchError, exit.ApplicationExitCode);
+        }
     }
 }

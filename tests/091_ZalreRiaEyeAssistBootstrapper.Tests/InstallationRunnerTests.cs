@@ -86,6 +86,32 @@ namespace ZalreRia.EyeAssist.Bootstrapper.Tests
             }
         }
 
+        /// <summary>
+        /// B's installer is missing, so C and D cannot be ordered after it: the run ends
+        /// incomplete, nothing is started and it is never reported as completed.
+        /// </summary>
+        [Fact]
+        public void MissingPrerequisiteInstaller_EndsIncomplete_WithoutCompleting()
+        {
+            File.Delete(Calls);
+            WriteStandIn("StandInC.sh", "C", 0);
+            WriteStandIn("StandInD.sh", "D", 0);
+            WriteStandIn("StandInNotifier.sh", "Notifier", 0);
+            File.WriteAllText(Path.Combine(Folder, "StandInA.msi"), "package A");
+            File.Delete(Path.Combine(Folder, "StandInB.sh"));
+
+            var runner = new InstallationRunner(new FileLogService(Path.Combine(Path.GetTempPath(), "BootstrapperIncompleteTests.txt")));
+            var events = new System.Collections.Generic.List<string>();
+            runner.InstallerFileNotFound += (sender, args) => events.Add("NotFound " + args.FileElement.DisplayName);
+            runner.InstallationIncomplete += (sender, args) => events.Add("Incomplete");
+            runner.InstallCompleted += (sender, args) => events.Add("Completed");
+
+            runner.StartInstallationProcess();
+
+            Assert.Equal(new[] { "NotFound Stand-in B", "Incomplete" }, events);
+            Assert.False(File.Exists(Calls));
+        }
+
         private static void WriteStandIn(string fileName, string name, int exitCode)
         {
             var path = Path.Combine(Folder, fileName);

@@ -75,5 +75,27 @@ namespace Tobii.Configuration.Tests
                 Assert.Equal(ConfigurationResult.Success, result);
             }
         }
+
+        [Fact]
+        public void ADisplaySetupThatLeavesTheTrackerWithoutItsMonitorEndsWithAnError()
+        {
+            using (var configurationManager = new ConfigurationManager(new ConfigurationProvider()))
+            {
+                var monitor = new OneMonitor();
+                var deviceState = new DeviceStateProvider(configurationManager, _harness.DeviceAccessor, monitor, _harness.CommandInterfaceManager, monitor);
+                // The display setup ends, but the tracker still has no connected monitor.
+                var flows = new Flows { SetupDisplay = () => { } };
+                var resolve = new ResolveConfigurationFlow(flows, new SimpleInvoker(), new FlowConfigurationResolver(deviceState), deviceState);
+                ConfigurationResult? result = null;
+                resolve.Done += (sender, args) => result = args.ConfigurationResult;
+
+                _harness.Device.SetDisplayId(new DisplayId(@"DISPLAY\GONE0001\1", "", "1", "1.0"));
+                resolve.Run(null);
+
+                // No profile or calibration flow runs, and the caller is not told of success.
+                Assert.Equal(new[] { "SetupDisplay" }, flows.Created);
+                Assert.Equal(ConfigurationResult.Error, result);
+            }
+        }
     }
 }

@@ -89,6 +89,33 @@ namespace Tobii.EyeX.Common.Tests
             Assert.Equal(4, property.Value);
         }
 
+        [Fact]
+        public void JsonStringThatLooksLikeADateStaysAString()
+        {
+            var bag = JsonPropertyBag.FromStream(ToStream("{\"Installed\":\"2020-01-02T03:04:05\"}"));
+
+            Assert.Equal("2020-01-02T03:04:05", bag.GetValue<string>("Installed"));
+        }
+
+        [Fact]
+        public void ReflectingBagWithFieldsTakesInheritedFieldsOnce()
+        {
+            var bag = new ReflectingPropertyBag(new DerivedWithFields { BaseField = 1, OwnField = 2 }, includeFields: true);
+
+            Assert.Equal(new[] { "BaseField", "OwnField" }, bag.PropertyNames.OrderBy(name => name).ToArray());
+            Assert.Equal(1, bag.GetValue<int>("BaseField"));
+        }
+
+        private class BaseWithFields
+        {
+            public int BaseField;
+        }
+
+        private class DerivedWithFields : BaseWithFields
+        {
+            public int OwnField;
+        }
+
         private static Stream ToStream(string text) => new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text));
 
         private class ObservableBag : MutablePropertyBag, IObservablePropertyBag

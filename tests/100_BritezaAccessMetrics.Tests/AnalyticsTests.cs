@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -34,6 +36,24 @@ namespace Briteza.Access.Metrics.Tests
                 Assert.Equal(42, (int)track["properties"]["answer"]);
                 Assert.Null(track["properties"]["none"]);
                 Assert.Equal("203.0.113.7", (string)track["context"]["ip"]);
+            }
+        }
+
+        [Fact]
+        public void DisposingWhileThePublicIpLookupIsStillRunningDoesNotThrow()
+        {
+            // A listener that takes the connection and never answers keeps the lookup waiting.
+            var silent = new TcpListener(IPAddress.Loopback, 48731);
+            silent.Start();
+            try
+            {
+                var analytics = new Analytics(segmentApiKey: "write-key", includeIpAddress: true);
+                analytics.Initialize();
+                analytics.Dispose();
+            }
+            finally
+            {
+                silent.Stop();
             }
         }
     }
