@@ -30,13 +30,13 @@ namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
             // model twice.
             lock (_loadedTypes)
             {
-                // Each requested type is scanned once; later resolves reuse the candidates already
+                // The implementation type is scanned once; later resolves reuse the candidates already
                 // added to Model.
-                if (!_loadedTypes.Contains(context.RequestedType))
+                if (!_loadedTypes.Contains(Model.Implementation))
                 {
-                    _loadedTypes.Add(context.RequestedType);
+                    _loadedTypes.Add(Model.Implementation);
 
-                    var constructors = context.RequestedType.GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance);
+                    var constructors = Model.Implementation.GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance);
                     foreach (var constructor in constructors)
                     {
                         Model.AddConstructor(new ConstructorCandidate(constructor, constructor.GetParameters().Select(pi => new ConstructorDependencyModel(pi)).ToArray()));
