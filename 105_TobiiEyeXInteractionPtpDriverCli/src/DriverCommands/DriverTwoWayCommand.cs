@@ -57,10 +57,7 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient.DriverCommands
                 
                 // A synchronous success on an overlapped handle still queues a completion to the
                 // port, so the callback completes the task in that case too.
-                if (success)
-                {
-                }
-                else
+                if (!success)
                 {
                     var errorText = Marshal.GetLastWin32Error();
                     // ERROR_IO_PENDING means the request is in flight and the callback will
