@@ -58,6 +58,26 @@ namespace Briteza.Overlays.Player.Models.Tests
         }
 
         [Fact]
+        public void AnUnreadableOrPagelessOverlayLoadsAndPlaysNothing()
+        {
+            var file = Path.GetTempFileName();
+            try
+            {
+                _player.Load(file);
+
+                File.WriteAllText(file, "{ \"Pages\": [] }");
+                _player.Load(file);
+                _player.Play();
+
+                Assert.Empty(_regions.Labels);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void NavigateToPageIdSwitchesPage()
         {
             var updates = 0;
