@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
+using System.Threading.Tasks;
 using Tobii.EyeX.Framework.States;
 using Tobii.StreamEngine;
 using Tobii.StreamEngine.Simulation;
@@ -71,6 +72,19 @@ namespace Tobii.EyeX.EyeTracking.Tests
             {
                 layer.HostManager.CurrentActiveHost.EnableStream(StreamTypeBits.Presence | StreamTypeBits.HeadPose);
                 Assert.True(WaitFor(() => layer.StreamState.HeadPose.SubscriptionCount == 1));
+            }
+        }
+
+        [Fact]
+        public void ALayerShutDownWhileDeviceDiscoveryStartsStopsWithoutError()
+        {
+            // The engine's start signal comes on one thread while the engine may already be shutting down on another.
+            for (var i = 0; i < 20; i++)
+            {
+                var layer = new EyeTrackingLayer();
+                var start = Task.Run(() => layer.Start());
+                layer.Dispose();
+                start.Wait();
             }
         }
 

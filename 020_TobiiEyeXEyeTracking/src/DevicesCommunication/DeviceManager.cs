@@ -53,6 +53,8 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
         /// </summary>
         private readonly Dictionary<Uri, bool> _trackerDeviceIsInFimrwareUpdate = new Dictionary<Uri, bool>();
         private readonly AtomicBoolean _running = new AtomicBoolean(false);
+        // Start runs on the state manager's notifier and Stop on the disposing thread: one at a time.
+        private readonly object _startStopLock = new object();
 
         private readonly Thread _deviceChangeConsumerThread;
         private readonly ConcurrentQueue<DeviceListChangedEventArgs> _deviceChanges =
@@ -128,47 +130,53 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
 
         public bool Start()
         {
-            if (_running.CompareAndSet(true, false))
+            lock (_startStopLock)
             {
-                return false;
+                if (_running.CompareAndSet(true, false))
+                {
+                    return false;
+                }
+
+                this.LogInfo("DeviceManager Starting");
+
+                _lastConnectedTrackerManager.RefreshLastConnectedEyeTrackerTimestamp();
+
+                _lastSignaledFirmwareUpdateState = FirmwareUpdateInformation.UpdateState.None;
+
+                _configurationProvider.PowerModeChanged += OnPowerModeChanged;
+
+                _lowLevelDeviceManager.Start();
+                _deviceChangeConsumerThread.Start();
+
+                return true;
             }
-
-            this.LogInfo("DeviceManager Starting");
-
-            _lastConnectedTrackerManager.RefreshLastConnectedEyeTrackerTimestamp();
-
-            _lastSignaledFirmwareUpdateState = FirmwareUpdateInformation.UpdateState.None;
-
-            _configurationProvider.PowerModeChanged += OnPowerModeChanged;
-
-            _lowLevelDeviceManager.Start();
-            _deviceChangeConsumerThread.Start();
-
-            return true;
         }
 
         public bool Stop()
         {
-            if (!_running.CompareAndSet(false, true))
+            lock (_startStopLock)
             {
-                return false;
+                if (!_running.CompareAndSet(false, true))
+                {
+                    return false;
+                }
+
+                _configurationProvider.PowerModeChanged -= OnPowerModeChanged;
+                // Cancel first, then set the event. The consumer wakes from WaitOne, sees the
+                // cancellation and leaves its loop, so Join can return.
+                _deviceChangeConsumerCts.Cancel();
+                _deviceChangeWaitEvent.Set();
+                _deviceChangeConsumerThread.Join();
+                _lowLevelDeviceManager.Stop();
+
+                // Clears any "updating" state that was signalled, so listeners do not see a stale
+                // firmware update after shutdown.
+                _firmwareUpgradeStateSignaller.Signal(FirmwareUpdateInformation.UpdateState.None, string.Empty);
+
+                this.LogInfo("DeviceManager Stopped");
+
+                return true;
             }
-
-            _configurationProvider.PowerModeChanged -= OnPowerModeChanged;
-            // Cancel first, then set the event. The consumer wakes from WaitOne, sees the
-            // cancellation and leaves its loop, so Join can return.
-            _deviceChangeConsumerCts.Cancel();
-            _deviceChangeWaitEvent.Set();
-            _deviceChangeConsumerThread.Join();
-            _lowLevelDeviceManager.Stop();
-
-            // Clears any "updating" state that was signalled, so listeners do not see a stale
-            // firmware update after shutdown.
-            _firmwareUpgradeStateSignaller.Signal(FirmwareUpdateInformation.UpdateState.None, string.Empty);
-
-            this.LogInfo("DeviceManager Stopped");
-
-            return true;
         }
 
         public void Reset()
