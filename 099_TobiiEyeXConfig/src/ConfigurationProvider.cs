@@ -581,10 +581,9 @@ namespace Tobii.EyeX.Config
             {
                 this.LogInfo("Unregistering event handler for configuration changes");
 
-                // The field is cleared before native unregistration, which means the delegate can
-                // be collected while native code may still hold it.
-                _settingsChangedCallbackDelegate = null;
+                // Native code lets go of the delegate first; only then may it be collected.
                 NativeMethodsWrapper.RegisterSettingsChangedListener(null);
+                _settingsChangedCallbackDelegate = null;
             }
         }
 
