@@ -100,7 +100,7 @@ namespace Tobii.Experience.Streaming.Api.Tests
             public void Dispose() { }
         }
 
-        private sealed class FakeDisplayDevice : IDisplayDevice
+        internal sealed class FakeDisplayDevice : IDisplayDevice
         {
             public FakeDisplayDevice(string instanceId) => DeviceInstanceId = instanceId;
             public string AdapterDeviceName => "\\\\.\\DISPLAY";

@@ -44,19 +44,6 @@ namespace Tobii.Experience.Streaming.Api.Tests
         private static ScreenInformation Screen(string name, double left, double top, double width, double height) =>
             new ScreenInformation(name, left == 0 && top == 0, new Rectangle(left, top, width, height), new Vector2(96, 96), new Vector2(96, 96),
                 new Size(530, 300), new Vector2(3.6, 3.6), new Vector2(1, 1), new Rectangle(left, top, width, height),
-                new[] { new Display(name) }, MonitorRotation.Identity);
-
-        private sealed class Display : IDisplayDevice
-        {
-            public Display(string instanceId) => DeviceInstanceId = instanceId;
-            public string AdapterDeviceName => "\\\\.\\DISPLAY";
-            public string DeviceInstanceId { get; }
-            public string DeviceInstancePath => DeviceInstanceId;
-            public bool SupportsWmiBrightness => false;
-            public bool IsRemovable => false;
-            public string HardwareId => DeviceInstanceId;
-            public Size NativeResolution => new Size(1920, 1080);
-            public Size SizeHint => new Size(530, 300);
-        }
+                new[] { new DisplayAttentionTests.FakeDisplayDevice(name) }, MonitorRotation.Identity);
     }
 }
