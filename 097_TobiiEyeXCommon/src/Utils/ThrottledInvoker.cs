@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 using System.Windows.Threading;
 using Tobii.Tech.NETCommon.ClrExtensions;
@@ -108,11 +107,7 @@ namespace Tobii.EyeX.Common.Utils
         protected override void DisposeManagedResources()
 #pragma warning restore 1591
         {
-            lock(_timers)
-            {
-                foreach(var timer in _timers.Values.Where(timer => timer != null)) timer.Dispose();
-                _timers.Clear();
-            }
+            ResetAll();
         }
     }
 
