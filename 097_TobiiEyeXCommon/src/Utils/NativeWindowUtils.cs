@@ -189,21 +189,13 @@ namespace Tobii.EyeX.Common.Utils
             var windowZIndices = new Dictionary<IntPtr, uint>();
             var ptr = IntPtr.Zero;
             uint zIndex = 0;
-            while (windowZIndices.Count != totalNumberOfWindows)
+            // Stops once every handle is found or at the end of the list, so unknown handles
+            // cannot make it loop forever.
+            while ((windowZIndices.Count != totalNumberOfWindows) && ((ptr = User32.FindWindowEx(IntPtr.Zero, ptr, null, null)) != IntPtr.Zero))
             {
-                var passEnd = zIndex + 1000;
-                // Each pass scans at most 1000 windows and resumes after the last one seen. The
-                // outer loop stops at the end of the list, so unknown handles cannot make it loop
-                // forever.
-                while ((zIndex < passEnd) && ((ptr = User32.FindWindowEx(IntPtr.Zero, ptr, null, null)) != IntPtr.Zero))
-                {
-                    zIndex++;
-                    if (remainingWindowHandles.Remove(ptr))
-                        windowZIndices.Add(ptr, zIndex);
-                }
-
-                if (ptr == IntPtr.Zero)
-                    break;
+                zIndex++;
+                if (remainingWindowHandles.Remove(ptr))
+                    windowZIndices.Add(ptr, zIndex);
             }
 
             return windowZIndices;
