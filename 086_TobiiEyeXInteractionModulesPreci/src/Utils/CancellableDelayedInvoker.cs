@@ -16,7 +16,6 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Utils
         private readonly int _retryIntervalMs;
         private readonly Timer _timer;
         private readonly object _timerLock = new object();
-        private bool _disposed;
         private DateTimeOffset _start;
 
         public CancellableDelayedInvoker(Action execute, int delayIntervalMs, int retryIntervalMs = 100)
@@ -44,7 +43,6 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Utils
         {
             lock (_timerLock)
             {
-                _disposed = true;
                 Cancel();
                 _timer.Dispose();
             }
@@ -58,7 +56,7 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Utils
         {
             lock (_timerLock)
             {
-                if (_disposed)
+                if (IsDisposed)
                     return;
                 if ((DateTimeOffset.UtcNow - _start).TotalMilliseconds <= _delayIntervalMs)
                     return;
