@@ -66,7 +66,8 @@ namespace ZalreRia.WindowsControl.Settings.Utilities
             {
                 // File names use underscores, e.g. "en_US" becomes "en-US" before the culture
                 // lookup.
-                var nativeName = CultureInfo.CreateSpecificCulture(language.Replace('_', '-')).NativeName;
+                var cultureName = language.Replace('_', '-');
+                var nativeName = CultureInfo.CreateSpecificCulture(cultureName).NativeName;
                 var name = char.ToUpper(nativeName[0], CultureInfo.InvariantCulture) + nativeName.Substring(1);
                                 
                 // Fixes alfabetización in es_AR culture and ES_ES culture.
@@ -82,17 +83,17 @@ namespace ZalreRia.WindowsControl.Settings.Utilities
                 }
 
                 // Fixes for zh-CN, zh-TW, zh-HK languages.
-                if (language.Replace('_', '-').Equals("zh-CN"))
+                if (cultureName.Equals("zh-CN"))
                 {
                     name = "简体中文(拼音输入法)";
                 }
 
-                if (language.Replace('_', '-').Equals("zh-TW"))
+                if (cultureName.Equals("zh-TW"))
                 {
                     name = "繁體中文(注音輸入法)";
                 }
 
-                if (language.Replace('_', '-').Equals("zh-HK"))
+                if (cultureName.Equals("zh-HK"))
                 {
                     name = "繁體中文(倉頡輸入法)";
                 }
