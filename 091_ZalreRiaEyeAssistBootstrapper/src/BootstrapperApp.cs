@@ -113,16 +113,14 @@ namespace ZalreRia.EyeAssist.Bootstrapper
 
             // -1 means no console id was given; the ConsoleService constructor has already tried
             // the parent console.
-            if (argumentParseSuccess && options.ConsoleProcessId != -1)
+            if (options.ConsoleProcessId != -1)
             {
                 _consoleService.ChangeConsole(options.ConsoleProcessId);
             }
 
-            // Options fall back to false when parsing failed, so a bad command line never turns
-            // off the service start or update notifications.
-            InstallationOptions.NoStart = argumentParseSuccess && options.NoStart;
-            InstallationOptions.NoUpdate = argumentParseSuccess && options.NoUpdateNotifier;
-            if (!argumentParseSuccess || !options.Silent)
+            InstallationOptions.NoStart = options.NoStart;
+            InstallationOptions.NoUpdate = options.NoUpdateNotifier;
+            if (!options.Silent)
             {
                 _dialogService = new DialogService();
             }
@@ -143,8 +141,7 @@ namespace ZalreRia.EyeAssist.Bootstrapper
                 return;
             }
 
-            // Silent is honoured only when parsing succeeded.
-            Start(argumentParseSuccess && options.Silent);
+            Start(options.Silent);
         }
 
         /// <summary>
