@@ -20,7 +20,6 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput
         private readonly ISettingsStream<HidStatusStreamSettings> _hidStatusStreamSettingsStream;
         private HidStatusStreamSettings _hidStatusStreamSettings;
         private readonly HidStatusProvider _hidStatusProvider;
-        private volatile bool _isRunning;
 
         public IPublisher<HidData> Publisher => _outbound;
 
@@ -54,7 +53,8 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput
             }
 
             _hidStatusStreamSettings = settings;
-            if (_isRunning)
+            // While no receiver is attached the provider stays halted; Start applies the settings.
+            if (_outbound.HasAttachedReceivers)
                 UpdateHidStatusProviderSettings();
             return Task.CompletedTask;
         }
@@ -62,7 +62,6 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput
         private void Start()
         {
             this.LogDebug("Starting hid stream");
-            _isRunning = true;
             // This starts the timer. Change runs a check, so a flip to active is reported by the
             // provider itself.
             UpdateHidStatusProviderSettings();
@@ -80,7 +79,6 @@ namespace Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput
         private void Stop()
         {
             this.LogDebug("Stopping hid stream");
-            _isRunning = false;
             // Halt passes an infinite interval, which disposes the timer.
             _hidStatusProvider.Halt();
         }
