@@ -83,8 +83,6 @@ namespace Tobii.EyeX.Interaction.Modules.KeyboardLight.Api.Facade
                 _result = result?.FirstOrDefault(z=> !z.Success) ?? result?.FirstOrDefault();
             }
 
-            zones.Clear();
-
             // Every ApiClearCacheCount + 1 ticks the cache is cleared so all zones get resent,
             // e.g. count 10 forces a full resend on the 11th tick.
             if (_cacheCount > _clearCacheCount)
