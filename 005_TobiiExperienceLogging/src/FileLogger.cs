@@ -207,36 +207,32 @@ namespace Tobii.Experience.Logging
                 // Wait until we are told to do a work.
                 _event.WaitOne();
 
-                // The queue is swapped out under the lock so writing to disk does not block
-                // callers adding new lines.
-                List<string> tempList = new();
-
-                lock (_queue)
-                {
-                    tempList.AddRange(_queue);
-                    _queue.Clear();
-                }
-
-                foreach (string message in tempList)
-                {
-                    file.WriteLine(message);
-                }
+                WriteQueuedMessages(file);
 
                 // The messages are now in the file stream, flush it so that they get written to disk.
                 file.Flush();
             }
 
+            WriteQueuedMessages(file);
+            file.Dispose();
+        }
+
+        private void WriteQueuedMessages(StreamWriter file)
+        {
+            // The queue is swapped out under the lock so writing to disk does not block
+            // callers adding new lines.
+            List<string> tempList = new();
+
             lock (_queue)
             {
-                foreach (string message in _queue)
-                {
-                    file.WriteLine(message);
-                }
-
+                tempList.AddRange(_queue);
                 _queue.Clear();
             }
 
-            file.Dispose();
+            foreach (string message in tempList)
+            {
+                file.WriteLine(message);
+            }
         }
 
         /// <summary>

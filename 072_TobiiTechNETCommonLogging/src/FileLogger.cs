@@ -158,36 +158,33 @@ namespace Tobii.Tech.NETCommon.Logging
       {
         _event.WaitOne();
 
-        // Copy out under the lock and write outside it, so file writes never hold up callers of
-        // WriteLine.
-        var workList = new List<string>();
-        lock (_queue)
-        {
-          workList.AddRange(_queue);
-          _queue.Clear();
-        }
-
-        foreach (var logMessage in workList)
-        {
-          file.WriteLine(logMessage);
-        }
+        WriteQueuedMessages(file);
 
         // Flush every batch, because a background thread is killed without finishing when the
         // process exits.
         file.Flush();
       }
 
+      // Messages queued after the last batch, while Dispose was stopping the loop.
+      WriteQueuedMessages(file);
+      file.Dispose();
+    }
+
+    private void WriteQueuedMessages(StreamWriter file)
+    {
+      // Copy out under the lock and write outside it, so file writes never hold up callers of
+      // WriteLine.
+      var workList = new List<string>();
       lock (_queue)
       {
-        foreach (var logMessage in _queue)
-        {
-          file.WriteLine(logMessage);
-        }
-
+        workList.AddRange(_queue);
         _queue.Clear();
       }
 
-      file.Dispose();
+      foreach (var logMessage in workList)
+      {
+        file.WriteLine(logMessage);
+      }
     }
     public void Dispose()
     {
