@@ -20,7 +20,7 @@ namespace Tobii.Tech.NETCommon.Displays
             // Only monitors currently present are listed; an invalid handle means the device list
             // could not be built, and the caller gets null rather than an empty array.
             var hDevInfo = WinApi.SetupDiGetClassDevs(ref WinApi.GUID_DEVCLASS_MONITOR, 0, IntPtr.Zero, WinApi.DIGCF_PRESENT);
-            if (hDevInfo == IntPtr.Zero || hDevInfo == new IntPtr(-1))
+            if (hDevInfo == IntPtr.Zero || hDevInfo == new IntPtr(SetupApiFacade.INVALID_HANDLE_VALUE))
                 return null;
 
             try

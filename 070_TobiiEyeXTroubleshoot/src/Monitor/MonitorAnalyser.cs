@@ -54,7 +54,7 @@ namespace Tobii.EyeX.Troubleshoot.Monitor
             IntPtr deviceInfoList = WinApi.SetupDiGetClassDevs(ref WinApi.GUID_DEVCLASS_MONITOR, 0, IntPtr.Zero, 2);
 
             // Invalid handle returned
-            if (deviceInfoList == IntPtr.Zero || deviceInfoList == new IntPtr(-1))
+            if (deviceInfoList == IntPtr.Zero || deviceInfoList == new IntPtr(WinApi.INVALID_HANDLE_VALUE))
                 return null;
             
             // Once a handle exists, the device info list is destroyed in finally on every path,
