@@ -22,7 +22,8 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime.Tests
 {
     public class ScreenBreaksTests : IDisposable
     {
-        private readonly VirtualTimerFactory _timers = new VirtualTimerFactory();
+        // Starts at noon: the screen-time period ends at midnight, which a run started late in the day would cross.
+        private readonly VirtualTimerFactory _timers = new VirtualTimerFactory(new DateTime(2026, 1, 5, 12, 0, 0, DateTimeKind.Utc), TimeZoneInfo.Utc);
         private readonly Fakes _fakes = new Fakes();
         private readonly ScreenBreaksFeature _feature;
 
