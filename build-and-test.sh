@@ -13,6 +13,10 @@ dotnet test EyeTrackingSuite.sln -c Release --no-build -nologo 2>&1 | tee "$log"
 if [ "$status" -ne 0 ]; then
     echo "== failures =="
     grep -E -A12 "^\s*Failed |Failed!|\[FAIL\]|aborted|error" "$log" | head -150
+    # A crashed test host prints no summary line: name the test assemblies that have none.
+    for dll in $(grep -o "^Test run for .*\.dll" "$log" | sed 's|.*/||'); do
+        grep -q -- "- $dll (" "$log" || echo "no result from $dll"
+    done
 fi
 rm -f "$log"
 exit "$status"

@@ -29,6 +29,7 @@ namespace Tobii.EyeX.EyeTracking.Tests
         public readonly StateComponentManager Components;
         public readonly ConfigurationProvider Configuration;
         public readonly EyeTrackingHostManager HostManager;
+        public readonly DeviceManager DeviceManager;
         public readonly EyeTrackingEnabler Enabler;
         public readonly DeviceStreamStateInfo StreamState = new DeviceStreamStateInfo();
 
@@ -65,7 +66,7 @@ namespace Tobii.EyeX.EyeTracking.Tests
             var timeProvider = new DefaultTimeProvider();
             var streamEngine = new DefaultStreamEngineEyeTrackerFactory();
             var trackers = new DefaultConfigurableEyeTrackerFactory(streamEngine, drivers, StreamState, timeProvider);
-            var deviceManager = new DeviceManager(StateManager, Components, Configuration, streamEngine, trackers,
+            var deviceManager = DeviceManager = new DeviceManager(StateManager, Components, Configuration, streamEngine, trackers,
                 new LastConnectedTrackerManager(StateManager), new TrackerComponentFactory(StateManager, Components),
                 new FirmwareUpgradeStateSignaller(StateManager), new LowLevelDeviceManager(streamEngine));
             var engines = new EyeTrackingEngineFactory(StateManager, Configuration, trackers, monitors, new LicenseInfoProvider());

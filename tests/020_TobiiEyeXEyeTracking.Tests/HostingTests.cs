@@ -85,6 +85,8 @@ namespace Tobii.EyeX.EyeTracking.Tests
                 var start = Task.Run(() => layer.Start());
                 layer.Dispose();
                 start.Wait();
+                // A start signal that comes after the shut-down starts nothing.
+                Assert.False(layer.DeviceManager.Start());
             }
         }
 

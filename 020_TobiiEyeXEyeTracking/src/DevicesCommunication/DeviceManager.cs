@@ -132,7 +132,8 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
         {
             lock (_startStopLock)
             {
-                if (_running.CompareAndSet(true, false))
+                // A manager stopped once stays stopped, even when its start signal comes late.
+                if (_deviceChangeConsumerCts.IsCancellationRequested || _running.CompareAndSet(true, false))
                 {
                     return false;
                 }
@@ -156,15 +157,15 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
         {
             lock (_startStopLock)
             {
+                // Cancel first, then set the event. The consumer wakes from WaitOne, sees the
+                // cancellation and leaves its loop, so Join can return.
+                _deviceChangeConsumerCts.Cancel();
                 if (!_running.CompareAndSet(false, true))
                 {
                     return false;
                 }
 
                 _configurationProvider.PowerModeChanged -= OnPowerModeChanged;
-                // Cancel first, then set the event. The consumer wakes from WaitOne, sees the
-                // cancellation and leaves its loop, so Join can return.
-                _deviceChangeConsumerCts.Cancel();
                 _deviceChangeWaitEvent.Set();
                 _deviceChangeConsumerThread.Join();
                 _lowLevelDeviceManager.Stop();
