@@ -8,7 +8,9 @@ export MONO_IOMAP=all
 export LD_PRELOAD="$PWD/stubs/kernel32/libkernel32.so${LD_PRELOAD:+:$LD_PRELOAD}"
 log=$(mktemp)
 status=0
-dotnet test EyeTrackingSuite.sln -c Release --no-build -nologo 2>&1 | tee "$log" || status=$?
+# Test classes of an assembly run one after another: Mono 6.8 crashed now and then (SIGSEGV in its
+# string hash, inside the reflection call of a test) while classes ran side by side in one host.
+dotnet test EyeTrackingSuite.sln -c Release --no-build -nologo -- xUnit.ParallelizeTestCollections=false 2>&1 | tee "$log" || status=$?
 # Repeat the failures last, where a shortened log still shows them.
 if [ "$status" -ne 0 ]; then
     echo "== failures =="
