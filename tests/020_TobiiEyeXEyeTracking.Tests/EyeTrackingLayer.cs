@@ -66,11 +66,11 @@ namespace Tobii.EyeX.EyeTracking.Tests
             var timeProvider = new DefaultTimeProvider();
             var streamEngine = new DefaultStreamEngineEyeTrackerFactory();
             var trackers = new DefaultConfigurableEyeTrackerFactory(streamEngine, drivers, StreamState, timeProvider);
-            var deviceManager = DeviceManager = new DeviceManager(StateManager, Components, Configuration, streamEngine, trackers,
+            DeviceManager = new DeviceManager(StateManager, Components, Configuration, streamEngine, trackers,
                 new LastConnectedTrackerManager(StateManager), new TrackerComponentFactory(StateManager, Components),
                 new FirmwareUpgradeStateSignaller(StateManager), new LowLevelDeviceManager(streamEngine));
             var engines = new EyeTrackingEngineFactory(StateManager, Configuration, trackers, monitors, new LicenseInfoProvider());
-            HostManager = new EyeTrackingHostManager(StateManager, Components, Configuration, engines, deviceManager,
+            HostManager = new EyeTrackingHostManager(StateManager, Components, Configuration, engines, DeviceManager,
                 new HostFactory(StateManager, Components, monitors), monitors, timeProvider);
             Enabler = new EyeTrackingEnabler(StateManager, HostManager, new UserSettings(), registry,
                 new EyeTrackerToggle(StateManager, Components, drivers));
