@@ -24,7 +24,7 @@ namespace Tobii.EyeX.Interaction.Core.Constraints
             _settings = settings;
             // A change to the emulated keyboard light state raises the availability event, so that
             // listeners can call Check again.
-            settings.RegisterForChangeOf(x => x.Emulation.Environment.KeyboardLightState,
+            settings?.RegisterForChangeOf(x => x.Emulation.Environment.KeyboardLightState,
                 NotifyKeyboardLightAvailabilityChanged);
         }
 
