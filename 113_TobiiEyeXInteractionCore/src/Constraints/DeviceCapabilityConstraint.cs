@@ -46,7 +46,7 @@ namespace Tobii.EyeX.Interaction.Core.Constraints
 				constraintMatchesCurrentDevice = (int)_deviceCapabilityProvider.CurrentDeviceCapability == (int)_constraintAttribute.DeviceCapability;
 			}
 
-			ConstraintLevel = constraintMatchesCurrentDevice ? _constraintAttribute.TrueValue : _constraintAttribute.FalseValue;
+			_constraintLevel = constraintMatchesCurrentDevice ? _constraintAttribute.TrueValue : _constraintAttribute.FalseValue;
 
 			if (ConstraintLevel != previousLevel)
 			{
