@@ -38,6 +38,7 @@ namespace Tobii.EyeX.Interaction.Core.Constraints
         private readonly object _monitorLock = new object();
         private readonly IRegistryHelper _registryHelper;
         private readonly List<string> _duoScreensHarwareIds = new List<string>();
+        private readonly object _hardwareIdsLock = new object();
         private bool _screenPadIsSupported;
         private bool _duoScreenIsActive;
         private readonly IRegistryMonitorFactory _registryMonitorFactory;
@@ -202,7 +203,7 @@ namespace Tobii.EyeX.Interaction.Core.Constraints
             // With no keys the previous hardware id list is kept rather than cleared.
             if (keys.IsNullOrEmpty()) return;
 
-            _duoScreensHarwareIds.Clear();
+            var hardwareIdList = new List<string>();
             foreach (var key in keys)
             {
                 if (!PlatformSubKeyExists(key)) continue;
@@ -214,8 +215,14 @@ namespace Tobii.EyeX.Interaction.Core.Constraints
                     if(DuoScreenString != hardwareId.Key) continue;
                     // The value holds space-separated hardware ids, e.g. "MONITOR\AAA1
                     // MONITOR\BBB2" gives two entries.
-                    _duoScreensHarwareIds.AddRange(hardwareId.Value.Split(' '));
+                    hardwareIdList.AddRange(hardwareId.Value.Split(' '));
                 }
+            }
+
+            lock (_hardwareIdsLock)
+            {
+                _duoScreensHarwareIds.Clear();
+                _duoScreensHarwareIds.AddRange(hardwareIdList);
             }
         }
 
@@ -223,7 +230,13 @@ namespace Tobii.EyeX.Interaction.Core.Constraints
         {
             var currentMonitors = _getDisplayConfigurationStrategy.GetActiveMonitors();
 
-            foreach (var duoScreensHardwareId in _duoScreensHarwareIds)
+            List<string> duoScreensHardwareIds;
+            lock (_hardwareIdsLock)
+            {
+                duoScreensHardwareIds = _duoScreensHarwareIds.ToList();
+            }
+
+            foreach (var duoScreensHardwareId in duoScreensHardwareIds)
             {
                 // Hardware ids use the MONITOR prefix while active monitor instance ids use
                 // DISPLAY, so the prefix is swapped before prefix matching.
