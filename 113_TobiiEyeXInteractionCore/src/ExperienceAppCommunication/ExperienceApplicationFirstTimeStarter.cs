@@ -76,6 +76,8 @@ namespace Tobii.EyeX.Interaction.Core.ExperienceAppCommunication
 
         public void Dispose()
         {
+            _systemEvents.PowerModeChanged -= OnSystemEventsPowerModeChanged;
+            _systemEvents.SessionSwitch -= OnSystemEventsSessionSwitched;
             _checkIfExperienceAppIsInstalledTimer?.Dispose();
             _silentBackgroundCheckTimer?.Dispose();
         }
