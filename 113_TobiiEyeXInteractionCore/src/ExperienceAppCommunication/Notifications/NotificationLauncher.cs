@@ -107,7 +107,10 @@ namespace Tobii.EyeX.Interaction.Core.ExperienceAppCommunication.Notifications
                     FileName = TobiiPortalNotificationsProtocol + notificationProtocolArgument
                 }
             };
-            return process.Start();
+            using (process)
+            {
+                return process.Start();
+            }
         }
     }
 }
