@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace Tobii.EyeX.Interaction.Core.Extensions
@@ -33,11 +34,22 @@ namespace Tobii.EyeX.Interaction.Core.Extensions
                 WaitHandle.WaitAll(waitHandles);
             }
 
-            // EndInvoke rethrows a subscriber's exception, and the first one thrown skips the
-            // remaining EndInvoke calls.
+            // EndInvoke rethrows a subscriber's exception; the first one thrown is held until
+            // every EndInvoke call has run and the handles are closed.
+            ExceptionDispatchInfo firstError = null;
             foreach (var invocation in invocations)
             {
-                invocation.Item1?.EndInvoke(invocation.Item2);
+                try
+                {
+                    invocation.Item1?.EndInvoke(invocation.Item2);
+                }
+                catch (Exception ex)
+                {
+                    if (firstError == null)
+                    {
+                        firstError = ExceptionDispatchInfo.Capture(ex);
+                    }
+                }
             }
 
             // Handles are closed only after every EndInvoke has run.
@@ -45,6 +57,8 @@ namespace Tobii.EyeX.Interaction.Core.Extensions
             {
                 waitHandle.Close();
             }
+
+            firstError?.Throw();
         }
     }
 }
