@@ -12,6 +12,7 @@ namespace Tobii.EyeX.Interaction.Core.Extensions
         public static string BehaviorString(this IInteractionEvent instance)
         {
             var behaviorString = string.Empty;
+            if (instance.Behaviors == null) return behaviorString;
             foreach (var behavior in instance.Behaviors)
             {
                 behaviorString += (behavior + " ");
