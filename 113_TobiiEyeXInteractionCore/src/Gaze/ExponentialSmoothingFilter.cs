@@ -46,8 +46,6 @@ namespace Tobii.EyeX.Interaction.Core.Gaze
         private Vector2 _previousExponentialFiltered = Vector2.Zero;
         private Vector2 _currentExponentialFiltered = Vector2.Zero;
 
-        private Vector2 _previousLightlyFiltered = Vector2.Zero;
-
         public double MinExp
         {
             get
@@ -192,9 +190,8 @@ namespace Tobii.EyeX.Interaction.Core.Gaze
                 alpha = maxExp * degradingSpeedInProcent;
             }
 
-            // Blends the previous raw sample, not the current one, so the output trails the input
-            // by one sample.
-            _currentExponentialFiltered = (alpha * _previousLightlyFiltered) +
+            // Blends the current raw sample into the previous filtered value.
+            _currentExponentialFiltered = (alpha * es) +
                                           ((1d - alpha) * _previousExponentialFiltered);
 
             if (_newFilteredGazePoint != null)
@@ -203,9 +200,6 @@ namespace Tobii.EyeX.Interaction.Core.Gaze
                     this,
                     new TimestampedVector2(_currentExponentialFiltered.ToOldVector2(), newData.Timestamp));
             }
-
-            // Stored after raising the event so the next call blends this sample.
-            _previousLightlyFiltered = newData.Vector2.ToNewVector2();
         }
 
         private void OnNewSlowFixationData(FixationDataEventParams newData)
