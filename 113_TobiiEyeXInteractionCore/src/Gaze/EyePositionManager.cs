@@ -66,7 +66,11 @@ namespace Tobii.EyeX.Interaction.Core.Gaze
             }
 
             // Raised outside the lock, so a handler removed concurrently may still be called once.
-            _newEyePosition(sender, e.Data);
+            var handler = _newEyePosition;
+            if (handler != null)
+            {
+                handler(sender, e.Data);
+            }
         }
 
         public event EventHandler<TimestampedEyePosition> NewEyePosition
