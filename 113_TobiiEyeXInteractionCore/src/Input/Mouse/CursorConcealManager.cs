@@ -59,7 +59,10 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
         public void Register(IConcealMouse client)
         {
             // The same client can be added twice, and Remove takes out only one entry per call.
-            _concealClients.Add(client);
+            lock (_lock)
+            {
+                _concealClients.Add(client);
+            }
 
             client.ConcealMouseChanged += OnClientConcealMouseChanged;
 
@@ -68,7 +71,10 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
 
         public void Unregister(IConcealMouse client)
         {
-            _concealClients.Remove(client);
+            lock (_lock)
+            {
+                _concealClients.Remove(client);
+            }
 
             client.ConcealMouseChanged -= OnClientConcealMouseChanged;
 
