@@ -212,11 +212,12 @@ namespace Tobii.EyeX.Interaction.Core.Input.Mouse
                 return;
             }
 
-            // This writes the system setting directly, bypassing SetMouseSpeedIfChanged, so
-            // LastMouseSpeed is left as it was.
+            // This writes the system setting directly, bypassing SetMouseSpeedIfChanged, and
+            // records the value in LastMouseSpeed.
             if(readyForTeleport && isOldGazePoint)
             {
                 SystemParametersHelper.MouseSpeed = DefaultMouseSpeed;
+                LastMouseSpeed = DefaultMouseSpeed;
                 return;
             }
 
