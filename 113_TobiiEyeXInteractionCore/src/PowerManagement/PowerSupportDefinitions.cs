@@ -10,8 +10,8 @@ namespace Tobii.EyeX.Interaction.Core.PowerManagement
     [StructLayout(LayoutKind.Sequential)]
     public struct BATTERY_REPORTING_SCALE
     {
-        public ulong Granularity;
-        public ulong Capacity;
+        public uint Granularity;
+        public uint Capacity;
     }
 
 
@@ -79,7 +79,7 @@ namespace Tobii.EyeX.Interaction.Core.PowerManagement
         [MarshalAs(UnmanagedType.U1)]
         public Boolean BatteriesAreShortTerm;
         /// <summary>
-        /// Exactly three scale entries are marshalled inline, each a pair of 64-bit values.
+        /// Exactly three scale entries are marshalled inline, each a pair of 32-bit values.
         /// </summary>
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
         public BATTERY_REPORTING_SCALE[] BatteryScale;
