@@ -72,7 +72,7 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection
             // Detectors must exist before the thread starts so the first cycle can validate them.
             Configure();
 
-            DisplaySettingsChangedNotifier.DisplaySettingsChanged += (a, b) => Configure();
+            DisplaySettingsChangedNotifier.DisplaySettingsChanged += OnDisplaySettingsChanged;
 
             TimerInterval = TimeSpan.FromMilliseconds(DefaultTimerIntervalMs);
 
@@ -151,6 +151,7 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection
             {
                 return;
             }
+            _detectionCycleCompletedEvent.Reset();
             _runDetectionEvent.Set();
 
             if (waitForCompletion)
@@ -175,7 +176,10 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection
 
             _detectionThread.Join();
 
+            DisplaySettingsChangedNotifier.DisplaySettingsChanged -= OnDisplaySettingsChanged;
+
             ScreenChangesDetectorFactory.Dispose();
+            ScreenChangesDetectorFactory = null;
 
             base.DisposeManagedResources();
 
@@ -227,7 +231,10 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection
                     }
 
                     var results = new ConcurrentBag<List<Rectangle>>();
-                    Parallel.ForEach(screenChangesDetectors, screen => results.Add(screen.RunDetection()));
+                    lock (_detectors)
+                    {
+                        Parallel.ForEach(screenChangesDetectors, screen => results.Add(screen.RunDetection()));
+                    }
 
                     // A null result from any screen counts as failure: clients get their full
                     // regions and the detectors are rebuilt.
@@ -272,6 +279,11 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection
                     }
                 }
             }
+        }
+
+        private void OnDisplaySettingsChanged(object sender, EventArgs e)
+        {
+            Configure();
         }
 
         /// <summary>
@@ -361,6 +373,7 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection
                             rectsToAdd.Add(unitedRect);
                             rectanglesUsed.Add(rects[j]);
                             rectanglesUsed.Add(rects[k]);
+                            break;
                         }
                     }
                 }
