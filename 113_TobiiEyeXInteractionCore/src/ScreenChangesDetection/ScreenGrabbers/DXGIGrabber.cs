@@ -157,10 +157,12 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection.ScreenGrabbers
                 _device.ImmediateContext.CopySubresourceRegion(screenTexture, 0, null, _smallerTexture, 0, 0);
             }
             _device.ImmediateContext.GenerateMips(_smallerTextureView);
-            for (int i = 1; i < _reduceSizeFactor; i++)
+            int mipLevel = 0;
+            for (int i = 1; i < _reduceSizeFactor; i *= 2)
             {
-                _device.ImmediateContext.CopySubresourceRegion(_smallerTexture, i, null, _stagingTexture, 0, 0);
+                mipLevel++;
             }
+            _device.ImmediateContext.CopySubresourceRegion(_smallerTexture, mipLevel, null, _stagingTexture, 0, 0);
 
             // Maps the staging texture for CPU reads. The finally block always unmaps it,
             // including when the grab type is rejected.
