@@ -252,7 +252,7 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection
                 for (var j = 0; j < _bufWidth; j++)
                 {
                     // BGRA is the way the pixels are provided in the byte array
-                    buf[bufIndex++] += (byte)(0.212500f * imageBytes[frameIndex + 0] + // B
+                    buf[bufIndex++] = (byte)(0.212500f * imageBytes[frameIndex + 0] + // B
                                               0.715400f * imageBytes[frameIndex + 1] + // G
                                               0.072100f * imageBytes[frameIndex + 2]); // R
                     frameIndex += 4; // Skip alpha
@@ -349,13 +349,12 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection
 
                         var u = Region.Union(regions[i], regions[j]);
 
-                        // Both regions are marked as used even if one of them was already merged
-                        // earlier in this inner loop.
                         if (u.Area * MinUnionAreaPercentageToMergeRects <= regions[i].Area + regions[j].Area)
                         {
                             newRegions.Add(u);
                             regionsUsed.Add(regions[i]);
                             regionsUsed.Add(regions[j]);
+                            break;
                         }
                     }
                 }
