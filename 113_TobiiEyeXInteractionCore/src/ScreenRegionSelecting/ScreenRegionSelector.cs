@@ -43,6 +43,7 @@ namespace Tobii.EyeX.Interaction.Core.ScreenRegionSelecting
 
             // Unsubscribed in the activation handler, so only the first activation completes the
             // task.
+            _screenRegionSelectorViewModel.ScreenRegionActivated -= OnScreenScreenRegionActivated;
             _screenRegionSelectorViewModel.ScreenRegionActivated += OnScreenScreenRegionActivated;
             ShowWindow();
             
