@@ -61,9 +61,17 @@ namespace Tobii.EyeX.Interaction.Core.Settings
             if (IsDisposed) return null;
 
             var folderKey = GetKeyFrom(key);
-            // A missing folder gives null, so callers cannot tell a missing folder from a missing
-            // value. The cast expects string values only.
-            return (string)folderKey.Folder?.GetValue(folderKey.Key);
+            try
+            {
+                // A missing folder gives null, so callers cannot tell a missing folder from a missing
+                // value. The cast expects string values only.
+                return (string)folderKey.Folder?.GetValue(folderKey.Key);
+            }
+            finally
+            {
+                if (folderKey.Folder != _rootKey)
+                    folderKey.Folder?.Dispose();
+            }
         }
 
         /// <summary>
@@ -78,7 +86,15 @@ namespace Tobii.EyeX.Interaction.Core.Settings
             // With create on, every folder on the path is created as needed before the value is
             // written.
             RegistryFolderAndKey folderKey = GetKeyFrom(key, true);
-            folderKey.Folder.SetValue(folderKey.Key, value);
+            try
+            {
+                folderKey.Folder.SetValue(folderKey.Key, value);
+            }
+            finally
+            {
+                if (folderKey.Folder != _rootKey)
+                    folderKey.Folder?.Dispose();
+            }
         }
 
         public void Reset(string key)
@@ -133,13 +149,13 @@ namespace Tobii.EyeX.Interaction.Core.Settings
                 RegistryKey currentKey = currentPair.Item1;
                 var currentKeyName = currentPair.Item2;
 
-                // A folder that is not empty is left in place and its handle stays open.
+                // A folder that is not empty is left in place.
                 if (!currentKey.GetValueNames().Any() && !currentKey.GetSubKeyNames().Any())
                 {
                     var parent = subParentPairs.Count > 0 ? subParentPairs.Peek().Item1 : _rootKey;
                     parent.DeleteSubKey(currentKeyName);
-                    currentKey.Dispose();
                 }
+                currentKey.Dispose();
             }
         }
 
@@ -252,7 +268,10 @@ namespace Tobii.EyeX.Interaction.Core.Settings
             if (subFolderKey == null)
                 return null;
             if (subKeys.Count != 0)
-                return OpenSubKeyRecursive(subFolderKey, subKeys, createNew);
+            {
+                using (subFolderKey)
+                    return OpenSubKeyRecursive(subFolderKey, subKeys, createNew);
+            }
             return subFolderKey;
         }
 
