@@ -261,6 +261,7 @@ namespace Tobii.JalmeTro.Interaction.Core.ExperienceAppCommunication.Interaction
                 this.LogWarning("Failed to register for changes", ex);
                 this.LogDebug($"Failed to register for changes with exception {ex}");
                 SendCommandResponse(command, InteractionSettingsCommandResult.Error);
+                return;
             }
 
             if (shouldRegisterForEvents)
