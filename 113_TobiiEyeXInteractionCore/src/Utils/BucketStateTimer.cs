@@ -14,6 +14,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
         private readonly State _initialState;
         private readonly int _sizeInMillisconds;
         private readonly Timer _timer;
+        private readonly object _lock = new object();
         private DateTime _startFill;
         private DateTime _startLeak;
         /// <summary>
@@ -29,14 +30,14 @@ namespace Tobii.EyeX.Interaction.Core.Utils
             _sizeInMillisconds = sizeInMillisconds;
             _timer = new Timer(OnTimerComplete, null, Timeout.Infinite, Timeout.Infinite);
 
-            // Any starting state other than Full is treated as Empty, but Reset still passes the
-            // original value to SetState.
+            // Any starting state other than Full is treated as Empty, and Reset does the same.
             if (initialState != State.Full)
             {
                 initialState = State.Empty;
             }
 
             SetState(initialState);
+            _previousState = initialState;
         }
 
         public double Percent
@@ -68,8 +69,13 @@ namespace Tobii.EyeX.Interaction.Core.Utils
 
         public void Reset()
         {
-            StopTimer();
-            SetState(_initialState);
+            lock (_lock)
+            {
+                StopTimer();
+                var state = _initialState == State.Full ? State.Full : State.Empty;
+                SetState(state);
+                _previousState = state;
+            }
         }
 
         public void StartFill()
@@ -84,16 +90,25 @@ namespace Tobii.EyeX.Interaction.Core.Utils
 
         private void UpdateState(State state)
         {
-            if (state == _previousState)
+            lock (_lock)
             {
-                return;
-            }
+                if (state == _previousState)
+                {
+                    return;
+                }
 
-            SetState(state);
-            BucketStateChanged.Raise(this, state);
-            // _previousState is updated only after the event is raised, so handlers still see the
-            // old state through Percent.
-            _previousState = state;
+                if ((state == State.Filling && _previousState == State.Full) ||
+                    (state == State.Leaking && _previousState == State.Empty))
+                {
+                    return;
+                }
+
+                SetState(state);
+                // _previousState is updated before the event is raised, so handlers see the
+                // new state through Percent.
+                _previousState = state;
+                BucketStateChanged.Raise(this, state);
+            }
         }
 
         private void SetState(State state)
@@ -102,7 +117,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
             {
                 case State.Filling:
                     // A full bucket ignores requests to fill and an empty one ignores requests to
-                    // leak, yet UpdateState still raises the requested state.
+                    // leak, and UpdateState skips such requests.
                     if (_previousState == State.Full)
                     {
                         return;
@@ -201,8 +216,11 @@ namespace Tobii.EyeX.Interaction.Core.Utils
         private void OnTimerComplete(object obj)
         {
             // Runs on a thread-pool thread. Anything other than Filling ends as Empty.
-            var state = _previousState == State.Filling ? State.Full : State.Empty;
-            UpdateState(state);
+            lock (_lock)
+            {
+                var state = _previousState == State.Filling ? State.Full : State.Empty;
+                UpdateState(state);
+            }
         }
     }
 }
