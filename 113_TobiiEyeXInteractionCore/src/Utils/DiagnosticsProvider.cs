@@ -129,6 +129,9 @@ namespace Tobii.EyeX.Interaction.Core.Utils
         {
             lock (_lock)
             {
+                if (!_running)
+                    return;
+
                 _registryHelper.Subkey = InteractionDiagnosticsSubKey;
 
                 // Update how many clients are actually subscribed
