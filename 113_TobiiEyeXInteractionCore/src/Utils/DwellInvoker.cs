@@ -114,7 +114,8 @@ namespace Tobii.EyeX.Interaction.Core.Utils
 
             // A partial dwell shortens the undwell wait. With dwell 1 s, undwell 2 s and 0.4 s
             // dwelled, the wait is 2 − 0.6 = 1.4 s.
-            return _undwellTime - (_dwellTime - dwelledTime);
+            var remaining = _undwellTime - (_dwellTime - dwelledTime);
+            return remaining < TimeSpan.Zero ? TimeSpan.Zero : remaining;
         }
 
         public void ChangeDwellTime(TimeSpan dwellTime)
@@ -125,6 +126,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
         public void Trigger(bool hasGaze)
         {
             var hasGazeTrue = true;
+            var keptTime = TimeSpan.Zero;
             if (hasGaze == hasGazeTrue)
             {
                 if (_gazedState == null)
@@ -137,14 +139,15 @@ namespace Tobii.EyeX.Interaction.Core.Utils
                     {
                         // On re-entry the timer is set only for the remaining dwell time, computed
                         // before _gazedState changes to true.
-                        var timeLeft = _dwellTime - GetDwelledTime();
+                        keptTime = GetDwelledTime();
+                        var timeLeft = _dwellTime - keptTime;
                         _timer.Change(timeLeft, Timeout.InfiniteTimeSpan);
                     }
                 }
 
                 // The entering timestamp is reset even when gaze was already present, so repeated
                 // true triggers restart the measured dwell.
-                _timeStampEntering = DateTime.Now;
+                _timeStampEntering = DateTime.Now - keptTime;
             }
             else
             {
