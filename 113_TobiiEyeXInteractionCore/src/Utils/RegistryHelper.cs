@@ -274,7 +274,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
                 }
             }
 
-            return false;
+            return true;
         }
 
         /// <summary>
