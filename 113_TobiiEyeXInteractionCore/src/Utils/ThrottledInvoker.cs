@@ -73,6 +73,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
         /// </summary>
         private void OnTrigger(object arg)
         {
+            Action toExecute;
             lock (_timerLock)
             {
                 if (_timer == null)
@@ -85,12 +86,13 @@ namespace Tobii.EyeX.Interaction.Core.Utils
                     return;
                 }
 
+                toExecute = _toExecute;
                 DisposeTimer();
             }
 
             // The action runs outside the lock, so it can call Trigger again without blocking on
             // the lock.
-            DoTrigger(_toExecute);
+            DoTrigger(toExecute);
         }
 
         /// <summary>
