@@ -106,9 +106,9 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
 
             if (interactorToHightlight != null)
             {
-                // Added again although it is still in the collection, so it appears twice until
-                // ClearAllHighlights.
-                _interactors.Add(interactorToHightlight);
+                // Added only if it is no longer in the collection, so it never appears twice.
+                if (!_interactors.Contains(interactorToHightlight))
+                    _interactors.Add(interactorToHightlight);
                 interactorToHightlight.Activate(() =>
                 {
                     _activatingInteractorId = string.Empty;
@@ -120,8 +120,10 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
             else
             {
                 // An unknown id still runs the callback so the caller is never left waiting.
+                _activatingInteractorId = string.Empty;
                 activationCallback?.Invoke();
                 ClearAllHighlights();
+                NotifyOfPropertyChange(() => WindowVisibility);
             }
         }
 
