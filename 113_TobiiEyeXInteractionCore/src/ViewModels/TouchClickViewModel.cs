@@ -59,8 +59,8 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
             _circleDiameterInPixels = circleDiameterInPixels;
             _brightnessProvider = brightnessProvider;
             _timestamper = timestamper;
-            // The cast binds before the multiply: 45.6 becomes 45, then 90.
-            _windowDiameterInPixels = (int) _circleDiameterInPixels*2;
+            // The cast applies after the multiply: 45.6 doubles to 91.2, then 91.
+            _windowDiameterInPixels = (int) (_circleDiameterInPixels*2);
         }
 
         /// <summary>
