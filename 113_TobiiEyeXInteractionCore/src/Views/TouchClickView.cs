@@ -67,27 +67,30 @@ namespace Tobii.EyeX.Interaction.Core.Views
       }
 
       /// <summary>
-      /// A Completed handler is added on every call to the shared storyboard resource, so handlers
-      /// pile up over repeated activations.
+      /// The Completed handler on the shared storyboard resource is replaced on every call, so only
+      /// one handler stays attached over repeated activations.
       /// </summary>
       private void OnSecondActivate(object sender, System.EventArgs e)
       {
          var animation = GetStoryboard("SecondaryActivateAnimation");
-         animation.Completed += (o, args) => HideDirectly();
+         animation.Completed -= OnHideAnimationCompleted;
+         animation.Completed += OnHideAnimationCompleted;
          animation.Begin(Target);
       }
 
       private void OnActivate(object sender, System.EventArgs e)
       {
          var animation = GetStoryboard("ActivateAnimation");
-         animation.Completed += (o, args) => HideDirectly();
+         animation.Completed -= OnHideAnimationCompleted;
+         animation.Completed += OnHideAnimationCompleted;
          animation.Begin(Target);
       }
 
       private void OnCancel(object sender, System.EventArgs e)
       {
          var animation = GetStoryboard("CancelAnimation");
-         animation.Completed += (o, args) => HideDirectly();
+         animation.Completed -= OnHideAnimationCompleted;
+         animation.Completed += OnHideAnimationCompleted;
          animation.Begin(Target);
       }
 
@@ -95,6 +98,11 @@ namespace Tobii.EyeX.Interaction.Core.Views
       {
          ShowDirectly();
          GetStoryboard("InAnimation").Begin(Target);
+      }
+
+      private void OnHideAnimationCompleted(object sender, System.EventArgs e)
+      {
+         HideDirectly();
       }
 
       private Storyboard GetStoryboard(string name)
