@@ -76,31 +76,34 @@ namespace Tobii.EyeX.Interaction.Core.Visualizers
 
         public void StartGazeVisualization()
         {
-            // Reuses a live source, so calling Start again before a stop completes shares the same
-            // token and starts a second loop.
-            _cancellationTokenSource = _cancellationTokenSource ?? new CancellationTokenSource();
+            // Keeps a live loop running; a source that is already cancelled is replaced by a new
+            // one with its own loop.
+            var currentSource = _cancellationTokenSource;
+            if (currentSource != null && !currentSource.IsCancellationRequested) return;
+            var cancellationTokenSource = new CancellationTokenSource();
+            _cancellationTokenSource = cancellationTokenSource;
 
             IsRunning = true;
 
             Task.Run(() =>
             {
-                var cancellationToken = _cancellationTokenSource.Token;
-                // Polls roughly every 12 ms until cancelled; the loop itself disposes and clears
-                // the source so the next Start creates a new one.
+                var cancellationToken = cancellationTokenSource.Token;
+                // Polls roughly every 12 ms until cancelled; the loop itself disposes its source
+                // and clears it if still current so the next Start creates a new one.
                 while (true)
                 {
                     if (cancellationToken.IsCancellationRequested)
                     {
-                        IsRunning = false;
-                        _cancellationTokenSource?.Dispose();
-                        _cancellationTokenSource = null;
+                        if (Interlocked.CompareExchange(ref _cancellationTokenSource, null, cancellationTokenSource) == cancellationTokenSource)
+                            IsRunning = false;
+                        cancellationTokenSource.Dispose();
                         this.LogInfo("EyeTouchVisualization: Gaze Visualization Aborted.");
                         return;
                     }
                     _gazeTraceVisualization?.Update();
                     Task.Delay(GazeTraceVisualizationTaskDelay).Wait();
                 }
-            }, _cancellationTokenSource.Token);
+            }, cancellationTokenSource.Token);
         }
 
         public void StopGazeVisualization()
