@@ -220,8 +220,9 @@ namespace Tobii.EyeX.Interaction.Core.Win32
             }
 
             // SetWindowLong returns the previous style, so a zero return is read as a failure
-            // here.
-            if (_user32.SetWindowLong(windowHandle, (int)GetWindowLongIndex.GWL_EXSTYLE, style) == 0)
+            // only when the new style was not applied.
+            if (_user32.SetWindowLong(windowHandle, (int)GetWindowLongIndex.GWL_EXSTYLE, style) == 0
+                && _user32.GetWindowLong(windowHandle, (int)GetWindowLongIndex.GWL_EXSTYLE) != style)
             {
                 throw new Win32Exception("Interop call to SetWindowLong failed");
             }
