@@ -44,6 +44,7 @@ namespace Tobii.EyeX.Interaction.Core.Win32
             if (_disabledKeys)
             {
                 _user32.SetStickyFlags(_previousShiftStickyFlags);
+                _disabledKeys = false;
             }
         }
     }
