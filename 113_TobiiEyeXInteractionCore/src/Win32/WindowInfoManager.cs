@@ -126,7 +126,12 @@ namespace Tobii.EyeX.Interaction.Core.Win32
                 return null;
             }
 
-            watcher = _watchers.GetOrAdd(windowHandle, ptr => CreateWatcher(ptr, processId, windowInfo));
+            var created = CreateWatcher(windowHandle, processId, windowInfo);
+            watcher = _watchers.GetOrAdd(windowHandle, created);
+            if (!ReferenceEquals(watcher, created))
+            {
+                created.Dispose();
+            }
 
             return watcher;
         }
