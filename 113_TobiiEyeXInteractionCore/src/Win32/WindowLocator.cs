@@ -122,7 +122,8 @@ namespace Tobii.EyeX.Interaction.Core.Win32
             }
             if (checkParent)
             {
-                return IsWindowModernUiAppContainer(_windowInfoManager.GetWindowParent(windowHandle));
+                var parentHandle = _windowInfoManager.GetWindowParent(windowHandle);
+                return parentHandle != IntPtr.Zero && IsWindowModernUiAppContainer(parentHandle, true);
             }
             return false;
         }
