@@ -569,6 +569,8 @@ namespace Tobii.Cx.Popup.Server.Data.DomainModel
         /// <param name="loadFrom">The version to load the software from.</param>
         private void LoadParentSoftware(version loadFrom)
         {
+            loadFrom?.softwareReference?.Load();
+
             // Both the reference and the loaded entity must be present. Otherwise ParentSoftware
             // keeps its current value, which is null on the full constructor path.
             if (loadFrom != null && loadFrom.softwareReference != null && loadFrom.software != null)
