@@ -25,6 +25,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
         private Thread _backgroundThread;
         private bool _continue;
         private Vector2 _velocity = new Vector2();
+        private readonly object _velocityLock = new object();
         private Vector2 _lastTouchpadDelta = new Vector2();
 
         private double _velocityMultiplier;
@@ -98,7 +99,10 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             var horisontalDelta = (int)CalculateScrollDelta(smoothDelta.X) * horisontalVerticalRatio;
             var verticalDelta = (int)(CalculateScrollDelta(smoothDelta.Y));
 
-            _velocity = Smooth(new Vector2(horisontalDelta, verticalDelta), ref _velocity, 0.4);
+            lock (_velocityLock)
+            {
+                _velocity = Smooth(new Vector2(horisontalDelta, verticalDelta), ref _velocity, 0.4);
+            }
         }
 
         private void RunLoop()
@@ -112,9 +116,14 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             {
                 if (hasVelocity)
                 {
-                    OnScrollUpdate(ScrollDirective.Continue, _velocity);
-                    // An inertia of 0.9 leaves 90% of the velocity for the next frame.
-                    _velocity *= _inertia;
+                    Vector2 current;
+                    lock (_velocityLock)
+                    {
+                        current = _velocity;
+                        // An inertia of 0.9 leaves 90% of the velocity for the next frame.
+                        _velocity *= _inertia;
+                    }
+                    OnScrollUpdate(ScrollDirective.Continue, current);
                 }
 
                 Thread.Sleep(_frameSleepMs);
@@ -148,8 +157,11 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
         /// </summary>
         private bool HasVelocity()
         {
-            return (int)Math.Abs(_velocity.X) > 1 ||
-                   (int)Math.Abs(_velocity.Y) > 1;
+            lock (_velocityLock)
+            {
+                return (int)Math.Abs(_velocity.X) > 1 ||
+                       (int)Math.Abs(_velocity.Y) > 1;
+            }
         }
 
         private void OnScrollUpdate(ScrollDirective directive, Vector2 velocity)
