@@ -338,7 +338,17 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
                     {
                         // The session ends only if the gaze stays outside for the throttle
                         // interval of 200 ms. Returning inside before then resets the timer.
-                        _delayedGazeLeave.Trigger(EndTouchSnapping);
+                        var session = _selectedInteractor;
+                        _delayedGazeLeave.Trigger(() =>
+                        {
+                            lock (_lock)
+                            {
+                                if (_currentSnappingMode == InternalTouchSnappingMode.Loaded && _selectedInteractor == session)
+                                {
+                                    EndTouchSnapping();
+                                }
+                            }
+                        });
                     }
                 }
                 else
@@ -856,8 +866,8 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             //Get rid of infinity numbers by checking for points.
             if (Math.Abs(lengthOfLine) < 0.00001)
             {
-                //The closest point is just the delta-vector from the point to point A.
-                return p - a;
+                //The segment is a single point, so point A is the closest point.
+                return a;
             }
 
             // This is the projection parameter t along the segment from a to b. Values below 0
