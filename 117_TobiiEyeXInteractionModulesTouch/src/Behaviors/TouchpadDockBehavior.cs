@@ -62,7 +62,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             _touchDragStateManager.DragEnding += OnDragEnding;
             _eyeTrackingScreenProvider.TrackedScreenBoundsChanged += OnTrackedScreenBoundsChanged;
             // At start the threshold is 20% of the screen height, 216 px on a 1080-pixel screen;
-            // after a bounds change it becomes 15%.
+            // it is recomputed the same way after a bounds change.
             _snapThresholdPx = (int) (_eyeTrackingScreenProvider.TrackedScreen.DeviceBounds.Height * 0.2);
             return Task.CompletedTask;
         }
@@ -72,6 +72,13 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
             _touchDragStateManager.DragEnding -= OnDragEnding;
             _touchDragStateManager.DragStarted -= OnDragStarted;
             _eyeTrackingScreenProvider.TrackedScreenBoundsChanged -= OnTrackedScreenBoundsChanged;
+            _dragCancellationSource?.Cancel();
+            DisposableHelper.DisposeSafe(ref _gazePointSubscription);
+            if (_dockTarget != null)
+            {
+                _dockTarget = null;
+                _dockVisualizer.Close();
+            }
             return Task.CompletedTask;
         }
 
@@ -167,7 +174,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
 
             if (_dockTarget != null)
             {
-                if (!_inputRequests.IsMouseButtonDown(Tobii.Common.Input.MouseButton.Left))
+                if (_inputRequests.IsMouseButtonDown(Tobii.Common.Input.MouseButton.Left))
                 {
                     // Lifting the button, moving the cursor and pressing again makes the drag
                     // continue from the dock target instead of jumping the window while the button
@@ -230,7 +237,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
 
         private void OnTrackedScreenBoundsChanged(object sender, ScreenBoundsChangedEventArgs e)
         {
-            _snapThresholdPx = (int) (_eyeTrackingScreenProvider.TrackedScreen.DeviceBounds.Height * 0.15);
+            _snapThresholdPx = (int) (_eyeTrackingScreenProvider.TrackedScreen.DeviceBounds.Height * 0.2);
         }
     }
 }
