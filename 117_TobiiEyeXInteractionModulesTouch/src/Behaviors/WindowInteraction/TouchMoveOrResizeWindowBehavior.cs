@@ -114,9 +114,9 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors.WindowInteraction
             var trackedScreen = _eyeTrackingScreenProvider.TrackedScreen;
             _resizeInteractorOffsetX = trackedScreen.XPixelsFromMillimeters(_userSettings.Touchpad.ResizeInteractorOffsetXMm);
             _resizeInteractorOffsetY = trackedScreen.YPixelsFromMillimeters(_userSettings.Touchpad.ResizeInteractorOffsetYMm);
-            // Width and height are both converted with the Y scale, while the X offset uses the X
-            // scale.
-            _resizeInteractorWidth = trackedScreen.YPixelsFromMillimeters(_userSettings.Touchpad.ResizeInteractorWidthMm);
+            // Width is converted with the X scale and height with the Y scale, matching the
+            // offsets.
+            _resizeInteractorWidth = trackedScreen.XPixelsFromMillimeters(_userSettings.Touchpad.ResizeInteractorWidthMm);
             _resizeInteractorHeight = trackedScreen.YPixelsFromMillimeters(_userSettings.Touchpad.ResizeInteractorHeightMm);
         }
 
