@@ -375,8 +375,8 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors.WindowInteraction
         }
 
         /// <summary>
-        /// Docks only when the move points within 30 degrees of the direction from the region's
-        /// center toward the screen center.
+        /// Docks only when the move points within 30 degrees of the direction from the screen
+        /// center toward the region's center.
         /// </summary>
         private bool ShouldDockTo(ScreenRegion screenRegion, Vector2 touchpadDeltaVec)
         {
@@ -385,7 +385,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors.WindowInteraction
             Point regionCenter = screenRegion.InteractorHighlightBounds.Center();
             Vector2 regionVec = new Vector2(regionCenter.X, regionCenter.Y);
 
-            Vector2 directionVec = Vector2.Subtract(eyeTrackingScreenBoundsCenter, regionVec);
+            Vector2 directionVec = Vector2.Subtract(regionVec, eyeTrackingScreenBoundsCenter);
 
             directionVec.Normalize();
             touchpadDeltaVec.Normalize();
