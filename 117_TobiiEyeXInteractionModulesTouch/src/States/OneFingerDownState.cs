@@ -50,7 +50,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.States
 					var delta = _timestamper.DeltaTime(_touchedDown);
 					// The buildup shrinks by 0.8 per second of time since touch-down, so the
 					// factor is 0.92 at 100 ms.
-					_movingDeltaBuildup *= 1.0 - BuildupDecayFactor * delta / 1000.0;
+					_movingDeltaBuildup *= System.Math.Max(0.0, 1.0 - BuildupDecayFactor * delta / 1000.0);
 					_movingDeltaBuildup += fingers.FirstFinger.Delta;
 					// The rate is buildup length per second. A length of 0.05 at 100 ms gives 0.5,
 					// which is above the 0.2 threshold.
