@@ -51,8 +51,8 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.States
 						return _touchPadStateFactory.Create<ExhaustedState>();
 					}
 					// The first two-finger update records when the finger was lifted. A later
-					// update more than 100 ms after that raises ThirdFingerUp once, and the next
-					// two-finger update starts the timing again.
+					// update more than 100 ms after that raises ThirdFingerUp once, until the third
+					// finger comes down again.
 					if (!_thirdFingerUpExhausted && _thirdFingerUpMs.HasValue)
 					{
 						if (_timestamper.DeltaTime(_thirdFingerUpMs.Value) > 100)
@@ -61,7 +61,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.States
 							ThirdFingerUp(this, new EventArgs());
 						}
 					}
-					else
+					else if (!_thirdFingerUpMs.HasValue)
 					{
 						_thirdFingerUpMs = _timestamper.GetTimestampMs();
 						_thirdFingerUpExhausted = false;
