@@ -203,12 +203,12 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
         }
 
         /// <summary>
-        /// Reads the current value and writes the same value back.
+        /// Reads the current value and writes it back with the gesture bits cleared.
         /// </summary>
         public void TurnOffGestureRecognition()
         {
             var oldValue = _deviceCtrl.GetLongProperty(SynDeviceProperty.SP_MultiFingerGestures);
-            _deviceCtrl.SetLongProperty(SynDeviceProperty.SP_MultiFingerGestures, oldValue);
+            _deviceCtrl.SetLongProperty(SynDeviceProperty.SP_MultiFingerGestures, oldValue & ~MultiFingerGesturesInitialValue);
         }
 
         /// <summary>
@@ -251,7 +251,10 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
 
                 lock (_acquireLock)
                 {
-                    UnacquireTouchpad();
+                    if (_deviceCtrl != null)
+                    {
+                        UnacquireTouchpad();
+                    }
                 }
             });
             return Task.CompletedTask;
