@@ -906,9 +906,9 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors.TouchClickInteractio
                 return 1;
             }
 
-            // Distance is measured from the cursor, but the range is the outer minus the inner
-            // radius; e.g. outer 200, inner 50, distance 100 gives 1 - 100/150 ≈ 0.33.
-            return MathHelper.Clamp(1 - distance / (_outerGazeRadius - _innerGazeRadius), 0, 1);
+            // Distance beyond the inner radius is scaled over the outer minus the inner
+            // radius; e.g. outer 200, inner 50, distance 100 gives 1 - 50/150 ≈ 0.67.
+            return MathHelper.Clamp(1 - (distance - _innerGazeRadius) / (_outerGazeRadius - _innerGazeRadius), 0, 1);
         }
 
         private void LogTouchClickCanceled()
