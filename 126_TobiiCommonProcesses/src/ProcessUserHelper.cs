@@ -53,9 +53,17 @@ namespace Tobii.Tech.NETCommon.Processes
         /// </summary>
         public static bool GetUserSid(out string userSid, uint sessionId = uint.MaxValue, Action<string> logger = null)
         {
-            if (sessionId != uint.MaxValue && GetUserFromSession(sessionId, out var userToken, out userSid, logger))
+            if (sessionId != uint.MaxValue)
             {
-                return true;
+                var found = GetUserFromSession(sessionId, out var userToken, out userSid, logger);
+                if (userToken != IntPtr.Zero)
+                {
+                    NativeMethods.CloseHandle(userToken);
+                }
+                if (found)
+                {
+                    return true;
+                }
             }
 
             if (GetCustomUser(out userSid, logger))
@@ -219,6 +227,7 @@ namespace Tobii.Tech.NETCommon.Processes
             if (!success || value == null)
             {
                 logger?.Invoke($"could not find shell folder '{regValue}' for user '{sid}'");
+                success = false;
             }
 
             shellFolder = success ? (string) value : null;
