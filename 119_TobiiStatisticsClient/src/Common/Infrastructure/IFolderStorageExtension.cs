@@ -123,10 +123,9 @@ namespace Tobii.Statistics.Client.Common.Infrastructure
             // Returns null when no application has any session file.
             if (allsessions.Count == 0) return null;
 
-            // Sorts newest first by creation time; the difference is truncated to whole seconds,
-            // so files created within the same second compare equal and their order is
-            // unspecified.
-            allsessions.Sort((a, b) => (int) (b.File.CreationTimeUtc - a.File.CreationTimeUtc).TotalSeconds);
+            // Sorts newest first by creation time; files with identical creation times compare
+            // equal and their order is unspecified.
+            allsessions.Sort((a, b) => b.File.CreationTimeUtc.CompareTo(a.File.CreationTimeUtc));
             return allsessions[0];
         }
 
