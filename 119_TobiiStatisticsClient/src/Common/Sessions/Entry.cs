@@ -24,8 +24,8 @@ namespace Tobii.Statistics.Client.Common.Sessions
                 throw new ArgumentException("Entry.ID must not be null");
             }
 
-            // The pattern allows lower-case letters, '.' and also backslash.
-            if (!Regex.IsMatch(entry.ID, "^[a-z\\\\.]+$"))
+            // The pattern allows lower-case letters and '.'.
+            if (!Regex.IsMatch(entry.ID, "^[a-z\\.]+$"))
             {
                 throw new ArgumentException("Entry.ID must only be lower case chars and '.'");
             }
