@@ -16,8 +16,8 @@ namespace Tobii.Statistics.Client.Common.Sessions
             {
                 throw new Exception("Application.Name must not be empty.");
             }
-            // The character class also allows backslash, as well as letters, digits and '.'.
-            if(!Regex.IsMatch(ai.Name, @"^[a-zA-Z0-9\\.]+$"))
+            // The character class allows letters, digits and '.'.
+            if(!Regex.IsMatch(ai.Name, @"^[a-zA-Z0-9.]+$"))
             {
                 throw new Exception("Application.Name must only be chars, number and '.'");
             }
