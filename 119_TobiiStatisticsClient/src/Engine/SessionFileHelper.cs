@@ -47,7 +47,7 @@ namespace Tobii.Statistics.Client.Engine
 
         /// <summary>
         /// Calls the callback only for files that can be opened, and disposes each session
-        /// afterwards. If the callback throws, that session is not disposed.
+        /// afterwards. If the callback throws, that session is still disposed.
         /// </summary>
         public void IterateOpenableFiles(Action<IFile, ISessionFile> callback)
         {
@@ -56,8 +56,14 @@ namespace Tobii.Statistics.Client.Engine
                 var session = Read(f);
                 if (session != null)
                 {
-                    callback(f, session);
-                    session.Dispose();
+                    try
+                    {
+                        callback(f, session);
+                    }
+                    finally
+                    {
+                        session.Dispose();
+                    }
                 }
             }
         }
