@@ -73,6 +73,7 @@ namespace Tobii.Statistics.Client.Engine
         /// </summary>
         private UploadOutcome AttemptToUploadFile(IFile file, UploadClient uploadClient)
         {
+            ISessionFile sessionFile = null;
             try
             {
                 _logger.Debug($"Trying to submit {file.Name}");
@@ -86,7 +87,7 @@ namespace Tobii.Statistics.Client.Engine
                 }
 
                 // Read session file, because we need the session ID        
-                var sessionFile = _sessionFileHelper.Read(file);
+                sessionFile = _sessionFileHelper.Read(file);
                 if (sessionFile == null)
                 {
                     _logger.Debug($"Deleting session because it can't be read.");
@@ -166,6 +167,7 @@ namespace Tobii.Statistics.Client.Engine
             catch (Exception ex)
             {
                 _logger.Info($"Unable to process file: {file}. Reason: {ex.Message}");
+                sessionFile?.Dispose();
             }
 
             return UploadOutcome.InternalError;
@@ -263,7 +265,7 @@ namespace Tobii.Statistics.Client.Engine
         private readonly Common.Infrastructure.ITimer                       _timer;
         private readonly Common.Infrastructure.IFolderStorage               _userStorage;
         private readonly Common.Infrastructure.IUserInformation             _userInformation;
-        private readonly string                                             _trackerId;
+        private string                                                      _trackerId;
         private readonly Common.Infrastructure.ISessionIO                   _sessionIO;
         private readonly Common.Infrastructure.INetworkService              _networkService;
         private readonly Common.Infrastructure.IMachineInformation          _machineInformation;
@@ -278,7 +280,7 @@ namespace Tobii.Statistics.Client.Engine
         /// Throws NullReferenceException when the guard refused consent at construction, since
         /// _recordingManager is then null.
         /// </summary>
-        public string TrackerId { set { _recordingManager.TrackerId = value; } }
+        public string TrackerId { set { _trackerId = value; _recordingManager.TrackerId = value; } }
 
         public UsageStatisticsCore(ConfigurationCore                              configuration,
                                    Common.Sessions.IApplicationInformation        applicationInformation,
