@@ -52,6 +52,10 @@ namespace Tobii.EyeX.Server.Common
 
 		public EyeTrackingConfigurationProvider(IEyeTrackingHostManager eyeTrackingHostManager, IStateManager stateManager, IStateComponentManager stateComponentManager, IConfigurationProvider configurationProvider, IMonitorInfoProvider monitorInfoProvider)
 		{
+			_stateManager = stateManager;
+			_configurationProvider = configurationProvider;
+			_monitorInfoProvider = monitorInfoProvider;
+
 			eyeTrackingHostManager.HostChanged += (sender, args) =>
 			{
 				// The old host's handlers are swapped for the new host's handlers under the lock,
@@ -71,6 +75,7 @@ namespace Tobii.EyeX.Server.Common
 					// for its next change event, because the new host's status may differ from the
 					// old one's.
 					_stateManager.SetState(StateBag.CreateForValue(ConfigurationStatePath, ToEyeTrackingConfigurationStatus(_eyeTrackingHost.ConfigurationStatus)));
+					_stateManager.SetState(StateBag.CreateForValue(StatePath, ToEyeTrackingStatus(_eyeTrackingHost.State)));
 					UpdateConfiguration();
 				}
 			};
@@ -83,10 +88,6 @@ namespace Tobii.EyeX.Server.Common
 				_eyeTrackingHost.ConfigurationStatusChanged += EyeTrackingHostOnConfigurationStatusChanged;
 				_eyeTrackingHost.TrackingSpaceChanged += EyeTrackingHostOnTrackingSpaceChanged;
 			}
-
-			_stateManager = stateManager;
-			_configurationProvider = configurationProvider;
-			_monitorInfoProvider = monitorInfoProvider;
 
 			// A configuration change or a display settings change reruns the full refresh. Each
 			// step inside it publishes only the values that actually differ.
@@ -136,7 +137,7 @@ namespace Tobii.EyeX.Server.Common
 					.Add(new PropertyPath("eyeTracking.currentprofile").Leaf().Path,
 						new PropertyBagBuilder()
 							.Add(new PropertyPath("eyeTracking.currentprofile.name").Leaf().Path, _profileName)
-							.Add(new PropertyPath("eyeTracking.currentprofile.trackedeyes").Leaf().Path, _trackedEyes)
+							.Add(new PropertyPath("eyeTracking.currentprofile.trackedeyes").Leaf().Path, _trackedEyes.ToFrameworkTrackedEyes())
 							.Build())
 					.Add(new PropertyPath("eyeTracking.configurationStatus").Leaf().Path,
 						ToEyeTrackingConfigurationStatus(_eyeTrackingHost.ConfigurationStatus)).Build()));
@@ -173,7 +174,7 @@ namespace Tobii.EyeX.Server.Common
 				return Task.FromResult<IStateBag>(StateBag.CreateForValue(CurrentProfilePath,
 					new PropertyBagBuilder()
 						.Add(new PropertyPath("eyeTracking.currentprofile.name").Leaf().Path, _profileName)
-						.Add(new PropertyPath("eyeTracking.currentprofile.trackedeyes").Leaf().Path, _trackedEyes)
+						.Add(new PropertyPath("eyeTracking.currentprofile.trackedeyes").Leaf().Path, _trackedEyes.ToFrameworkTrackedEyes())
 						.Build()));
 			}
 
@@ -323,9 +324,9 @@ namespace Tobii.EyeX.Server.Common
 			try
 			{
 				Rectangle newScreenBounds;
-				_eyeTrackingHost.TryGetScreenBounds(out newScreenBounds);
+				var hasScreenBounds = _eyeTrackingHost.TryGetScreenBounds(out newScreenBounds);
 				Size newDisplaySize;
-				_eyeTrackingHost.TryGetDisplaySize(out newDisplaySize);
+				var hasDisplaySize = _eyeTrackingHost.TryGetDisplaySize(out newDisplaySize);
 
 				this.LogInfo($"Updating screen bounds to {{left={newScreenBounds.Left}, top={newScreenBounds.Top}, right={newScreenBounds.Right}, bottom={newScreenBounds.Bottom}}}");
 				this.LogInfo($"Updating display size to {newDisplaySize.Width}x{newDisplaySize.Height} mm");
@@ -333,7 +334,7 @@ namespace Tobii.EyeX.Server.Common
 				// Both the state and the event are emitted only when the bounds differ.
 				// ScreenBounds starts as Rectangle.Empty, so the first non-empty bounds always
 				// notify.
-				if (!newScreenBounds.Equals(ScreenBounds))
+				if (hasScreenBounds && !newScreenBounds.Equals(ScreenBounds))
 				{
 					ScreenBounds = newScreenBounds;
 					_stateManager.SetState(StateBag.CreateForValue(ScreenBoundsPath, ScreenBounds));
@@ -345,7 +346,7 @@ namespace Tobii.EyeX.Server.Common
 
 				// A display size change publishes state but raises no event. Only bounds changes
 				// reach TrackedScreenBoundsChanged.
-				if (!newDisplaySize.Equals(_displaySize))
+				if (hasDisplaySize && !newDisplaySize.Equals(_displaySize))
 				{
 					_displaySize = newDisplaySize;
 					_stateManager.SetState(StateBag.CreateForValue(DisplaySizePath, _displaySize));
