@@ -106,13 +106,13 @@ namespace Tobii.EyeX.Server.Common
         }
 
         /// <summary>
-        /// The property setter already raises the event when the value changes, and this method
-        /// raises it again. Each real change therefore notifies subscribers twice.
+        /// This method writes the backing field directly and raises the event once per real
+        /// change, after the new value is stored.
         /// </summary>
         private void UpdateTetServiceStatus(TetServiceState newState)
         {
             var prevValue = TetServiceState;
-            TetServiceState = newState;
+            _tetServiceState = newState;
             if (prevValue != TetServiceState)
             {
                 this.LogInfo(string.Format("TetServiceStatusProvider changed state from {0} to {1}", prevValue, newState));
