@@ -190,6 +190,9 @@ namespace Tobii.EyeX.Brokering.Agents
 
 		protected override void OnAgentRemoved(string agentId, IInteractionAgent agent)
 		{
+			if (agent is ClientAgentBase clientAgent)
+				clientAgent.AgentEnabled -= OnAgentEnabledHander;
+
 			base.OnAgentRemoved(agentId, agent);
 			DoTrackerState();
 		}
@@ -302,7 +305,7 @@ namespace Tobii.EyeX.Brokering.Agents
 		private IEnumerable<IInteractionAgent> FindAgentsByQueryVirtualWinIds(IEnumerable<string> virtualWindowIds)
 		{
 			var virtualAgents = new List<IInteractionAgent>();
-			var virtualWindowProcessIds = virtualWindowIds.Select(ClientPrefixHelper.GetPrefix);
+			var virtualWindowProcessIds = virtualWindowIds.Select(ClientPrefixHelper.GetPrefix).Distinct();
 			foreach (var processId in virtualWindowProcessIds)
 			{
 				if (TryGetAgent(out var virtualAgent, processId))
