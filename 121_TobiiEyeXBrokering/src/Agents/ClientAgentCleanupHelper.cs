@@ -23,6 +23,8 @@ namespace Tobii.EyeX.Brokering.Agents
 		private readonly Dictionary<string, string> _virtualWindowInteractors =
 			new Dictionary<string, string>();
 
+		private readonly object _virtualWindowInteractorsLock = new object();
+
 		private readonly object _storedWindowIdsLock = new object();
 		private readonly HashSet<string> _storedWindowIds = new HashSet<string>();
 		private readonly Action<ISnapshot> _onInteractorsUpdated;
@@ -82,15 +84,19 @@ namespace Tobii.EyeX.Brokering.Agents
 			IEnumerable<string> windowIds;
 			lock (_storedWindowIdsLock)
 			{
-				// Filtered lazily, so the set is enumerated after the lock is released.
-				windowIds = _storedWindowIds.Where(IsVirtualWindowId);
+				windowIds = _storedWindowIds.Where(IsVirtualWindowId).ToArray();
 			}
 
 			var bounds = Bounds.CreateRectangular(0, 0, 1, 1);
 			// NegativeInfinity is used as the snapshot timestamp argument for every snapshot built
 			// in this class.
 			var snapshot = Snapshot.Create(double.NegativeInfinity, bounds, windowIds);
-			foreach (var virtualInteractor in _virtualWindowInteractors)
+			KeyValuePair<string, string>[] virtualInteractors;
+			lock (_virtualWindowInteractorsLock)
+			{
+				virtualInteractors = _virtualWindowInteractors.ToArray();
+			}
+			foreach (var virtualInteractor in virtualInteractors)
 			{
 				var interactor = Interactor.Create(
 					virtualInteractor.Key,
@@ -190,16 +196,21 @@ namespace Tobii.EyeX.Brokering.Agents
 		private void StoreVirtualWindowInteractors(ISnapshot snapshot)
 		{
 			var virtualInteractors = snapshot.Interactors.Where(interactor => IsVirtualWindowId(interactor.Id));
-			foreach (var interactor in virtualInteractors)
+			lock (_virtualWindowInteractorsLock)
 			{
-				// This map is used without a lock, unlike the other two stores.
-				_virtualWindowInteractors[interactor.Id] = interactor.WindowId;
+				foreach (var interactor in virtualInteractors)
+				{
+					_virtualWindowInteractors[interactor.Id] = interactor.WindowId;
+				}
 			}
 		}
 
 		public bool IsGlobalInteracor(string interactorId)
 		{
-			return _storedGlobalInteractors.ContainsKey(interactorId);
+			lock (_storedGlobalInteractorsLock)
+			{
+				return _storedGlobalInteractors.ContainsKey(interactorId);
+			}
 		}
 	}
 }
