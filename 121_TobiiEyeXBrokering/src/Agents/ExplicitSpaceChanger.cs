@@ -21,8 +21,7 @@ internal class ExplicitSpaceChanger : SpaceChangerBase
         PropertyPath displaySizePath = new PropertyPath("eyeTracking.displaySize");
         _displaySizeState = client.GetContainer<Size>(displaySizePath);
 
-        // A missing display-size state is only logged; GetDisplaySize then reads through the null
-        // container.
+        // A missing display-size state is only logged; GetDisplaySize then returns a default size.
         if (_displaySizeState == null)
         {
             this.LogError($"Unable to find state with path: {displaySizePath}");
@@ -38,6 +37,6 @@ internal class ExplicitSpaceChanger : SpaceChangerBase
     {
         // The display size is read on every call, so later changes to eyeTracking.displaySize are
         // picked up.
-        return _displaySizeState.Value;
+        return _displaySizeState != null ? _displaySizeState.Value : default(Size);
     }
 }
