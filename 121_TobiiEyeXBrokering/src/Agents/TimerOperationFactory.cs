@@ -38,12 +38,12 @@ namespace Tobii.EyeX.Brokering.Agents
 		{
 			var completionSource = new TaskCompletionSource<object>();
 			var timer = new Timer(countdownMs);
+			timer.AutoReset = false;
 
 			timer.Elapsed += (_, __) =>
 			{
 				action();
-				// The timer auto-resets. If the action throws, Stop is skipped and the action runs
-				// again on each interval.
+				// The timer does not auto-reset, so the action runs only once even if it throws.
 				timer.Stop();
 
 				completionSource.TrySetResult(true);
