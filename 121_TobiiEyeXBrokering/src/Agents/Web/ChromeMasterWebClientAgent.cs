@@ -1,6 +1,8 @@
+using System;
 using System.Diagnostics;
 using Tobii.EyeX.Brokering.Communication;
 using Tobii.EyeX.Brokering.Serializers;
+using Tobii.Experience.Logging.Abstractions;
 using Tobii.EyeX.Common.PropertyBag;
 using Tobii.Tech.NETCommon.Timing;
 using Tobii.EyeX.Framework;
@@ -20,19 +22,26 @@ namespace Tobii.EyeX.Brokering.Agents.Web
 
         protected override async void OnInitialized()
         {
-            foreach (var process in Process.GetProcessesByName("chrome"))
-            {
-                var command = InteractionObjectFactory.CreateObject<Command>(new PropertyBagBuilder
-                {
-                    { "CommandType", CommandType.QueryProcessRegistrationStatus },
-                    { "Data", new PropertyBagBuilder { { "AgentId", ClientId }, { "TargetProcessId", process.Id.ToString() } } }
-                }
-                .Build());
-
-                await DispatchCommand(command);
-            }
-            
             base.OnInitialized();
+
+            try
+            {
+                foreach (var process in Process.GetProcessesByName("chrome"))
+                {
+                    var command = InteractionObjectFactory.CreateObject<Command>(new PropertyBagBuilder
+                    {
+                        { "CommandType", CommandType.QueryProcessRegistrationStatus },
+                        { "Data", new PropertyBagBuilder { { "AgentId", ClientId }, { "TargetProcessId", process.Id.ToString() } } }
+                    }
+                    .Build());
+
+                    await DispatchCommand(command);
+                }
+            }
+            catch (Exception e)
+            {
+                this.LogWarning("Query process registration status failed", e);
+            }
         }
     }
 }
