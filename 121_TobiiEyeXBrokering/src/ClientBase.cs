@@ -75,7 +75,7 @@ namespace Tobii.EyeX.Brokering
         public void Close()
         {
             _actionQueue.Reset();
-            _connection.Close();
+            _connection?.Close();
         }
 
         #endregion
@@ -150,15 +150,14 @@ namespace Tobii.EyeX.Brokering
             {
                 _actionQueue.Reset();
 
-                if (_connection == null)
+                if (_connection != null)
                 {
-                    return;
-                }
-                _connection.MessageReceived -= ConnectionOnMessageReceived;
-                _connection.Closed -= ConnectionOnClosed;
-                _connection.Dispose();
+                    _connection.MessageReceived -= ConnectionOnMessageReceived;
+                    _connection.Closed -= ConnectionOnClosed;
+                    _connection.Dispose();
 
-                _connection = null;
+                    _connection = null;
+                }
             }
 
             base.DisposeManagedResources();
