@@ -216,7 +216,14 @@ namespace Tobii.EyeX.Brokering.Communication.NamedPipes
 
                     // The connection task is waited on after the stream is closed and before it is
                     // disposed.
-                    _connectionTask?.Wait();
+                    try
+                    {
+                        _connectionTask?.Wait();
+                    }
+                    catch (Exception e)
+                    {
+                        this.LogDebug("Exception while waiting for connection: " + e.Message);
+                    }
                     Stream.Dispose();
                     Stream = null;
 
