@@ -69,14 +69,20 @@ namespace Tobii.EyeX.Brokering.Communication.NamedPipes
         protected override void DisposeManagedResources()
         {
             // Copied to an array so the list can be cleared while pipes are still raising Closed.
-            foreach (NamedPipe pipe in _connectorPipes.ToArray())
+            NamedPipe[] pipes;
+            lock (_connectorPipes)
+            {
+                pipes = _connectorPipes.ToArray();
+                _connectorPipes.Clear();
+            }
+
+            foreach (NamedPipe pipe in pipes)
             {
                 pipe.Closed -= PipeOnClosed;
                 pipe.MessageReceived -= PipeOnMessageReceived;
                 pipe.Dispose();
             }
 
-            _connectorPipes.Clear();
             base.DisposeManagedResources();
         }
 
@@ -102,7 +108,10 @@ namespace Tobii.EyeX.Brokering.Communication.NamedPipes
             var pipe = new NamedPipe(_connectorPipeName, MaxConnections);
             pipe.Closed += PipeOnClosed;
             pipe.MessageReceived += PipeOnMessageReceived;
-            _connectorPipes.Add(pipe);
+            lock (_connectorPipes)
+            {
+                _connectorPipes.Add(pipe);
+            }
             // LongRunning gives each blocking pipe loop its own thread instead of a pool thread.
             Task.Factory.StartNew(pipe.Run, TaskCreationOptions.LongRunning);
         }
@@ -300,6 +309,17 @@ namespace Tobii.EyeX.Brokering.Communication.NamedPipes
         /// </summary>
         private void PipeOnClosed(object sender, EventArgs eventArgs)
         {
+            var closedPipe = sender as NamedPipe;
+            if (closedPipe != null)
+            {
+                closedPipe.Closed -= PipeOnClosed;
+                closedPipe.MessageReceived -= PipeOnMessageReceived;
+                lock (_connectorPipes)
+                {
+                    _connectorPipes.Remove(closedPipe);
+                }
+            }
+
             StartListener();
         }
 
