@@ -148,6 +148,10 @@ namespace Tobii.EyeX.Brokering.Communication.NamedPipes
                         return true;
                     }
                 }
+                catch (InvalidDataException)
+                {
+                    throw;
+                }
                 catch (Exception e)
                 {
                     this.LogDebug("Exception while reading message: " + e.Message);
