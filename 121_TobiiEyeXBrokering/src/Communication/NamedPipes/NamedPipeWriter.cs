@@ -91,10 +91,24 @@ namespace Tobii.EyeX.Brokering.Communication.NamedPipes
                     // if the pipe is still connected, Join waits until it disconnects or is
                     // cancelled.
                     _waitHandle.Set();
-                    if (_messageThread != null)
-                    {
-                        _messageThread.Join();
-                    }
+                }
+            }
+
+            // Join runs outside the lock so Awake can still signal the writer thread meanwhile.
+            if (disposing && _messageThread != null)
+            {
+                _messageThread.Join();
+            }
+
+            lock (_disposeLock)
+            {
+                if (_disposed)
+                {
+                    return;
+                }
+
+                if (disposing)
+                {
                     _waitHandle.Dispose();
                 }
 
