@@ -16,7 +16,7 @@ namespace Tobii.ISeries.UpdateNotifier
         // Returns false when the key is missing, the value is missing or empty, the value is not a
         // string (a DWORD reads as null here), or the text does not parse.
         bool isEnabled = false;
-        RegistryKey updateNotifierKey = Registry.CurrentUser.OpenSubKey(UpdateNotifierRegKey);
+        using (RegistryKey updateNotifierKey = Registry.CurrentUser.OpenSubKey(UpdateNotifierRegKey))
         if (updateNotifierKey != null)
         {
           string automaticUpdatesEnabled = updateNotifierKey.GetValue(AutomaticUpdatesEnabledValueName) as string;
