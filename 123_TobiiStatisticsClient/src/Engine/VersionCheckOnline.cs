@@ -20,7 +20,7 @@ namespace Tobii.Statistics.Client.Engine
 
 		/// <summary>
 		/// Resets the flags, then runs the version request on a background task and returns at
-		/// once. Finished is set as soon as the call returns, even if it failed. On failure
+		/// once. Finished is set once the results are stored, even if the call failed. On failure
 		/// ServerIsNewer stays false, ServerVersion keeps its old value and the callback is not
 		/// invoked.
 		/// </summary>
@@ -32,20 +32,24 @@ namespace Tobii.Statistics.Client.Engine
 			Task.Factory.StartNew(() =>
 						{
 							var response = _apiConnection.Call<InfoVersionIncoming>(new InfoVersion());
-							Finished = true;
 
-							if (response == null || !response.IsOK())
+							try
 							{
-								return;
+								if (response == null || !response.IsOK())
+									return;
+
+								var compat = Common.Version.Compute(response.Version);
+								var stat = Common.Version.StatisticsDLL;
+
+								ServerVersion = response.Version;
+								// ServerIsNewer means only that the versions are incompatible, not
+								// that one is higher.
+								ServerIsNewer = !Common.Version.AreCompatible(compat, stat);
 							}
-
-							var compat = Common.Version.Compute(response.Version);
-							var stat = Common.Version.StatisticsDLL;
-
-							ServerVersion = response.Version;
-							// ServerIsNewer means only that the versions are incompatible, not
-							// that one is higher.
-							ServerIsNewer = !Common.Version.AreCompatible(compat, stat);
+							finally
+							{
+								Finished = true;
+							}
 
 							// The callback runs on the background task's thread, not the caller's.
 							if (callback != null) callback();
