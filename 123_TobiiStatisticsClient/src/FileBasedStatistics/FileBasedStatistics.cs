@@ -225,7 +225,7 @@ namespace Tobii.Statistics.Client.FileBasedStatistics
                 writer.WriteLine(_manager.UTCStartTime);
 
                 // Write statistics entries
-                while (!_tokenSource.IsCancellationRequested)
+                while (true)
                 {
                     // Check if we should stop.
                     if (_haltBecauseCacheFull)
@@ -238,9 +238,9 @@ namespace Tobii.Statistics.Client.FileBasedStatistics
                     Entry entry;
                     try
                     {
-                        // Blocks until an entry arrives or cancellation; after CompleteAdding or
-                        // Cancel this throws and the session ends with a completion marker.
-                        entry = _outputQueue.Take(_tokenSource.Token);
+                        // Blocks until an entry arrives; once adding is complete and the queue is
+                        // empty this throws and the session ends with a completion marker.
+                        entry = _outputQueue.Take();
                     }
                     catch (Exception exception)
                     {
