@@ -57,7 +57,7 @@ namespace Tobii.Statistics.Client.FileBasedStatistics
             // Null when the folder cannot be created; the id then carries an error marker.
             var folder = StatisticsPath();
             if (String.IsNullOrEmpty(folder))
-                return Guid.NewGuid().ToString().Replace("-", "-ERR.2");
+                return Guid.NewGuid().ToString().Replace("-", "") + "-ERR.2";
 
             var file = Path.Combine(folder, "user.id");
             {
@@ -188,9 +188,9 @@ namespace Tobii.Statistics.Client.FileBasedStatistics
                     Arguments = string.Join(" ", arguments),
                     WorkingDirectory = Environment.CurrentDirectory,
                     UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                    RedirectStandardInput = true,
+                    RedirectStandardOutput = false,
+                    RedirectStandardError = false,
+                    RedirectStandardInput = false,
                     CreateNoWindow = true,
                     WindowStyle = ProcessWindowStyle.Hidden,
                 }
@@ -198,12 +198,16 @@ namespace Tobii.Statistics.Client.FileBasedStatistics
 
             try
             {
-                // The child is not waited for; its output is redirected and not read.
+                // The child is not waited for; its output is not redirected.
                 uploadProcess.Start();
             }
             catch (Exception e)
             {
                 config.Logger.Warning("Unable to launch upload client! Reason: "+e.Message);
+            }
+            finally
+            {
+                uploadProcess.Dispose();
             }
         }
 
@@ -238,11 +242,13 @@ namespace Tobii.Statistics.Client.FileBasedStatistics
                     {
                         try
                         {
-                            var client = new WebClient();
-                            // The configured URL returns the actual upload address as ASCII text.
-                            var arr = client.DownloadData(_configuration.UploadURL);
-                            var url = System.Text.Encoding.ASCII.GetString(arr);
-                            client.UploadFile(url, session.FullName);
+                            using (var client = new WebClient())
+                            {
+                                // The configured URL returns the actual upload address as ASCII text.
+                                var arr = client.DownloadData(_configuration.UploadURL);
+                                var url = System.Text.Encoding.ASCII.GetString(arr);
+                                client.UploadFile(url, session.FullName);
+                            }
                             // A file is deleted only after a successful upload; failed ones stay
                             // for the next submit.
                             session.Delete();
@@ -288,8 +294,11 @@ namespace Tobii.Statistics.Client.FileBasedStatistics
 
         public List<FileInfo> ListStoredSessions(bool ignoreLocked = true)
         {
-            var directory = new DirectoryInfo(StatisticsPath());
-            // Throws when StatisticsPath returns null.
+            var path = StatisticsPath();
+            // No sessions are listed when StatisticsPath returns null.
+            if (path == null)
+                return new List<FileInfo>();
+            var directory = new DirectoryInfo(path);
             var files = (directory.GetFiles("stat*.enc"));
 
             //select all encrypted files files that match the restrictions
