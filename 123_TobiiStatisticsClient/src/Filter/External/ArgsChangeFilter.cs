@@ -49,7 +49,7 @@ namespace Tobii.Statistics.Client.Filter.External
 
                     // Set comparison ignoring order and duplicates, e.g. [1,2] after [2,1] counts
                     // as unchanged and is dropped.
-                    if (entry.Arguments.Intersect(arguments).Count() != entry.Arguments.Length)
+                    if (entry.Arguments.Intersect(arguments).Count() != entry.Arguments.Union(arguments).Count())
                         Update(entry);
 
                     return;
