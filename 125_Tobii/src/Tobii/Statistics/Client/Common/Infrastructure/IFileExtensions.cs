@@ -68,7 +68,7 @@ namespace Tobii.Statistics.Client.Common.Infrastructure
         {
             using (Stream stream = file.Open(OpenMode.Read))
             using (StreamReader reader = new StreamReader(stream))
-                return reader.ReadToEnd().Split('\n', '\r');
+                return reader.ReadToEnd().Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
 
         }
     }
