@@ -46,9 +46,9 @@ namespace Tobii.Statistics.Client.Common.Sessions
             // An empty ID is rejected as well as null.
             if (string.IsNullOrEmpty(entry.ID))
                 throw new ArgumentException("Entry.ID must not be null");
-            // In this verbatim string "\\." is a class of backslash and dot. Example: "app.start"
+            // In this verbatim string "\." is a literal dot inside the class. Example: "app.start"
             // passes, "App.start" and "app1.x" fail.
-            if (!Regex.IsMatch(entry.ID, @"^[a-z\\.]+$"))
+            if (!Regex.IsMatch(entry.ID, @"^[a-z\.]+$"))
                 throw new ArgumentException("Entry.ID must only be lower case chars and '.'");
             // Example: "start" fails here even though it passed the character check.
             if (!entry.ID.Contains(@"."))
