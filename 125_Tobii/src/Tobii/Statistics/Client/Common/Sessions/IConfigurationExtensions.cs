@@ -14,8 +14,8 @@ namespace Tobii.Statistics.Client.Common.Sessions
         {
             if (string.IsNullOrEmpty(ai.Name))
                 throw new Exception("Application.Name must not be empty.");
-            // As in Entry.Verify, the verbatim "\\." also allows a backslash.
-            if (!Regex.IsMatch(ai.Name, @"^[a-zA-Z0-9\\.]+$"))
+            // Inside the character class, "." matches only a literal dot.
+            if (!Regex.IsMatch(ai.Name, @"^[a-zA-Z0-9.]+$"))
                 throw new Exception("Application.Name must only be chars, number and '.'");
             // Example: 64 characters pass and 65 throw.
             if (ai.Name.Length > 64)
