@@ -104,9 +104,9 @@ namespace Tobii.Statistics.Client.Engine
             {
                 if (_configuration.UploadEveryDay)
                 {
-                    // Compares only day of year, so the same day in different years does not roll
-                    // over.
-                    if (_sessionManager.SessionStarted.DayOfYear != entry.Time.DayOfYear)
+                    // Compares the calendar date, so any new day, including the same day in a
+                    // later year, rolls over.
+                    if (_sessionManager.SessionStarted.Date != entry.Time.Date)
                     {
                         // The old file is closed before the new session starts, so the upload
                         // started below can pick it up.
