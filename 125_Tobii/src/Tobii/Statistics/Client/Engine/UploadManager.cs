@@ -58,6 +58,7 @@ namespace Tobii.Statistics.Client.Engine
         /// <returns>Outcome of the upload attempt</returns>
         private UploadOutcome AttemptToUploadFile(IFile file, UploadClient uploadClient)
         {
+            IDisposable openedSession = null;
             try
             {
                 _logger.Debug("Trying to submit " + file.Name);
@@ -70,6 +71,7 @@ namespace Tobii.Statistics.Client.Engine
                 }
 
                 var sessionReadable = _sessionFileHelper.Read(file);
+                openedSession = sessionReadable;
                 if (sessionReadable == null)
                 {
                     _logger.Debug("Deleting session because it can't be read.");
@@ -143,6 +145,7 @@ namespace Tobii.Statistics.Client.Engine
             }
             catch (Exception e)
             {
+                openedSession?.Dispose();
                 _logger.Info($"Unable to process file: {file}. Reason: {e.Message}");
             }
             return UploadOutcome.InternalError;
