@@ -49,7 +49,7 @@ namespace Tobii.Statistics.Client.Filters.External
 
                     // Set comparison: order and repeated values are ignored, so reordered
                     // arguments count as unchanged.
-                    if (entry.Arguments.Intersect(current).Count() != entry.Arguments.Length)
+                    if (!new System.Collections.Generic.HashSet<object>(entry.Arguments).SetEquals(current))
                     {
                         Update(entry);
                     }
@@ -301,50 +301,53 @@ namespace Tobii.Statistics.Client.Filters.External
 
         public override void Record(Entry entry)
         {
-            var remove = false;
-            // Every return path lands in finally, which updates _last and forwards unless remove
-            // was set.
-            try
+            lock (this)
             {
-                if (_last == null)
-                    return;
-                if (_last.ID != entry.ID)
-                    return;
-
-                //=== Check arguments ===
-                if (_last.Arguments == null)
+                var remove = false;
+                // Every return path lands in finally, which updates _last and forwards unless remove
+                // was set.
+                try
                 {
-                    if (entry.Arguments == null)
-                        remove = true;
-                    return;
+                    if (_last == null)
+                        return;
+                    if (_last.ID != entry.ID)
+                        return;
+
+                    //=== Check arguments ===
+                    if (_last.Arguments == null)
+                    {
+                        if (entry.Arguments == null)
+                            remove = true;
+                        return;
+                    }
+
+                    if (entry.Arguments == null || _last.Arguments.Length != entry.Arguments.Length)
+                        return;
+
+                    for (var x = 0; x < _last.Arguments.Length; x++)
+                    {
+                        var a = _last.Arguments[x];
+                        if (a == null && entry.Arguments[x] != null)
+                            return;
+                        if (a != null && entry.Arguments[x] == null)
+                            return;
+                        if (a == null)
+                            continue;
+
+                        if (!a.Equals(entry.Arguments[x]))
+                            return;
+                    }
+
+                    remove = true;
                 }
-
-                if (entry.Arguments == null || _last.Arguments.Length != entry.Arguments.Length)
-                    return;
-
-                for (var x = 0; x < _last.Arguments.Length; x++)
+                finally
                 {
-                    var a = _last.Arguments[x];
-                    if (a == null && entry.Arguments[x] != null)
-                        return;
-                    if (a != null && entry.Arguments[x] == null)
-                        return;
-                    if (a == null)
-                        continue;
-
-                    if (!a.Equals(entry.Arguments[x]))
-                        return;
+                    // _last is updated even for a dropped entry, so a run of identical entries yields
+                    // only its first.
+                    _last = entry;
+                    if (!remove)
+                        Parent.Record(entry);
                 }
-
-                remove = true;
-            }
-            finally
-            {
-                // _last is updated even for a dropped entry, so a run of identical entries yields
-                // only its first.
-                _last = entry;
-                if (!remove)
-                    Parent.Record(entry);
             }
         }
     }
