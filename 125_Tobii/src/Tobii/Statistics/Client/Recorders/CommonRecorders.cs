@@ -7,7 +7,7 @@ using Tobii.Statistics.Client.Utils.Hardware;
 
 namespace Tobii.Statistics.Client.Recorders
 {
-    public class CommonRecorders : CommonRecordersCore
+    public class CommonRecorders : CommonRecordersCore, global::System.IDisposable
     {
         private readonly HardwareInfoRecorder _hardwareInfoRecorder;
         private readonly StatisticsVersionRecorder _statisticsVersionRecorder;
@@ -37,8 +37,8 @@ namespace Tobii.Statistics.Client.Recorders
         }
 
         /// <summary>
-        /// Hides the base Dispose instead of overriding it, so the display recorder is detached
-        /// only when this type's Dispose is called.
+        /// Hides the base Dispose instead of overriding it; the class re-implements IDisposable,
+        /// so calls through the interface also reach this method.
         /// </summary>
         public new void Dispose()
         {
