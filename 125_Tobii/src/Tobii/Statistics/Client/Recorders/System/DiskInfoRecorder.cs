@@ -36,13 +36,14 @@ namespace Tobii.Statistics.Client.Recorders.System
                         // If TotalSize throws, the addition has not happened, so that drive is
                         // skipped. If AvailableFreeSpace throws, the total already includes the
                         // drive but count does not.
-                        total += driveInfo.TotalSize;
-                        free += driveInfo.AvailableFreeSpace;
+                        long driveTotal = driveInfo.TotalSize;
+                        total += driveTotal;
+                        long driveFree = driveInfo.AvailableFreeSpace;
+                        free += driveFree;
 
-                        // The per-drive values are running totals up to and including drive
-                        // "count", not that drive's own size.
-                        Record("drive.totalbytes", Level.GeneralStats, count, total.ToString(CultureInfo.InvariantCulture));
-                        Record("drive.freebytes", Level.GeneralStats, count, free.ToString(CultureInfo.InvariantCulture));
+                        // The per-drive values are that drive's own size and free space.
+                        Record("drive.totalbytes", Level.GeneralStats, count, driveTotal.ToString(CultureInfo.InvariantCulture));
+                        Record("drive.freebytes", Level.GeneralStats, count, driveFree.ToString(CultureInfo.InvariantCulture));
 
                         ++count;
                     } 
