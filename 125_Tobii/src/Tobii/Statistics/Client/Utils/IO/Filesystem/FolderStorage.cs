@@ -70,14 +70,15 @@ namespace Tobii.Statistics.Client.Utils.IO.Filesystem
                 if (Directory.Exists(_root))
                 {
                     _directory = new DirectoryInfo(_root);
-                    // Access is granted only on a folder that already exists; a newly created
-                    // folder is left with its default permissions.
+                    // Access is granted on an existing folder here and on a newly created
+                    // folder right after it is created.
                     Permissions.GrantAccess(_directory.FullName);
                 }
                 else
                 {
                     _directory = Directory.CreateDirectory(_root);
                     _logger.Info(String.Format("Creating Folder: {0}", _root));
+                    Permissions.GrantAccess(_directory.FullName);
                 }
             }
             catch (Exception e)
