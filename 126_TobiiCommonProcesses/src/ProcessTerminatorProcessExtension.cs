@@ -29,13 +29,13 @@ namespace Tobii.Tech.NETCommon.Processes
     public sealed class ProcessTerminatorSignaller
     {
         /// <summary>
-        /// Does nothing if no process has created the event, and the handle opened here is not
-        /// disposed.
+        /// Does nothing if no process has created the event.
         /// </summary>
         public static void RequestTerminationFor(string processName, Action<string> logInfo)
         {
             var killProcessesEventName = ProcessTerminatorHelpers.GetRequestProcessTerminationEventName(processName);
             if (EventWaitHandle.TryOpenExisting(killProcessesEventName, EventWaitHandleRights.Modify | EventWaitHandleRights.Synchronize, out var killProcessesHandle))
+            using (killProcessesHandle)
             {
                 logInfo($"[ProcessTerminatorSignaller] Signaling to stop {processName} processes to {killProcessesEventName} handle.");
                 killProcessesHandle.Set();
