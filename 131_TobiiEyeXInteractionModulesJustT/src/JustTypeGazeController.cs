@@ -233,9 +233,17 @@ namespace Tobii.EyeX.Interaction.Modules.JustType
 				return;
 			}
 
-			// GazedBehavior may have become null before the timer fires, and this call reads its
-			// interactor.
-			UpdateDwellInvokerState(GazedBehavior, false);
+			// GazedBehavior may have become null before the timer fires, so it is read under the
+			// lock and nothing is done when it is null.
+			lock (_controllerLock)
+			{
+				JustTypeGazeAwareBehavior behavior = GazedBehavior;
+				if (behavior == null)
+				{
+					return;
+				}
+				UpdateDwellInvokerState(behavior, false);
+			}
 		}
 	}
 }
