@@ -229,11 +229,16 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea.ExperienceNotifyIcon
         /// </summary>
         private void Update(Action action)
         {
-            Execute.OnUIThread(() =>
+            // An icon hidden, or hidden and shown again, before this runs is left alone.
+            var notifyIcon = _notifyIcon;
+            Execute.BeginOnUIThread(() =>
             {
                 lock (_lock)
                 {
-                    action();
+                    if (notifyIcon != null && _notifyIcon == notifyIcon)
+                    {
+                        action();
+                    }
                 }
             });
         }
