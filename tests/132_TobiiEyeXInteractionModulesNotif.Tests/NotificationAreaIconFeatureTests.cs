@@ -152,7 +152,6 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea.Tests
         [Fact]
         public async Task HaltHidesTheIconAndReleasesTheIcons()
         {
-            // The released icons' handles go to Win32 DestroyIcon, which Mono lacks.
             var repository = new Mock<INotifyIconRepository>();
             var feature = CreateFeature(repository.Object);
             await feature.Run();

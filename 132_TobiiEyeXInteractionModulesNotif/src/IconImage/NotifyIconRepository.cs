@@ -16,24 +16,29 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea.IconImage
 
         public void ClearCache()
         {
-            // Not under _cacheLock, so it should not run at the same time as CacheIcon.
-            foreach (var icon in _iconCache)
+            // Runs under _cacheLock, so it does not overlap CacheIcon or GetIcon.
+            lock (_cacheLock)
             {
-                // Each cached icon's handle is passed to DestroyIcon before Dispose. Afterwards
-                // any Icon already handed out must not be used.
-                DestroyIcon(icon.Value.Handle);
-                icon.Value.Dispose();
-            }
+                foreach (var icon in _iconCache)
+                {
+                    // Each cached icon is disposed, which releases its handle. Afterwards
+                    // any Icon already handed out must not be used.
+                    icon.Value.Dispose();
+                }
 
-            _iconCache.Clear();
+                _iconCache.Clear();
+            }
         }
 
         public Icon GetIcon(string iconName)
         {
-            CacheIcon(iconName);
-            // An unknown name caches null (the "as" cast), so this returns null instead of
-            // throwing.
-            return _iconCache[iconName];
+            lock (_cacheLock)
+            {
+                CacheIcon(iconName);
+                // An unknown name caches null (the "as" cast), so this returns null instead of
+                // throwing.
+                return _iconCache[iconName];
+            }
         }
 
         /// <summary>
