@@ -54,7 +54,7 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea.IconImage
         {
             lock (_lockObject)
             {
-                // Ticks already running may still set a frame after Stop returns; UpdateIcon sets
+                // Ticks that run after Stop see _isStarted false and set no frame; UpdateIcon sets
                 // the status icon after calling Stop.
                 DisposeTimer();
                 _isStarted = false;
@@ -85,6 +85,11 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea.IconImage
             // Locks so Start and Stop do not interleave with a frame change or counter update.
             lock (_lockObject)
             {
+                if (!_isStarted)
+                {
+                    return;
+                }
+
                 _experienceNotifyIcon.Icon = _notifyIconRepository.GetIcon($"Spinner_{_currentSpinnerIcon}");
                 if (_currentSpinnerIcon < _numberOfSpinnerIcons)
                 {
