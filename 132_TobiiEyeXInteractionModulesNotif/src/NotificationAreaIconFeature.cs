@@ -241,6 +241,7 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea
                 var iconInfo = ExperienceNotifyIconStateMapper.GetIconInfoFor(_quitting ? ExperienceNotifyIconState.TrackingPaused : ExperienceNotifyIconState.GetStarted);
                 _experienceNotifyIcon.Text = iconInfo.iconText;
                 _experienceNotifyIcon.ContextMenuOpenAppText = LanguageResources.NotificationAreaIcon_ContextMenuItem_TryExperienceApp;
+                StopSpinner();
                 _experienceNotifyIcon.Icon = _notifyIconRepository.GetIcon(iconInfo.iconName);
                 return;
             }
