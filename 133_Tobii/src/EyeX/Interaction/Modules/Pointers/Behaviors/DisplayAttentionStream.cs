@@ -179,7 +179,10 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
             // model that has just been reset.
             _headPoseAggregator.HeadPosition -= OnLowFreqHeadPosition;
             _headPoseAggregator.HeadRotation -= OnLowFreqHeadRotation;
-            _model.Reset();
+            lock (_modelLock)
+            {
+                _model.Reset();
+            }
             _eyeTrackingScreenProvider.TrackedDisplaySettingsChanged -= OnDisplaySettingsChanged;
         }
 
