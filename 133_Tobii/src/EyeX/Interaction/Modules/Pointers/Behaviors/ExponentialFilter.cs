@@ -94,10 +94,10 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
                 return value;
             }
 
-            // The new value comes first, so t is its share... t = 0 keeps the new value. Example:
+            // The stored value comes first, so t is the new value's share... t = 0 keeps the stored value. Example:
             // with a window of 0.0667 s and a step of 0.033 s, t ≈ 0.5, and the result lies
             // halfway between the two values.
-            var result = Lerp(value, _previousValue, t);
+            var result = Lerp(_previousValue, value, t);
             _previousValue = result;
             return result;
         }
