@@ -155,7 +155,8 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
 
         protected override void OnHalt()
         {
-            // Reverse of OnRun: release the key, then stop listening.
+            // End any engagement, then reverse OnRun: release the key, then stop listening.
+            if (_pointerFollowGazeBehavior.IsRunning) Reset();
             UnacquireTriggers();
             _inputEngine.InputHistoryUpdated -= OnInputHistoryUpdated;
         }
@@ -180,6 +181,10 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
             // update.
             if (_cancelTrigger.Update(e.History))
             {
+                if (_pointerFollowGazeBehavior.IsRunning && _mouseManager.MouseState.IsLeftButtonHeld())
+                {
+                    InputHelper.MouseButtonAction(MouseButton.Left, InputHelper.MouseAction.Up);
+                }
                 Reset();
                 StatisticRecorder.Record("mouse.gaze.canceled");
                 return;
@@ -304,7 +309,12 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
             _inputAcquisitionProfile.UnacquireKeyFrom(_rightTrigger);
             _inputAcquisitionProfile.UnacquireKeyFrom(_downTrigger);
 
-            // Repeaters that are running are not stopped here.
+            // Running repeaters are stopped here, since their release triggers are only polled
+            // while engaged.
+            _leftRepeater.Stop();
+            _upRepeater.Stop();
+            _rightRepeater.Stop();
+            _downRepeater.Stop();
             _pointerFollowGazeBehavior.Halt();
             _lastFinished = null;
             _lastStarted = null;
@@ -345,9 +355,9 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
 
         private void OnMouseMove(object sender, MouseMoveEventArgs e)
         {
-            // Only positive deltas over 1 px cancel, so movement left or up never triggers it. The
+            // Deltas over 1 px in either direction cancel. The
             // handler unsubscribes before Reset, which also unsubscribes.
-            if (e.Data.DeltaPx.X > 1 || e.Data.DeltaPx.Y > 1)
+            if (e.Data.DeltaPx.X > 1 || e.Data.DeltaPx.X < -1 || e.Data.DeltaPx.Y > 1 || e.Data.DeltaPx.Y < -1)
             {
                 _mouse.MouseMove -= OnMouseMove;
                 Reset();
