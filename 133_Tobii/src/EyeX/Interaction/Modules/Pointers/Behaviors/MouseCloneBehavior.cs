@@ -89,10 +89,10 @@ namespace Tobii.EyeX.Interaction.Modules.Pointers.Behaviors
         public void InitExplicitButtonTeleportTrigger(string shortcutString)
         {
             var shortcutData = new ShortcutData(shortcutString);
-            // Start fires on key up and finish on key down, so a session begins on release and
-            // ends at the next press.
-            _startTrigger = shortcutData.CreateTrigger(ButtonState.Up);
-            _finishTrigger = shortcutData.CreateTrigger(ButtonState.Down);
+            // Start fires on key down and finish on key up, so a session begins on press and
+            // ends at the release.
+            _startTrigger = shortcutData.CreateTrigger(ButtonState.Down);
+            _finishTrigger = shortcutData.CreateTrigger(ButtonState.Up);
         }
 
         private void UpdateAllBehavioursWithNewInput(object sender, InputHistoryEventArgs e)
