@@ -114,7 +114,10 @@ namespace Tobii.JalmeTro.Interaction.Modules.Pointers.Behaviors
                 this.LogDebug($"Reset lastAngle: {_lastAngle}");
                 _referenceAngleInvalidated = false;
                 // Resetting the filter drops history gathered relative to the previous reference.
-                _filter.Reset();
+                lock (_filterLock)
+                {
+                    _filter.Reset();
+                }
                 result = AttentionModelStatus.AttentionModelStatusOk;
             }
             else
