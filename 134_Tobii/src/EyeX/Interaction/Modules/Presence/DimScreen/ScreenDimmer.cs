@@ -415,11 +415,19 @@
                   _dimmableScreens = activeDimmableMonitors;
                   this.LogDebug($"Active dimmable monitors updated to count: {activeDimmableMonitors.Length}, sync = {synchronizeBrightness}");
 
-                  // Restore points are carried over only when the set of screens actually differs.
-                  // Re-reporting the same screens keeps the existing objects untouched.
+                  // Restore points are carried over only when the set of screens actually differs;
+                  // otherwise the old objects are only disposed.
                   if (synchronizeBrightness && newScreenSet)
                   {
                       SynchronizeBrightness(previousDimmables, _dimmableScreens);
+                  }
+                  else if (previousDimmables != null)
+                  {
+                      ResetAnimation();
+                      foreach (var screenToDispose in previousDimmables)
+                      {
+                          screenToDispose.Dispose();
+                      }
                   }
                   this.LogDebug("active dimmable monitors done");
               }
@@ -505,6 +513,7 @@
 
               // Old screen objects are disposed once their points are copied, and must not be used
               // afterwards.
+              ResetAnimation();
               foreach (var screenToDispose in previousDimmables)
               {
                   screenToDispose.Dispose();
