@@ -19,8 +19,8 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
         private readonly object _powerStatusLock = new object();
         private bool _batterySaverEnabled;
         /// <summary>
-        /// Battery saver brightness as a 0-1 fraction, assigned only from the percentage change
-        /// callback.
+        /// Battery saver brightness as a 0-1 fraction, seeded from the current brightness at
+        /// construction and then assigned from the percentage change callback.
         /// </summary>
         private double _batterySaverBrightnessRatio;
 
@@ -45,6 +45,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
             _monitorDeviceInstanceId = monitorInstanceId;
             _controller = controller;
             _powerSettingsWatcher = powerSettingsWatcher;
+            _batterySaverBrightnessRatio = this.GetCurrentBrightness();
             _powerSettingsWatcher.BatterySaverStateChanged += OnBatterySaverStateChanged;
             _powerSettingsWatcher.BatterySaverBrightnessPercentageChanged += OnBatterySaverBrightnessPercentageChanged;
             _batterySaverEnabled = powerSettingsWatcher.IsBatterySaverOn;
