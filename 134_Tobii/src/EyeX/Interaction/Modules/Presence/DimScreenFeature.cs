@@ -274,6 +274,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
         /// </summary>
         private void DimScreen()
         {
+            lock (_powerStatusLock)
             try
             {
                 // The screen dims only from Lit. SessionLocked, DisplayTurnedOff, None and an
@@ -296,15 +297,14 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
                 _brightnessBeforeDim = this._monitorPowerController.GetCurrentBrightness();
                 this.LogDebug($"Current brightness before dim is {_brightnessBeforeDim}");
 
-                if (_batterySaverEnabled)
+                if (_batterySaverEnabled && _batterSaverBrightnessPercentage > 0)
                 {
                     // Battery saver scales the panel's reported level by the saver fraction, so
                     // dividing by that fraction recovers the user's own level. Example: the panel
                     // reports 35 and the fraction is 0.7, so 35 / 0.7 = 50 is stored. If the
-                    // percentage event has not yet fired, the fraction is 0 and the division is
-                    // not finite, so the byte cast gives no meaningful level. A quotient above 255
-                    // does not fit in a byte.
-                    _brightnessBeforeDim = ((byte)Math.Round(_brightnessBeforeDim / _batterSaverBrightnessPercentage, MidpointRounding.AwayFromZero));
+                    // percentage event has not yet fired, the fraction is 0 and the reported
+                    // level is kept as is. A quotient above 255 is capped at 255.
+                    _brightnessBeforeDim = ((byte)Math.Min(byte.MaxValue, Math.Round(_brightnessBeforeDim / _batterSaverBrightnessPercentage, MidpointRounding.AwayFromZero)));
                     this.LogDebug($"Due to the batter saver mode enabled we adjusting brightness level to {_brightnessBeforeDim}");
                 }
                 
@@ -405,11 +405,10 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
                         undimBrightnessStep = 1;
                     }
 
-                    // This loop variable is a byte, so the step is added in byte arithmetic. If
-                    // the target is near 255, adding the step can wrap around to a small value and
-                    // the loop condition stays true. Unlike the dim loop, it has no pause between
+                    // The loop counts in int, so adding the step cannot wrap around the way a
+                    // byte would. Unlike the dim loop, it has no pause between
                     // writes.
-                    for (var i = brightnessBeforeUndim; i <= _brightnessBeforeDim; i += undimBrightnessStep)
+                    for (int i = brightnessBeforeUndim; i <= _brightnessBeforeDim; i += undimBrightnessStep)
                     {
                         _monitorPowerController.SetBrightness(0u, (byte) i);
                     }
