@@ -203,6 +203,8 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
                     _delayedDim.Trigger(DimScreen, delayMS: _userSettings.Presence.DimScreenDelayMs);
                     // Input handlers are attached only while the user is absent. Reset detaches
                     // them, so any key or mouse move undims.
+                    _mouse.MouseMove -= OnMouseMove;
+                    _keyboard.KeyDown -= OnKeyDown;
                     _mouse.MouseMove += OnMouseMove;
                     _keyboard.KeyDown += OnKeyDown;
                 }
