@@ -130,8 +130,9 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
                 // becomes 30000. Throttle mode means further triggers do not restart an already
                 // pending timer.
                 _presenceAwaitingThrottledInvoker.Trigger(LockScreen, TriggerMethod.Throttle, _userSettings.Presence.LockScreenSettings.LockScreenTimeoutS * 1000);
-                // Repeated NotPresent updates add the same handlers again, so each input event can
-                // restart the timer more than once.
+                // Handlers are removed before being added, so repeated NotPresent updates never
+                // attach them more than once.
+                UnsubscribeFromKeyboardMouseEvents();
                 SubscribeToKeyboardMouseEvents();
             }
             else
