@@ -50,6 +50,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
         {
             this.WriteToLogDebug($"Halted");
             _presenceAggregator.AggregatedPresence -= OnAggregatorPresenceChanged;
+            _delayedLockInvoker.Reset();
         }
 
         /// <summary>
