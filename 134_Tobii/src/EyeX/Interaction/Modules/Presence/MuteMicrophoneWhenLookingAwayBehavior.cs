@@ -46,7 +46,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             _client = new MMNotificationClient();
 
             // Default-device notifications are registered for the lifetime of the object, not
-            // between Run and Halt, so a device change re-runs InitMicrophone even while halted.
+            // between Run and Halt, so a device change re-runs InitMicrophone only while running.
             _deviceEnumerator.RegisterEndpointNotificationCallback(_client);
             _client.OnDefaultMicrophoneChanged += OnDefaultMicrophoneChanged;
             _stateChangedByUser = false;
@@ -79,15 +79,20 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
                 _throttledInvokerOnLost.Reset();
                 // Any previous device is re-read here. A COMException detaches the presence
                 // handler, so the feature stays idle until the next default-device change.
+                if (_defaultDevice != null)
+                {
+                    _defaultDevice.OnStateChangedNotification -= OnStateChangedNotification;
+                }
                 _defaultDevice = _deviceEnumerator.GetDefaultAudioDevice(DataFlow.Capture, Role.Console);
-                _defaultDevice.OnStateChangedNotification += OnStateChangedNotification;
                 _stateChangedByUser = false;
                 if (_defaultDevice != null)
                 {
+                    _defaultDevice.OnStateChangedNotification += OnStateChangedNotification;
                     _curMuteState = _defaultDevice.GetMute();
                 }
                 // Subscribed after the device is set, so MuteMicrophone never runs before the
                 // current mute state is known.
+                _presenceManager.IsPresentChanged -= OnIsPresentChanged;
                 _presenceManager.IsPresentChanged += OnIsPresentChanged;
             }
             catch (System.Runtime.InteropServices.COMException ex)
@@ -99,7 +104,10 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
 
         private void OnDefaultMicrophoneChanged()
         {
-            InitMicrophone();
+            if (IsRunning)
+            {
+                InitMicrophone();
+            }
         }
 
         private void OnStateChangedNotification(bool mute)
@@ -142,6 +150,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             {
                 this.LogDebug(string.Format("User presence has changed. {0} microphone(s).", doMute ? "Muting" : "Unmuting"));
 
+                _stateChangedByUser = true;
                 _defaultDevice.MuteDevice(doMute);
                 _curMuteState = doMute;
 
@@ -164,10 +173,12 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
         /// </summary>
         private void PlaySoundFile(string fileName)
         {
+            XAudio2 xaudio2 = null;
+            MasteringVoice masteringVoice = null;
             try
             {
-                var xaudio2 = new XAudio2();
-                var masteringVoice = new MasteringVoice(xaudio2);
+                xaudio2 = new XAudio2();
+                masteringVoice = new MasteringVoice(xaudio2);
 
                 using (var fileStream = System.IO.File.OpenRead(fileName))
                 {
@@ -195,8 +206,6 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
                     sourceVoice.Dispose();
                     buffer.Stream.Dispose();
                 }
-                masteringVoice.Dispose();
-                xaudio2.Dispose();
             }
             catch (FileNotFoundException exception)
             {
@@ -210,6 +219,17 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             catch (Exception exception)
             {
                 this.LogError("MuteMicrophoneWhenLookingAwayBehavior. Something went wrong with PlayVoice command", exception);
+            }
+            finally
+            {
+                if (masteringVoice != null)
+                {
+                    masteringVoice.Dispose();
+                }
+                if (xaudio2 != null)
+                {
+                    xaudio2.Dispose();
+                }
             }
         }
     }
