@@ -80,6 +80,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
         protected override void OnClosed(EventArgs e)
         {
             WindowAccentState.SetAccentState(this, _unblurAccentKind);
+            base.OnClosed(e);
         }
 
         /// <summary>
