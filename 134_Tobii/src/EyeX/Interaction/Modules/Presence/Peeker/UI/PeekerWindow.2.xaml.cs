@@ -178,6 +178,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
                 }
                 else
                 {
+                    RemoveAllPeekers();
                     LeftShadow.BeginAnimation(OpacityProperty, new DoubleAnimation(0, TimeSpan.FromSeconds(3)));
                     RightShadow.BeginAnimation(OpacityProperty, new DoubleAnimation(0, TimeSpan.FromSeconds(3)));
                 }
@@ -244,7 +245,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
             {
                 UpdateImageBrush();
             }
-            MyImageBrush.BeginAnimation(OpacityProperty, new DoubleAnimation(1, TimeSpan.FromSeconds(3)));
+            MyImageBrush.BeginAnimation(Brush.OpacityProperty, new DoubleAnimation(1, TimeSpan.FromSeconds(3)));
         }
 
         /// <summary>
@@ -519,6 +520,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
                             _arrFadeInStoryboards[i].Completed -= StoryboardComplete;
                             _arrFadeInStoryboards[i].Remove();
                             _arrImages[i].Loaded -= ImageLoaded;
+                            UnregisterName("AnimatedScaleTransform" + _arrImages[i].Name.Substring("MyImage".Length));
                             _arrImages.RemoveAt(i);
                             _arrFadeInStoryboards.RemoveAt(i);
                         }
@@ -553,6 +555,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
                     _arrFadeOutStoryboards[i].Completed -= FadeAwayPeekerPresenceStoryboardComplete;
                     _arrFadeOutStoryboards[i].Remove();
                     _arrImages[i].Loaded -= ImageLoaded;
+                    UnregisterName("AnimatedScaleTransform" + _arrImages[i].Name.Substring("MyImage".Length));
                     _arrImages.RemoveAt(i);
                     _arrFadeInStoryboards.RemoveAt(i);
                     _arrFadeOutStoryboards.RemoveAt(i);
