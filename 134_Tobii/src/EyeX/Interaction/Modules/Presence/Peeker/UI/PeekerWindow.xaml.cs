@@ -291,7 +291,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
                     if (_isPeekerPresenceMapOn)
                     {
                         MyPresenceMapShadow.BeginAnimation(OpacityProperty, new DoubleAnimation(0, TimeSpan.FromSeconds(3)));
-                        dotBrush.BeginAnimation(OpacityProperty, new DoubleAnimation(0, TimeSpan.FromSeconds(3)));
+                        dotBrush.BeginAnimation(Brush.OpacityProperty, new DoubleAnimation(0, TimeSpan.FromSeconds(3)));
                         foreach (var storyboard in _fadeOutStoryboards)
                         {
                             storyboard.Begin(this);
@@ -324,6 +324,12 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
             if (!peekerDetectionOn)
             {
                 _pause = true;
+                if (_changingStateDispatcherTimer != null)
+                {
+                    _changingStateDispatcherTimer.Tick -= OpenChangedState;
+                    _changingStateDispatcherTimer.Stop();
+                    _changingStateDispatcherTimer = null;
+                }
                 var duration = TimeSpan.FromSeconds(1);
                 // Stop the dot transition and fade away whatever is there
                 if (_isPeekerPresenceMapOn)
@@ -367,6 +373,10 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
             }
             if (_isPeekerPresenceMapOn)
             {
+                if (_fadeOutStoryboards.Count != _fadeInStoryboards.Count)
+                {
+                    RemoveAllPeekers();
+                }
                 dotBrush.ImageSource = new BitmapImage(new Uri(BigDotsUri));
                 dotBrush.Viewport = new Rect(0.0, 0.0, Width, Height);
             }
@@ -374,7 +384,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
             {
                 UpdateImageBrush();
             }
-            dotBrush.BeginAnimation(OpacityProperty, new DoubleAnimation(1, TimeSpan.FromSeconds(3)));
+            dotBrush.BeginAnimation(Brush.OpacityProperty, new DoubleAnimation(1, TimeSpan.FromSeconds(3)));
         }
 
         /// <summary>
@@ -711,7 +721,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Peeker.UI
                 MyCanvas.Children.Remove(_images[i]);
                 _fadeInStoryboards[i].Completed -= StoryboardComplete;
                 _fadeInStoryboards[i].Remove();
-                _fadeInStoryboards[i].Completed -= FadeAwayPeekerPresenceStoryboardComplete;
+                _fadeOutStoryboards[i].Completed -= FadeAwayPeekerPresenceStoryboardComplete;
                 _fadeOutStoryboards[i].Remove();
                 _images[i].Loaded -= ImageLoaded;
                 _images.RemoveAt(i);
