@@ -187,13 +187,13 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             // idle on the very first check.
             _lastUserInputTimestampMs =  (uint) Environment.TickCount;
 
-            SubscribeToTrackerPresence(true);
-
-            OnCheckUserInput();
-
             _userSettings.SettingsUpdated += OnUserSettingsUpdated;
 
             OnUserSettingsUpdated(this, null);
+
+            SubscribeToTrackerPresence(true);
+
+            OnCheckUserInput();
         }
 
         private void Stop()
@@ -228,7 +228,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
 
                 // GetCurrentInputTimeTicks returns 0 when the Win32 call fails, so 0 never counts
                 // as new input and the code falls through to the idle check.
-                if (currentInputTimeTicks > _lastUserInputTimestampMs) //there was presence
+                if (currentInputTimeTicks != 0 && (int)(currentInputTimeTicks - _lastUserInputTimestampMs) > 0) //there was presence
                 {
                     _isLovelandTerminated = false;
                     // While keyboard or mouse input shows the user is present and the LITE tracker
@@ -313,19 +313,20 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
                 if(_LITEisConnected)
                 {
                     // If the 20 ms token fires before disposal finishes, the registered callback
-                    // logs a warning and drops the manager reference.
+                    // logs a warning.
                     var tokenSrc = new CancellationTokenSource(20);
 
-                    CancellationTokenRegistration cts = tokenSrc.Token.Register( () => { this.LogWarning("Failed to dispose presence manager."); _presenceManager = null; });
+                    CancellationTokenRegistration cts = tokenSrc.Token.Register( () => { this.LogWarning("Failed to dispose presence manager."); });
 
+                    var manager = _presenceManager;
+                    _presenceManager = null;
                     Task.Run(() =>
                     {
-                        _presenceManager?.Dispose();
+                        manager?.Dispose();
                         // Disposing the registration after Dispose succeeds keeps the timeout
                         // callback from also firing for this disposal.
                         cts.Dispose();
-                        _presenceManager = null;
-                    }, tokenSrc.Token);
+                    });
                 }
             }
         }
