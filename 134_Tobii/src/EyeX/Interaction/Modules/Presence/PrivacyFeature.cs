@@ -154,7 +154,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
 
             _eyeTrackingScreenProvider.TrackedDisplaySettingsChanged -= OnDisplaySettingsChanged;
 
-            _presenceAggregator.Stop();
+            _presenceAggregator?.Stop();
             _sessionWatcher.SessionIsLockedChanged -= OnSessionLockedChanged;
             _sessionWatcher.SessionEnding -= OnSessionEnding;
         }
