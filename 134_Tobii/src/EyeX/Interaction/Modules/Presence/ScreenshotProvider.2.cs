@@ -32,16 +32,18 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             var hBitmap = IntPtr.Zero;
             try
             {
-                var bitmap = new Bitmap((int)width, (int)height);
-                using (var g = Graphics.FromImage(bitmap))
+                using (var bitmap = new Bitmap((int)width, (int)height))
                 {
-                    g.CopyFromScreen((int)x, (int)y, 0, 0, bitmap.Size);
-                }
-                // The GDI handle is separate from the managed bitmap and is deleted in finally
-                // once WPF has made its own copy.
-                hBitmap = bitmap.GetHbitmap();
+                    using (var g = Graphics.FromImage(bitmap))
+                    {
+                        g.CopyFromScreen((int)x, (int)y, 0, 0, bitmap.Size);
+                    }
+                    // The GDI handle is separate from the managed bitmap and is deleted in finally
+                    // once WPF has made its own copy.
+                    hBitmap = bitmap.GetHbitmap();
 
-                return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
             }
             catch (Exception)
             {
