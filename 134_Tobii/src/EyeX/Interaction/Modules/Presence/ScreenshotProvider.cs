@@ -29,16 +29,18 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             var hBitmap = IntPtr.Zero;
             try
             {
-                var bitmap = new Bitmap((int)bitmapWidth, (int)bitmapHeight);
-                using (var graph = Graphics.FromImage(bitmap))
+                using (var bitmap = new Bitmap((int)bitmapWidth, (int)bitmapHeight))
                 {
-                    graph.CopyFromScreen((int)bitmapLeft, (int)bitmapTop,
-                        0, 0, bitmap.Size);
-                }
+                    using (var graph = Graphics.FromImage(bitmap))
+                    {
+                        graph.CopyFromScreen((int)bitmapLeft, (int)bitmapTop,
+                            0, 0, bitmap.Size);
+                    }
 
-                hBitmap = bitmap.GetHbitmap();
-                return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty,
-                    BitmapSizeOptions.FromEmptyOptions());
+                    hBitmap = bitmap.GetHbitmap();
+                    return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty,
+                        BitmapSizeOptions.FromEmptyOptions());
+                }
             }
             catch (Exception e)
             {
