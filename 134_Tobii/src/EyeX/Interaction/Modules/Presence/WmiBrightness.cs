@@ -41,6 +41,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
                 using (var test = new WmiBrightness(QueryWmiMonitorBrightness))
                 {
                     foreach (ManagementObject item in test._collection)
+                    using (item)
                     {
                         string instance;
 
@@ -156,7 +157,11 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             _monitorInstanceId = monitorInstanceId;
             foreach (ManagementObject i in _collection)
             {
-                if (FindProperty(i, p => p.Value != null && p.Name == "InstanceName" && p.Value.ToString().StartsWith(monitorInstanceId)) == null) continue;
+                if (FindProperty(i, p => p.Value != null && p.Name == "InstanceName" && p.Value.ToString().StartsWith(monitorInstanceId)) == null)
+                {
+                    i.Dispose();
+                    continue;
+                }
                 _monitorObject = i;
                 return true;
             }
@@ -171,6 +176,9 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
         {
             _searcher?.Dispose();
             _searcher = null;
+
+            _monitorObject?.Dispose();
+            _monitorObject = null;
 
             if (_collection != null)
             {
