@@ -69,7 +69,10 @@ namespace Tobii.JalmeTro.Interaction.Modules.Presence.PrivacyBlur
 
             // Must come after the remaining time is computed. Set earlier, elapsed would read zero
             // and the full duration would restart.
-            _snoozeStart = _timeProvider.Timestamp;
+            if (!Manager.IsBlurSnoozed)
+            {
+                _snoozeStart = _timeProvider.Timestamp;
+            }
             Manager.IsBlurSnoozed = true;
         }
 
