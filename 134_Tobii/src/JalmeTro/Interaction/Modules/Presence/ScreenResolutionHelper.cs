@@ -26,6 +26,8 @@ namespace Tobii.JalmeTro.Interaction.Modules.Presence
             if (logicalScreenHeight == 0)
             {
                 new object().LogError("Logical screen height reported as zero!");
+                graphics.ReleaseHdc(desktop);
+                graphics.Dispose();
                 return new Tuple<double, double>(0, 0);
             }
 
