@@ -20,14 +20,17 @@ namespace Tobii.JalmeTro.Interaction.Modules.Presence
 
         public void ShowSnoozeWindow()
         {
-            if (_snoozePrivacyScreenWindow == null)
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
-                _snoozePrivacyScreenWindow = new SnoozePrivacyScreenWindow(_snoozePrivacyScreenViewModel);
+                if (_snoozePrivacyScreenWindow == null)
+                {
+                    _snoozePrivacyScreenWindow = new SnoozePrivacyScreenWindow(_snoozePrivacyScreenViewModel);
 
-                _snoozePrivacyScreenWindow.Closed += SnoozePrivacyScreenWindow_Closed;
-            }
+                    _snoozePrivacyScreenWindow.Closed += SnoozePrivacyScreenWindow_Closed;
+                }
 
-            System.Windows.Application.Current.Dispatcher.Invoke(() => _snoozePrivacyScreenWindow.Show());
+                _snoozePrivacyScreenWindow.Show();
+            });
         }
 
         public void CloseSnoozeWindow()
