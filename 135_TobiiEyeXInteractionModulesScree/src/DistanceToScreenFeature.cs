@@ -149,7 +149,10 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
                 if (_distanceToScreenMillimeters.Add(value, utcNow))
                 {
                     double value2 = _distanceToScreenMillimeters.GetValue(utcNow);
-                    _dailyAverageDistanceToScreenMillimeters.Add(value2, utcNow);
+                    if (value2 != InvalidValue)
+                    {
+                        _dailyAverageDistanceToScreenMillimeters.Add(value2, utcNow);
+                    }
                     SendReport(true);
                     return;
                 }
