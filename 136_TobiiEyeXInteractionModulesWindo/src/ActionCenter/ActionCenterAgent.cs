@@ -83,6 +83,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.ActionCenter
             // The handle is looked up again when the window was destroyed or never found.
             if (_actionCenterHandle == IntPtr.Zero || !_user32.IsWindow(_actionCenterHandle))
             {
+                _actionCenterHandle = IntPtr.Zero;
                 FindActionCenterHandle();
                 if (_actionCenterHandle == IntPtr.Zero)
                     return new List<WindowsCoreInteractor>();
