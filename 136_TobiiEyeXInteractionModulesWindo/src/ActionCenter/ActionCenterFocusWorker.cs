@@ -175,10 +175,11 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.ActionCenter
 
             _keyboard.KeyDown -= OnKeyDown;
             _keyboard.Unregister();
-            _actionCenterElement = null;
-            _actionCenterHandle = IntPtr.Zero;
 
             UnSubscribe();
+
+            _actionCenterElement = null;
+            _actionCenterHandle = IntPtr.Zero;
         }
 
         /// <summary>
@@ -280,14 +281,15 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.ActionCenter
                 return;
             }
 
+            // First() throws if the host process is missing; GetInteractors catches that and
+            // returns an empty list.
+            _shellExpHostProcessId = Process.GetProcessesByName(ShellExpHostName).First().Id;
+
             _actionCenterHandle = actionCenterHandle;
             _actionCenterElement = AutomationElementWrapper.FromHandle(actionCenterHandle, _cacheRequest);
 
             InitializeSubscribers();
 
-            // First() throws if the host process is missing; GetInteractors catches that and
-            // returns an empty list.
-            _shellExpHostProcessId = Process.GetProcessesByName(ShellExpHostName).First().Id;
             _invalidationEvents = _winEventWatcher.Observable.Where(IsActionCenterProcessEvent).Select(i => i);
             _invalidationEventsSubscriber = _invalidationEvents.Subscribe(OnInvalidateInteractors);
             _keyboard.Register();
@@ -454,6 +456,16 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.ActionCenter
                 }
                 catch (Exception)
                 {
+                    lock (_highlightLock)
+                    {
+                        if (_highlightInteractor != null)
+                        {
+                            _highlightInteractor.FocusType = FocusType.Tentative;
+                            _highlightInteractor = null;
+                        }
+                    }
+
+                    this.LogWarning("Action Center Feature: OnTentativeFocus failed to focus element");
                 }
             }
         }
