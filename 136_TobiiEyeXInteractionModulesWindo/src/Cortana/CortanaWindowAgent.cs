@@ -34,6 +34,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Cortana
         private bool _needRefresh;
         private WindowScreenChangesListener _windowScreenChangesListener;
         private Rectangle _greetingRectangle;
+        private AutomationElementWrapper _subscribedRootElement;
 
         public CortanaWindowAgent(IThreadDispatcherPool threadDispatcherPool,
            IScreenChangesDetector screenChangesDetector, IWindowInfoManager windowInfoManager, IInputEmulationProvider inputEmulationProvider
@@ -106,6 +107,13 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Cortana
 
         protected override void DisposeManagedResources()
         {
+            UnsubscribeFromScreenChanges();
+            var subscribedRootElement = _subscribedRootElement;
+            if (_subscribed && subscribedRootElement != null)
+            {
+                _automationEventsThreadDispatcher.Invoke(() => UnsubscribeToUIAutomationEvents(subscribedRootElement));
+            }
+
             if (_cacheRequest != null)
             {
                 _cacheRequest.Dispose();
@@ -216,10 +224,12 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Cortana
             {
                 Automation.AddAutomationEventHandler(WindowPattern.WindowClosedEvent, rootElement, TreeScope.Element,
                     OnWindowCloseEvent);
+                _subscribedRootElement = rootElement;
             }
             catch (Exception)
             {
-                // If registration fails, _subscribed stays true, so later builds never retry.
+                // If registration fails, _subscribed is cleared, so a later build retries.
+                _subscribed = false;
                 return;
             }
         }
@@ -235,8 +245,11 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Cortana
                     UnsubscribeToUIAutomationEvents(element);
                 });
 
-                // This runs without _elementsLock, unlike the other writers of the cache.
-                _elementsCache.Clear();
+                // The list is replaced under _elementsLock, so readers of the old list are unaffected.
+                lock (_elementsLock)
+                {
+                    _elementsCache = new List<WindowsCoreInteractor>();
+                }
                 UnsubscribeFromScreenChanges();
                 _needRefresh = true;
             }
@@ -281,7 +294,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Cortana
                         _needRefresh = true;
                     }
                     else
-                        _needRefresh = rectDifferense.Any(t => t.Top < _greetingRectangle.Top || t.Right < _greetingRectangle.Left || t.Left > _greetingRectangle.Right);
+                        _needRefresh |= rectDifferense.Any(t => t.Top < _greetingRectangle.Top || t.Right < _greetingRectangle.Left || t.Left > _greetingRectangle.Right);
                 }
                 else
                 {
@@ -293,7 +306,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Cortana
                     {
                         // A rebuild is needed only if a touched element actually moved or resized.
                         // Reading Current makes a live call per element.
-                        _needRefresh = changedItems.Any(t => t.Bounds != new Rectangle(t.AutomationElement.Current.BoundingRectangle));
+                        _needRefresh |= changedItems.Any(t => t.Bounds != new Rectangle(t.AutomationElement.Current.BoundingRectangle));
                     }
                     catch (ElementNotAvailableException)
                     {
