@@ -25,6 +25,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.FileExplorer
         private readonly IWindowInfoManager _windowInfoManager;
         private readonly IInputEmulationProvider _inputEmulationProvider;
         private IProcessInteractableElementDetector _processInteractableElementDetector;
+        private readonly Dictionary<int, IProcessInteractableElementDetector> _processDetectors = new Dictionary<int, IProcessInteractableElementDetector>();
         private readonly object _interactorsLock = new object();
 
         public FileExplorerWindowAgent(IInteractableElementDetector interactableElementDetector, 
@@ -75,15 +76,26 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.FileExplorer
 
         public override void OnProcessAgentRegistered(int processId)
         {
-            // A single detector field is shared, so the last registered process replaces any
-            // earlier one.
+            // The last registered process's detector serves queries; earlier ones are kept until
+            // their process unregisters.
             _processInteractableElementDetector = _interactableElementDetector.GetDetectorForProcess(processId);
+            _processDetectors[processId] = _processInteractableElementDetector;
 
         }
 
         public override void OnProcessAgentUnregistered(int processId)
         {
-            _processInteractableElementDetector.Dispose();
+            IProcessInteractableElementDetector detector;
+            if (!_processDetectors.TryGetValue(processId, out detector))
+            {
+                return;
+            }
+            _processDetectors.Remove(processId);
+            detector.Dispose();
+            if (_processInteractableElementDetector == detector)
+            {
+                _processInteractableElementDetector = _processDetectors.Values.LastOrDefault();
+            }
         }
 
         public override WindowsCoreInteractor GetInteractorById(string id)
