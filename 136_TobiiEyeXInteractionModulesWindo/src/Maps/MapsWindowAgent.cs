@@ -135,7 +135,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Maps
             // The start query filters on the executable name, so it can report only Maps launches.
             // The stop query has no filter, so WaitForMapsProcessEnded has to compare process ids
             // itself.
-            const string processStart = @"SELECT * FROM Win32_ProcessStartTrace WHERE ApplicationName = '" + MapsProcessFullName + @"'";
+            const string processStart = @"SELECT * FROM Win32_ProcessStartTrace WHERE ProcessName = '" + MapsProcessFullName + @"'";
             const string processStop = @"SELECT * FROM Win32_ProcessStopTrace";
             _processStartEvent = new ManagementEventWatcher(processStart);
             _processStopEvent = new ManagementEventWatcher(processStop);
