@@ -103,20 +103,28 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore
                 var processes = System.Diagnostics.Process.GetProcessesByName(_processSearchParams.ProcessName);
                 if (processes.Length == 0) return false;
 
-                // A process matches when the main-window rule allows it and the start-argument
-                // check passes or is absent; the first match is used.
-                var process = System.Linq.Enumerable.FirstOrDefault(
-                    processes, p =>
-                        (!_processSearchParams.MainWindowHandleCanBeZero.HasValue ||
-                         _processSearchParams.MainWindowHandleCanBeZero.Value ||
-                         p.MainWindowHandle != IntPtr.Zero) &&
-                        (_processSearchParams.StartArgsCheckFunc == null ||
-                         _processSearchParams.StartArgsCheckFunc(_processInfoFactory.CreateProcessInfo(p.Id)
-                             .StartArguments)));
+                int processId;
+                try
+                {
+                    // A process matches when the main-window rule allows it and the start-argument
+                    // check passes or is absent; the first match is used.
+                    var process = System.Linq.Enumerable.FirstOrDefault(
+                        processes, p =>
+                            (!_processSearchParams.MainWindowHandleCanBeZero.HasValue ||
+                             _processSearchParams.MainWindowHandleCanBeZero.Value ||
+                             p.MainWindowHandle != IntPtr.Zero) &&
+                            (_processSearchParams.StartArgsCheckFunc == null ||
+                             _processSearchParams.StartArgsCheckFunc(_processInfoFactory.CreateProcessInfo(p.Id)
+                                 .StartArguments)));
 
-                if (process == null) return false;
+                    if (process == null) return false;
 
-                var processId = process.Id;
+                    processId = process.Id;
+                }
+                finally
+                {
+                    foreach (var p in processes) p.Dispose();
+                }
                 if (!_processManager.TryGetProcess(processId, out var windowsCoreProcess)) return false;
 
                 try
