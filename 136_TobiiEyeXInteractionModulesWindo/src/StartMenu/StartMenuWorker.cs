@@ -149,6 +149,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.StartMenu
                 {
                     return;
                 }
+                if (_startMenu != null) { _startMenu.Dispose(); }
                 _startMenu = AutomationElementWrapper.FromHandleWithoutCache(_startMenuHwnd);
                 // Drag completion within the subtree, item invocation, vertical scrolling in
                 // descendants and movement of the menu window itself all mean the layout may have
@@ -366,7 +367,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.StartMenu
                 }
                 lock (_interactorsListLock)
                 {
-                    _startMenuInteractors.Clear();
+                    _startMenuInteractors = new List<WindowsCoreInteractor>();
                 }
             }
             catch (Exception)
