@@ -143,9 +143,10 @@ namespace Tobii.EyeX
             if (currentForm == oldForm)
                 return;
             // Unsubscribed from the old form so its moves stop marking this interactor dirty. When
-            // the control leaves all forms, _form keeps its old reference.
+            // the control leaves all forms, _form is cleared.
             if (oldForm != null)
                 oldForm.LocationChanged -= OnDirtyBounds;
+            _form = null;
             if (currentForm != null)
             {
                 _form = new WeakReference<Form>(currentForm);
