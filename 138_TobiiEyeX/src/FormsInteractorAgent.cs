@@ -261,16 +261,16 @@ namespace Tobii.EyeX
 
         private void CleanInteractors()
         {
-            // Handles one dirty interactor per pass and restarts the scan, since one pass usually
-            // cleans a whole form subtree.
-            FormsInteractor dirtyInteractor =
-                Repository.Find(_ => true).FirstOrDefault(interactor => interactor.HasDirtyHierarchy);
-            if (dirtyInteractor == null)
-                return;
-            // Stops when the first dirty interactor cannot be cleaned (no form, or disposed),
-            // leaving any later dirty interactors for the next snapshot.
-            if (UpdateInteractorProperties(dirtyInteractor))
-                CleanInteractors();
+            // Handles each dirty interactor in turn, skipping those already cleaned by an earlier
+            // pass, since one pass usually cleans a whole form subtree.
+            foreach (FormsInteractor dirtyInteractor in
+                Repository.Find(_ => true).Where(interactor => interactor.HasDirtyHierarchy).ToArray())
+            {
+                // An interactor that cannot be cleaned (no form, or disposed) stays dirty for the
+                // next snapshot, while later dirty interactors are still handled.
+                if (dirtyInteractor.HasDirtyHierarchy)
+                    UpdateInteractorProperties(dirtyInteractor);
+            }
         }
 
         private void UpdateInteractorBounds()
@@ -316,9 +316,9 @@ namespace Tobii.EyeX
                 // This also re-evaluates the control's enclosing form inside FormsInteractor.
                 interactor.HasDirtyHierarchy = false;
                 Console.WriteLine("cleaned modified or fixed parents: " + interactor.Id);
+                int subZ = 0;
                 foreach (Control subControl in control.Controls.Cast<Control>().Reverse())
                 {
-                    int subZ = 0;
                     UpdateInteractorProperties(subControl, interactor.Id, ref subZ, windowId);
                 }
                 return true;
