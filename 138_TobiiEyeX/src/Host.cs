@@ -318,6 +318,7 @@ public sealed class Host : IDisposable {
         lock (_queryLock) {
             _nextQuery = null;
             _populateSnapshotCancellationTokenSource.Cancel();
+            _handleQueryCancellationTokenSource.Cancel();
         }
 
         if (_context != null) {
@@ -328,6 +329,11 @@ public sealed class Host : IDisposable {
             // handlers that are being unregistered.
             RemoveAllInteractorAgents();
             _populateSnapshotCancellationTokenSource.Dispose();
+
+            Snapshot pendingSnapshot;
+            while (_pendingSnapshots.TryDequeue(out pendingSnapshot)) {
+                pendingSnapshot.Dispose();
+            }
 
             // Shut down the context and wait for the result
             // queue to empty with a timeout and detach so any
@@ -384,23 +390,27 @@ public sealed class Host : IDisposable {
             Monitor.Exit(_queryLock);
         }
 
-        // Every agent, suspended or not, previews the query before any snapshot is built;
-        // availability is checked only afterwards, so a preview can change SnapshotsSuspended.
-        await Task.WhenAll(_agents.Values.Select(agent => agent.PreviewHandleQueryAsync(query,
-            _handleQueryCancellationTokenSource.Token))).ConfigureAwait(false);
+        try {
+            // Every agent, suspended or not, previews the query before any snapshot is built;
+            // availability is checked only afterwards, so a preview can change SnapshotsSuspended.
+            await Task.WhenAll(_agents.Values.Select(agent => agent.PreviewHandleQueryAsync(query,
+                _handleQueryCancellationTokenSource.Token))).ConfigureAwait(false);
 
-        // Agents with suspended snapshots are left out of this snapshot; if none remain, nothing
-        // is committed, but the query is still disposed and the next one still runs.
-        var availableAgents = _agents.Values.Where(agent => !agent.SnapshotsSuspended).ToList();
+            // Agents with suspended snapshots are left out of this snapshot; if none remain, nothing
+            // is committed, but the query is still disposed and the next one still runs.
+            var availableAgents = _agents.Values.Where(agent => !agent.SnapshotsSuspended).ToList();
 
-        if (availableAgents.Any()) {
-            var rect = query.GetBoundsRect();
-            // A query without bounds yields no snapshot.
-            if (rect.HasValue) {
-                var snapshot = CreateSnapshotFor(rect.Value);
-                await PopulateSnapshot(snapshot, query, availableAgents).ConfigureAwait(false);
-                await CommitAndDisposeSnapshot(snapshot);
+            if (availableAgents.Any()) {
+                var rect = query.GetBoundsRect();
+                // A query without bounds yields no snapshot.
+                if (rect.HasValue) {
+                    var snapshot = CreateSnapshotFor(rect.Value);
+                    await PopulateSnapshot(snapshot, query, availableAgents).ConfigureAwait(false);
+                    await CommitAndDisposeSnapshot(snapshot);
+                }
             }
+        } catch (Exception) {
+            // Failed previews and snapshot steps do not stop the query from being disposed.
         }
 
         // The query is disposed here in every path that reaches this line; a query replaced in
@@ -496,8 +506,7 @@ public sealed class Host : IDisposable {
         Snapshot snapshot;
         // Pending snapshots are committed one at a time, in the order they were queued.
         while (_pendingSnapshots.TryDequeue(out snapshot)) {
-            await snapshot.CommitAsync();
-            snapshot.Dispose();
+            await CommitAndDisposeSnapshot(snapshot);
         }
     }
 
@@ -510,11 +519,11 @@ public sealed class Host : IDisposable {
 
         IInteractorAgent agent;
         if (!TryGetInteractorAgent(out agent, agentId)) {
+            interactionEvent.Dispose();
             return;
         }
 
-        // The event is disposed only after a matching agent has handled it; an event with no
-        // matching agent is returned undisposed.
+        // The event is disposed after the matching agent has handled it.
         agent.HandleEvent(interactionEvent);
         interactionEvent.Dispose();
     }
