@@ -34,7 +34,7 @@ namespace Tobii.EyeX
                 {
                     IInteractor parent;
                     if (!tryGetInteractor(nextParentId, out parent))
-                        return new List<IInteractor>();
+                        break;
                     parents.Push(parent);
                     processedInteractorIds.Add(nextParentId);
                     nextParentId = parent.ParentId;
