@@ -122,11 +122,20 @@ namespace Tobii.EyeX
             }
         }
 
+        private Rect? _maskBoundsValue;
+
         /// <summary>
-        /// Changing MaskBounds does not invalidate the cached checksum, so a new value is not
-        /// reflected until something else invalidates it.
+        /// Setting MaskBounds always invalidates the cached checksum.
         /// </summary>
-        public Rect? MaskBounds { get; protected set; }
+        public Rect? MaskBounds
+        {
+            get { return _maskBoundsValue; }
+            protected set
+            {
+                _maskBoundsValue = value;
+                _hasCachedChecksum = false;
+            }
+        }
 
         void IInteractor.PopulateSnapshotInteractor(Model.Interactor targetInteractor)
         {
