@@ -44,7 +44,8 @@ namespace Tobii.Interaction.Wpf
         /// </summary>
         private static FrameworkElement GetParent(DependencyObject depObj)
         {
-            var parent = VisualTreeHelper.GetParent(depObj) ?? LogicalTreeHelper.GetParent(depObj);
+            var parent = (depObj is Visual || depObj is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(depObj) : null)
+                ?? LogicalTreeHelper.GetParent(depObj);
 
             var frameworkElementParent = parent as FrameworkElement;
             if (frameworkElementParent != null)
