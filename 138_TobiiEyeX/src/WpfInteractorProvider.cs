@@ -27,6 +27,7 @@ namespace Tobii.EyeX
 
         private readonly object _refCountLock = new object();
         private readonly object _interactorDeletionLock = new object();
+        private readonly object _interactorsWithBehaviorLock = new object();
         private List<TWpfInteractor> _interactorsWithBehavior = new List<TWpfInteractor>();
 
         public WpfInteractorProvider(CreateInteractorDelegate createInteractor)
@@ -88,7 +89,12 @@ namespace Tobii.EyeX
                 // Parent and z-order are rebuilt only when an interactor in this top-level element
                 // was bound or unbound since the last query. Remove clears the flag so the tree
                 // walk happens once per change.
-                if (_topLevelElementsWithModifiedInteractorSet.Remove(topLevelElement))
+                bool modified;
+                lock (_topLevelElementsWithModifiedInteractorSet)
+                {
+                    modified = _topLevelElementsWithModifiedInteractorSet.Remove(topLevelElement);
+                }
+                if (modified)
                 {
                     UpdateInteractorElementRelations(topLevelElement, new ParentInteractorElementContext("_RootId"));
                 }
@@ -109,10 +115,14 @@ namespace Tobii.EyeX
 
                 // Interactors that carried behaviors on the previous pass but are no longer hit
                 // are appended, so Update runs on them once more and the tracker receives their
-                // current state. The list is then replaced with only this pass's hits.
-                var tmp = new HashSet<TWpfInteractor>(_interactorsWithBehavior);
-                tmp.ExceptWith(interactors);
-                _interactorsWithBehavior = interactors.ToList();
+                // current state. This window's entries in the list are then replaced with only
+                // this pass's hits.
+                List<TWpfInteractor> tmp;
+                lock (_interactorsWithBehaviorLock)
+                {
+                    tmp = _interactorsWithBehavior.Where(i => i.TopLevelElement == topLevelElement).Except(interactors).ToList();
+                    _interactorsWithBehavior = _interactorsWithBehavior.Where(i => i.TopLevelElement != topLevelElement).Concat(interactors).ToList();
+                }
                 interactors.AddRange(tmp);
 
                 foreach (var interactor in interactors)
@@ -279,7 +289,10 @@ namespace Tobii.EyeX
             }
             Interlocked.Increment(ref refCounter.Count);
 
-            _topLevelElementsWithModifiedInteractorSet.Add(interactor.TopLevelElement);
+            lock (_topLevelElementsWithModifiedInteractorSet)
+            {
+                _topLevelElementsWithModifiedInteractorSet.Add(interactor.TopLevelElement);
+            }
         }
         internal void NotifyInteractorUnbound(TWpfInteractor interactor)
         {
@@ -304,7 +317,10 @@ namespace Tobii.EyeX
                 }
             }
 
-            _topLevelElementsWithModifiedInteractorSet.Add(interactor.TopLevelElement);
+            lock (_topLevelElementsWithModifiedInteractorSet)
+            {
+                _topLevelElementsWithModifiedInteractorSet.Add(interactor.TopLevelElement);
+            }
         }
 
         protected internal TWpfInteractor CreateInteractor(FrameworkElement element, WpfInteractorAgent<TWpfInteractor> sender, String id = null)
@@ -431,7 +447,7 @@ namespace Tobii.EyeX
         public void Clear()
         {
             _wpfInteractors.Clear();
-            lock (_deletedWpfInteractors)
+            lock (_interactorDeletionLock)
             {
                 _deletedWpfInteractors.Clear();
             }
