@@ -69,9 +69,15 @@ namespace Tobii.Gaze.Core
 
         public override int GetHashCode()
         {
-            // The hash uses the array reference, so two values that are equal by content can hash
-            // differently; Data being null throws here.
-            return ColumnId.GetHashCode() ^ Data.GetHashCode();
+            // The hash combines the column id with the byte contents, so values equal by content hash alike.
+            unchecked
+            {
+                var hash = ColumnId.GetHashCode();
+                if (_data != null)
+                    foreach (var b in _data)
+                        hash = hash * 31 + b;
+                return hash;
+            }
         }
 
         private readonly int _columnId;
