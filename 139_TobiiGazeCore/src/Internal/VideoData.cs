@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Tobii.Gaze.Core.Internal.ExtendedDataTypes;
+using static Tobii.Gaze.Core.Internal.ExtendedDataTypes;
 
 namespace Tobii.Gaze.Core.Internal
 {
@@ -97,7 +97,7 @@ namespace Tobii.Gaze.Core.Internal
 
         /// <summary>
         /// Data.Equals compares array references, not contents: two separately copied frames with
-        /// identical pixels are unequal. A null Data here throws NullReferenceException.
+        /// identical pixels are unequal. Two null Data values compare equal.
         /// </summary>
         public bool Equals(VideoData other)
         {
@@ -105,14 +105,14 @@ namespace Tobii.Gaze.Core.Internal
                    BitsPerPixel == other.BitsPerPixel &&
                    Width.Equals(other.Width) &&
                    Height.Equals(other.Height) &&
-                   Data.Equals(other.Data);
+                   object.Equals(Data, other.Data);
         }
 
         public override int GetHashCode()
         {
             // Hashes the timestamp and the array reference. A frame with no data (null _data)
-            // throws here.
-            return _timestamp.GetHashCode() ^ _data.GetHashCode();
+            // contributes zero for the array.
+            return _timestamp.GetHashCode() ^ (_data == null ? 0 : _data.GetHashCode());
         }
     }
 }
