@@ -75,6 +75,7 @@ namespace Tobii.GazeViewer.BlendViews.Blend
 
             if (disposing)
             {
+                _foregroundTimer?.Stop();
                 _winEventHook?.Dispose();
                 _tabletModeListener?.Dispose();
             }
