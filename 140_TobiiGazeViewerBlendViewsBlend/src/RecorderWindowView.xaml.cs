@@ -79,6 +79,8 @@ namespace Tobii.GazeViewer.BlendViews.Blend
                         _winEventHook.Dispose();
                     if (_tabletModeListener != null)
                         _tabletModeListener.Dispose();
+                    if (_foregroundTimer != null)
+                        _foregroundTimer.Stop();
                 }
                 _disposed = true;
             }
