@@ -81,7 +81,7 @@ namespace Tobii.GazeViewer.Common.DisplayAreaHandling
 		public void UpdateDisplayArea(bool immediate)
 		{
 			// While an update is pending, later requests are dropped. UpdateDisplayAreaInternal
-			// clears the flag once its work is done.
+			// clears the flag when its work starts.
 			lock (this._locker)
 			{
 				if (this._updateDisplayAreaPending)
@@ -92,7 +92,7 @@ namespace Tobii.GazeViewer.Common.DisplayAreaHandling
 				this._updateDisplayAreaPending = true;
 
 				// The immediate path runs inside the lock on the calling thread. Timer updates run
-				// on a pool thread without it.
+				// on a pool thread and take the lock there.
 				if (immediate)
 				{
 					UpdateDisplayAreaInternal();
@@ -179,11 +179,17 @@ namespace Tobii.GazeViewer.Common.DisplayAreaHandling
 
 		private void UpdateDisplayAreaTimerCallback(object state)
 		{
-			UpdateDisplayAreaInternal();
+			lock (this._locker)
+			{
+				UpdateDisplayAreaInternal();
+			}
 		}
 
 		private void UpdateDisplayAreaInternal()
 		{
+			// Cleared first, so requests that arrive during this update schedule another one.
+			this._updateDisplayAreaPending = false;
+
 			this.CalculateScreenSize();
 
 			this.UpperLeftCornerPixelPoint = new Point(this._displayToProvideDataFrom.Bounds.X, this._displayToProvideDataFrom.Bounds.Y);
@@ -195,9 +201,6 @@ namespace Tobii.GazeViewer.Common.DisplayAreaHandling
 				this._currentScreenOrientation = SystemInformation.ScreenOrientation;
 				this.OnScreenOrientationChanged();
 			}
-
-			// Cleared last, so requests that arrive during this update are ignored.
-			this._updateDisplayAreaPending = false;
 		}
 
 		private int GetDiu(int pixels)
@@ -209,17 +212,17 @@ namespace Tobii.GazeViewer.Common.DisplayAreaHandling
 		{
 			var workingArea = default(NativeMethods.RECT);
 			// The work-area result read into workingArea is not used. The rectangle returned below
-			// is the full screen bounds.
+			// is the working area of the selected screen.
 			NativeMethods.SystemParametersInfo(
 				SpiGetWorkArea,
 				0,
 				ref workingArea,
 				0);
 
-			var left = this._diuConverter.ConvertPixelToDiu(this._displayToProvideDataFrom.Bounds.Left);
-			var top = this._diuConverter.ConvertPixelToDiu(this._displayToProvideDataFrom.Bounds.Top);
-			var width = this._diuConverter.ConvertPixelToDiu(this._displayToProvideDataFrom.Bounds.Width);
-			var height = this._diuConverter.ConvertPixelToDiu(this._displayToProvideDataFrom.Bounds.Height);
+			var left = this._diuConverter.ConvertPixelToDiu(this._displayToProvideDataFrom.WorkingArea.Left);
+			var top = this._diuConverter.ConvertPixelToDiu(this._displayToProvideDataFrom.WorkingArea.Top);
+			var width = this._diuConverter.ConvertPixelToDiu(this._displayToProvideDataFrom.WorkingArea.Width);
+			var height = this._diuConverter.ConvertPixelToDiu(this._displayToProvideDataFrom.WorkingArea.Height);
 
 			return new Rect(left, top, width, height);
 		}
@@ -232,10 +235,13 @@ namespace Tobii.GazeViewer.Common.DisplayAreaHandling
 			}
 			
 			// An unknown device name falls back to the primary screen.
-			this._displayToProvideDataFrom = Screen.AllScreens.FirstOrDefault(s => s.DeviceName.Equals(newDisplayDeviceName)) ?? Screen.PrimaryScreen;
+			lock (this._locker)
+			{
+				this._displayToProvideDataFrom = Screen.AllScreens.FirstOrDefault(s => s.DeviceName.Equals(newDisplayDeviceName)) ?? Screen.PrimaryScreen;
 
-			// Trigger a new event in case the display area size/position has changed.
-			this.UpdateDisplayArea(true);
+				// Trigger a new event in case the display area size/position has changed.
+				this.UpdateDisplayArea(true);
+			}
 		}
 	}
 }
