@@ -106,7 +106,7 @@ namespace Tobii.GazeViewer.Common.EyeTracking.GazePlots
 				};
 				
                 // Resize font to make sure the number fits into the fixation marker.
-				while (formattedText.Width > relativeFixationSize - 5 || formattedText.Height > relativeFixationSize - 5)
+				while ((formattedText.Width > relativeFixationSize - 5 || formattedText.Height > relativeFixationSize - 5) && fontSize > 1)
                 {
                     if (this._stop)
                     {
