@@ -113,6 +113,7 @@ namespace Tobii.GazeViewer.Common.EyeTracking.Heatmaps
 
             EnsureHeatmapImageIsGenerated();
             _heatmapImage.SetTimeInterval(interval);
+            TimeInterval = interval;
         }
 
         public IHeatmapImage GenerateHeatmapImage()
