@@ -94,16 +94,24 @@ namespace Tobii.GazeViewer.Common.EyeTracking.Heatmaps
         #region IHeatMapImage implementation
 
         /// <summary>
-        /// No work and no lock here. The recalculation is deferred to the next image, player or
-        /// ScalingFactor read.
+        /// Only takes the lock to store the interval. The recalculation is deferred to the next
+        /// image, player or ScalingFactor read.
         /// </summary>
         public void SetTimeInterval(TimeInterval interval)
         {
-            if (interval.Equals(_timeInterval))
-                return;
+            _intervalLock.EnterWriteLock();
+            try
+            {
+                if (interval.Equals(_timeInterval))
+                    return;
 
-            _timeInterval = interval;
-            _needToCalculateFullHeatmap = true;
+                _timeInterval = interval;
+                _needToCalculateFullHeatmap = true;
+            }
+            finally
+            {
+                _intervalLock.ExitWriteLock();
+            }
         }
 
         public HeatmapIntensityMap ConstructHeatmapForStaticFrame(long frame)
@@ -396,8 +404,8 @@ namespace Tobii.GazeViewer.Common.EyeTracking.Heatmaps
                     break;
                 }
                 EnumerateMapPositions(point.X, point.Y, updateMapAction);
-                newCurrentIndex = i;
-                newCurrentTime = point.Timestamp;
+                newCurrentIndex = i - 1;
+                newCurrentTime = toTime;
             }
             return new Tuple<int, long>(newCurrentIndex, newCurrentTime);
         }
