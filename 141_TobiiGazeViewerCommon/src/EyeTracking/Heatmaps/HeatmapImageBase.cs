@@ -67,12 +67,12 @@ namespace Tobii.GazeViewer.Common.EyeTracking.Heatmaps
 			else
 				yMapLast2 = y + Brush.Radius;
 
-			// A point beyond the far edge clamps the range to a single row or column. The brush
-			// index still starts at the kernel offset there.
+			// A point wholly beyond the far edge leaves an empty range, so the brush does not
+			// touch the map.
 			if (yMapFirst2 > yMapLast2)
-				yMapFirst2 = yMapLast2;
+				return;
 			if (xMapFirst > xMapLast)
-				xMapFirst = xMapLast;
+				return;
 
 			int xBrush = kernelX;
             for (int mapX = xMapFirst; mapX <= xMapLast; mapX++) 
