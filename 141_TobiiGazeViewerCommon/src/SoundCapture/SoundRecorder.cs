@@ -15,6 +15,7 @@ namespace Tobii.GazeViewer.Common.SoundCapture
 
         private WaveInEvent _waveSource;
         private WaveFileWriter _waveFile;
+        private readonly object _waveFileLock = new object();
 
         private Action _stoppedCallback;
 
@@ -74,9 +75,13 @@ namespace Tobii.GazeViewer.Common.SoundCapture
                     _waveSource.Dispose();
                 }
 
-                if (_waveFile != null)
+                lock (_waveFileLock)
                 {
-                    _waveFile.Dispose();
+                    if (_waveFile != null)
+                    {
+                        _waveFile.Dispose();
+                        _waveFile = null;
+                    }
                 }
             }
 
@@ -86,10 +91,13 @@ namespace Tobii.GazeViewer.Common.SoundCapture
 
         private void WaveSourceDataAvailable(object sender, WaveInEventArgs e)
         {
-            if (_waveFile == null) return;
+            lock (_waveFileLock)
+            {
+                if (_waveFile == null) return;
 
-            _waveFile.Write(e.Buffer, 0, e.BytesRecorded);
-            _waveFile.Flush();
+                _waveFile.Write(e.Buffer, 0, e.BytesRecorded);
+                _waveFile.Flush();
+            }
         }
 
 
@@ -104,13 +112,16 @@ namespace Tobii.GazeViewer.Common.SoundCapture
                 _waveSource.Dispose();
                 _waveSource = null;
             }
-            if (_waveFile != null)
+            lock (_waveFileLock)
             {
-                _waveFile.Dispose();
-                _waveFile = null;
+                if (_waveFile != null)
+                {
+                    _waveFile.Dispose();
+                    _waveFile = null;
+                }
             }
 
-            _stoppedCallback();
+            if (_stoppedCallback != null) _stoppedCallback();
         }
     }
 }
