@@ -67,7 +67,8 @@ namespace Tobii.GazeViewer.InputMethods.MouseTracking
         {
             if (disposeManaged)
             {
-                // Unhooks the tick without stopping the timer.
+                // Stops the timer and unhooks the tick.
+                _timer.Stop();
                 _timer.Tick -= OnTick;
             }
             base.Dispose(disposeManaged);
