@@ -296,6 +296,7 @@ namespace Tobii.GazeViewer.Recorder
 
             if (disposing)
             {
+                this._recordingMonitor.MonitoringStopped -= this.OnMonitorStop;
                 this._soundRecorder.Dispose();
                 this._screenRecorder.Dispose();
                 this._gazeDataRecorder.Dispose();
