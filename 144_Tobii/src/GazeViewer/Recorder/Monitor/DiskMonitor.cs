@@ -15,6 +15,8 @@ namespace Tobii.GazeViewer.Recorder.Monitor
         private readonly Timer _timer;
         private readonly LocalizedResourceManager _localizedResourceManager;
         private bool _disposed;
+        private readonly object _timerLock = new object();
+        private bool _monitoring;
         private string _diskName;
         public DiskMonitor()
         {
@@ -36,7 +38,7 @@ namespace Tobii.GazeViewer.Recorder.Monitor
                 // "D" becomes "D:\" to match DriveInfo.Name. A null value throws here.
                 if (!value.Contains(@":\"))
                 {
-                    trailingDisk += @":\";
+                    trailingDisk = trailingDisk.TrimEnd(':') + @":\";
                 }
                 _diskName = trailingDisk;
             }
@@ -64,13 +66,21 @@ namespace Tobii.GazeViewer.Recorder.Monitor
         #region public methods
         public void StartMonitoring()
         {
-            _timer.Change(0, UpdateRate);
+            lock (_timerLock)
+            {
+                _monitoring = true;
+                _timer.Change(0, UpdateRate);
+            }
             FireEvent(MonitoringStarted);
         }
 
         public void StopMonitoring()
         {
-            _timer.Change(Timeout.Infinite, Timeout.Infinite);
+            lock (_timerLock)
+            {
+                _monitoring = false;
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
+            }
             // Called from the timer thread as well, so MonitoringStopped listeners may need to
             // marshal to the UI thread.
             FireEvent(MonitoringStopped);
@@ -93,7 +103,11 @@ namespace Tobii.GazeViewer.Recorder.Monitor
 
             if (disposing)
             {
-                 _timer.Dispose();
+                lock (_timerLock)
+                {
+                    _monitoring = false;
+                    _timer.Dispose();
+                }
             }
             _disposed = true;
         }
@@ -102,7 +116,7 @@ namespace Tobii.GazeViewer.Recorder.Monitor
             foreach (DriveInfo driveInfo in DriveInfo.GetDrives())
             {
                 // A drive that is not ready counts as not found.
-                if (driveInfo.IsReady && driveInfo.Name == DiskName)
+                if (driveInfo.IsReady && string.Equals(driveInfo.Name, DiskName, StringComparison.OrdinalIgnoreCase))
                 {
                     return driveInfo.TotalFreeSpace;
                 }
@@ -140,7 +154,13 @@ namespace Tobii.GazeViewer.Recorder.Monitor
             // Re-armed as a one-shot each time, so a tick never overlaps the next one. Only a
             // normal check or an IOException gets here, so a failed read keeps watching. The stop
             // paths return early so StopMonitoring's disarm stands.
-            _timer.Change(UpdateRate, Timeout.Infinite);
+            lock (_timerLock)
+            {
+                if (_monitoring)
+                {
+                    _timer.Change(UpdateRate, Timeout.Infinite);
+                }
+            }
         }
 
         private void FireEvent(EventHandler eventHandler)
