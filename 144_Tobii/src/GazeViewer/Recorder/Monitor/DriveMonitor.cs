@@ -15,7 +15,9 @@ namespace Tobii.GazeViewer.Recorder.Monitor
         private const int UpdateRate = 1000;
         private readonly Timer _timer;
         private readonly LocalizedResourceManager _localizedResourceManager;
+        private readonly object _syncRoot = new object();
         private bool _disposed;
+        private bool _monitoring;
         private string _driveName;
 
         public DriveMonitor()
@@ -61,13 +63,21 @@ namespace Tobii.GazeViewer.Recorder.Monitor
         {
             // The first tick runs at once; after each tick that keeps watching, OnTimerTick
             // re-arms the timer as a single shot.
-            _timer.Change(0, UpdateRate);
+            lock (_syncRoot)
+            {
+                _monitoring = true;
+                _timer.Change(0, UpdateRate);
+            }
             FireEvent(MonitoringStarted);
         }
 
         public void StopMonitoring()
         {
-            _timer.Change(Timeout.Infinite, Timeout.Infinite);
+            lock (_syncRoot)
+            {
+                _monitoring = false;
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
+            }
             FireEvent(MonitoringStopped);
         }
 
@@ -86,7 +96,11 @@ namespace Tobii.GazeViewer.Recorder.Monitor
 
             if (disposing)
             {
-                _timer.Dispose();
+                lock (_syncRoot)
+                {
+                    _disposed = true;
+                    _timer.Dispose();
+                }
             }
 
             _disposed = true;
@@ -109,8 +123,7 @@ namespace Tobii.GazeViewer.Recorder.Monitor
 
                 MessageBox.Show(message, ApplicationName, MessageBoxButton.OK, MessageBoxImage.Error);
 
-                // -1 is at or below any minimum of -1 or more, so the calling tick does not re-arm
-                // the timer.
+                // A negative result makes the calling tick return without re-arming the timer.
                 return -1;
             }
         }
@@ -119,7 +132,13 @@ namespace Tobii.GazeViewer.Recorder.Monitor
         {
             try
             {
-                if (GetFreeDiskSpace() <= MinimumFreeDiskSpaceInBytes)
+                var freeSpace = GetFreeDiskSpace();
+                if (freeSpace < 0)
+                {
+                    return;
+                }
+
+                if (freeSpace <= MinimumFreeDiskSpaceInBytes)
                 {
                     // Stop before the blocking MessageBox call so the periodic timer cannot start
                     // more ticks while the box is open.
@@ -137,7 +156,13 @@ namespace Tobii.GazeViewer.Recorder.Monitor
             }
 
             // Re-armed as a single shot, so the next check starts only after this one finishes.
-            _timer.Change(UpdateRate, Timeout.Infinite);
+            lock (_syncRoot)
+            {
+                if (_monitoring && !_disposed)
+                {
+                    _timer.Change(UpdateRate, Timeout.Infinite);
+                }
+            }
         }
 
         private void FireEvent(EventHandler eventHandler)
