@@ -68,6 +68,7 @@ namespace Tobii.GazeViewer.TecSuiteInteraction.FixationFilters.BasicIvt
         /// </summary>
         public bool MoveNext()
         {
+            EnsurePeekSize(1);
             FillQueue(1);
             _hasStarted = true;
 
@@ -165,7 +166,7 @@ namespace Tobii.GazeViewer.TecSuiteInteraction.FixationFilters.BasicIvt
 
         private void FillQueue(int fillToPeekableIndex)
         {
-            if (fillToPeekableIndex > _queue.MaxSize)
+            if (fillToPeekableIndex >= _queue.MaxSize)
             {
                 throw new ArgumentException("Can't queue more than {0} items".FormatCurrentCulture(_queue.MaxSize));
             }
