@@ -64,7 +64,8 @@ namespace Tobii.GazeViewer.TecSuiteInteraction
         {
             if (disposeManaged)
             {
-                // Leaves the gaze subscription in place if listeners are still attached.
+                // Drops all listeners and then the gaze subscription.
+                this._coordinateChanged = null;
                 this.CloseGazeDataSubscriptionIfUnused();
             }
         }
