@@ -167,8 +167,9 @@ namespace Tobii.GazeViewer.TecSuiteInteraction
             {
                 try
                 {
-                    // The device-information handler is not unsubscribed here, so it stays
-                    // attached after closing.
+                    // The device-information handler is unsubscribed here too, so it does not
+                    // stay attached after closing.
+                    TecEyeTracker.DeviceInformationChanged -= OnDeviceInformationChanged;
                     TecEyeTracker.CalibrationPlaneSizeChanged -= OnCalibrationPlaneSizeChanged;
                     Gaze.RawGazeData -= GazeOnRawGazeData;
                     TecClient.ServerIsShuttingDown -= TecClientOnServerIsShuttingDown;
@@ -210,11 +211,16 @@ namespace Tobii.GazeViewer.TecSuiteInteraction
 
             try
             {
-                // Only FileLoadException is caught; any other load failure propagates out of the
-                // static constructor.
+                // Only FileLoadException and FileNotFoundException are caught; any other load
+                // failure propagates out of the static constructor.
                 LoadedTecClientAssemblyVersion = AppDomain.CurrentDomain.Load("Tobii.QuavaRia.Client, Version=2.0.0.0, Culture=neutral, PublicKeyToken=null").GetName().Version;
             }
             catch (FileLoadException)
+            {
+                IsTecClientAssemblyLoaded = false;
+                return;
+            }
+            catch (FileNotFoundException)
             {
                 IsTecClientAssemblyLoaded = false;
                 return;
