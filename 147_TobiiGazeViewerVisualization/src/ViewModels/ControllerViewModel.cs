@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
-using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Threading;
 using Tobii.GazeViewer.BlendViews.Blend;
 using Tobii.GazeViewer.Common;
 using Tobii.GazeViewer.Common.Statistics;
@@ -240,11 +240,16 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
                                                 _window.WindowState = WindowState.Minimized;
 
                                                 // Minimizing may take some time, only start record when the window has been minimized.
-                                                Thread.Sleep(MillisecondsToDelayRecording);
+                                                var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(MillisecondsToDelayRecording) };
+                                                timer.Tick += (s, e) =>
+                                                              {
+                                                                  timer.Stop();
 
-                                                // Execute toggles, so the same shortcut stops a
-                                                // recording that is already running.
-                                                ToggleRecordingWithSoundCommand.Execute(null);
+                                                                  // Execute toggles, so the same shortcut stops a
+                                                                  // recording that is already running.
+                                                                  ToggleRecordingWithSoundCommand.Execute(null);
+                                                              };
+                                                timer.Start();
                                             }));
             }
         }
@@ -263,9 +268,13 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
                                                 _window.WindowState = WindowState.Minimized;
 
                                                 // Minimizing may take some time, only start record when the window has been minimized.
-                                                Thread.Sleep(MillisecondsToDelayRecording);
-
-                                                ToggleRecordingWithoutSoundCommand.Execute(null);
+                                                var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(MillisecondsToDelayRecording) };
+                                                timer.Tick += (s, e) =>
+                                                              {
+                                                                  timer.Stop();
+                                                                  ToggleRecordingWithoutSoundCommand.Execute(null);
+                                                              };
+                                                timer.Start();
                                             }));
             }
         }
