@@ -1947,6 +1947,10 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
 
         private void OnPositionValueTimerElapsed(object obj)
         {
+            // Disarmed at the start of every tick, so each arming gives one callback only and a
+            // re-arm made while this callback runs is kept.
+            _positionValueTimer.Change(Timeout.Infinite, Timeout.Infinite);
+
             // Skipped while a boundary drag hides the handle or an animation runs.
             if (PositionHandleVisible && _animationHandler != null && !_animationHandler.AnimationInProgress)
             {
@@ -1961,8 +1965,6 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
                     UpdateHeatmap(timestamp);
                 });
             }
-            // Disarmed after every tick, so each arming gives one callback only.
-            _positionValueTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         private void AnimationStartedHandler(object sender, EventArgs args)
@@ -2029,6 +2031,11 @@ namespace Tobii.GazeViewer.Visualization.ViewModels
                 if (_dataRecorder != null)
                 {
                     _dataRecorder.RecordingStopped -= DataRecorderOnRecordingStopped;
+                }
+
+                if (_localizedResourceManager != null)
+                {
+                    _localizedResourceManager.CultureChanged -= LocalizedResourceManagerOnCultureChanged;
                 }
 
                 if (_positionValueTimer != null)
