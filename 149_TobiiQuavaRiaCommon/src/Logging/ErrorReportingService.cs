@@ -341,13 +341,13 @@ namespace Tobii.QuavaRia.Common.Logging
                     }
                     else
                     {
-                        LogDebug(message as string, exception);
+                        LogDebug(message, exception);
                     }
                 }
                 else
                 {
                     _logarithmicLogEntries.Add(key, 1);
-                    logMethod(message as string, exception);
+                    logMethod(Convert.ToString(message), exception);
                 }
             }
         }
