@@ -99,12 +99,11 @@ namespace Tobii.QuavaRia.Common.Logging
 
             if (exception == null)
             {
-                // The cast throws InvalidCastException for a message that is not a string.
-                WriteToLog(GetFormatLogEntry(FileLogger.DebugEntry, (string) message));
+                WriteToLog(GetFormatLogEntry(FileLogger.DebugEntry, Convert.ToString(message)));
             }
             else
             {
-                WriteToLog(GetFormatLogEntry(FileLogger.DebugEntry, (string) message, exception));
+                WriteToLog(GetFormatLogEntry(FileLogger.DebugEntry, Convert.ToString(message), exception));
             }
         }
 
@@ -122,11 +121,11 @@ namespace Tobii.QuavaRia.Common.Logging
 
             if (exception == null)
             {
-                WriteToLog(GetFormatLogEntry(FileLogger.InfoEntry, (string) message));
+                WriteToLog(GetFormatLogEntry(FileLogger.InfoEntry, Convert.ToString(message)));
             }
             else
             {
-                WriteToLog(GetFormatLogEntry(FileLogger.InfoEntry, (string) message, exception));
+                WriteToLog(GetFormatLogEntry(FileLogger.InfoEntry, Convert.ToString(message), exception));
             }
         }
 
@@ -144,11 +143,11 @@ namespace Tobii.QuavaRia.Common.Logging
 
             if (exception == null)
             {
-                WriteToLog(GetFormatLogEntry(FileLogger.WarningEntry, (string) message));
+                WriteToLog(GetFormatLogEntry(FileLogger.WarningEntry, Convert.ToString(message)));
             }
             else
             {
-                WriteToLog(GetFormatLogEntry(FileLogger.WarningEntry, (string) message, exception));
+                WriteToLog(GetFormatLogEntry(FileLogger.WarningEntry, Convert.ToString(message), exception));
             }
         }
 
@@ -166,11 +165,11 @@ namespace Tobii.QuavaRia.Common.Logging
 
             if (exception == null)
             {
-                WriteToLog(GetFormatLogEntry(FileLogger.ErrorEntry, (string) message));
+                WriteToLog(GetFormatLogEntry(FileLogger.ErrorEntry, Convert.ToString(message)));
             }
             else
             {
-                WriteToLog(GetFormatLogEntry(FileLogger.ErrorEntry, (string) message, exception));
+                WriteToLog(GetFormatLogEntry(FileLogger.ErrorEntry, Convert.ToString(message), exception));
             }
         }
 
@@ -188,11 +187,11 @@ namespace Tobii.QuavaRia.Common.Logging
 
             if (exception == null)
             {
-                WriteToLog(GetFormatLogEntry(FileLogger.FatalEntry, (string) message));
+                WriteToLog(GetFormatLogEntry(FileLogger.FatalEntry, Convert.ToString(message)));
             }
             else
             {
-                WriteToLog(GetFormatLogEntry(FileLogger.FatalEntry, (string) message, exception));
+                WriteToLog(GetFormatLogEntry(FileLogger.FatalEntry, Convert.ToString(message), exception));
             }
         }
 
