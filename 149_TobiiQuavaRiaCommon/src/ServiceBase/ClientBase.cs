@@ -111,6 +111,7 @@ namespace Tobii.QuavaRia.Common.ServiceBase
                     ((ICommunicationObject)_channel).Opened -= OnChannelOpened;
                     ((ICommunicationObject)_channel).Closed -= OnChannelClosed;
                     ((ICommunicationObject)_channel).Faulted -= OnChannelFaulted;
+                    ((ICommunicationObject)_channel).Abort();
                 }
 
                 _channel = CreateChannel();
@@ -155,9 +156,24 @@ namespace Tobii.QuavaRia.Common.ServiceBase
                     }
                     catch
                     {
+                        ((ICommunicationObject)_channel).Abort();
                     }
 
                     _channel = null;
+                }
+
+                if (null != _channelFactory)
+                {
+                    try
+                    {
+                        _channelFactory.Close();
+                    }
+                    catch
+                    {
+                        _channelFactory.Abort();
+                    }
+
+                    _channelFactory = null;
                 }
             }
         }
