@@ -96,8 +96,8 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.PrivacyBlur {
         }
 
         /// <summary>
-        /// Halt is delegated to the current state; Blurred, PendingBlur and Snoozed return to
-        /// Normal, while Locked, Normal and PendingUnBlur stay where they are.
+        /// Halt is delegated to the current state; Blurred, PendingBlur, PendingUnBlur and Snoozed
+        /// return to Normal, while Locked and Normal stay where they are.
         /// </summary>
         public void Halt() {
             this.LogInfo($"Halt: [{_currentState.Id}]");
@@ -297,23 +297,23 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.PrivacyBlur {
                 Reason = reason;
 
                 // When returning from PendingUnBlur with UnBlurCanceled the screen was never
-                // unblurred, so Blur is not raised again and the snooze window is not restarted.
+                // unblurred, so Blur is not raised again.
                 if (reason != BlurStateChangedReason.UnBlurCanceled) {
                     Manager.BlurScreen(reason);
-                    CanSnooze = Manager.IsSnoozable;
-                    // After SnoozeWithHidWithin seconds input no longer snoozes. The callback is
-                    // queued and checks the current state, because a timer already fired may land
-                    // after the state has changed.
-                    _snoozeTimerInvoker.Trigger(() => {
-                        _actionQueue.Add(() => {
-                            if (Manager.CurrentStateId == Id) {
-                                CanSnooze = false;
-                            }
-                        });
-
-
-                    }, System.TimeSpan.FromSeconds(Manager.Settings.SnoozeWithHidWithin));
                 }
+                CanSnooze = Manager.IsSnoozable;
+                // After SnoozeWithHidWithin seconds input no longer snoozes. The callback is
+                // queued and checks the current state, because a timer already fired may land
+                // after the state has changed.
+                _snoozeTimerInvoker.Trigger(() => {
+                    _actionQueue.Add(() => {
+                        if (Manager.CurrentStateId == Id) {
+                            CanSnooze = false;
+                        }
+                    });
+
+
+                }, System.TimeSpan.FromSeconds(Manager.Settings.SnoozeWithHidWithin));
 
                 // Cleared on every entry so an earlier hand-off to PendingUnBlur does not suppress
                 // the unblur on a later exit.
@@ -629,6 +629,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.PrivacyBlur {
 
             public override void Halt() {
                 _unBlurInvoker.Reset();
+                Manager.GoToState(PrivacyBlurState.Normal, BlurStateChangedReason.OnHalt);
             }
 
             /// <summary>

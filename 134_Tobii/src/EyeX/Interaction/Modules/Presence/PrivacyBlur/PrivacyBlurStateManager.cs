@@ -403,22 +403,22 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.PrivacyBlur
             {
                 Reason = reason;
                 // UnBlurCanceled means the screen never unblurred while in PendingUnBlur, so
-                // blurring again and restarting the snooze window is skipped.
+                // blurring again is skipped.
                 if (reason != BlurStateChangedReason.UnBlurCanceled)
                 {
                     Manager.BlurScreen(reason);
-                    CanSnooze = true;
-                    _snoozeTimerInvoker.Trigger(
-                        () => _actionQueue.Add(() =>
-                        {
-                            // The timer fires from outside the queue; this check drops a stale
-                            // expiry after the state was left.
-                            if (Manager.CurrentStateId == Id)
-                            {
-                                CanSnooze = false;
-                            }
-                        }), TimeSpan.FromSeconds(Manager.Settings.SnoozeWithHidWithin));
                 }
+                CanSnooze = true;
+                _snoozeTimerInvoker.Trigger(
+                    () => _actionQueue.Add(() =>
+                    {
+                        // The timer fires from outside the queue; this check drops a stale
+                        // expiry after the state was left.
+                        if (Manager.CurrentStateId == Id)
+                        {
+                            CanSnooze = false;
+                        }
+                    }), TimeSpan.FromSeconds(Manager.Settings.SnoozeWithHidWithin));
 
                 // Reset to make sure we don't go to pending un-blur state if we recognize the face again.
                 PendingUnBlur = false;
@@ -693,9 +693,10 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.PrivacyBlur
 
             public override void Halt()
             {
-                // Cancels only the timer; the state stays PendingUnBlur, with the screen still
-                // blurred.
+                // Cancels the timer and goes to Normal, whose transition runs Exit and raises the
+                // unblur.
                 _unBlurInvoker.Reset();
+                Manager.GoToState(PrivacyBlurState.Normal, BlurStateChangedReason.OnHalt);
             }
 
             public override void DetectedAbsence(BlurStateChangedReason reason = BlurStateChangedReason.DetectedAbsence)
