@@ -160,7 +160,10 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime
                 if (_distanceToScreenMillimeters.Add(distanceToScreen, now))
                 {
                     double averageDistanceToScreen = _distanceToScreenMillimeters.GetValue(now);
-                    _dailyAverageDistanceToScreenMillimeters.Add(averageDistanceToScreen, now);
+                    if (averageDistanceToScreen != InvalidValue)
+                    {
+                        _dailyAverageDistanceToScreenMillimeters.Add(averageDistanceToScreen, now);
+                    }
                     SendReport();
                 }
             }
