@@ -46,8 +46,8 @@ namespace Tobii.EyeX.Interaction.Core.ViewModels
             _circleDiameterInPixels = circleDiameterInPixels;
             _brightnessProvider = brightnessProvider;
             _timestamper = timestamper;
-            // The cast binds before the multiplication, so a diameter of 30.7 gives 60, not 61.
-            _windowDiameterInPixels = (int)_circleDiameterInPixels * 2;
+            // The cast applies after the multiplication, so a diameter of 30.7 gives 61.
+            _windowDiameterInPixels = (int)(_circleDiameterInPixels * 2);
         }
 
         public void Init()
