@@ -265,6 +265,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Interacti
                 this.LogWarning("Failed to register for changes", ex);
                 this.LogDebug($"Failed to register for changes with exception {ex}");
                 SendCommandResponse(command, InteractionSettingsCommandResult.FailedToExecuteCommand);
+                return;
             }
 
             if (requiresRegistration)
