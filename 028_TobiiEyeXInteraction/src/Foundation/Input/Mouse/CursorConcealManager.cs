@@ -54,19 +54,24 @@ namespace Tobii.EyeX.Interaction.Foundation.Input.Mouse
       }
     }
 
-    /// <summary>
-    /// Register and Unregister do not take the lock, so they should be called from one thread.
-    /// </summary>
     public void Register(IConcealMouse client)
     {
-      _concealClients.Add(client);
+      lock (_lock)
+      {
+        _concealClients.Add(client);
+      }
+
       client.ConcealMouseChanged += OnClientConcealMouseChanged;
       UpdateConcealStatus();
     }
 
     public void Unregister(IConcealMouse client)
     {
-      _concealClients.Remove(client);
+      lock (_lock)
+      {
+        _concealClients.Remove(client);
+      }
+
       client.ConcealMouseChanged -= OnClientConcealMouseChanged;
       UpdateConcealStatus();
     }
