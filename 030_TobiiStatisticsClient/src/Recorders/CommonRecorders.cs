@@ -10,7 +10,7 @@ namespace Tobii.Statistics.Client.Recorders
     /// Builds the shared system recorders; each is created through SafeFunction, so one failing
     /// does not stop the rest.
     /// </summary>
-    public class CommonRecorders : CommonRecordersCore
+    public class CommonRecorders : CommonRecordersCore, global::System.IDisposable
     {
         private readonly HardwareInfoRecorder _hardwareInfoRecorder;
         private readonly StatisticsVersionRecorder _statisticsVersionRecorder;

@@ -28,12 +28,12 @@ namespace Tobii.Statistics.Client.Recorders.System
                 {
                     try
                     {
-                        // Totals are running sums, so the per-drive values are cumulative: drives
-                        // of 100 and 200 bytes record 100 then 300.
-                        totalBytes += driveInfo.TotalSize;
-                        freeBytes += driveInfo.AvailableFreeSpace;
-                        Record("drive.totalbytes", Level.GENERAL, count, totalBytes.ToString(CultureInfo.InvariantCulture));
-                        Record("drive.freebytes", Level.GENERAL, count, freeBytes.ToString(CultureInfo.InvariantCulture));
+                        var driveTotal = driveInfo.TotalSize;
+                        totalBytes += driveTotal;
+                        var driveFree = driveInfo.AvailableFreeSpace;
+                        freeBytes += driveFree;
+                        Record("drive.totalbytes", Level.GENERAL, count, driveTotal.ToString(CultureInfo.InvariantCulture));
+                        Record("drive.freebytes", Level.GENERAL, count, driveFree.ToString(CultureInfo.InvariantCulture));
                         // The index only advances on success, so drives that throw leave no gap in
                         // numbering.
                         count++;

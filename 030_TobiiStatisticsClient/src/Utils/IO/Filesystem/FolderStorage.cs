@@ -60,14 +60,13 @@ namespace Tobii.Statistics.Client.Utils.IO.Filesystem
                 if (Directory.Exists(_root))
                 {
                     _directory = new DirectoryInfo(_root);
-                    // Access is granted only on an existing folder; a freshly created one skips
-                    // this call.
                     Permissions.GrantAccess(_directory.FullName);
                 }
                 else
                 {
                     _directory = Directory.CreateDirectory(_root);
                     _logger.Info($"Creating Folder: {_root}");
+                    Permissions.GrantAccess(_directory.FullName);
                 }
             }
             catch (Exception e)
