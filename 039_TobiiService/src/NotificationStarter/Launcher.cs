@@ -130,6 +130,11 @@ namespace Tobii.Service.NotificationStarter
                         res = true;
                     }
                 }
+
+                if (userToken != System.IntPtr.Zero)
+                {
+                    _ = _kernel32.CloseHandle(userToken);
+                }
             }
             catch (System.Exception e)
             {
