@@ -143,6 +143,7 @@ namespace Tobii.Interaction
                 prevForm.LocationChanged -= OnDirtyBounds;
             }
 
+            _form = null;
             if (form != null)
             {
                 _form = new WeakReference<Form>(form);

@@ -226,19 +226,15 @@ namespace Tobii.Interaction
 
         private void CleanInteractors()
         {
-            // One dirty interactor is fixed per step, because a fix can change other interactors.
-            // When a fix fails, the pass stops and any dirty interactors that are left wait for
-            // the next snapshot.
-            var interactor = Repository.Find(_ => true).FirstOrDefault(i => i.HasDirtyHierarchy);
-            if (interactor == null)
+            // Each dirty interactor is fixed in turn, skipping those an earlier fix already cleaned.
+            // One that cannot be fixed stays dirty for the next snapshot, and the later ones are
+            // still fixed.
+            foreach (var interactor in Repository.Find(_ => true).Where(i => i.HasDirtyHierarchy).ToArray())
             {
-                return;
-            }
-
-            // fix the interactor and we might have created new dirty interactors. so restart
-            if (UpdateInteractorProperties(interactor))
-            {
-                CleanInteractors();
+                if (interactor.HasDirtyHierarchy)
+                {
+                    UpdateInteractorProperties(interactor);
+                }
             }
         }
 
@@ -292,9 +288,9 @@ namespace Tobii.Interaction
                 key.HasDirtyHierarchy = false;
                 System.Console.WriteLine("cleaned modified or fixed parents: " + key.Id);
 
+                int subZ = 0;
                 foreach (var subControl in control.Controls.Cast<Control>().Reverse())
                 {
-                    int subZ = 0;
                     UpdateInteractorProperties(subControl, key.Id, ref subZ, windowId);
                 }
 

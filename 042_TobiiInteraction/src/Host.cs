@@ -175,6 +175,7 @@ namespace Tobii.Interaction
 				_nextQuery = null;
 				// Cancels any in-flight population before the context is torn down.
 				_populateSnapshotCancellationTokenSource.Cancel();
+				_handleQueryCancellationTokenSource.Cancel();
 			}
 
 			if (_context != null)
@@ -186,6 +187,13 @@ namespace Tobii.Interaction
 
 				RemoveAllInteractorAgents();
 				_populateSnapshotCancellationTokenSource.Dispose();
+
+				Snapshot pendingSnapshot;
+				while (_pendingSnapshots.TryDequeue(out pendingSnapshot))
+				{
+					pendingSnapshot.Dispose();
+				}
+
 				_context.Shutdown(1000, true);
 				_context.Dispose();
 			}

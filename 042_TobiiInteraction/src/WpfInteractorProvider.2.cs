@@ -101,7 +101,12 @@ namespace Tobii.Interaction
                     // Rebuilding parent ids and z-order walks the entire visual tree, so it only
                     // runs when an interactor was bound or unbound in this window since the last
                     // query.
-                    if (_topLevelElementsWithModifiedInteractorSet.Remove(topLevelElement))
+                    bool modified;
+                    lock (_topLevelElementsWithModifiedInteractorSet)
+                    {
+                        modified = _topLevelElementsWithModifiedInteractorSet.Remove(topLevelElement);
+                    }
+                    if (modified)
                     {
                         UpdateInteractorElementRelations(topLevelElement, new ParentInteractorElementContext("_RootId"));
                     }
@@ -353,7 +358,10 @@ namespace Tobii.Interaction
             Interlocked.Increment(ref windowRefCounter.Count);
 
             // Remember to update element relations for this WithTopLevelElement
-            _topLevelElementsWithModifiedInteractorSet.Add(interactor.TopLevelElement);
+            lock (_topLevelElementsWithModifiedInteractorSet)
+            {
+                _topLevelElementsWithModifiedInteractorSet.Add(interactor.TopLevelElement);
+            }
         }
 
         // Keep track of the overall reference count per window.
@@ -386,7 +394,10 @@ namespace Tobii.Interaction
             }
 
             // Remember to update element relations for this WithTopLevelElement
-            _topLevelElementsWithModifiedInteractorSet.Add(interactor.TopLevelElement);
+            lock (_topLevelElementsWithModifiedInteractorSet)
+            {
+                _topLevelElementsWithModifiedInteractorSet.Add(interactor.TopLevelElement);
+            }
         }
 
         private WindowRefCounter GetWindowRefCounter(FrameworkElement element)
