@@ -53,6 +53,7 @@ namespace Tobii.Experience.Streaming.Actions.DimScreen
                 using (WmiBrightness wmiBrightness = new WmiBrightness(QueryWmiMonitorBrightness))
                 {
                     foreach (ManagementObject mgmtObj in wmiBrightness._collection)
+                    using (mgmtObj)
                     {
                         string instanceName = FindProperty(mgmtObj, p => InstanceName.Equals(p.Name)).Value as string;
 
@@ -129,6 +130,9 @@ namespace Tobii.Experience.Streaming.Actions.DimScreen
             _searcher?.Dispose();
             _searcher = null;
 
+            _monitorObject?.Dispose();
+            _monitorObject = null;
+
             if (_collection == null) return;
             foreach (var obj in _collection)
             {
@@ -159,7 +163,11 @@ namespace Tobii.Experience.Streaming.Actions.DimScreen
             foreach (ManagementObject obj in _collection)
             {
                 var instanceNameProperty = FindProperty(obj, p => p.Value != null && p.Name == InstanceName && p.Value.ToString().StartsWith(monitorInstanceId));
-                if (instanceNameProperty == null) continue;
+                if (instanceNameProperty == null)
+                {
+                    obj.Dispose();
+                    continue;
+                }
                 _monitorObject = obj;
                 return true;
             }
