@@ -32,6 +32,8 @@ namespace Tobii.Tech.NETCommon.Displays
             // This guards the division below against a zero divisor.
             if (logicalScreenHeight == 0) {
                 new object().LogError("Logical screen height reported as zero!", null);
+                g.ReleaseHdc(desktop);
+                g.Dispose();
                 return new Tuple<double, double>(0, 0);
             }
             var physicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.DESKTOPVERTRES);
