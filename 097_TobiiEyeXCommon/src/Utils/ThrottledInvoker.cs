@@ -141,15 +141,17 @@ namespace Tobii.EyeX.Common.Utils
         /// </summary>
         void OnTrigger(object arg)
         {
+            Action toExecute;
             lock(_timerLock)
             {
                 if(_timer == null || arg != _timerToken) return;
+                toExecute = _toExecute;
                 DisposeTimer(); //a call to "OnTrigger" can occur a second time. This is probably because when the Change method is invoked on the timer, it can happen that the callback is made while the change method call returned, or that the call gets queued and happens before the Change method effectively "Changes" the tiemr (usually with the '_timer.Change(int, Timeout.Infinite)' when throttling). In that case, the IsRunning becomes false, even if an invocation gets queued and cannot be discarded. To prevent this reset issue, we need to dispose of the timer after a trigger occured.
             }
-            if(_toExecute == null) return;
+            if(toExecute == null) return;
             // Dispatcher.Invoke blocks this pool thread until the action finishes on the
             // dispatcher thread.
-            if(_dispatcher != null) _dispatcher.Invoke(_toExecute); else _toExecute();
+            if(_dispatcher != null) _dispatcher.Invoke(toExecute); else toExecute();
         }
 
         /// <summary>
