@@ -167,7 +167,7 @@ namespace Tobii.Statistics.Client.Engine
                 else if (_configuration.UploadEveryDay)
                 {
                     // Make sure we only have one day of statistics per file, if requested by the users
-                    if (_sessionManager.SessionStarted.DayOfYear != entry.Time.DayOfYear)
+                    if (_sessionManager.SessionStarted.Date != entry.Time.Date)
                     {
                         // The old writer is disposed before it is replaced, so its file is closed
                         // before the upload picks it up.

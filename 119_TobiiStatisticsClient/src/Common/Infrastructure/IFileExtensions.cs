@@ -57,9 +57,7 @@ namespace Tobii.Statistics.Client.Common.Infrastructure
             {
                 using (var reader = new StreamReader(stream))
                 {
-                    // A "\r\n" ending yields an empty element between the two separators, so
-                    // callers may see blank entries.
-                    return reader.ReadToEnd().Split(new[] {'\r', '\n'});
+                    return reader.ReadToEnd().Split(new[] {"\r\n", "\n"}, StringSplitOptions.None);
                 }
             }
         }

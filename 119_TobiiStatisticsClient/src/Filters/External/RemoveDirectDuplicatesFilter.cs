@@ -17,56 +17,59 @@ namespace Tobii.Statistics.Client.Filters.External
 
         public override void Record(Entry entry)
         {
-            var remove = false;
-            try
+            lock (this)
             {
-                // The first entry has nothing to compare with and is always passed on.
-                if (_last == null) // nothing to compare to
-                    return;
-
-                if (_last.ID != entry.ID)
-                    return;
-
-                // Two null argument arrays count as equal; a null array never equals a non-null
-                // one.
-                if (_last.Arguments == null) // was null when recording
+                var remove = false;
+                try
                 {
-                    if (entry.Arguments == null)
-                        remove = true;
+                    // The first entry has nothing to compare with and is always passed on.
+                    if (_last == null) // nothing to compare to
+                        return;
 
-                    return;
-                }
+                    if (_last.ID != entry.ID)
+                        return;
 
-                if (entry.Arguments == null || _last.Arguments.Length != entry.Arguments.Length)
-                    return;
-
-                for (var i = 0; i < _last.Arguments.Length; i++)
-                {
-                    var oldArg = _last.Arguments[i];
-
-                    // A null argument matches only another null, since Equals cannot be called on
-                    // it.
-                    if (oldArg == null)
+                    // Two null argument arrays count as equal; a null array never equals a non-null
+                    // one.
+                    if (_last.Arguments == null) // was null when recording
                     {
-                        if (entry.Arguments[i] != null)
-                            return;
-                        else
-                            continue;
+                        if (entry.Arguments == null)
+                            remove = true;
+
+                        return;
                     }
 
-                    if (!oldArg.Equals(entry.Arguments[i]))
+                    if (entry.Arguments == null || _last.Arguments.Length != entry.Arguments.Length)
                         return;
-                }
 
-                remove = true;
-            }
-            finally
-            {
-                // Runs on every path, so the comparison is always against the latest entry, even a
-                // dropped one.
-                _last = entry;
-                if (!remove)
-                    Parent.Record(entry);
+                    for (var i = 0; i < _last.Arguments.Length; i++)
+                    {
+                        var oldArg = _last.Arguments[i];
+
+                        // A null argument matches only another null, since Equals cannot be called on
+                        // it.
+                        if (oldArg == null)
+                        {
+                            if (entry.Arguments[i] != null)
+                                return;
+                            else
+                                continue;
+                        }
+
+                        if (!oldArg.Equals(entry.Arguments[i]))
+                            return;
+                    }
+
+                    remove = true;
+                }
+                finally
+                {
+                    // Runs on every path, so the comparison is always against the latest entry, even a
+                    // dropped one.
+                    _last = entry;
+                    if (!remove)
+                        Parent.Record(entry);
+                }
             }
         }
     }
