@@ -56,8 +56,14 @@ namespace Tobii.Statistics.Client.Engine
                 var session = Read(file);
                 if (session != null)
                 {
-                    callback(file, session);
-                    session.Dispose();
+                    try
+                    {
+                        callback(file, session);
+                    }
+                    finally
+                    {
+                        session.Dispose();
+                    }
                 }
             }
         }
