@@ -65,6 +65,13 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
             Reset();
 
             // Release the dimmable screens
+            lock (_lock)
+            {
+                foreach (var screen in _dimmableScreens)
+                {
+                    screen.Dispose();
+                }
+            }
             SetActiveDimmableMonitors(new IDimmableScreen[]{}, false);
         }
 
@@ -326,14 +333,14 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
                 displayDeviceCount += dimmables.Sum(screen => screen.DeviceInstancePaths.Count());
             }
 
-            FireBrightnessChangeFinished("animation", isCancelled, context.NormalizedTargetBrightness, screenCount, displayDeviceCount);
+            Task.Run(() => FireBrightnessChangeFinished("animation", isCancelled, context.NormalizedTargetBrightness, screenCount, displayDeviceCount));
         }
 
         private void FireBrightnessChangeFinished(string eventLogName, bool cancelled, double normalizedTargetBrightness, int screenCount, int displayDeviceCount)
         {
             this.LogDebug($"Dim {eventLogName} brightness change completed. " +
                            $"cancelled: {cancelled}, screenCount: {screenCount}, displayDeviceCount: {displayDeviceCount}");
-            // Handlers may run on the animation thread, or inside Reset's caller on its thread.
+            // Handlers may run on a thread-pool thread, or inside Reset's caller on its thread.
             BrightnessChangeFinished?.Invoke(this, new BrightnessChangeEventArgs(cancelled, normalizedTargetBrightness, screenCount, displayDeviceCount));
         }
 
@@ -448,6 +455,7 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.DimScreen
         {
             // A null previous set means there were never any screens, so restore points are taken
             // for the new set instead.
+            ResetAnimation();
             if (previousDimmables != null)
             {
                 foreach (var previousScreen in previousDimmables)
