@@ -24,7 +24,7 @@ namespace Tobii.Interaction.Wpf
         {
             // Prefers the visual parent and falls back to the logical parent, so elements outside
             // the visual tree can still be walked upward.
-            return VisualTreeHelper.GetParent(self) ?? LogicalTreeHelper.GetParent(self);
+            return (self is Visual || self is Visual3D ? VisualTreeHelper.GetParent(self) : null) ?? LogicalTreeHelper.GetParent(self);
         }
 
         public static IEnumerable<DependencyObject> GetChildren(this DependencyObject self)
