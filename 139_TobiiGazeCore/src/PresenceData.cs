@@ -1,5 +1,5 @@
 using System;
-using Tobii.Gaze.Core.Internal.ExtendedDataTypes;
+using static Tobii.Gaze.Core.Internal.ExtendedDataTypes;
 
 namespace Tobii.Gaze.Core
 {

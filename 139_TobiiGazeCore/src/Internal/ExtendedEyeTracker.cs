@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Tobii.Gaze.Core.Internal.DataTypes;
-using Tobii.Gaze.Core.Internal.ExtendedDataTypes;
+using static Tobii.Gaze.Core.Internal.ExtendedDataTypes;
 
 namespace Tobii.Gaze.Core.Internal
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using Tobii.Gaze.Core.Internal.ExtendedDataTypes;
+using static Tobii.Gaze.Core.Internal.ExtendedDataTypes;
 
 namespace Tobii.Gaze.Core.Internal
 {
