@@ -75,6 +75,25 @@ namespace Tobii.QuavaRia.Common.ServiceBase
             // instance.
             return _channelFactory.CreateChannel();
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+
+            if (disposing && null != _channelFactory)
+            {
+                try
+                {
+                    _channelFactory.Close();
+                }
+                catch
+                {
+                    _channelFactory.Abort();
+                }
+
+                _channelFactory = null;
+            }
+        }
     }
 
 }
