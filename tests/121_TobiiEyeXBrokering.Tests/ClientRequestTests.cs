@@ -78,6 +78,7 @@ namespace Tobii.EyeX.Brokering.Tests
         private readonly List<bool> _clientPresence = new List<bool>();
         private readonly BlockingCollection<ISnapshot> _snapshots = new BlockingCollection<ISnapshot>();
         private readonly InMemoryConnection _connection = new InMemoryConnection(Guid.NewGuid().ToString());
+        private readonly ClientAgentBroker _broker;
         private int _requestId;
 
         public ClientRequestTests()
@@ -91,10 +92,10 @@ namespace Tobii.EyeX.Brokering.Tests
             // Handled by the interaction engine: whether any client needs tracking.
             _commandManager.RegisterCommandHandler(CommandType.SetClientPresence, command => _clientPresence.Add(command.Data.GetValue<bool>("AtLeastOneClientConnected")));
 
-            var broker = new ClientAgentBroker(_commandManager, _stateManager);
-            broker.InteractorsUpdated += (sender, args) => _snapshots.Add(args.Snapshot);
+            _broker = new ClientAgentBroker(_commandManager, _stateManager);
+            _broker.InteractorsUpdated += (sender, args) => _snapshots.Add(args.Snapshot);
             var connector = new InMemoryConnector(_commandManager, _stateManager);
-            new ClientManager(broker, new DiagnosticsClientManager(new NoWorld(), null), new[] { connector }).StartAcceptConnections();
+            new ClientManager(_broker, new DiagnosticsClientManager(new NoWorld(), null), new[] { connector }).StartAcceptConnections();
             connector.Connect(new ClientAgent(_connection, new BinaryMessageSerializer(null, new NoInstrumentation()), _commandManager, _stateManager, new Timestamper(), new PassThroughSpaceChanger()));
         }
 
@@ -176,6 +177,17 @@ namespace Tobii.EyeX.Brokering.Tests
                 .GetValue<IPropertyBag>("Body").GetValue<IPropertyBag>("Data");
             Assert.Equal(NotificationType.StateChanged, notification.GetValue<NotificationType>("NotificationType"));
             Assert.Equal(9, notification.GetValue<IPropertyBag>("Data").GetValue<IPropertyBag>("Data").GetValue<int>("value"));
+        }
+
+        [Fact]
+        public void A_query_for_two_virtual_windows_of_one_client_reaches_it_once()
+        {
+            var windowIds = new[] { _connection.AgentId + "/window1", _connection.AgentId + "/window2" };
+
+            _broker.HandleQuery(Query.Create(new Rectangle(0, 0, 100, 100), "virtualWindowProcessId", windowIds));
+
+            var queries = _connection.Sent.Where(message => message.GetValue<IPropertyBag>("Header").GetValue<MessageType>("MessageType") == MessageType.QueryMessageCreate);
+            Assert.Single(queries);
         }
     }
 }
