@@ -80,6 +80,26 @@ namespace Tobii.Statistics.Client.Tests
         }
 
         [Fact]
+        public void Consent_given_again_records_the_tracker_id_set_last()
+        {
+            var guard = new Guard(true);
+            using (var statistics = Create(Config(SubmissionPolicy.NoSubmission), guard, "TRACKER-1"))
+            {
+                statistics.TrackerId = "TRACKER-2";
+                guard.Change(false);
+                guard.Change(true);
+            }
+
+            var serials = Sessions().Select(file =>
+            {
+                using (var session = new SessionIO(_user).ReadSession(file))
+                    return session.Entries().Last(e => e.ID == "common.eyetracker.serialnumber").Arguments.Single().ToString();
+            }).ToList();
+            Assert.Equal(2, serials.Count);
+            Assert.Single(serials.Distinct());
+        }
+
+        [Fact]
         public void Without_consent_nothing_is_recorded_or_transmitted()
         {
             using (var statistics = Create(Config(SubmissionPolicy.ManualSubmission), new Guard(true)))
@@ -136,8 +156,14 @@ namespace Tobii.Statistics.Client.Tests
         private class Guard : IStatisticsGuard
         {
             public Guard(bool allowed) { CanRecordAndTransmitStatistics = allowed; }
-            public bool CanRecordAndTransmitStatistics { get; }
+            public bool CanRecordAndTransmitStatistics { get; private set; }
             public event EventHandler CanRecordAndTransmitStatisticsChanged;
+
+            public void Change(bool allowed)
+            {
+                CanRecordAndTransmitStatistics = allowed;
+                CanRecordAndTransmitStatisticsChanged?.Invoke(this, EventArgs.Empty);
+            }
         }
 
         // Stands in for the statistics server: answers offers with Upload and everything else with Ok.
