@@ -91,6 +91,20 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea.Tests
         }
 
         [Fact]
+        public async Task WithdrawingTheEulaWhileConfiguringStopsTheSpinner()
+        {
+            _device.Setup(d => d.EyeTrackingDeviceStatus).Returns(EyeTrackingDeviceStatus.Configuring);
+            await _feature.Run();
+            _spinner.Verify(s => s.Start());
+
+            _eula.Setup(e => e.IsEulaAccepted).Returns(false);
+            _eula.Raise(e => e.EulaAcceptanceChanged += null, this, false);
+
+            _spinner.Verify(s => s.Stop());
+            Assert.Same(_repository.GetIcon("GetStarted"), _icon.Object.Icon);
+        }
+
+        [Fact]
         public async Task UnknownStatusShowsTheErrorIcon()
         {
             _device.Setup(d => d.EyeTrackingDeviceStatus).Returns((EyeTrackingDeviceStatus?)null);
@@ -195,6 +209,27 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea.Tests
 
             spinner.Stop();
             timer.Verify(t => t.Dispose());
+        }
+
+        [Fact]
+        public void ATickThatRunsAfterStopLeavesTheStatusIcon()
+        {
+            var icon = new Mock<IExperienceNotifyIcon>();
+            icon.SetupAllProperties();
+            var repository = new NotifyIconRepository();
+            TimerCallback tick = null;
+            var timers = new Mock<ITimerFactory>();
+            timers.Setup(f => f.Create(It.IsAny<TimerCallback>(), null, TimeSpan.Zero, It.IsAny<TimeSpan>()))
+                .Callback<TimerCallback, object, TimeSpan, TimeSpan>((c, s, d, p) => tick = c)
+                .Returns(Mock.Of<ITimer>());
+            var spinner = new SpinnerUpdater(icon.Object, repository, timers.Object);
+
+            spinner.Start();
+            spinner.Stop();
+            icon.Object.Icon = repository.GetIcon("Enabled");
+            tick(null);
+
+            Assert.Same(repository.GetIcon("Enabled"), icon.Object.Icon);
         }
     }
 }
