@@ -149,6 +149,21 @@ namespace Tobii.EyeX.Interaction.Modules.Presence.Tests
             Drain();
             Assert.Equal(0, _blur.Unblurs);
         }
+
+        [Fact]
+        public void HaltingWhileTheUnblurWaitsUnblursTheScreen()
+        {
+            _stream.SendPeekerBehindTheUser();
+            Drain();
+            Assert.Equal(1, _blur.Blurs);
+
+            // The face is recognised (the unblur waits five seconds), then the feature is turned off.
+            _stream.SendFaceId(Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState.FaceIdStatus.Recognized);
+            Drain();
+            _feature.Halt().GetAwaiter().GetResult();
+
+            Assert.Equal(1, _blur.Unblurs);
+        }
     }
 
     public class PrivacyTests : IDisposable
