@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Win32;
 using Tobii.Experience.Streaming.Api.StreamSelectors;
+using Tobii.Experience.Streaming.Domain.Streams.Device;
+using LowFreqHeadPositionData = Tobii.Experience.Streaming.Domain.Streams.Device.LowFreqHeadPosition.LowFreqHeadPositionData;
 using Tobii.Experience.Streaming.Domain.Streams.Windows.HidInput;
 using Tobii.Experience.Streaming.Domain.Windows;
 using Tobii.EyeX.Interaction.Core.Presence;
@@ -14,6 +16,7 @@ using Tobii.EyeX.Interaction.Settings.IpcContract;
 using Tobii.Interaction;
 using Tobii.Interaction.Framework;
 using Tobii.Tech.NETCommon.TrackingDevice.API;
+using Tobii.Tech.NETCommon.TrackingDevice.API.LowFreqHeadPosition;
 using Tobii.Tech.NETCommon.Timing;
 using Xunit;
 using Status = Tobii.EyeX.Interaction.Core.Presence.GenericPresenceInfo.PresenceStatus;
@@ -113,6 +116,36 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime.Tests
         }
     }
 
+    public class DistanceToScreenTests
+    {
+        private readonly VirtualTimerFactory _timers = new VirtualTimerFactory(new DateTime(2026, 1, 5, 12, 0, 0, DateTimeKind.Utc), TimeZoneInfo.Utc);
+        private readonly Fakes _fakes = new Fakes();
+        private readonly HeadPositions _heads = new HeadPositions();
+
+        [Fact]
+        public void ASecondThatEndsWithoutTrackingDoesNotCountInTheDailyAverage()
+        {
+            var feature = new DistanceToScreenFeature(Settings.Create(), _fakes, _fakes, _heads, _timers.TimeProvider);
+            feature.Run().GetAwaiter().GetResult();
+
+            Head(600);
+            _timers.VirtualTimeProvider.TickSeconds(1);
+            Head(600);
+            Head(null);
+            _timers.VirtualTimeProvider.TickSeconds(1);
+            Head(600);
+
+            Assert.Equal(600, _fakes.Distances[_fakes.Distances.Count - 1].AverageDistance);
+            feature.Halt().GetAwaiter().GetResult();
+        }
+
+        private void Head(double? z) => _heads.Send(new LowFreqHeadPositionData
+        {
+            Validity = z.HasValue ? Validity.Valid : Validity.Invalid,
+            Position = new Tobii.Tech.NETCommon.Mathematics.Vector3(0.0, 0.0, z ?? 0.0),
+        });
+    }
+
     internal static class Settings
     {
         private sealed class Providers : ISettingsProvidersFactory
@@ -138,7 +171,8 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime.Tests
 
         public void SendScreentimeScreenBreaksUpdate(InteractionScreentimeScreenBreaks screenBreaks) => Reports.Add(screenBreaks);
         public void SendScreentimeMovementUpdate(InteractionScreentimeMovement movement) { }
-        public void SendScreentimeDistanceToScreenUpdate(InteractionScreentimeDistanceToScreen distanceToScreen) { }
+        public readonly List<InteractionScreentimeDistanceToScreen> Distances = new List<InteractionScreentimeDistanceToScreen>();
+        public void SendScreentimeDistanceToScreenUpdate(InteractionScreentimeDistanceToScreen distanceToScreen) => Distances.Add(distanceToScreen);
         public void Run() { }
         public void Halt() { }
 
@@ -169,6 +203,20 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime.Tests
         public void Start() { }
         public void Stop() { }
         public bool IsUserActive() => false;
+        public void Dispose() { }
+    }
+
+    /// <summary>
+    /// The low-frequency head position stream the distance feature subscribes to.
+    /// </summary>
+    internal sealed class HeadPositions : IStreamManager, ILowFreqHeadPositionSubscription
+    {
+        public event EventHandler<LowFreqHeadPositionData> Data;
+        public StreamType StreamType => StreamType.LowFreqHeadPosition;
+        public IStreamSubscription Subscribe(StreamType streamType, IInvoker invoker = null, IStreamSettings streamSettings = null) => this;
+        public IStreamCapability GetCapability(StreamType streamType) => null;
+        public Dictionary<StreamType, int> StreamsSubscribed() => new Dictionary<StreamType, int>();
+        public void Send(LowFreqHeadPositionData data) => Data?.Invoke(this, data);
         public void Dispose() { }
     }
 }
