@@ -44,8 +44,7 @@ namespace Tobii.Interaction.Wpf
         /// </summary>
         private static FrameworkElement GetParent(DependencyObject depObj)
         {
-            var parent = (depObj is Visual || depObj is System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(depObj) : null)
-                ?? LogicalTreeHelper.GetParent(depObj);
+            var parent = DependencyObjectExtensions.GetParent(depObj);
 
             var frameworkElementParent = parent as FrameworkElement;
             if (frameworkElementParent != null)
