@@ -58,7 +58,7 @@ namespace Tobii.Statistics.Client.Engine
         /// <returns>Outcome of the upload attempt</returns>
         private UploadOutcome AttemptToUploadFile(IFile file, UploadClient uploadClient)
         {
-            IDisposable openedSession = null;
+            ISessionFile sessionReadable = null;
             try
             {
                 _logger.Debug("Trying to submit " + file.Name);
@@ -70,8 +70,7 @@ namespace Tobii.Statistics.Client.Engine
                     return UploadOutcome.Locked;
                 }
 
-                var sessionReadable = _sessionFileHelper.Read(file);
-                openedSession = sessionReadable;
+                sessionReadable = _sessionFileHelper.Read(file);
                 if (sessionReadable == null)
                 {
                     _logger.Debug("Deleting session because it can't be read.");
@@ -145,7 +144,7 @@ namespace Tobii.Statistics.Client.Engine
             }
             catch (Exception e)
             {
-                openedSession?.Dispose();
+                sessionReadable?.Dispose();
                 _logger.Info($"Unable to process file: {file}. Reason: {e.Message}");
             }
             return UploadOutcome.InternalError;
