@@ -26,7 +26,6 @@ namespace Tobii.EyeX.Interaction.Core.Utils
 
         public BucketStateTimer(int sizeInMillisconds, State initialState = State.Empty)
         {
-            _initialState = initialState;
             _sizeInMillisconds = sizeInMillisconds;
             _timer = new Timer(OnTimerComplete, null, Timeout.Infinite, Timeout.Infinite);
 
@@ -35,6 +34,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
             {
                 initialState = State.Empty;
             }
+            _initialState = initialState;
 
             SetState(initialState);
             _previousState = initialState;
@@ -72,9 +72,8 @@ namespace Tobii.EyeX.Interaction.Core.Utils
             lock (_lock)
             {
                 StopTimer();
-                var state = _initialState == State.Full ? State.Full : State.Empty;
-                SetState(state);
-                _previousState = state;
+                SetState(_initialState);
+                _previousState = _initialState;
             }
         }
 
