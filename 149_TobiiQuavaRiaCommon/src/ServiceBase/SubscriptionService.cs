@@ -146,6 +146,7 @@ namespace Tobii.QuavaRia.Common.ServiceBase
         public virtual void Unsubscribe(TEventId eventId)
         {
             // Only removes the calling client; other subscribers stay.
+            bool hasSubscribers;
             lock (_syncRoot)
             {
                 if (_subscriptions.ContainsKey(eventId))
@@ -154,10 +155,11 @@ namespace Tobii.QuavaRia.Common.ServiceBase
                     // Removing a channel that is not in the list has no effect.
                     _subscriptions[eventId].Remove(callbackChannel);
                 }
+                hasSubscribers = _subscriptions.ContainsKey(eventId) && _subscriptions[eventId].Count > 0;
             }
 
             // Raised outside the lock. HasSubscribers is false for an unknown id or an empty list.
-            OnSubscribersChanged(this, new SubscriptionsChangedEventArgs(eventId, _subscriptions.ContainsKey(eventId) && _subscriptions[eventId].Count > 0));
+            OnSubscribersChanged(this, new SubscriptionsChangedEventArgs(eventId, hasSubscribers));
         }
 
         /// <summary>
@@ -180,7 +182,7 @@ namespace Tobii.QuavaRia.Common.ServiceBase
                     if (methodInfo != null)
                     {
                         // One callback per subscriber; async work items run in no fixed order.
-                        foreach (TCallbackContract subscriber in _subscriptions[eventId])
+                        foreach (TCallbackContract subscriber in _subscriptions[eventId].ToArray())
                         {
                             // Failures are logged inside the callback and never reach the caller
                             // of FireEvent.
