@@ -96,13 +96,11 @@ namespace Tobii.EyeX.Interaction.Core.Utils
                     return;
                 }
 
-                if ((state == State.Filling && _previousState == State.Full) ||
-                    (state == State.Leaking && _previousState == State.Empty))
+                if (!SetState(state))
                 {
                     return;
                 }
 
-                SetState(state);
                 // _previousState is updated before the event is raised, so handlers see the
                 // new state through Percent.
                 _previousState = state;
@@ -110,23 +108,23 @@ namespace Tobii.EyeX.Interaction.Core.Utils
             }
         }
 
-        private void SetState(State state)
+        private bool SetState(State state)
         {
             switch (state)
             {
                 case State.Filling:
                     // A full bucket ignores requests to fill and an empty one ignores requests to
-                    // leak, and UpdateState skips such requests.
+                    // leak; false tells UpdateState to raise nothing for them.
                     if (_previousState == State.Full)
                     {
-                        return;
+                        return false;
                     }
                     HandleFillingState();
                     break;
                 case State.Leaking:
                     if (_previousState == State.Empty)
                     {
-                        return;
+                        return false;
                     }
                     HandleLeakingState();
                     break;
@@ -139,6 +137,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
                     _percent = 1.0;
                     break;
             }
+            return true;
         }
 
         private void HandleFillingState()
