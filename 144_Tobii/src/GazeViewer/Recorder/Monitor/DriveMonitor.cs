@@ -98,7 +98,7 @@ namespace Tobii.GazeViewer.Recorder.Monitor
             {
                 lock (_syncRoot)
                 {
-                    _disposed = true;
+                    _monitoring = false;
                     _timer.Dispose();
                 }
             }
@@ -158,7 +158,7 @@ namespace Tobii.GazeViewer.Recorder.Monitor
             // Re-armed as a single shot, so the next check starts only after this one finishes.
             lock (_syncRoot)
             {
-                if (_monitoring && !_disposed)
+                if (_monitoring)
                 {
                     _timer.Change(UpdateRate, Timeout.Infinite);
                 }
