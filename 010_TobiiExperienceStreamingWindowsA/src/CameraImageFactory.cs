@@ -84,7 +84,7 @@ namespace Tobii.Experience.Streaming.WindowsAdapter
                 using (var graphics = Graphics.FromImage(newImage))
                 using (var blackBrush = new SolidBrush(Color.Black))
                 {
-                    graphics.FillRectangle(blackBrush, new RectangleF(0f, 0f, 1280, 720));
+                    graphics.FillRectangle(blackBrush, new RectangleF(0f, 0f, ImageWidth, ImageHeight));
                     graphics.DrawImage(orgImage, 0, 0, ImageWidth, ImageHeight);
                 }
 
@@ -108,7 +108,7 @@ namespace Tobii.Experience.Streaming.WindowsAdapter
 
             var blackBrush = new SolidBrush(Color.Black);
 
-            graphics.FillRectangle(blackBrush, new RectangleF(0f, 0f, 1280, 720));
+            graphics.FillRectangle(blackBrush, new RectangleF(0f, 0f, ImageWidth, ImageHeight));
 
             var colorStep = 1f/12f;
             var size = 3*unit;
