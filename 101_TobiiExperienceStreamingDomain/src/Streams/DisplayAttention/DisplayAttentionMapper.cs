@@ -37,7 +37,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.DisplayAttention
 
             // With no tracked screen all neighbour fields stay zero; Map guards this by returning
             // NoScreen before reading them.
-            if (_referenceIndex == -1)
+            if (_referenceIndex == DisplayAttentionModel.NoScreen)
             {
                 return;
             }
@@ -63,7 +63,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.DisplayAttention
         /// <inheritdoc />
         public int Map(HeadDirection direction)
         {
-            if (_referenceIndex == -1)
+            if (_referenceIndex == DisplayAttentionModel.NoScreen)
             {
                 return DisplayAttentionModel.NoScreen;
             }
