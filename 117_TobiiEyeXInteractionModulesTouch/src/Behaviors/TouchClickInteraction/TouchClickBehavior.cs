@@ -429,7 +429,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors.TouchClickInteractio
                         _cursorPositionManager.MoveTo(_analogPoint);
                         EndTouchClick("Gazed outside active region.", false);
                         LogTouchClickCanceled();
-                    }, 200);
+                    }, GazeLeaveDelay);
                 }
                 else
                 {
