@@ -100,12 +100,12 @@ namespace Tobii.Statistics.Client.Common
 
             // Each part must be below 1000 so it cannot spill into the next part's digits. The
             // largest result, 999999999, still fits in an int.
-            if (major >= 1000 || minor >= 1000 || revision >= 1000) {
+            if (major >= Factor || minor >= Factor || revision >= Factor) {
                 throw new Exception("Versions must be <" + Factor + ". Was: " + text);
             }
 
             version += Major * major;
-            version += 1000 * minor;
+            version += Minor * minor;
             version += revision;
             return version;
         }
@@ -116,8 +116,8 @@ namespace Tobii.Statistics.Client.Common
         /// </summary>
         public static bool AreCompatible(int versionA, int versionB)
         {
-            var majorA = versionA / 1000;
-            var majorB = versionB / 1000;
+            var majorA = versionA / Minor;
+            var majorB = versionB / Minor;
             return majorA == majorB;
         }
     }
