@@ -92,7 +92,7 @@ public class WindowDataWithMask : WindowData
         this._rows = 0;
         // No mask buffer until one is assigned, so readers must handle null MaskPoints even when
         // Cols and Rows are set.
-        this.MaskPoints = (byte[])null;
+        this.MaskPoints = null;
     }
     private ScreenRect _maskRect; public ScreenRect MaskRect
     {
@@ -183,49 +183,49 @@ public sealed partial class CacheBridge: IDisposable
         }
         // Dropping the delegate references lets the collector reclaim them once the cache no
         // longer holds them.
-        if (((_loggingCallbackWideDelegate) != ((LoggingCallbackWideConverted)null)))
+        if (((_loggingCallbackWideDelegate) != null))
         {
-            _loggingCallbackWideDelegate = (LoggingCallbackWideConverted)null;
+            _loggingCallbackWideDelegate = null;
         }
-        if (((_loggingCallbackDelegate) != ((LoggingCallbackConverted)null)))
+        if (((_loggingCallbackDelegate) != null))
         {
-            _loggingCallbackDelegate = (LoggingCallbackConverted)null;
+            _loggingCallbackDelegate = null;
         }
-        if (((_loggingCallback) != ((LoggingCallback)null)))
+        if (((_loggingCallback) != null))
         {
-            _loggingCallback = (LoggingCallback)null;
+            _loggingCallback = null;
         }
-        if (((_enumerateWindowsCallback) != ((EnumerateWindowsCallback)null)))
+        if (((_enumerateWindowsCallback) != null))
         {
-            _enumerateWindowsCallback = (EnumerateWindowsCallback)null;
+            _enumerateWindowsCallback = null;
         }
-        if (((_eventProcessedCallback) != ((OnEventProcessedCallback)null)))
+        if (((_eventProcessedCallback) != null))
         {
-            _eventProcessedCallback = (OnEventProcessedCallback)null;
+            _eventProcessedCallback = null;
         }
-        if (((_getWindowRectangleCallback) != ((GetWindowRectangleCallback)null)))
+        if (((_getWindowRectangleCallback) != null))
         {
-            _getWindowRectangleCallback = (GetWindowRectangleCallback)null;
+            _getWindowRectangleCallback = null;
         }
-        if (((_getWindowClassName) != ((GetWindowClassNameCallback)null)))
+        if (((_getWindowClassName) != null))
         {
-            _getWindowClassName = (GetWindowClassNameCallback)null;
+            _getWindowClassName = null;
         }
-        if (((_getWindowInfoCallback) != ((GetWindowInfoCallback)null)))
+        if (((_getWindowInfoCallback) != null))
         {
-            _getWindowInfoCallback = (GetWindowInfoCallback)null;
+            _getWindowInfoCallback = null;
         }
-        if (((_getWindowFromPoint) != ((GetWindowFromPointCallback)null)))
+        if (((_getWindowFromPoint) != null))
         {
-            _getWindowFromPoint = (GetWindowFromPointCallback)null;
+            _getWindowFromPoint = null;
         }
-        if (((_cacheUpdatedCallback) != ((PointCacheUpdatedCallback)null)))
+        if (((_cacheUpdatedCallback) != null))
         {
-            _cacheUpdatedCallback = (PointCacheUpdatedCallback)null;
+            _cacheUpdatedCallback = null;
         }
-        if (((_activeSamplingStateChangedCallback) != ((ActiveStateChangedCallback)null)))
+        if (((_activeSamplingStateChangedCallback) != null))
         {
-            _activeSamplingStateChangedCallback = (ActiveStateChangedCallback)null;
+            _activeSamplingStateChangedCallback = null;
         }
     }
 
@@ -237,7 +237,7 @@ public sealed partial class CacheBridge: IDisposable
         _windowsCache.PushWindowsEvent(windowsEvent, hwnd);
         // Keeps this object, and with it the cache and callbacks, alive until the call has
         // returned.
-        GC.KeepAlive((object)this);
+        GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -248,7 +248,7 @@ public sealed partial class CacheBridge: IDisposable
     {
         {
             bool @return = _windowsCache.IsRunning;
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return @return;
         }
     }
@@ -258,7 +258,7 @@ public sealed partial class CacheBridge: IDisposable
     {
         {
             bool @return = _windowsCache.ActiveSampling;
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return @return;
         }
     }
@@ -268,7 +268,7 @@ public sealed partial class CacheBridge: IDisposable
     {
         {
             bool @return = _windowsCache.Invalidated;
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return @return;
         }
     }
@@ -280,9 +280,9 @@ public sealed partial class CacheBridge: IDisposable
     private unsafe void LoggingCallbackConverter(uint logType, sbyte *message)
     {
         // With no managed callback set, the message is dropped without being read.
-        if (((_loggingCallback) == ((LoggingCallback)null)))
+        if (((_loggingCallback) == null))
         {
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
         else
         {
@@ -290,7 +290,7 @@ public sealed partial class CacheBridge: IDisposable
             // null-terminated.
             string @string = new string(message);
             _loggingCallback.Invoke(logType, @string);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
     }
 
@@ -300,16 +300,16 @@ public sealed partial class CacheBridge: IDisposable
     /// </summary>
     private unsafe void LoggingCallbackWideConverter(uint logType, char *message)
     {
-        if (((_loggingCallback) == ((LoggingCallback)null)))
+        if (((_loggingCallback) == null))
         {
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
         else
         {
             // Reads 16-bit characters up to a zero terminator.
             string @string = new string(message);
             _loggingCallback.Invoke(logType, @string);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
     }
 
@@ -329,6 +329,6 @@ public sealed partial class CacheBridge: IDisposable
         Dispose(true);
         // Nothing is left for a finalizer after an explicit release.
         System.GC.SuppressFinalize(this);
-        GC.KeepAlive((object)this);
+        GC.KeepAlive(this);
     }
 }
