@@ -323,7 +323,7 @@ namespace Tobii.QuavaRia.Client
                 _mainDispatcher.UnhandledException -= MainDispatcherOnUnhandledException;
                 AppDomain.CurrentDomain.UnhandledException -= CurrentDomainOnUnhandledException;
 
-                ((IDisposable)_errorReportingService).Dispose();
+                _errorReportingService.Dispose();
                 _interactionManager = null;
             }
         }

@@ -267,7 +267,7 @@ namespace Tobii.QuavaRia.Client.Interaction
             // The hash uses only the handle, because Equals treats different bounds and points on
             // one window as possibly equal. ToInt32 can overflow on 64-bit handles that do not
             // fit.
-            return ((IntPtr)NativeHwnd).ToInt32();
+            return NativeHwnd.ToInt32();
         }
 
         /// <inheritdoc />

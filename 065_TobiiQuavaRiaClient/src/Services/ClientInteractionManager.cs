@@ -894,7 +894,7 @@ namespace Tobii.QuavaRia.Client.Services
 			var completed = Task.Factory.StartNew(() =>
 			{
 				Func<ClientObjectData> queryPointOnMainThread = () => _regionManager.QueryPoint(point);
-				objectData = (ClientObjectData)MainDispatcher.Invoke(queryPointOnMainThread);
+				objectData = MainDispatcher.Invoke(queryPointOnMainThread);
 			}).Wait(_queryPointTimeout);
 
 			// Returns the region manager's answer, which may itself be null.
@@ -930,7 +930,7 @@ namespace Tobii.QuavaRia.Client.Services
 				};
 				// Dispatcher.Invoke returns object, so the cast assumes the delegate's declared
 				// return type.
-				return (ClientObjectData)MainDispatcher.Invoke(queryObjectOnMainThread);
+				return MainDispatcher.Invoke(queryObjectOnMainThread);
 			}
 			finally
 			{
@@ -959,7 +959,7 @@ namespace Tobii.QuavaRia.Client.Services
 							_errorReportingService.LogDebug("TAM-1599: Leaving SetFocusedObject");
 						}
 					};
-				return (bool)MainDispatcher.Invoke(setFocusOnMainThread);
+				return MainDispatcher.Invoke(setFocusOnMainThread);
 			}
 			finally
 			{

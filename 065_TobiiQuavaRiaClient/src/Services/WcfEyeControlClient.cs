@@ -112,7 +112,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IInteractionService)Channel).InteractionMode;
+                    return Channel.InteractionMode;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -123,7 +123,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    ((IInteractionService)Channel).InteractionMode = value;
+                    Channel.InteractionMode = value;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -142,7 +142,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IInteractionService)Channel).IsWindowsControlEnabled;
+                    return Channel.IsWindowsControlEnabled;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -153,7 +153,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    ((IInteractionService)Channel).IsWindowsControlEnabled = value;
+                    Channel.IsWindowsControlEnabled = value;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -174,7 +174,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).ShowTrackStatus();
+                Channel.ShowTrackStatus();
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -186,7 +186,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).ShowTrackStatusWith(settings);
+                Channel.ShowTrackStatusWith(settings);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -198,7 +198,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).ShowTrackStatusAt(location, size);
+                Channel.ShowTrackStatusAt(location, size);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -209,7 +209,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).HideTrackStatus();
+                Channel.HideTrackStatus();
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -223,7 +223,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).IsTrackStatusVisible;
+                    return Channel.IsTrackStatusVisible;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -241,7 +241,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).CurrentCalibration;
+                    return Channel.CurrentCalibration;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -256,7 +256,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).IsCalibrating;
+                    return Channel.IsCalibrating;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -271,7 +271,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).CurrentCalibrationFirmwareVersion;
+                    return Channel.CurrentCalibrationFirmwareVersion;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -287,7 +287,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).Calibrate(settings);
+                Channel.Calibrate(settings);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -303,7 +303,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).RecalibrateWithSettings(settings, targetPointsForRecalibration);
+                Channel.RecalibrateWithSettings(settings, targetPointsForRecalibration);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -319,7 +319,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).Recalibrate(targetPointsForRecalibration);
+                Channel.Recalibrate(targetPointsForRecalibration);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -331,7 +331,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).RemoveCalibrationPoints(targetPointsToBeRemoved);
+                Channel.RemoveCalibrationPoints(targetPointsToBeRemoved);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -343,7 +343,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).InterruptCalibration();
+                Channel.InterruptCalibration();
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -355,7 +355,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).StepCalibration();
+                Channel.StepCalibration();
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -371,7 +371,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).SaveCalibrationToFile(filePath);
+                Channel.SaveCalibrationToFile(filePath);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -386,7 +386,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).LoadCalibrationFromFile(filePath);
+                Channel.LoadCalibrationFromFile(filePath);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -398,7 +398,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).SaveCalibrationToUserProfile(userProfileName);
+                Channel.SaveCalibrationToUserProfile(userProfileName);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -410,7 +410,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).LoadCalibrationFromUserProfile(userProfileName);
+                Channel.LoadCalibrationFromUserProfile(userProfileName);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -424,7 +424,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).TrackedEye;
+                    return Channel.TrackedEye;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -439,7 +439,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).EyeTrackerInfo;
+                    return Channel.EyeTrackerInfo;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -454,7 +454,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).IsEyeTrackerAvailable;
+                    return Channel.IsEyeTrackerAvailable;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -473,7 +473,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).CurrentCoordinate;
+                    return Channel.CurrentCoordinate;
                 }
                 catch (FaultException<ServiceFaultDescriptor> faultEx)
                 {
@@ -492,7 +492,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).CalibrationPlaneSize;
+                    return Channel.CalibrationPlaneSize;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -505,7 +505,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).SetCalibrationPlane(calibPlaneParameters);
+                Channel.SetCalibrationPlane(calibPlaneParameters);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -517,7 +517,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).ShowEyeTrackerBrowser();
+                Channel.ShowEyeTrackerBrowser();
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -575,7 +575,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                return ((ISettingsService)Channel).GetServerSettings();
+                return Channel.GetServerSettings();
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -587,7 +587,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((ISettingsService)Channel).UpdateServerSettings(serverSettings);
+                Channel.UpdateServerSettings(serverSettings);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -603,7 +603,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                return ((ISettingsService)Channel).GetClientSettings(clientName);
+                return Channel.GetClientSettings(clientName);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -619,7 +619,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((ISettingsService)Channel).UpdateClientSettings(clientName, settings);
+                Channel.UpdateClientSettings(clientName, settings);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -637,7 +637,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IUserProfileService)Channel).UserProfileNames;
+                    return Channel.UserProfileNames;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -655,7 +655,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IUserProfileService)Channel).CurrentUserProfileName;
+                    return Channel.CurrentUserProfileName;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -666,7 +666,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    ((IUserProfileService)Channel).CurrentUserProfileName = value;
+                    Channel.CurrentUserProfileName = value;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -681,7 +681,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IUserProfileService)Channel).CurrentUserProfile;
+                    return Channel.CurrentUserProfile;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -698,7 +698,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                return ((IUserProfileService)Channel).AddUserProfile(userProfileName, basedOnProfile);
+                return Channel.AddUserProfile(userProfileName, basedOnProfile);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -710,7 +710,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IUserProfileService)Channel).RemoveUserProfile(userProfileName);
+                Channel.RemoveUserProfile(userProfileName);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -722,7 +722,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                return ((IUserProfileService)Channel).GetUserProfile(userProfileName);
+                return Channel.GetUserProfile(userProfileName);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -734,7 +734,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IUserProfileService)Channel).UpdateUserProfile(userProfileName, settings);
+                Channel.UpdateUserProfile(userProfileName, settings);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -746,7 +746,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                return ((IUserProfileService)Channel).GetClientInteractionSettings(userProfileName, clientName);
+                return Channel.GetClientInteractionSettings(userProfileName, clientName);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -758,7 +758,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IUserProfileService)Channel).UpdateClientInteractionSettings(userProfileName, clientName, settings);
+                Channel.UpdateClientInteractionSettings(userProfileName, clientName, settings);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -770,7 +770,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                return ((IUserProfileService)Channel).GetClientPropertyStore(userProfileName);
+                return Channel.GetClientPropertyStore(userProfileName);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -782,7 +782,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IUserProfileService)Channel).UpdateClientPropertyStore(userProfileName, properties);
+                Channel.UpdateClientPropertyStore(userProfileName, properties);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -800,7 +800,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).IsEyeTrackerConnected;
+                    return Channel.IsEyeTrackerConnected;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -815,7 +815,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).CanUpgradeFirmware;
+                    return Channel.CanUpgradeFirmware;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -830,7 +830,7 @@ namespace Tobii.QuavaRia.Client.Services
             {
                 try
                 {
-                    return ((IEyeTrackerService)Channel).IsFirmwareUpgradeInProgress;
+                    return Channel.IsFirmwareUpgradeInProgress;
                 }
                 catch (EndpointNotFoundException timeoutEx)
                 {
@@ -847,7 +847,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IEyeTrackerService)Channel).BeginFirmwareUpgrade(firmwareFilePath);
+                Channel.BeginFirmwareUpgrade(firmwareFilePath);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -897,7 +897,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IKeyboardService)Channel).ShowKeyboard(dock, enterCloses);
+                Channel.ShowKeyboard(dock, enterCloses);
             }
             catch (EndpointNotFoundException timeoutEx)
             {
@@ -908,7 +908,7 @@ namespace Tobii.QuavaRia.Client.Services
         {
             try
             {
-                ((IKeyboardService)Channel).HideKeyboard();
+                Channel.HideKeyboard();
             }
             catch (EndpointNotFoundException timeoutEx)
             {
