@@ -44,7 +44,7 @@ namespace Tobii.UpdateNotifier
             {
                 using (IDisposableRegistryHelper registryHelper = WrapperFactory.GetRegistryHelper(RegistryHive.LocalMachine, _nameProvider.RegistrySubKeyUpdateNotifier))
                 {
-                    ((IRegistryHelper)registryHelper).WriteKey(ShortcutUpdatedAtVersionValueName, value, false);
+                    registryHelper.WriteKey(ShortcutUpdatedAtVersionValueName, value, false);
                 }
             }
         }
@@ -73,7 +73,7 @@ namespace Tobii.UpdateNotifier
             {
                 using (IDisposableRegistryHelper registryHelper = WrapperFactory.GetRegistryHelper(RegistryHive.LocalMachine, _nameProvider.RegistrySubKeyUpdateNotifier))
                 {
-                    ((IRegistryHelper)registryHelper).WriteKey(InstalledTaskVersionValueName, value, false);
+                    registryHelper.WriteKey(InstalledTaskVersionValueName, value, false);
                 }
             }
         }

@@ -209,8 +209,8 @@ namespace Tobii.Interaction
 
             // The query rectangle is in screen coordinates; only its origin is converted, and
             // width and height are used unscaled in element coordinates.
-            var pointOrigin = topLevelElement.PointFromScreen(new Point((double)queryBounds.Value.X, (double)queryBounds.Value.Y));
-            var queryGeometry = new RectangleGeometry(new Rect(pointOrigin, new System.Windows.Size((double)queryBounds.Value.Width, (double)queryBounds.Value.Height)));
+            var pointOrigin = topLevelElement.PointFromScreen(new Point(queryBounds.Value.X, queryBounds.Value.Y));
+            var queryGeometry = new RectangleGeometry(new Rect(pointOrigin, new System.Windows.Size(queryBounds.Value.Width, queryBounds.Value.Height)));
 
             var intersectedElements = new List<FrameworkElement>();
 

@@ -42,7 +42,7 @@ namespace Tobii.EyeX.Foundation
         {
             // The action type is read from the ActionType property inside the command's Data bag.
             IProperty actionTypeProp;
-            var dataBag = ((IPropertyBag)commandBag).GetValueOrDefault<IPropertyBag>("Data");
+            var dataBag = commandBag.GetValueOrDefault<IPropertyBag>("Data");
             if (dataBag == null || !dataBag.TryGetProperty("ActionType", out actionTypeProp))
             {
                 throw new ArgumentOutOfRangeException("sourceBag", "Invalid action type");

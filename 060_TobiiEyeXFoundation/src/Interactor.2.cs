@@ -403,7 +403,7 @@ namespace Tobii.EyeX.Foundation {
             var changed = false;
             foreach (var topLevelInteractor in _topLevelInteractors.Values) {
                 var isFocused = topLevelInteractor.WindowId == focusedWindowId;
-                if (((IPropertyBag)topLevelInteractor).UpdateValue("IsFocusedTopLevelWindow", (object)isFocused)) {
+                if (topLevelInteractor.UpdateValue("IsFocusedTopLevelWindow", isFocused)) {
                     changed = true;
                 }
             }

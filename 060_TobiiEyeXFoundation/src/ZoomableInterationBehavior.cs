@@ -10,7 +10,7 @@ namespace Tobii.EyeX.Foundation
         public static ZoomableInterationBehavior Create()
         {
             // Starts from an empty bag, since this behavior carries no data fields.
-            var mutablePropertyBag = new MutablePropertyBag((IEnumerable<IProperty>)null);
+            var mutablePropertyBag = new MutablePropertyBag(null);
 
             var behavior = InteractionObjectFactory.CreateObject<ZoomableInterationBehavior>(
                 new

@@ -223,7 +223,7 @@ namespace Tobii.GazeSelection.FrameworkAbstraction.QuavaRia
             // The command is kept both on the QuavaRia attached property, which Click reads back,
             // and on the gaze element, which derives IsEnabled from it.
             WindowBoundInteraction.SetCommand(element, command);
-            (Retrieve(element) as QuavaRiaWpfGazeElement).ActivatedCommand = command;
+            Retrieve(element).ActivatedCommand = command;
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace Tobii.GazeSelection.FrameworkAbstraction.QuavaRia
             }
 
             WindowBoundInteraction.SetCommandParameter(element, parameter);
-            (Retrieve(element) as QuavaRiaWpfGazeElement).ActivatedCommandParameter = parameter;
+            Retrieve(element).ActivatedCommandParameter = parameter;
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace Tobii.GazeSelection.FrameworkAbstraction.QuavaRia
                     }
                 }
 
-                QuavaRiaWpfGazeElement gazeElement = Retrieve(element) as QuavaRiaWpfGazeElement;
+                QuavaRiaWpfGazeElement gazeElement = Retrieve(element);
 
                 // Adding a callback that is already present is a no-op, so the adapter is
                 // registered at most once per callback.
@@ -321,7 +321,7 @@ namespace Tobii.GazeSelection.FrameworkAbstraction.QuavaRia
                     }
                 }
 
-                QuavaRiaWpfGazeElement gazeElement = Retrieve(element) as QuavaRiaWpfGazeElement;
+                QuavaRiaWpfGazeElement gazeElement = Retrieve(element);
 
                 if (!gazeElement.ActivatedHandlers.ContainsKey(callback))
                 {
@@ -360,7 +360,7 @@ namespace Tobii.GazeSelection.FrameworkAbstraction.QuavaRia
                     }
                 }
 
-                QuavaRiaWpfGazeElement tracker = Retrieve(element) as QuavaRiaWpfGazeElement;
+                QuavaRiaWpfGazeElement tracker = Retrieve(element);
 
                 if (tracker.HasGazeChangedEventHandlers.ContainsKey(callback))
                 {
@@ -399,7 +399,7 @@ namespace Tobii.GazeSelection.FrameworkAbstraction.QuavaRia
                     return;
                 }
 
-                QuavaRiaWpfGazeElement tracker = Retrieve(element) as QuavaRiaWpfGazeElement;
+                QuavaRiaWpfGazeElement tracker = Retrieve(element);
 
                 if (!tracker.HasGazeChangedEventHandlers.ContainsKey(callback))
                 {

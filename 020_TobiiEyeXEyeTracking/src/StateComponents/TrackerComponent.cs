@@ -93,7 +93,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 			var trackingSpaceGeometryPath = SelectedMonitorProvider.TrackingSpaceGeometriesPath.AddParameterRoot(trackingSpaceGeometryIdentifier.ToString());
 			// Blocks on the task result. A null bag gives a null rotation, which falls back to
 			// Rotate0 below.
-			var geometryBag = ((IStateGetter) _stateComponentManager).GetState(trackingSpaceGeometryPath).Result;
+			var geometryBag = _stateComponentManager.GetState(trackingSpaceGeometryPath).Result;
 
 			int? rotation = geometryBag?.GetValueOrFallback(trackingSpaceGeometryPath.AddLeaf("Rotation"), (int) MonitorRotation.Rotate0);
 			if (rotation == null)

@@ -26,7 +26,7 @@ namespace Tobii.EyeX.Interaction.Foundation
 
         public Task<InteractionObject> SendActionCommandAsync(ActionType actionType)
         {
-            return (Task<InteractionObject>)_context.CreateActionCommand(actionType).ExecuteAsync();
+            return _context.CreateActionCommand(actionType).ExecuteAsync();
         }
     }
 

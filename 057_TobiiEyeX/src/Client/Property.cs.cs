@@ -266,7 +266,7 @@ namespace Tobii.EyeX.Client
                 return;
             }
 
-            PropertyBag result2 = (PropertyBag)Context.CreatePropertyBagFromObject(value);
+            PropertyBag result2 = Context.CreatePropertyBagFromObject(value);
 
             EyeX.SetPropertyValueAsObject(this, HandleWrapper.EmptyIfNull(result2)).Validate();
         }

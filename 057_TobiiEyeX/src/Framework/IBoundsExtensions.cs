@@ -54,9 +54,9 @@ namespace Tobii.EyeX.Framework
 
             // The lock makes the lookup and the creation one step, so two threads cannot both
             // create the property.
-            lock (((IInteractionObject)bounds).GetObjectLock())
+            lock (bounds.GetObjectLock())
             {
-                if (((IPropertyBag)bounds).TryGetProperty(CachedRectangle, out IProperty rectProp))
+                if (bounds.TryGetProperty(CachedRectangle, out IProperty rectProp))
                 {
                     return (Rectangle)rectProp.Value;
                 }
@@ -79,7 +79,7 @@ namespace Tobii.EyeX.Framework
             double width = data.GetValueLean<double>("Width");
             double height = data.GetValueLean<double>("Height");
             Rectangle rect = new Rectangle(x, y, width, height);
-            ((IMutablePropertyBag)bounds).CreateProperty(CachedRectangle, rect, "volatile");
+            bounds.CreateProperty(CachedRectangle, rect, "volatile");
             return rect;
         }
 
@@ -89,15 +89,15 @@ namespace Tobii.EyeX.Framework
         /// </summary>
         public static void CacheRectangle(this IBounds bounds, Rectangle rect, bool checkForCachedRectangle)
         {
-            lock (((IInteractionObject)bounds).GetObjectLock())
+            lock (bounds.GetObjectLock())
             {
-                if (checkForCachedRectangle && ((IPropertyBag)bounds).TryGetProperty(CachedRectangle, out IProperty prop))
+                if (checkForCachedRectangle && bounds.TryGetProperty(CachedRectangle, out IProperty prop))
                 {
                     prop.Value = rect;
                 }
                 else
                 {
-                    ((IMutablePropertyBag)bounds).CreateProperty(CachedRectangle, rect, "volatile");
+                    bounds.CreateProperty(CachedRectangle, rect, "volatile");
                 }
             }
         }

@@ -51,7 +51,7 @@ namespace Tobii.EyeX.Interaction.Foundation.BatterySaverMode
         {
             // Clears only the given bits; for example, flags 0b101 with 0b001 removed leave 0b100.
             BatterySaverIgnore = BatterySaverIgnore &
-                                 (Settings.AvailabilityControl.ConstraintAttributes.BatterySaverIgnore) ~ignoreFlag;
+                                 ~ignoreFlag;
             this.LogDebug($"Battery saver stopped ignoring {ignoreFlag}");
             FireEvent();
         }

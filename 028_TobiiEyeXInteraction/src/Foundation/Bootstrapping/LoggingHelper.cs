@@ -95,7 +95,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Bootstrapping
                 {
                     // ExceptionObject can be a non-Exception object, so a message with a null
                     // exception is logged instead.
-                    sender.LogError("Application Unhandled exception with no exception information", (Exception)null);
+                    sender.LogError("Application Unhandled exception with no exception information", null);
                 }
             }
             catch

@@ -268,8 +268,8 @@ namespace Tobii.EyeX.Interaction.Foundation.Constraints
         /// The cast throws InvalidCastException unless the settings object also implements
         /// IUserSettings.
         /// </summary>
-        public bool SupportsSimulatedDimming => ((IUserSettings)_settings).Presence.DimScreen.AllowSimulatedScreenpadDimming;
+        public bool SupportsSimulatedDimming => _settings.Presence.DimScreen.AllowSimulatedScreenpadDimming;
         
-        public float SimulatedDimmingMaximumOpacity => ((IUserSettings)_settings).Presence.DimScreen.SimulatedScreenpadDimmingMaximumOpacity;
+        public float SimulatedDimmingMaximumOpacity => _settings.Presence.DimScreen.SimulatedScreenpadDimmingMaximumOpacity;
     }
 }

@@ -154,7 +154,7 @@ namespace Tobii.EyeX.Core.Nodes.InteractorSelection
 			// full buffer, so the index LatestSnapshotIndex - 1 is always valid.
 			var snapshot = snapshotDataSubject.StartWith(RecursionExtensions.Generate<ISnapshot>(Snapshot.Default, (d, i) => d, (d, i) => i < SnapshotBufferSize).ToArray()) // seed collection with empty snapshots
 				.Buffer(SnapshotBufferSize, 1)
-				.Select(buffer => new { snapshots = (IList<ISnapshot>)buffer, changed = snapshotChanged(buffer[LatestSnapshotIndex - 1], buffer[LatestSnapshotIndex]) });
+				.Select(buffer => new { snapshots = buffer, changed = snapshotChanged(buffer[LatestSnapshotIndex - 1], buffer[LatestSnapshotIndex]) });
 
 			var gazePoints = Input2Observable.StartWith(RecursionExtensions.Generate(TimestampedVector2Package.Default, (d, i) => d, (d, i) => i < GazeDataBufferSize).ToArray()) // seed collection with empty gaze points
 				.Buffer(GazeDataBufferSize, 1);

@@ -239,7 +239,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Input.Mouse
             // The delta is rounded and added to the default speed, for example 10 + 3.6 gives 14.
             var newMouseSpeed = DefaultMouseSpeed + (int)Math.Round(accelerationDelta);
 
-            SetMouseSpeedIfChanged((int) newMouseSpeed);
+            SetMouseSpeedIfChanged(newMouseSpeed);
         }
 
         private double SensitivityBasedAccelerationProfileDelta(Vector2 target, Vector2 lastMouse, Vector2 secondLastMouse)

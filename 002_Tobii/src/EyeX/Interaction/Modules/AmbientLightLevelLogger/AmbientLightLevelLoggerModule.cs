@@ -19,7 +19,7 @@ namespace Tobii.EyeX.Interaction.Modules.AmbientLightLevelLogger
         {
             // The feature runs only while the AmbientLightLevelLogger setting section enables it;
             // null adds no further condition.
-            featureToggler.RegisterRunnable(_ambientLightLevelLoggerFeature, (IUserSettings settings) => { return settings.AmbientLightLevelLogger; }, (Expression<IsEnabledModifyingDelegate>)null);
+            featureToggler.RegisterRunnable(_ambientLightLevelLoggerFeature, (IUserSettings settings) => { return settings.AmbientLightLevelLogger; }, null);
         }
     }
 }

@@ -21,8 +21,8 @@ namespace Tobii.EyeX.Interaction.Modules.BatterySaver
         {
             // Each feature is started and halted by the toggler from its own settings section; the
             // null argument adds no extra enable condition.
-            featureToggler.RegisterRunnable(_batterySaverFeature, (IUserSettings settings) => { return settings.BatterySaver; }, (Expression<IsEnabledModifyingDelegate>)null);
-            featureToggler.RegisterRunnable(_batterySaverNotificationFeature, (IUserSettings settings) => { return settings.BatterySaverNotification; }, (Expression<IsEnabledModifyingDelegate>)null);
+            featureToggler.RegisterRunnable(_batterySaverFeature, (IUserSettings settings) => { return settings.BatterySaver; }, null);
+            featureToggler.RegisterRunnable(_batterySaverNotificationFeature, (IUserSettings settings) => { return settings.BatterySaverNotification; }, null);
         }
     }
 }

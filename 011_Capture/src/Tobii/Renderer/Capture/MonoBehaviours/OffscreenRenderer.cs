@@ -67,7 +67,7 @@ namespace Tobii.Renderer.Capture.MonoBehaviours
         /// <summary>
         /// Returns the live list, so outputs added later show up to anyone holding it.
         /// </summary>
-        public IReadOnlyList<IOutput> Outputs => outputs as IReadOnlyList<IOutput>;
+        public IReadOnlyList<IOutput> Outputs => outputs;
 
         protected Camera source;
         protected uint frameId;

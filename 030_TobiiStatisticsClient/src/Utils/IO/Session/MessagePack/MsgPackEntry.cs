@@ -21,7 +21,7 @@ namespace Tobii.Statistics.Client.Utils.IO.Session.MessagePack
             {
                 Ticks = entry.Time.Ticks,
                 ID = entry.ID,
-                Arguments = (object[]) entry.Arguments
+                Arguments = entry.Arguments
             };
         }
 

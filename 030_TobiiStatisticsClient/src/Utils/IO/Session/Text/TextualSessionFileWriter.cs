@@ -41,7 +41,7 @@ namespace Tobii.Statistics.Client.Utils.IO.Session.Text
         {
             var entrystring = new StringBuilder();
             entrystring.Append(WebUtility.UrlEncode(entry.ID));
-            foreach (var value in (object[])entry.Arguments ?? new object[0])
+            foreach (var value in entry.Arguments ?? new object[0])
             {
                 entrystring.Append(",");
                 entrystring.Append(converter.Convert(value));

@@ -15,7 +15,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.TaskSwitch.AltTab
 	    private readonly AltTabWorker _altTabWorker;
 
 		public AltTabFeature(MainExplorerProcessAgentManager mainExplorerProcessAgentManager, AltTabAgent altTabAgent, AltTabWorker altTabWorker)
-			: base((ISnoozeHandler)null)
+			: base(null)
         {
 	        _mainExplorerProcessAgentManager = mainExplorerProcessAgentManager;
 	        _altTabAgent = altTabAgent;
