@@ -105,7 +105,7 @@ namespace Tobii.Tech.NETCommon.Displays
             var propertyRegDataType = 1;
             var propertyBuffer = Marshal.AllocHGlobal(bufferSize);
             const int propertyBufferSize = bufferSize;
-            var requiredSize = (int)-1;
+            var requiredSize = -1;
 
             if (!WinApi.SetupDiGetDeviceRegistryProperty(hDevInfo,
                                                          ref deviceInfoData,
@@ -141,7 +141,7 @@ namespace Tobii.Tech.NETCommon.Displays
             var buffer = Marshal.AllocHGlobal(2048);
             try
             {
-                var requiredSize = (int)-1;
+                var requiredSize = -1;
 
                 if (!WinApi.SetupDiGetDeviceInstanceId(hDevInfo, ref deviceInfoData, buffer, 2048, ref requiredSize))
                 {
@@ -175,7 +175,7 @@ namespace Tobii.Tech.NETCommon.Displays
             var buffer = Marshal.AllocHGlobal(2048);
             try
             {
-                var requiredSize = (int)-1;
+                var requiredSize = -1;
                 var propertyRegDataType = 1;
 
                 if (!WinApi.SetupDiGetDeviceRegistryProperty(hDevInfo, ref deviceInfoData, SPDRP_HARDWAREID, ref propertyRegDataType, buffer, 2048, ref requiredSize))

@@ -77,7 +77,7 @@ namespace Tobii.Service.Plugin
                 p.MessageAvailable += (sender, message) => { BroadcastMessage(message); };
                 // Expects Arguments to be a List<object>; any other type makes this cast throw
                 // inside the plugin's event call.
-                p.StatisticsRecordAvailable += (sender, record) => { _statisticsRecorder.Record(record.Key, ((List<object>)record.Arguments).ToArray()); };
+                p.StatisticsRecordAvailable += (sender, record) => { _statisticsRecorder.Record(record.Key, record.Arguments.ToArray()); };
             }
 
             this.LogInfo($"Tobii Service loaded {_plugins.Count} out of {_availablePlugins.Count} plugin modules");

@@ -24,7 +24,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
 		/// The cast makes the call bind to the base constructor that takes an ISnoozeHandler.
 		/// </summary>
 		public TouchpadService(TouchPadStateMachine touchPadStateMachine, ITouchpadEvents touchpadEvents)
-			: base((ISnoozeHandler)null)
+			: base(null)
 		{
 			_touchPadStateMachine = touchPadStateMachine;
 			_touchpadEvents = touchpadEvents;

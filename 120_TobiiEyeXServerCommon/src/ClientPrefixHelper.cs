@@ -96,7 +96,7 @@ namespace Tobii.EyeX.Server.Common
         
         public static void AddPrefixToNonAuthorativeWindowIds(Foundation.Snapshot snapshot, string prefix)
         {
-            var nonAuthoritativeWIndowIds = ((IEnumerable) snapshot.GetValueOrFallback("NonAuthoritativeWindowIds", () => new object[0]))
+            var nonAuthoritativeWIndowIds = snapshot.GetValueOrFallback("NonAuthoritativeWindowIds", () => new object[0])
                 .Cast<string>().Select(wid => VirtualWindowHelper.HasVwPrefix(wid) ? AddPrefix(wid, prefix) : wid).ToArray();
 
             // The property is written only when the list has entries, so an empty or absent list

@@ -300,16 +300,16 @@ namespace Tobii.GazeViewer.BlendViews.Blend
             DependencyProperty.Register("MaxValue", typeof(double), typeof(RangedSliderUserControl), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, MaxValueChanged));
 
         private static readonly DependencyProperty LowerBoundaryProperty =
-            DependencyProperty.Register("LowerBoundary", typeof(double), typeof(RangedSliderUserControl), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (PropertyChangedCallback) null, CoerceCurrentLowerBoundary));
+            DependencyProperty.Register("LowerBoundary", typeof(double), typeof(RangedSliderUserControl), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, CoerceCurrentLowerBoundary));
 
         /// <summary>
         /// The defaults select the whole 0..1 range with Position at its end.
         /// </summary>
         private static readonly DependencyProperty PositionProperty =
-            DependencyProperty.Register("Position", typeof(double), typeof(RangedSliderUserControl), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (PropertyChangedCallback)null, CoerceCurrentPosition));
+            DependencyProperty.Register("Position", typeof(double), typeof(RangedSliderUserControl), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, CoerceCurrentPosition));
 
         private static readonly DependencyProperty UpperBoundaryProperty =
-            DependencyProperty.Register("UpperBoundary", typeof(double), typeof(RangedSliderUserControl), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (PropertyChangedCallback)null, CoerceCurrentUpperBoundary));
+            DependencyProperty.Register("UpperBoundary", typeof(double), typeof(RangedSliderUserControl), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, null, CoerceCurrentUpperBoundary));
 
         private static readonly DependencyProperty PositionSliderVisibleProperty =
             DependencyProperty.Register("PositionSliderVisible", typeof(bool), typeof(RangedSliderUserControl), new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault)); 

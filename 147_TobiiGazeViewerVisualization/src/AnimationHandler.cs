@@ -241,7 +241,7 @@ namespace Tobii.GazeViewer.Visualization
         {
             var startTimestamp = _timeProvider.ElapsedMicroseconds;
             // Converts 1000 ms into the microsecond unit of _timeProvider.
-            var waitTime = ((TimeSpan)TimeSpan.FromMilliseconds(DelayAnimationEnd)).ToMicrosecondTime();
+            var waitTime = TimeSpan.FromMilliseconds(DelayAnimationEnd).ToMicrosecondTime();
             do
             {
             } while (AnimationInProgress && _timeProvider.ElapsedMicroseconds - startTimestamp < waitTime);

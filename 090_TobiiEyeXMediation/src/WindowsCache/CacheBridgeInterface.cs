@@ -202,7 +202,7 @@ namespace Tobii.EyeX.Mediation.WindowsCache
                 // When no info is available, the window is reported with an empty rect and no
                 // extended style.
                 winRect = new ScreenRect();
-                exStyle = (Int32)(0);
+                exStyle = 0;
                 return;
             }
 

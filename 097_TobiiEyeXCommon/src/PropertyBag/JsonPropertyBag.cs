@@ -224,7 +224,7 @@ namespace Tobii.EyeX.Common.PropertyBag
 				case JTokenType.Array:
 					// The array result is a lazy sequence, so a nested object inside it becomes a
 					// new bag each time the sequence is walked.
-					return ((IEnumerable<JToken>)jToken).Select(v => GetValue(v, translationTable));
+					return jToken.Select(v => GetValue(v, translationTable));
 				case JTokenType.Integer:
 					// Integers beyond the int range make ToObject throw, so very large JSON
 					// numbers stop the parse.

@@ -15,7 +15,7 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient.DriverContract
 
         public GestureDetectionStartStopPayload(int currentUserDoubleClickTimedMs, int heldDurationMs, double dragDistanceThresholdMm, double dragVelocityThresholdMmPerSecond, bool active = true)
         {
-            _filterActive = active ? (int)1 : (int)0;
+            _filterActive = active ? 1 : 0;
             _currentUserDoubleClickTimedMs = currentUserDoubleClickTimedMs;
             _oneFingerHeldDurationThresholdMs = heldDurationMs;
             // HIMETRIC is 0.01 mm: 2.5 mm becomes 250. The cast truncates toward zero.

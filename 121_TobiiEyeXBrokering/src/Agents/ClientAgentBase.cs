@@ -619,7 +619,7 @@ public abstract class ClientAgentBase : Client, IInteractionAgent
         if (_clientStateHost != null)
         {
             _clientStateHost.ObservedStateChanged -= StateOnChanged;
-            ((IDisposable) _clientStateHost).Dispose();
+            _clientStateHost.Dispose();
         }
 
         base.DisposeManagedResources();

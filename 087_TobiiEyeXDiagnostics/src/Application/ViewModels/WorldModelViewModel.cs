@@ -316,8 +316,8 @@ namespace Tobii.EyeX.Diagnostics.Application.ViewModels
         /// </summary>
         public void UpdatePointCacheImage(PointCacheImageData pointCacheImageData)
         {
-            var ccWidth = (int)pointCacheImageData.Width;
-            var ccHeight = (int)pointCacheImageData.Height;
+            var ccWidth = pointCacheImageData.Width;
+            var ccHeight = pointCacheImageData.Height;
 
             if (ccWidth == 0 || ccHeight == 0)
                 return;

@@ -45,7 +45,7 @@ namespace Tobii.Configuration.MonitorMapping.MonitorMappingDevice
 
             var displayArea = Experience.Streaming.Domain.Streams.Device.DisplayArea.DisplayAreaUtils.ComposeDisplayArea(displayAreaGeometry, _monitorMapping.MonitorSizeMillimeters.ToVector2());
 
-            var success = ((Experience.Streaming.DeviceAdapter.Device.IConfigurableDevice)_temporaryDeviceAccessor.Devices.Device).SetDisplayArea(displayArea) == Experience.Streaming.DeviceAdapter.ResultCode.Success;
+            var success = _temporaryDeviceAccessor.Devices.Device.SetDisplayArea(displayArea) == Experience.Streaming.DeviceAdapter.ResultCode.Success;
 
             if (success)
             {

@@ -37,7 +37,7 @@ namespace Tobii.Experience.Streaming.Domain.Streams.VirtualCamera
             var xzoomHeight = (int)(imageHeight * rectScale);
             // Centers the crop horizontally on the faces; the end check then shifts it back inside
             // the image.
-            xzoomStartPixel = Math.Max(0, xzoomStartPixel - ((int)(xzoomWidth - (xzoomEndPixel - xzoomStartPixel)) / 2));
+            xzoomStartPixel = Math.Max(0, xzoomStartPixel - ((xzoomWidth - (xzoomEndPixel - xzoomStartPixel)) / 2));
 
             if (xzoomStartPixel + xzoomWidth > imageWidth)
                 xzoomStartPixel = imageWidth - xzoomWidth;

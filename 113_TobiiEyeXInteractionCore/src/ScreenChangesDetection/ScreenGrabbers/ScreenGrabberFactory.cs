@@ -23,7 +23,7 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection.ScreenGrabbers
 
     public ScreenGrabberFactory()
     {
-      this._direct3D = (SharpDX.Direct3D9.Direct3D) null;
+      this._direct3D = null;
     }
 
     /// <summary>
@@ -32,7 +32,7 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection.ScreenGrabbers
     public IScreenGrabber Create(Rectangle screenRectangle)
     {
       if (EnvironmentHelper.IsWindows8OrHigher)
-        return (IScreenGrabber) this.CreateDXGIGrabber(screenRectangle);
+        return this.CreateDXGIGrabber(screenRectangle);
       return !EnvironmentHelper.IsWindows7SP1OrHigher ? (IScreenGrabber) new GDIGrabber(screenRectangle) : (IScreenGrabber) this.CreateDX9Grabber(screenRectangle);
     }
 
@@ -43,7 +43,7 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection.ScreenGrabbers
       if (this._direct3D != null)
       {
         this._direct3D.Dispose();
-        this._direct3D = (SharpDX.Direct3D9.Direct3D) null;
+        this._direct3D = null;
       }
       base.DisposeManagedResources();
     }
@@ -88,23 +88,23 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection.ScreenGrabbers
         {
           foreach (SharpDX.DXGI.Adapter1 adapter in adapters1)
           {
-            SharpDX.DXGI.Output[] outputs = (adapter as Adapter).Outputs;
+            SharpDX.DXGI.Output[] outputs = adapter.Outputs;
             try
             {
               // Takes the first output whose desktop bounds wholly contain the rectangle.
-              SharpDX.DXGI.Output screenOutput = ((IEnumerable<SharpDX.DXGI.Output>) outputs).FirstOrDefault<SharpDX.DXGI.Output>((Func<SharpDX.DXGI.Output, bool>) (o => o.Description.DesktopBounds.ToRectangle().Contains(screenRectangle)));
+              SharpDX.DXGI.Output screenOutput = outputs.FirstOrDefault<SharpDX.DXGI.Output>(o => o.Description.DesktopBounds.ToRectangle().Contains(screenRectangle));
               if (screenOutput != null)
                 return new DXGIGrabber(adapter, screenOutput, screenRectangle, ScreenGrabberFactory.DXGIApiLock);
             }
             finally
             {
-              ((IEnumerable<SharpDX.DXGI.Output>) outputs).ForEach<SharpDX.DXGI.Output>((Action<SharpDX.DXGI.Output>) (o => o.Dispose()));
+              outputs.ForEach<SharpDX.DXGI.Output>(o => o.Dispose());
             }
           }
         }
         finally
         {
-          ((IEnumerable<SharpDX.DXGI.Adapter1>) adapters1).ForEach<SharpDX.DXGI.Adapter1>((Action<SharpDX.DXGI.Adapter1>) (a => a.Dispose()));
+          adapters1.ForEach<SharpDX.DXGI.Adapter1>(a => a.Dispose());
         }
       }
       // Reached when no output on any adapter contains the rectangle.

@@ -211,7 +211,7 @@ namespace Tobii.EyeX.Interaction.Foundation.Settings.Emulation
         public virtual bool? IsEyeTrackerEnabled
         {
             // Same parse-or-null rule as the other flags, written on one line.
-            get { bool b; if (bool.TryParse(GetPropertyValue(), out b)) return b; return (bool?)null; }
+            get { bool b; if (bool.TryParse(GetPropertyValue(), out b)) return b; return null; }
             set { SetPropertyValue(value.ToString()); }
         }
 

@@ -14,7 +14,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.TaskSwitch.SnapAssist
         private readonly SnapAssistWorker _snapAssistWorker;
 
         public SnapAssistFeature(MainExplorerProcessAgentManager mainExplorerProcessAgentManager, SnapAssistAgent snapAssistAgent, SnapAssistWorker snapAssistWorker)
-            : base((ISnoozeHandler)null)
+            : base(null)
         {
             _mainExplorerProcessAgentManager = mainExplorerProcessAgentManager;
             _snapAssistAgent = snapAssistAgent;
