@@ -127,8 +127,7 @@ namespace Tobii.Experience.Logging
                 this.LogInfo($"Setting filter levels to {min}-{max}");
                 var hierarchy = (log4net.Repository.Hierarchy.Hierarchy) LogManager.GetRepository();
                 this.LogInfo($"repository {hierarchy.Name}, threshold = {hierarchy.Threshold}");
-                var appenders = hierarchy.GetAppenders();
-                foreach (var appender in appenders)
+                foreach (var appender in hierarchy.GetAppenders())
                 {
                     this.LogInfo(
                         $"Processing appender {appender.Name}: skeleton {appender is AppenderSkeleton}, {appender.GetType().Name}");

@@ -98,9 +98,7 @@ namespace Tobii.GazeSelection.Startup
         private static void BoostPriority()
         {
             var currentProcess = Process.GetCurrentProcess();
-            var desiredPriorityClass = ProcessPriorityClass.AboveNormal;
-
-            currentProcess.PriorityClass = desiredPriorityClass;
+            currentProcess.PriorityClass = ProcessPriorityClass.AboveNormal;
         }
 
         private static bool ArgumentsContainShutdownCommand(IEnumerable<string> arguments)

@@ -271,8 +271,7 @@ namespace Tobii.EyeX.EyeTracking
                 capabilitiesPropertyBagBuilder.Add(container.ParentPath.Leaf().Path, container.ToPropertyBag());
             }
 
-            var capabilitiesStateBag = StateBag.CreateForValue(CapabilitiesPath, capabilitiesPropertyBagBuilder.Build());
-            return capabilitiesStateBag;
+            return StateBag.CreateForValue(CapabilitiesPath, capabilitiesPropertyBagBuilder.Build());
         }
 
         internal static readonly PropertyPath CapabilitiesPath = new PropertyPath("capabilities");

@@ -215,9 +215,7 @@ namespace Tobii.EyeX.EyeTracking
                                        Column4 = new Vector4(0, 0, 0, 1)
                                    };
 
-            var transformationMatrix = translationMatrix * screenMatrix;
-
-            return transformationMatrix;
+            return translationMatrix * screenMatrix;
         }
 
         public static Vector4 Transform(Matrix transformationMatrix, Vector4 vector)

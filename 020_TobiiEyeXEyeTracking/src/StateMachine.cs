@@ -124,8 +124,7 @@ namespace Tobii.EyeX.EyeTracking
                 return;
             }
 
-            var state = new State(onEnterErrorState, onExitErrorState);
-            _states[stateKey] = state;
+            _states[stateKey] = new State(onEnterErrorState, onExitErrorState);
             _errorState = stateKey;
             _hasErrorState = true;
         }

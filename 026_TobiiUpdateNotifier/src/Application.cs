@@ -410,8 +410,7 @@ namespace Tobii.UpdateNotifier
 
         private void OnUpdateProcessStateChanged(object sender, ParameterizedEventArgs<UpdateProcessState> e)
         {
-            UpdateProcessState state = e.Value;
-            switch (state)
+            switch (e.Value)
             {
                 case UpdateProcessState.SearchingForUpdates:
                     PowerStatus powerStatus = SystemInformation.PowerStatus;

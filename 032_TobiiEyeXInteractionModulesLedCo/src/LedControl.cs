@@ -512,8 +512,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl
             {
                 foreach(var device in api.Devices)
                 {
-                    var leds = device.Leds;
-                    foreach(var led in leds)
+                    foreach(var led in device.Leds)
                     {
                         if(ledIndex > colors.Length - 1)
                             break;

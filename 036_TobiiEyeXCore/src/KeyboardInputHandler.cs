@@ -110,9 +110,7 @@ namespace Tobii.EyeX.Core
 
         private void AcquireModifierKeys()
         {
-            var shouldAcquire = _unifiedStateManager.GetStateValueOrDefault<bool>("keybindings.acquireModifiers");
-
-            _acquisitionProfile.AcquireModifiers = shouldAcquire;
+            _acquisitionProfile.AcquireModifiers = _unifiedStateManager.GetStateValueOrDefault<bool>("keybindings.acquireModifiers");
         }
 
         private void LoadKeyBindingsFromState(

@@ -152,10 +152,8 @@ namespace Tobii.EyeX.Core
 
             var eyeInfo = new EyeInfo(new Vector2(), gazePoint, new Vector3(), new Vector3());
 
-            var eyeInfoData = new EyeInfoData(eyeInfo, eyeInfo, EyeConfiguration.Both, EyeConfiguration.Both,
+            return new EyeInfoData(eyeInfo, eyeInfo, EyeConfiguration.Both, EyeConfiguration.Both,
                 EyeConfiguration.Both, timestamp);
-
-            return eyeInfoData;
         }
 
         /// <summary>
@@ -305,8 +303,7 @@ namespace Tobii.EyeX.Core
                 {
                     foreach (var dd in _monitorInfoProvider.GetAvailableDisplayDevices())
                     {
-                        var monitors = _monitorInfoProvider.GetAvailableMonitors(dd);
-                        foreach (var monitor in monitors)
+                        foreach (var monitor in _monitorInfoProvider.GetAvailableMonitors(dd))
                         {
                             screenBounds = _monitorInfoProvider.GetScreenBoundsPixels(monitor);                         
                             if (screenBounds.Contains(position))
@@ -344,8 +341,7 @@ namespace Tobii.EyeX.Core
                 {
                     foreach (var dd in _monitorInfoProvider.GetAvailableDisplayDevices())
                     {
-                        var monitors = _monitorInfoProvider.GetAvailableMonitors(dd);
-                        foreach (var monitor in monitors)
+                        foreach (var monitor in _monitorInfoProvider.GetAvailableMonitors(dd))
                         {
                             if (_monitorInfoProvider.GetScreenBoundsPixels(monitor).Contains(position))
                             {

@@ -233,8 +233,7 @@ namespace Tobii.Interaction
 						// extractors must not keep it.
 						using (var stateBag = task.Result)
 						{
-							var value = extractValueFunction(stateBag, statePath);
-							return value;
+							return extractValueFunction(stateBag, statePath);
 						}
 					});
 		}

@@ -136,9 +136,7 @@ namespace Tobii.Interaction
         {
             // Handlers are copied under the lock and called outside it, so a handler can add or
             // remove handlers without deadlock or a changed-collection error.
-            var handlers = GetEventHandlers(eventName);
-
-            foreach (var handler in handlers)
+            foreach (var handler in GetEventHandlers(eventName))
             {
                 // Each handler is dispatched on its own, so a subclass that marshals to another
                 // thread queues each one separately.

@@ -377,8 +377,7 @@ namespace Tobii.Interaction
 		{
 			// The agent id is the part of the interactor id before the first '/'; an id with no
 			// '/' is used whole.
-			var start = interactionEvent.InteractorId.Split(new[] { '/' })[0];
-			return start;
+			return interactionEvent.InteractorId.Split(new[] { '/' })[0];
 		}
 
 		/// <summary>

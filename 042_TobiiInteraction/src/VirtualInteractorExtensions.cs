@@ -13,15 +13,13 @@ namespace Tobii.Interaction
         public static VirtualInteractor Move(this VirtualInteractor interactor, Vector2 by)
         {
             // Only the position changes. Width and height are kept.
-            var newBounds = new Rectangle
+            interactor.CachedBounds = new Rectangle
             {
                 X = interactor.CachedBounds.X + by.X,
                 Y = interactor.CachedBounds.Y + by.Y,
                 Width = interactor.CachedBounds.Width,
                 Height = interactor.CachedBounds.Height
             };
-
-            interactor.CachedBounds = newBounds;
 
             return interactor;
         }
@@ -32,15 +30,13 @@ namespace Tobii.Interaction
         public static VirtualInteractor MoveTo(this VirtualInteractor interactor, Vector2 to)
         {
             // Places the upper left corner at the target. The size is kept.
-            var newBounds = new Rectangle
+            interactor.CachedBounds = new Rectangle
                 {
                     X = to.X,
                     Y = to.Y,
                     Width = interactor.CachedBounds.Width,
                     Height = interactor.CachedBounds.Height
                 };
-
-            interactor.CachedBounds = newBounds;
 
             return interactor;
         }
@@ -52,15 +48,13 @@ namespace Tobii.Interaction
         {
             // Half the size is subtracted so the center lands on the target. For example, width
             // 100 and to.X 500 give X = 450.
-            var newBounds = new Rectangle
+            interactor.CachedBounds = new Rectangle
             {
                 X = to.X - interactor.CachedBounds.Width / 2,
                 Y = to.Y - interactor.CachedBounds.Height / 2,
                 Width = interactor.CachedBounds.Width,
                 Height = interactor.CachedBounds.Height
             };
-
-            interactor.CachedBounds = newBounds;
 
             return interactor;
         }
@@ -70,15 +64,13 @@ namespace Tobii.Interaction
         /// </summary>
         public static VirtualInteractor Resize(this VirtualInteractor interactor, Size toSize)
         {
-            var newBounds = new Rectangle
+            interactor.CachedBounds = new Rectangle
             {
                 X = interactor.CachedBounds.X,
                 Y = interactor.CachedBounds.Y,
                 Width = toSize.Width,
                 Height = toSize.Height
             };
-
-            interactor.CachedBounds = newBounds;
 
             return interactor;
         }
@@ -90,15 +82,13 @@ namespace Tobii.Interaction
         {
             // Moves the corner by half the size difference. For example, a 100 wide interactor at
             // X 200 resized to 140 gets X = 180.
-            var newBounds = new Rectangle
+            interactor.CachedBounds = new Rectangle
             {
                 X = interactor.CachedBounds.X - (toSize.Width - interactor.CachedBounds.Width) / 2,
                 Y = interactor.CachedBounds.Y - (toSize.Height - interactor.CachedBounds.Height) / 2,
                 Width = toSize.Width,
                 Height = toSize.Height
             };
-
-            interactor.CachedBounds = newBounds;
 
             return interactor;
         }

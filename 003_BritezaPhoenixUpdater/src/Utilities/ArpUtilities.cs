@@ -56,8 +56,7 @@ namespace Briteza.Phoenix.Updater.Utilities
                         if (key == null)
                             return null;
 
-                        var subKeys = key.GetSubKeyNames();
-                        foreach (var subKey in subKeys)
+                        foreach (var subKey in key.GetSubKeyNames())
                         {
                             using (var product = key.OpenSubKey(subKey))
                             {

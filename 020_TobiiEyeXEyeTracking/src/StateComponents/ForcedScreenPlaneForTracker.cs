@@ -135,15 +135,12 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
                     XConfig.MonitorSize, forcedAngleDegrees, XConfig.InternalOffsetMm,
 		        XConfig.ExternalOffsetMm);
 
-			var displayArea = parallelogram3FromXConfigCalculator.CalculateDisplayArea();
-
-			return displayArea;
+			return parallelogram3FromXConfigCalculator.CalculateDisplayArea();
 		}
 
 	    protected virtual double GetAngleDegrees()
 	    {
-	        var forcedAngleDegrees = XConfig.Angle;
-	        return forcedAngleDegrees;
+	        return XConfig.Angle;
         }
 
 	    private bool IsXConfigWritable(string param)

@@ -70,9 +70,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             var screenInformation = _stateComponentManager.GetStateValueOrDefault<ScreenInformation>(_screenInformationPath);
 
             // A missing or unplugged screen makes the component ineligible.
-            var isEligible = screenInformation != null && screenInformation.IsPluggedIn;
-
-            return isEligible;
+            return screenInformation != null && screenInformation.IsPluggedIn;
         }
 
         public override bool NeedsReEvaluation(string param)

@@ -250,8 +250,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents {
 
         private Uri GetUri(string param) {
             var trackerUrl = _stateComponentManager.GetStateValue<string>($"{{{param}}}.component.tracker.lowlevel.url");
-            Uri uri = new Uri(trackerUrl);
-            return uri;
+            return new Uri(trackerUrl);
         }
     }
 }

@@ -204,8 +204,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         public string GetResolveDetailsAsString()
         {
             var details = new StringBuilder();
-            var resolveDetails = GetResolveDetails();
-            foreach (var resolveDetail in resolveDetails)
+            foreach (var resolveDetail in GetResolveDetails())
             {
                 if (details.Length > 0)
                 {
@@ -229,8 +228,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         /// </summary>
         public string GetFirstResolveError()
         {
-            var resolveDetails = GetResolveDetails();
-            foreach (var resolveDetail in resolveDetails)
+            foreach (var resolveDetail in GetResolveDetails())
             {
                 if (resolveDetail.Status != StateComponentResolveStatus.Success)
                 {

@@ -245,9 +245,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
         /// </summary>
         public System.Threading.Tasks.Task<IStateBag> GetState(PropertyPath pathToState)
         {
-            var path = pathToState.Leaf().Path;
-
-            switch (path)
+            switch (pathToState.Leaf().Path)
             {
                 case "url":
                     // Throws if the component was built with a null Uri.

@@ -137,8 +137,7 @@ namespace Tobii.EyeX.Core.Nodes
                 // Each contained flag is counted on its own, so one message can add or remove a
                 // source across several modes. Sources are a set, so a repeated activation from
                 // the same source counts once.
-                var flags = timestampedMessage.Data.Modes.GetFlags();
-                foreach (EngineInteractionModes flag in flags)
+                foreach (EngineInteractionModes flag in timestampedMessage.Data.Modes.GetFlags())
                 {
                     InteractionModeCounter counter;
                     if (!_modes.TryGetValue(flag, out counter))

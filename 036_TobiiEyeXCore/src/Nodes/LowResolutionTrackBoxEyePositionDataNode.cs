@@ -57,7 +57,7 @@ namespace Tobii.EyeX.Core.Nodes
                 new Vector2(leftEye.EyePositionInTrackBoxNormalized.X, leftEye.EyePositionInTrackBoxNormalized.Y) :
                 new Vector2(double.NaN, double.NaN);
 
-            var trackBoxEyePosition = new LowResolutionTrackBoxEyePosition
+            return new LowResolutionTrackBoxEyePosition
             {
                 Left = leftEyeVector,
                 Right = detectedEye == EyeConfiguration.Right || detectedEye == EyeConfiguration.Both ? 
@@ -65,7 +65,6 @@ namespace Tobii.EyeX.Core.Nodes
                 new Vector2(double.NaN, double.NaN),
                 DetectedEyes = detectedEye
             };
-            return trackBoxEyePosition;
         }
 
         /// <summary>

@@ -180,12 +180,10 @@ namespace Briteza.EyeTracking.Configuration.StreamEngine
 
             var display = ExtractDisplayFromEyeTracker();
 
-            var result = new DisplaySetupData
+            return new DisplaySetupData
             {
                 Display = display
             };
-
-            return result;
         }
 
         /// <summary>

@@ -375,13 +375,11 @@ namespace Tobii.Interaction.Wpf
             {
                 // SpeedRatio scales the clock against the base velocity; example: base 200 and new
                 // 500 give a ratio of 2.5.
-                var scale = velocityDiu.X / _velocityDiuPerSecond.X;
-                _horizontalClock.Controller.SpeedRatio = scale;
+                _horizontalClock.Controller.SpeedRatio = velocityDiu.X / _velocityDiuPerSecond.X;
             }
             if (_verticalClock != null)
             {
-                var scale = velocityDiu.Y / _velocityDiuPerSecond.Y;
-                _verticalClock.Controller.SpeedRatio = scale;
+                _verticalClock.Controller.SpeedRatio = velocityDiu.Y / _velocityDiuPerSecond.Y;
             }
         }
 
@@ -466,8 +464,7 @@ namespace Tobii.Interaction.Wpf
 
             // Converts device pixels to device-independent units using the target's DPI transform;
             // example: at 144 DPI, 150 pixels become 100.
-            var velocityDiuPerSecond = target.TransformFromDevice.Transform(velocityPixelsPerSecond);
-            return velocityDiuPerSecond;
+            return target.TransformFromDevice.Transform(velocityPixelsPerSecond);
         }
 
         private void Client_ScrollChanged(object sender, ScrollChangedEventArgs e)

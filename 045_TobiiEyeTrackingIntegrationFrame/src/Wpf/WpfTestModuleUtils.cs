@@ -548,8 +548,7 @@ namespace Tobii.EyeTracking.Integration.Framework.Wpf
         {
             try
             {
-                var inlines = block.Inlines;
-                foreach (var inline in inlines)
+                foreach (var inline in block.Inlines)
                 {
                     var run = inline as Run;
                     if (run != null && run.Text.Contains(text))

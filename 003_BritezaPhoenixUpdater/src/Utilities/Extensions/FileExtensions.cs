@@ -84,8 +84,7 @@ namespace Briteza.Phoenix.Updater.Utilities.Extensions
         {
             Copy(Directory.GetFiles(from).ToList(), to);
 
-            var directories = Directory.GetDirectories(from);
-            foreach (var directory in directories)
+            foreach (var directory in Directory.GetDirectories(from))
             {
                 CopyFolder(directory, Path.Combine(to, new DirectoryInfo(directory).Name));
             }

@@ -28,8 +28,7 @@ namespace Briteza.Phoenix.Updater.Utilities.Extensions
         {
             try
             {
-                var processes = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(processPath));
-                foreach (var process in processes)
+                foreach (var process in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(processPath)))
                 {
                     process.Kill();
                 }

@@ -22,8 +22,7 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL.Behaviours
             // settings.
             var behaviourControllerBaseTypeName = behaviourControllerSettingsBaseTypeName.Replace("Settings", "");
             var behaviourControllerBaseType = assembly.GetType(behaviourControllerBaseTypeName);
-            var behaviourControllerBase = (BehaviourControllerBase)Activator.CreateInstance(behaviourControllerBaseType, behaviourControllerSettingsBase);
-            return behaviourControllerBase;
+            return (BehaviourControllerBase)Activator.CreateInstance(behaviourControllerBaseType, behaviourControllerSettingsBase);
         }
     }
 }

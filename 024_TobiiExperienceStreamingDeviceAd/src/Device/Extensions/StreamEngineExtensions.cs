@@ -515,7 +515,7 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Device.Extensions
                 // the native data is released.
                 System.Runtime.InteropServices.Marshal.Copy(sci.data, bytes, 0, bytes.Length);
 
-                var cameraData = new SEC.Streams.Device.SecondaryCameraImage.CameraData
+                return new SEC.Streams.Device.SecondaryCameraImage.CameraData
                 {
                     Timestamp = new SEC.Timestamp {Value = sci.timestamp_us},
                     BitPerPixel = sci.bits_per_pixel,
@@ -524,8 +524,6 @@ namespace Tobii.Experience.Streaming.DeviceAdapter.Device.Extensions
                     Stride = sci.stride,
                     Data = bytes
                 };
-
-                return cameraData;
             }
             catch (Exception ex)
             {

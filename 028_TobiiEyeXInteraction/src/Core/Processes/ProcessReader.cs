@@ -235,9 +235,7 @@ namespace Tobii.EyeX.Interaction.Core.Processes
             {
                 this.ReadIntoBuffer(baseAddress, buffer, IntPtr.Size);
 
-                IntPtr value = System.Runtime.InteropServices.Marshal.ReadIntPtr(buffer);
-
-                return value;
+                return System.Runtime.InteropServices.Marshal.ReadIntPtr(buffer);
             }
             finally
             {
@@ -271,9 +269,7 @@ namespace Tobii.EyeX.Interaction.Core.Processes
             try
             {
                 this.ReadIntoBuffer(baseAddress, buffer, lengthInBytes);
-                string result = System.Runtime.InteropServices.Marshal.PtrToStringUni(buffer, lengthInBytes / 2);
-
-                return result;
+                return System.Runtime.InteropServices.Marshal.PtrToStringUni(buffer, lengthInBytes / 2);
             }
             finally
             {
@@ -312,9 +308,7 @@ namespace Tobii.EyeX.Interaction.Core.Processes
             {
                 ReadIntoBuffer(baseAddress, buffer, size);
 
-                T result = (T)System.Runtime.InteropServices.Marshal.PtrToStructure(buffer, typeof(T));
-
-                return result;
+                return (T)System.Runtime.InteropServices.Marshal.PtrToStructure(buffer, typeof(T));
             }
             finally
             {

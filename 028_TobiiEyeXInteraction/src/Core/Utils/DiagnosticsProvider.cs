@@ -127,8 +127,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
 
         // Get interaction engine subscriptions from this process
         _registryHelper.Subkey = InteractionDiagnosticsSubKey;
-        var subscriptions = _streamManager.StreamsSubscribed();
-        foreach (var sub in subscriptions)
+        foreach (var sub in _streamManager.StreamsSubscribed())
         {
           _registryHelper.WriteKey(Enum.GetName(sub.Key.GetType(), sub.Key), sub.Value.ToString());
         }

@@ -129,11 +129,9 @@ namespace Tobii.EyeX.Interaction.Foundation.Device
             }
 
             var eventType = DeviceChangedEventType.None;
-            var wParam = message.WParam.ToInt32();
-
             // Only arrival and remove-complete are reported; every other wParam maps to None and
             // is dropped.
-            switch (wParam)
+            switch (message.WParam.ToInt32())
             {
                 case (int) Win32Interop.DBTDEVICE.DBT_DEVICEARRIVAL:
                     eventType = DeviceChangedEventType.Arrival;

@@ -206,12 +206,11 @@ namespace Tobii.EyeX.Interaction.Foundation.EyePositioning
             var stepsPointToEnd = latestPoints.Count - 1 - indexOfLast;
             var steps = indexOfLast - indexOfSecondToLast;
 
-            var extrapolatedPoint = new Point
+            return new Point
             {
                 X = last.X + (last.X - secondToLast.X) * stepsPointToEnd / steps,
                 Y = last.Y + (last.Y - secondToLast.Y) * stepsPointToEnd / steps
             };
-            return extrapolatedPoint;
         }
 
         public static Color EyeSizeToEyeColor(double normalizedDistance)

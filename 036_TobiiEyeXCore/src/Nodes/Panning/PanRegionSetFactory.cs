@@ -264,7 +264,7 @@ namespace Tobii.EyeX.Core.Nodes.Panning
         {
             // The region is grown by BufferBreadthMm on every side, so gaze just past the edge of
             // the content still pans at full speed.
-            var panRegion = new PositionBasedPanRegion("radialContinuous", interactor, new Rectangle(bounds.X - BufferBreadthMm, bounds.Y - BufferBreadthMm,
+            return new PositionBasedPanRegion("radialContinuous", interactor, new Rectangle(bounds.X - BufferBreadthMm, bounds.Y - BufferBreadthMm,
                                                 bounds.Width + BufferBreadthMm * 2, bounds.Height + BufferBreadthMm * 2), BaseSpeed,
                 v =>
                 {
@@ -305,7 +305,6 @@ namespace Tobii.EyeX.Core.Nodes.Panning
 
                     return DelimitDirectionVec(containedDirVec * speedFractionOfBase, panDirectionsAvailable);
                 });
-            return panRegion;
         }
 
         static IPanRegion GetRadialImmediateStepRegion(Rectangle bounds, IInteractor interactor, PanDirections panDirectionsAvailable)
@@ -313,11 +312,10 @@ namespace Tobii.EyeX.Core.Nodes.Panning
             // Same buffered rectangle as the continuous radial region. The interactor breadth of 1
             // and the fixed duration of 0 mean the step is sized only by the vector from the
             // centre.
-            var panRegion = new PositionBasedStepPanRegion("radialStep", interactor, new Rectangle(bounds.X - BufferBreadthMm, bounds.Y - BufferBreadthMm,
+            return new PositionBasedStepPanRegion("radialStep", interactor, new Rectangle(bounds.X - BufferBreadthMm, bounds.Y - BufferBreadthMm,
                                                 bounds.Width + BufferBreadthMm * 2, bounds.Height + BufferBreadthMm * 2), 1, 0,
                 v => GetStepDuration(DelimitDirectionVec((-(v - bounds.Center)), panDirectionsAvailable).Length()), // because of small dead center area, unit vector shouldn't be used here
                 v => DelimitDirectionVec((-(v - bounds.Center)), panDirectionsAvailable));
-            return panRegion;
         }
 
         //The longer distance, the longer time to go there
@@ -380,11 +378,9 @@ namespace Tobii.EyeX.Core.Nodes.Panning
                     continue;
                 }
 
-                var typeValue = profileNode.GetValue<string>($"{profilePath}.{measured.Key}.type");
-
                 // An unrecognised or missing type adds no region for that direction, leaving that
                 // edge inert.
-                switch (typeValue)
+                switch (profileNode.GetValue<string>($"{profilePath}.{measured.Key}.type"))
                 {
                     case "momentum":
                         foreach (var bound in measured.Value)

@@ -10,8 +10,7 @@ namespace Tobii.Service.Plugins.Moonshot
     {
       // Reads four bytes little-endian; for example, bytes 01 02 00 00 give 0x0201 = 513. Needs
       // offset + 3 within the array, or it throws IndexOutOfRangeException.
-      int retVal = bArray[0+offset] | bArray[1+offset]<<8 | bArray[2+offset]<<16 | bArray[3+offset]<<24;
-      return retVal;
+      return bArray[0+offset] | bArray[1+offset]<<8 | bArray[2+offset]<<16 | bArray[3+offset]<<24;
     }
 
     private static string ResultToString(int val)

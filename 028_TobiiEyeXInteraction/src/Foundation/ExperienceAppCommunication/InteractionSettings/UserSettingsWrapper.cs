@@ -283,9 +283,7 @@ namespace Tobii.EyeX.Interaction.Foundation.ExperienceAppCommunication.Interacti
             var settingsPropertyInfo = _keyToSettingsPropertyMapping[key];
             // False means either an unknown key or a value that does not convert to the property's
             // type.
-            var setValue = TrySetProperty(settingsPropertyInfo.SettingsObject, settingsPropertyInfo.PropertyName, settingsPropertyInfo.PropertyType, value);
-
-            return setValue;
+            return TrySetProperty(settingsPropertyInfo.SettingsObject, settingsPropertyInfo.PropertyName, settingsPropertyInfo.PropertyType, value);
         }
 
         /// <summary>

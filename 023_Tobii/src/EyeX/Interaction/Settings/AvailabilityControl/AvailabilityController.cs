@@ -47,8 +47,7 @@ namespace Tobii.EyeX.Interaction.Settings.AvailabilityControl
 				parent = _availabilityItems[parentType];
 			}
 
-			var availabilityItem = new AvailabilityItem(type, parent);
-			_availabilityItems[type] = availabilityItem;
+			_availabilityItems[type] = new AvailabilityItem(type, parent);
 		}
 
 		public void AddConstraint(Type type, IConstraint constraint)

@@ -180,9 +180,7 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
             _settingsAttributeDictionaryWithUserScopedAttribute = new SettingsAttributeDictionary();
             _settingsAttributeDictionaryWithUserScopedAttribute.Add(userScopedSettingAttribute.TypeId, userScopedSettingAttribute);
 
-            var settings = SettingsUtils.ListAllPropertyNamesRecursive(typeof(IUserSettings), "GX");
-
-            foreach (var setting in settings)
+            foreach (var setting in SettingsUtils.ListAllPropertyNamesRecursive(typeof(IUserSettings), "GX"))
             {
                 var value = "";
                 var settingAttribute = setting.Value.GetCustomAttribute<SettingAttribute>();
