@@ -61,8 +61,7 @@ namespace Tobii.Voucher.Client
 
             using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(stringData)))
             {
-                var result = new DataContractJsonSerializer(typeof(TResponse)).ReadObject(stream) as TResponse;
-                return result;
+                return new DataContractJsonSerializer(typeof(TResponse)).ReadObject(stream) as TResponse;
             }
         }
     }

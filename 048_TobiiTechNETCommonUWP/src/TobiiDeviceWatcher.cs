@@ -149,9 +149,8 @@ namespace Tobii.Tech.NETCommon.UWP
         private bool IsConnected(IReadOnlyDictionary<string, object> properties)
         {
             // A missing property or a non-boolean value counts as not connected.
-            bool connected = (properties.TryGetValue("System.Devices.InterfaceEnabled", out var enabledState) &&
-                              enabledState is bool && (bool)enabledState);
-            return connected;
+            return (properties.TryGetValue("System.Devices.InterfaceEnabled", out var enabledState) &&
+                    enabledState is bool && (bool)enabledState);
         }
 
         private TobiiDeviceInformation ParseDeviceUri(string uri)

@@ -160,9 +160,7 @@ namespace Tobii.Tech.NETCommon.UWP
                 ? "Tobii Eye Tracking End-User License and Use Agreement - CN"
                 : "Tobii Eye Tracking End-User License and Use Agreement";
 
-            var result = new Uri($"ms-appx:///Tobii.EyeTracking.Portal.WPF/Docs/{eulaFileName}.pdf");
-
-            return result;
+            return new Uri($"ms-appx:///Tobii.EyeTracking.Portal.WPF/Docs/{eulaFileName}.pdf");
         }
 
         /// <summary>

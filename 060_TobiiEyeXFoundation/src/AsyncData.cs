@@ -30,12 +30,11 @@ namespace Tobii.EyeX.Foundation
     /// </summary>
     public static AsyncData Create(IPropertyBag data, InteractionObjectType type)
     {
-      var asyncData = new AsyncData
+      return new AsyncData
       {
         Data = data,
         Type = type
       };
-      return asyncData;
     }
 
     public static AsyncData Create(IPropertyBag data, InteractionObjectType type, ResultCode? result)

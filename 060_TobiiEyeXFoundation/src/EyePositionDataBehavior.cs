@@ -14,12 +14,10 @@ namespace Tobii.EyeX.Foundation
     {
         public static EyePositionDataBehavior Create()
         {
-            var behavior = new EyePositionDataBehavior()
+            return new EyePositionDataBehavior()
             {
                 BehaviorType = BehaviorType.EyePositionData
             };
-
-            return behavior;
         }
 
         /// <summary>

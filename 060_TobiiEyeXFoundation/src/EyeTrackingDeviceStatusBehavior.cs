@@ -11,8 +11,7 @@ namespace Tobii.EyeX.Foundation
     {
         public static EyeTrackingDeviceStatusBehavior Create()
         {
-            var behavior = new EyeTrackingDeviceStatusBehavior();
-            return behavior;
+            return new EyeTrackingDeviceStatusBehavior();
         }
 
         public static EyeTrackingDeviceStatusBehavior Create(EyeTrackingDeviceStatus status, Rectangle defaultEyeTrackerScreenBounds)

@@ -66,8 +66,7 @@ namespace Tobii.EyeX.Foundation
                 // this cast throw.
                 foreach (IPropertyBag behaviorProperty in (IEnumerable)behaviorsProperty.Value)
                 {
-                    var behaviorType = behaviorProperty.GetValue<BehaviorType>("BehaviorType");
-                    switch (behaviorType)
+                    switch (behaviorProperty.GetValue<BehaviorType>("BehaviorType"))
                     {
                         case BehaviorType.GazePointData:
                             newCollection.Add(GazePointDataBehavior.Create(behaviorProperty));

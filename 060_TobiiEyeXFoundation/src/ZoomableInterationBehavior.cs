@@ -12,13 +12,12 @@ namespace Tobii.EyeX.Foundation
             // Starts from an empty bag, since this behavior carries no data fields.
             var mutablePropertyBag = new MutablePropertyBag(null);
 
-            var behavior = InteractionObjectFactory.CreateObject<ZoomableInterationBehavior>(
+            return InteractionObjectFactory.CreateObject<ZoomableInterationBehavior>(
                 new
                 {
                     BehaviorType = BehaviorType.ZoomableIntercation,
                     Data = mutablePropertyBag
                 });
-            return behavior;
         }
     }
 }

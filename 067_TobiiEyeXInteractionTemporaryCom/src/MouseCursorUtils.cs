@@ -121,8 +121,7 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
         public static void SetAllCursors(System.Windows.Forms.Cursor cursor)
         {
             // Every value of the enum is replaced, so adding a member extends what this covers.
-            var values = Enum.GetValues(typeof(User32Facade.SystemCursorId));
-            foreach (User32Facade.SystemCursorId id in values)
+            foreach (User32Facade.SystemCursorId id in Enum.GetValues(typeof(User32Facade.SystemCursorId)))
             {
                 SetCursor(cursor, id);
             }

@@ -153,9 +153,7 @@ namespace Tobii.EyeX.Interaction.TemporaryCommon
         public bool IsDesktop(IntPtr wnd)
         {
             // Covers both the shell window's tree and the desktop list view found under WorkerW.
-            var desktopResult = IsInChildTreeOf(wnd, _user32.GetShellWindow()) || IsInChildTreeOf(wnd, FindWindows8DesktopWindowParent());
-
-            return desktopResult;
+            return IsInChildTreeOf(wnd, _user32.GetShellWindow()) || IsInChildTreeOf(wnd, FindWindows8DesktopWindowParent());
         }
 
         public bool IsTaskBar(IntPtr wnd)

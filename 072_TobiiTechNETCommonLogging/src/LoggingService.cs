@@ -77,8 +77,7 @@ namespace Tobii.Tech.NETCommon.Logging
       // provider is set.
       if (!IsInitialized)
       {
-        ILogger debugLogger = new DebugLogger();
-        return debugLogger;
+        return new DebugLogger();
       }
 
       return _loggerFactory.GetLogger(type);
@@ -88,8 +87,7 @@ namespace Tobii.Tech.NETCommon.Logging
     {
       if (!IsInitialized)
       {
-        ILogger debugLogger = new DebugLogger();
-        return debugLogger;
+        return new DebugLogger();
       }
 
       return _loggerFactory.GetLogger(name);

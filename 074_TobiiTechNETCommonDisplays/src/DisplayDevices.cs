@@ -65,9 +65,8 @@ namespace Tobii.Tech.NETCommon.Displays
             var monitorInfoReader = new MonitorInfoReader(new EdidDataInfoReader());
             // ToDictionary throws on two monitors with the same DeviceInstanceId, and the keys
             // keep whatever case the reader returns.
-            var monitorInfos = monitorInfoReader.GetMonitorInformation().ToDictionary(
+            return monitorInfoReader.GetMonitorInformation().ToDictionary(
                 monitorInfo => monitorInfo.DeviceInstanceId);
-            return monitorInfos;
         }
 
         private static DisplayDevice Create(int pathIndex, PathsAndModes pathsAndModes,

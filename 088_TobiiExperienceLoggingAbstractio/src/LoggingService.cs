@@ -73,8 +73,7 @@ namespace Tobii.Experience.Logging.Abstractions
         {
             if (!IsInitialized)
             {
-                ILogger logger = new DebugLogger();
-                return logger;
+                return new DebugLogger();
             }
             return _loggerFactory.GetLogger(type);
         }
@@ -83,8 +82,7 @@ namespace Tobii.Experience.Logging.Abstractions
         {
             if (!IsInitialized)
             {
-                ILogger logger = new DebugLogger();
-                return logger;
+                return new DebugLogger();
             }
             return _loggerFactory.GetLogger(name);
         }

@@ -232,9 +232,7 @@ namespace Tobii.EyeX.Client
 
         public IProperty[] GetProperties()
         {
-            IProperty[] properties = Properties;
-
-            return properties;
+            return Properties;
         }
 
         public IProperty CreateProperty(string name, Type valueType, object[] attributes = null)
@@ -251,8 +249,7 @@ namespace Tobii.EyeX.Client
         /// <remarks>Properties that are marked with volatile attribute will not be copied.</remarks>
         public void CopyPropertiesFrom(IPropertyBag sourceBag)
         {
-            var properties = sourceBag.GetProperties();
-            foreach (var sourceProperty in properties)
+            foreach (var sourceProperty in sourceBag.GetProperties())
             {
                 //skip volatile properties
                 if (sourceProperty.IsVolatile())

@@ -20,8 +20,7 @@ namespace Tobii.EyeX.Framework
             int row = (int)(y * 0.99999 * mask.RowCount);
 
             // Data is laid out row by row.
-            int index = row * mask.ColumnCount + column;
-            return index;
+            return row * mask.ColumnCount + column;
         }
     }
 }

@@ -85,8 +85,7 @@ namespace Tobii.Configuration.Common.DisplayUtils
         /// </summary>
         public Size? TryGetMonitorSizeHint(string monitorInstanceId)
         {
-            var size = _displayUtils.GetMonitorPhysicalSize(monitorInstanceId);
-            return size;
+            return _displayUtils.GetMonitorPhysicalSize(monitorInstanceId);
         }
 
         public Size GetNativeResolution(string monitorInstanceId)

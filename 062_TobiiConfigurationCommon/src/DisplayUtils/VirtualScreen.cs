@@ -112,10 +112,8 @@ namespace Tobii.Configuration.Common.DisplayUtils
                 {
                     // The primary display is the one whose top-left corner sits at (0, 0).
                     // SingleOrDefault throws if more than one device matches.
-                    IDisplayDevice singleOrDefault =
-                        _allSystemDisplayDevices?.SingleOrDefault(
-                            x => x.Bounds.Left.IsCloseToZero() && x.Bounds.Top.IsCloseToZero());
-                    return singleOrDefault;
+                    return _allSystemDisplayDevices?.SingleOrDefault(
+                        x => x.Bounds.Left.IsCloseToZero() && x.Bounds.Top.IsCloseToZero());
                 }
             }
         }

@@ -20,9 +20,7 @@ namespace Tobii.Configuration.Common.Utils
 
 
             // Compares processes, not windows, so any window of this process in front counts.
-            var isForeGround = processId1 == processId2;
-
-            return isForeGround;
+            return processId1 == processId2;
         }
 
         public bool SetAsForeground(Window window)
@@ -35,9 +33,7 @@ namespace Tobii.Configuration.Common.Utils
 
             // SetForegroundWindow is skipped when this process already owns the foreground;
             // otherwise its result is returned, and Windows may refuse it.
-            var result = processId1 == processId2 || _u32.SetForegroundWindow(handle);
-
-            return result;
+            return processId1 == processId2 || _u32.SetForegroundWindow(handle);
         }
 
         public void SetTopMost(Window window)
@@ -48,8 +44,7 @@ namespace Tobii.Configuration.Common.Utils
 
         private static nint GetHandle(Window instance)
         {
-            var handle = new WindowInteropHelper(instance).Handle;
-            return handle;
+            return new WindowInteropHelper(instance).Handle;
         }
     }
 }

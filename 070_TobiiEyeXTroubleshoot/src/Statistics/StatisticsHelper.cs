@@ -25,8 +25,7 @@ namespace Tobii.EyeX.Troubleshoot.Statistics
             var shouldRecord = InstalledAndAcknowledgedEulaMatches();
             config.RecordingLevel = shouldRecord ? Level.TobiiUsage : Level.None; // only on the installed and acknowledged version of EULA
             config.SubmissionPolicy = shouldRecord ? SubmissionPolicy.RightHereRightNow : SubmissionPolicy.ThisSessionOnDispose;
-            UsageStatistics statistics = UsageStatistics.Create(applicationName, int.Parse(iStatisticsViersion), "", new StatisticsLogger(), config);
-            statisticRecorder.Statistics = statistics;
+            statisticRecorder.Statistics = UsageStatistics.Create(applicationName, int.Parse(iStatisticsViersion), "", new StatisticsLogger(), config);
         }
 
         /// <summary>

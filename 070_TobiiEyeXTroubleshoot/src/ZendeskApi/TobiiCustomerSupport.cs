@@ -43,8 +43,7 @@ namespace Tobii.EyeX.Troubleshoot.ZendeskApi
             var uploadTokens = await UploadFileTask(cancellationToken, email, attachments);
             if (uploadTokens.Length == 0)
                 return null;
-            var uploadedTicket = await AddAttachmenToTicketTask(cancellationToken, email, ticketId, description, uploadTokens );
-            return uploadedTicket;
+            return await AddAttachmenToTicketTask(cancellationToken, email, ticketId, description, uploadTokens );
         }
 
         private readonly int _formId = 235245;

@@ -24,9 +24,7 @@ namespace Tobii.Cx.Popup.Common.Utilities
             if (del == null)
                 return;
 
-            Delegate[] subscribers = del.GetInvocationList();
-
-            foreach (Delegate subscriber in subscribers)
+            foreach (Delegate subscriber in del.GetInvocationList())
             {
                 try
                 {

@@ -24,8 +24,7 @@ namespace Tobii.Cx.Popup.Common.Utilities
         {
             get
             {
-                var productType = ReadProductType(ProductInfoKeyPath) ?? ReadProductType(ProductInfoKeyPathLegacy);
-                switch (productType)
+                switch (ReadProductType(ProductInfoKeyPath) ?? ReadProductType(ProductInfoKeyPathLegacy))
                 {
                     case "I-Series":
                         return PlatformInfoIdentity.I_SERIES;

@@ -100,8 +100,7 @@ namespace Tobii.EyeX.Client
         /// <returns>The tracked objects.</returns>
         public IEnumerable<InteractionObject> GetTrackedObjects()
         {
-            InteractionObject[] trackedObjects = EyeXUtils.GetObjects<InteractionObject>(this, EyeX.GetTrackedObjects, CreateInteractionObject);
-            return trackedObjects;
+            return EyeXUtils.GetObjects<InteractionObject>(this, EyeX.GetTrackedObjects, CreateInteractionObject);
         }
 
         /// <summary>
@@ -366,8 +365,7 @@ namespace Tobii.EyeX.Client
         {
             IntPtr nativeHandle;
             InteropHelper.Validate(EyeX.CreateStateBag(this, out nativeHandle, statePath));
-            var stateBag = new StateBag(this, nativeHandle);
-            return stateBag;
+            return new StateBag(this, nativeHandle);
         }
 
         #endregion
@@ -710,8 +708,7 @@ namespace Tobii.EyeX.Client
                 InteropHelper.ThrowException(ResultCode.InvalidHandle);
             }
 
-            var result = factory(this, hObject);
-            return result;
+            return factory(this, hObject);
         }
 
         internal void KeepAlive(object obj)
@@ -816,7 +813,7 @@ namespace Tobii.EyeX.Client
         {
             // Plain constructor lambdas, with no reflection. A native type missing from this table
             // makes CreateInteractionObject throw.
-            var result = new Dictionary<InteractionObjectType, Func<Context, IntPtr, InteractionObject>>
+            return new Dictionary<InteractionObjectType, Func<Context, IntPtr, InteractionObject>>
             {
                 { InteractionObjectType.Snapshot, (context, handle) => new Snapshot(context, handle) },
                 { InteractionObjectType.Interactor, (context, handle) => new Interactor(context, handle) },
@@ -831,8 +828,6 @@ namespace Tobii.EyeX.Client
                 { InteractionObjectType.Notification, (context, handle) => new Notification(context, handle) },
                 { InteractionObjectType.Mask, (context, handle) => new Mask(context, handle) }
             };
-
-            return result;
         }
         #endregion Wrapper Type Lookup
 

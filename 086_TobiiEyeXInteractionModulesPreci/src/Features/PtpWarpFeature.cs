@@ -337,14 +337,12 @@ namespace Tobii.EyeX.Interaction.Modules.PrecisionTouchpad.Features
                 return false;
             }
 
-            var didClamp = new SingleBoundsWithThresholdClamper(
+            return new SingleBoundsWithThresholdClamper(
                     _screenProvider.TrackedScreen().DeviceBounds.ToNewRectangle(),
                     _configuration.MaxSnappingDistance,
                     // 20 pixels outside the screen
                     -20.0)
                 .TryClamp(ref latestGazePoint);
-
-            return didClamp;
         }
 
         private void ScreenProviderOnTrackedScreenBoundsChanged(object sender, TrackedScreenAndDisplayConfigurationEventArgs e)

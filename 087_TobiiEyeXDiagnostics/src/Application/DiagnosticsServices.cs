@@ -225,15 +225,13 @@ namespace Tobii.EyeX.Diagnostics.Application
         private async Task<ISnapshot> ExecuteActionSnapshot(DiagnosticsDataType dataType, object content)
         {
             var resultData = await ExecuteAction(dataType, content);
-            var snapshot = resultData.GetContentAsSnapshot();
-            return snapshot;
+            return resultData.GetContentAsSnapshot();
         }
 
         private async Task<PointCacheImageData> ExecuteActionPointCacheImage(DiagnosticsDataType dataType)
         {
             var resultData = await ExecuteAction(dataType, null);
-            var pointCacheImageData = resultData.GetContentAsPointCacheImageData();
-            return pointCacheImageData;
+            return resultData.GetContentAsPointCacheImageData();
         }
 
         #endregion Private methods

@@ -25,8 +25,7 @@ namespace ZalreRia.WindowsControl.Settings.Utilities
                 return new List<string>();
             }
 
-            var layoutFiles = Directory.EnumerateFiles(layoutDirectoryPath, filter);
-            return layoutFiles;
+            return Directory.EnumerateFiles(layoutDirectoryPath, filter);
         }
 
         /// <summary>

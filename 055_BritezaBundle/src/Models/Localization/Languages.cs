@@ -17,8 +17,7 @@ public static class Languages
     static Languages()
     {
         var languages = new List<Language>();
-        var properties = typeof(Languages).GetProperties(BindingFlags.Static | BindingFlags.Public);
-        foreach (var property in properties)
+        foreach (var property in typeof(Languages).GetProperties(BindingFlags.Static | BindingFlags.Public))
         {
             if (property.PropertyType == typeof(Language))
             {

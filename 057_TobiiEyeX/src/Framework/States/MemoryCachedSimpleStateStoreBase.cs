@@ -255,10 +255,8 @@ namespace Tobii.EyeX.Framework.States
       if (!ProvidesPaths.Any())
         return "";
 
-      var resultString = ProvidesPaths.Select(path => path.Path)
+      return ProvidesPaths.Select(path => path.Path)
         .Aggregate((aggregatePath, propertyPath) => { return aggregatePath + ", " + propertyPath; });
-
-      return resultString;
     }
   }
 }

@@ -47,8 +47,7 @@ namespace Tobii.EyeX.Framework.States
       if (separatorIndex < 0)
         return Empty;
 
-      var front = new PropertyPath(Path.Substring(separatorIndex + 1));
-      return front;
+      return new PropertyPath(Path.Substring(separatorIndex + 1));
     }
 
     public override bool Equals(object obj)
@@ -67,8 +66,7 @@ namespace Tobii.EyeX.Framework.States
 
     public static implicit operator PropertyPath(string path)
     {
-      var _path = new PropertyPath(path);
-      return _path;
+      return new PropertyPath(path);
     }
 
     public static PropertyPath Parse(string path)
@@ -145,8 +143,7 @@ namespace Tobii.EyeX.Framework.States
         return PropertyPath.Empty;
 
       var splitIndex = path.Path.LastIndexOf('.');
-      var droppedLeaf = new PropertyPath(path.Path.Substring(0, splitIndex));
-      return droppedLeaf;
+      return new PropertyPath(path.Path.Substring(0, splitIndex));
     }
 
     public static PropertyPath DropRoot(this PropertyPath path)
@@ -155,8 +152,7 @@ namespace Tobii.EyeX.Framework.States
         return PropertyPath.Empty;
 
       var splitIndex = path.Path.IndexOf('.');
-      var droppedRoot = new PropertyPath(path.Path.Substring(splitIndex + 1));
-      return droppedRoot;
+      return new PropertyPath(path.Path.Substring(splitIndex + 1));
     }
 
     public static PropertyPath AddLeaf(this PropertyPath path, string leaf)

@@ -66,13 +66,11 @@ namespace Tobii.EyeX.Framework.States
 
     public IStateBag Copy()
     {
-      var copy = new StateBag
+      return new StateBag
       {
         RepresentsNode = new PropertyPath(RepresentsNode.Path),
         Data = Data.CreateDeepCopy()
       };
-       
-      return copy;
     }
 
     public IPropertyBag ConvertToPropertyBag()

@@ -30,8 +30,7 @@ namespace Tobii.Configuration.Common.Calibration.Views
 
         private void SystemEvents_SessionSwitch(object sender, SessionSwitchEventArgs e)
         {
-            var reason = e.Reason;
-            switch (reason)
+            switch (e.Reason)
             {
                 case SessionSwitchReason.SessionLock:
                     // A lock cancels the calibration and closes the window only when the window is

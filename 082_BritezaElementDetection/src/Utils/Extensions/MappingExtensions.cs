@@ -140,8 +140,7 @@ namespace Briteza.ElementDetection.Utils.Extensions
             var result = new IUIAutomationElement[nativeArray.Length];
             for (int i = 0; i < nativeArray.Length; i++)
             {
-                IUIAutomationElement childElement = nativeArray.GetElement(i);
-                result[i] = childElement;
+                result[i] = nativeArray.GetElement(i);
             }
 
             return result;

@@ -87,9 +87,8 @@ namespace Tobii.EyeX.Diagnostics.Application.ViewModels
                 }
             }
 
-            var source = BitmapSource.Create(mask.ColumnCount, mask.RowCount, 96.0, 96.0, PixelFormats.Bgra32, null
+            Mask = BitmapSource.Create(mask.ColumnCount, mask.RowCount, 96.0, 96.0, PixelFormats.Bgra32, null
                 , maskData, mask.ColumnCount * 4);
-            Mask = source;
         }
 
         public Rect Bounds { get; private set; }

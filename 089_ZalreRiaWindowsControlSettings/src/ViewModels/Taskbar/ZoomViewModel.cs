@@ -188,8 +188,7 @@ namespace ZalreRia.WindowsControl.Settings.ViewModels.Taskbar
                 zoomSpeed = ZoomSpeedMaximumValue;
             }
 
-            var zoomDuration = Convert.ToInt32(PrecisionToZoomDurationFactor * (ZoomFactorMinValue + (ZoomFactorStep * zoomDepth)) / (1 + zoomSpeed));
-            return zoomDuration;
+            return Convert.ToInt32(PrecisionToZoomDurationFactor * (ZoomFactorMinValue + (ZoomFactorStep * zoomDepth)) / (1 + zoomSpeed));
         }
 
         /// <summary>

@@ -500,8 +500,7 @@ namespace Tobii.EyeX.Framework.States.Components
                         }
                     }
 
-                    var successfulEvaluation = comp.Component.EvaluateEligibility(rootParam, out var evaluationError);
-                    comp.Eligible = successfulEvaluation;
+                    comp.Eligible = comp.Component.EvaluateEligibility(rootParam, out var evaluationError);
 					var evaluationResult = new StateComponentEvaluationResult
                     {
                         Component = comp.Component,

@@ -39,8 +39,7 @@ namespace Tobii.EyeX.Diagnostics.Logging
             _logger = logger;
             Log("Begin extracting profile data");
 
-            var users = _configurationProvider.GetUserProfiles();
-            foreach (var userId in users)
+            foreach (var userId in _configurationProvider.GetUserProfiles())
             {
                 var cal = _configurationProvider.GetCalibration(_uri, userId);
                 // RoundtripKind keeps the timestamp's UTC or local kind for the comparison with

@@ -37,8 +37,7 @@ namespace Briteza.ElementDetection.Models.UIAutomation.Conditions
                 // A null entry in the array throws here when the array is materialised, before any
                 // native call is made.
                 var nativeConditions = conditions.Select(condition => condition.NativeCondition);
-                var combinedCondition = new Condition(NativeActionHelper.Invoke(() => AutomationClient.Instance.NativeAutomation.CreateAndConditionFromArray(nativeConditions.ToArray())));
-                return combinedCondition;
+                return new Condition(NativeActionHelper.Invoke(() => AutomationClient.Instance.NativeAutomation.CreateAndConditionFromArray(nativeConditions.ToArray())));
             }
 
             // Returning True() keeps a null input from narrowing a search.
@@ -59,8 +58,7 @@ namespace Briteza.ElementDetection.Models.UIAutomation.Conditions
             if (conditions != null)
             {
                 var nativeConditions = conditions.Select(condition => condition.NativeCondition);
-                var combinedCondition = new Condition(NativeActionHelper.Invoke(() => AutomationClient.Instance.NativeAutomation.CreateOrConditionFromArray(nativeConditions.ToArray())));
-                return combinedCondition;
+                return new Condition(NativeActionHelper.Invoke(() => AutomationClient.Instance.NativeAutomation.CreateOrConditionFromArray(nativeConditions.ToArray())));
             }
 
             // Returning True() means a null OR list widens the search to every element.

@@ -77,9 +77,7 @@ namespace ZalreRia.WindowsControl.Settings.Views.Taskbar.Selection
                     return System.Windows.DependencyProperty.UnsetValue;
                 }
 
-                var index = TypedMappings[taskSelection];
-
-                return index;
+                return TypedMappings[taskSelection];
             }
 
             return System.Windows.DependencyProperty.UnsetValue;
