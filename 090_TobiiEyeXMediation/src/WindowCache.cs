@@ -157,9 +157,7 @@ namespace Tobii.EyeX.Mediation
 
 			// Topmost first, so the first rectangle that contains a point belongs to the window
 			// drawn on top there.
-			var list = returnList.OrderByDescending(wif => wif.z).ToList();
-
-			return list;
+			return returnList.OrderByDescending(wif => wif.z).ToList();
 		}
 
 

@@ -329,11 +329,10 @@ namespace Tobii.EyeX.Config
                 throw new TobiiConfigurationException(ConfigurationStatus.IncompleteMonitorConfiguration);
             }
 
-            UserCalibrationData userCalibrationData = NativeMethodsWrapper.GetCalibration(
+            return NativeMethodsWrapper.GetCalibration(
                 userProfile,
                 uri,
                 monitorId);
-            return userCalibrationData;
         }
 
         public UserCalibrationData GetCalibration(Uri uri, PhysicalMonitorInstanceId monitorId, string userProfile)
@@ -405,11 +404,10 @@ namespace Tobii.EyeX.Config
                 throw new TobiiConfigurationException(ConfigurationStatus.InvalidMonitorConfiguration);
             }
 
-            int numberOfCalibrationPoints = NativeMethodsWrapper.GetNoOfCalibrationPoints(
+            return NativeMethodsWrapper.GetNoOfCalibrationPoints(
                 userProfile,
                 uri,
                 monitorId);
-            return numberOfCalibrationPoints;
         }
 
         public Parallelogram3 GetStoredDisplayArea(Uri uri, PhysicalMonitorInstanceId monitorId)

@@ -242,9 +242,7 @@ namespace Tobii.EyeX.Config
 		{
 			// This is a linear search over every device and every monitor, and the first device
 			// that holds the id wins. It returns null when no device holds it.
-			var allDisplayDevices = NativeMethodsWrapper.GetDisplayDevices();
-
-			foreach( var currentDisplayDevice in allDisplayDevices )
+			foreach( var currentDisplayDevice in NativeMethodsWrapper.GetDisplayDevices() )
 			{
 				foreach( var physicalMonitor in NativeMethodsWrapper.GetMonitors( currentDisplayDevice ) )
 				{

@@ -349,8 +349,7 @@ namespace Briteza.Overlays.Player.Models
             if (mouseInput is null)
                 return;
             
-            Point cursorLocation = mouseInput.Location.Origin == Origin.Gaze ? _gazeProvider.GazePoint : _screenProvider.GetPixelPosition(mouseInput.Location.ScreenPosition);
-            _mouse.CursorLocation = cursorLocation;
+            _mouse.CursorLocation = mouseInput.Location.Origin == Origin.Gaze ? _gazeProvider.GazePoint : _screenProvider.GetPixelPosition(mouseInput.Location.ScreenPosition);
 
             switch (mouseInput.Button)
             {

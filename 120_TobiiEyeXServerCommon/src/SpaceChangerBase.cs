@@ -31,10 +31,9 @@ namespace Tobii.EyeX.Server.Common
             Rectangle screenBounds = GetScreenBounds(); // In pixels
             Size displaySize = GetDisplaySize(); // In mm
 
-            var pointPixel = new Vector2(
+            return new Vector2(
                 pointMm.X * screenBounds.Width / displaySize.Width, // Division last to keep precision
                 -pointMm.Y * screenBounds.Height / displaySize.Height);
-            return pointPixel;
         }
 
         /// <summary>
@@ -51,10 +50,9 @@ namespace Tobii.EyeX.Server.Common
             Rectangle screenBounds = GetScreenBounds(); // In pixels
             Size displaySize = GetDisplaySize(); // In mm
 
-            Vector2 pointMm = new Vector2(
+            return new Vector2(
                 pointPixel.X * displaySize.Width / screenBounds.Width,
                 -pointPixel.Y * displaySize.Height / screenBounds.Height);
-            return pointMm;
         }
 
         public Size ToMm(Size sizePixel)
@@ -67,11 +65,9 @@ namespace Tobii.EyeX.Server.Common
             double xFactor = displaySize.Width / screenBounds.Width;
             double yFactor = displaySize.Height / screenBounds.Height;
 
-            var sizeMm = new Size(
+            return new Size(
                 sizePixel.Width * xFactor,
                 sizePixel.Height * yFactor);
-
-            return sizeMm;
 
         }
 
@@ -83,11 +79,9 @@ namespace Tobii.EyeX.Server.Common
             double xFactor = screenBounds.Width / displaySize.Width;
             double yFactor = screenBounds.Height / displaySize.Height;
 
-            var sizePixel = new Size(
+            return new Size(
                 sizeMm.Width * xFactor,
                 sizeMm.Height * yFactor);
-
-            return sizePixel;
         }
 
         /// <summary>
@@ -103,11 +97,9 @@ namespace Tobii.EyeX.Server.Common
 
             // Shifts the centre origin to the left edge, scales, then adds the screen offset; e.g.
             // x = 0 mm on a 480 mm, 1920 px screen at Left 0 gives 960 px.
-            var vector2 = new Vector2(
+            return new Vector2(
                 (pointMm.X + displaySize.Width / 2d) / displaySize.Width * screenBounds.Width + screenBounds.Left,
                 (1d - (pointMm.Y + displaySize.Height / 2d) / displaySize.Height) * screenBounds.Height + screenBounds.Top);
-
-            return vector2;
         }
 
         /// <summary>
@@ -134,11 +126,9 @@ namespace Tobii.EyeX.Server.Common
 
             // Exact inverse of the point-based ToPixelSpace, with the same screen offset and Y
             // flip.
-            var vector2 = new Vector2(
+            return new Vector2(
                 (pointPixel.X - screenBounds.Left) / screenBounds.Width * displaySize.Width - displaySize.Width / 2d,
                 (1d - (pointPixel.Y - screenBounds.Top) / screenBounds.Height) * displaySize.Height - displaySize.Height / 2d);
-
-            return vector2;
         }
 
         /// <summary>
@@ -148,11 +138,9 @@ namespace Tobii.EyeX.Server.Common
         /// <returns>the rectangle in mm units</returns>
         public Rectangle ToMmSpace(Rectangle rect)
         {
-            Rectangle rectangle = new Rectangle(
+            return new Rectangle(
                 ToMmSpace(rect.BottomLeft),
                 ToMmSpace(rect.TopRight));
-
-            return rectangle;
         }
 
     }

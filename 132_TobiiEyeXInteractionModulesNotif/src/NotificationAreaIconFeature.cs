@@ -103,8 +103,7 @@ namespace Tobii.EyeX.Interaction.Modules.NotificationArea
             // without checking its type.
             if (data.LocalSettingsValues?.ContainsKey("HasQuitOption") ?? false)
             {
-                var hasQuitOption = (bool) data.LocalSettingsValues["HasQuitOption"];
-                _experienceNotifyIcon.HasQuitOption = hasQuitOption;
+                _experienceNotifyIcon.HasQuitOption = (bool) data.LocalSettingsValues["HasQuitOption"];
             }
         }
 

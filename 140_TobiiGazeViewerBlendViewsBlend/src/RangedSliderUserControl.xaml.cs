@@ -584,8 +584,7 @@ namespace Tobii.GazeViewer.BlendViews.Blend
         /// </summary>
         private static double CalculateValue(double leftMargin, Rectangle track, double minValue, double maxValue)
         {
-            var value = ((leftMargin - track.Margin.Left) / track.ActualWidth) * (maxValue - minValue);
-            return value;
+            return ((leftMargin - track.Margin.Left) / track.ActualWidth) * (maxValue - minValue);
         }
 
         /// <summary>

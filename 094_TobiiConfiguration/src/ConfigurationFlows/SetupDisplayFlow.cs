@@ -103,8 +103,7 @@ namespace Tobii.Configuration.ConfigurationFlows
 
         private void MonitorMappingModelOnDone(object sender, GenericEventArgs<MappingResult> genericEventArgs)
         {
-            var mappingResult = genericEventArgs.Argument;
-            switch (mappingResult)
+            switch (genericEventArgs.Argument)
             {
                 case MappingResult.Aborted:
                     HandleDone(ConfigurationResult.Aborted);

@@ -96,12 +96,11 @@ namespace Tobii.EyeX.Common.Configuration
             osInfo.ServicePackMajor = servicepack;
             // The same three type flags must appear here as in the mask above, or
             // VerifyVersionInfo sees a field with no condition.
-            var isMax = Kernel32.VerifyVersionInfo(
+            return Kernel32.VerifyVersionInfo(
                 ref osInfo,
                 Kernel32Facade.VersionTypeFlags.VER_MAJORVERSION | Kernel32Facade.VersionTypeFlags.VER_MINORVERSION
                 | Kernel32Facade.VersionTypeFlags.VER_SERVICEPACKMAJOR,
                 versionMask);
-            return isMax;
         }
 
         /// <summary>

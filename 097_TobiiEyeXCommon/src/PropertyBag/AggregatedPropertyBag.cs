@@ -77,8 +77,7 @@ namespace Tobii.EyeX.Common.PropertyBag
             var propertyName2Property = new Dictionary<string, IProperty>();
             foreach (var propertyBag in _propertyBags)
             {
-                var properties = propertyBag.GetProperties();
-                foreach (var property in properties)
+                foreach (var property in propertyBag.GetProperties())
                 {
                     //Properties from bags added earlier take precedence (first in wins)
                     if (!propertyName2Property.ContainsKey(property.Name))

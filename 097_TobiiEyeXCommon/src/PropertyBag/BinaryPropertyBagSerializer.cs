@@ -337,8 +337,7 @@ namespace Tobii.EyeX.Common.PropertyBag
                 var collections = new object[num];
                 for (var i = 0; i < num; i++)
                 {
-                    var v = ReadValue(ctx).Value;
-                    collections[i] = v;
+                    collections[i] = ReadValue(ctx).Value;
                 }
 
                 return new ValueContainer(collections, typeof (object[]));
@@ -383,8 +382,7 @@ namespace Tobii.EyeX.Common.PropertyBag
         private static unsafe byte ReadByte(DeserializationContext ctx)
         {
             EnsureAvailable(ctx, sizeof (byte));
-            var returnValue = *ctx.pCurrent++;
-            return returnValue;
+            return *ctx.pCurrent++;
         }
 
         private static unsafe byte PeekByte(DeserializationContext ctx, int offset)

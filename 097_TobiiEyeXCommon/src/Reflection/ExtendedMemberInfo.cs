@@ -24,8 +24,7 @@ namespace Tobii.EyeX.Common.Reflection
         {
             Model = model;
             MemberInfo = memberInfo;
-            var name = FindName();
-            Name = name;
+            Name = FindName();
             // Inherited attributes are included, and two attributes of the same type make
             // ToDictionary throw ArgumentException.
             Attributes = memberInfo.GetAttributes(true).ToDictionary(attr => attr.GetType());

@@ -81,7 +81,7 @@ namespace Tobii.EyeX.Common.Reflection
 
             // SourceType and BindingFlags must be set before this runs. Each extended info gets
             // this model during Initialize, and ExtendedMethodInfo uses both to find its setter.
-            var properties =
+            PropertyInfos =
                 (IncludeProperties ? GetPropertyInfosFromClrProperties() : new PropertyInfo[] { })
                 .Select(p =>
                 {
@@ -91,9 +91,7 @@ namespace Tobii.EyeX.Common.Reflection
                 })
                 .ToArray();
 
-            PropertyInfos = properties;
-
-            var methods =
+            MethodInfos =
                 (IncludeMethods ? GetMethodInfosFromClrProperties().ToArray() : new MethodInfo[] { })
                 .Select(m =>
                 {
@@ -103,9 +101,7 @@ namespace Tobii.EyeX.Common.Reflection
                 })
                 .ToArray();
 
-            MethodInfos = methods;
-
-            var fields =
+            FieldInfos =
                 (IncludeFields ? GetFieldInfosFromClrFields().ToArray() : new FieldInfo[] { })
                 .Select(f =>
                 {
@@ -114,8 +110,6 @@ namespace Tobii.EyeX.Common.Reflection
                     return extendedFieldInfo;
                 })
                 .ToArray();
-
-            FieldInfos = fields;
 
             // For example, 3 properties, 1 method and 2 fields give 6. A disabled kind contributes
             // an empty array, never null.
@@ -143,14 +137,13 @@ namespace Tobii.EyeX.Common.Reflection
         /// </summary>
         private IEnumerable<PropertyInfo> GetPropertyInfosFromClrProperties()
         {
-            var properties =
+            return
                 SourceType.GetProperties(BindingFlags)
                     .Where(propertyInfo =>
                         !typeof(ReflectingPropertyBag).Is(propertyInfo.DeclaringType) &&
                         Condition(propertyInfo) &&
                         !propertyInfo.IsSpecialName &&
                         !propertyInfo.GetIndexParameters().Any());
-            return properties;
         }
 
         /// <summary>
@@ -169,9 +162,8 @@ namespace Tobii.EyeX.Common.Reflection
                               !methodInfo.IsSpecialName &&
                               Condition(methodInfo);
 
-            var methods = SourceType.GetMethods(BindingFlags)
+            return SourceType.GetMethods(BindingFlags)
                 .Where(methodInfo => compositeCondition(methodInfo));
-            return methods;
         }
 
         private IEnumerable<FieldInfo> GetFieldInfosFromClrFields()
@@ -182,8 +174,7 @@ namespace Tobii.EyeX.Common.Reflection
                 !fieldInfo.HasAttribute<System.Runtime.CompilerServices.CompilerGeneratedAttribute>() &&
                 Condition(fieldInfo);
 
-            var fields = GetAllFields().Where(fieldInfo => compositeCondition(fieldInfo));
-            return fields;
+            return GetAllFields().Where(fieldInfo => compositeCondition(fieldInfo));
         }
 
         /// <summary>

@@ -259,8 +259,7 @@ namespace Tobii.EyeX.Common.Rx
                     // The median must be computed first, because that call also adds the new value
                     // and removes expired ones.
                     var median = medianCalculator(newValue, timeStamp);
-                    var mad = madCalculator(median);
-                    return mad;
+                    return madCalculator(median);
                 };
 
                 return (from timeStampedValue in source

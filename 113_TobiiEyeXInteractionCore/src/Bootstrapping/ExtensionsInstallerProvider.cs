@@ -44,10 +44,9 @@ namespace Tobii.EyeX.Interaction.Core.Bootstrapping
         var extensionDll = Assembly.LoadFrom(extensionDllPath);
         errorReporter.LogInfo("extensions dll loaded: " + extensionDllPath);
 
-        var types = extensionDll.GetTypes();
         // The first type implementing IWindsorInstaller wins; type order decides if there are
         // several.
-        foreach (var type in types)
+        foreach (var type in extensionDll.GetTypes())
         {
           if (type.GetInterface(typeof(IWindsorInstaller).FullName) != null)
           {

@@ -125,8 +125,7 @@ namespace Tobii.EyeX.Interaction.Core.ScreenChangesDetection
             /// </summary>
             public Rectangle ToRectangle(Vector2 offset, double scaleX, double scaleY)
             {
-                var r = new Rectangle(offset.X + Left * scaleX, offset.Y + Top * scaleY, Width * scaleX, Height * scaleY);
-                return r;
+                return new Rectangle(offset.X + Left * scaleX, offset.Y + Top * scaleY, Width * scaleX, Height * scaleY);
             }
         }
 

@@ -43,8 +43,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.States
 				return _touchPadStateFactory.Create<PristineState>();
 			}
 
-			var fingerCount = fingers.FingersDownCount;
-			switch (fingerCount)
+			switch (fingers.FingersDownCount)
 			{
 				case 1:
 					var delta = _timestamper.DeltaTime(_touchedDown);

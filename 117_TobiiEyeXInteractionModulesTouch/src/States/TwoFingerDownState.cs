@@ -38,8 +38,7 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.States
 				return _touchPadStateFactory.Create<PristineState>();
 			}
 
-			var fingerCount = fingers.FingersDownCount;
-			switch (fingerCount)
+			switch (fingers.FingersDownCount)
 			{
 				case 2:
 					// The tap check comes before the move check, so the update that completes a

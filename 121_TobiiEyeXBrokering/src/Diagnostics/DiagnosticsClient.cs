@@ -106,9 +106,7 @@ namespace Tobii.EyeX.Brokering.Diagnostics
         {
             var rawData = await ShotgunInfoProvider.GetPointCacheImage();
 
-            var dataResponse = DiagnosticsData2.Create(DiagnosticsDataType.PointCache, rawData);
-
-            return dataResponse;
+            return DiagnosticsData2.Create(DiagnosticsDataType.PointCache, rawData);
         }
 
         private async Task<DiagnosticsData2> GetSnapshot(DiagnosticsData2 data)
@@ -118,9 +116,7 @@ namespace Tobii.EyeX.Brokering.Diagnostics
 
             var snapshot = await WorldInfoProvider.GetSnapshot(rectangle);
 
-            var dataResponse = DiagnosticsData2.Create(DiagnosticsDataType.WorldSnapshot, snapshot);
-
-            return dataResponse;
+            return DiagnosticsData2.Create(DiagnosticsDataType.WorldSnapshot, snapshot);
         }
 
         public void NotifyQuery(IQuery query, QueryType queryType)

@@ -93,8 +93,7 @@ namespace Tobii.EyeX.Interaction.Modules.ScreenTime.Aggregation
             // a weekday.
             var elapsedTicksSinceLastPeriodic = ticks % (periodicity.Ticks);
             var referenceTimeTicks = ticks - elapsedTicksSinceLastPeriodic;
-            var referenceTime = new DateTime (referenceTimeTicks, time.Kind);
-            return referenceTime;
+            return new DateTime (referenceTimeTicks, time.Kind);
         }
 
         private static void AssertUtcTime (DateTime time)

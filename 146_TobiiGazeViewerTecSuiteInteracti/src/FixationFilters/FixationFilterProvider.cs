@@ -13,8 +13,7 @@ namespace Tobii.GazeViewer.TecSuiteInteraction.FixationFilters
         /// </summary>
         public static IFixationFilter GetFixationFilter(IDisplayPlaneProvider displayPlaneProvider)
         {
-            var selectedFixationFilter = SettingsStore.Instance.GetValueOrDefault(GazeViewerSettings.FixationFilter);
-            switch (selectedFixationFilter)
+            switch (SettingsStore.Instance.GetValueOrDefault(GazeViewerSettings.FixationFilter))
             {
                 case FixationFilter.Simple:
                     return new SimpleFilter();

@@ -139,13 +139,11 @@ internal class VirtualStreamFactory : IVirtualStreamFactory
         var hidStream = new HidStream(hidStatusSettings, _lastInputProvider, _timerFactory);
         var presenceProxyStream = new PresenceProxyStream(presenceStream, userPresenceStream,
             presenceExecutor, presenceAvailabilityExecutor);
-        var aggregatedPresenceStream = new AggregatedPresenceStream(presenceProxyStream,
+        return new AggregatedPresenceStream(presenceProxyStream,
             hidStream,
             ambientLightLevelStream, 
             aggregatedPresenceExecutor,
             ambientLightLevelExecutor, 
             aggregatedPresenceAvailabilityExecutor);
-
-        return aggregatedPresenceStream;
     }
 }

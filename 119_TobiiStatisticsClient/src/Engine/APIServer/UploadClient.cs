@@ -33,8 +33,7 @@ namespace Tobii.Statistics.Client.Engine.APIServer
         public bool IsOnline()
         {
             var pingResult = _apiConnection.Call<BaseIncoming>(new Ping());
-            bool result = pingResult != null && pingResult.Status == BaseIncoming.IncomingStatus.Ok;
-            return result;
+            return pingResult != null && pingResult.Status == BaseIncoming.IncomingStatus.Ok;
         }
 
         /// <summary>
@@ -82,8 +81,7 @@ namespace Tobii.Statistics.Client.Engine.APIServer
                     gs.Write(data, 0, data.Length);
                 }
 
-                var compressedData = source.ToArray();
-                return compressedData;
+                return source.ToArray();
             }
         }
 

@@ -486,7 +486,7 @@ namespace Tobii.EyeX.Brokering.Communication.WebSockets
                     .Select(url => url.ToLower());
 
                 var host = uri.Host.ToLower();
-                var allowed = allowedUrlList.Any(url =>
+                return allowedUrlList.Any(url =>
                 {
                     if (url.StartsWith("*."))
                     {
@@ -496,8 +496,6 @@ namespace Tobii.EyeX.Brokering.Communication.WebSockets
                     }
                     return host == HostOf(url);
                 });
-
-                return allowed;
             }
 
             private static string HostOf(string url)

@@ -78,7 +78,7 @@ namespace Tobii.Cx.Popup.QuavaRia2Proxy
         {
             // The ViewModel created in the constructor gets its properties set through the nested
             // initializer; severity is not used and the icon is always the Information one.
-            var tecMessageBox = new TecMessageBox
+            return new TecMessageBox
             {
                 ViewModel = 
                 { 
@@ -88,7 +88,6 @@ namespace Tobii.Cx.Popup.QuavaRia2Proxy
                 },
                 Owner = owner
             };
-            return tecMessageBox;
         }
 
         public static bool? ShowInfo(string message, string buttonText)

@@ -101,8 +101,7 @@ namespace Tobii.GazeSelection.Taskbar.Views.BarWindows
             }
 
             var dpi = VisualTreeHelper.GetDpi(this);
-            var left = _dockSide == TaskbarDockSide.Left ? _displayArea.Left / dpi.DpiScaleX : _displayArea.Right / dpi.DpiScaleX - Width;
-            Left = left;
+            Left = _dockSide == TaskbarDockSide.Left ? _displayArea.Left / dpi.DpiScaleX : _displayArea.Right / dpi.DpiScaleX - Width;
             Top = _displayArea.Top / dpi.DpiScaleY;
             Height = _displayArea.Height / dpi.DpiScaleY;
         }

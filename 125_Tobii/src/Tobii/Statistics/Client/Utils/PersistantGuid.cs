@@ -70,8 +70,7 @@ namespace Tobii.Statistics.Client.Utils
             {
                 // A missing, unreadable or malformed file falls through to Empty.
                 var fileContents = _file.ReadLine();
-                var guidParsed = System.Guid.Parse(fileContents);
-                return guidParsed;
+                return System.Guid.Parse(fileContents);
             }
             catch(Exception)
             {

@@ -20,9 +20,7 @@ namespace Tobii.Statistics.Client.Utils.Journal
             var journalEntries = new List<JournalEntry>();
             // The reader uses the same file name as JournalRecorder, so both work on the same
             // journal.
-            var journalData = _file.ReadLines();
-
-            foreach (var line in journalData)
+            foreach (var line in _file.ReadLines())
             {
                 // Lines follow the JournalRecorder layout of ticks, key, session, then arguments.
                 var tokens = line.Split(',');
