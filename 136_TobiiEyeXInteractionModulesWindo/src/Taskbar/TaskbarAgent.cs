@@ -133,6 +133,7 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Taskbar
         public override void OnProcessAgentUnregistered(int processId)
         {
             StopAgent();
+            _screenManager.DisplaySettingsChanged -= ScreenManagerTrackedScreenBoundsChanged;
         }
 
         protected override void DisposeManagedResources()
@@ -142,13 +143,12 @@ namespace Tobii.EyeX.Interaction.Modules.WindowsCore.Taskbar
 
         #region Private methods
         /// <summary>
-        /// Also unsubscribes from display changes, so after an idle stop handles are no longer
+        /// Leaves the display-change handler attached, so after an idle stop handles are still
         /// refreshed on display changes.
         /// </summary>
         private void StopAgent()
         {
             _taskbarWorker.StopWorker();
-            _screenManager.DisplaySettingsChanged -= ScreenManagerTrackedScreenBoundsChanged;
             _elementsCache.Clear();
         }
 

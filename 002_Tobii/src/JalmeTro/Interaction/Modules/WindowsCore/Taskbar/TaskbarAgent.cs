@@ -142,8 +142,10 @@ namespace Tobii.JalmeTro.Interaction.Modules.WindowsCore.Taskbar
 
         public override void OnProcessAgentUnregistered(int processId)
         {
-            // StopAgent also detaches the display-settings handler that registration attached.
             StopAgent();
+            // Detached only here, so handles are still refreshed on display changes after an idle
+            // stop.
+            _screenManager.DisplaySettingsChanged -= ScreenManagerTrackedScreenBoundsChanged;
         }
 
         protected override void DisposeManagedResources()
@@ -154,9 +156,6 @@ namespace Tobii.JalmeTro.Interaction.Modules.WindowsCore.Taskbar
         private void StopAgent()
         {
             _taskbarWorker.StopWorker();
-            // Unsubscribing here means the handles are not refreshed after an idle stop until the
-            // agent is registered again, because only registration subscribes.
-            _screenManager.DisplaySettingsChanged -= ScreenManagerTrackedScreenBoundsChanged;
             _elementsCache.Clear();
         }
 
