@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows.Threading;
 using Tobii.Tech.NETCommon.Hooks;
 using Tobii.Tech.NETCommon.Input;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine.Acquisition;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine.Analysis;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL.Behaviours;
 using Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL.Controllers;
+using Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL.Items;
 using Tobii.Tech.NETCommon.Input.Keyboard;
 using Tobii.Tech.NETCommon.Input.Threading;
 using Xunit;
@@ -129,6 +132,24 @@ namespace Tobii.Tech.NETCommon.Input.Tests
             _heldKeys.Keys.Add(VirtualKey.LEFT_CTRL);
             Assert.Equal(1, Key(VirtualKey.K, ButtonState.Down));
             Assert.Equal(1, fired);
+        }
+
+        [Fact]
+        public void PatternWaitingOnItsFinalDelayTriggersOnceTheDelayHasPassed()
+        {
+            var pattern = new TilPattern(new List<TilItem> { new KeyboardItem(new CompositeVirtualKey(VirtualKey.F8), ButtonState.Down) })
+            {
+                RequiredFinalDelayTimeToMatch = TimeSpan.FromMilliseconds(100)
+            };
+            var trigger = new TilTrigger(new List<TilPattern> { pattern });
+            _engine.SetRootInputAcquisitionProfile(new InputAcquisitionProfile(null, null));
+            var fired = 0;
+            _engine.InputHistoryUpdated += (s, e) => { if (trigger.Update(e.History)) Interlocked.Increment(ref fired); };
+
+            Key(VirtualKey.F8, ButtonState.Down);
+            Assert.Equal(0, fired);
+
+            Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref fired) > 0, TimeSpan.FromSeconds(3)));
         }
 
         private StatefulBehaviourBase AddBehaviour(BehaviourControllerSettingsBase settings)

@@ -63,9 +63,6 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL
                 if (pattern.Match(inputHistory.ToArray(), LastMatch, finalDelayRequests))
                 {
                     wasTriggered = true;
-                    // Timers are only added on a match, although delay requests come from patterns
-                    // that failed on the final delay.
-                    inputHistory.AddNewTimers(finalDelayRequests);
                 
                     foreach (SerializableType t in pattern.EmittedTokensOnMatch)
                     {
@@ -82,6 +79,10 @@ namespace Tobii.Tech.NETCommon.Input.BackparsingEngine.TIL
                     }
                 }
             }
+
+            // Delay requests come from patterns that failed on the final delay; they are added once,
+            // whether or not another pattern matched.
+            inputHistory.AddNewTimers(finalDelayRequests);
 
             return wasTriggered;
         }
