@@ -64,13 +64,13 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 				return false;
 			}
 
-			// The delta filter runs before the throttle and compares against the last angle
-			// actually used, so a slow drift in steps under 3 degrees never triggers a recompute;
-			// a settled angle is published only after 500 ms without further qualifying changes.
+			// The throttle lets the angle settle for 500 ms first; the delta filter then compares
+			// the settled angle against the last angle actually used, so a settled angle within 3
+			// degrees of it never triggers a recompute.
 			_stateDisposable.Disposable = 
 				_stateManager.CreateSimpleStateChangedObservable<double>(AnglePath)
-				.Where(a => Math.Abs(a - _previousSetAngle) >= MinAngleDelta)				
 				.Throttle(TimeSpan.FromMilliseconds(500))
+				.Where(a => Math.Abs(a - _previousSetAngle) >= MinAngleDelta)				
 				.Select(a => {
 					// Recorded only for values that survive the throttle, so bursts of
 					// intermediate angles do not move the reference point.
@@ -121,8 +121,9 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
 
 		protected override double GetAngleDegrees()
 		{
-			// Falls back to the configured angle until the sensor reports one.
-			return _stateComponentManager.GetStateValueOrFallback(AnglePath, XConfig.Angle);
+			// Falls back to the configured angle until the sensor reports one. The angle of a plane
+			// built here is the last angle used, so the delta filter compares against it.
+			return _previousSetAngle = _stateComponentManager.GetStateValueOrFallback(AnglePath, XConfig.Angle);
 		}
 	}
 }
