@@ -17,11 +17,15 @@ namespace Tobii.EyeX.Interaction.Settings.Tests
                 Pointers = new PointersSettings(this);
                 Presence = new PresenceSettings(this);
                 PrecisionTouchpad = new PrecisionTouchpadSettings(this);
+                TurnOnDisplay = new TurnOnDisplaySettings(this);
+                TurnOffDisplay = new TurnOffDisplaySettings(this);
             }
 
             public PointersSettings Pointers { get; }
             public PresenceSettings Presence { get; }
             public PrecisionTouchpadSettings PrecisionTouchpad { get; }
+            public TurnOnDisplaySettings TurnOnDisplay { get; }
+            public TurnOffDisplaySettings TurnOffDisplay { get; }
         }
 
         private sealed class Providers : ISettingsProvidersFactory
@@ -67,6 +71,16 @@ namespace Tobii.EyeX.Interaction.Settings.Tests
 
             Assert.False(settings.Presence.DimScreen.Enabled);
             Assert.True(settings.Presence.StayAwake.Enabled);
+        }
+
+        [Fact]
+        public void BrandingDefaultOfTurnOffDisplayLeavesTurnOnDisplayAsItsOwn()
+        {
+            var branding = new BrandingConfigSettingsProvider(new Dictionary<string, string> { { "_presence_turnoffdisplay_enabled", "False" } });
+            var settings = new TestSettings(new Providers(new InMemorySettingsProvider(), branding));
+
+            Assert.False(settings.TurnOffDisplay.Enabled);
+            Assert.True(settings.TurnOnDisplay.Enabled);
         }
     }
 }

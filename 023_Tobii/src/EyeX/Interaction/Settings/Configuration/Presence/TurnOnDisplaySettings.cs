@@ -21,7 +21,7 @@ namespace Tobii.EyeX.Interaction.Settings.Configuration.Presence
         /// Besides the primary key, the flag is also kept under the secondary key shown, and it
         /// defaults to on.
         /// </summary>
-        [Setting("True", SecondaryKey = "_presence_turnoffdisplay_enabled")]
+        [Setting("True", SecondaryKey = "_presence_turnondisplay_enabled")]
         public bool Enabled
         {
             get { return Convert.ToBoolean(GetPropertyValue("Enabled")); }
