@@ -23,6 +23,11 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
         private FileSystemWatcher _fileSystemWatcher;
 
         /// <summary>
+        /// Guards the property values against the watcher's reload, which runs on a worker thread.
+        /// </summary>
+        private readonly object _settingsLock = new object();
+
+        /// <summary>
         /// The base class needs at least one declared user-scoped property for its provider and
         /// file to work.
         /// </summary>
@@ -46,7 +51,10 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
             {
                 // Keys that have no SettingsProperty throw here and fall through to the empty
                 // string.
-                return (string)this[key];
+                lock (_settingsLock)
+                {
+                    return (string)this[key];
+                }
             }
             catch (SettingsPropertyNotFoundException)
             {
@@ -108,58 +116,64 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
 
         public void Reset(IEnumerable<string> excludedSettings = null)
         {
-            // A null or empty exclusion list resets everything.
-            if (excludedSettings == null || !excludedSettings.Any())
+            lock (_settingsLock)
             {
-                base.Reset();
-                foreach (SettingsProperty sp in Properties)
+                // A null or empty exclusion list resets everything.
+                if (excludedSettings == null || !excludedSettings.Any())
                 {
-                    SettingsPropertyValue spv = new SettingsPropertyValue(sp)
+                    base.Reset();
+                    foreach (SettingsProperty sp in Properties)
                     {
-                        PropertyValue = sp.DefaultValue
-                    };
-                    // Puts default values back in place after base.Reset.
-                    this.PropertyValues.Add(spv);
-                }
-            }
-            else
-            {
-                foreach (SettingsProperty sp in Properties)
-                {
-                    var key = sp.Name;
-                    // A setting is kept when its name starts with any excluded prefix; every other
-                    // setting goes back to its default.
-                    if (excludedSettings.All(s => !key.StartsWith(s, StringComparison.InvariantCulture)))
-                    {
-                        Set(sp.Name, (string)sp.DefaultValue);
+                        SettingsPropertyValue spv = new SettingsPropertyValue(sp)
+                        {
+                            PropertyValue = sp.DefaultValue
+                        };
+                        // Puts default values back in place after base.Reset.
+                        this.PropertyValues.Add(spv);
                     }
                 }
-            }
+                else
+                {
+                    foreach (SettingsProperty sp in Properties)
+                    {
+                        var key = sp.Name;
+                        // A setting is kept when its name starts with any excluded prefix; every other
+                        // setting goes back to its default.
+                        if (excludedSettings.All(s => !key.StartsWith(s, StringComparison.InvariantCulture)))
+                        {
+                            Set(sp.Name, (string)sp.DefaultValue);
+                        }
+                    }
+                }
 
-            Save();
+                Save();
+            }
         }
 
         public void Set(string key, string value)
         {
-            try
+            lock (_settingsLock)
             {
-                // Setting a key with no property throws, so a property is created for it with this
-                // value as its default.
-                this[key] = value;
-            }
-            catch (SettingsPropertyNotFoundException)
-            {
-                CreateSetting(key, value);
-            }
+                try
+                {
+                    // Setting a key with no property throws, so a property is created for it with this
+                    // value as its default.
+                    this[key] = value;
+                }
+                catch (SettingsPropertyNotFoundException)
+                {
+                    CreateSetting(key, value);
+                }
 
-            try
-            {
-                Save();
-            }
-            catch (Exception)
-            {
-                // ignore issues with writing to cfg file in program files, should not happen
-                // anymore, but just to be safe.
+                try
+                {
+                    Save();
+                }
+                catch (Exception)
+                {
+                    // ignore issues with writing to cfg file in program files, should not happen
+                    // anymore, but just to be safe.
+                }
             }
 
             // Raised even if the save failed, so listeners see the in-memory value.
@@ -221,11 +235,17 @@ namespace Tobii.EyeX.Interaction.Settings.Framework
                 // Allow time for file to be released by the editing application
                 Thread.Sleep(100);
 
-                // Re-reads user.config, dropping unsaved in-memory values.
-                Reload();
+                IDictionary<string, string> settings;
+                lock (_settingsLock)
+                {
+                    // Re-reads user.config, dropping unsaved in-memory values.
+                    Reload();
+
+                    settings = Properties.Cast<SettingsProperty>().ToDictionary(property => property.Name, property => Get(property.Name));
+                }
 
                 // Call the update event for all keys.
-                SettingsUpdated?.Invoke(this, new SettingsUpdatedEventArgs(Properties.Cast<SettingsProperty>().ToDictionary(property => property.Name, property => Get(property.Name))));
+                SettingsUpdated?.Invoke(this, new SettingsUpdatedEventArgs(settings));
             }
             finally
             {
