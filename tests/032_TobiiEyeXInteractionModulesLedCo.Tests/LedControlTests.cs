@@ -119,6 +119,21 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Tests
         }
 
         [Fact]
+        public void AnEaseInKeyFrameHalfwayHoldsLessThanHalfOfTheWay()
+        {
+            var value = new IntegerValue(0);
+            var animation = new KeyFrameAnimation<int>(value.Readable, v => value.Value = v, value.Lerp,
+                new KeyFrame<int>(TimeSpan.Zero, 0), new KeyFrame<int>(TimeSpan.FromSeconds(1000), 100, InterpolationCurves.EaseIn));
+
+            animation.Play();
+            animation.JumpTo(TimeSpan.FromSeconds(500));
+            animation.Stop();
+            animation.Dispose();
+
+            Assert.Equal(29, value.Value);
+        }
+
+        [Fact]
         public void AFadeOutsideZeroToOneIsRefused()
         {
             var shape = new Rectangle(0, 0, 1, 1);

@@ -151,12 +151,12 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Animation
             var from = _keyFrames[fromIndex];
             var to = _keyFrames[toIndex];
 
-            // Only the linear fraction inside the segment is computed; the curve stored on the
-            // KeyFrame is never applied.
+            // The linear fraction inside the segment is eased by the curve of the frame it runs
+            // to.
             var delta = (to.Duration - from.Duration).Ticks;
             var value = ticks - from.Duration.Ticks;
 
-            var fraction = CalculateFraction(value, delta);
+            var fraction = to.Interpolator.Curve(CalculateFraction(value, delta));
             return _lerpFunction(from.EndValue, to.EndValue, fraction);
         }
 
