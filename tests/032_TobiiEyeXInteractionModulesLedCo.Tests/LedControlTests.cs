@@ -201,6 +201,17 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Tests
         }
 
         [Fact]
+        public void AShearedRectangleIsHitAndBoundedWhereItWasShearedTo()
+        {
+            var shape = new Rectangle(0, 0, 10, 10) { ShearX = 1 };
+
+            Assert.True(shape.ContainsPoint(13, 9));
+            Assert.False(shape.ContainsPoint(1, 9));
+            Assert.Equal(-5f, shape.Bounds.Min.X, 3);
+            Assert.Equal(15f, shape.Bounds.Max.X, 3);
+        }
+
+        [Fact]
         public void HalfTransparentPaintOverAnOpaqueColourMixesAndStaysOpaque()
         {
             var red = Color.FromRgba(1, 0, 0, 0.5f);

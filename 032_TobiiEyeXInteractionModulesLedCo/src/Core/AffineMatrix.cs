@@ -4,8 +4,8 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl
 {
     /// <summary>
     /// A 2D affine transform of the drawing plane: x' = x*M11 + y*M21 + OffsetX,
-    /// y' = x*M12 + y*M22 + OffsetY. Scale, rotate and translate are appended, so they apply after
-    /// what the matrix already does.
+    /// y' = x*M12 + y*M22 + OffsetY. Scale, shear, rotate and translate are appended, so they apply
+    /// after what the matrix already does.
     /// </summary>
     public struct AffineMatrix
     {
@@ -33,6 +33,15 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl
         public void ScaleAt(float sx, float sy, float centerX, float centerY)
         {
             Append(new AffineMatrix { M11 = sx, M22 = sy, OffsetX = centerX - sx * centerX, OffsetY = centerY - sy * centerY });
+        }
+
+        /// <summary>
+        /// Shear factors about the centre: x moves by shearX times its y offset from the centre,
+        /// and y by shearY times its x offset.
+        /// </summary>
+        public void ShearAt(float shearX, float shearY, float centerX, float centerY)
+        {
+            Append(new AffineMatrix { M11 = 1f, M12 = shearY, M21 = shearX, M22 = 1f, OffsetX = -shearX * centerY, OffsetY = -shearY * centerX });
         }
 
         public void RotateAt(float angleDegrees, float centerX, float centerY)

@@ -197,8 +197,9 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
         }
 
         /// <summary>
-        /// Steps go onto the matrix in the order scale, rotate, translate, with the first two about
-        /// the same pivot. A unit scale, zero rotation or zero translation is skipped.
+        /// Steps go onto the matrix in the order scale, shear, rotate, translate, with the first
+        /// three about the same pivot. A unit scale, zero shear, zero rotation or zero translation
+        /// is skipped.
         /// </summary>
         private void RecomputeTransforms()
         {
@@ -208,6 +209,11 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
             if (Scale != Vector2.UnitScale)
             {
                 _transform.ScaleAt(_scale.X, _scale.Y, pivot.X, pivot.Y);
+            }
+
+            if (Shear != Vector2.Zero)
+            {
+                _transform.ShearAt(_shear.X, _shear.Y, pivot.X, pivot.Y);
             }
 
             // Angles smaller than float.Epsilon in magnitude count as no rotation.
