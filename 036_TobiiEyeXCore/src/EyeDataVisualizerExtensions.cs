@@ -114,7 +114,6 @@ namespace Tobii.EyeX.Core
                 // the caller. This way the source is subscribed once per outer subscription, not
                 // twice.
                 var outputSubject = new Subject<EyeInfoData>();
-                var sourceSubscription = source.Subscribe(outputSubject);
                 // IsEnabled is read for every sample rather than once at subscribe time. Turning
                 // the overlay on or off therefore takes effect on the next sample, with no
                 // resubscribe. The caller's output is never filtered.
@@ -124,6 +123,9 @@ namespace Tobii.EyeX.Core
                 // Subscribing the returned stream twice gives two registrations.
                 var visualizationSubscription = eyeDataVisualizer.AddGazePointDataSource(visualizationStream);
                 var outputSubscription = outputSubject.Subscribe(observer);
+                // The source is subscribed last, so samples it sends while being subscribed reach
+                // both consumers.
+                var sourceSubscription = source.Subscribe(outputSubject);
                 // CompositeDisposable disposes its items in the order they were added. Disposing
                 // therefore detaches the overlay source first, then the upstream subscription, and
                 // the caller's observer last.
@@ -140,11 +142,11 @@ namespace Tobii.EyeX.Core
             return Observable.Create<EyeInfoData>(observer =>
             {
                 var outputSubject = new Subject<EyeInfoData>();
-                var sourceSubscription = source.Subscribe(outputSubject);
                 var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled)
                                                        .ToCombinedGazePoint();
                 var visualizationSubscription = eyeDataVisualizer.AddGazePointDataSource(visualizationStream, dotColor, dotSize, pointWindowSize);
                 var outputSubscription = outputSubject.Subscribe(observer);
+                var sourceSubscription = source.Subscribe(outputSubject);
                 return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
             });
         }
@@ -160,7 +162,6 @@ namespace Tobii.EyeX.Core
             return Observable.Create<ITimestampedData<EyeInfoData>>(observer =>
             {
                 var outputSubject = new Subject<ITimestampedData<EyeInfoData>>();
-                var sourceSubscription = source.Subscribe(outputSubject);
                 // Checking IsEnabled before combining means no gaze point is computed while the
                 // overlay is off.
                 var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled)
@@ -168,6 +169,7 @@ namespace Tobii.EyeX.Core
                                                        .Select(data => data.Data);
                 var visualizationSubscription = eyeDataVisualizer.AddGazePointDataSource(visualizationStream);
                 var outputSubscription = outputSubject.Subscribe(observer);
+                var sourceSubscription = source.Subscribe(outputSubject);
                 return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
             });
         }
@@ -181,12 +183,12 @@ namespace Tobii.EyeX.Core
             return Observable.Create<ITimestampedData<EyeInfoData>>(observer =>
             {
                 var outputSubject = new Subject<ITimestampedData<EyeInfoData>>();
-                var sourceSubscription = source.Subscribe(outputSubject);
                 var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled)
                                                        .ToCombinedGazePoint()
                                                        .Select(data => data.Data);
                 var visualizationSubscription = eyeDataVisualizer.AddGazePointDataSource(visualizationStream, dotColor, dotSize, pointWindowSize);
                 var outputSubscription = outputSubject.Subscribe(observer);
+                var sourceSubscription = source.Subscribe(outputSubject);
                 return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
             });
         }
@@ -200,10 +202,10 @@ namespace Tobii.EyeX.Core
             return Observable.Create<Vector2>(observer =>
             {
                 var outputSubject = new Subject<Vector2>();
-                var sourceSubscription = source.Subscribe(outputSubject);
                 var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled);
                 var visualizationSubscription = eyeDataVisualizer.AddGazePointDataSource(visualizationStream);
                 var outputSubscription = outputSubject.Subscribe(observer);
+                var sourceSubscription = source.Subscribe(outputSubject);
                 return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
             });
         }
@@ -217,11 +219,11 @@ namespace Tobii.EyeX.Core
             return Observable.Create<ITimestampedData<Vector2>>(observer =>
             {
                 var outputSubject = new Subject<ITimestampedData<Vector2>>();
-                var sourceSubscription = source.Subscribe(outputSubject);
                 var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled)
                                                        .Select(timestampedData => timestampedData.Data);
                 var visualizationSubscription = eyeDataVisualizer.AddGazePointDataSource(visualizationStream);
                 var outputSubscription = outputSubject.Subscribe(observer);
+                var sourceSubscription = source.Subscribe(outputSubject);
                 return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
             });
         }
@@ -235,10 +237,10 @@ namespace Tobii.EyeX.Core
             return Observable.Create<Vector2>(observer =>
             {
                 var outputSubject = new Subject<Vector2>();
-                var sourceSubscription = source.Subscribe(outputSubject);
                 var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled);
                 var visualizationSubscription = eyeDataVisualizer.AddGazePointDataSource(visualizationStream, dotColor, dotSize, pointWindowSize);
                 var outputSubscription = outputSubject.Subscribe(observer);
+                var sourceSubscription = source.Subscribe(outputSubject);
                 return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
             });
         }
@@ -252,11 +254,11 @@ namespace Tobii.EyeX.Core
             return Observable.Create<ITimestampedData<Vector2>>(observer =>
             {
                 var outputSubject = new Subject<ITimestampedData<Vector2>>();
-                var sourceSubscription = source.Subscribe(outputSubject);
                 var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled)
                                                        .Select(timestampedData => timestampedData.Data);
                 var visualizationSubscription = eyeDataVisualizer.AddGazePointDataSource(visualizationStream, dotColor, dotSize, pointWindowSize);
                 var outputSubscription = outputSubject.Subscribe(observer);
+                var sourceSubscription = source.Subscribe(outputSubject);
                 return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
             });
         }
@@ -271,10 +273,10 @@ namespace Tobii.EyeX.Core
             return Observable.Create<Vector2>(observer =>
             {
                 var outputSubject = new Subject<Vector2>();
-                var sourceSubscription = source.Subscribe(outputSubject);
                 var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled);
                 var visualizationSubscription = eyeDataVisualizer.AddLineDataSource(visualizationStream, lineColor, lineThickness, pointWindowSize);
                 var outputSubscription = outputSubject.Subscribe(observer);
+                var sourceSubscription = source.Subscribe(outputSubject);
                 return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
             });
         }
@@ -288,11 +290,11 @@ namespace Tobii.EyeX.Core
             return Observable.Create<ITimestampedData<Vector2>>(observer =>
             {
                 var outputSubject = new Subject<ITimestampedData<Vector2>>();
-                var sourceSubscription = source.Subscribe(outputSubject);
                 var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled)
                                                        .Select(timestampedData => timestampedData.Data);
                 var visualizationSubscription = eyeDataVisualizer.AddLineDataSource(visualizationStream, lineColor, lineThickness, pointWindowSize);
                 var outputSubscription = outputSubject.Subscribe(observer);
+                var sourceSubscription = source.Subscribe(outputSubject);
 
                 return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
             });
@@ -314,7 +316,6 @@ namespace Tobii.EyeX.Core
                 observer =>
                 {
                     var outputSubject = new Subject<Tuple<Vector2, double, Color>>();
-                    var sourceSubscription = source.Subscribe(outputSubject);
                     // A new tuple is built from the same three items, so the overlay never holds
                     // the caller's tuple instances.
                     var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled)
@@ -329,6 +330,7 @@ namespace Tobii.EyeX.Core
 
 
                     var outputSubscription = outputSubject.Subscribe(observer);
+                    var sourceSubscription = source.Subscribe(outputSubject);
                     return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
                 });
         }
@@ -350,7 +352,6 @@ namespace Tobii.EyeX.Core
                 observer =>
                 {
                     var outputSubject = new Subject<Tuple<ITimestampedData<Vector2>, double, Color>>();
-                    var sourceSubscription = source.Subscribe(outputSubject);
                     // Item1.Data unwraps the point, and the double and colour are carried over as
                     // they are.
                     var visualizationStream = outputSubject.Where(_ => eyeDataVisualizer.IsEnabled)
@@ -365,6 +366,7 @@ namespace Tobii.EyeX.Core
 
 
                     var outputSubscription = outputSubject.Subscribe(observer);
+                    var sourceSubscription = source.Subscribe(outputSubject);
                     return new CompositeDisposable { visualizationSubscription, sourceSubscription, outputSubscription };
                 });
         }
