@@ -127,8 +127,8 @@ namespace Tobii.EyeX.Core.Nodes.Panning
                 return;
             }
             _disposed = true;
-            // Subscriptions to inputs are not disposed here; call UnsubscribeAll first to detach
-            // them.
+            // Inputs are detached before the subject and keys go, so no later item reaches them.
+            UnsubscribeAll();
             _outputSubject = null;
             _keys = null;
         }
