@@ -144,9 +144,9 @@ namespace Tobii.EyeX.Core.Nodes.Panning
         }
 
         /// <summary>
-        /// Distance from the gaze point to the edge opposite the step direction; it sets the step
-        /// duration. Any other direction, such as Middle, gives 0, so those steps last only
-        /// StepDurationBaseMs.
+        /// Distance from the gaze point to the edge the step heads for, as the adaptive step
+        /// measures it; it sets the step duration. Any other direction, such as Middle, gives 0,
+        /// so those steps last only StepDurationBaseMs.
         /// </summary>
         static double GetStepLength(PanDirection forPanDirection, Rectangle panAreaBounds, Vector2 v)
         {
@@ -157,9 +157,9 @@ namespace Tobii.EyeX.Core.Nodes.Panning
                 case PanDirection.Down:
                     return Math.Abs(v.Y - panAreaBounds.Bottom);
                 case PanDirection.Right:
-                    return Math.Abs(v.X - panAreaBounds.Left);
-                case PanDirection.Left:
                     return Math.Abs(v.X - panAreaBounds.Right);
+                case PanDirection.Left:
+                    return Math.Abs(v.X - panAreaBounds.Left);
             }
 
             return 0;
