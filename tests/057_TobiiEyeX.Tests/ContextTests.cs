@@ -103,6 +103,28 @@ namespace Tobii.EyeX.Client.Tests
         }
 
         [Fact]
+        public void A_snapshot_copied_from_one_whose_interactor_has_a_mask_keeps_that_mask()
+        {
+            using (Environment.Initialize())
+            using (var context = new Context(false))
+            {
+                var source = context.CreateSnapshot();
+                var masked = source.CreateInteractor("window", Literals.RootId, "4711");
+                masked.CreateBounds(BoundsType.Rectangular).SetRectangularData(new Rect { X = 10, Y = 20, Width = 40, Height = 50 });
+                masked.CreateMask(MaskType.Default, 4, 5, new byte[] { 0x9F, 0x0F, 0x60 });
+
+                var copy = context.CreateSnapshot();
+                copy.CopyContentFrom(source);
+
+                var mask = copy.Interactors.Single().Mask;
+                Assert.NotNull(mask);
+                Assert.Equal(4, mask.ColumnCount);
+                Assert.Equal(5, mask.RowCount);
+                Assert.Equal(new byte[] { 0x9F, 0x0F, 0x60 }, mask.Data);
+            }
+        }
+
+        [Fact]
         public async Task Setting_a_state_before_connecting_fails_with_the_engines_result()
         {
             using (Environment.Initialize())

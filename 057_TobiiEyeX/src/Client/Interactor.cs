@@ -414,9 +414,9 @@ namespace Tobii.EyeX.Client
             // The cast throws InvalidCastException when the source is not an IInteractor.
             var sourceInteractor = (IInteractor) sourceObject;
 
-            // Bounds and behaviors are copied here, before the base copies properties; the mask is
-            // not copied.
+            // Bounds, mask and behaviors are copied here, before the base copies properties.
             CopyBounds(sourceInteractor);
+            CopyMask(sourceInteractor);
             CopyBehaviors(sourceInteractor);
         }
 
@@ -432,6 +432,16 @@ namespace Tobii.EyeX.Client
             // another type, the create throws.
             var clonedBounds = CreateBounds(bounds.BoundsType);
             clonedBounds.CopyContentFrom(bounds);
+        }
+
+        private void CopyMask(IInteractor sourceObject)
+        {
+            var mask = sourceObject.Mask;
+
+            if (mask == null)
+                return;
+
+            CreateMask(MaskType.Default, mask.ColumnCount, mask.RowCount, mask.Data);
         }
 
         private void CopyBehaviors(IInteractor sourceObject)
