@@ -92,14 +92,13 @@ namespace Tobii.EyeX.Framework.States
 
     public bool FromPropertyBag(IPropertyBag propertyBag)
     {
-      var properties = propertyBag.GetProperties();
-      if (properties.Length == 0) return false;
+      // Reads the two entries ConvertToPropertyBag writes; the data bag is stored without copying.
+      if (!propertyBag.TryGetValue("StatePath", out string pathString) ||
+          !propertyBag.TryGetValue("Data", out IPropertyBag data))
+        return false;
 
-      // The node is taken from the first property name, which is a single leaf rather than a full
-      // path; the bag is stored without copying.
-      var pathString = properties[0].Name;
       RepresentsNode = new PropertyPath(pathString);
-      Data = propertyBag;
+      Data = data;
 
       return true;
     }
