@@ -3,10 +3,10 @@ using System;
 namespace Tobii.Interaction.Client.Interop.Hooks
 {
     /// <summary>
-    /// Derives from FaceIdEnrollmentAsyncHookNative, so it uses that handler type and that native
-    /// setter.
+    /// Same pattern as the other hook helpers, here for clearing the face enrollment
+    /// asynchronously.
     /// </summary>
-    public class ClearFaceIdEnrollmentAsyncHookHelper : FaceIdEnrollmentAsyncHookNative
+    public class ClearFaceIdEnrollmentAsyncHookHelper : ClearFaceIdEnrollmentAsyncHookNative
     {
         public HookWrapper SetHook(HookHandler hook)
         {
@@ -15,9 +15,9 @@ namespace Tobii.Interaction.Client.Interop.Hooks
             return new HookWrapper(hook, SetHook);
         }
 
-        public class HookWrapper : HookWrapperBase<FaceIdEnrollmentAsyncHookNative.HookHandler>
+        public class HookWrapper : HookWrapperBase<ClearFaceIdEnrollmentAsyncHookNative.HookHandler>
         {
-            public HookWrapper(FaceIdEnrollmentAsyncHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
+            public HookWrapper(ClearFaceIdEnrollmentAsyncHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
         }
     }
 }

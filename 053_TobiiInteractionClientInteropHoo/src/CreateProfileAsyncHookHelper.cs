@@ -3,10 +3,9 @@ using System;
 namespace Tobii.Interaction.Client.Interop.Hooks
 {
     /// <summary>
-    /// Derives from DisableBuiltinKeysHookNative, so it takes that handler type and that native
-    /// setter.
+    /// Same pattern as the other hook helpers, here for creating a profile asynchronously.
     /// </summary>
-    public class CreateProfileAsyncHookHelper : DisableBuiltinKeysHookNative
+    public class CreateProfileAsyncHookHelper : CreateProfileAsyncHookNative
     {
         public HookWrapper SetHook(HookHandler hook)
         {
@@ -15,9 +14,9 @@ namespace Tobii.Interaction.Client.Interop.Hooks
             return new HookWrapper(hook, SetHook);
         }
 
-        public class HookWrapper : HookWrapperBase<DisableBuiltinKeysHookNative.HookHandler>
+        public class HookWrapper : HookWrapperBase<CreateProfileAsyncHookNative.HookHandler>
         {
-            public HookWrapper(DisableBuiltinKeysHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
+            public HookWrapper(CreateProfileAsyncHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
         }
     }
 }

@@ -3,10 +3,9 @@ using System;
 namespace Tobii.Interaction.Client.Interop.Hooks
 {
     /// <summary>
-    /// Derives from DisableBuiltinKeysHookNative, so it takes that handler type and that native
-    /// setter.
+    /// Same pattern as the other hook helpers, here for deleting a profile asynchronously.
     /// </summary>
-    public class DeleteProfileAsyncHookHelper : DisableBuiltinKeysHookNative
+    public class DeleteProfileAsyncHookHelper : DeleteProfileAsyncHookNative
     {
         public HookWrapper SetHook(HookHandler hook)
         {
@@ -15,9 +14,9 @@ namespace Tobii.Interaction.Client.Interop.Hooks
             return new HookWrapper(hook, SetHook);
         }
 
-        public class HookWrapper : HookWrapperBase<DisableBuiltinKeysHookNative.HookHandler>
+        public class HookWrapper : HookWrapperBase<DeleteProfileAsyncHookNative.HookHandler>
         {
-            public HookWrapper(DisableBuiltinKeysHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
+            public HookWrapper(DeleteProfileAsyncHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
         }
     }
 }

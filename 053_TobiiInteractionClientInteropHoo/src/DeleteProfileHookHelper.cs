@@ -3,10 +3,9 @@ using System;
 namespace Tobii.Interaction.Client.Interop.Hooks
 {
     /// <summary>
-    /// Derives from DisableBuiltinKeysHookNative, so it takes that handler type and that native
-    /// setter.
+    /// Same pattern as the other hook helpers, here for deleting a profile.
     /// </summary>
-    public class DeleteProfileHookHelper : DisableBuiltinKeysHookNative
+    public class DeleteProfileHookHelper : DeleteProfileHookNative
     {
         public HookWrapper SetHook(HookHandler hook)
         {
@@ -14,9 +13,9 @@ namespace Tobii.Interaction.Client.Interop.Hooks
             return new HookWrapper(hook, SetHook);
         }
 
-        public class HookWrapper : HookWrapperBase<DisableBuiltinKeysHookNative.HookHandler>
+        public class HookWrapper : HookWrapperBase<DeleteProfileHookNative.HookHandler>
         {
-            public HookWrapper(DisableBuiltinKeysHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
+            public HookWrapper(DeleteProfileHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
         }
     }
 }

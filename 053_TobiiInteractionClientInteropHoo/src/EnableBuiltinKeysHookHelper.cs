@@ -3,10 +3,9 @@ using System;
 namespace Tobii.Interaction.Client.Interop.Hooks
 {
     /// <summary>
-    /// Derives from DisableBuiltinKeysHookNative, so its handler type and native setter are the
-    /// ones from that class.
+    /// Same pattern as the other hook helpers, here for enabling the built-in keys.
     /// </summary>
-    public class EnableBuiltinKeysHookHelper : DisableBuiltinKeysHookNative
+    public class EnableBuiltinKeysHookHelper : EnableBuiltinKeysHookNative
     {
         public HookWrapper SetHook(HookHandler hook)
         {
@@ -15,9 +14,9 @@ namespace Tobii.Interaction.Client.Interop.Hooks
             return new HookWrapper(hook, SetHook);
         }
 
-        public class HookWrapper : HookWrapperBase<DisableBuiltinKeysHookNative.HookHandler>
+        public class HookWrapper : HookWrapperBase<EnableBuiltinKeysHookNative.HookHandler>
         {
-            public HookWrapper(DisableBuiltinKeysHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
+            public HookWrapper(EnableBuiltinKeysHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
         }
     }
 }

@@ -3,10 +3,9 @@ using System;
 namespace Tobii.Interaction.Client.Interop.Hooks
 {
     /// <summary>
-    /// Derives from DisableBuiltinKeysHookNative, so it takes that handler type and that native
-    /// setter.
+    /// Same pattern as the other hook helpers, here for setting the current profile.
     /// </summary>
-    public class SetCurrentProfileHookHelper : DisableBuiltinKeysHookNative
+    public class SetCurrentProfileHookHelper : SetCurrentProfileHookNative
     {
         public HookWrapper SetHook(HookHandler hook)
         {
@@ -15,9 +14,9 @@ namespace Tobii.Interaction.Client.Interop.Hooks
             return new HookWrapper(hook, SetHook);
         }
 
-        public class HookWrapper : HookWrapperBase<DisableBuiltinKeysHookNative.HookHandler>
+        public class HookWrapper : HookWrapperBase<SetCurrentProfileHookNative.HookHandler>
         {
-            public HookWrapper(DisableBuiltinKeysHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
+            public HookWrapper(SetCurrentProfileHookNative.HookHandler hook, Func<IntPtr, IntPtr> setHook) : base(hook, setHook) { }
         }
     }
 }
