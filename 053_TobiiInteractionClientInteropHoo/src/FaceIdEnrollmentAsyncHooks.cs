@@ -8,7 +8,7 @@ public partial class FaceIdEnrollmentAsyncHookNative
     /// and its user parameter, so the signature must stay in step with the native side.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    public delegate int HookHandler(SafeHandle contextHandle, IntPtr callback, IntPtr userParam);
+    public delegate int HookHandler(IntPtr contextHandle, IntPtr callback, IntPtr userParam);
 }
 
 namespace Tobii.Interaction.Client.Interop.Hooks

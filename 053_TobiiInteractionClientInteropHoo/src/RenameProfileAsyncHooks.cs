@@ -5,10 +5,10 @@ public partial class RenameProfileAsyncHookNative
 {
     /// <summary>
     /// The handler is called through cdecl. The two profile names arrive as marshalled strings,
-    /// while the completion callback and its user parameter stay raw pointers.
+    /// while the context handle, the completion callback and its user parameter stay raw pointers.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    public delegate int HookHandler(SafeHandle contextHandle, string oldProfileName, string newProfileName, IntPtr callback, IntPtr userParam);
+    public delegate int HookHandler(IntPtr contextHandle, string oldProfileName, string newProfileName, IntPtr callback, IntPtr userParam);
 }
 
 namespace Tobii.Interaction.Client.Interop.Hooks

@@ -9,7 +9,7 @@ public partial class SetProfileCalibrationDataAsyncHookNative
     /// must match the native signature exactly, or the arguments are read wrongly.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    public delegate int HookHandler(SafeHandle contextHandle, string profileName, string calibrationName, string calibrationData, int dataSize, IntPtr callback, IntPtr userParam, IntPtr nextHook, IntPtr hookParam);
+    public delegate int HookHandler(IntPtr contextHandle, string profileName, string calibrationName, string calibrationData, int dataSize, IntPtr callback, IntPtr userParam, IntPtr nextHook, IntPtr hookParam);
 }
 
 namespace Tobii.Interaction.Client.Interop.Hooks
