@@ -82,16 +82,16 @@ namespace Tobii.Experience.Streaming.Actions.DimScreen
     {
       try
       {
-        await Application.Current.Dispatcher.InvokeAsync(() =>
+        // One dispatcher call per step, so the UI thread renders each frame in between until
+        // ShouldEvaluate turns false.
+        while (animatedBrightness.ShouldEvaluate)
         {
-          // Runs the whole animation in one dispatcher call, so the UI thread is busy until
-          // ShouldEvaluate turns false.
-          while (animatedBrightness.ShouldEvaluate)
+          await Application.Current.Dispatcher.InvokeAsync(() =>
           {
             _currentBrightness = animatedBrightness.ComputeValue();
             UpdateOpacityAndVisibility(ComputeOpacity());
-          }
-        }, DispatcherPriority.Render);
+          }, DispatcherPriority.Render);
+        }
       }
       catch (TaskCanceledException)
       {
