@@ -212,6 +212,17 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Tests
         }
 
         [Fact]
+        public void ARotatedRectangleMovedAfterAHitTestTurnsAboutItsNewCentre()
+        {
+            var shape = new Rectangle(0, 0, 10, 2) { RotationAngleDegrees = 90 };
+            Assert.True(shape.ContainsPoint(5, 5));
+
+            shape.X = 20;
+
+            Assert.True(shape.ContainsPoint(25, 5));
+        }
+
+        [Fact]
         public void HalfTransparentPaintOverAnOpaqueColourMixesAndStaysOpaque()
         {
             var red = Color.FromRgba(1, 0, 0, 0.5f);

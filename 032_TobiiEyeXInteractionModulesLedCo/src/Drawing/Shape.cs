@@ -29,6 +29,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
         private AffineMatrix _transform = AffineMatrix.Identity;
         private AffineMatrix _inverseTransform = AffineMatrix.Identity;
         private bool _transformInvalidated = true;
+        private Vector2 _transformPivot;
         private bool _transformIsInvertible = true;
         private Vector2 _pivot = Vector2.NaN;
         private Vector2 _translate = Vector2.Zero;
@@ -71,8 +72,8 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
 
         public Vector2 Pivot
         {
-            // With no explicit pivot this follows LocalBounds as it is when the transform is
-            // rebuilt.
+            // With no explicit pivot this follows LocalBounds, and a move of it makes the cached
+            // matrices stale.
             get { return _pivot.IsNaN ? LocalBounds.Center : _pivot; }
             set
             {
@@ -205,7 +206,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
         {
             _transform.SetIdentity();
 
-            var pivot = Pivot;
+            var pivot = _transformPivot = Pivot;
             if (Scale != Vector2.UnitScale)
             {
                 _transform.ScaleAt(_scale.X, _scale.Y, pivot.X, pivot.Y);
@@ -248,6 +249,8 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
             _transformInvalidated = false;
         }
 
+        private bool TransformIsStale => _transformInvalidated || Pivot != _transformPivot;
+
         /// <summary>
         /// Reading this rebuilds stale matrices first.
         /// </summary>
@@ -255,7 +258,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
         {
             get
             {
-                if (_transformInvalidated)
+                if (TransformIsStale)
                 {
                     RecomputeTransforms();
                 }
@@ -268,7 +271,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
         /// </summary>
         protected Bounds TransformBounds(Bounds bounds)
         {
-            if (_transformInvalidated)
+            if (TransformIsStale)
             {
                 RecomputeTransforms();
             }
@@ -283,7 +286,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
 
         protected void TransformPoint(ref Vector2 point)
         {
-            if (_transformInvalidated)
+            if (TransformIsStale)
             {
                 RecomputeTransforms();
             }
@@ -298,7 +301,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
 
         protected void TransformPoints(Vector2[] points)
         {
-            if (_transformInvalidated)
+            if (TransformIsStale)
             {
                 RecomputeTransforms();
             }
@@ -313,7 +316,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
 
         protected void TransformVector(ref Vector2 vector)
         {
-            if (_transformInvalidated)
+            if (TransformIsStale)
             {
                 RecomputeTransforms();
             }
@@ -328,7 +331,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
 
         protected void TransformVectors(Vector2[] vectors)
         {
-            if (_transformInvalidated)
+            if (TransformIsStale)
             {
                 RecomputeTransforms();
             }
@@ -346,7 +349,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
         /// </summary>
         protected bool InverseTransformPoint(ref Vector2 point)
         {
-            if (_transformInvalidated)
+            if (TransformIsStale)
             {
                 RecomputeTransforms();
             }
@@ -369,7 +372,7 @@ namespace Tobii.EyeX.Interaction.Modules.LedControl.Drawing
 
         protected bool InverseTransformPoint(ref float x, ref float y)
         {
-            if (_transformInvalidated)
+            if (TransformIsStale)
             {
                 RecomputeTransforms();
             }
