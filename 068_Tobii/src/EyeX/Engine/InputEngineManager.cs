@@ -55,7 +55,7 @@ namespace Tobii.EyeX.Engine
 
             lock (_hostlock) {
                 // Setup listening to changes in the EyetrackingHost state
-                _eyeTrackingHost.StateChanged += (sender, args) => OnEnabledAndFunctionalEyeTrackerChanged(args.State);
+                _eyeTrackingHost.StateChanged += OnHostStateChanged;
 
                 //initialize inputengine
                 OnEnabledAndFunctionalEyeTrackerChanged(_eyeTrackingHost.State);
@@ -64,18 +64,19 @@ namespace Tobii.EyeX.Engine
 
         private void OnHostHasChanged(object sender, EventArgs eventArgs) {
             lock (_hostlock) {
-                // The handler on the previous host is never removed, so its state changes still
-                // reach OnEnabledAndFunctionalEyeTrackerChanged.
+                // The previous host's handler is removed so its state changes no longer reach the engine.
+                _eyeTrackingHost.StateChanged -= OnHostStateChanged;
                 _eyeTrackingHost = ((IEyeTrackingHostManager)sender).CurrentActiveHost;
 
                     // Setup listening to changes in the EyetrackingHost state
-                _eyeTrackingHost.StateChanged += (s, args) => OnEnabledAndFunctionalEyeTrackerChanged(args.State);
+                _eyeTrackingHost.StateChanged += OnHostStateChanged;
 
                 //initialize inputengine
                 OnEnabledAndFunctionalEyeTrackerChanged(_eyeTrackingHost.State);
             }
         }
 
+        private void OnHostStateChanged(object sender, EyeTrackingHostStateChangedEventArgs args) => OnEnabledAndFunctionalEyeTrackerChanged(args.State);
 
         private bool HasEnabledAndFunctionalEyeTracker(EyeTrackingHostState state) {
             // Only these three states count as a working tracker; with eyes closed or not found
