@@ -117,9 +117,10 @@ namespace ZalreRia.SharedComponents.Shortcuts.Utilities.File
         /// <returns>A hash code for this instance, suitable for use in hashing algorithms and data structures like a hash table. </returns>
         public override int GetHashCode()
         {
-            // Uses the same fields as Equals. TargetPath and Extension take part in neither.
+            // Uses the same fields as Equals, Path in the full, case-insensitive form IsSamePath compares. TargetPath
+            // and Extension take part in neither.
             return (this.Name != null ? this.Name.GetHashCode() : 0) + 
-                   (this.Path != null ? this.Path.GetHashCode() : 0) + 
+                   (!string.IsNullOrWhiteSpace(this.Path) ? StringComparer.OrdinalIgnoreCase.GetHashCode(System.IO.Path.GetFullPath(this.Path)) : 0) + 
                    (this.IconPath != null ? this.IconPath.GetHashCode() : 0) + 
                    (this.Arguments != null ? this.Arguments.GetHashCode() : 0) +
                    (this.Version != null ? this.Version.GetHashCode() : 0);
