@@ -84,9 +84,7 @@ namespace Tobii.EyeX.Mediation
                              if (windowManager.TryGetVirtualWindowIdByShotgunId(windowInfo.hwnd, out var virtualWindowId))
                              {
                                  var wrapper = new VirtualWindowWrapper(windowInfo, virtualWindowId);
-                                 // Every virtual window uses the key "-1", so they share one
-                                 // property name.
-                                 windowsCollection.CreateProperty((-1).ToString(), wrapper.ConvertToPropertyBag());
+                                 windowsCollection.CreateProperty(wrapper.Hwnd.ToString(), wrapper.ConvertToPropertyBag());
                              }
                          }
                          else
