@@ -69,7 +69,7 @@ namespace Tobii.EyeX.Client
                     }
                 };
 
-                Model = new LoggingModel();
+                Model = new LoggingModel { Targets = loggingModel != null ? loggingModel.Targets : LogTarget.None, Log = logStatementWriter };
             }
         }
 
