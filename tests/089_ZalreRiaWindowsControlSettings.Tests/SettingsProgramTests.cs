@@ -79,6 +79,29 @@ namespace ZalreRia.WindowsControl.Settings.Tests
         }
 
         [Fact]
+        public void ZoomSpeedChangeKeepsTheChosenDepth()
+        {
+            var settingsFile = Path.GetTempFileName();
+            try
+            {
+                using (var server = new InProcessServer(settingsFile))
+                using (var menu = new MenuBase())
+                {
+                    var zoom = new ZoomViewModel("Taskbar.Zoom", menu, null, new SettingsProvider(server), null);
+
+                    // Speed 3 to 4 at depth 2: the duration becomes 1400*4/5 = 1120 ms.
+                    zoom.ZoomSpeedValue = 4;
+                    Assert.Equal(2, zoom.ZoomDepthValue);
+                    Assert.Equal("1120", server.Service.GetSetting("WindowsControlStandardZoomDuration"));
+                }
+            }
+            finally
+            {
+                File.Delete(settingsFile);
+            }
+        }
+
+        [Fact]
         public void KeyboardLayoutListReadsTheLayoutFilesBesideWindowsControl()
         {
             // The keyboard page lists the layouts in Windows Control's installation folder.
@@ -156,7 +179,7 @@ namespace ZalreRia.WindowsControl.Settings.Tests
 
             public event EventHandler<CommunicationStateChangedEventArgs> CommunicationStateChanged { add { } remove { } }
 
-            public event EventHandler<SettingChangedEventArgs> SettingChanged { add { } remove { } }
+            public event EventHandler<SettingChangedEventArgs> SettingChanged;
 
             public event EventHandler CalibrationStarted { add { } remove { } }
 
@@ -170,7 +193,19 @@ namespace ZalreRia.WindowsControl.Settings.Tests
 
             public string GetSetting(string name) => Service.GetSetting(name);
 
-            public void SetSetting(string name, string value) => Service.SetSetting(name, value);
+            /// <summary>
+            /// The server tells every client of a change, the one that made it too; here the news
+            /// arrives before the caller goes on, as the callback thread may have it.
+            /// </summary>
+            public void SetSetting(string name, string value)
+            {
+                var changed = Service.GetSetting(name) != value;
+                Service.SetSetting(name, value);
+                if (changed)
+                {
+                    SettingChanged?.Invoke(this, new SettingChangedEventArgs(name, value));
+                }
+            }
 
             public void ClaimActiveClientStatus() { }
 

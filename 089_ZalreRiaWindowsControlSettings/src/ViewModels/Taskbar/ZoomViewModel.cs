@@ -133,9 +133,9 @@ namespace ZalreRia.WindowsControl.Settings.ViewModels.Taskbar
                 {
                     _zoomSpeedValue = value;
                     // Speed changes the duration for the same depth, so both settings are
-                    // rewritten.
-                    StoreZoomSpeedSettings(_zoomSpeedValue);
+                    // rewritten, the duration first, as a velocity change recomputes the depth from it.
                     StoreZoomDurationSettings(_zoomDepthValue, _zoomSpeedValue);
+                    StoreZoomSpeedSettings(_zoomSpeedValue);
                     NotifyPropertyChanged("ZoomSpeedValue");
                 }
             }
