@@ -88,18 +88,16 @@ namespace Briteza.Access.Metrics
         /// <param name="identify">If set to true, a new identify method will be sent to the client before the event is reported.</param>
         public Task Report(string eventType, IDictionary<string, object> eventProperties, bool identify = false)
         {
-            // Returns null instead of a Task when there is no Segment client, so awaiting the
-            // result throws.
-            return _segmentAnalytics?.Report(eventType, eventProperties, identify);
+            // Without a Segment client this completes and records nothing.
+            return _segmentAnalytics?.Report(eventType, eventProperties, identify) ?? Task.CompletedTask;
         }
 
         /// <summary>
-        /// Exceptions go only to Application Insights. Without it, this returns null instead of a
-        /// Task.
+        /// Exceptions go only to Application Insights. Without it, this completes and records nothing.
         /// </summary>
         public Task ReportException(Exception exception, IDictionary<string, string> eventProperties = null, bool crash = false)
         {
-            return _applicationInsightsAnalytics?.ReportException(exception, eventProperties, crash);
+            return _applicationInsightsAnalytics?.ReportException(exception, eventProperties, crash) ?? Task.CompletedTask;
         }
 
         /// <summary>
@@ -127,9 +125,9 @@ namespace Briteza.Access.Metrics
         /// <param name="newAlias">The new user ID to replace the current ID with.</param>
         public Task SetAlias(string newAlias)
         {
-            // Only Segment supports aliasing. Without a Segment client this returns null, and
+            // Only Segment supports aliasing. Without a Segment client this completes, and
             // User.Id stays unchanged.
-            return _segmentAnalytics?.SetAlias(newAlias);
+            return _segmentAnalytics?.SetAlias(newAlias) ?? Task.CompletedTask;
         }
 
         #region Dispose methods

@@ -40,6 +40,16 @@ namespace Briteza.Access.Metrics.Tests
         }
 
         [Fact]
+        public async Task WithOnlyATelemetryConnectionStringTheSegmentOnlyCallsCanBeAwaited()
+        {
+            using (var analytics = new Analytics(appInsightsConnectionString: "InstrumentationKey=00000000-0000-0000-0000-000000000000;IngestionEndpoint=http://127.0.0.1:48731/"))
+            {
+                await analytics.Report("Test Event", new Dictionary<string, object> { { "answer", 42 } });
+                await analytics.SetAlias("new-id");
+            }
+        }
+
+        [Fact]
         public void DisposingWhileThePublicIpLookupIsStillRunningDoesNotThrow()
         {
             // A listener that takes the connection and never answers keeps the lookup waiting.
