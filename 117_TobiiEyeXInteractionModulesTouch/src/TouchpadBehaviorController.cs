@@ -152,6 +152,9 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
             // after it is handed back.
             _stateMachine.StateChanged -= StateMachineOnStateChanged;
             AcquireTouchPad = false;
+            _oneFingerDeferredInvoker.Reset();
+            _twoFingerDeferredInvoker.Reset();
+            DeactivateCurrentBehavior();
             return Task.CompletedTask;
         }
 
