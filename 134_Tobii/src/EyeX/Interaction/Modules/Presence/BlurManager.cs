@@ -309,14 +309,14 @@ namespace Tobii.EyeX.Interaction.Modules.Presence
             _statisticsRecorder.Record("security.blur.visuals.hidden", duration.TotalSeconds);
             // The shown-statistic is recorded only when the launcher reports that the notification
             // was shown.
-            if (_notificationLauncher.ShowNotification(NotificationType.ReenrolIsComplete))
+            if (_notificationLauncher.ShowNotification(NotificationType.UnBlurScreen))
             {
                 _statisticsRecorder.Record("security.blur.stop.notification.shown");
             }
 
             if (_faceIdFeature.IsReEnrollmentNeeded)
             {
-                _notificationLauncher.ShowNotification(NotificationType.ReenrolNeeded);
+                _notificationLauncher.ShowNotification(NotificationType.FaceIDEnrollmentNeeded);
             }
 
             BlurChanged?.Invoke(this, new BlurChangeEventArgs(false, duration));
