@@ -24,7 +24,7 @@ namespace Tobii.Gaze.Core.Internal
 
             ErrorCode result = ErrorMessage.ConvertToErrorCode(errorCode);
 
-            if (result != ErrorCode.None)
+            if (result != ErrorCode.Ok)
             {
                 // On error the report bytes are null and the error code is passed on.
                 _getDiagnosticsReportCallback(null, result);
