@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Tobii.EyeX.Common;
 using Tobii.Tech.NETCommon.ClrExtensions;
 using Tobii.Tech.NETCommon.Logging;
@@ -258,10 +259,9 @@ namespace Tobii.EyeX.EyeTracking
 
         private tobii_face_id_parameters_t GetFaceIdParameters()
         {
-            // The user id is the user name's string hash cast to uint, e.g. a hash of -1 becomes
-            // 4294967295. String hashes are not guaranteed stable across runtimes or processes, so
-            // enrollment is tied to whatever value this process computes.
-            return new tobii_face_id_parameters_t { user_id = (uint)_userNameProvider.UserName.GetHashCode() };
+            // The user id is a fixed hash of the user name (hash * 31 + char), so the same name maps
+            // to the same id in every process and part.
+            return new tobii_face_id_parameters_t { user_id = _userNameProvider.UserName.Aggregate(0u, (hash, c) => hash * 31 + c) };
         }
 
     }

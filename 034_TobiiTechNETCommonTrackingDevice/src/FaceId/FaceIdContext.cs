@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Tobii.Experience.Logging.Abstractions;
 using Tobii.Experience.Streaming.DeviceAdapter;
@@ -164,9 +165,9 @@ namespace Tobii.Tech.NETCommon.TrackingDevice.FaceId
             var parameters = new FaceIdParameters();
             // A null user name is treated as empty so every caller still gets a stable id.
             var userName = _userNameProvider.UserName ?? string.Empty;
-            // The id is the user name's hash cast to uint, so a negative hash wraps to a large
-            // value and two names with the same hash share an id.
-            parameters.userId = (uint)userName.GetHashCode();
+            // The id is a fixed hash of the user name (hash * 31 + char), so the same name maps to
+            // the same id in every process and part; two names with the same hash share an id.
+            parameters.userId = userName.Aggregate(0u, (hash, c) => hash * 31 + c);
             return parameters;
         }
 

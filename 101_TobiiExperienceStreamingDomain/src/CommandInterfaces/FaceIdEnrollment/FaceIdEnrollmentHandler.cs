@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Tobii.Experience.Streaming.Domain.Streams.Device.FaceIdState;
 
 namespace Tobii.Experience.Streaming.Domain.CommandInterfaces.FaceIdEnrollment
@@ -122,9 +123,9 @@ namespace Tobii.Experience.Streaming.Domain.CommandInterfaces.FaceIdEnrollment
         private FaceIdParameters GetFaceIdParameters()
         {
             var userName = UserName ?? string.Empty;
-            // string.GetHashCode is not stable across processes or runtimes, so the same name may
-            // map to a different user ID elsewhere. A null name hashes as the empty string.
-            return new FaceIdParameters { userId = (uint)userName.GetHashCode() };
+            // A fixed hash of the name (hash * 31 + char), so the same name maps to the same user ID
+            // in every process and part. A null name hashes as the empty string.
+            return new FaceIdParameters { userId = userName.Aggregate(0u, (hash, c) => hash * 31 + c) };
         }
 
         private void SetUserParameterAndCheckEnrolled()
