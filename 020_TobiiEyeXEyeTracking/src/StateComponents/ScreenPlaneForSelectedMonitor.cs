@@ -329,9 +329,9 @@ namespace Tobii.EyeX.EyeTracking.StateComponents
             }
 
             var screenPlaneBag = screenPlaneConfiguration.ScreenPlane;
-            // A configuration without an IsPartial flag is treated as partial and goes through the
-            // template merge.
-            var isScreenPlanePartial = screenPlaneConfiguration.TrackerDependent.GetValueOrFallback("IsPartial", true);
+            // Only a screen plane flagged IsPartial goes through the template merge; one without the
+            // flag is complete.
+            var isScreenPlanePartial = screenPlaneConfiguration.IsPartial;
             if (isScreenPlanePartial)
             {
                 // screen plane is partially defined, so we grab the template and merge it into returned bag.
