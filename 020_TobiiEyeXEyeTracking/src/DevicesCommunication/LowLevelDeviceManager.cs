@@ -68,7 +68,14 @@ namespace Tobii.EyeX.EyeTracking.DevicesCommunication
             this.ProcessCallbacks();
             // Re-armed only after the check finishes. If ProcessCallbacks throws, this call is
             // skipped and polling stops.
-            _devicesCheckTimer.Change(_devicesCheckDueTime, Timeout.InfiniteTimeSpan);
+            try
+            {
+                _devicesCheckTimer.Change(_devicesCheckDueTime, Timeout.InfiniteTimeSpan);
+            }
+            catch (ObjectDisposedException)
+            {
+                // Stop disposed the timer during this check; it is not re-armed.
+            }
         }
 
         public bool Stop()
