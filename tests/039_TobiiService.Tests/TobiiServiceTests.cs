@@ -65,10 +65,23 @@ namespace Tobii.Service.Tests
         private static void WaitFor(Func<bool> condition)
         {
             var stopwatch = Stopwatch.StartNew();
-            while (!condition())
+            while (!Holds(condition))
             {
                 Assert.True(stopwatch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
                 Thread.Sleep(100);
+            }
+        }
+
+        // The storing logger's lists are not for reading while the service's threads still log.
+        private static bool Holds(Func<bool> condition)
+        {
+            try
+            {
+                return condition();
+            }
+            catch (ArgumentException)
+            {
+                return false;
             }
         }
 
