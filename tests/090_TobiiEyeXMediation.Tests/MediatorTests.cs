@@ -11,13 +11,6 @@ namespace Tobii.EyeX.Mediation.Tests
 {
     public class MediatorTests
     {
-        private class NoInstrumentation : IInstrumentation
-        {
-            public void Decrement(CounterEnum counter) { }
-            public void Increment(CounterEnum counter, int n = 1) { }
-            public void RawValue(CounterEnum counter, int n) { }
-        }
-
         [Fact]
         public void The_window_status_lists_every_cached_virtual_window()
         {
@@ -26,7 +19,7 @@ namespace Tobii.EyeX.Mediation.Tests
             windowManager.Setup(m => m.TryGetVirtualWindowIdByShotgunId(It.IsAny<ulong>(), out virtualId)).Returns(true);
             var cache = new Mock<ICachedWindowsLocator>();
             cache.Setup(c => c.CachedWindows).Returns(new[] { new WindowInfoMgd2 { hwnd = 0x100000001UL }, new WindowInfoMgd2 { hwnd = 0x100000002UL } });
-            var stateManager = new StateManager(new NoInstrumentation());
+            var stateManager = new StateManager(new Mock<IInstrumentation>().Object);
             new Mediator(t => new Mock<IInteractionAgent>().Object, new IProcessLocator[0], windowManager.Object, stateManager, cache.Object, null);
 
             Assert.True(stateManager.GetState("status.windows").Result.TryGetValue<IPropertyBag>(out var windows, "status.windows"));
