@@ -55,10 +55,10 @@ namespace Tobii.EyeX.Common
             }
             else
             {
-                // Also reached by a 64-bit host reading a 32-bit target; that target then falls to
-                // the X86 branch with the PEB address the query returned.
+                // Also reached by a 64-bit host reading a 32-bit target; that target's own 32-bit
+                // PEB comes from the Wow64 query, since the basic query gives its 64-bit one.
                 IntPtr procressParameterAddress;
-                IntPtr pebAddress = GetPeb(processHandle);
+                IntPtr pebAddress = imageType == ProcessImageType.X86 && Environment.Is64BitProcess ? GetPebWow32(processHandle) : GetPeb(processHandle);
                 if (pebAddress == IntPtr.Zero)
                     return null;
 
@@ -85,8 +85,8 @@ namespace Tobii.EyeX.Common
                 else
                 {
                     // In a 32-bit PEB the process-parameters pointer is at 0x10, because the
-                    // preceding pointers are 4 bytes wide.
-                    procressParameterAddress = memoryReader.ReadPtr(pebAddress + 0x10);
+                    // preceding pointers are 4 bytes wide; it is read as 4 bytes in any host.
+                    procressParameterAddress = new IntPtr(memoryReader.ReadStruct<uint>(pebAddress + 0x10));
 
                     var parameters = memoryReader.ReadStruct<ProcessReader.UserProcessParameters32>(procressParameterAddress);
                     var currentDirectory = memoryReader.ReadString(parameters.CurrentDirectory.DosPath);
@@ -126,6 +126,16 @@ namespace Tobii.EyeX.Common
         }
 
         /// <summary>
+        /// Used only from a 64-bit host for a 32-bit target. Returns IntPtr.Zero on failure,
+        /// mirroring GetPeb.
+        /// </summary>
+        private static IntPtr GetPebWow32(IntPtr processHandle)
+        {
+            int status = Interop.NtQueryInformationProcess(processHandle, Interop.ProcessInfoClass.ProcessWow64Information, out IntPtr pebAddress, IntPtr.Size, out var dummy);
+            return status == 0 ? pebAddress : IntPtr.Zero;
+        }
+
+        /// <summary>
         /// Used only from a Wow64 host. Returns 0 on failure, mirroring GetPeb.
         /// </summary>
         private static ulong GetPebWow64(IntPtr processHandle)
@@ -153,12 +163,17 @@ namespace Tobii.EyeX.Common
                 ProcessInfoClass pic, ref ProcessBasicInformation pbi, int cb, out int pSize);
 
             [DllImport("NTDLL.DLL", SetLastError = true)]
+            internal static extern int NtQueryInformationProcess(IntPtr processHandle,
+                ProcessInfoClass pic, out IntPtr peb32, int cb, out int pSize);
+
+            [DllImport("NTDLL.DLL", SetLastError = true)]
             internal static extern int NtWow64QueryInformationProcess64(IntPtr processHandle,
                 ProcessInfoClass pic, ref ProcessBasicInformation64 pbi, int cb, out int pSize);
 
             /// <summary>
-            /// Values are positional and start at zero. Only the first member is passed here, so
-            /// inserting or reordering entries would change the class requested.
+            /// Values are positional and start at zero. ProcessBasicInformation and
+            /// ProcessWow64Information are passed here, so inserting or reordering entries would
+            /// change the class requested.
             /// </summary>
             internal enum ProcessInfoClass
             {

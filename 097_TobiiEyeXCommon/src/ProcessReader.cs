@@ -79,6 +79,11 @@ namespace Tobii.EyeX.Common
             return ReadString(unicodeStringBuffer.Buffer, unicodeStringBuffer.Length);
         }
 
+        public string ReadString(UnicodeStringBuffer32 unicodeStringBuffer)
+        {
+            return ReadString(new IntPtr(unicodeStringBuffer.Buffer), unicodeStringBuffer.Length);
+        }
+
         public string ReadString(IntPtr baseAddress, int lengthInBytes)
         {
             var h = Marshal.AllocHGlobal(lengthInBytes);
@@ -158,6 +163,21 @@ namespace Tobii.EyeX.Common
             public ulong Handle;
         }
         [StructLayout(LayoutKind.Sequential)]
+        internal struct CurDir32
+        {
+            public UnicodeStringBuffer32 DosPath;
+            public uint Handle;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal struct UnicodeStringBuffer32
+        {
+            public ushort Length;
+            public ushort MaximumLength;
+            public uint Buffer;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
         internal struct UnicodeStringBuffer
         {
             public ushort Length;
@@ -174,20 +194,20 @@ namespace Tobii.EyeX.Common
         }
 
         /// <summary>
-        /// Offsets follow the 32-bit RTL_USER_PROCESS_PARAMETERS layout. Only the fields read here
-        /// are declared.
+        /// Offsets follow the 32-bit RTL_USER_PROCESS_PARAMETERS layout, with 4-byte pointers in
+        /// any host. Only the fields read here are declared.
         /// </summary>
         [StructLayout(LayoutKind.Explicit, Pack = 1)]
         internal struct UserProcessParameters32
         {
             [FieldOffset(0x24)]
-            public CurDir CurrentDirectory;     // Working Directory
+            public CurDir32 CurrentDirectory;     // Working Directory
             [FieldOffset(0x30)]
-            public UnicodeStringBuffer DllPath;
+            public UnicodeStringBuffer32 DllPath;
             [FieldOffset(0x38)]
-            public UnicodeStringBuffer ImagePathName;   // EXE Path
+            public UnicodeStringBuffer32 ImagePathName;   // EXE Path
             [FieldOffset(0x40)]
-            public UnicodeStringBuffer CommandLine;     // Executable Parameters
+            public UnicodeStringBuffer32 CommandLine;     // Executable Parameters
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Tobii.EyeX.Common.PropertyBag;
@@ -41,6 +42,20 @@ namespace Tobii.EyeX.Common.Tests
             var right = JsonPropertyBag.FromStream(ToStream("{\"A\":{\"B\":2}}"));
 
             Assert.False(left.EqualsPropertyBag(right));
+            Assert.False(new PropertyBagBuilder { { "Ids", new List<int> { 1, 2 } } }.Build()
+                .EqualsPropertyBag(new PropertyBagBuilder { { "Ids", new List<int> { 1, 3 } } }.Build()));
+        }
+
+        [Fact]
+        public void UniqueIntersectionKeepsACommonPropertyWhoseLeftValueIsNull()
+        {
+            var left = new PropertyBagBuilder { { "Name", null }, { "Count", 1 } }.Build();
+            var right = new PropertyBagBuilder { { "Name", "tracker" }, { "Count", 1 } }.Build();
+
+            var result = left.UniqueIntersection(right);
+
+            Assert.Equal(new[] { "Name" }, result.PropertyNames.ToArray());
+            Assert.Null(result.GetValue<object>("Name"));
         }
 
         [Fact]

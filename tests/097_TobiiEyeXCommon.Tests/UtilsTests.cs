@@ -27,6 +27,21 @@ namespace Tobii.EyeX.Common.Tests
         }
 
         [Fact]
+        public void SampleWithoutDelayPassesOnALoneFirstValueOnce()
+        {
+            var source = new Subject<int>();
+            var received = new List<int>();
+
+            using (source.SampleWithoutDelay(TimeSpan.FromMilliseconds(20)).Subscribe(received.Add))
+            {
+                source.OnNext(1);
+                Thread.Sleep(200);
+            }
+
+            Assert.Equal(new[] { 1 }, received);
+        }
+
+        [Fact]
         public void ThrottledInvokerInvokesAKeyTriggeredAgainAfterReset()
         {
             using (var invoked = new ManualResetEventSlim())

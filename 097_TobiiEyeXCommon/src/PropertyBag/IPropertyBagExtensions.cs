@@ -284,7 +284,7 @@ namespace Tobii.EyeX.Common.PropertyBag
                     }
                     else if (obj1 is System.Collections.IEnumerable && !(obj1 is string))
                     {
-                        if (!EnumerablesEquals(obj1 as IEnumerable<object>, obj2 as IEnumerable<object>))
+                        if (!EnumerablesEquals(((System.Collections.IEnumerable)obj1).Cast<object>(), (obj2 as System.Collections.IEnumerable)?.Cast<object>()))
                         {
                             return false;
                         }
@@ -583,6 +583,7 @@ namespace Tobii.EyeX.Common.PropertyBag
                 // The rule grants FullControl to the world SID, which is the Everyone group.
                 var fileAccessRule = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, AccessControlType.Allow);
                 fileSecurity.ModifyAccessRule(AccessControlModification.Add, fileAccessRule, out bool result);
+                File.SetAccessControl(filePath, fileSecurity);
             }
             catch(Exception ex)
             {
@@ -693,7 +694,7 @@ namespace Tobii.EyeX.Common.PropertyBag
                     {
                         // The right value is only used for this equality test; the result always
                         // takes the left value.
-                        if (unique && value.Equals(rightProp.Value))
+                        if (unique && Equals(value, rightProp.Value))
                         {
                             continue;
                         }

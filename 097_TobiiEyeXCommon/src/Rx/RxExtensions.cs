@@ -37,15 +37,17 @@ namespace Tobii.EyeX.Common.Rx
                 // value straight away.
                 bool firstValue = true;
                 return source
-                    .Do(value =>
+                    .Where(value =>
                     {
-                        // The first value is forwarded at once and then also reaches Sample, so it
-                        // can come out twice if no newer value replaces it before the first tick.
+                        // The first value is forwarded at once and kept from Sample, so it
+                        // comes out only once.
                         if (firstValue)
                         {
                             observer.OnNext(value);
                             firstValue = false;
+                            return false;
                         }
+                        return true;
                     })
                     .Sample(interval)
                     .Subscribe(observer);
