@@ -154,11 +154,14 @@ namespace Tobii.EyeX.EyeTracking
                 "global.mouseEyeTrackingEmulatorEnabled".ToPropertyPath(),
                 (enabled) =>
                 {
+                    var wasEnabled = _useMouseEmulator;
                     _useMouseEmulator = enabled;
 
                     // OnDeviceChange is called with null arguments here, which works only because
-                    // the emulator branch returns before reading e.
+                    // the emulator branch returns before reading e. Turning the emulator off has
+                    // the devices reported again, so a tracker's host takes over from it.
                     if (_useMouseEmulator) { OnDeviceChange(null, null); }
+                    else if (wasEnabled) { _deviceManager.Reset(); }
                 });
 
             // We provide status information via the state manager

@@ -251,9 +251,9 @@ namespace Tobii.EyeX.EyeTracking
             // open at a time.
             DisposeEyeTracker();
 
-            // The handler receives the tracked-eye setting as it is at this moment; a later
-            // LoadConfiguration does not update it.
-            _callbackHandler = new RemoteEyeTrackerCallbackHandler(_gazeDataReceiver, _configuredTrackedEyes, delegate(EyeTrackerInfo info) { EyeTrackerInfo = info; });
+            // The handler reads the tracked-eye setting when it needs it, so the one that a later
+            // LoadConfiguration reads is the one it applies.
+            _callbackHandler = new RemoteEyeTrackerCallbackHandler(_gazeDataReceiver, () => _configuredTrackedEyes, delegate(EyeTrackerInfo info) { EyeTrackerInfo = info; });
 
             var context = new InstanceContext(_callbackHandler);
             // Security is turned off, so both sides must use a binding with no security.

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
+using Microsoft.Extensions.DependencyInjection;
+using Tobii.EyeX.Common.Ioc;
 using Tobii.EyeX.Framework.States;
 using Tobii.StreamEngine;
 using Tobii.StreamEngine.Simulation;
@@ -87,6 +89,29 @@ namespace Tobii.EyeX.EyeTracking.Tests
                 start.Wait();
                 // A start signal that comes after the shut-down starts nothing.
                 Assert.False(layer.DeviceManager.Start());
+            }
+        }
+
+        [Fact]
+        public void TurningTheMouseEmulatorOffHandsBackToTheTrackersHost()
+        {
+            // The mouse emulator reads the cursor through user32; the engine's own no-tracking host stands in for it.
+            Composition.Initialize(services => services.AddSingleton(typeof(IEyeTrackingHost), typeof(EyeTrackingHostManager).Assembly.GetType("Tobii.EyeX.EyeTracking.NullHost")));
+            try
+            {
+                using (var layer = StartTracking())
+                {
+                    layer.StateManager.SetStateValue("global.mouseEyeTrackingEmulatorEnabled", true);
+                    Assert.True(WaitFor(() => layer.HostManager.CurrentActiveHost == Composition.ResolveInstance<IEyeTrackingHost>()));
+
+                    layer.StateManager.SetStateValue("global.mouseEyeTrackingEmulatorEnabled", false);
+                    Assert.True(WaitFor(() => layer.HostManager.CurrentActiveHost.State == EyeTrackingHostState.Tracking
+                        && new Uri(SimulatedEyeTracker.Url).Equals(layer.HostManager.CurrentActiveHost.Uri)));
+                }
+            }
+            finally
+            {
+                Composition.UnInitialize();
             }
         }
 

@@ -55,8 +55,8 @@ namespace Tobii.EyeX.EyeTracking.StateComponents {
             // Relies on EvaluateEligibility having stored the screen id for this param.
             int screenId = _screenIds[param];
 
-            // The component is created and registered only once per param. A later Activate only
-            // retargets it to the new screen id.
+            // The component is created and registered only once per param. A later Activate
+            // retargets it to the new screen id and listens to it again.
             _primaryScreenInformationComponents.AddOrUpdate(param, _primaryScreenInformationComponents => {
                 PrimaryScreenInformationComponent primaryScreenInformationComponent = new PrimaryScreenInformationComponent(screenId, trackerId, _stateComponentManager, _stateManager);
                 _stateComponentManager.RegisterProviderComponent(primaryScreenInformationComponent);
@@ -64,6 +64,7 @@ namespace Tobii.EyeX.EyeTracking.StateComponents {
                 return primaryScreenInformationComponent;
             }, (_, primaryScreenInformationComponent) => {
                 primaryScreenInformationComponent.UpdateScreenId(screenId);
+                primaryScreenInformationComponent.ScreenUnplugged += HandleScreenUnplugged;
                 return primaryScreenInformationComponent;
             });
             return true;
@@ -76,8 +77,9 @@ namespace Tobii.EyeX.EyeTracking.StateComponents {
 
             _screenPlanes.Remove(param);
             _screenIds.Remove(param);
-            // The unplug handler is detached so a removed component cannot flag the tracker again.
-            if (_primaryScreenInformationComponents.TryRemove(param, out var _primaryScreenInformationComponent)) {
+            // The component stays registered for the next Activate; its unplug handler is detached
+            // so it cannot flag the inactive tracker.
+            if (_primaryScreenInformationComponents.TryGetValue(param, out var _primaryScreenInformationComponent)) {
                 _primaryScreenInformationComponent.ScreenUnplugged -= HandleScreenUnplugged;
             }
             // The flag is cleared so a later activation starts fresh.

@@ -20,12 +20,12 @@ namespace Tobii.EyeX.EyeTracking.WCFService
         private const int RightEyeDetectedColumnId = 21;
 
         private readonly EventHandler<EyeDataEventArgs> _gazeDataReceiver;
-        private readonly TrackedEyes _configuredTrackedEyes;
+        private readonly Func<TrackedEyes> _configuredTrackedEyes;
         private readonly Action<EyeTrackerInfo> _setEyeTrackerInfo;
 
         private Matrix _transformationMatrix;
 
-        internal RemoteEyeTrackerCallbackHandler(EventHandler<EyeDataEventArgs> gazeDataReceiver, TrackedEyes configuredTrackedEyes, Action<EyeTrackerInfo> setEyeTrackerInfo)
+        internal RemoteEyeTrackerCallbackHandler(EventHandler<EyeDataEventArgs> gazeDataReceiver, Func<TrackedEyes> configuredTrackedEyes, Action<EyeTrackerInfo> setEyeTrackerInfo)
         {
             _gazeDataReceiver = gazeDataReceiver;
             _configuredTrackedEyes = configuredTrackedEyes;
@@ -107,12 +107,12 @@ namespace Tobii.EyeX.EyeTracking.WCFService
         /// </summary>
         private EyeConfiguration GetAggregatedEyeConfiguration(EyeConfiguration actualConfiguration)
         {
-            if (_configuredTrackedEyes == TrackedEyes.None && actualConfiguration == EyeConfiguration.None)
+            if (_configuredTrackedEyes() == TrackedEyes.None && actualConfiguration == EyeConfiguration.None)
             {
                 return EyeConfiguration.Both;
             }
 
-            if (_configuredTrackedEyes == TrackedEyes.None || _configuredTrackedEyes == TrackedEyes.Left)
+            if (_configuredTrackedEyes() == TrackedEyes.None || _configuredTrackedEyes() == TrackedEyes.Left)
             {
                 if (actualConfiguration == EyeConfiguration.None || actualConfiguration == EyeConfiguration.Left)
                 {
@@ -120,7 +120,7 @@ namespace Tobii.EyeX.EyeTracking.WCFService
                 }
             }
 
-            if (_configuredTrackedEyes == TrackedEyes.None || _configuredTrackedEyes == TrackedEyes.Right)
+            if (_configuredTrackedEyes() == TrackedEyes.None || _configuredTrackedEyes() == TrackedEyes.Right)
             {
                 if (actualConfiguration == EyeConfiguration.None || actualConfiguration == EyeConfiguration.Right)
                 {
