@@ -14,10 +14,10 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient
     public class PtpCommunicator : IPtpCommunicator
     {
         /// <summary>
-        /// A named mutex is shared across processes on the machine, so only one communicator can
-        /// hold the driver at a time.
+        /// A named semaphore of one is shared across processes on the machine, so only one
+        /// communicator can hold the driver at a time; any thread may release it.
         /// </summary>
-        private static readonly Mutex SingltonMutex = new Mutex(false, "7D8A2C9A-B8E0-439B-85E8-524CE86822B9");
+        private static readonly Semaphore SingltonMutex = new Semaphore(1, 1, "7D8A2C9A-B8E0-439B-85E8-524CE86822B9");
         private const int WaitMutexTime = 300;
 
         private readonly PtpDriverHandle _driverHandle;
@@ -36,7 +36,7 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient
                 throw new ArgumentNullException(nameof(deviceName), "Device name cannot be null");
             }
 
-            // Waits up to 300 ms for the mutex. On timeout the constructor throws before any
+            // Waits up to 300 ms for the semaphore. On timeout the constructor throws before any
             // handle is opened, so nothing needs releasing.
             if (!SingltonMutex.WaitOne(WaitMutexTime))
             {
@@ -52,7 +52,7 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient
             }
             catch
             {
-                SingltonMutex.ReleaseMutex();
+                SingltonMutex.Release();
                 throw;
             }
 
@@ -121,8 +121,7 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient
 
         /// <summary>
         /// Sends stop first, while the handle is still open, and only then cancels the loop and
-        /// closes the handle. The mutex is released last, and this must run on the thread that
-        /// acquired it in the constructor.
+        /// closes the handle. The semaphore is released last, from whichever thread disposes.
         /// </summary>
         public void Dispose()
         {
@@ -130,7 +129,7 @@ namespace Tobii.EyeX.Interaction.PtpDriverClient
             _startStopCommand.StopAsync();
             _cancellation.Cancel();
             _driverHandle.Dispose();
-            SingltonMutex.ReleaseMutex();
+            SingltonMutex.Release();
         }
 
         /// <summary>

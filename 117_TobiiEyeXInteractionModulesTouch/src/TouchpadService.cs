@@ -92,20 +92,37 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad
 
 		protected override Task OnRun()
 		{
-			ConnectAny();
-			ForAllTouchpadsDo(x => x.Run());
+			lock (_runningStateLock)
+			{
+				ConnectAny();
+				ForAllTouchpadsDo(x => x.Run());
+			}
 		    return Task.CompletedTask;
 		}
 
 		protected override Task OnHalt()
 		{
-			ForAllTouchpadsDo(x => x.Halt());
+			lock (_runningStateLock)
+			{
+				ForAllTouchpadsDo(x => x.Halt());
+			}
 		    return Task.CompletedTask;
 		}
 
+		/// <summary>
+		/// A touchpad found while the service runs is started with it; those already running
+		/// ignore the second Run.
+		/// </summary>
 		private void OnTouchpadAdded(object sender, EventArgs e)
 		{
-			ConnectAny();
+			lock (_runningStateLock)
+			{
+				ConnectAny();
+				if (IsRunning)
+				{
+					ForAllTouchpadsDo(x => x.Run());
+				}
+			}
 		}
 
 		private void ForAllTouchpadsDo(Action<ITouchpadDevice> action)

@@ -9,8 +9,7 @@ namespace Tobii.EyeX.Interaction.Core.Utils
     {
         private readonly ITimestamper _timestamper;
         /// <summary>
-        /// Entries last one second from the most recent request; each access slides the window
-        /// forward.
+        /// Entries last one second from when they were created, however often they are read.
         /// </summary>
         private readonly TimeSpan _cacheItemValidity = TimeSpan.FromSeconds(1.0); // How many seconds to keep an item cached
         private readonly Dictionary<IntPtr, WindowInfo> _windowInfoCache = new Dictionary<IntPtr, WindowInfo>();
@@ -62,15 +61,15 @@ namespace Tobii.EyeX.Interaction.Core.Utils
             lock (_windowInfoCache)
             {
                 WindowInfo windowInfo;
-                // An entry accessed at least once per second never expires, because line 392
-                // refreshes its timestamp on every access.
+                // The timestamp is taken when an entry is created, so an entry expires however
+                // often it is read.
                 if (!_windowInfoCache.TryGetValue(windowHandle, out windowInfo) || timestamp - windowInfo.RequestTimestamp >= _cacheItemValidity.TotalMilliseconds)
                 {
                     // If we don't have an existing entry or it has expired, then create a new one
                     windowInfo = new WindowInfo();
                     _windowInfoCache[windowHandle] = windowInfo;
+                    windowInfo.RequestTimestamp = timestamp;
                 }
-                windowInfo.RequestTimestamp = timestamp;
 
                 return windowInfo;
             }

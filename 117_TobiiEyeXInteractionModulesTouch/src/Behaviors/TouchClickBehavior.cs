@@ -285,8 +285,8 @@ namespace Tobii.EyeX.Interaction.Modules.TouchPad.Behaviors
         private void ActivateInteractor(bool shouldUseRightClick = false)
         {
             // In analog mode the click goes to the steered point. Otherwise it goes to the
-            // highlight centre, whatever SelectedPosition holds.
-            var pt = IsInAnalogMode() ? _analogPoint : _selectedInteractor.Interactor.HighlightBounds.Center;
+            // selected position: the gaze point held inside a big interactor, else its centre.
+            var pt = IsInAnalogMode() ? _analogPoint : _selectedInteractor.SelectedPosition;
             if (shouldUseRightClick)
             {
                 _inputEmulationProvider.Mouse.RightClick(pt, false);
