@@ -107,12 +107,15 @@ namespace Tobii.EyeX.EyeTracking.WCFService
         /// </summary>
         private EyeConfiguration GetAggregatedEyeConfiguration(EyeConfiguration actualConfiguration)
         {
-            if (_configuredTrackedEyes() == TrackedEyes.None && actualConfiguration == EyeConfiguration.None)
+            // Read once, so one evaluation applies one setting.
+            var configuredTrackedEyes = _configuredTrackedEyes();
+
+            if (configuredTrackedEyes == TrackedEyes.None && actualConfiguration == EyeConfiguration.None)
             {
                 return EyeConfiguration.Both;
             }
 
-            if (_configuredTrackedEyes() == TrackedEyes.None || _configuredTrackedEyes() == TrackedEyes.Left)
+            if (configuredTrackedEyes == TrackedEyes.None || configuredTrackedEyes == TrackedEyes.Left)
             {
                 if (actualConfiguration == EyeConfiguration.None || actualConfiguration == EyeConfiguration.Left)
                 {
@@ -120,7 +123,7 @@ namespace Tobii.EyeX.EyeTracking.WCFService
                 }
             }
 
-            if (_configuredTrackedEyes() == TrackedEyes.None || _configuredTrackedEyes() == TrackedEyes.Right)
+            if (configuredTrackedEyes == TrackedEyes.None || configuredTrackedEyes == TrackedEyes.Right)
             {
                 if (actualConfiguration == EyeConfiguration.None || actualConfiguration == EyeConfiguration.Right)
                 {
